@@ -1,0 +1,9 @@
+using System;
+
+namespace Brimerel.Vanquish.Autosampler.Helper_Classes
+{
+  /// <summary>
+  /// Supplies the current time.
+  /// </summary>
+  public delegate DateTime MyCurrentTime();
+}

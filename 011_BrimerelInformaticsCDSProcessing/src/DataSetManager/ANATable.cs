@@ -1,0 +1,58 @@
+using System;
+
+
+namespace Brimerel.Informatics.CDS.Processing.DataSetManager
+{
+    /// <summary>
+    /// Rows must hold cfs_ana_data; any other type makes CallReadValues and GetDataArray throw
+    /// InvalidCastException.
+    /// </summary>
+    class ANATable : GenericTable
+    {
+        public CDSDataDefinitions.cfs_ana_data current = new Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.cfs_ana_data();
+
+        protected override void CallReadValues()
+        {
+            current = (Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.cfs_ana_data)Rows[CurrentRow];
+        }
+
+        protected override void CallInsertNew()
+        {
+            Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.cfs_ana_data newData = new Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.cfs_ana_data();
+            // Inserts at CurrentRow, pushing the row already there one place down.
+            Rows.Insert(CurrentRow, newData);
+        }
+
+        protected override void CallUpdate()
+        {
+            // Edits to current are written back by Update, which stores a new object built from
+            // current.
+            Rows[CurrentRow] = new Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.cfs_ana_data(current);
+        }
+
+        protected override String GetTableName()
+        {
+            String strName = "ANA";
+            return (strName);
+        }
+
+		public Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.cfs_ana_data[] GetDataArray()
+		{
+			Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.cfs_ana_data[] data = 
+				new Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.cfs_ana_data[Rows.Count];
+			Rows.CopyTo(data);
+			return data;
+		}
+
+        protected override void CallGetAsDataTable()
+        {
+            // CCPNOTE - not valid for this class at.
+        }
+
+        protected override void CallSetFromDataTable()
+        {
+            // CCPNOTE - not valid for this class at.
+        }
+
+    }
+}
