@@ -49,7 +49,7 @@ namespace Mivotor.ELS2100Driver
 																	//	We have to assume it is not - because it can be.
 																	//	We know that the EC does connect at each starup. 
 																	//	So it is always connected.
-		private DemoModeType			m_DemoMode = DemoModeType.None;
+		private DemoModeType			m_DemoMode = DemoModeType.DemoModeOff;
 
 		public IIntProperty StandbyProperty { get { return m_StandbyProperty; } }
 		public IIntProperty	LightSourceIntensityProperty { get { return m_LightSourceIntensityProperty; } }

@@ -240,7 +240,7 @@ namespace Mivotor.ELS2100Driver
       ElsError LocalDeviceError = m_Detector.DeviceErrorCode;
       // Setting the acknowledged flag keeps later polls from queuing the same error again. Ready
       // evaluation is skipped on this poll.
-      if ( (LocalDeviceError != ElsError.NoError) &&
+      if ( (LocalDeviceError != ElsError.Err_NoError) &&
               (m_Detector.DeviceErrorCodeAcknowledged == false) )
       {
         On_DeviceError(LocalDeviceError);

@@ -1,8 +1,8 @@
 using System;
 using System.Xml.Serialization;
 
-using Mivotor.CMDDK;
-using Mivotor.CMSymbols;
+using Mivotor.Chromeleon.DDK;
+using Mivotor.Chromeleon.Symbols;
     
 namespace Mivotor.ELS2100Driver
 {

@@ -1,0 +1,233 @@
+// Stand-in for the host program's side of IDDK: keeps the symbol tree and values the driver creates, prints the audit
+// trail, and gives the host stand-in (stubs/Host) get/set/do/tree/preflight on it. Thread-safe: drivers call it from their own threads.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using Mivotor.Chromeleon.DDK;
+using Mivotor.Chromeleon.Symbols;
+
+namespace Mivotor.Chromeleon.Kit
+{
+    public class Ddk : IDDK
+    {
+        private readonly List<Device> m_Devices = new List<Device>();
+        private readonly List<string> m_AuditTrail = new List<string>();
+        private readonly TextWriter m_Output;
+
+        public Ddk(TextWriter output)
+        {
+            m_Output = output;
+            IsConnected = true;
+        }
+
+        /// <summary>Guards the symbol tree, the values, the data and the output.</summary>
+        internal object Lock { get { return m_Devices; } }
+
+        /// <summary>False once the driver has told the host that its instrument is disconnected.</summary>
+        public bool IsConnected { get; private set; }
+
+        public IList<Device> Devices
+        {
+            get { lock (Lock) return m_Devices.ToArray(); }
+        }
+
+        /// <summary>Every audit line printed so far.</summary>
+        public string[] AuditTrail
+        {
+            get { lock (Lock) return m_AuditTrail.ToArray(); }
+        }
+
+        public IDevice CreateDevice(string name, string helpText)
+        {
+            return Add(new Device(this, name, helpText));
+        }
+
+        public IChannel CreateChannel(string name, string helpText, ITypeDouble signalType)
+        {
+            return Add(new Channel(this, name, helpText, (DoubleType)signalType));
+        }
+
+        public ITypeString CreateString(int maxLength)
+        {
+            return new StringType(maxLength);
+        }
+
+        public ITypeInt CreateInt(int lowerLimit, int upperLimit)
+        {
+            return new IntType(lowerLimit, upperLimit);
+        }
+
+        public ITypeDouble CreateDouble(double lowerLimit, double upperLimit, int precision)
+        {
+            return new DoubleType(lowerLimit, upperLimit, precision);
+        }
+
+        public void Disconnect()
+        {
+            lock (Lock)
+                IsConnected = false;
+            Write("DDK: the driver reports its instrument disconnected");
+        }
+
+        internal void Audit(Device device, AuditLevel level, string text)
+        {
+            string line = "audit " + device.Name + " [" + level + "] " + text;
+            lock (Lock)
+            {
+                m_AuditTrail.Add(line);
+                Write(line);
+            }
+        }
+
+        /// <summary>Prints a line of the host, in turn with the driver's audit lines.</summary>
+        public void Write(string line)
+        {
+            lock (Lock)
+            {
+                m_Output.WriteLine(line);
+                m_Output.Flush();
+            }
+        }
+
+        /// <summary>Device, Device.Symbol or Device.Struct.Property of the symbol table.</summary>
+        public Symbol Find(string path)
+        {
+            string[] parts = path.Split('.');
+            Symbol symbol = null;
+            foreach (Device d in Devices)
+                if (d.Visible && d.Name == parts[0])
+                    symbol = d;
+            for (int i = 1; i < parts.Length && symbol != null; i++)
+            {
+                if (symbol is Device)
+                    symbol = ((Device)symbol).Find(parts[i]);
+                else if (symbol is Struct)
+                    symbol = ((Struct)symbol).Find(parts[i]);
+                else
+                    symbol = null;
+            }
+            if (symbol == null)
+                throw new ArgumentException("no symbol " + path);
+            return symbol;
+        }
+
+        public string GetValue(string path)
+        {
+            Symbol symbol = Find(path);
+            if (symbol is Struct)
+                symbol = (Symbol)((Struct)symbol).DefaultGetProperty;
+            Property property = symbol as Property;
+            if (property == null)
+                throw new ArgumentException(path + " has no value");
+            return property.Text;
+        }
+
+        public void SetValue(string path, string text)
+        {
+            Symbol symbol = Find(path);
+            if (symbol is Struct)
+                symbol = (Symbol)((Struct)symbol).DefaultSetProperty;
+            Property property = symbol as Property;
+            if (property == null)
+                throw new ArgumentException(path + " cannot be set");
+            property.Set(text);
+        }
+
+        /// <summary>Runs a command by hand (retention time 0). Commands of this kit take no parameters.</summary>
+        public void RunCommand(string path, params string[] parameters)
+        {
+            Command command = Find(path) as Command;
+            if (command == null)
+                throw new ArgumentException(path + " is no command");
+            if (parameters.Length > 0)
+                throw new ArgumentException(path + " takes no parameter " + parameters[0]);
+            command.Run(new RetentionTime(0));
+        }
+
+        /// <summary>
+        /// Runs a preflight check of a program on every device. flags: comma-separated of semantic, ready, preexec, manual;
+        /// program: steps separated by ';', each "[minutes] Device.Command" or "[minutes] Device.Property=value".
+        /// </summary>
+        public void Preflight(string flags, string program)
+        {
+            List<string> flagList = new List<string>(flags.ToLowerInvariant().Split(','));
+            List<IProgramStep> steps = new List<IProgramStep>();
+            foreach (string line in program.Split(';'))
+            {
+                string step = line.Trim();
+                if (step.Length == 0)
+                    continue;
+                RetentionTime time = new RetentionTime(0);
+                int blank = step.IndexOf(' ');
+                if (blank > 0 && char.IsDigit(step[0]))
+                {
+                    double minutes = double.Parse(step.Substring(0, blank), CultureInfo.InvariantCulture);
+                    time = new RetentionTime((int)Math.Round(minutes * 6000));
+                    step = step.Substring(blank + 1).Trim();
+                }
+                int equals = step.IndexOf('=');
+                if (equals < 0)
+                {
+                    Command command = Find(step) as Command;
+                    if (command == null)
+                        throw new ArgumentException(step + " is no command");
+                    steps.Add(new CommandStep(time, command));
+                    continue;
+                }
+                Symbol symbol = Find(step.Substring(0, equals).Trim());
+                if (symbol is Struct)
+                    symbol = (Symbol)((Struct)symbol).DefaultSetProperty;
+                Property property = symbol as Property;
+                if (property == null)
+                    throw new ArgumentException(step + " sets no property");
+                string value = step.Substring(equals + 1).Trim();
+                steps.Add(new PropertyAssignmentStep(time, property, property.ToPropertyValue(value.Length == 0 ? null : property.Type.Parse(value))));
+            }
+            RunContext context = new RunContext(flagList.Contains("semantic"), flagList.Contains("ready"),
+                flagList.Contains("preexec"), flagList.Contains("manual"), steps);
+            foreach (Device device in Devices)
+                device.RunPreflight(context);
+        }
+
+        public string Tree()
+        {
+            StringBuilder text = new StringBuilder();
+            foreach (Device device in Devices)
+            {
+                if (!device.Visible)
+                    continue;
+                Channel channel = device as Channel;
+                text.AppendLine(device.Name + "  (" + device.HelpText + (channel != null && channel.Owner != null ? "; channel of " + channel.Owner.Name : "") + ")");
+                foreach (Symbol symbol in device.Symbols)
+                {
+                    Describe(text, "  ", symbol);
+                    Struct group = symbol as Struct;
+                    if (group != null)
+                        foreach (Property p in group.Properties)
+                            Describe(text, "    ", p);
+                }
+            }
+            return text.ToString();
+        }
+
+        private static void Describe(StringBuilder text, string indent, Symbol symbol)
+        {
+            Property property = symbol as Property;
+            if (property != null)
+                text.AppendLine(indent + symbol.Name + " = " + property.Text + (property.Settable ? "  [set]" : ""));
+            else if (symbol is Command)
+                text.AppendLine(indent + symbol.Name + "()");
+            else
+                text.AppendLine(indent + symbol.Name + "  (" + symbol.HelpText + ")");
+        }
+
+        private T Add<T>(T device) where T : Device
+        {
+            lock (Lock)
+                m_Devices.Add(device);
+            return device;
+        }
+    }
+}

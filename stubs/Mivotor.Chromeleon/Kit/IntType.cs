@@ -1,0 +1,52 @@
+// Stand-in for the host program's integer type (behind ITypeInt): limits plus named values.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Mivotor.Chromeleon.Symbols;
+
+namespace Mivotor.Chromeleon.Kit
+{
+    public class IntType : DataType, ITypeInt
+    {
+        private readonly List<KeyValuePair<string, int>> m_Named = new List<KeyValuePair<string, int>>();
+
+        public IntType(int lowerLimit, int upperLimit)
+        {
+            LowerLimit = lowerLimit;
+            UpperLimit = upperLimit;
+        }
+
+        public int LowerLimit { get; private set; }
+        public int UpperLimit { get; private set; }
+
+        public void AddNamedValue(string name, int value)
+        {
+            m_Named.Add(new KeyValuePair<string, int>(name, value));
+        }
+
+        public override object Parse(string text)
+        {
+            foreach (KeyValuePair<string, int> named in m_Named)
+                if (string.Equals(named.Key, text, StringComparison.OrdinalIgnoreCase))
+                    return named.Value;
+            int value = int.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
+            if ((value < LowerLimit || value > UpperLimit) && NameOf(value) == null)
+                throw new ArgumentException(string.Format("{0} is outside {1}..{2}.", value, LowerLimit, UpperLimit));
+            return value;
+        }
+
+        public override string Format(object value)
+        {
+            string name = value is int ? NameOf((int)value) : null;
+            return base.Format(value) + (name == null ? "" : " (" + name + ")");
+        }
+
+        private string NameOf(int value)
+        {
+            foreach (KeyValuePair<string, int> named in m_Named)
+                if (named.Value == value)
+                    return named.Key;
+            return null;
+        }
+    }
+}

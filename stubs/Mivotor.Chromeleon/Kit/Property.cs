@@ -1,0 +1,61 @@
+// Stand-in for the host program's property symbol (behind IProperty): keeps the value the driver updates and calls OnSetProperty when the host sets one.
+using System;
+using Mivotor.Chromeleon.Symbols;
+
+namespace Mivotor.Chromeleon.Kit
+{
+    public abstract class Property : Symbol, IProperty
+    {
+        private object m_Value;
+
+        protected Property(Device device, ISymbol owner, string name, string helpText, DataType dataType)
+            : base(device, name, helpText)
+        {
+            Owner = owner;
+            Type = dataType;
+            AuditLevel = AuditLevel.Normal;
+            Writeable = true;
+        }
+
+        public DataType Type { get; private set; }
+        IDataType IProperty.DataType { get { return Type; } }
+        public ISymbol Owner { get; internal set; }
+        public AuditLevel AuditLevel { get; set; }
+        public bool ImmediateNotReady { get; set; }
+        public bool Writeable { get; set; }
+        public event SetPropertyEventHandler OnSetProperty;
+
+        /// <summary>The value last updated by the driver (null before the first update).</summary>
+        public object Value
+        {
+            get { lock (Device.Ddk.Lock) return m_Value; }
+        }
+
+        public string Text { get { return Type.Format(Value); } }
+
+        /// <summary>The host may set it: writeable and handled by the driver.</summary>
+        public bool Settable { get { return Writeable && OnSetProperty != null; } }
+
+        protected void Store(object value)
+        {
+            lock (Device.Ddk.Lock)
+                m_Value = value;
+        }
+
+        /// <summary>The host sets the property: the driver's handler decides and updates the value itself.</summary>
+        public void Set(string text)
+        {
+            if (!Settable)
+                throw new InvalidOperationException(Name + " is read-only.");
+            object value = Type.Parse(text);
+            if (ImmediateNotReady)
+                Device.MarkNotReady();
+            OnSetProperty(CreateArgs(value));
+        }
+
+        protected abstract SetPropertyEventArgs CreateArgs(object value);
+
+        /// <summary>The value as a program step or a precondition holds it.</summary>
+        public abstract IPropertyValue ToPropertyValue(object value);
+    }
+}

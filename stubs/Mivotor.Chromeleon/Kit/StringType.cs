@@ -1,0 +1,23 @@
+// Stand-in for the host program's string type (behind ITypeString): a maximum length.
+using System;
+using Mivotor.Chromeleon.Symbols;
+
+namespace Mivotor.Chromeleon.Kit
+{
+    public class StringType : DataType, ITypeString
+    {
+        public StringType(int maxLength)
+        {
+            MaxLength = maxLength;
+        }
+
+        public int MaxLength { get; private set; }
+
+        public override object Parse(string text)
+        {
+            if (text.Length > MaxLength)
+                throw new ArgumentException(text + " is longer than " + MaxLength + " characters.");
+            return text;
+        }
+    }
+}

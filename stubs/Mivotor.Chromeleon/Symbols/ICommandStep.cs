@@ -1,0 +1,8 @@
+// Stand-in for the host kit's ICommandStep: a program line that runs a command.
+namespace Mivotor.Chromeleon.Symbols
+{
+    public interface ICommandStep : IProgramStep
+    {
+        ICommand Command { get; }
+    }
+}

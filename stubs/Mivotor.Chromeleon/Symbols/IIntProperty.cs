@@ -1,0 +1,8 @@
+// Stand-in for the host kit's IIntProperty.
+namespace Mivotor.Chromeleon.Symbols
+{
+    public interface IIntProperty : IProperty
+    {
+        void Update(int value);
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host kit's IStringProperty.
+namespace Mivotor.Chromeleon.Symbols
+{
+    public interface IStringProperty : IProperty
+    {
+        void Update(string value);
+    }
+}
