@@ -123,7 +123,7 @@ namespace Mivotor.ELS2100Driver.Tests
                 ELS2100Driver driver = new ELS2100Driver();
                 string reply;
                 driver.OnSendReceive(null, "ListDemoFileNames", out reply);
-                Assert.Equal("run1.ELS2100", reply);
+                Assert.Contains("run1.ELS2100", reply.Split('#'));
                 driver.OnSendReceive(null, "ListComPorts", out reply);
                 Assert.Equal(string.Join("#", SerialPort.GetPortNames()), reply);
                 driver.OnSendReceive(null, "DetectCoolingOption#/dev/no-such-port", out reply);

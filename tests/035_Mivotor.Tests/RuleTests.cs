@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Linq;
+using Mivotor.Chromeleon.Kit;
 using Mivotor.ELS2100Driver.Properties;
 using Xunit;
 
@@ -40,6 +43,35 @@ namespace Mivotor.ELS2100Driver.Tests
             finally
             {
                 driver.Exit();
+            }
+        }
+
+        [Fact]
+        public void Acquisition_ReplaysADemoFileBesideTheDriver()
+        {
+            // The driver joins the file's path with '\\': without MONO_IOMAP=all Mono cannot open it, and the driver
+            // falls back to the chromatogram generator.
+            bool opens = Path.DirectorySeparatorChar == '\\' || Environment.GetEnvironmentVariable("MONO_IOMAP") == "all";
+            string demoFile = Path.Combine(Path.GetDirectoryName(typeof(ELS2100Driver).Assembly.Location), "replay.ELS2100");
+            File.WriteAllLines(demoFile, Enumerable.Range(0, 100).Select(i => (i * 100) + " 45"));
+            try
+            {
+                using (DriverHost host = new DriverHost(true, "This string is for internal", "replay.ELS2100"))
+                {
+                    Assert.Equal(!opens, host.Audited(Resources.DF_NotAvailableUsingChromatogramGenerator));
+                    if (!opens)
+                        return;
+                    host.Ddk.SetValue("ELS.Standby", "0");
+                    host.Ddk.RunCommand("ELS_1.AcqOn");
+                    Channel channel = (Channel)host.Ddk.Find("ELS_1");
+                    Assert.True(DriverHost.WaitFor(() => channel.Data.Length >= 5));
+                    host.Ddk.RunCommand("ELS_1.AcqOff");
+                    Assert.Equal(45.0, channel.Data.Max(p => p.Value) * 1280.0 / 0xFFFFFF, 2);
+                }
+            }
+            finally
+            {
+                File.Delete(demoFile);
             }
         }
 
