@@ -133,8 +133,8 @@ namespace BrimerelFisher.CommonCore.PerformanceTimer
         // DumpAllClocks - view the tick count accumulated for all timers in ms
         public void DumpAllClocks()
         {
-            Trace.WriteLine("Header: {0}", _header);
-            Trace.WriteLine("Comment: {0}", _commentString);
+            Trace.WriteLine(string.Format("Header: {0}", _header));
+            Trace.WriteLine(string.Format("Comment: {0}", _commentString));
             for (var i = 0; i < _numTimerSlots; ++i)
             {
                 // Slots with empty text are left out of the trace dump.

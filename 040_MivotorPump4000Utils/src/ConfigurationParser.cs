@@ -124,7 +124,7 @@ namespace Mivotor.Pump4000Utils
         /// <returns>True if additional debug information should be logged</returns>
         public bool ActivatePumpView
         {
-            get { return DriverParameter("Additional Debug Info", "true").CompareTo("true") != 0; }
+            get { return DriverParameter("Additional Debug Info", "true").CompareTo("true") == 0; }
         }
 
         /// <summary>
