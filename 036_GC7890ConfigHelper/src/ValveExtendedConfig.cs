@@ -224,7 +224,7 @@ namespace GC7890ConfigHelper
             set
             {
                 m_MinMultiPosition = value;
-                AssignParameterValue("MinMultiPostion", 
+                AssignParameterValue("MinMultiPosition", 
                                      m_MinMultiPosition.ToString(CultureInfo.InvariantCulture));
             }
         }
@@ -238,7 +238,7 @@ namespace GC7890ConfigHelper
             set
             {
                 m_MaxMultiPosition = value;
-                AssignParameterValue("MaxMultiPostion", 
+                AssignParameterValue("MaxMultiPosition", 
                                      m_MaxMultiPosition.ToString(CultureInfo.InvariantCulture));
             }
         }
