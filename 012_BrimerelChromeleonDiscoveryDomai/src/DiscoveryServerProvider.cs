@@ -59,8 +59,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server
             string remoteHost)
         {
             _logger = logger;
-            // Two minutes divided by the 5 s delay gives 120000 / 5000 = 24, which the check
-            // compares against the seconds elapsed since the last save.
+            // Two minutes divided by the 5 s delay gives 120000 / 5000 = 24 waits.
             m_SaveCheckInterval = (int)Math.Round(TimeSpan.FromMinutes(2).TotalMilliseconds / _delayTime.TotalMilliseconds);
 
             _storageProvider = serverStorage;
@@ -328,7 +327,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server
                 bool saveNow = false;
 
                 // Time to write the publisher services?
-                if ((DateTime.UtcNow - _lastSave).TotalSeconds > m_SaveCheckInterval &&
+                if ((DateTime.UtcNow - _lastSave).TotalSeconds > m_SaveCheckInterval * _delayTime.TotalSeconds &&
                     Interlocked.CompareExchange(ref _changesPending, 0, 1) == 1)
                 {
                     saveNow = true;

@@ -387,7 +387,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
                     // case sets IsSuccessful.
                     if (serviceConnectionInfo.ServiceType == ServiceType.All)
                     {
-                        _logger.LogInformation("UpdateServices - Invalid {1} request: type = All, sender = {0}", m_RemoteHost, action);
+                        _logger.LogInformation("UpdateServices - Invalid {action} request: type = All, sender = {sender}", action, m_RemoteHost);
                     }
                     else if (serviceConnectionInfo.Services?.Any() == true)
                     {
@@ -395,7 +395,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
                     }
                     else
                     {
-                        _logger.LogInformation("UpdateServices - Invalid {1} request: no services, sender = {0}", m_RemoteHost, action);
+                        _logger.LogInformation("UpdateServices - Invalid {action} request: no services, sender = {sender}", action, m_RemoteHost);
                     }
                 }
                 catch (Exception ex)
