@@ -96,6 +96,8 @@ namespace Host
                         else
                         {
                             Console.WriteLine("request from " + DiscoveryHttpMessageHandler.GetCallerHeaderValue(headers) + ": accepted");
+                            if (command.EndsWith("publish") || command == "sync")
+                                saved.Reset(); // "save" waits for a save of what this request changes
                             Serve(provider, command, tokens, stop.Token);
                         }
                     }

@@ -6,7 +6,7 @@ using Brimerel.Chromeleon.Discovery.Data.Shared;
 
 namespace Brimerel.Chromeleon.Discovery.Data.Entities
 {
-    [DataContract]
+    [DataContract(Namespace = "")]
     public class ServiceConnectionInfo
     {
         public ServiceConnectionInfo(ServiceType serviceType)

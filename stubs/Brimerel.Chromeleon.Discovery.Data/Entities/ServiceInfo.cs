@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 
 namespace Brimerel.Chromeleon.Discovery.Data.Entities
 {
-    [DataContract]
+    [DataContract(Namespace = "")]
     public class ServiceInfo
     {
         [DataMember] public string Name { get; set; }
