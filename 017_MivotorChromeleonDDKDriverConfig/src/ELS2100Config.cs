@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Xml;
 using Mivotor.Chromeleon.DDK.DriverConfig;
-using CMApplicationInterfaces;
+using Mivotor.ELS2100Driver;
 using System.Globalization;
 
 namespace Mivotor.Chromeleon.DDK.DriverConfig {
@@ -126,7 +126,7 @@ namespace Mivotor.Chromeleon.DDK.DriverConfig {
 			if (null == m_SendReceive)
 				return null;
 			string sPorts = null;
-			m_SendReceive.SendReceive("ListComPorts", ref sPorts);
+			m_SendReceive.SendReceive("ListComPorts", out sPorts);
 			if (string.IsNullOrEmpty(sPorts))
 				return null;
 			return sPorts.Split(new char[] { '#' });
@@ -137,7 +137,7 @@ namespace Mivotor.Chromeleon.DDK.DriverConfig {
 			if (m_SendReceive == null)
 				return null;
 			string sFileNames = null;
-			m_SendReceive.SendReceive("ListDemoFileNames", ref sFileNames);
+			m_SendReceive.SendReceive("ListDemoFileNames", out sFileNames);
 			if (string.IsNullOrEmpty(sFileNames))
 				return null;
 			return sFileNames.Split(new char[] { '#' });
@@ -165,7 +165,7 @@ namespace Mivotor.Chromeleon.DDK.DriverConfig {
 			string sFunctionPayload = null;
 			// For example, a reply of "true#true" gives the Ice type, while "true#false",
 			// "false#true" or an empty reply give the standard type.
-			m_SendReceive.SendReceive("DetectCoolingOption#" + sPort, ref sFunctionPayload);
+			m_SendReceive.SendReceive("DetectCoolingOption#" + sPort, out sFunctionPayload);
 			if (string.IsNullOrEmpty(sFunctionPayload))
 				return detectorType;
 			string[] stParams = sFunctionPayload.Split(new char[] { '#' });

@@ -1,0 +1,9 @@
+// Stand-in for the host kit's HelpTopics.TopicId: the host's help topics that the parts open.
+namespace Mivotor.Chromeleon.DDK.HelpTopics
+{
+    public enum TopicId
+    {
+        ELS2100Config_General,
+        ELS2100Config_Signals,
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host kit's IConfigDriverExchange: what the host hands a configuration dialog.
+using System.Windows.Forms;
+
+namespace Mivotor.Chromeleon.DDK
+{
+    /// <summary>The host's side of a configuration dialog; the object may also implement <see cref="IConfigSendReceive"/>.</summary>
+    public interface IConfigDriverExchange
+    {
+        /// <summary>The window the dialog is shown over.</summary>
+        IWin32Window ParentWindow { get; }
+    }
+}
