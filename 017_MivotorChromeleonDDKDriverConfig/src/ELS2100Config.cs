@@ -351,6 +351,7 @@ namespace Mivotor.Chromeleon.DDK.DriverConfig {
 			// Each demo mode change asks the server about the cooling option again and rewrites
 			// Device/EvaporatorCooling.
 			m_sDetectorType = this.GetDetectorType();
+			this.label_Type.Text = m_sDetectorType;
 
 			switch (m_DemoMode) {
 			case DemoModeType.DemoModeOff:
@@ -437,6 +438,7 @@ namespace Mivotor.Chromeleon.DDK.DriverConfig {
 
 		private void comboBox_Port_SelectedValueChanged(object sender, EventArgs e) {
 			m_sDetectorType = GetDetectorType();
+			this.label_Type.Text = m_sDetectorType;
 		}
 
 		#endregion

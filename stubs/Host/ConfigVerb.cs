@@ -1,0 +1,215 @@
+// Stand-in for the host program's configuration start: a configuration plug-in's dialog on a configuration XML file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK;
+using Mivotor.Chromeleon.Kit;
+
+namespace Host
+{
+    /// <summary>
+    /// <c>config PLUGIN.dll CONFIG.xml [STEP ...]</c>. The host loads the plug-in's assembly by path, creates the plug-in's <see cref="IConfigurationPlugin"/> class, sets its Configuration from
+    /// CONFIG.xml and shows its dialog; what the dialog asks (<see cref="IConfigSendReceive"/>) goes to the
+    /// OnSendReceive of the driver class with the same DriverID beside the plug-in. Once the dialog shows, the STEPs run in order as a
+    /// user would do them: <c>NAME=VALUE</c> types or selects VALUE in the control NAME (text box, combo box,
+    /// check box, tab control), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
+    /// and <c>cancel</c> press the dialog's OK or Cancel button. Without steps the dialog waits for the user.
+    /// On OK the new configuration XML and the report are printed.
+    /// </summary>
+    public static class ConfigVerb
+    {
+        public static int Run(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: Host.exe config PLUGIN.dll CONFIG.xml [NAME=VALUE | NAME | F1 | ok | cancel ...]");
+                return 2;
+            }
+            string path = Path.GetFullPath(args[0]);
+            // As the host does for a plug-in: what it needs is looked up beside it.
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string file = Path.Combine(Path.GetDirectoryName(path), new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+            };
+            Type pluginType = Assembly.LoadFrom(path).GetTypes().FirstOrDefault(t => typeof(IConfigurationPlugin).IsAssignableFrom(t) && !t.IsAbstract);
+            if (pluginType == null)
+            {
+                Console.Error.WriteLine(args[0] + " holds no configuration plug-in");
+                return 2;
+            }
+            string configuration = File.ReadAllText(args[1]);
+            var plugin = (IConfigurationPlugin)Activator.CreateInstance(pluginType);
+            plugin.Configuration = configuration;
+            var exchange = new Exchange(DriverId(pluginType), configuration, Path.GetDirectoryName(path));
+            if (!Show(plugin, exchange, args.Skip(2).ToArray()))
+            {
+                Console.WriteLine("dialog cancelled");
+                return 1;
+            }
+            Console.WriteLine(plugin.Configuration);
+            Console.WriteLine(plugin.ConfigurationReport);
+            return 0;
+        }
+
+        /// <summary>Shows the plug-in's dialog as the host does and runs <paramref name="steps"/> in it once it shows.</summary>
+        public static bool Show(IConfigurationPlugin plugin, IConfigDriverExchange exchange, params string[] steps)
+        {
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                RunSteps(dialog, steps);
+            };
+            if (steps.Length > 0)
+                timer.Start();
+            try
+            {
+                return plugin.ShowConfigurationDialog(exchange);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+        }
+
+        private static void RunSteps(Form dialog, string[] steps)
+        {
+            foreach (string step in steps)
+            {
+                Console.WriteLine("step: " + step);
+                int eq = step.IndexOf('=');
+                string name = eq < 0 ? step : step.Substring(0, eq);
+                if (step == "ok" || step == "cancel")
+                {
+                    ((Button)(step == "ok" ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
+                    return;
+                }
+                if (step == "F1")
+                {
+                    // The help key raises HelpRequested on the dialog, as WM_HELP does.
+                    typeof(Control).GetMethod("OnHelpRequested", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(dialog, new object[] { new HelpEventArgs(Cursor.Position) });
+                    continue;
+                }
+                Control control = dialog.Controls.Find(name, true).FirstOrDefault();
+                string fault = control == null ? "no control " + name : !control.Enabled ? name + " is disabled" : null;
+                if (fault == null)
+                    fault = eq < 0 ? Click(control) : Set(control, step.Substring(eq + 1));
+                if (fault != null)
+                {
+                    Console.WriteLine("step failed: " + fault);
+                    dialog.DialogResult = DialogResult.Cancel;
+                    return;
+                }
+                Application.DoEvents();
+            }
+        }
+
+        private static string Click(Control control)
+        {
+            if (control is ButtonBase)
+            {
+                // Clicked the way the mouse does it: a radio button becomes checked, then Click is raised.
+                control.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+                return null;
+            }
+            return "cannot click " + control.Name;
+        }
+
+        private static string Set(Control control, string value)
+        {
+            switch (control)
+            {
+                case TabControl tabs:
+                    TabPage page = tabs.TabPages.Cast<TabPage>().FirstOrDefault(p => p.Name == value || p.Text == value);
+                    if (page == null)
+                        return "no tab " + value;
+                    tabs.SelectedTab = page;
+                    return null;
+                case ComboBox combo when combo.DropDownStyle == ComboBoxStyle.DropDownList:
+                    int index = combo.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(value);
+                    if (index < 0)
+                        return control.Name + " lists no " + value;
+                    combo.SelectedIndex = index;
+                    return null;
+                case CheckBox check:
+                    check.Checked = bool.Parse(value);
+                    return null;
+                case TextBoxBase _:
+                case ComboBox _:
+                    control.Text = value;
+                    return null;
+                default:
+                    return "cannot set " + control.Name;
+            }
+        }
+
+        private static string DriverId(Type type)
+        {
+            var id = (DriverIDAttribute)Attribute.GetCustomAttribute(type, typeof(DriverIDAttribute));
+            return id == null ? null : id.ID;
+        }
+
+        /// <summary>
+        /// What the host hands the dialog: no parent window here, and each request goes to the driver part's
+        /// OnSendReceive (the driver class with the dialog's DriverID among the assemblies in a directory).
+        /// </summary>
+        public sealed class Exchange : IConfigDriverExchange, IConfigSendReceive
+        {
+            private readonly IDriverSendReceive m_Driver;
+            private readonly Ddk m_Ddk = new Ddk(Console.Out);
+
+            public Exchange(string driverId, string configuration, string directory)
+            {
+                Type type = DriverTypes(directory).FirstOrDefault(t => DriverId(t) == driverId);
+                if (type == null)
+                    throw new InvalidOperationException("no driver with DriverID " + driverId);
+                var driver = (IDriver)Activator.CreateInstance(type);
+                driver.Configuration = configuration;
+                m_Driver = (IDriverSendReceive)driver;
+            }
+
+            public IWin32Window ParentWindow => null;
+
+            /// <summary>The requests sent so far, each with its reply ("request -> reply").</summary>
+            public List<string> Requests { get; } = new List<string>();
+
+            public void SendReceive(string inputString, out string outputString)
+            {
+                m_Driver.OnSendReceive(m_Ddk, inputString, out outputString);
+                Requests.Add(inputString + " -> " + outputString);
+                Console.WriteLine("send: " + Requests[Requests.Count - 1]);
+            }
+
+            private static IEnumerable<Type> DriverTypes(string directory)
+            {
+                foreach (string file in Directory.GetFiles(directory, "*.dll"))
+                {
+                    Type[] types;
+                    try
+                    {
+                        types = Assembly.LoadFrom(file).GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = e.Types.Where(t => t != null).ToArray();
+                    }
+                    catch (BadImageFormatException)
+                    {
+                        continue;
+                    }
+                    foreach (Type t in types)
+                        if (typeof(IDriverSendReceive).IsAssignableFrom(t) && !t.IsAbstract)
+                            yield return t;
+                }
+            }
+        }
+    }
+}
