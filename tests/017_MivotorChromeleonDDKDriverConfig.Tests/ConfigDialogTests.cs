@@ -222,6 +222,30 @@ namespace DriverConfig.Tests
             Assert.Equal("a.ELS2100", Node(plugin, "Parameter[@name=\"Demo Filename\"]"));
         }
 
+        [Fact]
+        public void DecliningToOverwriteAnExistingDemoFileClearsTheNameAndTurnsDemoOff()
+        {
+            var plugin = new ELS2100Config();
+            var exchange = new Replies();
+            exchange.Answers["ListComPorts"] = "COM1";
+            exchange.Answers["ListDemoFileNames"] = "a.ELS2100";
+            // The user answers No in the overwrite question that OK raises.
+            var answer = new Timer { Interval = 100 };
+            answer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == StringResource.FileExists);
+                if (box == null)
+                    return;
+                answer.Stop();
+                box.DialogResult = DialogResult.No;
+            };
+            answer.Start();
+            using (answer)
+                Assert.True(Open(plugin, SetDemoMode(DefaultRead(), "2"), exchange, "ok"));
+            Assert.Equal("", Node(plugin, "Parameter[@name=\"Demo Filename\"]"));
+            Assert.Equal("0", Node(plugin, "Parameter[@name=\"Demo Mode\"]"));
+        }
+
         [Theory]
         [InlineData("7", "7")]
         [InlineData("2", "Write")]
