@@ -5,7 +5,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 {
 
 /// <summary>
-/// Members after NONE take consecutive values from 1 in the order listed.
+/// Members after NONE take consecutive values from 1 in the order listed; POLY_n names degree n.
 /// </summary>
 internal enum CurveFitType
 {
@@ -18,7 +18,13 @@ internal enum CurveFitType
 	SEXIC,
 	SPLINE,
 	STEPPED,
-	AV_SLOPE
+	AV_SLOPE,
+	// The names CurveType uses for the polynomial degrees; each equals its degree.
+	POLY_2 = QUADRATIC,
+	POLY_3 = CUBIC,
+	POLY_4 = QUARTIC,
+	POLY_5 = QUINTIC,
+	POLY_6 = SEXIC
 }
 
 internal enum Extrapolation
@@ -40,7 +46,9 @@ internal enum OverFitActions
 {
 	OVER_FAIL,
 	OVER_ADJUST,
-	OVER_NONE
+	OVER_NONE,
+	// The name CurveType's checks use for OVER_FAIL: they throw instead of adjusting the fit.
+	PROHIBITIVE = OVER_FAIL
 }
 
 [Serializable]
@@ -65,10 +73,11 @@ internal enum TransformationType
 }
 
 /// <summary>
-/// Values 1 and 2 match the axis numbers in the invalid-axis message, and no member is zero.
+/// Values 1 and 2 match the axis numbers in the invalid-axis message; LB_NONE (0) names no axis.
 /// </summary>
 internal enum AxesToScale
 {
+	LB_NONE = 0,
 	LB_X_AXIS = 1,
 	LB_Y_AXIS = 2
 }

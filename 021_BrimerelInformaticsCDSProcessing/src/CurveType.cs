@@ -1019,11 +1019,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(lo_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException();
+					ThrowExtrapolationBelowDataRangeException(x_val);
 				}
 				else if(lo_extrap == Extrapolation.CURVE_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException();
+					ThrowExtrapolationBelowDataRangeException(x_val);
 				}
 				else if(lo_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1034,11 +1034,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(hi_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException();
+					ThrowExtrapolationAboveDataRangeException(x_val);
 				}
 				else if(hi_extrap == Extrapolation.CURVE_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException();
+					ThrowExtrapolationAboveDataRangeException(x_val);
 				}
 				else if(hi_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1082,17 +1082,17 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 		/// <summary>
 		/// A function to throw an exception if extrapolation below data range.
 		/// </summary>
-		private static void ThrowExtrapolationBelowDataRangeException()
+		private static void ThrowExtrapolationBelowDataRangeException(double x_val)
 		{
-			throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationBelow);
+			throw new CDSCurveFittingException(string.Format(Properties.Resources.CF_ExtrapolationBelow, x_val));
 		}
 
 		/// <summary>
 		/// A function to throw an exception if extrapolation above data range.
 		/// </summary>
-		private static void ThrowExtrapolationAboveDataRangeException()
+		private static void ThrowExtrapolationAboveDataRangeException(double x_val)
 		{
-			throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationAbove);
+			throw new CDSCurveFittingException(string.Format(Properties.Resources.CF_ExtrapolationAbove, x_val));
 		}
 
 		/// <summary>
@@ -1112,7 +1112,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if (lo_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException();
+					ThrowExtrapolationBelowDataRangeException(x_val);
 				}
 				else if(lo_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1124,7 +1124,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(hi_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException();
+					ThrowExtrapolationAboveDataRangeException(x_val);
 				}
 				else if(hi_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1154,11 +1154,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(lo_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException();
+					ThrowExtrapolationBelowDataRangeException(x_val);
 				}
 				else if(lo_extrap == Extrapolation.CURVE_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException();
+					ThrowExtrapolationBelowDataRangeException(x_val);
 				}
 				else if(lo_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1169,11 +1169,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(hi_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException();
+					ThrowExtrapolationAboveDataRangeException(x_val);
 				}
 				else if(hi_extrap == Extrapolation.CURVE_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException();
+					ThrowExtrapolationAboveDataRangeException(x_val);
 				}
 				else if(hi_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1222,7 +1222,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			// A zero-width data range cannot define a slope.
 			if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( x_min, x_max_95 ) )
 			{
-				throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationEqual);
+				throw new CDSCurveFittingException(string.Format(Properties.Resources.CF_ExtrapolationEqual, x_val));
 			}
 			double y1 = FindCurveY( x_min );
 			double y2 = FindCurveY( x_max_95 );
@@ -1247,7 +1247,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			var x_min_95 = x_max - ( x_max - x_min ) / ( double )( 100 );
 			if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( x_max, x_min_95) )
 			{
-				throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationEqual);
+				throw new CDSCurveFittingException(string.Format(Properties.Resources.CF_ExtrapolationEqual, x_val));
 			}
 			var y1 = FindCurveY( x_max );
 			var y2 = FindCurveY( x_min_95 );
@@ -1285,7 +1285,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 		{
 			if (result > GetXMax())
 			{
-				ThrowExtrapolationAboveDataRangeException();
+				ThrowExtrapolationAboveDataRangeException(result);
 			}
 		}
 
@@ -1297,7 +1297,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 		{
 			if (result < GetXMin())
 			{
-				ThrowExtrapolationBelowDataRangeException();
+				ThrowExtrapolationBelowDataRangeException(result);
 			}
 		}
 
