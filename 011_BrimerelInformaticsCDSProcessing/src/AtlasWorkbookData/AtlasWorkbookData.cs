@@ -4,6 +4,7 @@ using System.Collections;
 using System.Linq;
 using Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 using Brimerel.Informatics.CDS.Processing.AtlasDataId;
+using Brimerel.Informatics.CDS.Processing.DataSetManager;
 
 namespace Brimerel.Informatics.CDS.Processing.AtlasWorkbookData
 {

@@ -1,5 +1,4 @@
 using System;
-using Brimerel.Framework.Utilities;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {

@@ -118,28 +118,28 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
     }
 
     /// <summary>
-    /// Invalid is never returned. The constructors write _curve_type directly and can store
-    /// Invalid, but this getter still reports Linear. CopyValues and ExportInitializer read through
-    /// the getter, so copies and exported text carry Linear.
+    /// NONE is never returned. The constructors write _curve_type directly and can store
+    /// NONE, but this getter still reports LINEAR. CopyValues and ExportInitializer read through
+    /// the getter, so copies and exported text carry LINEAR.
     /// </summary>
     public CurveFitType curve_type
     {
         get 
         {
-            if (_curve_type == CurveFitType.Invalid)
+            if (_curve_type == CurveFitType.NONE)
             {
-                return CurveFitType.Linear;
+                return CurveFitType.LINEAR;
             }
 
             return _curve_type; 
         }
 
-        // Invalid is stored as Linear, so LoadDefaults and later reads see Linear too.
+        // NONE is stored as LINEAR, so LoadDefaults and later reads see LINEAR too.
         set 
         {
-            if (value == CurveFitType.Invalid)
+            if (value == CurveFitType.NONE)
             {
-                _curve_type = CurveFitType.Linear;
+                _curve_type = CurveFitType.LINEAR;
             }
             else
             {
@@ -501,7 +501,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 
         /// <summary>
         /// Leaves the group arrays empty and calibration_standards null. Only pk_name goes through
-        /// its setter, so the GUID rule applies. Every other value, including an Invalid
+        /// its setter, so the GUID rule applies. Every other value, including a NONE
         /// curve_type, is stored as given.
         /// </summary>
         public cfs_calc_data(
@@ -684,7 +684,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 
         /// <summary>
         /// Scalar values are copied. pk_name goes through its setter, and curve_type is read
-        /// through its getter, so Invalid arrives as Linear. A null from throws
+        /// through its getter, so NONE arrives as LINEAR. A null from throws
         /// NullReferenceException on the first read.
         /// </summary>
         public void CopyValues(cfs_calc_data from)
@@ -872,8 +872,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 
         /// <summary>
         /// Copies only the curve-fit settings from calm and leaves names, factors and group data as
-        /// they are. curve_type goes through its setter, so an Invalid value from calm is stored as
-        /// Linear. calm must not be null.
+        /// they are. curve_type goes through its setter, so a NONE value from calm is stored as
+        /// LINEAR. calm must not be null.
         /// </summary>
         public void LoadDefaults(cfs_calm_data calm)
         {

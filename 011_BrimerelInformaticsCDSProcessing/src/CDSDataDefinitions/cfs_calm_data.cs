@@ -155,23 +155,23 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         }
 
         /// <summary>
-        /// Reads never return null_curve_fit: a stored null_curve_fit is reported as linear, and
-        /// the setter stores linear in its place. The constructor writes the field directly, so the
-        /// field can still hold null_curve_fit.
+        /// Reads never return NONE: a stored NONE is reported as LINEAR, and
+        /// the setter stores LINEAR in its place. The constructor writes the field directly, so the
+        /// field can still hold NONE.
         /// </summary>
         public CurveFitType rv_curve_type
         {
             get
             {
-                if (_rv_curve_type == CurveFitType.null_curve_fit)
-                    return CurveFitType.linear;
+                if (_rv_curve_type == CurveFitType.NONE)
+                    return CurveFitType.LINEAR;
                 else
                     return _rv_curve_type;
             }
             set
             {
-                if (value == CurveFitType.null_curve_fit)
-                    _rv_curve_type = CurveFitType.linear;
+                if (value == CurveFitType.NONE)
+                    _rv_curve_type = CurveFitType.LINEAR;
                 else
                     _rv_curve_type = value;
             }
@@ -214,7 +214,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 
         /// <summary>
         /// Arguments are stored as given, with no mapping or defaulting. In particular
-        /// rv_curve_type does not go through the property, so null_curve_fit is kept in the field.
+        /// rv_curve_type does not go through the property, so NONE is kept in the field.
         /// </summary>
         public cfs_calm_data(CalibrationTypeEnum cal_type,
             CalibrationBaseEnum cal_base,
@@ -310,8 +310,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             writer.Write(_extrap_lo_pc.ToString() + ", ");
             writer.Write(_mod_date.ToString() + ", ");
             writer.Write("@\"" + _named_pk + "\", ");
-            // Writes the raw field, not the property. A stored null_curve_fit is therefore
-            // exported as such, even though rv_curve_type reports linear.
+            // Writes the raw field, not the property. A stored NONE is therefore
+            // exported as such, even though rv_curve_type reports LINEAR.
             writer.Write(ExportUtility.describe_enum(_rv_curve_type) + ", ");
             writer.Write(_rv_force_zero.ToString().ToLower() + ", ");
             writer.Write("@\"" + _user_eq_3 + "\", ");
@@ -345,8 +345,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             this._extrap_lo_pc = from.extrap_lo_pc;
             this._mod_date = from.mod_date;
             this._named_pk = from.named_pk;
-            // Reads through the rv_curve_type getter, so a source holding null_curve_fit yields
-            // linear in the copy.
+            // Reads through the rv_curve_type getter, so a source holding NONE yields
+            // LINEAR in the copy.
             this._rv_curve_type = from.rv_curve_type;
             this._rv_force_zero = from.rv_force_zero;
             this._user_eq_3 = from.user_eq_3;

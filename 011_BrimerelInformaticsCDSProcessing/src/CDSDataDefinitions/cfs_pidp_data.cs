@@ -378,9 +378,9 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             this.comp_type = ComponentType.Group;
             this.group_type = gidm_data.gp_type;
             this.is_calibration_group = (gidm_data.quant_type == GroupQuantType.CQ_QUANT_CALIBRATE_GROUP);
-            // Only NAMED_IDENT_GROUP adds a component name. Every other group type adds a time
+            // Only PP_ID_NAMED_GROUP adds a component name. Every other group type adds a time
             // range instead. Both are appended to the existing entries.
-            if (gidm_data.gp_type == GroupIdentType.NAMED_IDENT_GROUP)
+            if (gidm_data.gp_type == GroupIdentType.PP_ID_NAMED_GROUP)
             {
                 this.named_ident_group_components.Add(gidm_data.pk_name);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Brimerel.Informatics.CDS.Processing.CDSMathsUtilities;
-using Brimerel.Informatics.CDS.Processing.CDSDatafileBase;
 using Brimerel.Informatics.CDS.Processing.Common;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions

@@ -1,5 +1,4 @@
 using Brimerel.Informatics.CDS.Processing.Common;
-using Instrument.RawData;
 
 namespace Brimerel.Informatics.CDS.Processing.DataSetManager.CDSRawData
 {

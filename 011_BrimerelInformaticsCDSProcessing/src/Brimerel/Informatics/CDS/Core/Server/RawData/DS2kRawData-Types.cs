@@ -1,5 +1,4 @@
 using System;
-using Brimerel.Informatics.CDS.Core.ExceptionHandling;
 
 namespace Brimerel.Informatics.CDS.Core.Server.RawData
 {

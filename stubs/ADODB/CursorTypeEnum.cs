@@ -1,0 +1,9 @@
+// Stand-in for ADODB.CursorTypeEnum: the members 011 names.
+namespace ADODB
+{
+    public enum CursorTypeEnum
+    {
+        adOpenUnspecified = -1,
+        adOpenForwardOnly = 0
+    }
+}

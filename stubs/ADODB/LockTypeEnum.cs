@@ -1,0 +1,9 @@
+// Stand-in for ADODB.LockTypeEnum: the members 011 names.
+namespace ADODB
+{
+    public enum LockTypeEnum
+    {
+        adLockUnspecified = -1,
+        adLockOptimistic = 3
+    }
+}
