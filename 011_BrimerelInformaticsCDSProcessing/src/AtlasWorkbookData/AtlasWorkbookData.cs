@@ -640,6 +640,7 @@ namespace Brimerel.Informatics.CDS.Processing.AtlasWorkbookData
         /// Only one set of fields is meaningful in an entry, either the method fields or the
         /// message fields, and IsMessagePlaceHolder tells which.
         /// </summary>
+        [Serializable]
         public class InstrMethodInfo
         {
             public String MethodId { get; set; }

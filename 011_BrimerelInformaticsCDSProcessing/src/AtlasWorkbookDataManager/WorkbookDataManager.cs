@@ -25,10 +25,9 @@ namespace Brimerel.Informatics.CDS.Processing.AtlasWorkbookDataManager
 
 
         /// <summary>
-        /// Writes "&lt;OutputFolder&gt;\&lt;Project&gt;_&lt;Instrument&gt;_&lt;Workbook&gt;.dat"
-        /// and overwrites any existing file. A backslash is always inserted after OutputFolder, so
-        /// a folder that already ends in one, such as SerializedFilePath, yields two separators in
-        /// a row.
+        /// Writes "&lt;OutputFolder&gt;&lt;Project&gt;_&lt;Instrument&gt;_&lt;Workbook&gt;.dat"
+        /// and overwrites any existing file. As in GetFullSerializedFileName, the file name follows
+        /// OutputFolder directly, so the folder ends in its separator, as SerializedFilePath does.
         /// </summary>
         public static void SerializeWorkbookData(WorkbookData WbData, String OutputFolder)
         {
@@ -36,7 +35,7 @@ namespace Brimerel.Informatics.CDS.Processing.AtlasWorkbookDataManager
             StringBuilder sb = new StringBuilder();
             sb.Append(OutputFolder);
             sb.AppendFormat(
-                @"\{0}_{1}_{2}.dat",
+                @"{0}_{1}_{2}.dat",
                  WbData.ProjectName,
                  WbData.InstrumentName,
                  WbData.WorkbookName

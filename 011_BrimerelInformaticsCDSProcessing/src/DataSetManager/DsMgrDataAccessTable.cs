@@ -587,6 +587,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
 
 		protected override void CallUpdate()
 		{
+			this.Rows[this.CurrentRow] = new cfs_ppa3_data(this.current);
 		}
 		
 		protected override string GetTableName() 
@@ -651,6 +652,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
 
 		protected override void CallUpdate()
 		{
+			this.Rows[this.CurrentRow] = new cfs_ppa_data(this.current);
 		}
 		
 		protected override string GetTableName() 
@@ -705,8 +707,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
 		public cfs_procp_data current = new cfs_procp_data();
 
 		/// <summary>
-		/// Rows must hold cfs_procp_data objects. CallInsertNew adds nothing here, so rows come
-		/// only from code outside this class.
+		/// Rows must hold cfs_procp_data objects.
 		/// </summary>
 		protected override void CallReadValues()
 		{
@@ -715,11 +716,15 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
 
 		protected override void CallInsertNew()
 		{
-	   
+			cfs_procp_data temp = new cfs_procp_data();
+			this.Rows.Insert(this.CurrentRow, temp);
 		}
 
 		protected override void CallUpdate()
 		{
+			cfs_procp_data temp = new cfs_procp_data();
+			temp.ce_correction = this.current.ce_correction;
+			this.Rows[this.CurrentRow] = temp;
 		}
 
 		protected override string GetTableName() 

@@ -300,9 +300,24 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
                 CallReadValues();
             }
         }
+        /// <summary>
+        /// Moves every record of the open recordset into Rows, one row a record: a new object of
+        /// the type of the table's current row, filled by that type's ReadValues(Recordset). A
+        /// table whose row type has no such reader gets no rows from the recordset.
+        /// </summary>
         private void PopulateArray()
         {
-
+            System.Reflection.FieldInfo currentField = GetType().GetField("current");
+            System.Reflection.MethodInfo readValues = currentField == null ? null
+                : currentField.FieldType.GetMethod("ReadValues", new Type[] { typeof(Recordset) });
+            if (readValues == null || (Rset.BOF && Rset.EOF))
+                return;
+            for (Rset.MoveFirst(); !Rset.EOF; Rset.MoveNext())
+            {
+                object row = Activator.CreateInstance(currentField.FieldType);
+                readValues.Invoke(row, new object[] { Rset });
+                Rows.Add(row);
+            }
         }
 
         public DataSet ReturnAsDataSet()

@@ -10,6 +10,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
     /// <summary>
     /// Class representing the gidg Processing data structure.
     /// </summary>
+    [Serializable]
     internal class cfs_gidg_data
     {
         /// <summary>
