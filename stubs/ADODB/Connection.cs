@@ -10,9 +10,5 @@ namespace ADODB
         {
             ConnectionString = connectionString;
         }
-
-        public void Close()
-        {
-        }
     }
 }

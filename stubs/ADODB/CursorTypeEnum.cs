@@ -3,7 +3,6 @@ namespace ADODB
 {
     public enum CursorTypeEnum
     {
-        adOpenUnspecified = -1,
-        adOpenForwardOnly = 0
+        adOpenUnspecified = -1
     }
 }

@@ -15,8 +15,6 @@ namespace ADODB
             _name = name;
         }
 
-        public string Name { get { return _name; } }
-
         /// <summary>The typed value of the current record (DBNull where it is empty).</summary>
         public object Value { get { return _owner.CurrentRow()[_name]; } }
     }

@@ -3,7 +3,6 @@ namespace ADODB
 {
     public enum LockTypeEnum
     {
-        adLockUnspecified = -1,
         adLockOptimistic = 3
     }
 }
