@@ -1,0 +1,199 @@
+// Stand-in for the host program's instrument method editor: shows an editor plug-in's pages in wizard order on a new method.
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
+
+namespace Host
+{
+    /// <summary>
+    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]</c>: builds the symbol table from the
+    /// file (SymbolFile), starts the plug-in whose DriverID is a device's driver on a new method, shows
+    /// its wizard pages (Back, Next, Finish; a check box per detector selects it) raising the page
+    /// events, and on close prints the method's steps. With --close-after the window goes through
+    /// its pages with Next and Finish by itself, the first step after that many seconds.
+    /// </summary>
+    public static class EditorVerb
+    {
+        public static int Run(string[] args)
+        {
+            int at = Array.IndexOf(args, "--close-after");
+            double closeAfter = at >= 0 && at + 1 < args.Length ? double.Parse(args[at + 1], System.Globalization.CultureInfo.InvariantCulture) : -1;
+            var files = args.Where((a, i) => at < 0 || (i != at && i != at + 1)).ToArray();
+            if (files.Length != 2)
+            {
+                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]");
+                return 2;
+            }
+            var devices = SymbolFile.Read(files[1]);
+            // As the host does for a plug-in's folder: its own dependencies load from there.
+            string folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(files[0]));
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string path = System.IO.Path.Combine(folder, new AssemblyName(e.Name).Name + ".dll");
+                return System.IO.File.Exists(path) ? Assembly.LoadFrom(path) : null;
+            };
+            var assembly = Assembly.LoadFrom(files[0]);
+            EditorSession session = null;
+            foreach (var device in devices)
+            {
+                try { session = new EditorSession(device, assembly); break; }
+                catch (InvalidOperationException ex) { Console.WriteLine(ex.Message); }
+            }
+            if (session == null)
+                return 1;
+            session.Open();
+            Describe(session);
+            Application.EnableVisualStyles();
+            Application.Run(new EditorWindow(session, closeAfter));
+            session.Close();
+            Console.WriteLine("method steps:");
+            session.Method.Write(Console.Out);
+            return 0;
+        }
+
+        private static void Describe(EditorSession session)
+        {
+            Console.WriteLine("plug-in " + session.PlugIn.GetType().FullName + " on " + session.Editor.Symbol.Path);
+            foreach (var model in session.Editor.Models)
+                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + "), views: "
+                    + string.Join(", ", model.Views.Select(v => v.Order + " [" + string.Join(", ", v.Pages) + "]")));
+            foreach (var detector in session.Editor.Detectors)
+                Console.WriteLine("detector " + detector.Symbol.Path + (detector.Selected ? " (selected)" : "") + ": "
+                    + string.Join(", ", detector.Channels.Select(c => ((Symbol)c.Symbol).Name + (c.InitiallyActivated ? " (initially activated)" : ""))));
+            Console.WriteLine("data acquisition channels: " + string.Join(", ", session.Editor.Channels.Select(c => ((Symbol)c.Symbol).Name)));
+            Console.WriteLine("wizard pages: " + string.Join(", ", session.WizardPages.Select(p => p.Caption + " (help " + (int)p.TopicId + ")")));
+        }
+
+        private class EditorWindow : Form
+        {
+            private readonly EditorSession m_Session;
+            private readonly Panel m_PagePanel = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
+            private readonly Label m_Status = new Label { AutoSize = false, Width = 380, Height = 40, ForeColor = Color.DarkRed };
+            private readonly Button m_Back = new Button { Text = "< Back" };
+            private readonly Button m_Next = new Button { Text = "Next >" };
+            private readonly Button m_Finish = new Button { Text = "Finish" };
+            private readonly double m_CloseAfter;
+            private Page m_Current;
+
+            public EditorWindow(EditorSession session, double closeAfter)
+            {
+                m_Session = session;
+                m_CloseAfter = closeAfter;
+                ClientSize = new Size(640, 400);
+                StartPosition = FormStartPosition.Manual;
+                Location = new Point(0, 0);
+                var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 28 };
+                foreach (var detector in session.Editor.Detectors)
+                {
+                    var use = new CheckBox { Text = "use " + detector.Symbol.Path, Checked = detector.Selected, AutoSize = true };
+                    Detector d = detector;
+                    use.CheckedChanged += (s, e) => { d.Selected = use.Checked; Console.WriteLine("detector " + d.Symbol.Path + (d.Selected ? " selected" : " deselected")); };
+                    top.Controls.Add(use);
+                }
+                var bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 46, FlowDirection = FlowDirection.RightToLeft };
+                bottom.Controls.AddRange(new Control[] { m_Finish, m_Next, m_Back, m_Status });
+                Controls.Add(m_PagePanel);
+                Controls.Add(top);
+                Controls.Add(bottom);
+                m_Back.Click += (s, e) => Go(-1);
+                m_Next.Click += (s, e) => Next();
+                m_Finish.Click += (s, e) => Finish();
+                foreach (var page in session.WizardPages)
+                    page.VisibleChanged += (s, e) => { if (m_Current != null && !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
+                Shown += (s, e) => { Show(PageAt(0)); if (m_CloseAfter >= 0) CloseByItself(); };
+            }
+
+            private Page[] Pages { get { return m_Session.WizardPages.Where(p => p.Visible).ToArray(); } }
+
+            private Page PageAt(int index)
+            {
+                var pages = Pages;
+                return index >= 0 && index < pages.Length ? pages[index] : null;
+            }
+
+            private void Show(Page page)
+            {
+                if (m_Current != null)
+                {
+                    m_Current.RaiseLeave();
+                    Console.WriteLine("leave " + m_Current.Caption);
+                }
+                m_PagePanel.Controls.Clear();
+                m_Current = page;
+                if (page != null)
+                {
+                    Console.WriteLine("enter " + page.Caption);
+                    page.RaiseEnter();
+                    page.Control.Location = Point.Empty;
+                    m_PagePanel.Controls.Add(page.Control);
+                }
+                Text = (page == null ? "(no page)" : page.Caption) + " - " + m_Session.Editor.Symbol.Path;
+                Buttons();
+            }
+
+            private void Buttons()
+            {
+                int index = Array.IndexOf(Pages, m_Current);
+                m_Back.Enabled = index > 0;
+                m_Next.Enabled = index >= 0 && index < Pages.Length - 1;
+            }
+
+            private void Go(int delta)
+            {
+                Show(PageAt(Array.IndexOf(Pages, m_Current) + delta));
+            }
+
+            private bool Validate(Page page, PageEventContext context)
+            {
+                string failed = page.RaiseValidation(context).FailMessage;
+                Console.WriteLine("validate " + page.Caption + " (" + context + "): " + (failed == null ? "ok" : "failed: " + failed));
+                m_Status.Text = failed ?? string.Empty;
+                return failed == null;
+            }
+
+            private bool Next()
+            {
+                if (m_Current == null || !Validate(m_Current, PageEventContext.Next))
+                    return false;
+                Go(1);
+                return true;
+            }
+
+            /// <summary>Every visible page is validated for writing the method; the first that fails is shown.</summary>
+            private bool Finish()
+            {
+                foreach (var page in Pages)
+                    if (!Validate(page, PageEventContext.TagRows))
+                    {
+                        if (page != m_Current)
+                            Show(page);
+                        return false;
+                    }
+                Show(null);
+                Close();
+                return true;
+            }
+
+            private void CloseByItself()
+            {
+                var timer = new Timer { Interval = (int)Math.Max(1, m_CloseAfter * 1000) };
+                timer.Tick += (s, e) =>
+                {
+                    timer.Interval = 300;
+                    bool goOn = m_Next.Enabled ? Next() : Finish();
+                    if (!goOn)
+                    {
+                        timer.Stop();
+                        Show(null);
+                        Close();
+                    }
+                };
+                timer.Start();
+            }
+        }
+    }
+}

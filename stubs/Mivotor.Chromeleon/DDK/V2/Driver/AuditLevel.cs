@@ -1,0 +1,12 @@
+// Stand-in for the host kit's audit level of a symbol (V2): the one enum that ISymbol.AuditLevel is compared with.
+namespace Mivotor.Chromeleon.DDK.V2.Driver
+{
+    /// <summary>
+    /// Higher values reach further; a symbol at MethodInfo or above belongs to the method's
+    /// information, lower (e.g. -64) is hidden from the method editor. Other values are plain numbers.
+    /// </summary>
+    public enum AuditLevel
+    {
+        MethodInfo = -32,
+    }
+}

@@ -1,0 +1,234 @@
+// Stand-in for the host kit's time table grid (V2 editor components): a row per time and channel, its properties as steps of the method's TimeProgram.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
+{
+    public class ChannelTimeGridControl : UserControl
+    {
+        private readonly DataGridView m_Grid = new DataGridView();
+        private readonly List<Row> m_Rows = new List<Row>();
+        private readonly HashSet<DataGridViewCell> m_Errors = new HashSet<DataGridViewCell>();
+        private EditMethod m_Method;
+        private IList<IChannelDescription> m_Channels;
+        private IList<ChannelGridColumnInfo> m_Columns;
+        private bool m_Filling;
+
+        public ChannelTimeGridControl()
+        {
+            m_Grid.Dock = DockStyle.Fill;
+            m_Grid.AllowUserToAddRows = false;
+            m_Grid.AllowUserToDeleteRows = false;
+            m_Grid.RowHeadersVisible = false;
+            m_Grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+            m_Grid.SelectionChanged += (s, e) => { if (!m_Filling) SelectionChanged?.Invoke(this, EventArgs.Empty); };
+            m_Grid.CellValueChanged += Grid_CellValueChanged;
+            Controls.Add(m_Grid);
+        }
+
+        public event EventHandler SelectionChanged;
+        public event EventHandler HasErrorChanged;
+
+        public bool IsGridInitialized { get { return m_Method != null; } }
+        public int RowCount { get { Sync(); return m_Rows.Count; } }
+        /// <summary>A cell holds text that is no value of its column.</summary>
+        public bool HasError { get { return m_Errors.Count > 0; } }
+        public bool CanRemoveSelectedRows { get { return SelectedIndexes().Any(); } }
+        public bool CanInsertRowAtSelection { get { return SelectedIndexes().Any(); } }
+
+        public void Init(IPageComponent component, IList<IChannelDescription> channels, IList<ChannelGridColumnInfo> columns)
+        {
+            m_Method = ((Page)component).Method;
+            m_Channels = channels;
+            m_Columns = columns;
+            m_Grid.Columns.Clear();
+            m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Time [min]" });
+            m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Channel" });
+            foreach (var column in columns)
+                m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = column.DisplayName, ReadOnly = !column.Editable });
+            m_Method.Changed += (s, e) => Fill();
+            Fill();
+        }
+
+        /// <summary>A row after the last, at its time, for the first activated channel, with the channel's current values.</summary>
+        public void AddRow()
+        {
+            Insert(m_Rows.Count, m_Rows.Count > 0 ? m_Rows[m_Rows.Count - 1].Time : 0);
+        }
+
+        /// <summary>A row before the first selected one, at its time.</summary>
+        public void InsertRowAtSelection()
+        {
+            var index = SelectedIndexes().DefaultIfEmpty(-1).First();
+            if (index >= 0)
+                Insert(index, m_Rows[index].Time);
+        }
+
+        public void RemoveSelectedRows()
+        {
+            foreach (int index in SelectedIndexes().ToList())
+                foreach (var step in m_Rows[index].Steps.Where(s => s != null))
+                    step.Remove();
+            Fill();
+        }
+
+        /// <summary>Puts the rows in time order; rows of one time keep their order.</summary>
+        public void Sort()
+        {
+            var sorted = m_Rows.OrderBy(r => r.Time).ToList();
+            m_Rows.Clear();
+            m_Rows.AddRange(sorted);
+            Fill();
+        }
+
+        private void Insert(int index, double time)
+        {
+            var channel = m_Channels.FirstOrDefault(c => m_Method.IsChannelActivated(c));
+            if (channel == null)
+                return;
+            var row = new Row { Time = time, Channel = channel, Steps = new SymbolStep[m_Columns.Count] };
+            m_Rows.Insert(index, row);
+            PutSteps(row);
+            Fill();
+            m_Grid.ClearSelection();
+            m_Grid.Rows[index].Selected = true;
+        }
+
+        private void PutSteps(Row row)
+        {
+            for (int c = 0; c < m_Columns.Count; c++)
+            {
+                var symbol = row.Channel.Symbol.Child(m_Columns[c].PropertyName);
+                if (symbol == null)
+                    continue;
+                var initial = m_Method.FindStep(SeparationMethodStage.DeviceCommands, symbol);
+                row.Steps[c] = new SymbolStep(symbol) { Value = initial?.Value };
+                m_Method.PutStep(row.Steps[c], SeparationMethodStage.TimeProgram, row.Time);
+            }
+        }
+
+        private IEnumerable<int> SelectedIndexes()
+        {
+            return m_Grid.SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index).Where(i => i < m_Rows.Count).OrderBy(i => i);
+        }
+
+        /// <summary>Drops rows whose steps left the method and adds rows for steps of the columns it gained.</summary>
+        private void Sync()
+        {
+            if (m_Method == null)
+                return;
+            foreach (var row in m_Rows)
+                for (int c = 0; c < row.Steps.Length; c++)
+                    if (row.Steps[c] != null && row.Steps[c].Owner == null)
+                        row.Steps[c] = null;
+            m_Rows.RemoveAll(r => r.Steps.All(s => s == null));
+            var known = new HashSet<SymbolStep>(m_Rows.SelectMany(r => r.Steps).Where(s => s != null));
+            foreach (TimeStep time in m_Method.Stage(SeparationMethodStage.TimeProgram).TimeSteps)
+                foreach (var channel in m_Channels)
+                {
+                    Row row = null;
+                    for (int c = 0; c < m_Columns.Count; c++)
+                    {
+                        var symbol = channel.Symbol.Child(m_Columns[c].PropertyName);
+                        var step = time.SymbolSteps.OfType<SymbolStep>().FirstOrDefault(s => s.Symbol == symbol && symbol != null && !known.Contains(s));
+                        if (step == null)
+                            continue;
+                        if (row == null)
+                            m_Rows.Add(row = new Row { Time = time.Time, Channel = channel, Steps = new SymbolStep[m_Columns.Count] });
+                        row.Steps[c] = step;
+                    }
+                }
+        }
+
+        private void Fill()
+        {
+            if (m_Filling || m_Method == null)
+                return;
+            m_Filling = true;
+            Sync();
+            var selected = new HashSet<int>(SelectedIndexes());
+            bool hadError = HasError;
+            m_Errors.Clear();
+            while (m_Grid.Rows.Count > m_Rows.Count)
+                m_Grid.Rows.RemoveAt(m_Grid.Rows.Count - 1);
+            if (m_Grid.Rows.Count < m_Rows.Count)
+                m_Grid.Rows.Add(m_Rows.Count - m_Grid.Rows.Count);
+            for (int i = 0; i < m_Rows.Count; i++)
+            {
+                var row = m_Rows[i];
+                var cells = m_Grid.Rows[i].Cells;
+                cells[0].Value = row.Time.ToString("F3", CultureInfo.InvariantCulture);
+                cells[1].Value = ((Symbol)row.Channel.Symbol).Name;
+                for (int c = 0; c < m_Columns.Count; c++)
+                {
+                    var step = row.Steps[c];
+                    var property = step == null ? null : step.Symbol as NumericProperty;
+                    cells[2 + c].Value = property == null || !step.Value.HasValue ? string.Empty : property.DataType.ToString(step.Value.Value, null);
+                    cells[2 + c].ReadOnly = step == null || !m_Columns[c].Editable;
+                }
+                foreach (DataGridViewCell cell in cells)
+                    cell.ErrorText = string.Empty;
+                m_Grid.Rows[i].Selected = selected.Contains(i);
+            }
+            m_Filling = false;
+            if (hadError)
+                HasErrorChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void Grid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
+        {
+            if (m_Filling || e.RowIndex < 0 || e.RowIndex >= m_Rows.Count)
+                return;
+            var row = m_Rows[e.RowIndex];
+            var cell = m_Grid.Rows[e.RowIndex].Cells[e.ColumnIndex];
+            string text = Convert.ToString(cell.Value, CultureInfo.InvariantCulture).Trim();
+            try
+            {
+                if (e.ColumnIndex == 0)
+                {
+                    double time;
+                    if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out time) || time < 0)
+                        throw new FormatException("'" + text + "' is no time.");
+                    row.Time = time;
+                    foreach (var step in row.Steps.Where(s => s != null))
+                        m_Method.PutStep(step, SeparationMethodStage.TimeProgram, time);
+                }
+                else if (e.ColumnIndex == 1)
+                {
+                    var channel = m_Channels.FirstOrDefault(c => ((Symbol)c.Symbol).Name == text && m_Method.IsChannelActivated(c));
+                    if (channel == null)
+                        throw new FormatException("'" + text + "' is no activated channel.");
+                    foreach (var step in row.Steps.Where(s => s != null))
+                        step.Remove();
+                    row.Channel = channel;
+                    PutSteps(row);
+                }
+                else
+                {
+                    var step = row.Steps[e.ColumnIndex - 2];
+                    step.Value = text.Length == 0 ? (double?)null : ((NumericProperty)step.Symbol).DataType.Parse(text);
+                }
+                Fill();
+            }
+            catch (FormatException ex)
+            {
+                Fill();
+                cell.ErrorText = ex.Message;
+                m_Errors.Add(cell);
+                HasErrorChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private class Row
+        {
+            public double Time;
+            public IChannelDescription Channel;
+            public SymbolStep[] Steps;
+        }
+    }
+}

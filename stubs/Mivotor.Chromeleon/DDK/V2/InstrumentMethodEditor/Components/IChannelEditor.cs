@@ -1,0 +1,14 @@
+// Stand-in for the host kit's editor of one channel in a channel grid (V2 editor components).
+using System;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
+{
+    public interface IChannelEditor
+    {
+        string Name { get; }
+        IChannelDescription ChannelDescription { get; }
+        /// <summary>True when the method acquires the channel.</summary>
+        bool Activated { get; }
+        event EventHandler<EventArgs> ActivatedChanged;
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host kit's order of device views (V2); wizard orders are cast from it.
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public enum EditorViewOrder
+    {
+        Detector = 400,
+    }
+}

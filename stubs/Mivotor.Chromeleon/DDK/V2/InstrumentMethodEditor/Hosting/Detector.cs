@@ -1,0 +1,28 @@
+// Stand-in for the host program's detector of the instrument system (V2 editor): its channels and whether the method uses it.
+using System;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
+{
+    public class Detector : IDetector
+    {
+        private bool m_Selected;
+
+        public Detector(ISymbol symbol, bool selected)
+        {
+            Symbol = symbol;
+            m_Selected = selected;
+            Channels = new ChannelDescriptionCollection();
+        }
+
+        public ISymbol Symbol { get; private set; }
+        public IChannelDescriptionCollection Channels { get; private set; }
+        public event EventHandler SelectedChanged;
+
+        public bool Selected
+        {
+            get { return m_Selected; }
+            set { if (m_Selected != value) { m_Selected = value; SelectedChanged?.Invoke(this, EventArgs.Empty); } }
+        }
+    }
+}

@@ -1,0 +1,135 @@
+// Stand-in for the host program's edited instrument method (V2): its stages, time steps and steps, and the channels it acquires.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
+{
+    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries
+    {
+        /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
+        public const double DefaultAcqOffTime = 10.0;
+
+        private readonly List<Stage> m_Stages = new List<Stage>();
+        private readonly Dictionary<ISymbol, SymbolValue> m_Values = new Dictionary<ISymbol, SymbolValue>();
+
+        /// <summary>A new method holds every stage, each still without time steps.</summary>
+        public EditMethod()
+        {
+            foreach (SeparationMethodStage kind in Enum.GetValues(typeof(SeparationMethodStage)))
+                m_Stages.Add(new Stage(this, kind));
+        }
+
+        /// <summary>Raised whenever a step is added to or taken from a time step.</summary>
+        public event EventHandler Changed;
+
+        public bool IsDeviceViewSessionOpen { get; set; }
+        public IMethodStages Stages { get { return this; } }
+        public IMethodQueries Queries { get { return this; } }
+
+        public ISymbolStep CreateStep(ISymbol symbol, IPageComponent component)
+        {
+            return new SymbolStep(symbol);
+        }
+
+        public IStage GetStage(SeparationMethodStage stage, bool create)
+        {
+            return Stage(stage);
+        }
+
+        public ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create)
+        {
+            var s = Stage(stage);
+            return s.TimeSteps.Count > 0 ? s.TimeSteps[0] : s.GetTimeStep(0, create);
+        }
+
+        public bool IsChannelActivated(IChannelDescription channel)
+        {
+            return FindStep(SeparationMethodStage.TimeProgram, channel.Symbol.Child("AcqOn")) != null;
+        }
+
+        public Stage Stage(SeparationMethodStage kind)
+        {
+            return m_Stages.First(s => s.Kind == kind);
+        }
+
+        /// <summary>The first step of the symbol in the stage, or null.</summary>
+        public SymbolStep FindStep(SeparationMethodStage stage, ISymbol symbol)
+        {
+            return symbol == null ? null : Stage(stage).TimeSteps.SelectMany(t => t.SymbolSteps).OfType<SymbolStep>().FirstOrDefault(s => s.Symbol == symbol);
+        }
+
+        /// <summary>Puts a step into the stage at the given time, after the steps already there.</summary>
+        public void PutStep(SymbolStep step, SeparationMethodStage stage, double time)
+        {
+            Stage(stage).GetTimeStep(time, true).SymbolSteps.Add(step);
+        }
+
+        /// <summary>
+        /// Switches acquisition of a channel on (AcqOn at 0, AcqOff where the other channels stop, the
+        /// channel's property defaults into DeviceCommands) or off (those steps removed).
+        /// </summary>
+        public void SetChannelActivated(IChannelDescription channel, bool activated)
+        {
+            if (activated == IsChannelActivated(channel))
+                return;
+            var symbol = (Symbol)channel.Symbol;
+            ISymbol acqOn = symbol.Child("AcqOn"), acqOff = symbol.Child("AcqOff");
+            if (activated)
+            {
+                if (acqOn == null)
+                    throw new InvalidOperationException(symbol.Path + " has no AcqOn command.");
+                var offTimes = Stage(SeparationMethodStage.TimeProgram).TimeSteps.Cast<TimeStep>()
+                    .Where(t => t.SymbolSteps.Any(s => s.Symbol != acqOff && ((Symbol)s.Symbol).Name == "AcqOff")).Select(t => t.Time).ToList();
+                PutStep(new SymbolStep(acqOn), SeparationMethodStage.TimeProgram, 0);
+                if (acqOff != null)
+                    PutStep(new SymbolStep(acqOff), SeparationMethodStage.TimeProgram, offTimes.Count > 0 ? offTimes.Max() : DefaultAcqOffTime);
+                foreach (var property in symbol.Children.OfType<NumericProperty>().Where(p => p.Default.HasValue))
+                    PutStep(new SymbolStep(property) { Value = property.Default }, SeparationMethodStage.DeviceCommands, 0);
+            }
+            else
+            {
+                var steps = Stage(SeparationMethodStage.TimeProgram).TimeSteps.SelectMany(t => t.SymbolSteps).Where(s => s.Symbol == acqOn || s.Symbol == acqOff)
+                    .Concat(Stage(SeparationMethodStage.DeviceCommands).TimeSteps.SelectMany(t => t.SymbolSteps).Where(s => s.Symbol is NumericProperty && ((Symbol)s.Symbol).Parent == symbol));
+                foreach (var step in steps.ToList())
+                    step.Remove();
+            }
+        }
+
+        /// <summary>The value of a property as the pages edit it (in DeviceCommands); the latest one made is kept for printing its error.</summary>
+        public SymbolValue NewValue(ISymbol symbol)
+        {
+            return m_Values[symbol] = new SymbolValue(this, symbol);
+        }
+
+        public IEnumerable<SymbolStep> AllSteps()
+        {
+            return m_Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Cast<SymbolStep>();
+        }
+
+        /// <summary>Writes every step: stage, time, symbol, value, and the constraint error a page set on it.</summary>
+        public void Write(TextWriter writer)
+        {
+            foreach (var stage in m_Stages)
+            {
+                writer.WriteLine(stage.Kind);
+                foreach (TimeStep time in stage.TimeSteps)
+                    foreach (SymbolStep step in time.SymbolSteps)
+                    {
+                        SymbolValue value;
+                        string error = stage.Kind == SeparationMethodStage.DeviceCommands && m_Values.TryGetValue(step.Symbol, out value) && value.ConstraintError.HasError
+                            ? "   [error: " + value.ConstraintError.Message + "]" : "";
+                        writer.WriteLine("  " + time.Time.ToString("F3", CultureInfo.InvariantCulture).PadLeft(8) + "  " + step + error);
+                    }
+            }
+        }
+
+        internal void OnChanged()
+        {
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

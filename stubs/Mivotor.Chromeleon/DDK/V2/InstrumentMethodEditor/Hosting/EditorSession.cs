@@ -1,0 +1,59 @@
+// Stand-in for the host program's method editor session (V2): starts the plug-in of a device on a new method and raises the page events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK.V2.Driver;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
+{
+    public class EditorSession
+    {
+        /// <summary>Creates the plug-in class of the assembly whose DriverID is the device's driver id.</summary>
+        public EditorSession(Symbol device, Assembly plugInAssembly)
+        {
+            Type type = plugInAssembly.GetTypes().FirstOrDefault(t => typeof(IInitEditorPlugIn).IsAssignableFrom(t)
+                && t.GetCustomAttributes(typeof(DriverIDAttribute), false).Cast<DriverIDAttribute>().Any(a => a.ID == device.DriverId));
+            if (type == null)
+                throw new InvalidOperationException(plugInAssembly.GetName().Name + " has no editor plug-in for driver " + device.DriverId + ".");
+            PlugIn = (IInitEditorPlugIn)Activator.CreateInstance(type);
+            Editor = new EditorPlugIn(device);
+            Method = new EditMethod();
+        }
+
+        public IInitEditorPlugIn PlugIn { get; private set; }
+        public EditorPlugIn Editor { get; private set; }
+        public EditMethod Method { get; private set; }
+        /// <summary>The wizard pages of every device model, by rising order.</summary>
+        public IList<Page> WizardPages { get; private set; }
+
+        /// <summary>
+        /// As the host does: the plug-in's Initialize, a new method acquiring the initially activated
+        /// channels of the selected detectors, then Initialize on every page, and the session opened.
+        /// </summary>
+        public void Open()
+        {
+            PlugIn.Initialize(Editor);
+            foreach (var detector in Editor.Detectors.Where(d => d.Selected))
+                foreach (var channel in detector.Channels.Where(c => c.InitiallyActivated))
+                    Method.SetChannelActivated(channel, true);
+            WizardPages = Editor.Models.SelectMany(m => m.OrderedWizardPages).OrderBy(p => p.Key).Select(p => p.Value).ToList();
+            var pages = WizardPages.Concat(Editor.Models.SelectMany(m => m.Views).SelectMany(v => v.Pages).Cast<Page>()).Distinct();
+            foreach (var page in pages.ToList())
+            {
+                page.Method = Method;
+                var init = page.Control as IInitPage;
+                if (init == null)
+                    throw new InvalidOperationException("page '" + page.Caption + "' is no IInitPage.");
+                init.Initialize(page, Method);
+            }
+            Method.IsDeviceViewSessionOpen = true;
+        }
+
+        public void Close()
+        {
+            Method.IsDeviceViewSessionOpen = false;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the host program's numeric property symbol (V2 symbol table), with the default a new method gives it.
+using Mivotor.Chromeleon.DDK.V2.Driver;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
+{
+    public class NumericProperty : Symbol, INumericProperty
+    {
+        public NumericProperty(string name, Symbol parent, AuditLevel auditLevel, NumericType dataType)
+            : base(name, SymbolType.Property, parent, auditLevel)
+        {
+            DataType = dataType;
+        }
+
+        public NumericType DataType { get; private set; }
+        ITypeNumeric INumericProperty.DataType { get { return DataType; } }
+        public double? Default { get; set; }
+    }
+}

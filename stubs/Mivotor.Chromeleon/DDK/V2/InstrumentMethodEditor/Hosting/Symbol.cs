@@ -1,0 +1,57 @@
+// Stand-in for the host program's symbol table (V2): a node of a device's tree, as the host builds it from the driver.
+using System.Collections.Generic;
+using System.Linq;
+using Mivotor.Chromeleon.DDK.V2.Driver;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
+{
+    public class Symbol : ISymbol
+    {
+        private readonly List<Symbol> m_Children = new List<Symbol>();
+
+        public Symbol(string name, SymbolType type, Symbol parent, AuditLevel auditLevel)
+        {
+            Name = name;
+            Type = type;
+            Parent = parent;
+            AuditLevel = auditLevel;
+            if (parent != null)
+                parent.m_Children.Add(this);
+        }
+
+        public string Name { get; private set; }
+        public SymbolType Type { get; private set; }
+        public Symbol Parent { get; private set; }
+        public AuditLevel AuditLevel { get; private set; }
+        /// <summary>Of a device: the id of its driver, which picks the editor plug-in.</summary>
+        public string DriverId { get; set; }
+        public IList<Symbol> Children { get { return m_Children; } }
+        public string Path { get { return Parent == null ? Name : Parent.Path + "." + Name; } }
+
+        public ISymbol Child(string name)
+        {
+            return m_Children.FirstOrDefault(c => c.Name == name);
+        }
+
+        public IEnumerable<ISymbol> ChildrenOfType(SymbolType type)
+        {
+            return m_Children.Where(c => c.Type == type).Cast<ISymbol>();
+        }
+
+        /// <summary>The symbol at a dotted path below this one, or null.</summary>
+        public Symbol Find(string relativePath)
+        {
+            Symbol s = this;
+            foreach (string part in relativePath.Split('.'))
+                if ((s = (Symbol)s?.Child(part)) == null)
+                    return null;
+            return s;
+        }
+
+        public override string ToString()
+        {
+            return Path;
+        }
+    }
+}

@@ -1,0 +1,70 @@
+// Stand-in for the host program's symbol value (V2): a property's value in the method's DeviceCommands stage, as a page edits it.
+using System;
+using System.Linq;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
+{
+    public class SymbolValue : INumericSymbolValue
+    {
+        private readonly EditMethod m_Method;
+        private readonly ConstraintError m_Error = new ConstraintError();
+
+        internal SymbolValue(EditMethod method, ISymbol symbol)
+        {
+            m_Method = method;
+            Symbol = symbol;
+        }
+
+        public event EventHandler<ValidationEventArgs> OnValidation;
+
+        public ISymbol Symbol { get; private set; }
+        public ConstraintError ConstraintError { get { return m_Error; } }
+        IConstraintError ISymbolValue.ConstraintError { get { return m_Error; } }
+
+        public SymbolStep Step
+        {
+            get
+            {
+                var time = m_Method.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
+                return time == null ? null : time.SymbolSteps.OfType<SymbolStep>().FirstOrDefault(s => s.Symbol == Symbol);
+            }
+        }
+
+        public double? Value { get { return Step?.Value; } }
+
+        /// <summary>Setting text writes the step (empty text removes it); FormatException when the text is no value of the property.</summary>
+        public string BindingValue
+        {
+            get
+            {
+                var property = Symbol as NumericProperty;
+                double? value = Value;
+                return value.HasValue && property != null ? property.DataType.ToString(value.Value, null) : string.Empty;
+            }
+            set
+            {
+                var step = Step;
+                if (string.IsNullOrWhiteSpace(value))
+                {
+                    if (step == null)
+                        return;
+                    step.Remove();
+                }
+                else
+                {
+                    var property = Symbol as NumericProperty;
+                    if (property == null)
+                        throw new FormatException(Symbol.Path + " takes no value.");
+                    double number = property.DataType.Parse(value.Trim());
+                    if (step == null)
+                        m_Method.PutStep(new SymbolStep(Symbol) { Value = number }, SeparationMethodStage.DeviceCommands, 0);
+                    else
+                        step.Value = number;
+                }
+                OnValidation?.Invoke(this, new ValidationEventArgs());
+            }
+        }
+    }
+}

@@ -1,0 +1,63 @@
+// Stand-in for the host program's time step (V2 method): the steps of a stage at one time (minutes).
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
+{
+    public class TimeStep : ITimeStep
+    {
+        private readonly StepList m_Steps;
+
+        internal TimeStep(EditMethod method, double time)
+        {
+            Time = time;
+            m_Steps = new StepList(this, method);
+        }
+
+        public double Time { get; private set; }
+        public IList<ISymbolStep> SymbolSteps { get { return m_Steps; } }
+
+        /// <summary>Keeps each step's Owner and tells the method of every change.</summary>
+        private class StepList : Collection<ISymbolStep>
+        {
+            private readonly TimeStep m_TimeStep;
+            private readonly EditMethod m_Method;
+
+            public StepList(TimeStep timeStep, EditMethod method)
+            {
+                m_TimeStep = timeStep;
+                m_Method = method;
+            }
+
+            protected override void InsertItem(int index, ISymbolStep item)
+            {
+                var step = (SymbolStep)item;
+                if (step.Owner != null)
+                    step.Remove();
+                base.InsertItem(System.Math.Min(index, Count), step);
+                step.Owner = m_TimeStep;
+                m_Method.OnChanged();
+            }
+
+            protected override void RemoveItem(int index)
+            {
+                ((SymbolStep)this[index]).Owner = null;
+                base.RemoveItem(index);
+                m_Method.OnChanged();
+            }
+
+            protected override void SetItem(int index, ISymbolStep item)
+            {
+                RemoveItem(index);
+                InsertItem(index, item);
+            }
+
+            protected override void ClearItems()
+            {
+                while (Count > 0)
+                    RemoveItem(Count - 1);
+            }
+        }
+    }
+}

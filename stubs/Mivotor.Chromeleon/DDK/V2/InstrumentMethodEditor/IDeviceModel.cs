@@ -1,0 +1,14 @@
+// Stand-in for the host kit's device model (V2): a device in the method editor, with its pages, views and wizard pages.
+using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public interface IDeviceModel
+    {
+        IEditorDeviceViewCollection EditorDeviceViews { get; }
+        IWizardPageCollection WizardPages { get; }
+        /// <summary>Wraps a page control (an IInitPage) as a page of this device on the given symbol.</summary>
+        IPage CreatePage(Control pageControl, string caption, ISymbol symbol);
+    }
+}

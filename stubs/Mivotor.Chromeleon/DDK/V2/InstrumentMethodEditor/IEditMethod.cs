@@ -1,0 +1,15 @@
+// Stand-in for the host kit's edited instrument method (V2).
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public interface IEditMethod
+    {
+        /// <summary>True while the method is open in the editor's pages.</summary>
+        bool IsDeviceViewSessionOpen { get; }
+        /// <summary>A new step for the symbol, not yet in any time step.</summary>
+        ISymbolStep CreateStep(ISymbol symbol, IPageComponent component);
+        IMethodStages Stages { get; }
+        IMethodQueries Queries { get; }
+    }
+}

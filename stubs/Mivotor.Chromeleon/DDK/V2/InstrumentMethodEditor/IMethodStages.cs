@@ -1,0 +1,13 @@
+// Stand-in for the host kit's stages of an edited method (V2).
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public interface IMethodStages
+    {
+        /// <summary>The stage, or null when the method lacks it and create is false.</summary>
+        IStage GetStage(SeparationMethodStage stage, bool create);
+        /// <summary>The stage's first time step; with create, the stage and its step are made when missing.</summary>
+        ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create);
+    }
+}

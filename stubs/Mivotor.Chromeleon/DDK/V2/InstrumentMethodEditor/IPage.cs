@@ -1,0 +1,10 @@
+// Stand-in for the host kit's editor page (V2).
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public interface IPage
+    {
+        IPageComponent Component { get; }
+        /// <summary>A page that is not visible is skipped by the wizard.</summary>
+        bool Visible { get; set; }
+    }
+}

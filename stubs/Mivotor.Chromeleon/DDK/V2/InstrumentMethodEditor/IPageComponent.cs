@@ -1,0 +1,15 @@
+// Stand-in for the host kit's page component (V2): the page's symbol and the events the host raises on it.
+using System;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public interface IPageComponent
+    {
+        ISymbol Symbol { get; }
+        bool Enabled { get; set; }
+        event EventHandler<PageEnterArgs> PageEnterEvent;
+        event EventHandler<PageLeaveArgs> PageLeaveEvent;
+        event EventHandler<PageValidationArgs> PageValidationEvent;
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the host kit's method stage (V2): its time steps in time order.
+using System.Collections.Generic;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public interface IStage
+    {
+        IList<ITimeStep> TimeSteps { get; }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for the host kit's arguments of the page validation event (V2): a handler fails it with a message.
+using System;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public class PageValidationArgs : EventArgs
+    {
+        public PageValidationArgs(PageEventContext context)
+        {
+            Context = context;
+        }
+
+        public PageEventContext Context { get; private set; }
+
+        /// <summary>Set by Fail: the host keeps the page and shows it.</summary>
+        public string FailMessage { get; private set; }
+
+        public void Fail(string message)
+        {
+            FailMessage = message ?? string.Empty;
+        }
+    }
+}

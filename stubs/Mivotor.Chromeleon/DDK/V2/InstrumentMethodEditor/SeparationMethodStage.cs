@@ -1,0 +1,11 @@
+// Stand-in for the host kit's stages of a separation method (V2), in the order they run.
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public enum SeparationMethodStage
+    {
+        /// <summary>Settings and commands sent to the devices before the run.</summary>
+        DeviceCommands,
+        /// <summary>The timed steps of the run.</summary>
+        TimeProgram,
+    }
+}

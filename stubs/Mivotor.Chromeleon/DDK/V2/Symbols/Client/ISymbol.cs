@@ -1,0 +1,16 @@
+// Stand-in for the host kit's symbol (V2 symbol table): one node of a device's tree of systems, properties and commands.
+using System.Collections.Generic;
+using Mivotor.Chromeleon.DDK.V2.Driver;
+
+namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
+{
+    public interface ISymbol
+    {
+        /// <summary>Dotted path from the device, e.g. "DET2487.UV_VIS_1.Autozero".</summary>
+        string Path { get; }
+        AuditLevel AuditLevel { get; }
+        /// <summary>The child of that name, or null.</summary>
+        ISymbol Child(string name);
+        IEnumerable<ISymbol> ChildrenOfType(SymbolType type);
+    }
+}

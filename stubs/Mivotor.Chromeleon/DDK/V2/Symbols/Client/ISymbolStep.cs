@@ -1,0 +1,10 @@
+// Stand-in for the host kit's symbol step (V2): one property setting or command in a time step of a method.
+namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
+{
+    public interface ISymbolStep
+    {
+        ISymbol Symbol { get; }
+        /// <summary>Takes the step out of its time step.</summary>
+        void Remove();
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the host kit's constraint error of a symbol value (V2).
+namespace Mivotor.Chromeleon.DDK.V2.Symbols
+{
+    public interface IConstraintError
+    {
+        void SetError(string message);
+        void ResetError();
+    }
+}

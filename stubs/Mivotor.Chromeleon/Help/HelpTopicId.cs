@@ -1,0 +1,7 @@
+// Stand-in for the host kit's help topic id: the editor parts give each page a topic by number.
+namespace Mivotor.Chromeleon.Help
+{
+    public enum HelpTopicId
+    {
+    }
+}
