@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
+using Mivotor.DDK.V2.Wat2487.EditorPlugIn;
+
+// The pages are WinForms controls: one thread at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Wat2487.EditorPlugIn.Tests
+{
+    /// <summary>The plug-in started as stubs/Host's editor verb starts it, on the shipped sample symbols, its pages in a shown form.</summary>
+    internal sealed class Editor : IDisposable
+    {
+        private readonly Form m_Form = new Form();
+
+        public Editor()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "samples", "039", "DET2487.symbols")))
+                dir = Path.GetDirectoryName(dir);
+            Session = new EditorSession(SymbolFile.Read(Path.Combine(dir, "samples", "039", "DET2487.symbols"))[0], typeof(PlugIn).Assembly);
+            Session.Open();
+            foreach (var page in Session.WizardPages)
+                m_Form.Controls.Add(page.Control);
+            m_Form.Show();
+        }
+
+        public EditorSession Session { get; }
+        public EditMethod Method => Session.Method;
+        public Page Channels => Session.WizardPages[0];
+        public Page TimeTable => Session.WizardPages[1];
+        public ChannelGridControl Grid => Find<ChannelGridControl>(Channels, "m_ChannelGridControl");
+        public ChannelEditor Channel(int index) => (ChannelEditor)Grid.ChannelsEditors[index];
+        public SymbolValue Value(string property, int channel) => (SymbolValue)Grid.GetSymbolValue(property, channel);
+
+        public static T Find<T>(Page page, string name) where T : Control => (T)page.Control.Controls.Find(name, true).Single();
+
+        public string[] Steps(SeparationMethodStage stage) =>
+            Method.Stage(stage).TimeSteps.SelectMany(t => t.SymbolSteps).Select(s => s.ToString()).ToArray();
+
+        /// <summary>The method as the host prints it on close, errors included.</summary>
+        public string Written()
+        {
+            var writer = new StringWriter();
+            Method.Write(writer);
+            return writer.ToString();
+        }
+
+        public void Dispose()
+        {
+            Session.Close();
+            m_Form.Dispose();
+        }
+    }
+}
