@@ -91,7 +91,7 @@ namespace Host
                 {
                     var use = new CheckBox { Text = "use " + detector.Symbol.Path, Checked = detector.Selected, AutoSize = true };
                     Detector d = detector;
-                    use.CheckedChanged += (s, e) => { d.Selected = use.Checked; Console.WriteLine("detector " + d.Symbol.Path + (d.Selected ? " selected" : " deselected")); };
+                    use.CheckedChanged += (s, e) => { Console.WriteLine("detector " + d.Symbol.Path + (use.Checked ? " selected" : " deselected")); d.Selected = use.Checked; };
                     top.Controls.Add(use);
                 }
                 var bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 46, FlowDirection = FlowDirection.RightToLeft };
@@ -103,7 +103,7 @@ namespace Host
                 m_Next.Click += (s, e) => Next();
                 m_Finish.Click += (s, e) => Finish();
                 foreach (var page in session.WizardPages)
-                    page.VisibleChanged += (s, e) => { if (m_Current != null && !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
+                    page.VisibleChanged += (s, e) => { if (m_Current == null || !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
                 Shown += (s, e) => { Show(PageAt(0)); if (m_CloseAfter >= 0) CloseByItself(); };
             }
 

@@ -25,6 +25,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Grid.AllowUserToAddRows = false;
             m_Grid.AllowUserToDeleteRows = false;
             m_Grid.RowHeadersVisible = false;
+            m_Grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             m_Grid.CurrentCellDirtyStateChanged += (s, e) => { if (m_Grid.CurrentCell is DataGridViewCheckBoxCell) m_Grid.CommitEdit(DataGridViewDataErrorContexts.Commit); };
             m_Grid.CellValueChanged += Grid_CellValueChanged;
             Controls.Add(m_Grid);
@@ -50,7 +51,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 ((ChannelEditor)ChannelsEditors[i]).Switched += (s, e) => Renew(index);
             }
             m_Grid.Columns.Clear();
-            m_Grid.Columns.Add(new DataGridViewCheckBoxColumn { HeaderText = "Active", ReadOnly = !AcquisitionOnEnabled, Width = 50 });
+            m_Grid.Columns.Add(new DataGridViewCheckBoxColumn { HeaderText = "Active", ReadOnly = !AcquisitionOnEnabled, FillWeight = 50 });
             m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Channel", ReadOnly = true });
             m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Acq On [min]", Visible = AcquisitionTimesVisible });
             m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Acq Off [min]", Visible = AcquisitionTimesVisible });

@@ -18,6 +18,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         private IList<IChannelDescription> m_Channels;
         private IList<ChannelGridColumnInfo> m_Columns;
         private bool m_Filling;
+        private bool m_Editing;
 
         public ChannelTimeGridControl()
         {
@@ -25,6 +26,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Grid.AllowUserToAddRows = false;
             m_Grid.AllowUserToDeleteRows = false;
             m_Grid.RowHeadersVisible = false;
+            m_Grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             m_Grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             m_Grid.SelectionChanged += (s, e) => { if (!m_Filling) SelectionChanged?.Invoke(this, EventArgs.Empty); };
             m_Grid.CellValueChanged += Grid_CellValueChanged;
@@ -51,7 +53,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Channel" });
             foreach (var column in columns)
                 m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = column.DisplayName, ReadOnly = !column.Editable });
-            m_Method.Changed += (s, e) => Fill();
+            m_Method.Changed += (s, e) => { if (!m_Editing) Fill(); };
             Fill();
         }
 
@@ -71,10 +73,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 
         public void RemoveSelectedRows()
         {
-            foreach (int index in SelectedIndexes().ToList())
-                foreach (var step in m_Rows[index].Steps.Where(s => s != null))
-                    step.Remove();
-            Fill();
+            Edit(() =>
+            {
+                foreach (int index in SelectedIndexes().ToList())
+                    foreach (var step in m_Rows[index].Steps.Where(s => s != null))
+                        step.Remove();
+            });
         }
 
         /// <summary>Puts the rows in time order; rows of one time keep their order.</summary>
@@ -92,11 +96,28 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             if (channel == null)
                 return;
             var row = new Row { Time = time, Channel = channel, Steps = new SymbolStep[m_Columns.Count] };
-            m_Rows.Insert(index, row);
-            PutSteps(row);
-            Fill();
+            Edit(() =>
+            {
+                m_Rows.Insert(index, row);
+                PutSteps(row);
+            });
             m_Grid.ClearSelection();
             m_Grid.Rows[index].Selected = true;
+        }
+
+        /// <summary>Changes the method with the rows left alone until all is done, then shows the result.</summary>
+        private void Edit(Action change)
+        {
+            m_Editing = true;
+            try
+            {
+                change();
+            }
+            finally
+            {
+                m_Editing = false;
+            }
+            Fill();
         }
 
         private void PutSteps(Row row)
@@ -189,31 +210,33 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             string text = Convert.ToString(cell.Value, CultureInfo.InvariantCulture).Trim();
             try
             {
-                if (e.ColumnIndex == 0)
+                Edit(() =>
                 {
-                    double time;
-                    if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out time) || time < 0)
-                        throw new FormatException("'" + text + "' is no time.");
-                    row.Time = time;
-                    foreach (var step in row.Steps.Where(s => s != null))
-                        m_Method.PutStep(step, SeparationMethodStage.TimeProgram, time);
-                }
-                else if (e.ColumnIndex == 1)
-                {
-                    var channel = m_Channels.FirstOrDefault(c => ((Symbol)c.Symbol).Name == text && m_Method.IsChannelActivated(c));
-                    if (channel == null)
-                        throw new FormatException("'" + text + "' is no activated channel.");
-                    foreach (var step in row.Steps.Where(s => s != null))
-                        step.Remove();
-                    row.Channel = channel;
-                    PutSteps(row);
-                }
-                else
-                {
-                    var step = row.Steps[e.ColumnIndex - 2];
-                    step.Value = text.Length == 0 ? (double?)null : ((NumericProperty)step.Symbol).DataType.Parse(text);
-                }
-                Fill();
+                    if (e.ColumnIndex == 0)
+                    {
+                        double time;
+                        if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out time) || time < 0)
+                            throw new FormatException("'" + text + "' is no time.");
+                        row.Time = time;
+                        foreach (var step in row.Steps.Where(s => s != null))
+                            m_Method.PutStep(step, SeparationMethodStage.TimeProgram, time);
+                    }
+                    else if (e.ColumnIndex == 1)
+                    {
+                        var channel = m_Channels.FirstOrDefault(c => ((Symbol)c.Symbol).Name == text && m_Method.IsChannelActivated(c));
+                        if (channel == null)
+                            throw new FormatException("'" + text + "' is no activated channel.");
+                        foreach (var step in row.Steps.Where(s => s != null))
+                            step.Remove();
+                        row.Channel = channel;
+                        PutSteps(row);
+                    }
+                    else
+                    {
+                        var step = row.Steps[e.ColumnIndex - 2];
+                        step.Value = text.Length == 0 ? (double?)null : ((NumericProperty)step.Symbol).DataType.Parse(text);
+                    }
+                });
             }
             catch (FormatException ex)
             {

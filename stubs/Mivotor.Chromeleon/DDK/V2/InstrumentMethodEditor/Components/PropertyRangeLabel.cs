@@ -15,9 +15,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         /// <summary>Dotted path of the property below the page's symbol.</summary>
         public string SymbolPath { get; set; }
 
-        protected override void OnVisibleChanged(EventArgs e)
+        protected override void OnHandleCreated(EventArgs e)
         {
-            base.OnVisibleChanged(e);
+            base.OnHandleCreated(e);
             var page = Page.Of(this);
             var symbol = page == null || SymbolPath == null ? null : ((Symbol)page.Symbol).Find(SymbolPath) as NumericProperty;
             Text = symbol == null ? string.Empty : symbol.DataType.RangeText;
