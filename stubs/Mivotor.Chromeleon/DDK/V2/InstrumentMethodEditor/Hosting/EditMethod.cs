@@ -35,6 +35,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return new SymbolStep(symbol);
         }
 
+        /// <summary>A method holds every stage from the start, so create never has to make one.</summary>
         public IStage GetStage(SeparationMethodStage stage, bool create)
         {
             return Stage(stage);
