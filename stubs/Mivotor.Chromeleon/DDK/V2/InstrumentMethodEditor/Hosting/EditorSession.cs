@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.DDK.V2.Driver;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
@@ -14,7 +13,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public EditorSession(Symbol device, Assembly plugInAssembly)
         {
             Type type = plugInAssembly.GetTypes().FirstOrDefault(t => typeof(IInitEditorPlugIn).IsAssignableFrom(t)
-                && t.GetCustomAttributes(typeof(DriverIDAttribute), false).Cast<DriverIDAttribute>().Any(a => a.ID == device.DriverId));
+                && t.GetCustomAttributes(typeof(V2.Driver.DriverIDAttribute), false).Cast<V2.Driver.DriverIDAttribute>().Any(a => a.ID == device.DriverId));
             if (type == null)
                 throw new InvalidOperationException(plugInAssembly.GetName().Name + " has no editor plug-in for driver " + device.DriverId + ".");
             PlugIn = (IInitEditorPlugIn)Activator.CreateInstance(type);
