@@ -269,7 +269,7 @@ namespace GalleVan.LC200Series.PelvaZa
 			string	selectedCOMPort = m_COMPortNode.InnerText;
 			// The port list arrives as one '#'-separated string, e.g. "COM1#COM3" gives two
 			// entries. The exchange object must implement IConfigSendReceive.
-			m_SendReceive.SendReceive("ListComPorts", ref comPortList);
+			m_SendReceive.SendReceive("ListComPorts", out comPortList);
 			m_PortNames = comPortList.Split('#');
 			// find out if the preferred com port is actually available 
 			if (m_PortNames!=null)

@@ -622,7 +622,7 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
                     // responseString is captured by the lambda and filled by ref on the worker
                     // thread. It is read below only after ShowDialog returns, and that happens
                     // only after this call has finished and the form was closed.
-                    sendReceive.SendReceiveEx(requestString, ref responseString);
+                    sendReceive.SendReceiveEx(requestString, out responseString);
                     if (sendReceiveForm.InvokeRequired)
                     {
                         // The waiting form belongs to the UI thread, so Close is marshalled
@@ -842,7 +842,7 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
                     // This follows the enumeration pattern with its own delay and message; the
                     // request carries the connection of the chosen device.
                     Thread.Sleep(Definitions.HardwareCapabilitiesDelay);
-                    sendReceive.SendReceiveEx(requestString, ref responseString);
+                    sendReceive.SendReceiveEx(requestString, out responseString);
                     if (sendReceiveForm.InvokeRequired)
                     {
                         sendReceiveForm.Invoke(new MethodInvoker(sendReceiveForm.Close));

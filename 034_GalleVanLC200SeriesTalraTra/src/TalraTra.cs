@@ -147,7 +147,7 @@ namespace GalleVan.LC200Series.TalraTra
             string replyData = null;
             string portName = m_COMPortNode.InnerText;
             // The reply is a '#'-separated list, so "COM1#COM3" gives two items.
-            m_SendReceive.SendReceive("ListComPorts", ref replyData);
+            m_SendReceive.SendReceive("ListComPorts", out replyData);
             m_PortNames = replyData.Split('#');
 
             if (m_PortNames != null)
@@ -176,7 +176,7 @@ namespace GalleVan.LC200Series.TalraTra
 
             replyData = null;
             string demoFileName = m_DemoFileNameNode.InnerText;
-            m_SendReceive.SendReceive("ListDemoFileNames", ref replyData);
+            m_SendReceive.SendReceive("ListDemoFileNames", out replyData);
             m_DemoFileNames = replyData.Split('#');
 
             if (m_DemoFileNames != null)
@@ -201,7 +201,7 @@ namespace GalleVan.LC200Series.TalraTra
 
             replyData = null;
             string wavelengthRange = m_WavelengthNode.InnerText;
-            m_SendReceive.SendReceive("ListWavelengthRanges", ref replyData);
+            m_SendReceive.SendReceive("ListWavelengthRanges", out replyData);
             m_WavelengthRanges = replyData.Split('#');
             
             if (m_WavelengthRanges != null)
