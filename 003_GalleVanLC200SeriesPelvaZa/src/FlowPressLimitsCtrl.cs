@@ -213,7 +213,7 @@ namespace GalleVan.LC200Series.PelvaZa
 
                     }
 
-                    lblFlowRange.Text = string.Format(PelvaZa.Properties.Resources.FlowRange, m_flowRangeMinimum.ToString("N", nFI), (m_maxFlowFactor * m_flowRangeMaximum).ToString("N", nFI), flowRangeUnitAsText);
+                    lblFlowRange.Text = string.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.FlowRange, m_flowRangeMinimum.ToString("N", nFI), (m_maxFlowFactor * m_flowRangeMaximum).ToString("N", nFI), flowRangeUnitAsText);
                     lblFlowMax.Text   = flowRangeUnitAsText;
                     lblFlowMin.Text   = flowRangeUnitAsText;
 
@@ -317,12 +317,12 @@ namespace GalleVan.LC200Series.PelvaZa
                 String curPressureMax = limitsNode.SelectSingleNode("Pressure/Maximum").InnerText;
                 String curPressureUnit = limitsNode.SelectSingleNode("Pressure/Unit").InnerText;
 
-                sb.AppendLine(ident + PelvaZa.Properties.Resources.Rep_Limits);
-                sb.AppendLine(String.Format(ident2 + PelvaZa.Properties.Resources.Rep_FlowLimitMin, curFlowMin, curFlowUnit));
-                sb.AppendLine(String.Format(ident2 + PelvaZa.Properties.Resources.Rep_FlowLimitMax, curFlowMax, curFlowUnit));
-                sb.AppendLine(String.Format(ident2 + PelvaZa.Properties.Resources.Rep_PressLimitMin, curPressureMin, curPressureUnit));
-                sb.AppendLine(String.Format(ident2 + PelvaZa.Properties.Resources.Rep_PressLimitMax, curPressureMax, curPressureUnit));
-                sb.AppendLine(String.Format(ident2 + PelvaZa.Properties.Resources.Rep_PressUnit, curPressureUnit));
+                sb.AppendLine(ident + GalleVan.LC200Series.PelvaZa.Properties.Resources.Rep_Limits);
+                sb.AppendLine(String.Format(ident2 + GalleVan.LC200Series.PelvaZa.Properties.Resources.Rep_FlowLimitMin, curFlowMin, curFlowUnit));
+                sb.AppendLine(String.Format(ident2 + GalleVan.LC200Series.PelvaZa.Properties.Resources.Rep_FlowLimitMax, curFlowMax, curFlowUnit));
+                sb.AppendLine(String.Format(ident2 + GalleVan.LC200Series.PelvaZa.Properties.Resources.Rep_PressLimitMin, curPressureMin, curPressureUnit));
+                sb.AppendLine(String.Format(ident2 + GalleVan.LC200Series.PelvaZa.Properties.Resources.Rep_PressLimitMax, curPressureMax, curPressureUnit));
+                sb.AppendLine(String.Format(ident2 + GalleVan.LC200Series.PelvaZa.Properties.Resources.Rep_PressUnit, curPressureUnit));
             }
             catch
             {
@@ -370,7 +370,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     roundMax -= smallestDifference;
                 }
-                lblPressureRange.Text = string.Format(PelvaZa.Properties.Resources.PressureRange,
+                lblPressureRange.Text = string.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.PressureRange,
                                                        roundMin.ToString("N" , nFI),
                                                        roundMax.ToString("N", nFI),
                                                        cboPressureUnit.Text);
@@ -466,7 +466,7 @@ namespace GalleVan.LC200Series.PelvaZa
             nFI.NumberDecimalDigits = curPressurePrecision;
             m_LimitsNode.SelectSingleNode("Pressure/RangeMinimum").InnerText = m_pressureRangeMinimum.ToString(CultureInfo.InvariantCulture);
             m_LimitsNode.SelectSingleNode("Pressure/RangeMaximum").InnerText = m_pressureRangeMaximum.ToString(CultureInfo.InvariantCulture);
-            lblPressureRange.Text = string.Format(PelvaZa.Properties.Resources.PressureRange,
+            lblPressureRange.Text = string.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.PressureRange,
                                                    roundMin.ToString("N", nFI),
                                                    roundMax.ToString("N", nFI),
                                                    cboPressureUnit.Text);
@@ -538,7 +538,7 @@ namespace GalleVan.LC200Series.PelvaZa
             // Only the single range goes back to the XML. The factor is never written; it is
             // recovered at load by comparing Maximum with RangeMaximum.
             m_LimitsNode.SelectSingleNode("Flow/RangeMaximum").InnerText = m_flowRangeMaximum.ToString(CultureInfo.InvariantCulture);
-            lblFlowRange.Text = string.Format(PelvaZa.Properties.Resources.FlowRange, roundMin.ToString("N", nFI), roundMax.ToString("N", nFI), pumpConv.PhysUnitName(newFlowUnit));
+            lblFlowRange.Text = string.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.FlowRange, roundMin.ToString("N", nFI), roundMax.ToString("N", nFI), pumpConv.PhysUnitName(newFlowUnit));
             if (bFlowChanged)
             {
                 nFI = new CultureInfo(Thread.CurrentThread.CurrentCulture.LCID).NumberFormat;
@@ -568,7 +568,7 @@ namespace GalleVan.LC200Series.PelvaZa
 
             // Shows the converted range times the factor, e.g. a range of 0 to 10 with factor 2
             // shows 0 to 20.
-            lblFlowRange.Text = string.Format(PelvaZa.Properties.Resources.FlowRange, m_flowRangeMinimum.ToString("N", nFI), (m_maxFlowFactor* m_flowRangeMaximum).ToString("N", nFI), cboFlowUnit.Text);
+            lblFlowRange.Text = string.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.FlowRange, m_flowRangeMinimum.ToString("N", nFI), (m_maxFlowFactor* m_flowRangeMaximum).ToString("N", nFI), cboFlowUnit.Text);
             lblFlowMin.Text   = cboFlowUnit.Text;
             lblFlowMax.Text   = cboFlowUnit.Text;
 
@@ -621,7 +621,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_NotBelowMinimum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_NotBelowMinimum);
                     }
                     e.Cancel = true;
                 }
@@ -629,7 +629,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_NotAboveMaximum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_NotAboveMaximum);
                     }
                     e.Cancel = true;
                 }
@@ -637,7 +637,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_MinimumNoLessMaximum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumNoLessMaximum);
                     }
                     e.Cancel = true;
                 }
@@ -646,7 +646,7 @@ namespace GalleVan.LC200Series.PelvaZa
             {
                 if (m_ErrorProvider != null)
                 {
-                    m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_ImproperInput);
+                    m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_ImproperInput);
                 }
                 e.Cancel = true;
             }
@@ -672,7 +672,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_NotBelowMinimum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_NotBelowMinimum);
                     }
                     e.Cancel = true;
                 }
@@ -680,7 +680,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_NotAboveMaximum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_NotAboveMaximum);
                     }
                     e.Cancel = true;
                 }
@@ -688,7 +688,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_MinimumNoLessMaximum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumNoLessMaximum);
                     }
                     e.Cancel = true;
                 }
@@ -697,7 +697,7 @@ namespace GalleVan.LC200Series.PelvaZa
             {
                 if (m_ErrorProvider != null)
                 {
-                    m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_ImproperInput);
+                    m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_ImproperInput);
                 }
                 e.Cancel = true;
             }
@@ -738,7 +738,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_NotBelowMinimum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_NotBelowMinimum);
                     }
                     e.Cancel = true;
                 }
@@ -746,7 +746,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_NotAboveMaximum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_NotAboveMaximum);
                     }
                     e.Cancel = true;
                 }
@@ -754,7 +754,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_MinimumNoLessMaximum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumNoLessMaximum);
                     }
                     e.Cancel = true;
                 }
@@ -762,7 +762,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        string errStr = String.Format(PelvaZa.Properties.Resources.Err_MinimumPressureRange, curMinPressureRange.ToString(CultureInfo.CurrentCulture), cboPressureUnit.Text);
+                        string errStr = String.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumPressureRange, curMinPressureRange.ToString(CultureInfo.CurrentCulture), cboPressureUnit.Text);
                         m_ErrorProvider.SetError(curControl, errStr);
                     }
                     e.Cancel = true;
@@ -772,7 +772,7 @@ namespace GalleVan.LC200Series.PelvaZa
             {
                 if (m_ErrorProvider != null)
                 {
-                    m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_ImproperInput);
+                    m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_ImproperInput);
                 }
                 e.Cancel = true;
             }
@@ -808,7 +808,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_NotBelowMinimum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_NotBelowMinimum);
                     }
                     e.Cancel = true;
                 }
@@ -816,7 +816,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_NotAboveMaximum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_NotAboveMaximum);
                     }
                     e.Cancel = true;
                 }
@@ -824,7 +824,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_MinimumNoLessMaximum);
+                        m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumNoLessMaximum);
                     }
                     e.Cancel = true;
                 }
@@ -832,7 +832,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        string errStr = String.Format(PelvaZa.Properties.Resources.Err_MinimumPressureRange, curMinPressureRange.ToString(CultureInfo.CurrentCulture), cboPressureUnit.Text);
+                        string errStr = String.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumPressureRange, curMinPressureRange.ToString(CultureInfo.CurrentCulture), cboPressureUnit.Text);
                         m_ErrorProvider.SetError(curControl, errStr);
                     }
                     e.Cancel = true;
@@ -842,7 +842,7 @@ namespace GalleVan.LC200Series.PelvaZa
             {
                 if (m_ErrorProvider != null)
                 {
-                    m_ErrorProvider.SetError(curControl, PelvaZa.Properties.Resources.Err_ImproperInput);
+                    m_ErrorProvider.SetError(curControl, GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_ImproperInput);
                 }
                 e.Cancel = true;
             }

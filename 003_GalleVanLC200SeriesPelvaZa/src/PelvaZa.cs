@@ -342,7 +342,6 @@ namespace GalleVan.LC200Series.PelvaZa
 			{
 				if (m_coboType.SelectedItem != null)
 					m_PumpTypeNode.InnerText = ((PumpTypeDisplayItem)m_coboType.SelectedItem).Type.ToString();
-				m_PumpTypeNode.InnerText = m_coboType.Text;
 			}
 
 			//save micro option

@@ -16,8 +16,11 @@ namespace Host
     /// OnSendReceive of the driver class with the same DriverID beside the plug-in. Once the dialog shows, the STEPs run in order as a
     /// user would do them: <c>NAME=VALUE</c> types or selects VALUE in the control NAME (text box, combo box,
     /// check box, tab control), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
-    /// and <c>cancel</c> press the dialog's OK or Cancel button. Without steps the dialog waits for the user.
-    /// On OK the new configuration XML and the report are printed.
+    /// and <c>cancel</c> press the dialog's OK or Cancel button, <c>tab=PAGE</c> selects a tab page by name or caption,
+    /// <c>validate</c> validates the fields as leaving them does and prints the errors shown. Without steps the dialog waits for the user.
+    /// On OK the new configuration XML and the report are printed. <c>--debug</c> before the steps opens the dialog
+    /// as the host does in debug mode. Where the project has no driver with the DriverID, the host answers itself
+    /// (<see cref="ConfigRequests"/>).
     /// </summary>
     public static class ConfigVerb
     {
@@ -25,7 +28,7 @@ namespace Host
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe config PLUGIN.dll CONFIG.xml [NAME=VALUE | NAME | F1 | ok | cancel ...]");
+                Console.Error.WriteLine("usage: Host.exe config PLUGIN.dll CONFIG.xml [--debug] [NAME=VALUE | NAME | F1 | ok | cancel ...]");
                 return 2;
             }
             string path = Path.GetFullPath(args[0]);
@@ -44,8 +47,9 @@ namespace Host
             string configuration = File.ReadAllText(args[1]);
             var plugin = (IConfigurationPlugin)Activator.CreateInstance(pluginType);
             plugin.Configuration = configuration;
-            var exchange = new Exchange(DriverId(pluginType), configuration, Path.GetDirectoryName(path));
-            if (!Show(plugin, exchange, args.Skip(2).ToArray()))
+            bool debug = args.Length > 2 && args[2] == "--debug";
+            var exchange = new Exchange(DriverId(pluginType), configuration, Path.GetDirectoryName(path)) { DebugMode = debug };
+            if (!Show(plugin, exchange, args.Skip(debug ? 3 : 2).ToArray()))
             {
                 Console.WriteLine("dialog cancelled");
                 return 1;
@@ -91,6 +95,30 @@ namespace Host
                     ((Button)(step == "ok" ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
                     return;
                 }
+                if (step == "validate")
+                {
+                    // As leaving each field does: its Validating runs; the errors the dialog's ErrorProviders show are printed.
+                    Console.WriteLine("validate: " + (dialog.ValidateChildren() ? "passed" : "failed"));
+                    foreach (var provider in dialog.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                                 .Where(f => f.FieldType == typeof(ErrorProvider)).Select(f => (ErrorProvider)f.GetValue(dialog)))
+                        foreach (Control c in All(dialog).Where(c => (c is TextBoxBase || c is ComboBox) && provider.GetError(c) != ""))
+                            Console.WriteLine("error: " + c.Name + ": " + provider.GetError(c));
+                    continue;
+                }
+                if (name == "tab")
+                {
+                    // A tab page by its name or caption, in whichever tab control holds it.
+                    TabPage tab = All(dialog).OfType<TabPage>().FirstOrDefault(p => p.Name == step.Substring(eq + 1) || p.Text == step.Substring(eq + 1));
+                    if (tab == null)
+                    {
+                        Console.WriteLine("step failed: no tab " + step.Substring(eq + 1));
+                        dialog.DialogResult = DialogResult.Cancel;
+                        return;
+                    }
+                    ((TabControl)tab.Parent).SelectedTab = tab;
+                    Application.DoEvents();
+                    continue;
+                }
                 if (step == "F1")
                 {
                     // The help key raises HelpRequested on the dialog, as WM_HELP does.
@@ -109,6 +137,16 @@ namespace Host
                     return;
                 }
                 Application.DoEvents();
+            }
+        }
+
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control child in All(c))
+                    yield return child;
             }
         }
 
@@ -134,13 +172,17 @@ namespace Host
                     tabs.SelectedTab = page;
                     return null;
                 case ComboBox combo when combo.DropDownStyle == ComboBoxStyle.DropDownList:
-                    int index = combo.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(value);
+                    int index = combo.Items.Cast<object>().Select(i => combo.GetItemText(i)).ToList().IndexOf(value);
                     if (index < 0)
                         return control.Name + " lists no " + value;
                     combo.SelectedIndex = index;
                     return null;
+                case NumericUpDown number:
+                    number.Value = decimal.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                    return null;
                 case CheckBox check:
-                    check.Checked = bool.Parse(value);
+                    // Through CheckState, as a click does: Mono raises CheckStateChanged only then.
+                    check.CheckState = bool.Parse(value) ? CheckState.Checked : CheckState.Unchecked;
                     return null;
                 case TextBoxBase _:
                 case ComboBox _:
@@ -159,7 +201,8 @@ namespace Host
 
         /// <summary>
         /// What the host hands the dialog: no parent window here, and each request goes to the driver part's
-        /// OnSendReceive (the driver class with the dialog's DriverID among the assemblies in a directory).
+        /// OnSendReceive (the driver class with the dialog's DriverID among the assemblies in a directory); where
+        /// there is none, the host answers (<see cref="ConfigRequests"/>).
         /// </summary>
         public sealed class Exchange : IConfigDriverExchange, IConfigSendReceive
         {
@@ -170,7 +213,7 @@ namespace Host
             {
                 Type type = DriverTypes(directory).FirstOrDefault(t => DriverId(t) == driverId);
                 if (type == null)
-                    throw new InvalidOperationException("no driver with DriverID " + driverId);
+                    return;
                 var driver = (IDriver)Activator.CreateInstance(type);
                 driver.Configuration = configuration;
                 m_Driver = (IDriverSendReceive)driver;
@@ -178,12 +221,17 @@ namespace Host
 
             public IWin32Window ParentWindow => null;
 
+            public bool DebugMode { get; set; }
+
             /// <summary>The requests sent so far, each with its reply ("request -> reply").</summary>
             public List<string> Requests { get; } = new List<string>();
 
             public void SendReceive(string inputString, out string outputString)
             {
-                m_Driver.OnSendReceive(m_Ddk, inputString, out outputString);
+                if (m_Driver == null)
+                    outputString = ConfigRequests.Answer(inputString);
+                else
+                    m_Driver.OnSendReceive(m_Ddk, inputString, out outputString);
                 Requests.Add(inputString + " -> " + outputString);
                 Console.WriteLine("send: " + Requests[Requests.Count - 1]);
             }

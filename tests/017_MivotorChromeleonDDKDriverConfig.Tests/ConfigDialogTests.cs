@@ -142,6 +142,8 @@ namespace DriverConfig.Tests
 
             public IWin32Window ParentWindow => null;
 
+            public bool DebugMode => false;
+
             public void SendReceive(string inputString, out string outputString)
             {
                 Sent.Add(inputString);

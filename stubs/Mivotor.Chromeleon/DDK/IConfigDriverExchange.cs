@@ -8,5 +8,8 @@ namespace Mivotor.Chromeleon.DDK
     {
         /// <summary>The window the dialog is shown over.</summary>
         IWin32Window ParentWindow { get; }
+
+        /// <summary>True when the host runs in debug (service) mode; dialogs then show their expert settings.</summary>
+        bool DebugMode { get; }
     }
 }

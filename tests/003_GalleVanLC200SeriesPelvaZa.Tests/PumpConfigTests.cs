@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using GalleVan.LC200Series.PelvaZa;
+using Host;
+using Mivotor.Chromeleon.DDK;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PelvaZa.Tests
+{
+    /// <summary>
+    /// The LC200 pump dialog as the host opens it: Configuration set from the sample, ShowConfigurationDialog with an
+    /// exchange that lists set ports, the steps run once it shows (ConfigVerb), then the XML and report read back.
+    /// </summary>
+    public class PumpConfigTests
+    {
+        private static readonly string Sample = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LC200Pump.xml"));
+
+        private sealed class Replies : IConfigDriverExchange, IConfigSendReceive
+        {
+            public string Ports = "COM1#COM3";
+            public bool Debug;
+
+            public IWin32Window ParentWindow => null;
+
+            public bool DebugMode => Debug;
+
+            public void SendReceive(string inputString, out string outputString)
+            {
+                Assert.Equal("ListComPorts", inputString);
+                outputString = Ports;
+            }
+        }
+
+        private static IConfigurationPlugin Open(string xml, Replies exchange, params string[] steps)
+        {
+            IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
+            plugin.Configuration = xml;
+            Assert.True(ConfigVerb.Show(plugin, exchange, steps));
+            return plugin;
+        }
+
+        private static string Node(string xml, string xpath)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.SelectSingleNode("/Configuration/Driver/" + xpath).InnerText;
+        }
+
+        private static string Set(string xml, string xpath, string value)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            doc.SelectSingleNode("/Configuration/Driver/" + xpath).InnerText = value;
+            return doc.OuterXml;
+        }
+
+        /// <summary>The report with one line end (it mixes "\r\n" with AppendLine's Environment.NewLine).</summary>
+        private static string Report(IConfigurationPlugin plugin)
+        {
+            return plugin.ConfigurationReport.Replace("\r\n", "\n");
+        }
+
+        private static string Printed(Action action)
+        {
+            var output = new StringWriter();
+            TextWriter console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void Job1_LoadFillsTheControlsThatOkWritesBack()
+        {
+            IConfigurationPlugin plugin = Open(Sample, new Replies(), "ok");
+            Assert.Equal("Pump", Node(plugin.Configuration, "Device/Parameter[@name=\"Device Name\"]"));
+            Assert.Equal("False", Node(plugin.Configuration, "Parameter[@name=\"Demo Mode\"]"));
+            Assert.Equal("Binary", Node(plugin.Configuration, "Device/Parameter[@name=\"Module\"]"));
+        }
+
+        [Fact]
+        public void Job1_LoadThrowsOnAMissingNodeOrADemoModeThatIsNoBool()
+        {
+            IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
+            Assert.Throws<FormatException>(() => plugin.Configuration = Set(Sample, "Parameter[@name=\"Demo Mode\"]", "1"));
+            Assert.Throws<NullReferenceException>(() => plugin.Configuration = Sample.Replace("name=\"Device Name\"", "name=\"Name\""));
+        }
+
+        [Fact]
+        public void Job2_OkSavesTheEditsAndTheTypeByItsNameSoThatAReloadKeepsIt()
+        {
+            var exchange = new Replies { Debug = true };
+            IConfigurationPlugin plugin = Open(Sample, exchange, "textBoxDeviceName=PumpA", "checkBoxDemoMode=True", "m_coboType=Quaternary", "checkBoxMicroPump=True", "ok");
+            string xml = plugin.Configuration;
+            Assert.Equal("PumpA", Node(xml, "Device/Parameter[@name=\"Device Name\"]"));
+            Assert.Equal("True", Node(xml, "Parameter[@name=\"Demo Mode\"]"));
+            Assert.Equal("Quarternary", Node(xml, "Device/Parameter[@name=\"Module\"]"));
+            Assert.Equal("True", Node(xml, "Device/IsMicroPump"));
+            // Reopened on the saved XML, the type is still Quaternary (its solvents tab shows four lines).
+            plugin = Open(xml, new Replies { Debug = true }, "tab=Solvents", "txtSolvent4=Ethanol", "ok");
+            Assert.Equal("Ethanol", Node(plugin.Configuration, "QuarternarySolvents/D"));
+        }
+
+        [Fact]
+        public void Job2_MissingModuleAndMicroNodesAreAddedForTheNextSession()
+        {
+            string xml = Sample.Replace("<Parameter name=\"Module\" Description=\"Specifies the type of the pump\">Binary</Parameter>", "").Replace("<IsMicroPump>False</IsMicroPump>", "");
+            IConfigurationPlugin plugin = Open(xml, new Replies(), "ok");
+            Assert.Equal("", Node(plugin.Configuration, "Device/Parameter[@name=\"Module\"]"));
+            Assert.Equal("", Node(plugin.Configuration, "Device/IsMicroPump"));
+        }
+
+        [Fact]
+        public void Job3_TheStoredPortIsPreselectedElseTheFirstAndDemoModeDisablesTheList()
+        {
+            string port = "Communication/Parameter[@name=\"Port\"]";
+            Assert.Equal("COM3", Node(Open(Set(Sample, port, "COM3"), new Replies(), "ok").Configuration, port));
+            Assert.Equal("COM1", Node(Open(Set(Sample, port, "COM7"), new Replies(), "ok").Configuration, port));
+            Assert.Equal("COM3", Node(Open(Sample, new Replies(), "comboBoxCOMPort=COM3", "ok").Configuration, port));
+            IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
+            plugin.Configuration = Set(Sample, "Parameter[@name=\"Demo Mode\"]", "True");
+            string printed = Printed(() => Assert.False(ConfigVerb.Show(plugin, new Replies(), "comboBoxCOMPort=COM3", "ok")));
+            Assert.Contains("comboBoxCOMPort is disabled", printed);
+        }
+
+        [Fact]
+        public void Job4_LimitsAreValidatedInTheirRangeAndConvertedWithTheUnit()
+        {
+            string printed = Printed(() =>
+            {
+                IConfigurationPlugin plugin = Open(Sample, new Replies { Debug = true },
+                    "tab=Limits", "mtbPressureMaximum=450", "validate", "mtbPressureMaximum=300", "validate", "cboPressureUnit=MPa",
+                    "checkBoxDoubleFlow=True", "mtbFlowMaximum=15", "validate", "ok");
+                Assert.Equal("MPa", Node(plugin.Configuration, "ALDETRALimits/Pressure/Unit"));
+                Assert.Equal("30", Node(plugin.Configuration, "ALDETRALimits/Pressure/Maximum"));
+                Assert.Equal("15", Node(plugin.Configuration, "ALDETRALimits/Flow/Maximum"));
+                Assert.Contains("PRESSURE MAX : 30 MPa", plugin.ConfigurationReport);
+            });
+            Assert.Contains("validate: failed\nerror: mtbPressureMaximum: The value must not be above the allowed range.\nstep: mtbPressureMaximum=300\nstep: validate\nvalidate: passed", printed.Replace("\r", ""));
+            Assert.EndsWith("validate: passed\nstep: ok\n", printed.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void Job4_ASingleFlowRangeRejectsADoubledMaximumAndAMinimumAboveTheMaximum()
+        {
+            IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
+            plugin.Configuration = Sample;
+            string printed = Printed(() => Assert.False(ConfigVerb.Show(plugin, new Replies { Debug = true },
+                "tab=Limits", "mtbFlowMaximum=15", "validate", "mtbFlowMaximum=5", "mtbFlowMinimum=6", "validate", "cancel")));
+            Assert.Contains("error: mtbFlowMaximum: The value must not be above the allowed range.", printed);
+            Assert.Contains("error: mtbFlowMaximum: The minimum value must not be larger than the maximum value.", printed);
+        }
+
+        [Fact]
+        public void Job5_SolventsFollowThePumpType()
+        {
+            IConfigurationPlugin plugin = Open(Sample, new Replies { Debug = true }, "tab=Solvents", "txtSolvent2=Methanol", "nudNofSolvents=1", "ok");
+            Assert.Equal("1", Node(plugin.Configuration, "BinarySolvents/Number"));
+            Assert.Equal("Methanol", Node(plugin.Configuration, "BinarySolvents/B"));
+            Assert.Equal("Acetonitrile", Node(plugin.Configuration, "QuarternarySolvents/B"));
+            string report = Report(plugin);
+            Assert.Contains("\tSOLVENTS\n\t\tSOLVENT A:  Water\n", report);
+            Assert.DoesNotContain("Methanol", report);
+        }
+
+        [Fact]
+        public void Job6_ReportGivesTheSystemThenLimitsAndSolventsInDebugMode()
+        {
+            string report = Report(Open(Sample, new Replies { Debug = true }, "ok"));
+            Assert.StartsWith("\tDEVICE NAME:  Pump\n\tDEVICE TYPE:  Binary\n\tMICRO OPTION:  Micro Option NOT INSTALLED\n\tPORT:  COM1\n\tDEMO MODE: off\n\tLIMITS\n", report);
+            Assert.Contains("\t\tFLOW MAX     : 10 ml/min\n", report);
+            // Without debug mode the limits and solvents controls are never made, and the report stops after the system.
+            Assert.EndsWith("\tDEMO MODE: on\n", Report(Open(Set(Sample, "Parameter[@name=\"Demo Mode\"]", "True"), new Replies(), "ok")));
+        }
+
+        [Fact]
+        public void Job7_HelpButtonAndF1OpenThePumpTopic()
+        {
+            string printed = Printed(() => Open(Sample, new Replies(), "buttonHelp", "F1", "ok"));
+            Assert.Equal(2, printed.Split(new[] { "help: PumpDeviceConfigDlg" }, StringSplitOptions.None).Length - 1);
+        }
+    }
+}
