@@ -5,7 +5,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 {
 
 /// <summary>
-/// Members after NONE take consecutive values from 1 in the order listed; POLY_n names degree n.
+/// Members after NONE take consecutive values from 1 in the order listed.
 /// </summary>
 internal enum CurveFitType
 {
@@ -18,13 +18,7 @@ internal enum CurveFitType
 	SEXIC,
 	SPLINE,
 	STEPPED,
-	AV_SLOPE,
-	// The names CurveType uses for the polynomial degrees; each equals its degree.
-	POLY_2 = QUADRATIC,
-	POLY_3 = CUBIC,
-	POLY_4 = QUARTIC,
-	POLY_5 = QUINTIC,
-	POLY_6 = SEXIC
+	AV_SLOPE
 }
 
 internal enum Extrapolation
@@ -46,9 +40,7 @@ internal enum OverFitActions
 {
 	OVER_FAIL,
 	OVER_ADJUST,
-	OVER_NONE,
-	// The name CurveType's checks use for OVER_FAIL: they throw instead of adjusting the fit.
-	PROHIBITIVE = OVER_FAIL
+	OVER_NONE
 }
 
 [Serializable]

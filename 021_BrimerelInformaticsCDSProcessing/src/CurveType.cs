@@ -305,7 +305,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				}
 				if( type != CurveFitType.LINEAR && type != CurveFitType.STEPPED && type != CurveFitType.AV_SLOPE )
 				{
-					if(overfit_action == OverFitActions.PROHIBITIVE)
+					if(overfit_action == OverFitActions.OVER_FAIL)
 					{
 						throw new CDSCurveFittingException(Properties.Resources.CF_InsufficientPointsCurveOverfit);
 					}
@@ -313,7 +313,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				}
 				if( !force_zero )
 				{
-					if(overfit_action == OverFitActions.PROHIBITIVE)
+					if(overfit_action == OverFitActions.OVER_FAIL)
 					{
 						throw new CDSCurveFittingException(Properties.Resources.CF_InsufficientPointsCurveOverfit);
 					}
@@ -391,7 +391,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				CheckCubicSplineCurveAvailable( l_data_from_fit, num_levels );
 			}
-			else if( type >= CurveFitType.LINEAR && type <= CurveFitType.POLY_6 )
+			else if( type >= CurveFitType.LINEAR && type <= CurveFitType.SEXIC )
 			{
 				CheckPolynomialCurveAvailable( l_data_from_fit, num_levels );
 			}
@@ -416,7 +416,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			// force_zero before averaging counts as one of those levels.
 			if( ( int )type >= num_levels)
 			{
-				if(overfit_action == OverFitActions.PROHIBITIVE)
+				if(overfit_action == OverFitActions.OVER_FAIL)
 				{
 					throw new CDSCurveFittingException(Properties.Resources.CF_InsufficientPointsSelectedCurve);
 				}
@@ -453,7 +453,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			// OVER_NONE.
 			if( num_levels < (int)SPLINE_MIN )
 			{
-				if(overfit_action == OverFitActions.PROHIBITIVE)
+				if(overfit_action == OverFitActions.OVER_FAIL)
 				{
 					throw new CDSCurveFittingException(Properties.Resources.CF_InsufficientPointsSplineCurve);
 				}
@@ -466,7 +466,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if( num_levels != l_data_from_fit.num_points )
 				{
-					if(overfit_action == OverFitActions.PROHIBITIVE)
+					if(overfit_action == OverFitActions.OVER_FAIL)
 					{
 						throw new CDSCurveFittingException(Properties.Resources.CF_UseReplicatesSpline);
 					}
@@ -484,7 +484,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 		{
 			if(( use_reps == false ) && ( num_levels != l_data_from_fit.num_points ) )
 			{
-				if(overfit_action == OverFitActions.PROHIBITIVE)
+				if(overfit_action == OverFitActions.OVER_FAIL)
 				{
 					throw new CDSCurveFittingException(Properties.Resources.CF_UseReplicatesStepped);
 				}
@@ -494,7 +494,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			// is forced through it.
 			if( num_levels < 2 )
 			{
-				if(overfit_action == OverFitActions.PROHIBITIVE)
+				if(overfit_action == OverFitActions.OVER_FAIL)
 				{
 					throw new CDSCurveFittingException(Properties.Resources.CF_InsufficientPointsSteppedCurve);
 				}
@@ -730,7 +730,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				yVal = FindSplineY( temp_x );
 			}
-			else if(type >= CurveFitType.LINEAR && type <= CurveFitType.POLY_6)  // polynomial
+			else if(type >= CurveFitType.LINEAR && type <= CurveFitType.SEXIC)  // polynomial
 			{
 				yVal = FindPolyY( temp_x );
 			}
@@ -803,7 +803,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				force_zero = saved_force_zero;
 				use_reps = saved_use_reps;
 			}
-			else if( (type >= CurveFitType.POLY_2 && type <= CurveFitType.POLY_6)
+			else if( (type >= CurveFitType.QUADRATIC && type <= CurveFitType.SEXIC)
 				|| type == CurveFitType.STEPPED || type == CurveFitType.SPLINE)
 			{
 				temp_x = FindGeneralX( y_val );
@@ -1019,11 +1019,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(lo_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException(x_val);
+					ThrowExtrapolationBelowDataRangeException();
 				}
 				else if(lo_extrap == Extrapolation.CURVE_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException(x_val);
+					ThrowExtrapolationBelowDataRangeException();
 				}
 				else if(lo_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1034,11 +1034,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(hi_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException(x_val);
+					ThrowExtrapolationAboveDataRangeException();
 				}
 				else if(hi_extrap == Extrapolation.CURVE_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException(x_val);
+					ThrowExtrapolationAboveDataRangeException();
 				}
 				else if(hi_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1082,17 +1082,17 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 		/// <summary>
 		/// A function to throw an exception if extrapolation below data range.
 		/// </summary>
-		private static void ThrowExtrapolationBelowDataRangeException(double x_val)
+		private static void ThrowExtrapolationBelowDataRangeException()
 		{
-			throw new CDSCurveFittingException(string.Format(Properties.Resources.CF_ExtrapolationBelow, x_val));
+			throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationBelow);
 		}
 
 		/// <summary>
 		/// A function to throw an exception if extrapolation above data range.
 		/// </summary>
-		private static void ThrowExtrapolationAboveDataRangeException(double x_val)
+		private static void ThrowExtrapolationAboveDataRangeException()
 		{
-			throw new CDSCurveFittingException(string.Format(Properties.Resources.CF_ExtrapolationAbove, x_val));
+			throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationAbove);
 		}
 
 		/// <summary>
@@ -1112,7 +1112,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if (lo_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException(x_val);
+					ThrowExtrapolationBelowDataRangeException();
 				}
 				else if(lo_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1124,7 +1124,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(hi_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException(x_val);
+					ThrowExtrapolationAboveDataRangeException();
 				}
 				else if(hi_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1154,11 +1154,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(lo_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException(x_val);
+					ThrowExtrapolationBelowDataRangeException();
 				}
 				else if(lo_extrap == Extrapolation.CURVE_EXTRAP)
 				{
-					ThrowExtrapolationBelowDataRangeException(x_val);
+					ThrowExtrapolationBelowDataRangeException();
 				}
 				else if(lo_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1169,11 +1169,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				if(hi_extrap == Extrapolation.NO_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException(x_val);
+					ThrowExtrapolationAboveDataRangeException();
 				}
 				else if(hi_extrap == Extrapolation.CURVE_EXTRAP)
 				{
-					ThrowExtrapolationAboveDataRangeException(x_val);
+					ThrowExtrapolationAboveDataRangeException();
 				}
 				else if(hi_extrap == Extrapolation.LIN_EXTRAP)
 				{
@@ -1222,7 +1222,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			// A zero-width data range cannot define a slope.
 			if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( x_min, x_max_95 ) )
 			{
-				throw new CDSCurveFittingException(string.Format(Properties.Resources.CF_ExtrapolationEqual, x_val));
+				throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationEqual);
 			}
 			double y1 = FindCurveY( x_min );
 			double y2 = FindCurveY( x_max_95 );
@@ -1247,7 +1247,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			var x_min_95 = x_max - ( x_max - x_min ) / ( double )( 100 );
 			if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( x_max, x_min_95) )
 			{
-				throw new CDSCurveFittingException(string.Format(Properties.Resources.CF_ExtrapolationEqual, x_val));
+				throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationEqual);
 			}
 			var y1 = FindCurveY( x_max );
 			var y2 = FindCurveY( x_min_95 );
@@ -1285,7 +1285,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 		{
 			if (result > GetXMax())
 			{
-				ThrowExtrapolationAboveDataRangeException(result);
+				ThrowExtrapolationAboveDataRangeException();
 			}
 		}
 
@@ -1297,7 +1297,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 		{
 			if (result < GetXMin())
 			{
-				ThrowExtrapolationBelowDataRangeException(result);
+				ThrowExtrapolationBelowDataRangeException();
 			}
 		}
 

@@ -222,7 +222,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				p_scratch[k_n_less_1] = (data[k_n_less_1+1].y-data[k_n_less_1].y) / (data[k_n_less_1+1].x-data[k_n_less_1].x)
 					- (data[k_n_less_1].y-data[k_n_less_1-1].y) / (data[k_n_less_1].x-data[k_n_less_1-1].x);
 
-				p_scratch[k_n_less_1] = (6.0 * p_scratch[k_n_less_1] / (data[k_n_less_1+1].x-data[k_n_less_1-1].x)) - d_e * p_scratch[k_n_less_1-1]/d_f;
+				p_scratch[k_n_less_1] = ((6.0 * p_scratch[k_n_less_1] / (data[k_n_less_1+1].x-data[k_n_less_1-1].x)) - d_e * p_scratch[k_n_less_1-1]) / d_f;
 			}
 
 			fit_stats.fit_coeffs[k_n-1] = 0.0;

@@ -12,6 +12,7 @@ using Xunit;
 namespace CdsData.Tests
 {
     /// <summary>One test per job of 011, through the part's own classes as a caller drives them.</summary>
+    [Collection("Console")] // Open writes its failures to the console, which the tests redirect
     public class CdsDataJobTests
     {
         internal static string TempFolder()
@@ -75,15 +76,30 @@ namespace CdsData.Tests
         public void OpenMovesTheRecordsetRowsIntoTheTable()
         {
             string folder = GidgProvider("Aromatics", 12.5f);
-            var connection = new ADODB.Connection();
-            connection.Open(folder);
             var table = new GIDGTable();
-            table.Open(connection, "proj,inst.run", 1, 2, 3, "GIDG");
+            bool opened = Open(table, folder, 1, out string written);
+            // Only the last step may fail: OleDb's Fill from a recordset, which Mono lacks.
+            Assert.True(opened || written.Contains("NotImplementedException"), written);
             Assert.Equal("GIDG-run_1_2_3.csv", table.DataFilename);
             Assert.Equal(1, table.GetRowCount());
             table.MoveFirst();
             Assert.Equal("Aromatics", table.current.gp_name);
             Assert.Equal(12.5, table.current.area);
+        }
+
+        internal static bool Open(GenericTable table, string folder, int sample, out string written)
+        {
+            var connection = new ADODB.Connection();
+            connection.Open(folder);
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { return table.Open(connection, "proj,inst.run", sample, 2, 3, "GIDG"); }
+            finally
+            {
+                Console.SetOut(console);
+                written = output.ToString();
+            }
         }
 
         internal static string GidgProvider(string name, float area)
@@ -123,6 +139,21 @@ namespace CdsData.Tests
             calc.ExportInitializer(new ExportUtility(text));
             Assert.Contains("new cfs_timewindow_data[] {new cfs_timewindow_data(1.5, 2)}", text.ToString());
             Assert.Contains("CurveFitType.LINEAR", text.ToString());
+        }
+
+        [Fact]
+        public void RowsWriteCsvWithTheHeaderOnce()
+        {
+            string path = Path.Combine(TempFolder(), "gpt.csv");
+            using (var csv = new StreamWriter(path))
+            {
+                var row = new cfs_gpt_data { total_id = "T", num_gps = 2 };
+                Assert.False(row.WriteValues(csv, row.WriteValues(csv, true)));
+            }
+            string[] lines = File.ReadAllLines(path);
+            Assert.Equal(3, lines.Length);
+            Assert.StartsWith("total_id,num_gps,area,", lines[0]);
+            Assert.StartsWith("\"T\",2,0,", lines[2]);
         }
 
         [Fact]

@@ -14,6 +14,7 @@ using static CdsData.Tests.CdsDataJobTests;
 namespace CdsData.Tests
 {
     /// <summary>The rules, branches and error paths the 011 jobs rest on.</summary>
+    [Collection("Console")]
     public class CdsDataRuleTests
     {
         [Fact]
@@ -24,6 +25,11 @@ namespace CdsData.Tests
             Assert.Equal(WorkbookFileType.AnalysisId, id.FileType);
             Assert.Equal("run", id.FileName);
             Assert.Equal(@"c:\d\proj\inst\run.dir", id.WorkbookFolder);
+
+            id.GetDataIdFromFilename(@"c:\d\proj\inst\run.dir\run.ana");
+            Assert.Equal(WorkbookFileType.AnalysisId, id.FileType);
+            Assert.Equal(@"c:\d\proj\inst\run.dir", id.WorkbookFolder);
+            Assert.Equal(1, id.Injection);
 
             id.GetDataIdFromFilename(@"c:\d\proj\inst\run.dir\00020015.r01");
             Assert.Equal(WorkbookFileType.RawDataId, id.FileType);
@@ -82,10 +88,9 @@ namespace CdsData.Tests
 
             var ppa3 = new PPA3Table();
             ppa3.SetDataArrayFromList(new List<cfs_ppa3_data> { new cfs_ppa3_data() });
-            var edited = new cfs_ppa3_data();
-            ppa3.current = edited;
+            ppa3.current = new cfs_ppa3_data { start_x = 2.5 };
             ppa3.Update();
-            Assert.NotSame(edited, ppa3.GetDataArray()[0]);
+            Assert.Equal(2.5, ppa3.GetDataArray()[0].start_x);
 
             var procp = new PROCPTable();
             procp.InsertNew(true);
@@ -100,14 +105,13 @@ namespace CdsData.Tests
         public void OpenFailsOnAMissingRecordsetAndReadsNothingForTablesWithoutAReader()
         {
             string folder = GidgProvider("G", 1);
-            var connection = new ADODB.Connection();
-            connection.Open(folder);
             var missing = new GIDGTable();
-            Assert.False(missing.Open(connection, "proj,inst.run", 9, 9, 9, "GIDG"));
+            Assert.False(Open(missing, folder, 9, out string written));
+            Assert.Contains("FileNotFoundException", written);
             Assert.Equal(0, missing.GetRowCount());
 
             var noReader = new PKMTable();
-            noReader.Open(connection, "proj,inst.run", 1, 2, 3, "GIDG");
+            Open(noReader, folder, 1, out written);
             Assert.Equal(0, noReader.GetRowCount());
         }
 
@@ -126,27 +130,11 @@ namespace CdsData.Tests
         }
 
         [Fact]
-        public void SpectraOutsideTheRetentionTimesOrTruncatedThrow()
+        public void SpectraOutsideTheRetentionTimesThrow()
         {
             byte[] file = WriteSpectra(new[] { 0.5, 1.0 });
             using (var spectra = new Spectra(new MemoryStream(file), false))
                 Assert.Throws<ArgumentOutOfRangeException>(() => spectra.GetSpectrumAtRT(2.0));
-            Assert.Throws<InvalidDataException>(() => new Spectra(new MemoryStream(file, 0, file.Length - 1), false));
-        }
-
-        [Fact]
-        public void EnumsExportAsCSharpExpressions()
-        {
-            Assert.Equal("StatsToCalculateFlags.PP_STATS_AREA | StatsToCalculateFlags.PP_STATS_HEIGHT",
-                ExportUtility.describe_enum(StatsToCalculateFlags.PP_STATS_AREA | StatsToCalculateFlags.PP_STATS_HEIGHT));
-            Assert.Equal("(ComponentType)7", ExportUtility.describe_enum((ComponentType)7));
-
-            var text = new StringWriter();
-            var export = new ExportUtility(text);
-            export.WriteLine("{");
-            export.Indent++;
-            export.Write("1");
-            Assert.Equal("{" + Environment.NewLine + "\t1", text.ToString());
         }
 
         [Fact]

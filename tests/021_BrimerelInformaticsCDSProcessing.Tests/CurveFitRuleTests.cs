@@ -24,7 +24,7 @@ namespace CurveFitting.Tests
             Assert.Equal(CurveFitType.LINEAR, adjust.type);
             Assert.Equal(2, adjust.fit_stats.fit_coeffs[1], 9);
 
-            CurveType prohibit = Curve(CurveFitType.QUADRATIC, OverFitActions.PROHIBITIVE, 1, 2, 2, 4);
+            CurveType prohibit = Curve(CurveFitType.QUADRATIC, OverFitActions.OVER_FAIL, 1, 2, 2, 4);
             var ex = Assert.Throws<CDSCurveFittingException>(() => prohibit.FitCurve());
             Assert.StartsWith("Please add more points", ex.Message);
 
@@ -42,7 +42,7 @@ namespace CurveFitting.Tests
             Assert.Equal(6, adjust.FindY(3), 9);
 
             // The first check's exception is swallowed: no fit is made.
-            CurveType prohibit = Curve(CurveFitType.QUADRATIC, OverFitActions.PROHIBITIVE, 2, 4);
+            CurveType prohibit = Curve(CurveFitType.QUADRATIC, OverFitActions.OVER_FAIL, 2, 4);
             prohibit.FitCurve();
             Assert.Null(prohibit.fit_stats.fit_coeffs);
         }
@@ -70,13 +70,15 @@ namespace CurveFitting.Tests
         }
 
         [Fact]
-        public void SplinePassesThroughItsPointsAndFallsBackBelowFourLevels()
+        public void SplinePassesThroughItsPointsBendsNaturallyBetweenAndFallsBackBelowFourLevels()
         {
             CurveType spline = Fit(CurveFitType.SPLINE, 1, 1, 2, 3, 3, 2, 4, 5, 5, 4);
             Assert.Equal(2, spline.FindY(3), 9);
             Assert.Equal(5, spline.FindY(4), 9);
+            // Between the points: a natural cubic spline on y = x² at x = 1..5.
+            Assert.Equal(6.2321, Fit(CurveFitType.SPLINE, 1, 1, 2, 4, 3, 9, 4, 16, 5, 25).FindY(2.5), 4);
 
-            Assert.Equal(CurveFitType.POLY_2, Fit(CurveFitType.SPLINE, 1, 1, 2, 4, 3, 9).type);
+            Assert.Equal(CurveFitType.QUADRATIC, Fit(CurveFitType.SPLINE, 1, 1, 2, 4, 3, 9).type);
         }
 
         [Fact]
@@ -86,7 +88,7 @@ namespace CurveFitting.Tests
             adjust.FitCurve();
             Assert.True(adjust.use_reps);
 
-            CurveType prohibit = Curve(CurveFitType.SPLINE, OverFitActions.PROHIBITIVE, 1, 1, 2, 3, 2, 3, 3, 2, 4, 5);
+            CurveType prohibit = Curve(CurveFitType.SPLINE, OverFitActions.OVER_FAIL, 1, 1, 2, 3, 2, 3, 3, 2, 4, 5);
             var ex = Assert.Throws<CDSCurveFittingException>(() => prohibit.FitCurve());
             Assert.Equal("Please replicate one point on each side of the calibration point.", ex.Message);
         }
@@ -124,7 +126,7 @@ namespace CurveFitting.Tests
             Assert.Equal(16 + (16 - 3.97 * 3.97) / 0.03, curve.FindY(5), 6);
             curve.hi_extrap = Extrapolation.NO_EXTRAP;
             var ex = Assert.Throws<CDSCurveFittingException>(() => curve.FindY(5));
-            Assert.Equal("Extrapolation attempted above data limits (x =\n5)", ex.Message);
+            Assert.Equal("Extrapolation attempted above data limits.", ex.Message);
             curve.lo_extrap = Extrapolation.NO_EXTRAP;
             Assert.Contains("below data limits", Assert.Throws<CDSCurveFittingException>(() => curve.FindY(0.5)).Message);
         }

@@ -204,8 +204,8 @@ namespace Brimerel.Informatics.CDS.Processing.AtlasDataId
             }
             if (sampleInfoInFilename)
             {
-                // Raw and method names leave sample, injection and channel at the Init value 1.
-                if (FileType != WorkbookFileType.RawDataId && FileType != WorkbookFileType.MethodId)
+                // Raw, method and analysis names leave sample, injection and channel at the Init value 1.
+                if (FileType != WorkbookFileType.RawDataId && FileType != WorkbookFileType.MethodId && FileType != WorkbookFileType.AnalysisId)
                 {
                     // deal with saving prm and qut which just have conc in the filename.
                     // Just read last 2 digits as injection number

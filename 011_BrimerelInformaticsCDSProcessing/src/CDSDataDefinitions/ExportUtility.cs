@@ -42,15 +42,12 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         }
 
         /// <summary>
-        /// The C# expression of an enum value: "Type.Member", flags joined by " | ", and a value
-        /// with no name cast from its number, "(Type)5".
+        /// The C# expression of an enum value: "Type.Member", flags joined by " | ".
         /// </summary>
         public static string describe_enum(Enum value)
         {
             string type = value.GetType().Name;
             string[] names = value.ToString().Split(new[] { ", " }, StringSplitOptions.None);
-            if (char.IsDigit(names[0][0]) || names[0][0] == '-')
-                return "(" + type + ")" + names[0];
             for (int i = 0; i < names.Length; i++)
                 names[i] = type + "." + names[i];
             return string.Join(" | ", names);

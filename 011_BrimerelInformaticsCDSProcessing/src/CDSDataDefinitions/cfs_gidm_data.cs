@@ -9,13 +9,21 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
     [Serializable]
     internal class cfs_gidm_data
     {
-        public int channel_no { get; set; }
-        public string gp_name { get; set; }
-        public GroupIdentType gp_type { get; set; }
-        public string pk_name { get; set; }
-        public GroupQuantType quant_type { get; set; }
-        public double start { get; set; }
-        public double end { get; set; }
+        private int _channel_no;
+        private string _gp_name;
+        private GroupIdentType _gp_type;
+        private string _pk_name;
+        private GroupQuantType _quant_type;
+        private double _start;
+        private double _end;
+
+        public int channel_no { get { return _channel_no; } set { _channel_no = value; } }
+        public string gp_name { get { return _gp_name; } set { _gp_name = value; } }
+        public GroupIdentType gp_type { get { return _gp_type; } set { _gp_type = value; } }
+        public string pk_name { get { return _pk_name; } set { _pk_name = value; } }
+        public GroupQuantType quant_type { get { return _quant_type; } set { _quant_type = value; } }
+        public double start { get { return _start; } set { _start = value; } }
+        public double end { get { return _end; } set { _end = value; } }
 
         public cfs_gidm_data()
         {

@@ -8,8 +8,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
     [Serializable]
     internal class cfs_timewindow_data
     {
-        public double start_time { get; set; }
-        public double end_time { get; set; }
+        private double _start_time;
+        private double _end_time;
+
+        public double start_time { get { return _start_time; } set { _start_time = value; } }
+        public double end_time { get { return _end_time; } set { _end_time = value; } }
 
         public cfs_timewindow_data(double start_time, double end_time)
         {

@@ -9,10 +9,15 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
     [Serializable]
     internal class cfs_vsam_data
     {
-        public int num_inj { get; set; }
-        public string mth_id { get; set; }
-        public string integ_mth_id { get; set; }
-        public string calib_mth_id { get; set; }
+        private int _num_inj;
+        private string _mth_id;
+        private string _integ_mth_id;
+        private string _calib_mth_id;
+
+        public int num_inj { get { return _num_inj; } set { _num_inj = value; } }
+        public string mth_id { get { return _mth_id; } set { _mth_id = value; } }
+        public string integ_mth_id { get { return _integ_mth_id; } set { _integ_mth_id = value; } }
+        public string calib_mth_id { get { return _calib_mth_id; } set { _calib_mth_id = value; } }
 
         public cfs_vsam_data()
         {

@@ -8,11 +8,17 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
     [Serializable]
     internal class cfs_vtie_data
     {
-        public int channel_no { get; set; }
-        public IntegrationEventType tie_event { get; set; }
-        public IntegrationEventState tie_state { get; set; }
-        public double tie_time { get; set; }
-        public double tie_value { get; set; }
+        private int _channel_no;
+        private IntegrationEventType _tie_event;
+        private IntegrationEventState _tie_state;
+        private double _tie_time;
+        private double _tie_value;
+
+        public int channel_no { get { return _channel_no; } set { _channel_no = value; } }
+        public IntegrationEventType tie_event { get { return _tie_event; } set { _tie_event = value; } }
+        public IntegrationEventState tie_state { get { return _tie_state; } set { _tie_state = value; } }
+        public double tie_time { get { return _tie_time; } set { _tie_time = value; } }
+        public double tie_value { get { return _tie_value; } set { _tie_value = value; } }
 
         public cfs_vtie_data()
         {

@@ -714,6 +714,13 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
 			this.current = (cfs_procp_data) this.Rows[this.CurrentRow];
 		}
 
+		protected override void CallReadRecord()
+		{
+			cfs_procp_data temp = new cfs_procp_data();
+			temp.ReadValues(this.Rset);
+			this.Rows.Add(temp);
+		}
+
 		protected override void CallInsertNew()
 		{
 			cfs_procp_data temp = new cfs_procp_data();

@@ -21,6 +21,13 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
             current = (cfs_gidg_data)Rows[CurrentRow];
         }
 
+        protected override void CallReadRecord()
+        {
+            cfs_gidg_data tempData = new cfs_gidg_data();
+            tempData.ReadValues(Rset);
+            Rows.Add(tempData);
+        }
+
         /// <summary>
         /// method to insert a new empty row at the current position.
         /// </summary>

@@ -300,24 +300,15 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
                 CallReadValues();
             }
         }
-        /// <summary>
-        /// Moves every record of the open recordset into Rows, one row a record: a new object of
-        /// the type of the table's current row, filled by that type's ReadValues(Recordset). A
-        /// table whose row type has no such reader gets no rows from the recordset.
-        /// </summary>
+        //call to add the recordset's current record as a new row; tables whose row type has no reader add none
+        virtual protected void CallReadRecord() { }
+
         private void PopulateArray()
         {
-            System.Reflection.FieldInfo currentField = GetType().GetField("current");
-            System.Reflection.MethodInfo readValues = currentField == null ? null
-                : currentField.FieldType.GetMethod("ReadValues", new Type[] { typeof(Recordset) });
-            if (readValues == null || (Rset.BOF && Rset.EOF))
+            if (Rset.BOF && Rset.EOF)
                 return;
             for (Rset.MoveFirst(); !Rset.EOF; Rset.MoveNext())
-            {
-                object row = Activator.CreateInstance(currentField.FieldType);
-                readValues.Invoke(row, new object[] { Rset });
-                Rows.Add(row);
-            }
+                CallReadRecord();
         }
 
         public DataSet ReturnAsDataSet()

@@ -17,6 +17,13 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
             current = (cfs_pidm_data)Rows[CurrentRow];
         }
 
+        protected override void CallReadRecord()
+        {
+            cfs_pidm_data tempData = new cfs_pidm_data();
+            tempData.ReadValues(Rset);
+            Rows.Add(tempData);
+        }
+
         /// <summary>
         /// Insert and update do nothing here. Changes reach Rows only through the object shared
         /// with current.

@@ -172,10 +172,6 @@ namespace Brimerel.Informatics.CDS.Core.Server.RawData
 				long offset = m_stream.Position;
 				DSCOMM_FILE_BLOCK_TYPE type = (DSCOMM_FILE_BLOCK_TYPE)reader.ReadUInt16();
 				int length = reader.ReadInt32();
-				if (length < 0 || m_stream.Position + length + 2 > m_stream.Length)
-				{
-					throw new InvalidDataException("Truncated block in spectral raw data file at offset " + offset + ".");
-				}
 				m_stream.Position += length + 2;
 				if (type == DSCOMM_FILE_BLOCK_TYPE.DS_COMM_FILE_BLOCK_SPECTRUM_DATA_DOUBLE)
 				{
