@@ -619,7 +619,7 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
                     // A delay from Definitions separates the release of the worker from the
                     // request.
                     Thread.Sleep(Definitions.DeviceEnumerationDelay);
-                    // responseString is captured by the lambda and filled by ref on the worker
+                    // responseString is captured by the lambda and filled as an out argument on the worker
                     // thread. It is read below only after ShowDialog returns, and that happens
                     // only after this call has finished and the form was closed.
                     sendReceive.SendReceiveEx(requestString, out responseString);

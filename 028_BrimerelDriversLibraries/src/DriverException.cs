@@ -54,7 +54,7 @@ namespace Brimerel.Drivers.Libraries
         /// </summary>
         /// <param name="value">The string we're trying to format.</param>
         public FormattingException( string value )
-            : base( FormatMessage( ExceptionsResources.FormattingException, value ) )
+            : base( ExceptionsResources.FormattingException, value )
         {
         }
 
@@ -64,23 +64,10 @@ namespace Brimerel.Drivers.Libraries
         /// <param name="innerException">Inner exception.</param>
         /// <param name="value">The string we're trying to format.</param>
         public FormattingException( System.Exception innerException, string value )
-            : base( innerException, FormatMessage( ExceptionsResources.FormattingException, value ) )
+            : base( innerException, ExceptionsResources.FormattingException, value )
         {
         }
 
         #endregion Constructors
-
-        #region Private static methods
-
-        /// <summary>
-        /// Fills the resource text with the value here. The result then goes to the base
-        /// constructor as its message with no arguments, so it is formatted a second time there.
-        /// </summary>
-        private static string FormatMessage( string message, params object[] args )
-        {
-            return string.Format( System.Globalization.CultureInfo.CurrentCulture, message, args );
-        }
-
-        #endregion Private static methods
     }
 }

@@ -1026,6 +1026,8 @@ namespace GC7890ConfigHelper
 			bool b_Success = true;
 			XmlHelper helper = new XmlHelper(nodeWorkingConfigList);
 			XmlNode node = helper.FindNodeWithNameAndAttribute("Device", "name", "Sampler");
+			// special case - there is no sampler!
+			if (null == node) return true;
 
 			m_SamplerConfig = new SamplerConfig();
 			b_Success = m_SamplerConfig.CreateFromDeviceNode(node) && b_Success;

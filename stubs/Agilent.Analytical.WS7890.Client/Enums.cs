@@ -24,9 +24,9 @@ namespace Agilent.Analytical.WS7890.Client
 
     public enum GasID { None, He, H2, N2, Air }
 
-    public enum NumberOfStops { One, Three, Five }
+    public enum NumberOfStops { One, Three }
 
-    public enum ValveType { None, Switching, GasSampling, MultiPosition }
+    public enum ValveType { None, Switching, GasSampling }
 
     /// <summary>
     /// Where a column end is connected. ColumnConfig maps InletA/InletB, DetectorConfig maps
@@ -41,7 +41,5 @@ namespace Agilent.Analytical.WS7890.Client
         INLET_POST,
         FRONT_DET,
         BACK_DET,
-        AUX1_DET,
-        AUX2_DET,
     }
 }

@@ -43,7 +43,8 @@ namespace Agilent.Analytical.WS7890.Client
         public HeaterFixedInfo[] Heater { get; set; }
     }
 
-    public class GC_ConfigurationFixedPCM
+    /// <summary>A pressure control module: addressed itself, with its EPC.</summary>
+    public class GC_ConfigurationFixedPCM : PoP_DeviceInfo
     {
         public PoP_DeviceInfo EPC { get; set; }
     }

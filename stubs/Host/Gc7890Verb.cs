@@ -66,7 +66,11 @@ namespace Host
                     bool built = manager.CreateConfigFromHardware(instrument);
                     Console.WriteLine("CreateConfigFromHardware: " + built);
                     if (!built) return 1;
-                    Show(manager);
+                    // The hardware path loads no fields into the objects: show them as the document reads back.
+                    ConfigManager shown = new ConfigManager();
+                    shown.SetXmlDriverConfig(manager.GetXmlDriverConfig());
+                    shown.CreateConfigObjectsFromXmlDocument();
+                    Show(shown);
                     Write(manager.GetXmlDriverConfig(), Arg(args, 2));
                     return 0;
                 case "set":

@@ -127,12 +127,13 @@ namespace Discovery.Server.Tests
         }
 
         [Fact]
-        public void SyncFromTheDomainServerMergesNewerAndOutsideRecordsAndDropsUnsentOutsideOnes()
+        public void SyncFromTheDomainServerMergesNewerAndOutsideRecordsAndDropsUnsentOutsideOnesAndUnsentTypes()
         {
             using (var server = new Server())
             {
                 var now = DateTimeOffset.Now;
                 server.Publish(ServiceType.ChromeleonConsole, Record("PC1", now.AddMinutes(-10)), Record("PC2", now.AddMinutes(-10)), Record("PC8", now.AddMinutes(-10)));
+                server.Publish(ServiceType.DatabaseServer, Record("PC9", now.AddMinutes(-10)));
 
                 Sync(server, false, new[] { "pc1", "pc2" },
                     Record("PC1", now.AddMinutes(-1), "7.4"), Record("PC2", now.AddDays(-1), "7.2"), Record("PC7", now.AddMinutes(-1)));
@@ -141,6 +142,13 @@ namespace Discovery.Server.Tests
                 Assert.Equal(new[] { "PC1", "PC2", "PC7" }, consoles.Select(s => s.Name).OrderBy(n => n));
                 Assert.Equal("7.4", consoles.Single(s => s.Name == "PC1").Version);
                 Assert.Equal("7.3", consoles.Single(s => s.Name == "PC2").Version);
+                // A type the sender left out loses its records, and no error is logged.
+                var databases = server.Provider.GetServices(new GetServicesRequest
+                {
+                    FilterParameters = new[] { new DomainFetchPagingRequest { ServiceType = ServiceType.DatabaseServer } }
+                }, CancellationToken.None).Result.Services;
+                Assert.DoesNotContain(databases, c => c.Services.Any());
+                Assert.DoesNotContain(server.Log, l => l.Contains("Exception"));
             }
         }
 
@@ -164,24 +172,13 @@ namespace Discovery.Server.Tests
         }
 
         [Fact]
-        public void SubscribeAddsTheSubscriberToTheStore()
+        public void SubscriptionsAreAddedToTheStoreChangedUpgradedLeftAloneAndRemoved()
         {
             using (var server = new Server())
             {
                 Subscribe(server, "7.3", "<Audit subscribed=\"true\"/>");
-
-                var stored = StoredSubscribers(server);
-                Assert.Equal("DS2", stored.Single().Name);
+                Assert.Equal("DS2", StoredSubscribers(server).Single().Name);
                 Assert.Contains("Added subscriber host ds2 (Audit).  Total subscriber count = 1", server.Log);
-            }
-        }
-
-        [Fact]
-        public void SubscriptionsAreChangedUpgradedLeftAloneAndRemoved()
-        {
-            using (var server = new Server())
-            {
-                Subscribe(server, "7.3", "<Audit subscribed=\"true\"/>");
                 Subscribe(server, "7.3", "<Audit subscribed=\"true\"/>");
                 Subscribe(server, "7.3", "<LicenseManager subscribed=\"true\"/>");
                 Subscribe(server, "7.4", "<Audit subscribed=\"true\"/><LicenseManager subscribed=\"true\"/>");

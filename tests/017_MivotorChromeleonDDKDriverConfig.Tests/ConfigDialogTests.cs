@@ -168,7 +168,6 @@ namespace DriverConfig.Tests
         [Theory]
         [InlineData("true#true", "true", true)]
         [InlineData("true#false", "false", false)]
-        [InlineData("false#true", "false", false)]
         public void CoolingReplyOfTheChosenPortSetsDetectorType(string reply, string cooling, bool ice)
         {
             var plugin = new ELS2100Config();

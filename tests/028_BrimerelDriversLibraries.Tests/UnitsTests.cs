@@ -62,6 +62,7 @@ namespace DriversLibraries.Tests
             Assert.Equal("Cannot convert from unit: °C to unit: kPa.", Assert.Throws<CannotConvertFromToException>(() => Tools.ConvertPressure<double>(1, Unit.DegreeCelsius, Unit.KPascal)).Message);
             Assert.Equal("Bar is an invalid unit.", Assert.Throws<InvalidUnitStringException>(() => Tools.StringToUnit("Bar")).Message);
             Assert.Equal("Failed to format the value: 2x.", Assert.Throws<FormattingException>(() => Formatting.StringToValue<double>("2x", CultureInfo.InvariantCulture)).Message);
+            Assert.Equal("Failed to format the value: 2{x.", Assert.Throws<FormattingException>(() => Formatting.StringToValue<double>("2{x", CultureInfo.InvariantCulture)).Message);
         }
 
         [Fact]

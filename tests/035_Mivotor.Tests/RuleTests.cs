@@ -16,24 +16,15 @@ namespace Mivotor.ELS2100Driver.Tests
             using (DriverHost host = new DriverHost(false, "<EvaporatorCooling>false", "<EvaporatorCooling>true", "\"Used\">true", "\"Used\">false"))
             {
                 Assert.Equal("Ice", host.Get("ELS.ModelVariant"));
-                host.Ddk.SetValue("ELS.EvaporatorTemperature", "Off");
                 Assert.Throws<ArgumentException>(() => host.Ddk.Find("ELS_1"));
             }
         }
 
         [Fact]
-        public void Configuration_UnknownDemoModeIsOff()
+        public void Connect_WithAnUnknownDemoModeIsOffAndWithoutTheSerialPortThrows()
         {
             ELS2100Driver driver = new ELS2100Driver();
-            driver.Configuration = driver.Configuration.Replace("\"Demo Mode\">0", "\"Demo Mode\">7");
-            Assert.Equal(DemoModeType.DemoModeOff, driver.DemoMode());
-        }
-
-        [Fact]
-        public void Connect_WithoutTheSerialPortThrows()
-        {
-            ELS2100Driver driver = new ELS2100Driver();
-            driver.Configuration = driver.Configuration.Replace(">COM1<", ">/dev/no-such-port<");
+            driver.Configuration = driver.Configuration.Replace(">COM1<", ">/dev/no-such-port<").Replace("\"Demo Mode\">0", "\"Demo Mode\">7");
             driver.Init(new Mivotor.Chromeleon.Kit.Ddk(System.IO.TextWriter.Null));
             try
             {

@@ -180,16 +180,21 @@ namespace GC7890ConfigHelper.Tests
         {
             GC_Configuration gc = Instrument.Make();
             gc.Fixed.APC[0].ConfiguredForGC = true;
-            gc.Fixed.PCM = new[] { new GC_ConfigurationFixedPCM { EPC = new PoP_DeviceInfo { ConfiguredForGC = true } } };
+            gc.Fixed.PCM = new[] { new GC_ConfigurationFixedPCM { ManufacturingID = "PCM-7", Address = 5, FWRevCode = 12, ConfiguredForGC = true,
+                EPC = new PoP_DeviceInfo { ConfiguredForGC = true } } };
 
             ConfigManager manager = Instrument.Built(gc);
 
             Assert.Equal("AuxPress1,AuxPress2,AuxPress3", Names(manager, "AuxEPCList"));
             Assert.Equal("PCM_A,AuxPCM_A", Names(manager, "AuxPCMList"));
+            string xml = manager.GetXmlDriverConfig();
+            Assert.Equal("PCM-7", Instrument.Param(xml, "AuxPCM", 1, "Fixed", "ManufacturingID"));
+            Assert.Equal("5", Instrument.Param(xml, "AuxPCM", 1, "Fixed", "Address"));
+            Assert.Equal("True", Instrument.Param(xml, "AuxPCM", 1, "Fixed", "ConfiguredForGC"));
         }
 
         [Fact]
-        public void NoSamplerGivesNoInjectorsAndNoSampler()
+        public void NoSamplerGivesNoInjectorsAndNoSamplerAndReadsBack()
         {
             GC_Configuration gc = Instrument.Make();
             gc.Fixed.ALS = null;
@@ -198,6 +203,11 @@ namespace GC7890ConfigHelper.Tests
 
             Assert.Empty(manager.GetInjectorConfig());
             Assert.Null(manager.GetSamplerConfig());
+
+            var reloaded = new ConfigManager();
+            reloaded.SetXmlDriverConfig(manager.GetXmlDriverConfig());
+            Assert.True(reloaded.CreateConfigObjectsFromXmlDocument());
+            Assert.Null(reloaded.GetSamplerConfig());
         }
 
         [Fact]

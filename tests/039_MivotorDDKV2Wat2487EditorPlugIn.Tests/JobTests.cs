@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
@@ -82,7 +83,8 @@ namespace Wat2487.EditorPlugIn.Tests
                 editor.Channels.RaiseEnter();
                 editor.Channel(0).Activated = false;
                 editor.Channels.RaiseValidation(PageEventContext.Next);
-                Assert.DoesNotContain(editor.Method.AllSteps(), s => s.Symbol.Path.StartsWith("DET2487.UV_VIS_1"));
+                Assert.DoesNotContain(Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().SelectMany(editor.Steps),
+                    s => s.StartsWith("DET2487.UV_VIS_1"));
             }
         }
 

@@ -350,7 +350,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
                             }
                         }
 
-                        _logger.LogDebug($"Service to remove: [{service.Value.Name} - {service.Value.Address} - {incomingServiceConnectionInfo.ServiceType}]");
+                        _logger.LogDebug($"Service to remove: [{service.Value.Name} - {service.Value.Address} - {serviceType}]");
                         RemoveService(currentServiceComponent, service.Value, messageElements);
                     }
 

@@ -59,6 +59,12 @@ namespace Brimerel.Drivers.Libraries.Resources {
             }
         }
         
+        internal static string BarPerMinute {
+            get {
+                return ResourceManager.GetString("BarPerMinute", resourceCulture);
+            }
+        }
+        
         internal static string DegreeCelsius {
             get {
                 return ResourceManager.GetString("DegreeCelsius", resourceCulture);

@@ -174,7 +174,7 @@ namespace Brimerel.Drivers.Libraries.Units
 			{Unit.mVoltPerMinute, Libraries.Resources.UnitsResources.mVoltPerMinute},
             {Unit.Hertz , Libraries.Resources.UnitsResources.Hertz },
             {Unit.Bar , Libraries.Resources.UnitsResources.Bar },
-            {Unit.BarPerMinute , Libraries.Resources.UnitsResources.ResourceManager.GetString("BarPerMinute", Libraries.Resources.UnitsResources.Culture) },
+            {Unit.BarPerMinute , Libraries.Resources.UnitsResources.BarPerMinute },
             {Unit.Millibar , Libraries.Resources.UnitsResources.Millibar },
             {Unit.MillibarPerMinute , Libraries.Resources.UnitsResources.MillibarPerMinute },
             {Unit.Pascal , Libraries.Resources.UnitsResources.Pascal },

@@ -106,11 +106,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return m_Values[symbol] = new SymbolValue(this, symbol);
         }
 
-        public IEnumerable<SymbolStep> AllSteps()
-        {
-            return m_Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Cast<SymbolStep>();
-        }
-
         /// <summary>Writes every step: stage, time, symbol, value, and the constraint error a page set on it.</summary>
         public void Write(TextWriter writer)
         {
