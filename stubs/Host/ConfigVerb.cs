@@ -188,6 +188,8 @@ namespace Host
                 Console.WriteLine("send: " + Requests[Requests.Count - 1]);
             }
 
+            public void SendReceiveEx(string inputString, out string outputString) => SendReceive(inputString, out outputString);
+
             private static IEnumerable<Type> DriverTypes(string directory)
             {
                 foreach (string file in Directory.GetFiles(directory, "*.dll"))

@@ -147,6 +147,8 @@ namespace DriverConfig.Tests
                 Sent.Add(inputString);
                 Answers.TryGetValue(inputString, out outputString);
             }
+
+            public void SendReceiveEx(string inputString, out string outputString) => SendReceive(inputString, out outputString);
         }
 
         [Fact]

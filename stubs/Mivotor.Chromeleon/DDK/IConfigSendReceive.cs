@@ -6,5 +6,8 @@ namespace Mivotor.Chromeleon.DDK
     {
         /// <summary>The reply comes back in <paramref name="outputString"/>, as the driver's OnSendReceive gives it.</summary>
         void SendReceive(string inputString, out string outputString);
+
+        /// <summary>The same exchange for requests and replies of any length (the parts that send serialized objects call it).</summary>
+        void SendReceiveEx(string inputString, out string outputString);
     }
 }
