@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
-using Mivotor.Chromeleon.InstrumentMethod.Model;
-using Mivotor.Chromeleon.InstrumentMethod.Utilities.Properties;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

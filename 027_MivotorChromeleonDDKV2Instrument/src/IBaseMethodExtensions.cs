@@ -2,11 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
-using Mivotor.Chromeleon.InstrumentMethod;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
-using Mivotor.Chromeleon.InstrumentMethod.Utilities.Properties;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

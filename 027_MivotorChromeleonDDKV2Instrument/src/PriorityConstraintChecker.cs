@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
-using Mivotor.Chromeleon.InstrumentMethod.Model;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

@@ -2,12 +2,6 @@ using System;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
-using Mivotor.Chromeleon.InstrumentMethod;
-using Mivotor.Chromeleon.InstrumentMethod.Exceptions;
-using Mivotor.Chromeleon.InstrumentMethod.Interfaces;
-using Mivotor.Chromeleon.InstrumentMethod.Model;
-using Mivotor.Chromeleon.InstrumentMethod.Utilities;
-using Mivotor.Chromeleon.InstrumentMethod.Utilities.Properties;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

@@ -1,7 +1,6 @@
 using System;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
-using Mivotor.Chromeleon.InstrumentMethod.Utilities.Properties;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

@@ -1,8 +1,6 @@
 using System;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
-using Mivotor.Chromeleon.InstrumentMethod.Model.Exceptions;
-using Mivotor.Chromeleon.InstrumentMethod.Utilities.Properties;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

@@ -1,5 +1,4 @@
 using System;
-using Mivotor.Chromeleon.InstrumentMethod.Exceptions;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

@@ -1,5 +1,4 @@
 using System;
-using Mivotor.Chromeleon.InstrumentMethod;
 using CmSmartXMethodChangedArgs = Mivotor.Chromeleon.InstrumentMethod.Interfaces.SmartX.SmartXMethodChangedArgs;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
-using Mivotor.Chromeleon.DDK.V2.Symbols.Nodes;
-using Mivotor.InstrumentMethodInterfaces;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX

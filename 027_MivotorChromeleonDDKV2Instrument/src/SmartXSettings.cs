@@ -274,6 +274,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
         /// separately.
         /// </summary>
         ITypeNumeric CreateNumericType(IRange<double> range, int digits, string unit, IEnumerable<KeyValuePair<string, double>> discreteValues);
+        ITypeNumeric CreateNumericType(IRange<double> range, int digits, string unit);
 
         ITypeNumeric CreateRackPositionType(IDevice samplerDevice);
 
@@ -303,6 +304,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
         /// IProperty, or from a property path string.
         /// </summary>
         ISmartXPropertyNode CreatePropertyNode(IProperty property, string displayName, object defaultValue);
+        ISmartXPropertyNode CreatePropertyNode(IProperty property, string displayName);
 
         ISmartXPropertyNode CreatePropertyNode(SettingsID id, IProperty property, string displayName, object defaultValue);
 

@@ -1,6 +1,4 @@
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
-using Mivotor.Chromeleon.InstrumentMethod;
-using Mivotor.Chromeleon.InstrumentMethod.Model;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 {

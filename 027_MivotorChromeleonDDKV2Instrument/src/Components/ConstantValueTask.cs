@@ -55,7 +55,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
 
     public void OnCreateSteps(SmartXCreateStepsArgs args)
     {
-      ISmartXPropertyStep startPropertyStep = args.Method.AddPropertyStep(args.Stage, this.m_Property, this.m_Value);
+      IPropertyStep startPropertyStep = args.Method.AddPropertyStep(args.Stage, this.m_Property, this.m_Value);
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
-using Mivotor.InstrumentMethodInterfaces;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
 {

@@ -1,6 +1,5 @@
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
-using Mivotor.Chromeleon.DDK.V2.Symbols.Units;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties;
 

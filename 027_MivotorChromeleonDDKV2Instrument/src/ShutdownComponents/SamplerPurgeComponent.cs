@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components;
 
-using Mivotor.Chromeleon.DDK.V2.Symbols.Units;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownComponents
 {

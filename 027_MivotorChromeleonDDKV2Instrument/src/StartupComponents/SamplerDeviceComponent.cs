@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties;
+using Mivotor.Chromeleon.DDK.V2.Driver;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 

@@ -16,6 +16,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
             SplitLoop_WPS,
             AnalyticalPulledLoop_WPS,
             PulledLoop_ACC,
+            AS,
         }
 
         private const string SymbolNameInjectValveToInject = "InjectValveToInject";
@@ -89,7 +90,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
             // Priming is only written for a full method, never for other method types.
             // CanCreateSteps can still be true, so the speed and valve steps are written without a
             // prime.
-            if (CanPrimeSyringe && args.MethodType == MethodType.Method)
+            if (CanPrimeSyringe && args.MethodType == SmartXMethodType.Startup)
             {
                 IPropertyStep propertyStep = args.Method.CreateStep(m_PrimeSyringeSetting.Property) as IPropertyStep;
                 propertyStep.SymbolValue.BindingValue = m_PrimeSyringeSetting.Value.BindingValue;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Client;
-using Mivotor.Chromeleon.DDK.V2.InstrumentMethodInterfaces;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties;
 using Mivotor.Chromeleon.DDK.V2.Symbols;

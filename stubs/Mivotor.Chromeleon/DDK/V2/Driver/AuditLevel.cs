@@ -8,5 +8,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Driver
     public enum AuditLevel
     {
         MethodInfo = -32,
+        /// <summary>Shown to every user.</summary>
+        AllUsers = 0,
     }
 }

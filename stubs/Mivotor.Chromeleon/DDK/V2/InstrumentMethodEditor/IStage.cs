@@ -1,11 +1,13 @@
 // Stand-in for the host kit's method stage (V2): its time steps in time order.
-using System.Collections.Generic;
-using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IStage
     {
-        IList<ITimeStep> TimeSteps { get; }
+        string Name { get; }
+        /// <summary>Where the stage starts in the method.</summary>
+        MethodTime Time { get; }
+        ITimeStepCollection TimeSteps { get; }
     }
 }

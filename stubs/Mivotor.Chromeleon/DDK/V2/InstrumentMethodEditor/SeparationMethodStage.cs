@@ -7,5 +7,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         DeviceCommands,
         /// <summary>The timed steps of the run.</summary>
         TimeProgram,
+        /// <summary>The steps of a smart startup method (SmartX).</summary>
+        SmartStartup,
     }
 }

@@ -4,6 +4,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
     public interface IConstraintError
     {
         void SetError(string message);
+        void SetError(string message, ConstraintErrorSeverity severity);
         void ResetError();
     }
 }

@@ -3,6 +3,6 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
 {
     public interface INumericSymbolValue : ISymbolValue
     {
-        double? Value { get; }
+        double? Value { get; set; }
     }
 }

@@ -1,14 +1,16 @@
 // Stand-in for the host kit's symbol value (V2): the value a method holds for a property, as a page edits it.
 using System;
+using System.ComponentModel;
 
 namespace Mivotor.Chromeleon.DDK.V2.Symbols
 {
-    public interface ISymbolValue
+    public interface ISymbolValue : INotifyPropertyChanged, ISupportConstraintError
     {
         /// <summary>The value as text; empty when the method holds none. Setting it writes the method.</summary>
         string BindingValue { get; set; }
         /// <summary>Raised after a new value has been validated and written.</summary>
         event EventHandler<ValidationEventArgs> OnValidation;
-        IConstraintError ConstraintError { get; }
+        /// <summary>Whether the last text given could not be taken.</summary>
+        ValidationState ValidationState { get; }
     }
 }

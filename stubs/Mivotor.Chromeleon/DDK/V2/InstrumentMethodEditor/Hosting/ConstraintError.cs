@@ -10,9 +10,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public bool HasError { get { return Message != null; } }
         public event EventHandler Changed;
 
+        public ConstraintErrorSeverity Severity { get; private set; }
+
         public void SetError(string message)
         {
+            SetError(message, ConstraintErrorSeverity.Error);
+        }
+
+        public void SetError(string message, ConstraintErrorSeverity severity)
+        {
             Message = message ?? string.Empty;
+            Severity = severity;
             Changed?.Invoke(this, EventArgs.Empty);
         }
 

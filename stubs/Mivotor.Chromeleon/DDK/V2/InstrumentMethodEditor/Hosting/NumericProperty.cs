@@ -15,5 +15,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public NumericType DataType { get; private set; }
         ITypeNumeric INumericProperty.DataType { get { return DataType; } }
         public double? Default { get; set; }
+        /// <summary>The value the device reports now (the symbols file's online=), or null.</summary>
+        public double? OnlineValue { get; set; }
+        /// <summary>The symbol table holds no value of its own: the present value is the one reported.</summary>
+        public double? Value { get { return OnlineValue; } }
+        IType IProperty.ValueType { get { return DataType; } }
     }
 }

@@ -1,12 +1,18 @@
-// Stand-in for the host program's numeric data type (V2 symbol table): range, digits and unit; parses and writes values.
+// Stand-in for the host program's numeric data type (V2 symbol table): range, digits, unit and named values; parses and writes values.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class NumericType : ITypeNumeric
+    public class NumericType : ITypeNumeric, IRange<double>, IDiscreteValues
     {
+        private readonly List<KeyValuePair<string, double>> m_Names = new List<KeyValuePair<string, double>>();
+
         public NumericType(double minimum, double maximum, int digits, string unit)
         {
             Minimum = minimum;
@@ -15,31 +21,72 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             Unit = unit ?? string.Empty;
         }
 
+        /// <param name="names">Named values, e.g. "Infinite" for a flow ramp that has no limit.</param>
+        public NumericType(double minimum, double maximum, int digits, string unit, IEnumerable<KeyValuePair<string, double>> names)
+            : this(minimum, maximum, digits, unit)
+        {
+            if (names != null)
+                m_Names.AddRange(names);
+        }
+
         public double Minimum { get; private set; }
         public double Maximum { get; private set; }
         public int Digits { get; private set; }
         public string Unit { get; private set; }
+        public IRange<double> Range { get { return this; } }
+        public IDiscreteValues DiscreteValues { get { return this; } }
 
         public string RangeText
         {
             get { return ("[" + ToString(Minimum, null) + " .. " + ToString(Maximum, null) + " " + Unit).TrimEnd() + "]"; }
         }
 
-        public string ToString(double value, NumericFormatInfo format)
+        public string ToString(double? value, FormatInfo format)
         {
-            return value.ToString("F" + Digits, CultureInfo.InvariantCulture);
+            if (!value.HasValue)
+                return string.Empty;
+            if (format != null && format.UseNames && m_Names.Any(n => n.Value == value.Value))
+                return m_Names.First(n => n.Value == value.Value).Key;
+            string text = value.Value.ToString("F" + Digits, CultureInfo.InvariantCulture);
+            return format is NumericFormatInfo && ((NumericFormatInfo)format).UseUnits && Unit.Length > 0 ? text + " " + Unit : text;
         }
 
-        /// <summary>The value of a text; FormatException when it is no number or out of range.</summary>
+        /// <summary>The value of a text (a number or a value's name); FormatException when it is none or out of range.</summary>
         public double Parse(string text)
         {
             double value;
+            double? named = FindByName(text);
+            if (named.HasValue)
+                return named.Value;
             if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 throw new FormatException("'" + text + "' is not a number.");
             value = Math.Round(value, Digits);
             if (value < Minimum || value > Maximum)
                 throw new FormatException("'" + text + "' is outside " + RangeText + ".");
             return value;
+        }
+
+        public bool IsValueInRange(double value)
+        {
+            return value >= Minimum && value <= Maximum;
+        }
+
+        public double? FindByName(string name)
+        {
+            foreach (var pair in m_Names)
+                if (string.Equals(pair.Key, name, StringComparison.OrdinalIgnoreCase))
+                    return pair.Value;
+            return null;
+        }
+
+        IEnumerator<KeyValuePair<string, double>> IEnumerable<KeyValuePair<string, double>>.GetEnumerator()
+        {
+            return m_Names.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return m_Names.GetEnumerator();
         }
     }
 }

@@ -1,22 +1,37 @@
 // Stand-in for the host program's method stage (V2 method): its time steps, kept in time order.
 using System.Collections.Generic;
-using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
     public class Stage : IStage
     {
         private readonly EditMethod m_Method;
-        private readonly List<ITimeStep> m_TimeSteps = new List<ITimeStep>();
+        private readonly TimeStepList m_TimeSteps;
 
         internal Stage(EditMethod method, SeparationMethodStage kind)
         {
             m_Method = method;
             Kind = kind;
+            Name = kind.ToString();
+            Time = MethodTime.Zero;
+            m_TimeSteps = new TimeStepList(this);
+        }
+
+        /// <summary>A named stage of a smart method, starting at the given method time with a time step there.</summary>
+        public Stage(string name, MethodTime time)
+        {
+            Kind = SeparationMethodStage.SmartStartup;
+            Name = name;
+            Time = time;
+            m_TimeSteps = new TimeStepList(this);
+            GetTimeStep(time.Minutes, true);
         }
 
         public SeparationMethodStage Kind { get; private set; }
-        public IList<ITimeStep> TimeSteps { get { return m_TimeSteps; } }
+        public string Name { get; private set; }
+        public MethodTime Time { get; private set; }
+        public ITimeStepCollection TimeSteps { get { return m_TimeSteps; } }
 
         /// <summary>The time step at that time; with create, a new one is put in time order.</summary>
         public TimeStep GetTimeStep(double time, bool create)
@@ -35,6 +50,21 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             var added = new TimeStep(m_Method, time);
             m_TimeSteps.Insert(i, added);
             return added;
+        }
+
+        private class TimeStepList : List<ITimeStep>, ITimeStepCollection
+        {
+            private readonly Stage m_Stage;
+
+            public TimeStepList(Stage stage)
+            {
+                m_Stage = stage;
+            }
+
+            public ITimeStep GetOrCreateTimeStep(MethodTime time)
+            {
+                return m_Stage.GetTimeStep(time.Minutes, true);
+            }
         }
     }
 }

@@ -27,11 +27,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>Of a device: the id of its driver, which picks the editor plug-in.</summary>
         public string DriverId { get; set; }
         public IList<Symbol> Children { get { return m_Children; } }
+        ISymbol ISymbol.Parent { get { return Parent; } }
+        IEnumerable<ISymbol> ISymbol.Children { get { return m_Children; } }
         public string Path { get { return Parent == null ? Name : Parent.Path + "." + Name; } }
 
         public ISymbol Child(string name)
         {
-            return m_Children.FirstOrDefault(c => c.Name == name);
+            return name.IndexOf('.') >= 0 ? Find(name) : m_Children.FirstOrDefault(c => c.Name == name);
         }
 
         public IEnumerable<ISymbol> ChildrenOfType(SymbolType type)

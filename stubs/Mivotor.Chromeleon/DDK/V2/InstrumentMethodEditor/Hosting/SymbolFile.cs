@@ -9,9 +9,12 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
     /// <summary>
-    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, property or command,
-    /// PATH is dotted from the device. Keys: driver= (device), audit= (level name or number),
-    /// and for a property type=int|double, min=, max=, digits= (double; default 2), unit=, default=.
+    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, struct, channel,
+    /// option, property, command or parameter (of a command), PATH is dotted from the device (a device
+    /// may stand below another). Keys: driver= (device), audit= (level name or number), set=/get=
+    /// (device or structure: the child that setting/reading it goes to), and for a property
+    /// type=int|double|string, min=, max=, digits= (double; default 2), unit=, default=, online= (the
+    /// value the device reports), names=NAME:VALUE,... (named values); a parameter takes the same keys.
     /// Blank lines and lines starting with # are skipped.
     /// </summary>
     public static class SymbolFile
@@ -56,34 +59,59 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             string path = words[1];
             int dot = path.LastIndexOf('.');
             string name = path.Substring(dot + 1);
-            if (words[0] == "device")
-            {
-                if (dot >= 0)
-                    throw new FormatException("a device path has no dot");
-                var device = new Symbol(name, SymbolType.Device, null, audit);
-                device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
-                devices.Add(device);
-                return;
-            }
             Symbol parent = dot < 0 ? null : FindParent(path.Substring(0, dot), devices);
-            if (parent == null)
+            if (parent == null && (dot >= 0 || words[0] != "device"))
                 throw new FormatException("no parent for '" + path + "'");
+            StructSymbol group = null;
             switch (words[0])
             {
-                case "system": new Symbol(name, SymbolType.System, parent, audit); break;
-                case "command": new Symbol(name, SymbolType.Command, parent, audit); break;
+                case "device":
+                    var device = new DeviceSymbol(name, parent, audit);
+                    device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
+                    if (parent == null)
+                        devices.Add(device);
+                    group = device;
+                    break;
+                case "system": group = new StructSymbol(name, SymbolType.System, parent, audit); break;
+                case "struct": group = new StructSymbol(name, SymbolType.Struct, parent, audit); break;
+                case "channel": group = new StructSymbol(name, SymbolType.Channel, parent, audit); break;
+                case "option": group = new StructSymbol(name, SymbolType.Option, parent, audit); break;
+                case "command": new CommandSymbol(name, parent, audit); break;
+                case "parameter": new NumericParameter(name, parent, Type(keys)); break;
                 case "property":
-                    string type = keys.TryGetValue("type", out value) ? value : "double";
-                    if (type != "int" && type != "double")
-                        throw new FormatException("property type must be int or double");
-                    int digits = type == "int" ? 0 : keys.TryGetValue("digits", out value) ? int.Parse(value, CultureInfo.InvariantCulture) : 2;
-                    var dataType = new NumericType(Number(keys["min"]), Number(keys["max"]), digits, keys.TryGetValue("unit", out value) ? value : null);
+                    if (keys.TryGetValue("type", out value) && value == "string")
+                    {
+                        new StringProperty(name, parent, audit) { OnlineValue = keys.TryGetValue("online", out value) ? value : null };
+                        break;
+                    }
+                    var dataType = Type(keys);
                     var property = new NumericProperty(name, parent, audit, dataType);
                     if (keys.TryGetValue("default", out value))
                         property.Default = dataType.Parse(value);
+                    if (keys.TryGetValue("online", out value))
+                        property.OnlineValue = dataType.Parse(value);
                     break;
                 default: throw new FormatException("unknown kind '" + words[0] + "'");
             }
+            if (group != null)
+            {
+                group.DefaultSetName = keys.TryGetValue("set", out value) ? value : null;
+                group.DefaultGetName = keys.TryGetValue("get", out value) ? value : null;
+            }
+        }
+
+        private static NumericType Type(Dictionary<string, string> keys)
+        {
+            string value;
+            string type = keys.TryGetValue("type", out value) ? value : "double";
+            if (type != "int" && type != "double")
+                throw new FormatException("property type must be int, double or string");
+            int digits = type == "int" ? 0 : keys.TryGetValue("digits", out value) ? int.Parse(value, CultureInfo.InvariantCulture) : 2;
+            var names = new List<KeyValuePair<string, double>>();
+            if (keys.TryGetValue("names", out value))
+                foreach (string pair in value.Split(','))
+                    names.Add(new KeyValuePair<string, double>(pair.Substring(0, pair.IndexOf(':')), Number(pair.Substring(pair.IndexOf(':') + 1))));
+            return new NumericType(Number(keys["min"]), Number(keys["max"]), digits, keys.TryGetValue("unit", out value) ? value : null, names);
         }
 
         private static Symbol FindParent(string path, List<Symbol> devices)

@@ -1,21 +1,48 @@
-// Stand-in for the host program's symbol step (V2 method): a command, or a property with its value, in a time step.
+// Stand-in for the host program's symbol step (V2 method): a command with its parameters, or a property with its value, in a time step.
+using System;
+using System.ComponentModel;
 using System.Globalization;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class SymbolStep : ISymbolStep
+    public class SymbolStep : IPropertyStep, ICommandStep, IParameterListExpression, ICommandParameterValues
     {
+        private readonly StepExpression m_Expression;
+
         public SymbolStep(ISymbol symbol)
         {
             Symbol = symbol;
+            m_Expression = new StepExpression(this, (symbol as NumericProperty)?.DataType);
         }
 
         public ISymbol Symbol { get; private set; }
-        /// <summary>The value of a property step; null when none is given.</summary>
+        /// <summary>The value of a numeric property step when it is a constant; null when none is given.</summary>
         public double? Value { get; set; }
+        /// <summary>
+        /// The value when it is no number: a string property's text, an expression, or the
+        /// parameter list of a command step; null when none is given.
+        /// </summary>
+        public string Text { get; set; }
         /// <summary>The time step holding this step, or null.</summary>
         public TimeStep Owner { get; internal set; }
+
+        public ISymbolValue SymbolValue { get { return m_Expression; } }
+        public IValueExpression ValueExpression { get { return m_Expression; } }
+        public IParameterListExpression ParameterListExpression { get { return this; } }
+        public ICommandParameterValues Parameters { get { return this; } }
+
+        bool IParameterListExpression.IsValid { get { return Text != null; } }
+
+        void IParameterListExpression.Parse(string text, bool bindingValues)
+        {
+            Text = text;
+        }
+
+        /// <summary>The parameter values of a command step stand in its one parameter list.</summary>
+        ICommandParameterValue ICommandParameterValues.this[int index] { get { return m_Expression; } }
+        ICommandParameterValue ICommandParameterValues.this[INumericParameter parameter] { get { return m_Expression; } }
 
         public void Remove()
         {
@@ -26,11 +53,106 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public override string ToString()
         {
             var property = Symbol as NumericProperty;
-            if (property == null)
+            if (Symbol is ICommand)
+                return Text == null ? Symbol.Path : Symbol.Path + " " + Text;
+            if (property == null && !(Symbol is IProperty))
                 return Symbol.Path;
-            return Symbol.Path + " = " + (Value.HasValue
-                ? (property.DataType.ToString(Value.Value, null) + " " + property.DataType.Unit).TrimEnd()
-                : "(no value)");
+            string value = Value.HasValue && property != null ? (property.DataType.ToString(Value.Value, null) + " " + property.DataType.Unit).TrimEnd()
+                : Text ?? "(no value)";
+            return Symbol.Path + " = " + value;
+        }
+
+        /// <summary>The step's value as a symbol value and as an expression: a number is kept as Value, other text as Text.</summary>
+        private class StepExpression : INumericSymbolValue, IValueExpression, ICommandParameterValue
+        {
+            private readonly SymbolStep m_Step;
+            private readonly NumericType m_Type;
+            private readonly ConstraintError m_Error = new ConstraintError();
+
+            public StepExpression(SymbolStep step, NumericType type)
+            {
+                m_Step = step;
+                m_Type = type;
+            }
+
+            public event PropertyChangedEventHandler PropertyChanged;
+            public event EventHandler<ValidationEventArgs> OnValidation;
+
+            public IConstraintError ConstraintError { get { return m_Error; } }
+            public ValidationState ValidationState { get; private set; }
+            public ISymbolValue SymbolValue { get { return this; } }
+            public IValueExpression ValueExpression { get { return this; } }
+
+            public double? Value
+            {
+                get { return m_Step.Value; }
+                set { m_Step.Value = value; m_Step.Text = null; Changed(); }
+            }
+
+            public string BindingValue
+            {
+                get { return m_Step.Value.HasValue && m_Type != null ? m_Type.ToString(m_Step.Value, null) : m_Step.Text ?? string.Empty; }
+                set { Parse(value, ExpressionParseOptions.BindingValues); }
+            }
+
+            public double? ValueAsConstantDouble { get { return m_Step.Value; } }
+
+            public string ValueAsConstantString
+            {
+                get { return m_Step.Value.HasValue ? m_Step.Value.Value.ToString(CultureInfo.InvariantCulture) : m_Step.Text; }
+            }
+
+            public string Format(ExpressionFormatOptions options)
+            {
+                return m_Step.Value.HasValue
+                    ? (options == ExpressionFormatOptions.UseFormat && m_Type != null ? m_Type.ToString(m_Step.Value, null) : m_Step.Value.Value.ToString(CultureInfo.InvariantCulture))
+                    : m_Step.Text ?? string.Empty;
+            }
+
+            public void Parse(string text)
+            {
+                Parse(text, ExpressionParseOptions.None);
+            }
+
+            /// <summary>A number in range (or a named value) of a numeric property becomes its value; any other text is kept as an expression.</summary>
+            public void Parse(string text, ExpressionParseOptions options)
+            {
+                double number;
+                if (m_Type != null && text != null && m_Type.FindByName(text) == null
+                    && double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                {
+                    try
+                    {
+                        m_Step.Value = m_Type.Parse(text);
+                        m_Step.Text = null;
+                    }
+                    catch (FormatException ex)
+                    {
+                        ValidationState = new ValidationState(true);
+                        m_Error.SetError(ex.Message);
+                        return;
+                    }
+                }
+                else if (m_Type != null && text != null && m_Type.FindByName(text).HasValue)
+                {
+                    m_Step.Value = m_Type.FindByName(text);
+                    m_Step.Text = null;
+                }
+                else
+                {
+                    m_Step.Value = null;
+                    m_Step.Text = text;
+                }
+                Changed();
+            }
+
+            private void Changed()
+            {
+                ValidationState = new ValidationState(false);
+                m_Error.ResetError();
+                OnValidation?.Invoke(this, new ValidationEventArgs());
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("BindingValue"));
+            }
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the host program's symbol value (V2): a property's value in the method's DeviceCommands stage, as a page edits it.
 using System;
+using System.ComponentModel;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
@@ -19,9 +20,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public event EventHandler<ValidationEventArgs> OnValidation;
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public ISymbol Symbol { get; private set; }
         public ConstraintError ConstraintError { get { return m_Error; } }
-        IConstraintError ISymbolValue.ConstraintError { get { return m_Error; } }
+        IConstraintError ISupportConstraintError.ConstraintError { get { return m_Error; } }
+        public ValidationState ValidationState { get; private set; }
 
         public SymbolStep Step
         {
@@ -32,7 +36,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
-        public double? Value { get { return Step?.Value; } }
+        public double? Value
+        {
+            get { return Step?.Value; }
+            set { BindingValue = value.HasValue && Symbol is NumericProperty ? ((NumericProperty)Symbol).DataType.ToString(value, null) : string.Empty; }
+        }
 
         /// <summary>Setting text writes the step (empty text removes it); FormatException when the text is no value of the property.</summary>
         public string BindingValue
@@ -57,13 +65,24 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     var property = Symbol as NumericProperty;
                     if (property == null)
                         throw new FormatException(Symbol.Path + " takes no value.");
-                    double number = property.DataType.Parse(value.Trim());
+                    double number;
+                    try
+                    {
+                        number = property.DataType.Parse(value.Trim());
+                    }
+                    catch (FormatException)
+                    {
+                        ValidationState = new ValidationState(true);
+                        throw;
+                    }
                     if (step == null)
                         m_Method.PutStep(new SymbolStep(Symbol) { Value = number }, SeparationMethodStage.DeviceCommands, 0);
                     else
                         step.Value = number;
                 }
+                ValidationState = new ValidationState(false);
                 OnValidation?.Invoke(this, new ValidationEventArgs());
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("BindingValue"));
             }
         }
     }

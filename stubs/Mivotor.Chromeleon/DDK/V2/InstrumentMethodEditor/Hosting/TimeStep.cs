@@ -1,6 +1,7 @@
 // Stand-in for the host program's time step (V2 method): the steps of a stage at one time (minutes).
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
@@ -17,6 +18,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public double Time { get; private set; }
         public IList<ISymbolStep> SymbolSteps { get { return m_Steps; } }
+        MethodTime ITimeStep.Time { get { return MethodTime.FromMinutes(Time); } }
 
         /// <summary>Keeps each step's Owner and tells the method of every change.</summary>
         private class StepList : Collection<ISymbolStep>
@@ -37,14 +39,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     step.Remove();
                 base.InsertItem(System.Math.Min(index, Count), step);
                 step.Owner = m_TimeStep;
-                m_Method.OnChanged();
+                m_Method?.OnChanged();
             }
 
             protected override void RemoveItem(int index)
             {
                 ((SymbolStep)this[index]).Owner = null;
                 base.RemoveItem(index);
-                m_Method.OnChanged();
+                m_Method?.OnChanged();
             }
 
             protected override void SetItem(int index, ISymbolStep item)

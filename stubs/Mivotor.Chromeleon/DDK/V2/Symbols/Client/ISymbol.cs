@@ -6,10 +6,14 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
 {
     public interface ISymbol
     {
+        string Name { get; }
         /// <summary>Dotted path from the device, e.g. "DET2487.UV_VIS_1.Autozero".</summary>
         string Path { get; }
+        ISymbol Parent { get; }
+        SymbolType Type { get; }
         AuditLevel AuditLevel { get; }
-        /// <summary>The child of that name, or null.</summary>
+        IEnumerable<ISymbol> Children { get; }
+        /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
         ISymbol Child(string name);
         IEnumerable<ISymbol> ChildrenOfType(SymbolType type);
     }

@@ -1,8 +1,25 @@
 // Stand-in for the host kit's numeric data type of a property (V2 symbol table).
+using Mivotor.Chromeleon.DDK.V2.Symbols;
+using System.Collections.Generic;
+
 namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
 {
-    public interface ITypeNumeric
+    public interface ITypeNumeric : IType
     {
-        string ToString(double value, NumericFormatInfo format);
+        /// <summary>The range of valid values, or null when any number is valid.</summary>
+        IRange<double> Range { get; }
+        /// <summary>Values with a name (e.g. "Infinite"); a format that uses names writes the name for such a value.</summary>
+        IDiscreteValues DiscreteValues { get; }
+        string Unit { get; }
+        int Digits { get; }
+        /// <summary>The value as text in the type's digits (an empty text for null).</summary>
+        string ToString(double? value, FormatInfo format);
+        bool IsValueInRange(double value);
+    }
+
+    public interface IDiscreteValues : IEnumerable<KeyValuePair<string, double>>
+    {
+        /// <summary>The value of that name, or null.</summary>
+        double? FindByName(string name);
     }
 }

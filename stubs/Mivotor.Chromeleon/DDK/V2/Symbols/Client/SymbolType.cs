@@ -7,5 +7,13 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         System,
         Property,
         Command,
+        /// <summary>A group of properties (IStruct), e.g. a pump's Flow or a detector's channel settings.</summary>
+        Struct,
+        /// <summary>A signal the device acquires.</summary>
+        Channel,
+        /// <summary>A channel of an optional unit, e.g. a detector's standby wavelength channel.</summary>
+        Option,
+        /// <summary>A 3D (spectral) trace.</summary>
+        LCTrace,
     }
 }

@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.Properties {
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties {
     using System;
     
     
@@ -36,7 +36,7 @@ namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.Properties {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     // The base name must match the embedded resource name. Renaming the namespace
                     // or the .resx file breaks every lookup.
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.Properties.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

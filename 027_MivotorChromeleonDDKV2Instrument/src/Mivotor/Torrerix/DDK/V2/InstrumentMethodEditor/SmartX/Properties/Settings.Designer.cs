@@ -1,4 +1,4 @@
-namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.Properties {
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]

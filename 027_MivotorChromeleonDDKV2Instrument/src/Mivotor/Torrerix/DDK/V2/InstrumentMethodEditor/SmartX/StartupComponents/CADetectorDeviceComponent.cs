@@ -1,15 +1,15 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.Components;
-using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.Properties;
-using Mivotor.Torrerix.DDK.V2.Symbols;
-using ISymbol = Mivotor.Torrerix.DDK.V2.Symbols.Client.ISymbol;
-using INumericProperty = Mivotor.Torrerix.DDK.V2.Symbols.Client.INumericProperty;
-using IProperty = Mivotor.Torrerix.DDK.V2.Symbols.Client.IProperty;
-using ISymbolExtensions = Mivotor.Torrerix.DDK.V2.Symbols.ISymbolExtensions;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
+using ISymbol = Mivotor.Chromeleon.DDK.V2.Symbols.Client.ISymbol;
+using INumericProperty = Mivotor.Chromeleon.DDK.V2.Symbols.Client.INumericProperty;
+using IProperty = Mivotor.Chromeleon.DDK.V2.Symbols.Client.IProperty;
+using ISymbolExtensions = Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ISymbolExtensions;
 
-namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.StartupComponents
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupComponents
 {
 	/// <summary>
 	/// Startup component for one CA detector. It registers startup tasks and settings nodes under

@@ -1,9 +1,9 @@
-using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.Components;
-using Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.StartupComponents;
-using Mivotor.Torrerix.DDK.V2.Symbols;
-using Mivotor.Torrerix.DDK.V2.Symbols.Client;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupComponents;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
-namespace Mivotor.Torrerix.DDK.V2.InstrumentMethodEditor.SmartX.StartupComponents
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupComponents
 {
     /// <summary>
     /// Startup task that sets the gas property to 1.0 in the PrePurge stage.

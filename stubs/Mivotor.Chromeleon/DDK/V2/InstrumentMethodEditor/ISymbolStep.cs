@@ -1,5 +1,7 @@
 // Stand-in for the host kit's symbol step (V2): one property setting or command in a time step of a method.
-namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface ISymbolStep
     {

@@ -1,0 +1,8 @@
+// Stand-in for the host kit's numeric parameter of a command (V2 symbol table).
+namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
+{
+    public interface INumericParameter : ISymbol
+    {
+        IType ValueType { get; }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the host kit's text property symbol (V2 symbol table).
+namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
+{
+    public interface IStringProperty : IProperty
+    {
+        /// <summary>The text the device reports now, or null.</summary>
+        string OnlineValue { get; }
+    }
+}

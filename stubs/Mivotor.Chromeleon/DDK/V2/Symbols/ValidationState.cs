@@ -1,0 +1,13 @@
+// Stand-in for the host kit's validation state of a symbol value (V2).
+namespace Mivotor.Chromeleon.DDK.V2.Symbols
+{
+    public struct ValidationState
+    {
+        public ValidationState(bool failed)
+        {
+            Failed = failed;
+        }
+
+        public bool Failed { get; private set; }
+    }
+}
