@@ -34,6 +34,8 @@ namespace PelvaZa.Tests
                 Assert.Equal("ListComPorts", inputString);
                 outputString = Ports;
             }
+
+            public void SendReceiveEx(string inputString, out string outputString) => SendReceive(inputString, out outputString);
         }
 
         private static IConfigurationPlugin Open(string xml, Replies exchange, params string[] steps)
