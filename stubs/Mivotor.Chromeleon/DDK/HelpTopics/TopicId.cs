@@ -6,5 +6,6 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         ELS2100Config_General,
         ELS2100Config_Signals,
         PumpDeviceConfigDlg,
+        ferHVF_C,
     }
 }
