@@ -594,12 +594,12 @@ namespace Brimerel.LegacyMSConfig
             m_HelpManager.CallHelpSystem(this.Handle, GetCurrentHelpTopic());
         }
 
-        private HelpTopics.TopicId GetCurrentHelpTopic()
+        private Mivotor.Chromeleon.DDK.HelpTopics.TopicId GetCurrentHelpTopic()
         {
             string currentSelectedTabName = tabControl_MSDevice.SelectedTab.Name;
             bool isGeneralTab = (currentSelectedTabName == "tabPage_General");
 
-            return HelpTopics.TopicId.ferHVF_C;
+            return Mivotor.Chromeleon.DDK.HelpTopics.TopicId.ferHVF_C;
         }
 
         private void buttonOpenVIConfiguration_Click(object sender, EventArgs e)

@@ -18,7 +18,7 @@ namespace Host
     /// check box, tab control), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
     /// and <c>cancel</c> press the dialog's OK or Cancel button, <c>tab=PAGE</c> selects a tab page by name or caption,
     /// <c>validate</c> validates the fields as leaving them does and prints the errors shown. Without steps the dialog waits for the user.
-    /// On OK the new configuration XML and the report are printed. <c>--debug</c> before the steps opens the dialog
+    /// On OK the new configuration XML and the report are printed (and the connect info, where the plug-in gives it). <c>--debug</c> before the steps opens the dialog
     /// as the host does in debug mode. Where the project has no driver with the DriverID, the host answers itself
     /// (<see cref="ConfigRequests"/>).
     /// </summary>
@@ -56,6 +56,8 @@ namespace Host
             }
             Console.WriteLine(plugin.Configuration);
             Console.WriteLine(plugin.ConfigurationReport);
+            if (plugin is IConfigurationDescriptors descriptors)
+                Console.WriteLine("connect info: " + descriptors.ConnectInfo);
             return 0;
         }
 

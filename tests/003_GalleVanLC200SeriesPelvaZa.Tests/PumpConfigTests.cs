@@ -6,6 +6,7 @@ using System.Xml;
 using GalleVan.LC200Series.PelvaZa;
 using Host;
 using Mivotor.Chromeleon.DDK;
+using Tests.Shared;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -67,21 +68,6 @@ namespace PelvaZa.Tests
             return plugin.ConfigurationReport.Replace("\r\n", "\n");
         }
 
-        private static string Printed(Action action)
-        {
-            var output = new StringWriter();
-            TextWriter console = Console.Out;
-            Console.SetOut(output);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                Console.SetOut(console);
-            }
-            return output.ToString();
-        }
 
         [Fact]
         public void Job1_LoadFillsTheControlsThatOkWritesBack()
@@ -133,14 +119,14 @@ namespace PelvaZa.Tests
             Assert.Equal("COM3", Node(Open(Sample, new Replies(), "comboBoxCOMPort=COM3", "ok").Configuration, port));
             IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
             plugin.Configuration = Set(Sample, "Parameter[@name=\"Demo Mode\"]", "True");
-            string printed = Printed(() => Assert.False(ConfigVerb.Show(plugin, new Replies(), "comboBoxCOMPort=COM3", "ok")));
+            string printed = ConsoleOutput.Of(() => Assert.False(ConfigVerb.Show(plugin, new Replies(), "comboBoxCOMPort=COM3", "ok")));
             Assert.Contains("comboBoxCOMPort is disabled", printed);
         }
 
         [Fact]
         public void Job4_LimitsAreValidatedInTheirRangeAndConvertedWithTheUnit()
         {
-            string printed = Printed(() =>
+            string printed = ConsoleOutput.Of(() =>
             {
                 IConfigurationPlugin plugin = Open(Sample, new Replies { Debug = true },
                     "tab=Limits", "mtbPressureMaximum=450", "validate", "mtbPressureMaximum=300", "validate", "cboPressureUnit=MPa",
@@ -159,7 +145,7 @@ namespace PelvaZa.Tests
         {
             IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
             plugin.Configuration = Sample;
-            string printed = Printed(() => Assert.False(ConfigVerb.Show(plugin, new Replies { Debug = true },
+            string printed = ConsoleOutput.Of(() => Assert.False(ConfigVerb.Show(plugin, new Replies { Debug = true },
                 "tab=Limits", "mtbFlowMaximum=15", "validate", "mtbFlowMaximum=5", "mtbFlowMinimum=6", "validate", "cancel")));
             Assert.Contains("error: mtbFlowMaximum: The value must not be above the allowed range.", printed);
             Assert.Contains("error: mtbFlowMaximum: The minimum value must not be larger than the maximum value.", printed);
@@ -190,7 +176,7 @@ namespace PelvaZa.Tests
         [Fact]
         public void Job7_HelpButtonAndF1OpenThePumpTopic()
         {
-            string printed = Printed(() => Open(Sample, new Replies(), "buttonHelp", "F1", "ok"));
+            string printed = ConsoleOutput.Of(() => Open(Sample, new Replies(), "buttonHelp", "F1", "ok"));
             Assert.Equal(2, printed.Split(new[] { "help: PumpDeviceConfigDlg" }, StringSplitOptions.None).Length - 1);
         }
     }
