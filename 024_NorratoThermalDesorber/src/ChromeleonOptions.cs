@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using CmHelpers;
+using JetBrains.Annotations;
 using Norrato.TOFDS.Instrument.BonanzaTD;
 using Norrato.ThermalDesorber.Properties;
 

@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
 
 namespace Host
 {
@@ -13,8 +15,13 @@ namespace Host
         /// <summary>The folder whose files are listed as simulation (virtual mode) files; none when unset.</summary>
         public const string SimulationDirVariable = "HOST_SIMULATION_DIR";
 
+        private static Mutex s_ConfigurationMutex;
+        private static bool s_OnlyConfiguration;
+
         public static string Answer(string request)
         {
+            if (request.StartsWith("<"))
+                return AnswerRequestObject(XElement.Parse(request));
             string[] parts = request.Split('#');
             switch (parts[0])
             {
@@ -32,6 +39,42 @@ namespace Host
                 default:
                     throw new NotSupportedException("no answer to " + request);
             }
+        }
+
+        /// <summary>
+        /// A request object sent as XML (024's SendReceiveRequest): the reply is the same object with Success and the
+        /// asked values filled in.
+        /// </summary>
+        private static string AnswerRequestObject(XElement request)
+        {
+            bool success = true;
+            switch ((string)request.Element("RequestType"))
+            {
+                case "CheckInstrumentConfig":
+                    // One configuration per PC: the first host process to ask holds a named mutex for its lifetime.
+                    if (s_ConfigurationMutex == null)
+                        s_ConfigurationMutex = new Mutex(true, "Host.ThermalDesorberConfiguration", out s_OnlyConfiguration);
+                    success = s_OnlyConfiguration;
+                    break;
+                case "ListSerialPorts":
+                    request.SetElementValue("ComPorts", null);
+                    request.Add(new XElement("ComPorts", SerialPort.GetPortNames().Select(p => new XElement("string", p))));
+                    break;
+                case "UpdateBonanzaPropertyValues":
+                    // The driver's property entries: one a setup variable, with its value.
+                    string setup = (string)request.Element("Configuration")?.Element("BonanzaInstrumentConfig");
+                    success = !string.IsNullOrEmpty(setup);
+                    if (success)
+                        request.SetElementValue("PropertyEntriesXML", new XElement("PropertyEntries", XElement.Parse(setup).Elements("Variable")
+                            .Select(v => new XElement("Property", new XAttribute("name", (string)v.Attribute("name")), v.Value))).ToString(SaveOptions.DisableFormatting));
+                    else
+                        request.SetElementValue("ErrorMessage", "The configuration holds no instrument setup.");
+                    break;
+                default:
+                    throw new NotSupportedException("no answer to " + request);
+            }
+            request.SetElementValue("Success", success ? "true" : "false");
+            return request.ToString(SaveOptions.DisableFormatting);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Host
     /// CONFIG.xml and shows its dialog; what the dialog asks (<see cref="IConfigSendReceive"/>) goes to the
     /// OnSendReceive of the driver class with the same DriverID beside the plug-in. Once the dialog shows, the STEPs run in order as a
     /// user would do them: <c>NAME=VALUE</c> types or selects VALUE in the control NAME (text box, combo box,
-    /// check box, tab control), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
+    /// check box, number box, tab control) and leaves it (its validation runs), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
     /// and <c>cancel</c> press the dialog's OK or Cancel button, <c>tab=PAGE</c> selects a tab page by name or caption,
     /// <c>validate</c> validates the fields as leaving them does and prints the errors shown. Without steps the dialog waits for the user.
     /// On OK the new configuration XML and the report are printed (and the connect info, where the plug-in gives it). <c>--debug</c> before the steps opens the dialog
@@ -64,14 +64,24 @@ namespace Host
         /// <summary>Shows the plug-in's dialog as the host does and runs <paramref name="steps"/> in it once it shows.</summary>
         public static bool Show(IConfigurationPlugin plugin, IConfigDriverExchange exchange, params string[] steps)
         {
+            // The steps go to the dialog on top; the ones after ok or cancel go to the next dialog that shows
+            // (a message box the button opens, or the dialog again once that box is closed).
+            var queue = new Queue<string>(steps);
+            Form current = null;
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-                if (dialog == null)
+                if (dialog == null || dialog == current)
                     return;
-                timer.Stop();
-                RunSteps(dialog, steps);
+                current = dialog;
+                // Run outside the tick, so that the timer still ticks while a button's message box is open.
+                dialog.BeginInvoke((Action)(() =>
+                {
+                    RunSteps(dialog, queue);
+                    if (queue.Count == 0)
+                        timer.Stop();
+                }));
             };
             if (steps.Length > 0)
                 timer.Start();
@@ -85,24 +95,29 @@ namespace Host
             }
         }
 
-        private static void RunSteps(Form dialog, string[] steps)
+        private static void RunSteps(Form dialog, Queue<string> steps)
         {
-            foreach (string step in steps)
+            while (steps.Count > 0)
             {
+                string step = steps.Dequeue();
                 Console.WriteLine("step: " + step);
                 int eq = step.IndexOf('=');
                 string name = eq < 0 ? step : step.Substring(0, eq);
                 if (step == "ok" || step == "cancel")
                 {
-                    ((Button)(step == "ok" ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
+                    // The dialog's accept or cancel button, else its visible button captioned so.
+                    var button = (Button)(step == "ok" ? dialog.AcceptButton : dialog.CancelButton)
+                                 ?? All(dialog).OfType<Button>().First(b => b.Visible && b.Text == (step == "ok" ? "OK" : "Cancel"));
+                    button.PerformClick();
                     return;
                 }
                 if (step == "validate")
                 {
                     // As leaving each field does: its Validating runs; the errors the dialog's ErrorProviders show are printed.
                     Console.WriteLine("validate: " + (dialog.ValidateChildren() ? "passed" : "failed"));
-                    foreach (var provider in dialog.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
-                                 .Where(f => f.FieldType == typeof(ErrorProvider)).Select(f => (ErrorProvider)f.GetValue(dialog)))
+                    foreach (var provider in new Control[] { dialog }.Concat(All(dialog).OfType<UserControl>())
+                                 .SelectMany(c => c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                                     .Where(f => f.FieldType == typeof(ErrorProvider)).Select(f => (ErrorProvider)f.GetValue(c))).Where(p => p != null).Distinct())
                         foreach (Control c in All(dialog).Where(c => (c is TextBoxBase || c is ComboBox) && provider.GetError(c) != ""))
                             Console.WriteLine("error: " + c.Name + ": " + provider.GetError(c));
                     continue;
@@ -115,6 +130,7 @@ namespace Host
                     {
                         Console.WriteLine("step failed: no tab " + step.Substring(eq + 1));
                         dialog.DialogResult = DialogResult.Cancel;
+                        steps.Clear();
                         return;
                     }
                     ((TabControl)tab.Parent).SelectedTab = tab;
@@ -132,10 +148,13 @@ namespace Host
                 string fault = control == null ? "no control " + name : !control.Enabled ? name + " is disabled" : null;
                 if (fault == null)
                     fault = eq < 0 ? Click(control) : Set(control, step.Substring(eq + 1));
+                if (fault == null && eq >= 0)
+                    Leave(control);
                 if (fault != null)
                 {
                     Console.WriteLine("step failed: " + fault);
                     dialog.DialogResult = DialogResult.Cancel;
+                    steps.Clear();
                     return;
                 }
                 Application.DoEvents();
@@ -150,6 +169,15 @@ namespace Host
                 foreach (Control child in All(c))
                     yield return child;
             }
+        }
+
+        /// <summary>As the user leaving a field: its Validating runs (bound values are written then), and Validated unless cancelled.</summary>
+        private static void Leave(Control control)
+        {
+            var e = new System.ComponentModel.CancelEventArgs();
+            typeof(Control).GetMethod("OnValidating", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+            if (!e.Cancel)
+                typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
         }
 
         private static string Click(Control control)
