@@ -209,6 +209,8 @@ namespace Mivotor.DDK.V2.VWD3x00.EditorPlugIn
 
         void DcrCalculator_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            // The range label is bound to DcrValueRange, which changes with MaxDcr and MinDcr under their own names.
+            m_RangeLabelDataCollectionRate.DataBindings[0].ReadValue();
             UpdatePreferredDcrList();
             UpdateProposedSignalParameters();
         }

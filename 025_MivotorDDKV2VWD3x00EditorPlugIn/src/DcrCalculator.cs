@@ -61,7 +61,7 @@ namespace Mivotor.DDK.V2.VWD3x00.EditorPlugIn
         {
             // Only the first time step of equilibration stage 0 is read. Steps without a constant
             // value are skipped, and the last constant one wins.
-            var props = EditMethod.Stages.GetStage(SeparationMethodStage.EquilibrationStage0).TimeSteps[0].SymbolSteps
+            var props = EditMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands).TimeSteps[0].SymbolSteps
                 .Where(step => step.Symbol == symbol)
                 .OfType<IPropertyStep>()
                 .LastOrDefault(pstep => pstep.ValueExpression.ValueAsConstantDouble != null);

@@ -50,7 +50,8 @@ namespace Mivotor.DDK.V2.VWD3x00.EditorPlugIn
         private readonly List<double> m_PreferredDcrList = new List<double>();
 
         /// <summary>
-        /// MaxDcr and the preferred list stay empty until UpdateChannelConstraints runs.
+        /// MaxDcr and the preferred list stay empty until UpdateChannelConstraints runs; the list
+        /// changes with MaxDcr.
         /// </summary>
         public SignalParameterCalculatorBase(INumericProperty dcrProperty, INumericProperty timeConstantProperty)
         {
@@ -136,6 +137,10 @@ namespace Mivotor.DDK.V2.VWD3x00.EditorPlugIn
                 if (value != m_MaxDcr)
                 {
                     m_MaxDcr = value;
+                    // Calculate preferred DCRs that are subsets of the allowed DCRs, before the
+                    // listeners read them
+                    m_PreferredDcrList.Clear();
+                    m_PreferredDcrList.AddRange(GetAllowedDcrValues());
                     RaisePropertyChanged(PropertyName.MaxDcr);
                 }
             }
@@ -242,10 +247,6 @@ namespace Mivotor.DDK.V2.VWD3x00.EditorPlugIn
                 }
                 UpdateMaxDcr(maxDcrConstraint);
             }
-
-            // Calculate preferred DCRs that are subsets of the allowed DCRs
-            m_PreferredDcrList.Clear();
-            m_PreferredDcrList.AddRange(GetAllowedDcrValues());
         }
 
         protected abstract CalculatorConstraint GetCurrentCalculatorConstraints();

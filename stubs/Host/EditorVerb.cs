@@ -1,5 +1,6 @@
 // Stand-in for the host program's instrument method editor: shows an editor plug-in's pages in wizard order on a new method.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -10,11 +11,15 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 namespace Host
 {
     /// <summary>
-    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]</c>: builds the symbol table from the
-    /// file (SymbolFile), starts the plug-in whose DriverID is a device's driver on a new method, shows
-    /// its wizard pages (Back, Next, Finish; a check box per detector selects it) raising the page
-    /// events, and on close prints the method's steps. With --close-after the window goes through
-    /// its pages with Next and Finish by itself, the first step after that many seconds.
+    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode EditMethod] [STEP ...]</c>: builds
+    /// the symbol table from the file (SymbolFile), starts the plug-in whose DriverID is a device's driver
+    /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
+    /// Finish; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
+    /// close prints the method's steps. STEPs run in order once the window shows: NAME=VALUE types into
+    /// or sets a control of the window, NAME clicks it, ?NAME prints its text, next, back and finish press
+    /// those buttons.
+    /// With --close-after the window then goes through its pages with Next and Finish by itself, the
+    /// first step after that many seconds.
     /// </summary>
     public static class EditorVerb
     {
@@ -22,10 +27,12 @@ namespace Host
         {
             int at = Array.IndexOf(args, "--close-after");
             double closeAfter = at >= 0 && at + 1 < args.Length ? double.Parse(args[at + 1], System.Globalization.CultureInfo.InvariantCulture) : -1;
-            var files = args.Where((a, i) => at < 0 || (i != at && i != at + 1)).ToArray();
-            if (files.Length != 2)
+            int modeAt = Array.IndexOf(args, "--mode");
+            var mode = modeAt >= 0 && modeAt + 1 < args.Length ? (EditMode)Enum.Parse(typeof(EditMode), args[modeAt + 1]) : EditMode.InstrumentMethod;
+            var files = args.Where((a, i) => (at < 0 || (i != at && i != at + 1)) && (modeAt < 0 || (i != modeAt && i != modeAt + 1))).ToArray();
+            if (files.Length < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]");
+                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode EditMethod] [STEP ...]");
                 return 2;
             }
             var devices = SymbolFile.Read(files[1]);
@@ -45,10 +52,11 @@ namespace Host
             }
             if (session == null)
                 return 1;
+            session.Method.Mode = mode;
             session.Open();
             Describe(session);
             Application.EnableVisualStyles();
-            Application.Run(new EditorWindow(session, closeAfter));
+            Application.Run(new EditorWindow(session, closeAfter, files.Skip(2).ToArray()));
             session.Close();
             Console.WriteLine("method steps:");
             session.Method.Write(Console.Out);
@@ -77,19 +85,21 @@ namespace Host
             private readonly Button m_Next = new Button { Text = "Next >" };
             private readonly Button m_Finish = new Button { Text = "Finish" };
             private readonly double m_CloseAfter;
+            private readonly Queue<string> m_Steps;
             private Page m_Current;
 
-            public EditorWindow(EditorSession session, double closeAfter)
+            public EditorWindow(EditorSession session, double closeAfter, string[] steps)
             {
                 m_Session = session;
                 m_CloseAfter = closeAfter;
+                m_Steps = new Queue<string>(steps);
                 ClientSize = new Size(640, 400);
                 StartPosition = FormStartPosition.Manual;
                 Location = new Point(0, 0);
                 var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 28 };
                 foreach (var detector in session.Editor.Detectors)
                 {
-                    var use = new CheckBox { Text = "use " + detector.Symbol.Path, Checked = detector.Selected, AutoSize = true };
+                    var use = new CheckBox { Name = "use:" + detector.Symbol.Path, Text = "use " + detector.Symbol.Path, Checked = detector.Selected, AutoSize = true };
                     Detector d = detector;
                     use.CheckedChanged += (s, e) => { Console.WriteLine("detector " + d.Symbol.Path + (use.Checked ? " selected" : " deselected")); d.Selected = use.Checked; };
                     top.Controls.Add(use);
@@ -104,7 +114,7 @@ namespace Host
                 m_Finish.Click += (s, e) => Finish();
                 foreach (var page in session.WizardPages)
                     page.VisibleChanged += (s, e) => { if (m_Current == null || !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
-                Shown += (s, e) => { Show(PageAt(0)); if (m_CloseAfter >= 0) CloseByItself(); };
+                Shown += (s, e) => { Show(PageAt(0)); if (m_Steps.Count > 0) RunSteps(); else if (m_CloseAfter >= 0) CloseByItself(); };
             }
 
             private Page[] Pages { get { return m_Session.WizardPages.Where(p => p.Visible).ToArray(); } }
@@ -173,9 +183,50 @@ namespace Host
                             Show(page);
                         return false;
                     }
+                m_Session.Finish();
                 Show(null);
                 Close();
                 return true;
+            }
+
+            /// <summary>One step a tick, so that the window handles what each one does before the next.</summary>
+            private void RunSteps()
+            {
+                var timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    if (IsDisposed || m_Steps.Count == 0)
+                    {
+                        timer.Stop();
+                        if (!IsDisposed && m_CloseAfter >= 0)
+                            CloseByItself();
+                        return;
+                    }
+                    string step = m_Steps.Dequeue();
+                    Console.WriteLine("step: " + step);
+                    if (step == "next" || step == "back" || step == "finish")
+                    {
+                        (step == "next" ? m_Next : step == "back" ? m_Back : m_Finish).PerformClick();
+                        return;
+                    }
+                    if (step.StartsWith("?"))
+                    {
+                        Control shown = Controls.Find(step.Substring(1), true).FirstOrDefault();
+                        Console.WriteLine(shown == null ? "no control " + step.Substring(1) : shown.Name + ": " + shown.Text);
+                        return;
+                    }
+                    int eq = step.IndexOf('=');
+                    Control control = Controls.Find(eq < 0 ? step : step.Substring(0, eq), true).FirstOrDefault();
+                    string fault = control == null ? "no control " + step : !control.Enabled ? control.Name + " is disabled" : null;
+                    if (fault == null)
+                        fault = eq < 0 ? ConfigVerb.Click(control) : ConfigVerb.Set(control, step.Substring(eq + 1));
+                    if (fault == null && eq >= 0)
+                        // Typing ends as leaving the control does: its value is validated.
+                        typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+                    if (fault != null)
+                        Console.WriteLine("step failed: " + fault);
+                };
+                timer.Start();
             }
 
             private void CloseByItself()

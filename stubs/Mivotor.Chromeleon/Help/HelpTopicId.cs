@@ -3,5 +3,6 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }
 }

@@ -3,10 +3,12 @@ namespace Mivotor.Chromeleon.DDK.V2.Driver
 {
     /// <summary>
     /// Higher values reach further; a symbol at MethodInfo or above belongs to the method's
-    /// information, lower (e.g. -64) is hidden from the method editor. Other values are plain numbers.
+    /// information; Invisible is the lowest level the method editor still knows of, and below it
+    /// (e.g. -100) a symbol is hidden from the editor. Other values are plain numbers.
     /// </summary>
     public enum AuditLevel
     {
+        Invisible = -64,
         MethodInfo = -32,
     }
 }

@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
-    public interface IChannelDescriptionCollection : IReadOnlyList<IChannelDescription>
+    public interface IChannelDescriptionCollection : IReadOnlyList<IChannelDescription>, IChannelCollection
     {
         IChannelDescription Add(ISymbol symbol);
     }

@@ -8,6 +8,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         IChannelDescriptionCollection Channels { get; }
         /// <summary>True when the method uses the detector.</summary>
         bool Selected { get; }
-        event EventHandler SelectedChanged;
+        event EventHandler<EventArgs> SelectedChanged;
+        /// <summary>Raised after the user's selection of the detector is applied.</summary>
+        event EventHandler<DetectorSelectionChangedArgs> OnApplyDetectorSelection;
+        /// <summary>Works out the detector's signal parameters from a peak width (the time table page offers it).</summary>
+        IDcrCalculator DcrCalculator { get; set; }
     }
 }

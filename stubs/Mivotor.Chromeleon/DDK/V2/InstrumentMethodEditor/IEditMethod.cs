@@ -7,8 +7,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>True while the method is open in the editor's pages.</summary>
         bool IsDeviceViewSessionOpen { get; }
+        EditMode Mode { get; }
+        /// <summary>The root of the instrument's symbols: its devices and the instrument's own commands (e.g. Wait).</summary>
+        ISymbol SymbolTable { get; }
         /// <summary>A new step for the symbol, not yet in any time step.</summary>
-        ISymbolStep CreateStep(ISymbol symbol, IPageComponent component);
+        ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component);
         IMethodStages Stages { get; }
         IMethodQueries Queries { get; }
     }

@@ -7,6 +7,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>The stage, or null when the method lacks it and create is false.</summary>
         IStage GetStage(SeparationMethodStage stage, bool create);
+        /// <summary>The stage, or null when the method lacks it.</summary>
+        IStage GetStage(SeparationMethodStage stage);
         /// <summary>The stage's first time step; with create, the stage and its step are made when missing.</summary>
         ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create);
     }

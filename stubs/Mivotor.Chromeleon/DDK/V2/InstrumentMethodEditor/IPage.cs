@@ -3,7 +3,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IPage
     {
-        IPageComponent Component { get; }
+        IEditorComponent Component { get; }
         /// <summary>A page that is not visible is skipped by the wizard.</summary>
         bool Visible { get; set; }
     }

@@ -1,5 +1,6 @@
 // Stand-in for the host kit's arguments of the page validation event (V2): a handler fails it with a message.
 using System;
+using System.Windows.Forms;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
@@ -15,9 +16,18 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         /// <summary>Set by Fail: the host keeps the page and shows it.</summary>
         public string FailMessage { get; private set; }
 
+        /// <summary>Set by Fail with a control: the host puts the focus there.</summary>
+        public Control FailControl { get; private set; }
+
         public void Fail(string message)
         {
             FailMessage = message ?? string.Empty;
+        }
+
+        public void Fail(string message, Control control)
+        {
+            Fail(message);
+            FailControl = control;
         }
     }
 }

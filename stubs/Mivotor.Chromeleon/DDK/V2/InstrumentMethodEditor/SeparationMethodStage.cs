@@ -5,6 +5,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>Settings and commands sent to the devices before the run.</summary>
         DeviceCommands,
+        /// <summary>Steps run before the injection, once the settings are sent.</summary>
+        InjectPreparation,
         /// <summary>The timed steps of the run.</summary>
         TimeProgram,
     }

@@ -3,6 +3,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
 {
     public interface INumericSymbolValue : ISymbolValue
     {
-        double? Value { get; }
+        /// <summary>Setting it writes the method (null removes the step).</summary>
+        double? Value { get; set; }
     }
 }

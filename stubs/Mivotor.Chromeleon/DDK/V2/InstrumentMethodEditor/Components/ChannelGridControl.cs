@@ -36,12 +36,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         /// <summary>Lets the user switch a channel's acquisition on and off.</summary>
         public bool AcquisitionOnEnabled { get; set; }
         public IList<IChannelEditor> ChannelsEditors { get; private set; }
+        /// <summary>The channels given to Init, a row each.</summary>
+        public IList<IChannelDescription> Channels { get; private set; } = new List<IChannelDescription>();
+        /// <summary>Raised after a cell's new value (activation, time or property) is in the method.</summary>
+        public event EventHandler CellValueChanged;
         /// <summary>Raised for a channel's property whose value object is new or whose value was typed.</summary>
         public event EventHandler<ChannelGridPropertyChangedArgs> PropertyValueChanged;
 
-        public void Init(IPageComponent component, IList<IChannelDescription> channels, IList<ChannelGridColumnInfo> columns)
+        public void Init(IEditorComponent component, IList<IChannelDescription> channels, IList<ChannelGridColumnInfo> columns)
         {
             m_Method = ((Page)component).Method;
+            Channels = channels;
             m_Columns = columns;
             m_Values = new SymbolValue[channels.Count, columns.Count];
             ChannelsEditors = channels.Select(c => (IChannelEditor)new ChannelEditor(m_Method, c)).ToList();
@@ -82,6 +87,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             return m_Values[channelIndex, column];
         }
 
+        /// <summary>The number a property of an activated channel holds in the method, or null.</summary>
+        public double? GetValue(string propertyName, int channelIndex)
+        {
+            var value = GetSymbolValue(propertyName, channelIndex) as INumericSymbolValue;
+            return value == null ? null : value.Value;
+        }
+
         /// <summary>After a switch the channel's values are new objects; the grid says so for each property.</summary>
         private void Renew(int index)
         {
@@ -91,6 +103,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             if (ChannelsEditors[index].Activated)
                 foreach (var column in m_Columns)
                     PropertyValueChanged?.Invoke(this, new ChannelGridPropertyChangedArgs(index, column.PropertyName));
+            CellValueChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private void Fill()
@@ -146,6 +159,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                     PropertyValueChanged?.Invoke(this, new ChannelGridPropertyChangedArgs(e.RowIndex, column.PropertyName));
                 }
                 Fill();
+                CellValueChanged?.Invoke(this, EventArgs.Empty);
             }
             catch (FormatException ex)
             {

@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         public bool CanRemoveSelectedRows { get { return SelectedIndexes().Any(); } }
         public bool CanInsertRowAtSelection { get { return SelectedIndexes().Any(); } }
 
-        public void Init(IPageComponent component, IList<IChannelDescription> channels, IList<ChannelGridColumnInfo> columns)
+        public void Init(IEditorComponent component, IList<IChannelDescription> channels, IList<ChannelGridColumnInfo> columns)
         {
             m_Method = ((Page)component).Method;
             m_Channels = channels;

@@ -13,12 +13,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         private readonly SymbolValue m_Value;
         private readonly ErrorProvider m_Errors = new ErrorProvider();
         private bool m_Showing;
+        private bool m_Connected;
 
         /// <summary>
         /// A drop-down list gets the current value as its one item; the page may fill the list after.
-        /// The value is shown again on every page enter; text the user picks or types is written.
+        /// The value is shown again on every page enter and whenever the method changes; text the user
+        /// picks or types is written. The step is connected while the page is shown (from its enter to
+        /// its leave).
         /// </summary>
-        public PropertyStepTextController(IPageComponent component, Control control, ISymbol symbol)
+        public PropertyStepTextController(IEditorComponent component, Control control, ISymbol symbol)
         {
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
@@ -29,11 +32,46 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             if (combo != null)
                 combo.SelectedIndexChanged += (s, e) => Write();
             control.Validated += (s, e) => Write();
-            component.PageEnterEvent += (s, e) => Show();
+            component.PageEnterEvent += (s, e) => { Connect(); Show(); };
+            component.PageLeaveEvent += (s, e) => Disconnect();
+            component.PageValidationEvent += (s, e) =>
+            {
+                if (FailOnConstraintError && m_Value.ConstraintError.HasError)
+                    e.Fail(m_Value.ConstraintError.Message, m_Control);
+            };
+            ((Page)component).Method.Changed += (s, e) => { if (!m_Control.Focused) Show(); };
             m_Value.ConstraintError.Changed += (s, e) => ShowError(m_Value.ConstraintError.Message);
         }
 
+        /// <summary>The property at a dotted path below the component's symbol.</summary>
+        public PropertyStepTextController(IEditorComponent component, Control control, string symbolPath)
+            : this(component, control, ((Symbol)component.Symbol).Find(symbolPath))
+        {
+        }
+
         public ISymbolValue SymbolValue { get { return m_Value; } }
+        /// <summary>A constraint error on the value fails the page's validation.</summary>
+        public bool FailOnConstraintError { get; set; }
+        /// <summary>Raised when the page shows and the control is tied to the method's step.</summary>
+        public event EventHandler<EventArgs> PropertyStepConnected;
+        /// <summary>Raised when the page is left, before the control lets go of the step.</summary>
+        public event EventHandler<EventArgs> PropertyStepDisconnecting;
+
+        private void Connect()
+        {
+            if (m_Connected)
+                return;
+            m_Connected = true;
+            PropertyStepConnected?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void Disconnect()
+        {
+            if (!m_Connected)
+                return;
+            PropertyStepDisconnecting?.Invoke(this, EventArgs.Empty);
+            m_Connected = false;
+        }
 
         private void Show()
         {

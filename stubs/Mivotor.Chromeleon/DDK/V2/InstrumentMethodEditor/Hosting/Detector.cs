@@ -17,12 +17,22 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public ISymbol Symbol { get; private set; }
         public IChannelDescriptionCollection Channels { get; private set; }
-        public event EventHandler SelectedChanged;
+        public event EventHandler<EventArgs> SelectedChanged;
+        public event EventHandler<DetectorSelectionChangedArgs> OnApplyDetectorSelection;
+        public IDcrCalculator DcrCalculator { get; set; }
 
+        /// <summary>The user's choice: SelectedChanged, then the selection applied with the method to follow.</summary>
         public bool Selected
         {
             get { return m_Selected; }
-            set { if (m_Selected != value) { m_Selected = value; SelectedChanged?.Invoke(this, EventArgs.Empty); } }
+            set
+            {
+                if (m_Selected == value)
+                    return;
+                m_Selected = value;
+                SelectedChanged?.Invoke(this, EventArgs.Empty);
+                OnApplyDetectorSelection?.Invoke(this, new DetectorSelectionChangedArgs(true));
+            }
         }
     }
 }

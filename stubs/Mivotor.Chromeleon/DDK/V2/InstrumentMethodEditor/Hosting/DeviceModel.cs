@@ -24,6 +24,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IList<EditorDeviceView> Views { get; private set; }
         public IEditorDeviceViewCollection EditorDeviceViews { get { return this; } }
         public IWizardPageCollection WizardPages { get { return this; } }
+        /// <summary>The method the device's pages edit; set by the host when it opens the session.</summary>
+        public EditMethod Method { get; internal set; }
+        /// <summary>Every page made for the device.</summary>
+        public IList<Page> Pages { get; } = new List<Page>();
 
         /// <summary>The wizard pages by rising order, pages of one order as added.</summary>
         public IEnumerable<KeyValuePair<WizardPageOrder, Page>> OrderedWizardPages
@@ -33,7 +37,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public IPage CreatePage(Control pageControl, string caption, ISymbol symbol)
         {
-            return new Page(this, pageControl, caption, symbol);
+            var page = new Page(this, pageControl, caption, symbol);
+            Pages.Add(page);
+            return page;
         }
 
         public IEditorDeviceView Add(EditorViewOrder order)

@@ -23,20 +23,30 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 m_Stages.Add(new Stage(this, kind));
         }
 
-        /// <summary>Raised whenever a step is added to or taken from a time step.</summary>
+        /// <summary>Raised whenever a step is added to or taken from a time step, or a page changes a step's value.</summary>
         public event EventHandler Changed;
 
         public bool IsDeviceViewSessionOpen { get; set; }
+        public EditMode Mode { get; set; }
+        public ISymbol SymbolTable { get; set; }
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }
 
-        public ISymbolStep CreateStep(ISymbol symbol, IPageComponent component)
+        public ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component)
         {
             return new SymbolStep(symbol);
         }
 
-        /// <summary>A method holds every stage from the start, so create never has to make one.</summary>
+        /// <summary>A method holds every stage from the start, so create never has to make one; with create, a stage without time steps gets one at 0.</summary>
         public IStage GetStage(SeparationMethodStage stage, bool create)
+        {
+            var s = Stage(stage);
+            if (create && s.TimeSteps.Count == 0)
+                s.GetTimeStep(0, true);
+            return s;
+        }
+
+        public IStage GetStage(SeparationMethodStage stage)
         {
             return Stage(stage);
         }

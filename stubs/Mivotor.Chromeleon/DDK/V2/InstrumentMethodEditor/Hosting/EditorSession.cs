@@ -18,7 +18,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 throw new InvalidOperationException(plugInAssembly.GetName().Name + " has no editor plug-in for driver " + device.DriverId + ".");
             PlugIn = (IInitEditorPlugIn)Activator.CreateInstance(type);
             Editor = new EditorPlugIn(device);
-            Method = new EditMethod();
+            Symbol root = device;
+            while (root.Parent != null)
+                root = root.Parent;
+            Method = new EditMethod { SymbolTable = root };
         }
 
         public IInitEditorPlugIn PlugIn { get; private set; }
@@ -34,6 +37,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void Open()
         {
             PlugIn.Initialize(Editor);
+            foreach (var model in Editor.Models)
+                model.Method = Method;
             foreach (var detector in Editor.Detectors.Where(d => d.Selected))
                 foreach (var channel in detector.Channels.Where(c => c.InitiallyActivated))
                     Method.SetChannelActivated(channel, true);
@@ -48,6 +53,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 init.Initialize(page, Method);
             }
             Method.IsDeviceViewSessionOpen = true;
+        }
+
+        /// <summary>The wizard's Finish: every page hears of it before the method is written.</summary>
+        public void Finish()
+        {
+            foreach (var page in Editor.Models.SelectMany(m => m.Pages).ToList())
+                page.RaiseWizardFinish();
         }
 
         public void Close()

@@ -5,7 +5,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class NumericType : ITypeNumeric
+    public class NumericType : ITypeNumeric, INumericRange
     {
         public NumericType(double minimum, double maximum, int digits, string unit)
         {
@@ -19,15 +19,23 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public double Maximum { get; private set; }
         public int Digits { get; private set; }
         public string Unit { get; private set; }
+        public INumericRange Range { get { return this; } }
+        public string DefaultUnit { get { return Unit; } }
 
         public string RangeText
         {
             get { return ("[" + ToString(Minimum, null) + " .. " + ToString(Maximum, null) + " " + Unit).TrimEnd() + "]"; }
         }
 
-        public string ToString(double value, NumericFormatInfo format)
+        public string ToString(double value)
         {
             return value.ToString("F" + Digits, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>With a format that uses units, the unit follows the value.</summary>
+        public string ToString(double value, FormatInfo format)
+        {
+            return format != null && format.UseUnits && Unit.Length > 0 ? ToString(value) + " " + Unit : ToString(value);
         }
 
         /// <summary>The value of a text; FormatException when it is no number or out of range.</summary>

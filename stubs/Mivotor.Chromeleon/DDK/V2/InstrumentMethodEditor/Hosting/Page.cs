@@ -8,7 +8,7 @@ using Mivotor.Chromeleon.Help;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class Page : IPage, IPageComponent, IPageHelpSupport
+    public class Page : IPage, IEditorComponent, IPageHelpSupport
     {
         private static readonly Dictionary<Control, Page> s_Pages = new Dictionary<Control, Page>();
         private bool m_Visible = true;
@@ -29,7 +29,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public HelpTopicId TopicId { get; set; }
         /// <summary>The method the page edits; set by the host before it initializes the page.</summary>
         public EditMethod Method { get; internal set; }
-        public IPageComponent Component { get { return this; } }
+        public IEditorComponent Component { get { return this; } }
+        public IEditMethod EditMethod { get { return Method; } }
 
         public bool Visible
         {
@@ -47,6 +48,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageEnterArgs> PageEnterEvent;
         public event EventHandler<PageLeaveArgs> PageLeaveEvent;
         public event EventHandler<PageValidationArgs> PageValidationEvent;
+        public event EventHandler<EventArgs> WizardFinishEvent;
+
+        /// <summary>Enables the page; the method's steps are left to the device's component.</summary>
+        public void SetEnabled(bool enabled, bool updateScript)
+        {
+            Enabled = enabled;
+        }
 
         /// <summary>The page whose control is the given control or holds it, or null.</summary>
         public static Page Of(Control control)
@@ -61,6 +69,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void RaiseEnter()
         {
             PageEnterEvent?.Invoke(this, new PageEnterArgs());
+        }
+
+        public void RaiseWizardFinish()
+        {
+            WizardFinishEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public void RaiseLeave()

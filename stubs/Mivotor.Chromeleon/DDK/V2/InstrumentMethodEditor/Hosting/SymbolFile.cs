@@ -9,16 +9,19 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
     /// <summary>
-    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, property or command,
-    /// PATH is dotted from the device. Keys: driver= (device), audit= (level name or number),
-    /// and for a property type=int|double, min=, max=, digits= (double; default 2), unit=, default=.
-    /// Blank lines and lines starting with # are skipped.
+    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, channel, property or command,
+    /// PATH is dotted from the device; a PATH without a dot that is no device is the instrument's own
+    /// (e.g. <c>command Wait</c>). Keys: driver= (device), audit= (level name or number),
+    /// for a property type=int|double, min=, max=, digits= (double; default 2), unit=, default=,
+    /// for a command parameters= (names, comma separated). All devices are children of one instrument
+    /// symbol without a name, the root of the symbol table. Blank lines and lines starting with # are skipped.
     /// </summary>
     public static class SymbolFile
     {
         public static IList<Symbol> Read(string fileName)
         {
             var devices = new List<Symbol>();
+            var instrument = new Symbol(string.Empty, SymbolType.Instrument, null, default(AuditLevel));
             int lineNo = 0;
             foreach (string raw in File.ReadAllLines(fileName))
             {
@@ -28,7 +31,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     continue;
                 try
                 {
-                    ReadLine(line, devices);
+                    ReadLine(line, instrument, devices);
                 }
                 catch (Exception ex) when (ex is FormatException || ex is KeyNotFoundException || ex is ArgumentException)
                 {
@@ -38,7 +41,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return devices;
         }
 
-        private static void ReadLine(string line, List<Symbol> devices)
+        private static void ReadLine(string line, Symbol instrument, List<Symbol> devices)
         {
             string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length < 2)
@@ -60,18 +63,24 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             {
                 if (dot >= 0)
                     throw new FormatException("a device path has no dot");
-                var device = new Symbol(name, SymbolType.Device, null, audit);
+                var device = new Symbol(name, SymbolType.Device, instrument, audit);
                 device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
                 devices.Add(device);
                 return;
             }
-            Symbol parent = dot < 0 ? null : FindParent(path.Substring(0, dot), devices);
+            Symbol parent = dot < 0 ? instrument : FindParent(path.Substring(0, dot), devices);
             if (parent == null)
                 throw new FormatException("no parent for '" + path + "'");
             switch (words[0])
             {
                 case "system": new Symbol(name, SymbolType.System, parent, audit); break;
-                case "command": new Symbol(name, SymbolType.Command, parent, audit); break;
+                case "channel": new ChannelSymbol(name, parent, audit); break;
+                case "command":
+                    var command = new Symbol(name, SymbolType.Command, parent, audit);
+                    if (keys.TryGetValue("parameters", out value))
+                        foreach (string parameter in value.Split(','))
+                            new Symbol(parameter, SymbolType.Parameter, command, audit);
+                    break;
                 case "property":
                     string type = keys.TryGetValue("type", out value) ? value : "double";
                     if (type != "int" && type != "double")

@@ -32,7 +32,29 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
-        public double? Value { get { return Step?.Value; } }
+        public bool AllowNullValue { get; set; } = true;
+
+        /// <summary>Setting it writes the step (null removes it), rounded to the type's digits, and validates.</summary>
+        public double? Value
+        {
+            get { return Step?.Value; }
+            set
+            {
+                var step = Step;
+                var property = Symbol as NumericProperty;
+                double? rounded = value.HasValue && property != null ? Math.Round(value.Value, property.DataType.Digits) : value;
+                if (!rounded.HasValue)
+                    step?.Remove();
+                else if (step == null)
+                    m_Method.PutStep(new SymbolStep(Symbol) { Value = rounded }, SeparationMethodStage.DeviceCommands, 0);
+                else if (step.Value != rounded)
+                {
+                    step.Value = rounded;
+                    m_Method.OnChanged();
+                }
+                OnValidation?.Invoke(this, new ValidationEventArgs());
+            }
+        }
 
         /// <summary>Setting text writes the step (empty text removes it); FormatException when the text is no value of the property.</summary>
         public string BindingValue
@@ -48,6 +70,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 var step = Step;
                 if (string.IsNullOrWhiteSpace(value))
                 {
+                    if (!AllowNullValue)
+                        throw new FormatException(Symbol.Path + " needs a value.");
                     if (step == null)
                         return;
                     step.Remove();
@@ -61,7 +85,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     if (step == null)
                         m_Method.PutStep(new SymbolStep(Symbol) { Value = number }, SeparationMethodStage.DeviceCommands, 0);
                     else
+                    {
                         step.Value = number;
+                        m_Method.OnChanged();
+                    }
                 }
                 OnValidation?.Invoke(this, new ValidationEventArgs());
             }

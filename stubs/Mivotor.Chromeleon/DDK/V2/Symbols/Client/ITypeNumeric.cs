@@ -3,6 +3,11 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
 {
     public interface ITypeNumeric
     {
-        string ToString(double value, NumericFormatInfo format);
+        INumericRange Range { get; }
+        /// <summary>Decimals a value is written and kept with.</summary>
+        int Digits { get; }
+        string DefaultUnit { get; }
+        string ToString(double value);
+        string ToString(double value, FormatInfo format);
     }
 }

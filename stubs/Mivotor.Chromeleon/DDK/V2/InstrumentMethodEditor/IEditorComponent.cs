@@ -1,0 +1,20 @@
+// Stand-in for the host kit's editor component (V2): a page's or device's symbol, its method, and the events the host raises on a page.
+using System;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public interface IEditorComponent
+    {
+        ISymbol Symbol { get; }
+        IEditMethod EditMethod { get; }
+        bool Enabled { get; set; }
+        /// <summary>Enables or disables the component; with updateScript the method's steps follow.</summary>
+        void SetEnabled(bool enabled, bool updateScript);
+        event EventHandler<PageEnterArgs> PageEnterEvent;
+        event EventHandler<PageLeaveArgs> PageLeaveEvent;
+        event EventHandler<PageValidationArgs> PageValidationEvent;
+        /// <summary>Raised when the wizard finishes, before the method is written.</summary>
+        event EventHandler<EventArgs> WizardFinishEvent;
+    }
+}
