@@ -16,8 +16,8 @@ namespace Host
     /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
     /// Finish; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
     /// close prints the method's steps. STEPs run in order once the window shows: NAME=VALUE types into
-    /// or sets a control of the window, NAME clicks it, ?NAME prints its text, next, back and finish press
-    /// those buttons.
+    /// or sets a control of the window, NAME[ROW,COLUMN]=VALUE sets a cell of the grid in that control,
+    /// NAME clicks it, ?NAME prints its text, next, back and finish press those buttons.
     /// With --close-after the window then goes through its pages with Next and Finish by itself, the
     /// first step after that many seconds.
     /// </summary>
@@ -216,6 +216,20 @@ namespace Host
                         return;
                     }
                     int eq = step.IndexOf('=');
+                    var cell = System.Text.RegularExpressions.Regex.Match(step, @"^([^=\[]+)\[(\d+),(\d+)\]=(.*)$");
+                    if (cell.Success)
+                    {
+                        // A cell of the grid inside the named control: typed and committed as the user does.
+                        var grid = Controls.Find(cell.Groups[1].Value, true).SelectMany(c => c is DataGridView ? new[] { c } : c.Controls.Cast<Control>()).OfType<DataGridView>().FirstOrDefault();
+                        if (grid == null)
+                            Console.WriteLine("step failed: no grid in " + cell.Groups[1].Value);
+                        else
+                        {
+                            var target = grid.Rows[int.Parse(cell.Groups[2].Value)].Cells[int.Parse(cell.Groups[3].Value)];
+                            target.Value = target is DataGridViewCheckBoxCell ? (object)bool.Parse(cell.Groups[4].Value) : cell.Groups[4].Value;
+                        }
+                        return;
+                    }
                     Control control = Controls.Find(eq < 0 ? step : step.Substring(0, eq), true).FirstOrDefault();
                     string fault = control == null ? "no control " + step : !control.Enabled ? control.Name + " is disabled" : null;
                     if (fault == null)

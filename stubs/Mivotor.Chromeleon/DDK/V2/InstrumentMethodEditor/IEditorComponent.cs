@@ -11,6 +11,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         bool Enabled { get; set; }
         /// <summary>Enables or disables the component; with updateScript the method's steps follow.</summary>
         void SetEnabled(bool enabled, bool updateScript);
+        /// <summary>A new step for the symbol, made by this component, not yet in any time step.</summary>
+        ISymbolStep CreateStep(ISymbol symbol);
         event EventHandler<PageEnterArgs> PageEnterEvent;
         event EventHandler<PageLeaveArgs> PageLeaveEvent;
         event EventHandler<PageValidationArgs> PageValidationEvent;

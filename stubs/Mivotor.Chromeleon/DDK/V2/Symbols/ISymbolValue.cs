@@ -9,6 +9,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         string BindingValue { get; set; }
         /// <summary>Whether the value may be left empty; when not, empty text is refused.</summary>
         bool AllowNullValue { get; set; }
+        /// <summary>Whether the text last given was a value of the property.</summary>
+        ParseResult ValidationState { get; }
         /// <summary>Raised after a new value has been validated and written.</summary>
         event EventHandler<ValidationEventArgs> OnValidation;
         IConstraintError ConstraintError { get; }

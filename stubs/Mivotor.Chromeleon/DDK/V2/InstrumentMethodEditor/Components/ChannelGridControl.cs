@@ -87,6 +87,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             return m_Values[channelIndex, column];
         }
 
+        /// <summary>A column for each property name, headed by the name.</summary>
+        public void Init(IEditorComponent component, IList<IChannelDescription> channels, IList<string> propertyNames)
+        {
+            Init(component, channels, propertyNames.Select(n => new ChannelGridColumnInfo(n, n, true)).ToList());
+        }
+
         /// <summary>The number a property of an activated channel holds in the method, or null.</summary>
         public double? GetValue(string propertyName, int channelIndex)
         {

@@ -7,7 +7,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 {
-    public class PropertyStepTextController
+    public class PropertyStepTextController : PropertyStepController
     {
         private readonly Control m_Control;
         private readonly SymbolValue m_Value;
@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         private bool m_Connected;
 
         /// <summary>
-        /// A drop-down list gets the current value as its one item; the page may fill the list after.
+        /// A drop-down list gets the current value as an item when it lacks it; the page may fill the list after.
         /// The value is shown again on every page enter and whenever the method changes; text the user
         /// picks or types is written. The step is connected while the page is shown (from its enter to
         /// its leave).
@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
             var combo = control as ComboBox;
-            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0)
+            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && combo.Items.IndexOf(m_Value.BindingValue) < 0)
                 combo.Items.Add(m_Value.BindingValue);
             Show();
             if (combo != null)
@@ -49,7 +49,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         {
         }
 
-        public ISymbolValue SymbolValue { get { return m_Value; } }
+        public override ISymbolValue SymbolValue { get { return m_Value; } }
         /// <summary>A constraint error on the value fails the page's validation.</summary>
         public bool FailOnConstraintError { get; set; }
         /// <summary>Raised when the page shows and the control is tied to the method's step.</summary>

@@ -18,6 +18,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public ISymbol Symbol { get { return m_Model.Symbol; } }
         public IEditMethod EditMethod { get { return m_Model.Method; } }
 
+        public ISymbolStep CreateStep(ISymbol symbol)
+        {
+            return m_Model.Method.CreateStep(symbol, this);
+        }
+
         public bool Enabled
         {
             get { return m_Enabled; }

@@ -1,5 +1,6 @@
 // Stand-in for the host program's numeric data type (V2 symbol table): range, digits and unit; parses and writes values.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
@@ -20,6 +21,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public int Digits { get; private set; }
         public string Unit { get; private set; }
         public INumericRange Range { get { return this; } }
+        /// <summary>The legal values when the type has a list of them (a drop-down list offers them), else empty.</summary>
+        public IList<double> Values { get; set; } = new double[0];
         public string DefaultUnit { get { return Unit; } }
 
         public string RangeText

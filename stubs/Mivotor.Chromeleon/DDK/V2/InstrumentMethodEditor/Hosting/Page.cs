@@ -50,6 +50,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageValidationArgs> PageValidationEvent;
         public event EventHandler<EventArgs> WizardFinishEvent;
 
+        public ISymbolStep CreateStep(ISymbol symbol)
+        {
+            return Method.CreateStep(symbol, this);
+        }
+
         /// <summary>Enables the page; the method's steps are left to the device's component.</summary>
         public void SetEnabled(bool enabled, bool updateScript)
         {

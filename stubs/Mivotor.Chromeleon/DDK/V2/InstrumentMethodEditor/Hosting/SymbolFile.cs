@@ -13,7 +13,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     /// PATH is dotted from the device; a PATH without a dot that is no device is the instrument's own
     /// (e.g. <c>command Wait</c>). Keys: driver= (device), audit= (level name or number),
     /// for a property type=int|double, min=, max=, digits= (double; default 2), unit=, default=,
-    /// for a command parameters= (names, comma separated). All devices are children of one instrument
+    /// values= (the legal values, comma separated), for a command parameters= (names, comma separated). All devices are children of one instrument
     /// symbol without a name, the root of the symbol table. Blank lines and lines starting with # are skipped.
     /// </summary>
     public static class SymbolFile
@@ -76,7 +76,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 case "system": new Symbol(name, SymbolType.System, parent, audit); break;
                 case "channel": new ChannelSymbol(name, parent, audit); break;
                 case "command":
-                    var command = new Symbol(name, SymbolType.Command, parent, audit);
+                    var command = new CommandSymbol(name, parent, audit);
                     if (keys.TryGetValue("parameters", out value))
                         foreach (string parameter in value.Split(','))
                             new Symbol(parameter, SymbolType.Parameter, command, audit);
@@ -87,6 +87,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                         throw new FormatException("property type must be int or double");
                     int digits = type == "int" ? 0 : keys.TryGetValue("digits", out value) ? int.Parse(value, CultureInfo.InvariantCulture) : 2;
                     var dataType = new NumericType(Number(keys["min"]), Number(keys["max"]), digits, keys.TryGetValue("unit", out value) ? value : null);
+                    if (keys.TryGetValue("values", out value))
+                        dataType.Values = Array.ConvertAll(value.Split(','), dataType.Parse);
                     var property = new NumericProperty(name, parent, audit, dataType);
                     if (keys.TryGetValue("default", out value))
                         property.Default = dataType.Parse(value);

@@ -33,6 +33,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public bool AllowNullValue { get; set; } = true;
+        public ParseResult ValidationState { get; private set; } = ParseResult.Ok;
 
         /// <summary>Setting it writes the step (null removes it), rounded to the type's digits, and validates.</summary>
         public double? Value
@@ -67,30 +68,44 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
             set
             {
-                var step = Step;
-                if (string.IsNullOrWhiteSpace(value))
+                try
                 {
-                    if (!AllowNullValue)
-                        throw new FormatException(Symbol.Path + " needs a value.");
-                    if (step == null)
-                        return;
-                    step.Remove();
+                    Write(value);
+                    ValidationState = ParseResult.Ok;
                 }
-                else
+                catch (FormatException ex)
                 {
-                    var property = Symbol as NumericProperty;
-                    if (property == null)
-                        throw new FormatException(Symbol.Path + " takes no value.");
-                    double number = property.DataType.Parse(value.Trim());
-                    if (step == null)
-                        m_Method.PutStep(new SymbolStep(Symbol) { Value = number }, SeparationMethodStage.DeviceCommands, 0);
-                    else
-                    {
-                        step.Value = number;
-                        m_Method.OnChanged();
-                    }
+                    ValidationState = new ParseResult(false, ex.Message);
+                    throw;
                 }
                 OnValidation?.Invoke(this, new ValidationEventArgs());
+            }
+        }
+
+        private void Write(string value)
+        {
+            var step = Step;
+            if (string.IsNullOrWhiteSpace(value))
+            {
+                if (!AllowNullValue)
+                    throw new FormatException(Symbol.Path + " needs a value.");
+                if (step == null)
+                    return;
+                step.Remove();
+            }
+            else
+            {
+                var property = Symbol as NumericProperty;
+                if (property == null)
+                    throw new FormatException(Symbol.Path + " takes no value.");
+                double number = property.DataType.Parse(value.Trim());
+                if (step == null)
+                    m_Method.PutStep(new SymbolStep(Symbol) { Value = number }, SeparationMethodStage.DeviceCommands, 0);
+                else
+                {
+                    step.Value = number;
+                    m_Method.OnChanged();
+                }
             }
         }
     }
