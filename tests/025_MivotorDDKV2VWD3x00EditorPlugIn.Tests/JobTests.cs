@@ -101,7 +101,7 @@ namespace VWD3x00.EditorPlugIn.Tests
             using (var editor = new Editor())
             {
                 editor.Session.Finish();
-                Assert.Equal(new[] { "VWD.Autozero", "Wait(Condition=VWD.Ready)" }, editor.Steps(SeparationMethodStage.InjectPreparation));
+                Assert.Equal(new[] { "VWD.Autozero", "Wait VWD.Ready" }, editor.Steps(SeparationMethodStage.InjectPreparation));
             }
             using (var editor = new Editor())
             {

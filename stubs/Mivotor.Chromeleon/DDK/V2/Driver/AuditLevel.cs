@@ -10,5 +10,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Driver
     {
         Invisible = -64,
         MethodInfo = -32,
+        /// <summary>Shown to every user.</summary>
+        AllUsers = 0,
     }
 }

@@ -9,5 +9,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         InjectPreparation,
         /// <summary>The timed steps of the run.</summary>
         TimeProgram,
+        /// <summary>The steps of a smart startup method (SmartX).</summary>
+        SmartStartup,
     }
 }

@@ -3,7 +3,6 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
 {
     public interface INumericSymbolValue : ISymbolValue
     {
-        /// <summary>Setting it writes the method (null removes the step).</summary>
         double? Value { get; set; }
     }
 }

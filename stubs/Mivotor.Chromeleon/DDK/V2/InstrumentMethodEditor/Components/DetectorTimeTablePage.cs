@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 {

@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class ChannelSymbol : Symbol, IChannel
+    public class ChannelSymbol : StructSymbol, IChannel
     {
         public ChannelSymbol(string name, Symbol parent, AuditLevel auditLevel)
             : base(name, SymbolType.Channel, parent, auditLevel)

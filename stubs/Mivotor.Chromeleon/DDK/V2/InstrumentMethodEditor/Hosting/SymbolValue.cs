@@ -1,5 +1,6 @@
 // Stand-in for the host program's symbol value (V2): a property's value in the method's DeviceCommands stage, as a page edits it.
 using System;
+using System.ComponentModel;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
@@ -19,9 +20,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public event EventHandler<ValidationEventArgs> OnValidation;
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public ISymbol Symbol { get; private set; }
         public ConstraintError ConstraintError { get { return m_Error; } }
-        IConstraintError ISymbolValue.ConstraintError { get { return m_Error; } }
+        IConstraintError ISupportConstraintError.ConstraintError { get { return m_Error; } }
+        public ValidationState ValidationState { get; private set; }
+        public bool AllowNullValue { get; set; } = true;
 
         public SymbolStep Step
         {
@@ -32,29 +37,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
-        public bool AllowNullValue { get; set; } = true;
-        public ParseResult ValidationState { get; private set; } = ParseResult.Ok;
-
-        /// <summary>Setting it writes the step (null removes it), rounded to the type's digits, and validates.</summary>
         public double? Value
         {
             get { return Step?.Value; }
-            set
-            {
-                var step = Step;
-                var property = Symbol as NumericProperty;
-                double? rounded = value.HasValue && property != null ? Math.Round(value.Value, property.DataType.Digits) : value;
-                if (!rounded.HasValue)
-                    step?.Remove();
-                else if (step == null)
-                    m_Method.PutStep(new SymbolStep(Symbol) { Value = rounded }, SeparationMethodStage.DeviceCommands, 0);
-                else if (step.Value != rounded)
-                {
-                    step.Value = rounded;
-                    m_Method.OnChanged();
-                }
-                OnValidation?.Invoke(this, new ValidationEventArgs());
-            }
+            set { BindingValue = value.HasValue && Symbol is NumericProperty ? ((NumericProperty)Symbol).DataType.ToString(value, null) : string.Empty; }
         }
 
         /// <summary>Setting text writes the step (empty text removes it); FormatException when the text is no value of the property.</summary>
@@ -68,44 +54,41 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
             set
             {
-                try
+                var step = Step;
+                if (string.IsNullOrWhiteSpace(value))
                 {
-                    Write(value);
-                    ValidationState = ParseResult.Ok;
+                    if (!AllowNullValue)
+                        throw new FormatException(Symbol.Path + " needs a value.");
+                    if (step == null)
+                        return;
+                    step.Remove();
                 }
-                catch (FormatException ex)
-                {
-                    ValidationState = new ParseResult(false, ex.Message);
-                    throw;
-                }
-                OnValidation?.Invoke(this, new ValidationEventArgs());
-            }
-        }
-
-        private void Write(string value)
-        {
-            var step = Step;
-            if (string.IsNullOrWhiteSpace(value))
-            {
-                if (!AllowNullValue)
-                    throw new FormatException(Symbol.Path + " needs a value.");
-                if (step == null)
-                    return;
-                step.Remove();
-            }
-            else
-            {
-                var property = Symbol as NumericProperty;
-                if (property == null)
-                    throw new FormatException(Symbol.Path + " takes no value.");
-                double number = property.DataType.Parse(value.Trim());
-                if (step == null)
-                    m_Method.PutStep(new SymbolStep(Symbol) { Value = number }, SeparationMethodStage.DeviceCommands, 0);
                 else
                 {
-                    step.Value = number;
-                    m_Method.OnChanged();
+                    var property = Symbol as NumericProperty;
+                    if (property == null)
+                        throw new FormatException(Symbol.Path + " takes no value.");
+                    double number;
+                    try
+                    {
+                        number = property.DataType.Parse(value.Trim());
+                    }
+                    catch (FormatException)
+                    {
+                        ValidationState = new ValidationState(true);
+                        throw;
+                    }
+                    if (step == null)
+                        m_Method.PutStep(new SymbolStep(Symbol) { Value = number }, SeparationMethodStage.DeviceCommands, 0);
+                    else if (step.Value != number)
+                    {
+                        step.Value = number;
+                        m_Method.OnChanged();
+                    }
                 }
+                ValidationState = new ValidationState(false);
+                OnValidation?.Invoke(this, new ValidationEventArgs());
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("BindingValue"));
             }
         }
     }

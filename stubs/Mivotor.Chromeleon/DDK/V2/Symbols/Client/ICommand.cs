@@ -1,4 +1,4 @@
-// Stand-in for the host kit's command symbol (V2 symbol table).
+// Stand-in for the host kit's command symbol (V2 symbol table); its children are its parameters.
 namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
 {
     public interface ICommand : ISymbol

@@ -4,5 +4,9 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
     public interface INumericProperty : IProperty
     {
         ITypeNumeric DataType { get; }
+        /// <summary>The value the device reports now, or null.</summary>
+        double? OnlineValue { get; }
+        /// <summary>The property's present value (a configured one's setting), or null.</summary>
+        double? Value { get; }
     }
 }
