@@ -28,8 +28,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public string DriverId { get; set; }
         public IList<Symbol> Children { get { return m_Children; } }
         ISymbol ISymbol.Parent { get { return Parent; } }
-        IEnumerable<ISymbol> ISymbol.Children { get { return m_Children; } }
-        public string Path { get { return Parent == null ? Name : Parent.Path + "." + Name; } }
+        ISymbolCollection ISymbol.Children { get { return new SymbolCollection(m_Children); } }
+        /// <summary>Dotted from the device: the instrument at the root has no name and is not part of it.</summary>
+        public string Path { get { return Parent == null || Parent.Name.Length == 0 ? Name : Parent.Path + "." + Name; } }
 
         public ISymbol Child(string name)
         {

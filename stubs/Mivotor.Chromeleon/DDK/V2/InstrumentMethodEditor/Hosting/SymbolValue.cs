@@ -26,6 +26,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public ConstraintError ConstraintError { get { return m_Error; } }
         IConstraintError ISupportConstraintError.ConstraintError { get { return m_Error; } }
         public ValidationState ValidationState { get; private set; }
+        public bool AllowNullValue { get; set; } = true;
 
         public SymbolStep Step
         {
@@ -56,6 +57,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 var step = Step;
                 if (string.IsNullOrWhiteSpace(value))
                 {
+                    if (!AllowNullValue)
+                        throw new FormatException(Symbol.Path + " needs a value.");
                     if (step == null)
                         return;
                     step.Remove();
@@ -77,8 +80,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     }
                     if (step == null)
                         m_Method.PutStep(new SymbolStep(Symbol) { Value = number }, SeparationMethodStage.DeviceCommands, 0);
-                    else
+                    else if (step.Value != number)
+                    {
                         step.Value = number;
+                        m_Method.OnChanged();
+                    }
                 }
                 ValidationState = new ValidationState(false);
                 OnValidation?.Invoke(this, new ValidationEventArgs());

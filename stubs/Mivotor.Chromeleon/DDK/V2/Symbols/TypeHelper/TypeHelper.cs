@@ -50,7 +50,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.TypeHelper
         /// </summary>
         public static double ConvertUnitOfConstant(ITypeNumeric type, string unit, double value, bool round)
         {
-            string target = type.Unit;
+            string target = type.DefaultUnit;
             double result = value;
             if (!string.Equals(unit, target, StringComparison.OrdinalIgnoreCase))
             {
