@@ -180,7 +180,7 @@ namespace Host
                 typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
         }
 
-        private static string Click(Control control)
+        internal static string Click(Control control)
         {
             if (control is ButtonBase)
             {
@@ -191,7 +191,7 @@ namespace Host
             return "cannot click " + control.Name;
         }
 
-        private static string Set(Control control, string value)
+        internal static string Set(Control control, string value)
         {
             switch (control)
             {

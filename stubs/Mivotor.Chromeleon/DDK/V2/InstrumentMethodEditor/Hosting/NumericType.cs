@@ -33,7 +33,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public double Maximum { get; private set; }
         public int Digits { get; private set; }
         public string Unit { get; private set; }
+        public string DefaultUnit { get { return Unit; } }
         public IRange<double> Range { get { return this; } }
+        /// <summary>The legal values when the type has a list of them (a drop-down list offers them), else empty.</summary>
+        public IList<double> Values { get; set; } = new double[0];
         public IDiscreteValues DiscreteValues { get { return this; } }
 
         public string RangeText
@@ -49,6 +52,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 return m_Names.First(n => n.Value == value.Value).Key;
             string text = value.Value.ToString("F" + Digits, CultureInfo.InvariantCulture);
             return format is NumericFormatInfo && ((NumericFormatInfo)format).UseUnits && Unit.Length > 0 ? text + " " + Unit : text;
+        }
+
+        public string ToString(double value)
+        {
+            return ToString(value, null);
         }
 
         /// <summary>The value of a text (a number or a value's name); FormatException when it is none or out of range.</summary>

@@ -12,7 +12,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         ISymbol Parent { get; }
         SymbolType Type { get; }
         AuditLevel AuditLevel { get; }
-        IEnumerable<ISymbol> Children { get; }
+        ISymbolCollection Children { get; }
         /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
         ISymbol Child(string name);
         IEnumerable<ISymbol> ChildrenOfType(SymbolType type);

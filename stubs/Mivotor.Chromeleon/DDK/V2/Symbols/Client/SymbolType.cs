@@ -3,6 +3,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
 {
     public enum SymbolType
     {
+        /// <summary>The instrument: the root of the symbol table, holding the devices.</summary>
+        Instrument,
         Device,
         System,
         Property,
