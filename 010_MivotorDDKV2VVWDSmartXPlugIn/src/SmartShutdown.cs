@@ -22,7 +22,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
       ShutdownDeviceNode = base.ShutdownSettings.CreateCategoryNode(shutdownSettingsID, "Dummy");
 
       // Standby registration uses the UV detector category, the same one used by the startup side.
-      StandbyDeviceNode = base.StandbySettings.RegisterDevice(DeviceCategory.UVDetector, DeviceSymbol);
+      StandbyDeviceNode = base.StandbySettings.RegisterDevice(DeviceCategory.UvDetector, DeviceSymbol);
 
       // This must run after both nodes are assigned, because they are passed to the detector
       // component.

@@ -34,7 +34,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
     private ISymbol DeviceSymbol { get; set; }
     private ISmartXSettingsNode DeviceNode { get; set; }
 
-    const DeviceCategory Category = DeviceCategory.UVDetector;
+    const DeviceCategory Category = DeviceCategory.UvDetector;
 
     public SmartStartup(ISmartXPlugIn plugIn)
       : base(plugIn.SmartStartup)
@@ -92,7 +92,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
 
       // Unlike the tasks that follow, wavelength verification has Always scope rather than Online.
       Tasks.Add(new WavelengthVerificationTask(DeviceSymbol, () => DeviceNode.Selected),
-                    DeviceCategory.UVDetector, StartupScope.Always);
+                    DeviceCategory.UvDetector, StartupScope.WakeUp | StartupScope.SystemStart | StartupScope.SystemRecondition);
 
       IStringProperty serialNoProperty = DeviceSymbol.Child("SerialNo") as IStringProperty;
       // Demo mode is read once, here; the demo file task's enabler uses this stored flag and never
@@ -104,11 +104,11 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
                                                                           SmartXDemoFilename,
                                                                           DefaultDemoFilename);
       Tasks.Add(detectorDemoFileTask,
-                DeviceCategory.UVDetector,
-                StartupScope.Online);
+                DeviceCategory.UvDetector,
+                StartupScope.StartupAlways);
 
       Tasks.Add(new CalibrationTask(DeviceSymbol, () => DeviceNode.Selected),
-                DeviceCategory.UVDetector, StartupScope.Online);
+                DeviceCategory.UvDetector, StartupScope.StartupAlways);
     }
 
     void CreateLampComponents()
@@ -118,7 +118,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
         // Create the task to update the Intensity Settings
         ICommand updateCommand = DeviceSymbol.Child("UpdateLampIntensity") as ICommand;
         // No scope is given here, unlike the wait task, which is limited to Online.
-        Tasks.Add(new SimpleCommandTask(IsAnyLampOn, SmartStartupStage.LampCheck.ToString(), updateCommand), DeviceCategory.UVDetector);
+        Tasks.Add(new SimpleCommandTask(IsAnyLampOn, SmartStartupStage.LampCheck.ToString(), updateCommand), DeviceCategory.UvDetector);
 
         // Add a wait if the lamps are turned on
         ICommand waitCommand = SmartX.PlugIn.BaseMethod.SymbolTable.Child("Wait") as ICommand;
@@ -127,7 +127,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
         SimpleCommandTask waitTask = new SimpleCommandTask(IsAnyLampOn, SmartStartupStage.LampCheck.ToString(), waitCommand, ready);
         // Matches the 0.1 min delay that LampCheckTask uses for its intensity check.
         waitTask.TimeOffset = MethodTime.FromMinutes(0.1);
-        Tasks.Add(waitTask, DeviceCategory.UVDetector, StartupScope.Online);
+        Tasks.Add(waitTask, DeviceCategory.UvDetector, StartupScope.StartupAlways);
       }
 
 
@@ -182,7 +182,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
       minIntensityNode.SetSelectable(false);
       parentNode.Children.Add(minIntensityNode);
       Tasks.Add(new LampCheckTask(DeviceSymbol, () => parentNode.CanCreateSteps, lampIntensity, minIntensityNode, lampName),
-                    DeviceCategory.UVDetector, StartupScope.Online);
+                    DeviceCategory.UvDetector, StartupScope.StartupAlways);
 
       return minIntensityNode;
     }
@@ -195,7 +195,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
 
       // Placed in the Autozero stage, and only while the device is selected.
       var autozeroTask = new AutoZeroTask(DeviceSymbol, readyProperty, () => DeviceNode.Selected, SmartStartupStage.Autozero.ToString());
-      SmartX.Tasks.Add(autozeroTask, DeviceCategory.UVDetector, StartupScope.Online);
+      SmartX.Tasks.Add(autozeroTask, DeviceCategory.UvDetector, StartupScope.StartupAlways);
     }
 
     void CreateCalibrateComponents()

@@ -95,7 +95,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
                 switchOffUvLampNode.IsAdvancedSetting = false;
                 base.StandbyParentNode.Children.Add(switchOffUvLampNode);
                 // The task checks the node's Selected and Active flags before it creates steps.
-                StandbyTasks.Add(new SwitchOffLampTask(UvLamp, switchOffUvLampNode), DeviceCategory.OpticalUnit);
+                StandbyTasks.Add(new SwitchOffLampTask(UvLamp, switchOffUvLampNode), DeviceCategory.UvDetector);
                 switchOffUvLampNode.IsAdvancedSetting = false;
             }
 
@@ -108,7 +108,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
                 switchOffVisLampNode.SetSelectable(true);
                 switchOffVisLampNode.IsAdvancedSetting = false;
                 base.StandbyParentNode.Children.Add(switchOffVisLampNode);
-                StandbyTasks.Add(new SwitchOffLampTask(VisLamp, switchOffVisLampNode), DeviceCategory.OpticalUnit);
+                StandbyTasks.Add(new SwitchOffLampTask(VisLamp, switchOffVisLampNode), DeviceCategory.UvDetector);
             }
 
             if (Shutter != null)
@@ -120,7 +120,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
                 useShutterNode.SetSelectable(true);
                 useShutterNode.IsAdvancedSetting = false;
                 base.StandbyParentNode.Children.Add(useShutterNode);
-                StandbyTasks.Add(new UseShutterTask(Shutter, useShutterNode), DeviceCategory.OpticalUnit);
+                StandbyTasks.Add(new UseShutterTask(Shutter, useShutterNode), DeviceCategory.UvDetector);
             }
         }
 
@@ -132,17 +132,17 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
         {
             if (UvLamp != null)
             {
-                base.ShutdownTasks.Add(new SwitchOffLampTask(UvLamp), DeviceCategory.OpticalUnit);
+                base.ShutdownTasks.Add(new SwitchOffLampTask(UvLamp), DeviceCategory.UvDetector);
             }
 
             if (VisLamp != null)
             {
-                base.ShutdownTasks.Add(new SwitchOffLampTask(VisLamp), DeviceCategory.OpticalUnit);
+                base.ShutdownTasks.Add(new SwitchOffLampTask(VisLamp), DeviceCategory.UvDetector);
             }
 
             if (Shutter != null)
             {
-                base.ShutdownTasks.Add(new UseShutterTask(Shutter), DeviceCategory.OpticalUnit);
+                base.ShutdownTasks.Add(new UseShutterTask(Shutter), DeviceCategory.UvDetector);
             }
         }
 
@@ -175,7 +175,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
         /// </summary>
         private bool IsChannel(ISymbol symbol)
         {
-            return symbol.Type == SymbolType.Command && symbol.Child(SymbolName.Wavelength) != null;
+            return symbol.Type == SymbolType.Struct && symbol.Child(SymbolName.Wavelength) != null;
         }
 
         private bool Is3DChannel(ISymbol symbol)

@@ -46,7 +46,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
     }
 
     /// <summary>
-    /// Values are implicit and follow declaration order, from Begin = 0 through End = 26. Inserting
+    /// Values are implicit and follow declaration order, from Begin = 0 through End = 29. Inserting
     /// or moving a member renumbers every stage after it.
     /// </summary>
     public enum SmartStartupStage
@@ -77,13 +77,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
 
         CalibrateDetector,
 
+        DeviceInitialization,
+
         PurgeDetector,
 
         InitDetector,
 
         LampCheck,
 
+        DeviceReady,
+
         CleanUpBeforeZero,
+
+        Autozero,
 
         TimeZero,
 
@@ -107,7 +113,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
     }
 
     /// <summary>
-    /// Implicit values run from InitialSettings = 0 to End = 6, so reordering members renumbers
+    /// Implicit values run from InitialSettings = 0 to End = 7, so reordering members renumbers
     /// them.
     /// </summary>
     public enum SmartShutdownStage
@@ -123,6 +129,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
         WaitFinish,
 
         FinalFlow,
+
+        EndSequence,
 
         End
     }
