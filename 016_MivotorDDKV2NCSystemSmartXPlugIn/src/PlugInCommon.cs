@@ -17,7 +17,7 @@ namespace Mivotor.DDK.V2.NC_System.SmartXPlugIn
     {
       // Lazy iterator: every enumeration walks the module's driver devices again, so a
       // FirstOrDefault probe followed by a foreach scans twice.
-      foreach ( var device in plugIn.Symbol.ChildrenOfType( SymbolType.DRIVER_DEVICE ) )
+      foreach ( var device in plugIn.Symbol.ChildrenOfType( SymbolType.Device ) )
       {
         if ( device == null ) continue;
 
@@ -30,7 +30,7 @@ namespace Mivotor.DDK.V2.NC_System.SmartXPlugIn
              pumpStruct.Child( "Value" ) is INumericProperty &&
              pumpStruct.Child( "Nominal" ) is INumericProperty )
         {
-          yield return device;
+          yield return (IDevice)device;
         }
       }
     }

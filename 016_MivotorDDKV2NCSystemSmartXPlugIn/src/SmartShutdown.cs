@@ -35,10 +35,10 @@ namespace Mivotor.DDK.V2.NC_System.SmartXPlugIn
           // These properties are overwritten for each pump, so after the loop they hold only the
           // last pump's nodes.
           ShutdownDeviceNode = ShutdownSettings.RegisterDevice(
-            DeviceCategory.PUMP, pumpDevice );
+            DeviceCategory.Pump, pumpDevice );
 
           StandbyDeviceNode = StandbySettings.RegisterDevice(
-            DeviceCategory.PUMP, pumpDevice );
+            DeviceCategory.Pump, pumpDevice );
 
           var pumpDeviceComponent =
             new PumpFlowDeviceComponent( plugIn, pumpDevice, ShutdownDeviceNode, StandbyDeviceNode );
@@ -63,10 +63,10 @@ namespace Mivotor.DDK.V2.NC_System.SmartXPlugIn
         // Without flow-capable pumps, the module symbol itself is registered as a column oven for
         // both shutdown and standby.
         ShutdownDeviceNode = ShutdownSettings.RegisterDevice(
-          DeviceCategory.COLUMNOVEN, DeviceSymbol );
+          DeviceCategory.ColumnCompartment, DeviceSymbol );
 
         StandbyDeviceNode = StandbySettings.RegisterDevice(
-          DeviceCategory.COLUMNOVEN, DeviceSymbol );
+          DeviceCategory.ColumnCompartment, DeviceSymbol );
 
         var ovenDeviceComponent =
         new ColumnOvenDeviceComponent( PlugIn, DeviceSymbol, ShutdownDeviceNode, StandbyDeviceNode );

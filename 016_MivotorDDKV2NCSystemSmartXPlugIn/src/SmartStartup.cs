@@ -15,7 +15,7 @@ namespace Mivotor.DDK.V2.NC_System.SmartXPlugIn
     //**************************************************************************
     // * Constants
     //**************************************************************************
-    private const DeviceCategory Category = DeviceCategory.COLUMNOVEN;
+    private const DeviceCategory Category = DeviceCategory.ColumnCompartment;
 
     //**************************************************************************
     // * Private Fields
@@ -51,11 +51,11 @@ namespace Mivotor.DDK.V2.NC_System.SmartXPlugIn
         // view, driver and instrument method scopes.
         plugIn.SmartStartup.Tasks.Add(
           new DeviceWakeUpTask( plugIn.Symbol, IsAnyFlowDeviceActive ),
-          DeviceCategory.PUMP, StartupScope.LOCALVIEW | StartupScope.DRIVER | StartupScope.INSTRUMENTMETHOD );
+          DeviceCategory.Pump, StartupScope.WakeUp | StartupScope.SystemStart | StartupScope.SystemRecondition );
         foreach ( var pumpDevice in m_pumpDevices )
         {
           var node = plugIn.SmartStartup.Settings.RegisterDevice(
-            DeviceCategory.PUMP, pumpDevice );
+            DeviceCategory.Pump, pumpDevice );
           new PumpFlowDeviceComponent(
             plugIn.SmartStartup, pumpDevice, node )
           {
@@ -72,7 +72,7 @@ namespace Mivotor.DDK.V2.NC_System.SmartXPlugIn
       {
         // Same fallback as at shutdown: without pumps, the module symbol is set up as a column
         // oven.
-        var node = plugIn.SmartStartup.Settings.RegisterDevice( DeviceCategory.COLUMNOVEN, plugIn.Symbol );
+        var node = plugIn.SmartStartup.Settings.RegisterDevice( DeviceCategory.ColumnCompartment, plugIn.Symbol );
         var component = new ColumnOvenDeviceComponent( plugIn.SmartStartup, plugIn.Symbol, node );
         component.CreateComponents(  );
       }
