@@ -27,7 +27,7 @@ namespace Host.SmartX
         public ISymbol Parent { get { return null; } }
         public SymbolType Type { get { return SymbolType.System; } }
         public AuditLevel AuditLevel { get { return AuditLevel.AllUsers; } }
-        public IEnumerable<ISymbol> Children { get { return m_Children; } }
+        public ISymbolCollection Children { get { return new SymbolCollection(m_Children); } }
 
         /// <summary>A device, a system command, or (dotted) a symbol below a device; null when none.</summary>
         public ISymbol Child(string name)

@@ -123,7 +123,7 @@ namespace Host.SmartX
         {
             var numeric = Type as ITypeNumeric;
             string value = CurrentValue == null ? "(none)"
-                : numeric != null ? (numeric.ToString(ValueAsDouble, new NumericFormatInfo(true)) + " " + numeric.Unit).TrimEnd() : ValueAsString;
+                : numeric != null ? (numeric.ToString(ValueAsDouble, new NumericFormatInfo(true)) + " " + numeric.DefaultUnit).TrimEnd() : ValueAsString;
             return base.Describe() + " = " + value + " (" + ValueState + ")" + (m_Value.Error.HasError ? "  error: " + m_Value.Error.Message : "");
         }
 
@@ -144,6 +144,7 @@ namespace Host.SmartX
             public IConstraintError ConstraintError { get { return m_Error; } }
             public ConstraintError Error { get { return m_Error; } }
             public ValidationState ValidationState { get; private set; }
+            public bool AllowNullValue { get; set; } = true;
 
             public double? Value
             {
