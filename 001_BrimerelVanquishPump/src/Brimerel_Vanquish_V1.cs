@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using CmHelpers;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.FluidicsAnalyzer;
 using Brimerel.Vanquish.Utils;
 
 namespace Brimerel.Vanquish.Pump {
@@ -23,7 +22,9 @@ namespace Brimerel.Vanquish.Pump {
         /// Error is 8 and no member uses 7. Keep the numbers explicit when adding members so that
         /// existing values do not shift.
         /// </summary>
-        Error = 8
+        Error = 8,
+        /// <summary>The LED bar is switched off by the driver (device disconnected).</summary>
+        Disabled = 9
     }
 
     /// <summary>
@@ -68,7 +69,7 @@ namespace Brimerel.Vanquish.Pump {
     /// <summary>
     /// Right is 0, so an unset PumpLocation reads as Right. No member means "not yet determined".
     /// </summary>
-    internal enum PumpLocation { Right, Left };
+    internal enum PumpLocation { Right, Left, Top, Bottom };
 
     // MEP
     internal enum MEPBlockLocation { Unknown, Left, Right };
@@ -137,7 +138,9 @@ namespace Brimerel.Vanquish.Pump {
         HPG,
 
         /// <summary>DGP</summary>
-        DGP
+        DGP,
+        /// <summary>The standard variant of a flow unit</summary>
+        Default
     }
 
     /// <summary>
@@ -172,7 +175,11 @@ namespace Brimerel.Vanquish.Pump {
         MicroS2,
 
         /// <summary> NCS</summary>
-        NCS
+        NCS,
+        /// <summary> H10 (Horizon)</summary>
+        H10,
+        /// <summary> Standard head</summary>
+        Default
 
     }
 
@@ -246,7 +253,12 @@ namespace Brimerel.Vanquish.Pump {
         /// <summary>
         /// psi: indicating that the pressure unit is psi.
         /// </summary>
-        psi
+        psi,
+
+        /// <summary>The same units under the names the leak test uses.</summary>
+        UNIT_PRESSURE_BAR = bar,
+        UNIT_PRESSURE_MPA = MPa,
+        UNIT_PRESSURE_PSI = psi
     }
 }
 

@@ -4,7 +4,6 @@ using CmHelpers;
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Utils;
-using Brimerel.Vanquish.Utils.ComponentInfo;
 
 namespace Brimerel.Vanquish.Pump
 {

@@ -333,7 +333,7 @@ namespace Brimerel.Vanquish.Pump
             // Check the parameters to see if it is of our interest.
             if (package.IsStatusFromProperty(m_internalWellnessPolicyName[ThisFlowUnitIndex]))
             {
-                int? value = (package.Response).GetIntParameterFromResponse(3);
+                int? value = VanquishUtilities.GetIntParameterFromResponse(package.Response, 3);
                 // The firmware reports milliliters as integers, converted here to liters, e.g.
                 // 2500 gives 2.5 L. The reset value is parameter 3 of the consumption response.
                 m_lastResetTotalConsumptionInLiter[ThisFlowUnitIndex] = value.HasValue ? value.Value / CMilliLitersPerLiter : (double?)null;
@@ -352,13 +352,13 @@ namespace Brimerel.Vanquish.Pump
             }
             else if (package.IsStatusFromProperty(m_totalConsumptionName[ThisFlowUnitIndex]))
             {
-                int? value = (package.Response).GetIntParameterFromResponse();
+                int? value = VanquishUtilities.GetIntParameterFromResponse(package.Response);
                 m_currentTotalConsumptionInLiter[ThisFlowUnitIndex] = value.HasValue ? value.Value / CMilliLitersPerLiter : (double?)null;
                 parameterUpdated = true;
             }
             else if (package.IsStatusFromProperty(m_internalFlowStr[ThisFlowUnitIndex]))
             {
-                int? value = (package.Response).GetIntParameterFromResponse();
+                int? value = VanquishUtilities.GetIntParameterFromResponse(package.Response);
                 // The raw flow value is scaled by 1/1000000.
                 m_currentFlow[ThisFlowUnitIndex] = value.HasValue ? value.Value / 1000000.0 : (double?)null;
                 parameterUpdated = true;
@@ -1071,7 +1071,7 @@ namespace Brimerel.Vanquish.Pump
 
             if (m_eluentIndex > 0)
             {
-                int? actual = response.GetIntParameterFromResponse(m_eluentIndex - 1);
+                int? actual = VanquishUtilities.GetIntParameterFromResponse(response, m_eluentIndex - 1);
                 if (actual != null)
                 {
                     // The GradBCD response carries the B, C and D shares scaled so that dividing
@@ -1086,7 +1086,7 @@ namespace Brimerel.Vanquish.Pump
                 value = 100.0; // start with the entire eluent
                 for (int i = 0; i < 3; i++)
                 {
-                    int? actual = response.GetIntParameterFromResponse(i);
+                    int? actual = VanquishUtilities.GetIntParameterFromResponse(response, i);
                     value -= Convert.ToDouble(actual)/10000;
                 }
             }

@@ -471,7 +471,7 @@ namespace Brimerel.Vanquish.Pump
                 }
             }
 
-            IType modelNoType = m_Driver.DDK.CreateString( 11 );
+            ITypeString modelNoType = m_Driver.DDK.CreateString( 11 );
             m_prop_modelNo = DDKDevice.CreateStandardProperty( StandardPropertyID.DeviceSubType, modelNoType );
             string mainDeviceSubtype = m_Driver.Cfg.DeviceParameter( "MainDevice",
                 "Subtype", "VH-P10-A" );

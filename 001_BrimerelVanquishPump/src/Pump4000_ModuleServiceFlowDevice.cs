@@ -5,6 +5,7 @@ using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Utils;
+using Mivotor.Pump4000Utils;
 
 namespace Brimerel.Vanquish.Pump
 {

@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Pump.Properties;
 using CmHelpers;
-using Brimerel.Vanquish.Utils.DiagnosticsShell2;
 
 namespace Brimerel.Vanquish.Pump
 {

@@ -327,7 +327,7 @@ namespace Brimerel.Vanquish.Pump
 			bool changeValue = false;
 			if (package.IsStatusFromProperty(m_internalWellnessPolicyName[ThisFlowUnitIndex]))
 			{
-				int? value_ul = package.Response.GetIntParameterFromResponse(3);
+				int? value_ul = VanquishUtilities.GetIntParameterFromResponse(package.Response, 3);
 				// Parameter 3 of the response is the total at the last reset, in µL. Dividing by
 				// 1000 gives liters, and a missing value stays null so no level is computed.
 				m_valueLastReset[ThisFlowUnitIndex] = value_ul == null? (double?)null: value_ul.Value / CMilliLitersPerLiter;
@@ -343,13 +343,13 @@ namespace Brimerel.Vanquish.Pump
 			}
 			else if (package.IsStatusFromProperty(m_totalConsumptionName[ThisFlowUnitIndex]))
 			{
-				int? value_ul = package.Response.GetIntParameterFromResponse();
+				int? value_ul = VanquishUtilities.GetIntParameterFromResponse(package.Response);
 				m_currentValue[ThisFlowUnitIndex] = value_ul == null? (double?)null: value_ul.Value / CMilliLitersPerLiter;
 				changeValue = true;
 			}
 			else if (package.IsStatusFromProperty(m_internalFlowStr[ThisFlowUnitIndex]))
 			{
-				int? value_nl = package.Response.GetIntParameterFromResponse();
+				int? value_nl = VanquishUtilities.GetIntParameterFromResponse(package.Response);
 				// Example: a reading of 1,000,000 becomes 1.0 in the unit used by the
 				// remaining-time formula.
 				m_currentFlow[ThisFlowUnitIndex] = value_nl == null ? (double?)null : value_nl.Value / 1000000.0; // per min;
@@ -357,19 +357,19 @@ namespace Brimerel.Vanquish.Pump
 			}
 			else if (m_sharedBottles && package.IsStatusFromProperty(m_internalWellnessPolicyName[SecondFlowUnitIndex]))
 			{
-				int? value_ul = package.Response.GetIntParameterFromResponse(3);
+				int? value_ul = VanquishUtilities.GetIntParameterFromResponse(package.Response, 3);
 				m_valueLastReset[SecondFlowUnitIndex] = value_ul == null ? (double?)null : value_ul.Value / CMilliLitersPerLiter;
 				changeValue = true;
 			}
 			else if (m_sharedBottles && package.IsStatusFromProperty(m_totalConsumptionName[SecondFlowUnitIndex]))
 			{
-				int? value_ul = package.Response.GetIntParameterFromResponse();
+				int? value_ul = VanquishUtilities.GetIntParameterFromResponse(package.Response);
 				m_currentValue[SecondFlowUnitIndex] = value_ul == null ? (double?)null : value_ul.Value / CMilliLitersPerLiter;
 				changeValue = true;
 			}
 			else if (m_sharedBottles && package.IsStatusFromProperty(m_internalFlowStr[SecondFlowUnitIndex]))
 			{
-				int? value_nl = package.Response.GetIntParameterFromResponse();
+				int? value_nl = VanquishUtilities.GetIntParameterFromResponse(package.Response);
 				m_currentFlow[SecondFlowUnitIndex] = value_nl == null ? (double?)null : value_nl.Value / 1000000.0; // per min;
 				changeValue = true;
 			}

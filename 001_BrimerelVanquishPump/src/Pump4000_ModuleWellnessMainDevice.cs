@@ -5,7 +5,6 @@ using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using CmHelpers;
 
-using Mivotor.FluidicsAnalyzer;
 
 using Brimerel.Vanquish.Utils;
 

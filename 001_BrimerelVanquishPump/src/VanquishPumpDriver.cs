@@ -5,13 +5,7 @@ namespace Brimerel.Vanquish.Pump
     using System.Diagnostics.CodeAnalysis;
 
     using Mivotor.Chromeleon.Symbols;
-    using Mivotor.Fluidics;
-    using Mivotor.FluidicsAnalyzer;
-    using Brimerel.Vanquish.Communication.Common;
-    using Brimerel.Vanquish.Utils.Diagnostics;
 
-    using CMDDK = Mivotor.CmDDK;
-    using CMHELPERS = Mivotor.CmHelpers;
     #endregion
 
     // Keep SA off due to the published analysis bug https://github.com/DotNetAnalyzers/StyleCopAnalyzers/issues/2722

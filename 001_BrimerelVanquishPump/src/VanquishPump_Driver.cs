@@ -14,7 +14,6 @@ using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Communication;
 using Brimerel.Vanquish.Pump.Properties;
 using Brimerel.Vanquish.Pump.Helper_Classes;
-using Brimerel.Vanquish.Pump.Helper_Classes.DeviceClasses;
 
 namespace Brimerel.Vanquish.Pump
 {
@@ -28,7 +27,7 @@ namespace Brimerel.Vanquish.Pump
         bool m_bHasDeterminedConnectedInstance;     // set in OnSendResponse once we receive the first unsolicited message but no end of status package 
         bool m_bGotExceptionLogEntry;               // During connect we need to know if stil libaration errors appeared, so we collect this flag here.
 
-        Brimerel.Vanquish.Utils.VanquishPump_ConfigurationParser m_configuration;  // XML configuration settings
+        VanquishPump_ConfigurationParser m_configuration;  // XML configuration settings
 
         IDriver                 m_theBaseDriver;
         ResourceManager         m_ErrorCodesManager;    // the manager responsible for the correct error texts

@@ -4,8 +4,8 @@ using Brimerel.Vanquish.Communication;
 using Brimerel.Vanquish.Pump.Helper_Classes;
 using Brimerel.Vanquish.Pump.Modules;
 using Brimerel.Vanquish.Utils;
+using Mivotor.Pump4000Utils;
 using Brimerel.Vanquish.Utils.Modules;
-using Brimerel.Vanquish.Utils.PropertyHandling;
 
 namespace Brimerel.Vanquish.Pump
 {

@@ -51,7 +51,9 @@ namespace Brimerel.Vanquish.Pump
 
 	public enum EFlowHandlerType
 	{
-	    Normal = 0
+	    Normal = 0,
+	    HighPressureValve = 1,
+	    HPGVariant = 2
 	}
 
 }

@@ -1043,6 +1043,14 @@ namespace Mivotor.Pump4000Utils
             return RelayParameter(relayName, "Name", relayName);
         }
 
+        /// <summary>
+        /// Gets the device's own number of the relay (IOIndex, 0 when not given)
+        /// </summary>
+        public int IOIndex(string relayName)
+        {
+            return int.Parse(RelayParameter(relayName, "IOIndex", "0"), System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         #endregion
 
         #region input parsing functions

@@ -416,6 +416,15 @@ namespace Mivotor.Pump4000Utils
         }
 
         /// <summary>
+        /// Returns the string parameter at a position of a response (without quotes), or null where there is none
+        /// </summary>
+        public static string GetStringParameterFromResponse(string response, int index)
+        {
+            string[] values = GetStringParametersFromResponse(response);
+            return values != null && index >= 0 && index < values.Length ? values[index].Trim('"') : null;
+        }
+
+        /// <summary>
         /// Gets raw string parameters from response (without quotes)
         /// </summary>
         /// <param name="response">The response string</param>
@@ -430,6 +439,88 @@ namespace Mivotor.Pump4000Utils
             {
                 return null;
             }
+        }
+
+        /// <summary>
+        /// How strings travel in a response: as they are (TokenInData), or Base64 of their UTF-8 bytes, bare or in quotes.
+        /// </summary>
+        public enum StringEncodingMode
+        {
+            TokenInData,
+            Base64,
+            QuotedBase64,
+        }
+
+        /// <summary>
+        /// Gets the string parameters from a response, each decoded from the given encoding
+        /// </summary>
+        public static string[] GetStringParametersFromResponse(string response, StringEncodingMode mode)
+        {
+            if (string.IsNullOrEmpty(response) || !response.Contains("="))
+            {
+                return null;
+            }
+            string[] values = response.Substring(1 + response.IndexOf('=')).TrimEnd('\n').Split(new char[] { ',' });
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = DecodeString(values[i].Trim('"'), mode);
+            }
+            return values;
+        }
+
+        /// <summary>
+        /// Encodes a string for sending (without the quotes of QuotedBase64, which the caller adds)
+        /// </summary>
+        public static string EncodeString(string value, StringEncodingMode mode)
+        {
+            if (mode == StringEncodingMode.TokenInData || value == null)
+            {
+                return value;
+            }
+            return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(value));
+        }
+
+        /// <summary>
+        /// Decodes a string as received (quotes already removed); text that is no Base64 stays as it is
+        /// </summary>
+        public static string DecodeString(string value, StringEncodingMode mode)
+        {
+            if (mode == StringEncodingMode.TokenInData || string.IsNullOrEmpty(value))
+            {
+                return value;
+            }
+            try
+            {
+                return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(value));
+            }
+            catch (FormatException)
+            {
+                return value;
+            }
+        }
+
+        /// <summary>
+        /// The offset of local time to UTC now, in seconds
+        /// </summary>
+        public static int GetUTCOffsetInSeconds()
+        {
+            return (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalSeconds;
+        }
+
+        /// <summary>
+        /// A time as the device sends it (seconds since 1970 UTC, and the UTC offset in seconds) as local date and time text
+        /// </summary>
+        public static string ParseTimeT(string seconds, string utcOffsetSeconds)
+        {
+            long sec;
+            int offset;
+            if (!long.TryParse(seconds, out sec))
+            {
+                return string.Empty;
+            }
+            int.TryParse(utcOffsetSeconds, out offset);
+            DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(sec + offset);
+            return time.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the host program driving an instrument driver: `driver ASSEMBLY [-c CONFIG.xml] [COMMANDFILE]`.
+// Stand-in for the host program driving an instrument driver: `driver ASSEMBLY [-d DRIVERID] [-c CONFIG.xml] [COMMANDFILE]`.
 using System;
 using System.Globalization;
 using System.IO;
@@ -10,7 +10,7 @@ using Mivotor.Chromeleon.Kit;
 namespace Host
 {
     /// <summary>
-    /// Loads the driver part by path, finds its [DriverID] class, sets its configuration (from CONFIG.xml, else the
+    /// Loads the driver part by path, finds its [DriverID] class (the one named by -d where the part has several), sets its configuration (from CONFIG.xml, else the
     /// driver's own default), calls InitPorts (where it has one), Init and Connect as the host does, then reads commands
     /// from COMMANDFILE or standard input: tree | get Device.Property | set Device.Property value |
     /// do Device.Command [name=value ...] | send text | wait seconds | preflight flags steps | quit.
@@ -20,11 +20,13 @@ namespace Host
     {
         public static int Run(string[] args)
         {
-            string assemblyPath = null, configPath = null, commandPath = null;
+            string assemblyPath = null, configPath = null, commandPath = null, driverId = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "-c" && i + 1 < args.Length)
                     configPath = args[++i];
+                else if (args[i] == "-d" && i + 1 < args.Length)
+                    driverId = args[++i];
                 else if (assemblyPath == null)
                     assemblyPath = args[i];
                 else
@@ -32,11 +34,11 @@ namespace Host
             }
             if (assemblyPath == null)
             {
-                Console.Error.WriteLine("usage: Host.exe driver ASSEMBLY [-c CONFIG.xml] [COMMANDFILE]");
+                Console.Error.WriteLine("usage: Host.exe driver ASSEMBLY [-d DRIVERID] [-c CONFIG.xml] [COMMANDFILE]");
                 return 2;
             }
 
-            Type driverType = FindDriver(Assembly.LoadFrom(Path.GetFullPath(assemblyPath)));
+            Type driverType = FindDriver(Assembly.LoadFrom(Path.GetFullPath(assemblyPath)), driverId);
             if (driverType == null)
             {
                 Console.Error.WriteLine("no [DriverID] driver in " + assemblyPath);
@@ -94,10 +96,11 @@ namespace Host
             return 0;
         }
 
-        private static Type FindDriver(Assembly assembly)
+        private static Type FindDriver(Assembly assembly, string driverId)
         {
             foreach (Type t in assembly.GetTypes())
-                if (typeof(IDriver).IsAssignableFrom(t) && t.IsDefined(typeof(DriverIDAttribute), false))
+                if (typeof(IDriver).IsAssignableFrom(t) && t.IsDefined(typeof(DriverIDAttribute), false)
+                    && (driverId == null || ((DriverIDAttribute)t.GetCustomAttributes(typeof(DriverIDAttribute), false)[0]).ID == driverId))
                     return t;
             return null;
         }

@@ -27,7 +27,7 @@ namespace Brimerel.Vanquish.Pump.Helper_Classes
                 IPropertyAssignmentStep propertyStep = step as IPropertyAssignmentStep;
                 // Only command steps and property assignments name a symbol; every other step type
                 // is skipped.
-                ISymbol symbol = commandStep?.Command ?? propertyStep?.Property;
+                ISymbol symbol = (ISymbol)commandStep?.Command ?? propertyStep?.Property;
                 if (symbol != null)
                 {
                     // A symbol on a fluidics component belongs to the component, whose owner is
@@ -55,18 +55,18 @@ namespace Brimerel.Vanquish.Pump.Helper_Classes
             string otherInstrumentName = string.Empty;
             // Flow unit one is read without a null check, while flow unit two may be null on a
             // single flow unit pump. An instrument counts only while its sequence is running.
-            RunContext_InstrumentID instrumentIDFlowUnitOne = flowUnits[(int)VanquishFlowUnitIndex.FlowUnit01].SequenceRunning ? flowUnits[(int)VanquishFlowUnitIndex.FlowUnit01].Instrument : RunContext_InstrumentID.RunContext_InstrumentID_NONE;
-            RunContext_InstrumentID instrumentIDFlowUnitTwo = flowUnits[(int)VanquishFlowUnitIndex.FlowUnit02] == null ? RunContext_InstrumentID.RunContext_InstrumentID_NONE : flowUnits[(int)VanquishFlowUnitIndex.FlowUnit02].SequenceRunning ? flowUnits[(int)VanquishFlowUnitIndex.FlowUnit02].Instrument : RunContext_InstrumentID.RunContext_InstrumentID_NONE;
+            InstrumentID instrumentIDFlowUnitOne = flowUnits[(int)VanquishFlowUnitIndex.FlowUnit01].SequenceRunning ? flowUnits[(int)VanquishFlowUnitIndex.FlowUnit01].Instrument : InstrumentID.RunContext_InstrumentID_NONE;
+            InstrumentID instrumentIDFlowUnitTwo = flowUnits[(int)VanquishFlowUnitIndex.FlowUnit02] == null ? InstrumentID.RunContext_InstrumentID_NONE : flowUnits[(int)VanquishFlowUnitIndex.FlowUnit02].SequenceRunning ? flowUnits[(int)VanquishFlowUnitIndex.FlowUnit02].Instrument : InstrumentID.RunContext_InstrumentID_NONE;
             // Only manual runs are checked; for any other run the result stays empty.
             if (runContext.IsManual)
             {
-                if ((runContext.InstrumentID != instrumentIDFlowUnitOne && instrumentIDFlowUnitOne != RunContext_InstrumentID.RunContext_InstrumentID_NONE) || (runContext.InstrumentID != instrumentIDFlowUnitTwo && instrumentIDFlowUnitTwo != RunContext_InstrumentID.RunContext_InstrumentID_NONE))
+                if ((runContext.InstrumentID != instrumentIDFlowUnitOne && instrumentIDFlowUnitOne != InstrumentID.RunContext_InstrumentID_NONE) || (runContext.InstrumentID != instrumentIDFlowUnitTwo && instrumentIDFlowUnitTwo != InstrumentID.RunContext_InstrumentID_NONE))
                 {
                     // A name is resolved only when at most one flow unit serves a running
                     // sequence. If both do, the result stays empty.
-                    if (instrumentIDFlowUnitOne == RunContext_InstrumentID.RunContext_InstrumentID_NONE || instrumentIDFlowUnitTwo == RunContext_InstrumentID.RunContext_InstrumentID_NONE)
+                    if (instrumentIDFlowUnitOne == InstrumentID.RunContext_InstrumentID_NONE || instrumentIDFlowUnitTwo == InstrumentID.RunContext_InstrumentID_NONE)
                     {
-                        RunContext_InstrumentID otherInstrumentId = instrumentIDFlowUnitOne != RunContext_InstrumentID.RunContext_InstrumentID_NONE ? instrumentIDFlowUnitOne : instrumentIDFlowUnitTwo;
+                        InstrumentID otherInstrumentId = instrumentIDFlowUnitOne != InstrumentID.RunContext_InstrumentID_NONE ? instrumentIDFlowUnitOne : instrumentIDFlowUnitTwo;
                         // Converts through the integer value, so this relies on both instrument ID
                         // enums sharing numeric values.
                         otherInstrumentName = ddk.GetInstrumentName((InstrumentID)(Convert.ToInt32(otherInstrumentId)));

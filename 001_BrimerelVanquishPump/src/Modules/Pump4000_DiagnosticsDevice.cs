@@ -1,7 +1,6 @@
 using CmHelpers;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Symbols.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

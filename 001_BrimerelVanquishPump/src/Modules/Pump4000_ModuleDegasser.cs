@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
-using BrimerelFisher.Vanquish.Utils;
+using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Pump.Properties;
 using CmHelpers; // UnitConversionEx
 

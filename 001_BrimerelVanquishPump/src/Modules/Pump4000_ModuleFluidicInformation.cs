@@ -211,7 +211,7 @@ namespace Brimerel.Vanquish.Pump.Modules
             }
 
             DeviceListBuilder builder = new DeviceListBuilder(m_FluidicData, GetPath(m_DDKDevice));
-            string[] devLists = builder.GetList();
+            IEnumerable<string> devLists = builder.GetList();
 
             foreach (string s in devLists)
             {

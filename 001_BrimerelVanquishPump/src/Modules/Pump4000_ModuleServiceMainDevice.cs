@@ -458,7 +458,7 @@ namespace Brimerel.Vanquish.Pump.Modules
                 string errMsg = null;
                 string errSource = null;
                 if (ParseErrorMessage.ParseMessage(cmd.Response, m_Driver.ErrorCodesManager,
-                                                        ref errMsg, ref errSource, ref auditLevel))
+                                                        out errMsg, out errSource, out auditLevel))
                 {
                     string prefix = m_Driver.Main.GetPrefixFromSource(errSource);
                     auditMsg = Properties.Resources.GetServiceCodeErrorWithResult + prefix + errMsg;
@@ -604,7 +604,7 @@ namespace Brimerel.Vanquish.Pump.Modules
                 // result is not checked, so msg and source may stay null and the audit then
                 // carries only the resource text.
                 AuditLevel lvl = AuditLevel.Message;
-                ParseErrorMessage.ParseMessage(cmd.Response, m_Driver.ErrorCodesManager, ref msg, ref source, ref lvl);
+                ParseErrorMessage.ParseMessage(cmd.Response, m_Driver.ErrorCodesManager, out msg, out source, out lvl);
                 string prefix = m_Driver.Main.GetPrefixFromSource(source);
                 DDKMainDevice.AuditMessage(lvl, string.Format(Properties.Resources.ErrorServiceCode, (prefix + msg)));
                 m_prop_ServiceCode.Update(0);

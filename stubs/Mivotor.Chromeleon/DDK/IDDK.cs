@@ -7,9 +7,20 @@ namespace Mivotor.Chromeleon.DDK
     {
         IDevice CreateDevice(string name, string helpText);
         IChannel CreateChannel(string name, string helpText, ITypeDouble signalType);
-        ITypeString CreateString(int maxLength);
+        ITypeString CreateString(int maximumLength);
         ITypeInt CreateInt(int lowerLimit, int upperLimit);
-        ITypeDouble CreateDouble(double lowerLimit, double upperLimit, int precision);
+        ITypeDouble CreateDouble(double minimum, double maximum, int digits);
+        IDevice CreateDeviceOnInstrument(string name, string helpText, long instrumentMap);
+        IChannel CreateChannelOnInstrument(string name, string helpText, ITypeDouble signalType, long instrumentMap);
+        IInputPort_Provider CreateInputPort(IPortProvidingDriver driver, string name);
+        IPumpStrokePort_Provider CreatePumpStrokePort(IPortProvidingDriver driver, string name);
+        /// <summary>The instruments the driver is configured for (one bit each).</summary>
+        long? InstrumentMap { get; }
+        /// <summary>Writes to the audit trail of the driver (not of a device).</summary>
+        void AuditMessage(AuditLevel level, string text);
+        string GetInstrumentName(InstrumentID instrument);
+        DiagnosticsV2.IDiagnostics Diagnostics { get; }
+        ILogger Logger { get; }
         /// <summary>The driver tells the host that its instrument is no longer connected.</summary>
         void Disconnect();
     }

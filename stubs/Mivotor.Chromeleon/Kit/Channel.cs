@@ -30,7 +30,7 @@ namespace Mivotor.Chromeleon.Kit
         }
 
         public DoubleType SignalType { get; private set; }
-        public IDevice Owner { get; private set; }
+        public new IDevice Owner { get; private set; }
         public string PhysicalQuantity { get; set; }
         public IDoubleProperty SignalFactorProperty { get; private set; }
         public IIntProperty TimeStepFactorProperty { get; private set; }
@@ -57,15 +57,41 @@ namespace Mivotor.Chromeleon.Kit
             get { lock (Ddk.Lock) return m_Data.ToArray(); }
         }
 
-        public void SetOwner(IDevice owner)
+        public new void SetOwner(IDevice owner)
         {
+            base.SetOwner(owner);
             Owner = owner;
+        }
+
+        public bool NeedsIntegration { get; set; } = true;
+
+        /// <summary>The report calculations the driver asked for on this channel.</summary>
+        public string Calculations { get; private set; } = "";
+
+        public void CreatePumpRippleCalculator(double thresholdPressure, double eluentB, double x, double y, int decimalPlaces)
+        {
+            Calculations += string.Format(System.Globalization.CultureInfo.InvariantCulture, "ripple(threshold {0}) ", thresholdPressure);
+        }
+
+        public void CreatePressureChannelLinearityCalculator(double eluentB, double pressureDeviation, int reverseDigits, double maxFlowLimit, double flow, int decimalPlaces, double noiseMultiplier, int maxIterations)
+        {
+            Calculations += string.Format(System.Globalization.CultureInfo.InvariantCulture, "linearity(flow {0}) ", flow);
         }
 
         public void UpdateData(DataPoint[] data)
         {
             lock (Ddk.Lock)
                 m_Data.AddRange(data);
+        }
+
+        public void UpdateData(int index, int[] values)
+        {
+            lock (Ddk.Lock)
+            {
+                int time = m_Data.Count == 0 ? 0 : m_Data[m_Data.Count - 1].Time + 1;
+                for (int i = 0; i < values.Length; i++)
+                    m_Data.Add(new DataPoint(time + index + i, values[i]));
+            }
         }
 
         public void NoMoreData()

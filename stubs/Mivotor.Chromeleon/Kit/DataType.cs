@@ -6,6 +6,10 @@ namespace Mivotor.Chromeleon.Kit
     public abstract class DataType : IDataType
     {
         public string Unit { get; set; }
+        public double? Minimum { get; set; }
+        public double? Maximum { get; set; }
+        public bool NamedValuesOnly { get; set; }
+        public abstract void AddNamedValue(string name, double value);
 
         /// <summary>Parses a value typed by the user; throws FormatException or ArgumentException.</summary>
         public abstract object Parse(string text);

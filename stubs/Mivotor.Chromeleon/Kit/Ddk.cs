@@ -15,10 +15,13 @@ namespace Mivotor.Chromeleon.Kit
         private readonly List<Device> m_Devices = new List<Device>();
         private readonly List<string> m_AuditTrail = new List<string>();
         private readonly TextWriter m_Output;
+        private readonly List<Port> m_Ports = new List<Port>();
+        private readonly Diagnostics m_Diagnostics;
 
         public Ddk(TextWriter output)
         {
             m_Output = output;
+            m_Diagnostics = new Diagnostics(this);
             IsConnected = true;
         }
 
@@ -49,9 +52,64 @@ namespace Mivotor.Chromeleon.Kit
             return Add(new Channel(this, name, helpText, (DoubleType)signalType));
         }
 
-        public ITypeString CreateString(int maxLength)
+        public IDevice CreateDeviceOnInstrument(string name, string helpText, long instrumentMap)
         {
-            return new StringType(maxLength);
+            return Add(new Device(this, name, helpText) { InstrumentMap = instrumentMap });
+        }
+
+        public IChannel CreateChannelOnInstrument(string name, string helpText, ITypeDouble signalType, long instrumentMap)
+        {
+            return Add(new Channel(this, name, helpText, (DoubleType)signalType) { InstrumentMap = instrumentMap });
+        }
+
+        public IInputPort_Provider CreateInputPort(IPortProvidingDriver driver, string name)
+        {
+            return AddPort(driver, name);
+        }
+
+        public IPumpStrokePort_Provider CreatePumpStrokePort(IPortProvidingDriver driver, string name)
+        {
+            return AddPort(driver, name);
+        }
+
+        private Port AddPort(IPortProvidingDriver driver, string name)
+        {
+            Port port = new Port(this, driver.GetType().Name, name);
+            lock (Lock)
+                m_Ports.Add(port);
+            return port;
+        }
+
+        /// <summary>The ports the drivers provide.</summary>
+        public IList<Port> Ports
+        {
+            get { lock (Lock) return m_Ports.ToArray(); }
+        }
+
+        /// <summary>The instrument the driver runs on: instrument 1.</summary>
+        public long? InstrumentMap { get { return 1; } }
+
+        public void AuditMessage(AuditLevel level, string text)
+        {
+            string line = "audit [" + LevelName(level) + "] " + text;
+            lock (Lock)
+            {
+                m_AuditTrail.Add(line);
+                Write(line);
+            }
+        }
+
+        public string GetInstrumentName(InstrumentID instrument)
+        {
+            return "Instrument" + (long)instrument;
+        }
+
+        public DDK.DiagnosticsV2.IDiagnostics Diagnostics { get { return m_Diagnostics; } }
+        public ILogger Logger { get { return m_Diagnostics; } }
+
+        public ITypeString CreateString(int maximumLength)
+        {
+            return new StringType(maximumLength);
         }
 
         public ITypeInt CreateInt(int lowerLimit, int upperLimit)
@@ -59,9 +117,9 @@ namespace Mivotor.Chromeleon.Kit
             return new IntType(lowerLimit, upperLimit);
         }
 
-        public ITypeDouble CreateDouble(double lowerLimit, double upperLimit, int precision)
+        public ITypeDouble CreateDouble(double minimum, double maximum, int digits)
         {
-            return new DoubleType(lowerLimit, upperLimit, precision);
+            return new DoubleType(minimum, maximum, digits);
         }
 
         public void Disconnect()
@@ -73,12 +131,21 @@ namespace Mivotor.Chromeleon.Kit
 
         internal void Audit(Device device, AuditLevel level, string text)
         {
-            string line = "audit " + device.Name + " [" + level + "] " + text;
+            string line = "audit " + device.Name + " [" + LevelName(level) + "] " + text;
             lock (Lock)
             {
                 m_AuditTrail.Add(line);
                 Write(line);
             }
+        }
+
+        private static readonly string[] s_LevelNames = { "Normal", "Warning", "Abort", "Emergency", "AuditMessage", "AuditWarning", "AuditWarningAudit", "AuditArchiveProtocol", "Debug" };
+
+        /// <summary>One name per level (the parts' aliases share the values); status flags are left out.</summary>
+        private static string LevelName(AuditLevel level)
+        {
+            int value = (int)level & 0xFF;
+            return level == AuditLevel.AuditOff ? "AuditOff" : value < s_LevelNames.Length ? s_LevelNames[value] : value.ToString();
         }
 
         /// <summary>Prints a line of the host, in turn with the driver's audit lines.</summary>
@@ -135,15 +202,13 @@ namespace Mivotor.Chromeleon.Kit
             property.Set(text);
         }
 
-        /// <summary>Runs a command by hand (retention time 0). Commands of this kit take no parameters.</summary>
+        /// <summary>Runs a command by hand (retention time 0) with "name=value" parameters.</summary>
         public void RunCommand(string path, params string[] parameters)
         {
             Command command = Find(path) as Command;
             if (command == null)
                 throw new ArgumentException(path + " is no command");
-            if (parameters.Length > 0)
-                throw new ArgumentException(path + " takes no parameter " + parameters[0]);
-            command.Run(new RetentionTime(0));
+            command.Run(new RetentionTime(0), parameters, null);
         }
 
         /// <summary>

@@ -18,7 +18,33 @@ namespace Mivotor.Chromeleon.Kit
         }
 
         public Ddk Ddk { get; private set; }
+        public long InstrumentMap { get; internal set; } = 1;
+        public event PreflightEventHandler OnPreflightBegin;
         public event PreflightEventHandler OnPreflightEnd;
+        public event PreflightEventHandler OnTransferPreflightToRun;
+        public event PreflightEventHandler OnPreflightSync;
+        public event PreflightEventHandler OnPreflightLatch;
+        public event RuntimeEventHandler OnSync;
+        public event RuntimeEventHandler OnLatch;
+        public event BatchPreflightEventHandler OnBatchPreflightBegin;
+        public event BatchPreflightEventHandler OnBatchPreflightEnd;
+        public event SequencePreflightEventHandler OnSequenceStart;
+        public event SequenceChangeEventHandler OnSequenceChange;
+        public event SequencePreflightEventHandler OnSequenceEnd;
+        public event BroadcastEventHandler OnBroadcast;
+
+        public IFlowHandler CreateFlowHandler(ITypeDouble flowType, int numberOfComponents, int numberOfFlowUnits)
+        {
+            return new FlowHandler(this, (DoubleType)flowType, numberOfComponents);
+        }
+
+        /// <summary>The host tells the device of an event of the instrument (a broadcast).</summary>
+        public void RaiseBroadcast(Broadcast broadcast)
+        {
+            BroadcastEventHandler handler = OnBroadcast;
+            if (handler != null)
+                handler(new BroadcastEventArgs(broadcast, RunContext.Manual()));
+        }
 
         /// <summary>Shown in the symbol table (a channel may be excluded).</summary>
         public virtual bool Visible { get { return true; } }
@@ -65,6 +91,27 @@ namespace Mivotor.Chromeleon.Kit
             return property;
         }
 
+        public AuditLevel AuditLevel { get; set; }
+        public IDevice OwnerDevice { get; private set; }
+
+        public void SetOwner(IDevice owner)
+        {
+            OwnerDevice = owner;
+        }
+
+        public IIntProperty CreateBooleanProperty(string name, string helpText, string falseName, string trueName)
+        {
+            IntType type = new IntType(0, 1);
+            type.AddNamedValue(falseName, 0);
+            type.AddNamedValue(trueName, 1);
+            return Add(new IntProperty(this, this, name, helpText, type));
+        }
+
+        public void AuditSetProperty(RetentionTime retentionTime, AuditLevel level, string propertyName, string newValue)
+        {
+            AuditMessage(level, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F3} min  {1} = {2}", retentionTime == null ? 0.0 : retentionTime.Minutes, propertyName, newValue));
+        }
+
         public ICommand CreateCommand(string name, string helpText)
         {
             return Add(new Command(this, name, helpText));
@@ -87,8 +134,21 @@ namespace Mivotor.Chromeleon.Kit
                 m_Ready.Update(0);
         }
 
+        /// <summary>A preflight of a program: begin, the program's steps (property and command handlers), end.</summary>
         public void RunPreflight(IRunContext runContext)
         {
+            PreflightEventHandler begin = OnPreflightBegin;
+            if (begin != null)
+                begin(new PreflightEventArgs(runContext));
+            foreach (IProgramStep step in runContext.ProgramSteps)
+            {
+                CommandStep commandStep = step as CommandStep;
+                if (commandStep != null && ((Symbol)commandStep.Command).Device == this)
+                    ((Command)commandStep.Command).Preflight(step.Retention, runContext);
+                PropertyAssignmentStep assignment = step as PropertyAssignmentStep;
+                if (assignment != null && ((Symbol)assignment.Property).Device == this)
+                    ((Property)assignment.Property).Preflight(assignment.Value, step.Retention, runContext);
+            }
             PreflightEventHandler handler = OnPreflightEnd;
             if (handler != null)
                 handler(new PreflightEventArgs(runContext));
@@ -109,6 +169,12 @@ namespace Mivotor.Chromeleon.Kit
                 case StandardPropertyID.IntControl_Ready: return "Ready";
                 case StandardPropertyID.CurrentLimitValueRO: return "Nominal";
                 case StandardPropertyID.CurrentReadbackRO: return "Value";
+                case StandardPropertyID.SerialNumber: return "SerialNo";
+                case StandardPropertyID.Fluidics: return "Fluidics";
+                case StandardPropertyID.LowerLimit: return "LowerLimit";
+                case StandardPropertyID.HighLimit: return "UpperLimit";
+                case StandardPropertyID.ErrorLimit: return "ErrorLimit";
+                case StandardPropertyID.WarningLimit: return "WarningLimit";
                 default: throw new ArgumentOutOfRangeException("id");
             }
         }

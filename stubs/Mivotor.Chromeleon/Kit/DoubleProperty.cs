@@ -10,7 +10,9 @@ namespace Mivotor.Chromeleon.Kit
         {
         }
 
-        public void Update(double value)
+        double? IDoubleProperty.Value { get { return (double?)Value; } }
+        ITypeDouble IDoubleProperty.DataType { get { return (DoubleType)Type; } }
+        public void Update(double? value)
         {
             Store(value);
         }
@@ -22,7 +24,7 @@ namespace Mivotor.Chromeleon.Kit
 
         public override IPropertyValue ToPropertyValue(object value)
         {
-            return new DoubleValue((double?)value);
+            return new DoubleValue((double?)value) { Property = this };
         }
     }
 }

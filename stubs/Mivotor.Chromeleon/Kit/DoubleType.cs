@@ -1,5 +1,6 @@
 // Stand-in for the host program's floating-point type (behind ITypeDouble): limits and precision.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using Mivotor.Chromeleon.Symbols;
 
@@ -9,14 +10,23 @@ namespace Mivotor.Chromeleon.Kit
     {
         public DoubleType(double lowerLimit, double upperLimit, int precision)
         {
-            LowerLimit = lowerLimit;
-            UpperLimit = upperLimit;
+            Minimum = lowerLimit;
+            Maximum = upperLimit;
             Precision = precision;
         }
 
-        public double LowerLimit { get; private set; }
-        public double UpperLimit { get; private set; }
-        public int Precision { get; private set; }
+        public double LowerLimit { get { return Minimum ?? double.MinValue; } }
+        public double UpperLimit { get { return Maximum ?? double.MaxValue; } }
+        public int Precision { get; set; }
+        public int Digits { get { return Precision; } set { Precision = value; } }
+
+        /// <summary>Named values of the type (an enumeration kept as a double).</summary>
+        public IDictionary<double, string> NamedValues { get; } = new Dictionary<double, string>();
+
+        public override void AddNamedValue(string name, double value)
+        {
+            NamedValues[value] = name;
+        }
 
         public override object Parse(string text)
         {

@@ -5,6 +5,8 @@ namespace Mivotor.Chromeleon.Kit
 {
     public class DoubleValue : IDoublePropertyValue
     {
+        public IProperty Property { get; set; }
+
         public DoubleValue(double? value)
         {
             Value = value;

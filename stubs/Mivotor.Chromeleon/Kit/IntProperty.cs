@@ -10,7 +10,10 @@ namespace Mivotor.Chromeleon.Kit
         {
         }
 
-        public void Update(int value)
+        int? IIntProperty.Value { get { return (int?)Value; } }
+        ITypeInt IIntProperty.DataType { get { return (IntType)Type; } }
+
+        public void Update(int? value)
         {
             Store(value);
         }
@@ -22,7 +25,7 @@ namespace Mivotor.Chromeleon.Kit
 
         public override IPropertyValue ToPropertyValue(object value)
         {
-            return new IntValue((int?)value);
+            return new IntValue((int?)value) { Property = this };
         }
     }
 }

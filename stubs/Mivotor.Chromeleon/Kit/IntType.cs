@@ -12,12 +12,17 @@ namespace Mivotor.Chromeleon.Kit
 
         public IntType(int lowerLimit, int upperLimit)
         {
-            LowerLimit = lowerLimit;
-            UpperLimit = upperLimit;
+            Minimum = lowerLimit;
+            Maximum = upperLimit;
         }
 
-        public int LowerLimit { get; private set; }
-        public int UpperLimit { get; private set; }
+        public int LowerLimit { get { return (int)(Minimum ?? int.MinValue); } }
+        public int UpperLimit { get { return (int)(Maximum ?? int.MaxValue); } }
+
+        public override void AddNamedValue(string name, double value)
+        {
+            AddNamedValue(name, (int)value);
+        }
 
         public void AddNamedValue(string name, int value)
         {
@@ -30,7 +35,7 @@ namespace Mivotor.Chromeleon.Kit
                 if (string.Equals(named.Key, text, StringComparison.OrdinalIgnoreCase))
                     return named.Value;
             int value = int.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
-            if ((value < LowerLimit || value > UpperLimit) && NameOf(value) == null)
+            if ((value < LowerLimit || value > UpperLimit || NamedValuesOnly) && NameOf(value) == null)
                 throw new ArgumentException(string.Format("{0} is outside {1}..{2}.", value, LowerLimit, UpperLimit));
             return value;
         }

@@ -5,6 +5,8 @@ namespace Mivotor.Chromeleon.Kit
 {
     public class IntValue : IIntPropertyValue
     {
+        public IProperty Property { get; set; }
+
         public IntValue(int? value)
         {
             Value = value;

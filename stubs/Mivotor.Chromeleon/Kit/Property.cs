@@ -11,7 +11,7 @@ namespace Mivotor.Chromeleon.Kit
         protected Property(Device device, ISymbol owner, string name, string helpText, DataType dataType)
             : base(device, name, helpText)
         {
-            Owner = owner;
+            m_Owner = owner;
             Type = dataType;
             AuditLevel = AuditLevel.Normal;
             Writeable = true;
@@ -19,11 +19,31 @@ namespace Mivotor.Chromeleon.Kit
 
         public DataType Type { get; private set; }
         IDataType IProperty.DataType { get { return Type; } }
-        public ISymbol Owner { get; internal set; }
+        private ISymbol m_Owner;
+        public override ISymbol Owner { get { return m_Owner; } }
         public AuditLevel AuditLevel { get; set; }
         public bool ImmediateNotReady { get; set; }
         public bool Writeable { get; set; }
         public event SetPropertyEventHandler OnSetProperty;
+        public event SetPropertyEventHandler OnPreflightSetProperty;
+        IDataType IProperty.ValueType { get { return Type; } }
+        IDevice IProperty.Device { get { return Device; } }
+        public bool RampSyntax { get; set; }
+        public event SetRampEventHandler OnSetRamp;
+        public event SetRampEventHandler OnPreflightSetRamp;
+
+        /// <summary>The host sets a ramp (from start to end over minutes) on the property, by hand or in a preflight.</summary>
+        public void SetRamp(double start, double end, double minutes, IRunContext runContext, bool preflight)
+        {
+            SetRampEventArgs args = new SetDoubleRampEventArgs(start, end, new RetentionTime(minutes));
+            args.Property = this;
+            args.RunContext = runContext;
+            SetRampEventHandler handler = preflight ? OnPreflightSetRamp : OnSetRamp;
+            if (handler != null)
+                handler(args);
+        }
+
+
 
         /// <summary>The value last updated by the driver (null before the first update).</summary>
         public object Value
@@ -50,10 +70,35 @@ namespace Mivotor.Chromeleon.Kit
             object value = Type.Parse(text);
             if (ImmediateNotReady)
                 Device.MarkNotReady();
-            OnSetProperty(CreateArgs(value));
+            SetPropertyEventArgs args = CreateArgs(value);
+            args.Property = this;
+            args.RunContext = RunContext.Manual();
+            OnSetProperty(args);
         }
 
         protected abstract SetPropertyEventArgs CreateArgs(object value);
+
+        /// <summary>A preflight meets a step that sets the property.</summary>
+        internal void Preflight(IPropertyValue value, RetentionTime time, IRunContext runContext)
+        {
+            SetPropertyEventHandler handler = OnPreflightSetProperty;
+            if (handler == null)
+                return;
+            SetPropertyEventArgs args = CreateArgs(ValueOf(value));
+            args.Property = this;
+            args.RunContext = runContext;
+            args.RetentionTime = time;
+            handler(args);
+        }
+
+        private static object ValueOf(IPropertyValue value)
+        {
+            if (value is IIntPropertyValue)
+                return ((IIntPropertyValue)value).Value;
+            if (value is IDoublePropertyValue)
+                return ((IDoublePropertyValue)value).Value;
+            return value == null ? null : value.ToString();
+        }
 
         /// <summary>The value as a program step or a precondition holds it.</summary>
         public abstract IPropertyValue ToPropertyValue(object value);

@@ -10,6 +10,9 @@ namespace Mivotor.Chromeleon.Kit
         {
         }
 
+        string IStringProperty.Value { get { return (string)Value; } }
+        ITypeString IStringProperty.DataType { get { return (StringType)Type; } }
+
         public void Update(string value)
         {
             Store(value);

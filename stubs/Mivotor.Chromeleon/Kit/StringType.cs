@@ -13,6 +13,11 @@ namespace Mivotor.Chromeleon.Kit
 
         public int MaxLength { get; private set; }
 
+        public override void AddNamedValue(string name, double value)
+        {
+            throw new NotSupportedException("A string type has no named values.");
+        }
+
         public override object Parse(string text)
         {
             if (text.Length > MaxLength)

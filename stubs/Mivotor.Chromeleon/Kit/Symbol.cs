@@ -13,7 +13,12 @@ namespace Mivotor.Chromeleon.Kit
         }
 
         public string Name { get; private set; }
-        public string HelpText { get; private set; }
+        public virtual ISymbol Owner { get { return Device == this ? null : Device; } }
+        public SymbolType Type
+        {
+            get { return this is Device ? SymbolType.DEVICE : this is Property ? SymbolType.PROPERTY : this is Command ? SymbolType.COMMAND : SymbolType.STRUCT; }
+        }
+        public string HelpText { get; set; }
         /// <summary>The device the symbol belongs to (for a device, itself).</summary>
         public Device Device { get; private set; }
 

@@ -5,5 +5,12 @@ namespace Mivotor.Chromeleon.Symbols
     {
         bool ImmediateNotReady { get; set; }
         event CommandEventHandler OnCommand;
+        /// <summary>Raised when a preflight meets the command in a program.</summary>
+        event CommandEventHandler OnPreflightCommand;
+        AuditLevel AuditLevel { get; set; }
+        IIntParameter AddParameter(string name, string helpText, ITypeInt dataType);
+        IDoubleParameter AddParameter(string name, string helpText, ITypeDouble dataType);
+        IStringParameter AddParameter(string name, string helpText, ITypeString dataType);
+        IParameter FindParameter(string name);
     }
 }

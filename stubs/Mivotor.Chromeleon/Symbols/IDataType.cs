@@ -4,5 +4,10 @@ namespace Mivotor.Chromeleon.Symbols
     public interface IDataType
     {
         string Unit { get; set; }
+        double? Minimum { get; set; }
+        double? Maximum { get; set; }
+        /// <summary>Only the named values may be set.</summary>
+        bool NamedValuesOnly { get; set; }
+        void AddNamedValue(string name, double value);
     }
 }

@@ -9,9 +9,34 @@ namespace Mivotor.Chromeleon.Symbols
         IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString dataType);
         IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt dataType);
         ICommand CreateCommand(string name, string helpText);
+        /// <summary>An int property of 0 (falseName) and 1 (trueName).</summary>
+        IIntProperty CreateBooleanProperty(string name, string helpText, string falseName, string trueName);
+        /// <summary>The device this one belongs to in the symbol table.</summary>
+        void SetOwner(IDevice owner);
+        AuditLevel AuditLevel { get; set; }
+        /// <summary>Writes a property change of a program step to the audit trail.</summary>
+        void AuditSetProperty(RetentionTime retentionTime, AuditLevel level, string propertyName, string newValue);
         IStruct CreateStruct(string name, string helpText);
         void AuditMessage(AuditLevel level, string text);
-        /// <summary>Raised at the end of a preflight check of a program.</summary>
+        /// <summary>The instruments the device belongs to (one bit each).</summary>
+        long InstrumentMap { get; }
+        /// <summary>A pump device's flow handler: flow and solvent components.</summary>
+        IFlowHandler CreateFlowHandler(ITypeDouble flowType, int numberOfComponents, int numberOfFlowUnits);
+        /// <summary>Raised at the start and at the end of a preflight check of a program.</summary>
+        event PreflightEventHandler OnPreflightBegin;
         event PreflightEventHandler OnPreflightEnd;
+        /// <summary>A checked program is about to run.</summary>
+        event PreflightEventHandler OnTransferPreflightToRun;
+        /// <summary>The preflight meets a Sync / Latch step; the run reaches it.</summary>
+        event PreflightEventHandler OnPreflightSync;
+        event PreflightEventHandler OnPreflightLatch;
+        event RuntimeEventHandler OnSync;
+        event RuntimeEventHandler OnLatch;
+        event BatchPreflightEventHandler OnBatchPreflightBegin;
+        event BatchPreflightEventHandler OnBatchPreflightEnd;
+        event SequencePreflightEventHandler OnSequenceStart;
+        event SequenceChangeEventHandler OnSequenceChange;
+        event SequencePreflightEventHandler OnSequenceEnd;
+        event BroadcastEventHandler OnBroadcast;
     }
 }

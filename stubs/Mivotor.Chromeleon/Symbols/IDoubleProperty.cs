@@ -3,6 +3,10 @@ namespace Mivotor.Chromeleon.Symbols
 {
     public interface IDoubleProperty : IProperty
     {
-        void Update(double value);
+        void Update(double? value);
+        /// <summary>The value last updated (null before the first update).</summary>
+        double? Value { get; }
+        new ITypeDouble DataType { get; }
+
     }
 }

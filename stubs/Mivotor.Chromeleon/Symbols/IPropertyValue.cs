@@ -3,5 +3,7 @@ namespace Mivotor.Chromeleon.Symbols
 {
     public interface IPropertyValue
     {
+        /// <summary>The property the value is for (null where the host doesn't say).</summary>
+        IProperty Property { get; }
     }
 }

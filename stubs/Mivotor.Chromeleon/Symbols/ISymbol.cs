@@ -1,8 +1,11 @@
-// Stand-in for the host kit's ISymbol: a node of the symbol tree (device, struct, property, command).
+// Stand-in for the host kit's ISymbol: a named symbol of the symbol table, with the symbol it belongs to.
 namespace Mivotor.Chromeleon.Symbols
 {
     public interface ISymbol
     {
         string Name { get; }
+        /// <summary>The symbol this one belongs to (a property's device or struct; null for a device).</summary>
+        ISymbol Owner { get; }
+        SymbolType Type { get; }
     }
 }

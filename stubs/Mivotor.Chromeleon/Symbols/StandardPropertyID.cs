@@ -1,4 +1,5 @@
-// Stand-in for the host kit's StandardPropertyID: properties with a name and meaning fixed by the host (Kit.StandardNames gives the names).
+// Stand-in for the host kit's StandardPropertyID: properties whose name and meaning the host knows.
+// The parts spell the same property in several ways; the aliases share its value.
 namespace Mivotor.Chromeleon.Symbols
 {
     public enum StandardPropertyID
@@ -7,5 +8,18 @@ namespace Mivotor.Chromeleon.Symbols
         IntControl_Ready,
         CurrentLimitValueRO,
         CurrentReadbackRO,
+        SerialNumber,
+        Fluidics,
+        LowerLimit,
+        HighLimit,
+        ErrorLimit,
+        WarningLimit,
+        Model = Elements_ModelNo, DeviceModel = Elements_ModelNo, DeviceModelNumber = Elements_ModelNo, SymbolModelCode = Elements_ModelNo,
+        ModelInfo = Elements_ModelNo, DeviceSubType = Elements_ModelNo,
+        Ready = IntControl_Ready, SymbolReadyForInject = IntControl_Ready,
+        Value = CurrentReadbackRO, UsedValue = CurrentReadbackRO,
+        DeviceSerialNumber = SerialNumber, SymbolSerialNumber = SerialNumber,
+        SymbolFluidics = Fluidics,
+        Low = LowerLimit,
     }
 }

@@ -1,0 +1,171 @@
+// Stand-in for the host kit's CmHelpers flow ramp handlers: follow a pump device's flow handler on a timer. Where
+// asked (demo mode), the actual flow moves toward the nominal flow (0 while the motor is off) at a limited rate, and
+// every step is reported by FlowValuesUpdated (which a virtual device's pressure follows).
+using System;
+using System.Threading;
+using Mivotor.Chromeleon.Symbols;
+
+namespace CmHelpers
+{
+    public delegate void FlowUpdatedEventHandler(object sender, FlowUpdatedEventArgs args);
+
+    public class FlowUpdatedEventArgs : EventArgs
+    {
+        public FlowUpdatedEventArgs(double flowNominal, double flowActual)
+        {
+            FlowNominal = flowNominal;
+            FlowActual = flowActual;
+        }
+
+        public double FlowNominal { get; private set; }
+        public double FlowActual { get; private set; }
+    }
+
+    /// <summary>The solvent a batch will use, per component, as a preflight of the batch works it out.</summary>
+    public class ConsumptionCalculationArgs : EventArgs
+    {
+        public ConsumptionCalculationArgs(double[] eluentConsumptionInBatch, double[] consumptionRateAfterBatch, double totalFlowInBatch)
+        {
+            EluentConsumptionInBatch = eluentConsumptionInBatch;
+            ConsumptionRateAfterBatch = consumptionRateAfterBatch;
+            TotalFlowInBatch = totalFlowInBatch;
+        }
+
+        public double[] EluentConsumptionInBatch { get; private set; }
+        public double[] ConsumptionRateAfterBatch { get; private set; }
+        public double TotalFlowInBatch { get; private set; }
+    }
+
+    public interface IEluentConsumptionCalculation
+    {
+        event EventHandler<ConsumptionCalculationArgs> OnBatchPreflightEluentConsumptionUpdate;
+    }
+
+    public interface IFlowRampHandler : IEluentConsumptionCalculation
+    {
+        event FlowUpdatedEventHandler FlowValuesUpdated;
+        IIntProperty MotorOnProperty { get; set; }
+        IIntProperty CurveProperty { get; set; }
+        int[] SolventSelectorMask { get; set; }
+        bool UpdateFlowNominal { get; set; }
+        bool UpdateFlowActual { get; set; }
+        bool UpdateSolventCompositions { get; set; }
+        void Connect();
+        void Disconnect();
+    }
+
+    public delegate IStringProperty SolventNamePropertyCallback(int solventIdx);
+
+    public interface IHPGFlowRampHandler : IFlowRampHandler
+    {
+        event SolventNamePropertyCallback OnSolventNamePropertyCallback;
+        int GetSelectorIndexFromProperty(IIntProperty selector);
+    }
+
+    public class FlowRampHandler : IFlowRampHandler
+    {
+        /// <summary>Steps of the timer (ms), and how far the actual flow moves per second, as a part of the flow range.</summary>
+        private const int StepMilliseconds = 200;
+        private const double RampPerSecond = 0.5;
+
+        protected readonly IFlowHandler m_FlowHandler;
+        private Timer m_Timer;
+        private double m_Actual;
+
+        protected FlowRampHandler(IFlowHandler flowHandler)
+        {
+            m_FlowHandler = flowHandler;
+        }
+
+        public static IFlowRampHandler CreateFlowRampHandler(IFlowHandler flowHandler, int numberOfSolvents, int flowUnitIndex)
+        {
+            return new FlowRampHandler(flowHandler);
+        }
+
+        public event FlowUpdatedEventHandler FlowValuesUpdated;
+        public event EventHandler<ConsumptionCalculationArgs> OnBatchPreflightEluentConsumptionUpdate;
+        public IIntProperty MotorOnProperty { get; set; }
+        public IIntProperty CurveProperty { get; set; }
+        public int[] SolventSelectorMask { get; set; }
+        public bool UpdateFlowNominal { get; set; }
+        public bool UpdateFlowActual { get; set; }
+        public bool UpdateSolventCompositions { get; set; }
+
+        public void Connect()
+        {
+            Disconnect();
+            m_Timer = new Timer(state => Step(), null, StepMilliseconds, StepMilliseconds);
+        }
+
+        public void Disconnect()
+        {
+            Timer timer = m_Timer;
+            m_Timer = null;
+            if (timer != null)
+                timer.Dispose();
+        }
+
+        /// <summary>One step: the actual flow moves toward the nominal flow (0 with the motor off).</summary>
+        public void Step()
+        {
+            double nominal = m_FlowHandler.FlowNominalProperty.Value ?? 0.0;
+            bool motorOn = MotorOnProperty == null || (MotorOnProperty.Value ?? 1) != 0;
+            double target = motorOn ? nominal : 0.0;
+            if (UpdateFlowActual)
+            {
+                double maxStep = Math.Max(nominal, 1.0) * RampPerSecond * StepMilliseconds / 1000.0;
+                m_Actual = Math.Abs(target - m_Actual) <= maxStep ? target : m_Actual + Math.Sign(target - m_Actual) * maxStep;
+                m_FlowHandler.FlowValueProperty.Update(m_Actual);
+            }
+            else
+            {
+                m_Actual = m_FlowHandler.FlowValueProperty.Value ?? m_Actual;
+            }
+            FlowUpdatedEventHandler handler = FlowValuesUpdated;
+            if (handler != null)
+                handler(this, new FlowUpdatedEventArgs(nominal, m_Actual));
+        }
+
+        /// <summary>The solvent a batch preflight worked out is handed to the eluent consumption modules.</summary>
+        public void RaiseBatchConsumption(ConsumptionCalculationArgs args)
+        {
+            EventHandler<ConsumptionCalculationArgs> handler = OnBatchPreflightEluentConsumptionUpdate;
+            if (handler != null)
+                handler(this, args);
+        }
+    }
+
+    public class HPGFlowRampHandler : FlowRampHandler, IHPGFlowRampHandler
+    {
+        private readonly IIntProperty[] m_Selectors;
+
+        private HPGFlowRampHandler(IFlowHandler flowHandler, IIntProperty[] selectors)
+            : base(flowHandler)
+        {
+            m_Selectors = selectors;
+        }
+
+        public static IHPGFlowRampHandler CreateHPGFlowRampHandler(IFlowHandler flowHandler, IIntProperty[] selectors, int numberOfSelectors, int numberOfChannels, int numberOfSolvents)
+        {
+            return new HPGFlowRampHandler(flowHandler, selectors);
+        }
+
+        public event SolventNamePropertyCallback OnSolventNamePropertyCallback;
+
+        /// <summary>The index (0 = A, 1 = B) of a solvent selector property.</summary>
+        public int GetSelectorIndexFromProperty(IIntProperty selector)
+        {
+            if (m_Selectors != null)
+                for (int i = 0; i < m_Selectors.Length; i++)
+                    if (m_Selectors[i] == selector)
+                        return i;
+            return -1;
+        }
+
+        public IStringProperty SolventNameProperty(int solventIdx)
+        {
+            SolventNamePropertyCallback callback = OnSolventNamePropertyCallback;
+            return callback == null ? null : callback(solventIdx);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host kit's InstrumentID: one bit of an instrument map (instrument 1 = 1, 2 = 2, 3 = 4, ...).
+namespace Mivotor.Chromeleon.DDK
+{
+    public enum InstrumentID
+    {
+        RunContext_InstrumentID_NONE = 0,
+    }
+}
