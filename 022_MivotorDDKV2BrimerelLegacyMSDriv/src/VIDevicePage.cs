@@ -248,10 +248,10 @@ namespace Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn
                 // we can't create the device editor when we have connected to a remote instrument system
                 MessageBox.Show(string.Format(Properties.Resources.errCanOnlyBeOpenedOnInstrumentPC, m_modelNo), Properties.Resources.LongMethodDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-            else if (File.Exists(m_tempDir))
+            else if (!Directory.Exists(m_tempDir))
             {
                 // We don't have a valid tempdir 
-                MessageBox.Show(string.Format(Properties.Resources.errCanOnlyBeOpenedOnInstrumentPC, m_tempDir), Properties.Resources.LongMethodDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(string.Format(Properties.Resources.errTempDirDoesntExist, m_tempDir), Properties.Resources.LongMethodDisplayName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             else
             {

@@ -1,5 +1,6 @@
 // Stand-in for the host program's instrument method editor: shows an editor plug-in's pages in wizard order on a new method.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -10,22 +11,32 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 namespace Host
 {
     /// <summary>
-    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]</c>: builds the symbol table from the
+    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode NewMethod|Edit|Operation]
+    /// [--blocks FILE] [--answer BUTTON]... [--click NAME]...</c>: builds the symbol table from the
     /// file (SymbolFile), starts the plug-in whose DriverID is a device's driver on a new method, shows
     /// its wizard pages (Back, Next, Finish; a check box per detector selects it) raising the page
     /// events, and on close prints the method's steps. With --close-after the window goes through
-    /// its pages with Next and Finish by itself, the first step after that many seconds.
+    /// its pages with Next and Finish by itself, the first step after that many seconds. --mode sets
+    /// the method's edit mode (default NewMethod), --blocks reads the method's plug-in data blocks
+    /// (PlugInDataBlocks.Read), each message box a page shows is answered with the next --answer
+    /// (else OK), and a control named by --click is clicked once, when a page holding it is entered.
     /// </summary>
     public static class EditorVerb
     {
         public static int Run(string[] args)
         {
-            int at = Array.IndexOf(args, "--close-after");
-            double closeAfter = at >= 0 && at + 1 < args.Length ? double.Parse(args[at + 1], System.Globalization.CultureInfo.InvariantCulture) : -1;
-            var files = args.Where((a, i) => at < 0 || (i != at && i != at + 1)).ToArray();
-            if (files.Length != 2)
+            var options = new List<KeyValuePair<string, string>>();
+            var files = new List<string>();
+            for (int i = 0; i < args.Length; i++)
+                if (args[i].StartsWith("--") && i + 1 < args.Length)
+                    options.Add(new KeyValuePair<string, string>(args[i], args[++i]));
+                else
+                    files.Add(args[i]);
+            Func<string, string[]> option = name => options.Where(o => o.Key == name).Select(o => o.Value).ToArray();
+            double closeAfter = option("--close-after").Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).DefaultIfEmpty(-1).Last();
+            if (files.Count != 2)
             {
-                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]");
+                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--answer BUTTON]... [--click NAME]...");
                 return 2;
             }
             var devices = SymbolFile.Read(files[1]);
@@ -45,13 +56,20 @@ namespace Host
             }
             if (session == null)
                 return 1;
+            foreach (string mode in option("--mode"))
+                session.Method.Mode = (EditMode)Enum.Parse(typeof(EditMode), mode);
+            foreach (string blocks in option("--blocks"))
+                session.Method.PlugInDataBlocks.Read(blocks);
             session.Open();
             Describe(session);
             Application.EnableVisualStyles();
-            Application.Run(new EditorWindow(session, closeAfter));
+            using (new MessageBoxes(option("--answer")))
+                Application.Run(new EditorWindow(session, closeAfter, option("--click")));
             session.Close();
             Console.WriteLine("method steps:");
             session.Method.Write(Console.Out);
+            Console.WriteLine("data blocks:");
+            session.Method.PlugInDataBlocks.Write(Console.Out);
             return 0;
         }
 
@@ -59,11 +77,13 @@ namespace Host
         {
             Console.WriteLine("plug-in " + session.PlugIn.GetType().FullName + " on " + session.Editor.Symbol.Path);
             foreach (var model in session.Editor.Models)
-                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + "), views: "
+                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + (model.DeviceType == null ? "" : ", " + model.DeviceType) + "), views: "
                     + string.Join(", ", model.Views.Select(v => v.Order + " [" + string.Join(", ", v.Pages) + "]")));
             foreach (var detector in session.Editor.Detectors)
                 Console.WriteLine("detector " + detector.Symbol.Path + (detector.Selected ? " (selected)" : "") + ": "
                     + string.Join(", ", detector.Channels.Select(c => ((Symbol)c.Symbol).Name + (c.InitiallyActivated ? " (initially activated)" : ""))));
+            if (session.Editor.ReadyForInjectDevices.Count > 0)
+                Console.WriteLine("ready for inject: " + string.Join(", ", session.Editor.ReadyForInjectDevices.Select(s => s.Path)));
             Console.WriteLine("data acquisition channels: " + string.Join(", ", session.Editor.Channels.Select(c => ((Symbol)c.Symbol).Name)));
             Console.WriteLine("wizard pages: " + string.Join(", ", session.WizardPages.Select(p => p.Caption + " (help " + (int)p.TopicId + ")")));
         }
@@ -77,12 +97,14 @@ namespace Host
             private readonly Button m_Next = new Button { Text = "Next >" };
             private readonly Button m_Finish = new Button { Text = "Finish" };
             private readonly double m_CloseAfter;
+            private readonly List<string> m_Clicks;
             private Page m_Current;
 
-            public EditorWindow(EditorSession session, double closeAfter)
+            public EditorWindow(EditorSession session, double closeAfter, string[] clicks)
             {
                 m_Session = session;
                 m_CloseAfter = closeAfter;
+                m_Clicks = clicks.ToList();
                 ClientSize = new Size(640, 400);
                 StartPosition = FormStartPosition.Manual;
                 Location = new Point(0, 0);
@@ -130,6 +152,12 @@ namespace Host
                     page.RaiseEnter();
                     page.Control.Location = Point.Empty;
                     m_PagePanel.Controls.Add(page.Control);
+                    foreach (var button in m_Clicks.SelectMany(n => page.Control.Controls.Find(n, true)).OfType<Button>().Where(b => b.Visible && b.Enabled).ToList())
+                    {
+                        m_Clicks.Remove(button.Name);
+                        Console.WriteLine("click " + button.Name + " (" + button.Text + ")");
+                        button.PerformClick();
+                    }
                 }
                 Text = (page == null ? "(no page)" : page.Caption) + " - " + m_Session.Editor.Symbol.Path;
                 Buttons();

@@ -4,5 +4,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public enum EditorViewOrder
     {
         Detector = 400,
+        MsDetectorPage = 500,
     }
 }

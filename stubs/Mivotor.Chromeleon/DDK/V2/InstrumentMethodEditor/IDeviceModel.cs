@@ -8,6 +8,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         IEditorDeviceViewCollection EditorDeviceViews { get; }
         IWizardPageCollection WizardPages { get; }
+        /// <summary>The device's type as the editor names it.</summary>
+        string DeviceType { get; set; }
         /// <summary>Wraps a page control (an IInitPage) as a page of this device on the given symbol.</summary>
         IPage CreatePage(Control pageControl, string caption, ISymbol symbol);
     }

@@ -11,5 +11,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ISymbolStep CreateStep(ISymbol symbol, IPageComponent component);
         IMethodStages Stages { get; }
         IMethodQueries Queries { get; }
+        /// <summary>The plug-ins' own data stored in the method.</summary>
+        DataBlocks.IPlugInDataBlockCollection PlugInDataBlocks { get; }
+        /// <summary>What the editor is used for: a new method, editing one, or during operation.</summary>
+        EditMode Mode { get; }
+        /// <summary>True when the method has changes not yet saved.</summary>
+        bool Modified { get; }
+        void SetModified();
     }
 }

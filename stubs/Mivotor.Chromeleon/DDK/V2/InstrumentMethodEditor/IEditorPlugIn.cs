@@ -6,6 +6,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public interface IEditorPlugIn
     {
         ISymbol Symbol { get; }
+        /// <summary>The driver id of the device, the one the plug-in's DriverID attribute names.</summary>
+        string DriverID { get; }
         IDeviceModelCollection DeviceModels { get; }
         ISystemComponent System { get; }
     }

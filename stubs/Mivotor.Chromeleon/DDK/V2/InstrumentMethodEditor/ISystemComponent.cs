@@ -4,5 +4,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public interface ISystemComponent
     {
         IDataAcquisitionComponent DataAcquisition { get; }
+        IInjectorSubsystem InjectorSubsystem { get; }
     }
 }

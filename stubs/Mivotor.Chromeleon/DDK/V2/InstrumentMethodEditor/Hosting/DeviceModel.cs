@@ -21,6 +21,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public EditorPlugIn Editor { get; private set; }
         public ISymbol Symbol { get; private set; }
         public DeviceIcon Icon { get; private set; }
+        public string DeviceType { get; set; }
         public IList<EditorDeviceView> Views { get; private set; }
         public IEditorDeviceViewCollection EditorDeviceViews { get { return this; } }
         public IWizardPageCollection WizardPages { get { return this; } }

@@ -27,6 +27,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler Changed;
 
         public bool IsDeviceViewSessionOpen { get; set; }
+        public EditMode Mode { get; set; } = EditMode.NewMethod;
+        public PlugInDataBlocks PlugInDataBlocks { get; } = new PlugInDataBlocks();
+        DataBlocks.IPlugInDataBlockCollection IEditMethod.PlugInDataBlocks { get { return PlugInDataBlocks; } }
+        public bool Modified { get; set; }
+
+        public void SetModified()
+        {
+            Modified = true;
+        }
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }
 

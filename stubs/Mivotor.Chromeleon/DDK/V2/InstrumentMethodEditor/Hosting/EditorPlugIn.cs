@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent
+    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent, IInjectorSubsystem
     {
         public EditorPlugIn(ISymbol symbol)
         {
@@ -15,6 +15,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public ISymbol Symbol { get; private set; }
+        public string DriverID { get { return ((Symbol)Symbol).DriverId; } }
+        public IInjectorSubsystem InjectorSubsystem { get { return this; } }
+        public ICollection<ISymbol> ReadyForInjectDevices { get; } = new List<ISymbol>();
         public IList<DeviceModel> Models { get; private set; }
         public IList<Detector> Detectors { get; private set; }
         /// <summary>Data acquisition channels outside a detector.</summary>

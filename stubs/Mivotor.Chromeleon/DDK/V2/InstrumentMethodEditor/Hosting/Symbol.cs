@@ -23,11 +23,20 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public string Name { get; private set; }
         public SymbolType Type { get; private set; }
         public Symbol Parent { get; private set; }
+        ISymbol ISymbol.Parent { get { return Parent; } }
+        /// <summary>The driver's additional information (XML); empty when it gives none.</summary>
+        public string AdditionalInformation { get; set; } = string.Empty;
         public AuditLevel AuditLevel { get; private set; }
         /// <summary>Of a device: the id of its driver, which picks the editor plug-in.</summary>
         public string DriverId { get; set; }
         public IList<Symbol> Children { get { return m_Children; } }
-        public string Path { get { return Parent == null ? Name : Parent.Path + "." + Name; } }
+        /// <summary>Dotted from the device; the instrument above the devices (named "") is left out.</summary>
+        public string Path { get { return Parent == null || Parent.Name.Length == 0 ? Name : Parent.Path + "." + Name; } }
+
+        public string GetAdditionalInformation()
+        {
+            return AdditionalInformation;
+        }
 
         public ISymbol Child(string name)
         {

@@ -11,14 +11,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     /// <summary>
     /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, property or command,
     /// PATH is dotted from the device. Keys: driver= (device), audit= (level name or number),
-    /// and for a property type=int|double, min=, max=, digits= (double; default 2), unit=, default=.
-    /// Blank lines and lines starting with # are skipped.
+    /// info= (the driver's additional information, XML without spaces), for a property
+    /// type=int|double, min=, max=, digits= (double; default 2), unit=, default=, and for a
+    /// type=string property value= (environment variables such as %COMPUTERNAME% expanded).
+    /// Blank lines and lines starting with # are skipped. The devices share one instrument above them.
     /// </summary>
     public static class SymbolFile
     {
         public static IList<Symbol> Read(string fileName)
         {
             var devices = new List<Symbol>();
+            var instrument = new Symbol("", SymbolType.System, null, default(AuditLevel));
             int lineNo = 0;
             foreach (string raw in File.ReadAllLines(fileName))
             {
@@ -28,7 +31,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     continue;
                 try
                 {
-                    ReadLine(line, devices);
+                    ReadLine(line, instrument, devices);
                 }
                 catch (Exception ex) when (ex is FormatException || ex is KeyNotFoundException || ex is ArgumentException)
                 {
@@ -38,7 +41,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return devices;
         }
 
-        private static void ReadLine(string line, List<Symbol> devices)
+        private static void ReadLine(string line, Symbol instrument, List<Symbol> devices)
         {
             string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length < 2)
@@ -60,8 +63,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             {
                 if (dot >= 0)
                     throw new FormatException("a device path has no dot");
-                var device = new Symbol(name, SymbolType.Device, null, audit);
+                var device = new Symbol(name, SymbolType.Device, instrument, audit);
                 device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
+                if (keys.TryGetValue("info", out value))
+                    device.AdditionalInformation = value;
                 devices.Add(device);
                 return;
             }
@@ -74,6 +79,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 case "command": new Symbol(name, SymbolType.Command, parent, audit); break;
                 case "property":
                     string type = keys.TryGetValue("type", out value) ? value : "double";
+                    if (type == "string")
+                    {
+                        new StringProperty(name, parent, audit, Environment.ExpandEnvironmentVariables(keys.TryGetValue("value", out value) ? value : ""));
+                        break;
+                    }
                     if (type != "int" && type != "double")
                         throw new FormatException("property type must be int or double");
                     int digits = type == "int" ? 0 : keys.TryGetValue("digits", out value) ? int.Parse(value, CultureInfo.InvariantCulture) : 2;

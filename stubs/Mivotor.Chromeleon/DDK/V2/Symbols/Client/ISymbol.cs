@@ -8,6 +8,11 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
     {
         /// <summary>Dotted path from the device, e.g. "DET2487.UV_VIS_1.Autozero".</summary>
         string Path { get; }
+        string Name { get; }
+        /// <summary>The symbol above this one; null for a device.</summary>
+        ISymbol Parent { get; }
+        /// <summary>The driver's additional information on the symbol (XML), or an empty string.</summary>
+        string GetAdditionalInformation();
         AuditLevel AuditLevel { get; }
         /// <summary>The child of that name, or null.</summary>
         ISymbol Child(string name);
