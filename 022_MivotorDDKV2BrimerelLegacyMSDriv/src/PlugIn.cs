@@ -2,6 +2,7 @@ using Mivotor.Chromeleon.DDK.V2.Driver;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Extensions;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Common;
 using Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn.Properties;
 using Mivotor.HelpManager;
 using System;

@@ -60,12 +60,23 @@ namespace Host
                 session.Method.Mode = (EditMode)Enum.Parse(typeof(EditMode), mode);
             foreach (string blocks in option("--blocks"))
                 session.Method.PlugInDataBlocks.Read(blocks);
-            session.Open();
-            Describe(session);
-            Application.EnableVisualStyles();
             using (new MessageBoxes(option("--answer")))
+            {
+                try
+                {
+                    session.Open();
+                }
+                catch (TypeLoadException ex)
+                {
+                    // A plug-in whose page holds WPF (ElementHost) cannot be compiled by Mono.
+                    Console.WriteLine("plug-in " + session.PlugIn.GetType().FullName + " found for driver " + session.Editor.DriverID + "; its Initialize cannot run here: " + ex.Message);
+                    return 1;
+                }
+                Describe(session);
+                Application.EnableVisualStyles();
                 Application.Run(new EditorWindow(session, closeAfter, option("--click")));
-            session.Close();
+                session.Close();
+            }
             Console.WriteLine("method steps:");
             session.Method.Write(Console.Out);
             Console.WriteLine("data blocks:");

@@ -3,5 +3,6 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        MsSettings = 20400200,
     }
 }

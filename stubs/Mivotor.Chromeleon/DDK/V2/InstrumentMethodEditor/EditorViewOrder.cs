@@ -3,6 +3,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum EditorViewOrder
     {
+        ChromatographyConfiguration = 300,
         Detector = 400,
         MsDetectorPage = 500,
     }

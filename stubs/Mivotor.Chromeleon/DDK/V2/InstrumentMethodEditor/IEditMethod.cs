@@ -18,5 +18,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         /// <summary>True when the method has changes not yet saved.</summary>
         bool Modified { get; }
         void SetModified();
+        /// <summary>Raised when the method is about to be saved: handlers add their errors and warnings.</summary>
+        event System.EventHandler<MethodValidationArgs> MethodValidationEvent;
     }
 }

@@ -11,5 +11,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         event EventHandler<PageEnterArgs> PageEnterEvent;
         event EventHandler<PageLeaveArgs> PageLeaveEvent;
         event EventHandler<PageValidationArgs> PageValidationEvent;
+        /// <summary>Raised when the editor opens the method's device views, and when it closes them.</summary>
+        event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent;
+        event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent;
     }
 }

@@ -7,5 +7,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public interface IStage
     {
         IList<ITimeStep> TimeSteps { get; }
+        /// <summary>Where the stage ends.</summary>
+        Symbols.MethodTime Time { get; set; }
     }
 }

@@ -7,5 +7,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         DeviceCommands,
         /// <summary>The timed steps of the run.</summary>
         TimeProgram,
+        /// <summary>The steps after the run, up to the end of the method.</summary>
+        PostRun,
     }
 }

@@ -3,6 +3,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum WizardPageOrder
     {
+        ChromatographyConfiguration = 300,
         MsDetectorPage = 500,
     }
 }

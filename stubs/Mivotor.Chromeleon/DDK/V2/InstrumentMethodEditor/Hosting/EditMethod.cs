@@ -8,7 +8,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries
+    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
     {
         /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
         public const double DefaultAcqOffTime = 10.0;
@@ -35,6 +35,33 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void SetModified()
         {
             Modified = true;
+        }
+
+        public event EventHandler<MethodValidationArgs> MethodValidationEvent;
+        public Extensions.IEditMethodInfo EditMethodInfo { get { return this; } }
+
+        /// <summary>As before saving the method: the plug-ins add their errors and warnings.</summary>
+        public MethodValidationArgs RaiseMethodValidation()
+        {
+            var args = new MethodValidationArgs();
+            MethodValidationEvent?.Invoke(this, args);
+            return args;
+        }
+
+        /// <summary>From 0 to the end of the last stage.</summary>
+        public Symbols.MethodTimeRange GetMethodRunTime()
+        {
+            return new Symbols.MethodTimeRange(Symbols.MethodTime.FromSeconds(0), m_Stages.Select(s => s.Time).OrderBy(t => t.Seconds).Last());
+        }
+
+        public IStage GetStage(SeparationMethodStage stage)
+        {
+            return Stage(stage);
+        }
+
+        public IEnumerable<ITimeStep> GetAllTimeSteps()
+        {
+            return m_Stages.SelectMany(s => s.TimeSteps);
         }
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }

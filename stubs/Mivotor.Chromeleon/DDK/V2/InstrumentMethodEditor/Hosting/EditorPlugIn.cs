@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent, IInjectorSubsystem
+    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent, IInjectorSubsystem, Extensions.IEditorPlugInInfo
     {
         public EditorPlugIn(ISymbol symbol)
         {

@@ -12,8 +12,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>Creates the plug-in class of the assembly whose DriverID is the device's driver id.</summary>
         public EditorSession(Symbol device, Assembly plugInAssembly)
         {
-            Type type = plugInAssembly.GetTypes().FirstOrDefault(t => typeof(IInitEditorPlugIn).IsAssignableFrom(t)
-                && t.GetCustomAttributes(typeof(V2.Driver.DriverIDAttribute), false).Cast<V2.Driver.DriverIDAttribute>().Any(a => a.ID == device.DriverId));
+            // The attribute first: a type that cannot load (a page with a WPF field under Mono) is not asked about its interfaces.
+            Type type = plugInAssembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes(typeof(V2.Driver.DriverIDAttribute), false).Cast<V2.Driver.DriverIDAttribute>().Any(a => a.ID == device.DriverId)
+                && typeof(IInitEditorPlugIn).IsAssignableFrom(t));
             if (type == null)
                 throw new InvalidOperationException(plugInAssembly.GetName().Name + " has no editor plug-in for driver " + device.DriverId + ".");
             PlugIn = (IInitEditorPlugIn)Activator.CreateInstance(type);
@@ -28,11 +29,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IList<Page> WizardPages { get; private set; }
 
         /// <summary>
-        /// As the host does: the plug-in's Initialize, a new method acquiring the initially activated
+        /// As the host does: the plug-in's information, its Initialize, a new method acquiring the initially activated
         /// channels of the selected detectors, then Initialize on every page, and the session opened.
         /// </summary>
         public void Open()
         {
+            (PlugIn as Extensions.ISupportPlugInInfo)?.InitializePlugInInfo(Editor);
             PlugIn.Initialize(Editor);
             foreach (var detector in Editor.Detectors.Where(d => d.Selected))
                 foreach (var channel in detector.Channels.Where(c => c.InitiallyActivated))
@@ -48,10 +50,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 init.Initialize(page, Method);
             }
             Method.IsDeviceViewSessionOpen = true;
+            foreach (var page in pages)
+                page.RaiseSessionEnter();
         }
 
         public void Close()
         {
+            foreach (var page in WizardPages)
+                page.RaiseSessionLeave();
             Method.IsDeviceViewSessionOpen = false;
         }
     }

@@ -47,6 +47,18 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageEnterArgs> PageEnterEvent;
         public event EventHandler<PageLeaveArgs> PageLeaveEvent;
         public event EventHandler<PageValidationArgs> PageValidationEvent;
+        public event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent;
+        public event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent;
+
+        public void RaiseSessionEnter()
+        {
+            DeviceViewSessionEnterEvent?.Invoke(this, new SessionEventArgs());
+        }
+
+        public void RaiseSessionLeave()
+        {
+            DeviceViewSessionLeaveEvent?.Invoke(this, new SessionEventArgs());
+        }
 
         /// <summary>The page whose control is the given control or holds it, or null.</summary>
         public static Page Of(Control control)

@@ -18,6 +18,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SeparationMethodStage Kind { get; private set; }
         public IList<ITimeStep> TimeSteps { get { return m_TimeSteps; } }
 
+        private Symbols.MethodTime? m_Time;
+
+        /// <summary>Where the stage ends: as set, else at its last time step (0 without one).</summary>
+        public Symbols.MethodTime Time
+        {
+            get { return m_Time ?? Symbols.MethodTime.FromSeconds(m_TimeSteps.Count == 0 ? 0 : ((TimeStep)m_TimeSteps[m_TimeSteps.Count - 1]).Time * 60); }
+            set { m_Time = value; }
+        }
+
         /// <summary>The time step at that time; with create, a new one is put in time order.</summary>
         public TimeStep GetTimeStep(double time, bool create)
         {

@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class SymbolStep : ISymbolStep
+    public class SymbolStep : ISymbolStep, ICommandStep
     {
         public SymbolStep(ISymbol symbol)
         {
@@ -16,6 +16,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public double? Value { get; set; }
         /// <summary>The time step holding this step, or null.</summary>
         public TimeStep Owner { get; internal set; }
+
+        public bool Removed { get { return Owner == null; } }
 
         public void Remove()
         {

@@ -6,5 +6,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         ISymbol Symbol { get; }
         /// <summary>Takes the step out of its time step.</summary>
         void Remove();
+        /// <summary>True once the step is taken out of its time step.</summary>
+        bool Removed { get; }
     }
 }

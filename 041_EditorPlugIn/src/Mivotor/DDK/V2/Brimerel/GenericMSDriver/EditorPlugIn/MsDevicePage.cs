@@ -393,7 +393,7 @@ namespace Mivotor.DDK.V2.Brimerel.GenericMSDriver.EditorPlugIn {
           }
 
           if (!String.IsNullOrEmpty(allWarnings)) {
-            message += Environment.NewLine + String.Format(Properties.Resources.Errors, allWarnings);
+            message += Environment.NewLine + String.Format(Properties.Resources.Warnings, allWarnings);
           }
 
           e.Fail(message);
