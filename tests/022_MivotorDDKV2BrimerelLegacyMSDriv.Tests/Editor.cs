@@ -31,10 +31,10 @@ namespace LegacyMSDriver.EditorPlugIn.Tests
                 DriverId = Driver,
                 AdditionalInformation = "<Info><_x005C_Description>LTQ Orbitrap</_x005C_Description></Info>",
             };
-            new StringProperty("ModelNo", device, default(AuditLevel), model);
-            new StringProperty("TempDirectory", device, default(AuditLevel), tempDir);
+            new StringProperty("ModelNo", device, default(AuditLevel)) { OnlineValue = model };
+            new StringProperty("TempDirectory", device, default(AuditLevel)) { OnlineValue = tempDir };
             var system = new Symbol("System", SymbolType.Device, instrument, default(AuditLevel));
-            new StringProperty("ComputerName", system, default(AuditLevel), local ? Environment.MachineName : "INSTRUMENT-PC");
+            new StringProperty("ComputerName", system, default(AuditLevel)) { OnlineValue = local ? Environment.MachineName : "INSTRUMENT-PC" };
             Session = new EditorSession(device, typeof(PlugIn).Assembly);
             Boxes = new MessageBoxes(answers);
         }

@@ -9,5 +9,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         TimeProgram,
         /// <summary>The steps after the run, up to the end of the method.</summary>
         PostRun,
+        /// <summary>The steps of a smart startup method (SmartX).</summary>
+        SmartStartup,
     }
 }

@@ -48,10 +48,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return args;
         }
 
-        /// <summary>From 0 to the end of the last stage.</summary>
+        /// <summary>From 0 to where PostRun starts, at least the last time step of the time program.</summary>
         public Symbols.MethodTimeRange GetMethodRunTime()
         {
-            return new Symbols.MethodTimeRange(Symbols.MethodTime.FromSeconds(0), m_Stages.Select(s => s.Time).OrderBy(t => t.Seconds).Last());
+            var program = Stage(SeparationMethodStage.TimeProgram).TimeSteps;
+            var end = Symbols.MethodTime.FromMinutes(program.Count == 0 ? 0 : ((TimeStep)program[program.Count - 1]).Time);
+            var postRun = Stage(SeparationMethodStage.PostRun).Time;
+            return new Symbols.MethodTimeRange(Symbols.MethodTime.Zero, postRun > end ? postRun : end);
         }
 
         public IStage GetStage(SeparationMethodStage stage)
@@ -140,11 +143,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SymbolValue NewValue(ISymbol symbol)
         {
             return m_Values[symbol] = new SymbolValue(this, symbol);
-        }
-
-        public IEnumerable<SymbolStep> AllSteps()
-        {
-            return m_Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Cast<SymbolStep>();
         }
 
         /// <summary>Writes every step: stage, time, symbol, value, and the constraint error a page set on it.</summary>

@@ -23,15 +23,16 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public string Name { get; private set; }
         public SymbolType Type { get; private set; }
         public Symbol Parent { get; private set; }
-        ISymbol ISymbol.Parent { get { return Parent; } }
-        /// <summary>The driver's additional information (XML); empty when it gives none.</summary>
-        public string AdditionalInformation { get; set; } = string.Empty;
         public AuditLevel AuditLevel { get; private set; }
         /// <summary>Of a device: the id of its driver, which picks the editor plug-in.</summary>
         public string DriverId { get; set; }
         public IList<Symbol> Children { get { return m_Children; } }
+        ISymbol ISymbol.Parent { get { return Parent; } }
+        IEnumerable<ISymbol> ISymbol.Children { get { return m_Children; } }
         /// <summary>Dotted from the device; the instrument above the devices (named "") is left out.</summary>
         public string Path { get { return Parent == null || Parent.Name.Length == 0 ? Name : Parent.Path + "." + Name; } }
+        /// <summary>The driver's additional information (XML); empty when it gives none.</summary>
+        public string AdditionalInformation { get; set; } = string.Empty;
 
         public string GetAdditionalInformation()
         {
@@ -40,7 +41,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public ISymbol Child(string name)
         {
-            return m_Children.FirstOrDefault(c => c.Name == name);
+            return name.IndexOf('.') >= 0 ? Find(name) : m_Children.FirstOrDefault(c => c.Name == name);
         }
 
         public IEnumerable<ISymbol> ChildrenOfType(SymbolType type)

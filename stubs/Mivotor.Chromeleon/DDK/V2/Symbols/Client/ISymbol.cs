@@ -6,15 +6,16 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
 {
     public interface ISymbol
     {
+        string Name { get; }
         /// <summary>Dotted path from the device, e.g. "DET2487.UV_VIS_1.Autozero".</summary>
         string Path { get; }
-        string Name { get; }
-        /// <summary>The symbol above this one; null for a device.</summary>
         ISymbol Parent { get; }
+        SymbolType Type { get; }
         /// <summary>The driver's additional information on the symbol (XML), or an empty string.</summary>
         string GetAdditionalInformation();
         AuditLevel AuditLevel { get; }
-        /// <summary>The child of that name, or null.</summary>
+        IEnumerable<ISymbol> Children { get; }
+        /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
         ISymbol Child(string name);
         IEnumerable<ISymbol> ChildrenOfType(SymbolType type);
     }
