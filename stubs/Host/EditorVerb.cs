@@ -11,15 +11,17 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 namespace Host
 {
     /// <summary>
-    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode NewMethod|Edit|Operation]
-    /// [--blocks FILE] [--answer BUTTON]... [--click NAME]...</c>: builds the symbol table from the
-    /// file (SymbolFile), starts the plug-in whose DriverID is a device's driver on a new method, shows
-    /// its wizard pages (Back, Next, Finish; a check box per detector selects it) raising the page
-    /// events, and on close prints the method's steps. With --close-after the window goes through
-    /// its pages with Next and Finish by itself, the first step after that many seconds. --mode sets
-    /// the method's edit mode (default NewMethod), --blocks reads the method's plug-in data blocks
-    /// (PlugInDataBlocks.Read), each message box a page shows is answered with the next --answer
-    /// (else OK), and a control named by --click is clicked once, when a page holding it is entered.
+    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--answer BUTTON]... [STEP ...]</c>: builds
+    /// the symbol table from the file (SymbolFile), starts the plug-in whose DriverID is a device's driver
+    /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
+    /// Finish; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
+    /// close prints the method's steps. STEPs run in order once the window shows: NAME=VALUE types into
+    /// or sets a control of the window, NAME[ROW,COLUMN]=VALUE sets a cell of the grid in that control,
+    /// NAME clicks it, ?NAME prints its text, next, back and finish press those buttons.
+    /// With --close-after the window then goes through its pages with Next and Finish by itself, the
+    /// first step after that many seconds. --blocks reads the method's plug-in data blocks
+    /// (PlugInDataBlocks.Read), printed on close; each message box a page shows is answered with the
+    /// next --answer (else OK).
     /// </summary>
     public static class EditorVerb
     {
@@ -34,9 +36,10 @@ namespace Host
                     files.Add(args[i]);
             Func<string, string[]> option = name => options.Where(o => o.Key == name).Select(o => o.Value).ToArray();
             double closeAfter = option("--close-after").Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).DefaultIfEmpty(-1).Last();
-            if (files.Count != 2)
+            var mode = option("--mode").Select(v => (EditMode)Enum.Parse(typeof(EditMode), v)).DefaultIfEmpty(EditMode.InstrumentMethod).Last();
+            if (files.Count < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--answer BUTTON]... [--click NAME]...");
+                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--answer BUTTON]... [STEP ...]");
                 return 2;
             }
             var devices = SymbolFile.Read(files[1]);
@@ -56,8 +59,7 @@ namespace Host
             }
             if (session == null)
                 return 1;
-            foreach (string mode in option("--mode"))
-                session.Method.Mode = (EditMode)Enum.Parse(typeof(EditMode), mode);
+            session.Method.Mode = mode;
             foreach (string blocks in option("--blocks"))
                 session.Method.PlugInDataBlocks.Read(blocks);
             using (new MessageBoxes(option("--answer")))
@@ -74,7 +76,7 @@ namespace Host
                 }
                 Describe(session);
                 Application.EnableVisualStyles();
-                Application.Run(new EditorWindow(session, closeAfter, option("--click")));
+                Application.Run(new EditorWindow(session, closeAfter, files.Skip(2).ToArray()));
                 session.Close();
             }
             Console.WriteLine("method steps:");
@@ -108,21 +110,21 @@ namespace Host
             private readonly Button m_Next = new Button { Text = "Next >" };
             private readonly Button m_Finish = new Button { Text = "Finish" };
             private readonly double m_CloseAfter;
-            private readonly List<string> m_Clicks;
+            private readonly Queue<string> m_Steps;
             private Page m_Current;
 
-            public EditorWindow(EditorSession session, double closeAfter, string[] clicks)
+            public EditorWindow(EditorSession session, double closeAfter, string[] steps)
             {
                 m_Session = session;
                 m_CloseAfter = closeAfter;
-                m_Clicks = clicks.ToList();
+                m_Steps = new Queue<string>(steps);
                 ClientSize = new Size(640, 400);
                 StartPosition = FormStartPosition.Manual;
                 Location = new Point(0, 0);
                 var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 28 };
                 foreach (var detector in session.Editor.Detectors)
                 {
-                    var use = new CheckBox { Text = "use " + detector.Symbol.Path, Checked = detector.Selected, AutoSize = true };
+                    var use = new CheckBox { Name = "use:" + detector.Symbol.Path, Text = "use " + detector.Symbol.Path, Checked = detector.Selected, AutoSize = true };
                     Detector d = detector;
                     use.CheckedChanged += (s, e) => { Console.WriteLine("detector " + d.Symbol.Path + (use.Checked ? " selected" : " deselected")); d.Selected = use.Checked; };
                     top.Controls.Add(use);
@@ -137,7 +139,7 @@ namespace Host
                 m_Finish.Click += (s, e) => Finish();
                 foreach (var page in session.WizardPages)
                     page.VisibleChanged += (s, e) => { if (m_Current == null || !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
-                Shown += (s, e) => { Show(PageAt(0)); if (m_CloseAfter >= 0) CloseByItself(); };
+                Shown += (s, e) => { Show(PageAt(0)); if (m_Steps.Count > 0) RunSteps(); else if (m_CloseAfter >= 0) CloseByItself(); };
             }
 
             private Page[] Pages { get { return m_Session.WizardPages.Where(p => p.Visible).ToArray(); } }
@@ -163,12 +165,6 @@ namespace Host
                     page.RaiseEnter();
                     page.Control.Location = Point.Empty;
                     m_PagePanel.Controls.Add(page.Control);
-                    foreach (var button in m_Clicks.SelectMany(n => page.Control.Controls.Find(n, true)).OfType<Button>().Where(b => b.Visible && b.Enabled).ToList())
-                    {
-                        m_Clicks.Remove(button.Name);
-                        Console.WriteLine("click " + button.Name + " (" + button.Text + ")");
-                        button.PerformClick();
-                    }
                 }
                 Text = (page == null ? "(no page)" : page.Caption) + " - " + m_Session.Editor.Symbol.Path;
                 Buttons();
@@ -212,9 +208,64 @@ namespace Host
                             Show(page);
                         return false;
                     }
+                m_Session.Finish();
                 Show(null);
                 Close();
                 return true;
+            }
+
+            /// <summary>One step a tick, so that the window handles what each one does before the next.</summary>
+            private void RunSteps()
+            {
+                var timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    if (IsDisposed || m_Steps.Count == 0)
+                    {
+                        timer.Stop();
+                        if (!IsDisposed && m_CloseAfter >= 0)
+                            CloseByItself();
+                        return;
+                    }
+                    string step = m_Steps.Dequeue();
+                    Console.WriteLine("step: " + step);
+                    if (step == "next" || step == "back" || step == "finish")
+                    {
+                        (step == "next" ? m_Next : step == "back" ? m_Back : m_Finish).PerformClick();
+                        return;
+                    }
+                    if (step.StartsWith("?"))
+                    {
+                        Control shown = Controls.Find(step.Substring(1), true).FirstOrDefault();
+                        Console.WriteLine(shown == null ? "no control " + step.Substring(1) : shown.Name + ": " + shown.Text);
+                        return;
+                    }
+                    int eq = step.IndexOf('=');
+                    var cell = System.Text.RegularExpressions.Regex.Match(step, @"^([^=\[]+)\[(\d+),(\d+)\]=(.*)$");
+                    if (cell.Success)
+                    {
+                        // A cell of the grid inside the named control: typed and committed as the user does.
+                        var grid = Controls.Find(cell.Groups[1].Value, true).SelectMany(c => c is DataGridView ? new[] { c } : c.Controls.Cast<Control>()).OfType<DataGridView>().FirstOrDefault();
+                        if (grid == null)
+                            Console.WriteLine("step failed: no grid in " + cell.Groups[1].Value);
+                        else
+                        {
+                            var target = grid.Rows[int.Parse(cell.Groups[2].Value)].Cells[int.Parse(cell.Groups[3].Value)];
+                            target.Value = target is DataGridViewCheckBoxCell ? (object)bool.Parse(cell.Groups[4].Value) : cell.Groups[4].Value;
+                        }
+                        return;
+                    }
+                    Control control = Controls.Find(eq < 0 ? step : step.Substring(0, eq), true).FirstOrDefault();
+                    string fault = control == null ? "no control " + step : !control.Enabled ? control.Name + " is disabled" : null;
+                    if (fault == null)
+                        fault = eq < 0 ? ConfigVerb.Click(control) : ConfigVerb.Set(control, step.Substring(eq + 1));
+                    if (fault == null && eq >= 0)
+                        // Typing ends as leaving the control does: its value is validated.
+                        typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+                    if (fault != null)
+                        Console.WriteLine("step failed: " + fault);
+                };
+                timer.Start();
             }
 
             private void CloseByItself()

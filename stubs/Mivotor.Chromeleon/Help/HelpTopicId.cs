@@ -4,5 +4,6 @@ namespace Mivotor.Chromeleon.Help
     public enum HelpTopicId
     {
         MsSettings = 20400200,
+        EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }
 }

@@ -1,12 +1,14 @@
-// Stand-in for the host kit's edit mode of the method editor (V2): what the edited method is for.
+// Stand-in for the host kit's edit mode of a method editor session (V2).
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum EditMode
     {
-        /// <summary>A new method, made with the wizard.</summary>
+        /// <summary>A new instrument method made with the wizard.</summary>
+        InstrumentMethod,
+        /// <summary>An instrument method opened for editing.</summary>
+        EditMethod,
+        /// <summary>A new method, as the MS editor plug-ins (041) ask for it.</summary>
         NewMethod,
-        /// <summary>An existing method opened for editing.</summary>
-        Edit,
         /// <summary>The method of a running instrument.</summary>
         Operation,
     }

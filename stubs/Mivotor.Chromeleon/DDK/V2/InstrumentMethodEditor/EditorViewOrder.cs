@@ -6,5 +6,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ChromatographyConfiguration = 300,
         Detector = 400,
         MsDetectorPage = 500,
+        UvDetectorChannels = 410,
     }
 }

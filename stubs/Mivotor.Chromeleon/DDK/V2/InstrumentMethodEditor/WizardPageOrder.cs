@@ -5,5 +5,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         ChromatographyConfiguration = 300,
         MsDetectorPage = 500,
+        UvDetectorChannels = 410,
     }
 }

@@ -23,11 +23,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 m_Stages.Add(new Stage(this, kind));
         }
 
-        /// <summary>Raised whenever a step is added to or taken from a time step.</summary>
+        /// <summary>Raised whenever a step is added to or taken from a time step, or a page changes a step's value.</summary>
         public event EventHandler Changed;
 
         public bool IsDeviceViewSessionOpen { get; set; }
-        public EditMode Mode { get; set; } = EditMode.NewMethod;
+        public EditMode Mode { get; set; }
+        public ISymbol SymbolTable { get; set; }
         public PlugInDataBlocks PlugInDataBlocks { get; } = new PlugInDataBlocks();
         DataBlocks.IPlugInDataBlockCollection IEditMethod.PlugInDataBlocks { get { return PlugInDataBlocks; } }
         public bool Modified { get; set; }
@@ -57,25 +58,29 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return new Symbols.MethodTimeRange(Symbols.MethodTime.Zero, postRun > end ? postRun : end);
         }
 
-        public IStage GetStage(SeparationMethodStage stage)
-        {
-            return Stage(stage);
-        }
-
         public IEnumerable<ITimeStep> GetAllTimeSteps()
         {
             return m_Stages.SelectMany(s => s.TimeSteps);
         }
+
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }
 
-        public ISymbolStep CreateStep(ISymbol symbol, IPageComponent component)
+        public ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component)
         {
             return new SymbolStep(symbol);
         }
 
-        /// <summary>A method holds every stage from the start, so create never has to make one.</summary>
+        /// <summary>A method holds every stage from the start, so create never has to make one; with create, a stage without time steps gets one at 0.</summary>
         public IStage GetStage(SeparationMethodStage stage, bool create)
+        {
+            var s = Stage(stage);
+            if (create && s.TimeSteps.Count == 0)
+                s.GetTimeStep(0, true);
+            return s;
+        }
+
+        public IStage GetStage(SeparationMethodStage stage)
         {
             return Stage(stage);
         }
@@ -143,6 +148,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SymbolValue NewValue(ISymbol symbol)
         {
             return m_Values[symbol] = new SymbolValue(this, symbol);
+        }
+
+        public IEnumerable<SymbolStep> AllSteps()
+        {
+            return m_Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Cast<SymbolStep>();
         }
 
         /// <summary>Writes every step: stage, time, symbol, value, and the constraint error a page set on it.</summary>

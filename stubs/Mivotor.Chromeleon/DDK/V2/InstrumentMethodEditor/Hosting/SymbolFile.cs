@@ -14,17 +14,18 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     /// may stand below another). Keys: driver= (device), audit= (level name or number), set=/get=
     /// (device or structure: the child that setting/reading it goes to), and for a property
     /// type=int|double|string, min=, max=, digits= (double; default 2), unit=, default=, online= (the
-    /// value the device reports; of a string property with environment variables such as %COMPUTERNAME%
-    /// expanded), names=NAME:VALUE,... (named values); a parameter takes the same keys; info= (device: the
-    /// driver's additional information, XML without spaces). Blank lines and lines starting with # are
-    /// skipped. The top devices share one instrument above them (named "").
+    /// value the device reports), names=NAME:VALUE,... (named values), values=V,... (the legal values); a
+    /// parameter takes the same keys. A PATH without a dot that is no device is the instrument's own (e.g.
+    /// <c>command Wait</c>): the devices stand below one instrument symbol without a name, the root of the
+    /// symbol table. A channel is an IChannel. info= (device: the driver's additional information, XML without spaces);
+    /// a string property's online= has environment variables such as %COMPUTERNAME% expanded. Blank lines and lines starting with # are skipped.
     /// </summary>
     public static class SymbolFile
     {
         public static IList<Symbol> Read(string fileName)
         {
             var devices = new List<Symbol>();
-            var instrument = new Symbol("", SymbolType.System, null, default(AuditLevel));
+            var instrument = new Symbol(string.Empty, SymbolType.Instrument, null, default(AuditLevel));
             int lineNo = 0;
             foreach (string raw in File.ReadAllLines(fileName))
             {
@@ -62,8 +63,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             string path = words[1];
             int dot = path.LastIndexOf('.');
             string name = path.Substring(dot + 1);
-            Symbol parent = dot < 0 ? null : FindParent(path.Substring(0, dot), devices);
-            if (parent == null && (dot >= 0 || words[0] != "device"))
+            Symbol parent = dot < 0 ? instrument : FindParent(path.Substring(0, dot), devices);
+            if (parent == null)
                 throw new FormatException("no parent for '" + path + "'");
             StructSymbol group = null;
             switch (words[0])
@@ -73,13 +74,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
                     if (keys.TryGetValue("info", out value))
                         device.AdditionalInformation = value;
-                    if (parent == null)
+                    if (parent == instrument)
                         devices.Add(device);
                     group = device;
                     break;
                 case "system": group = new StructSymbol(name, SymbolType.System, parent, audit); break;
                 case "struct": group = new StructSymbol(name, SymbolType.Struct, parent, audit); break;
-                case "channel": group = new StructSymbol(name, SymbolType.Channel, parent, audit); break;
+                case "channel": group = new ChannelSymbol(name, parent, audit); break;
                 case "option": group = new StructSymbol(name, SymbolType.Option, parent, audit); break;
                 case "command": new CommandSymbol(name, parent, audit); break;
                 case "parameter": new NumericParameter(name, parent, Type(keys)); break;
@@ -116,7 +117,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             if (keys.TryGetValue("names", out value))
                 foreach (string pair in value.Split(','))
                     names.Add(new KeyValuePair<string, double>(pair.Substring(0, pair.IndexOf(':')), Number(pair.Substring(pair.IndexOf(':') + 1))));
-            return new NumericType(Number(keys["min"]), Number(keys["max"]), digits, keys.TryGetValue("unit", out value) ? value : null, names);
+            var dataType = new NumericType(Number(keys["min"]), Number(keys["max"]), digits, keys.TryGetValue("unit", out value) ? value : null, names);
+            if (keys.TryGetValue("values", out value))
+                dataType.Values = Array.ConvertAll(value.Split(','), dataType.Parse);
+            return dataType;
         }
 
         private static Symbol FindParent(string path, List<Symbol> devices)

@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         /// <summary>The driver's additional information on the symbol (XML), or an empty string.</summary>
         string GetAdditionalInformation();
         AuditLevel AuditLevel { get; }
-        IEnumerable<ISymbol> Children { get; }
+        ISymbolCollection Children { get; }
         /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
         ISymbol Child(string name);
         IEnumerable<ISymbol> ChildrenOfType(SymbolType type);
