@@ -11,7 +11,7 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 namespace Host
 {
     /// <summary>
-    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode EditMethod] [STEP ...]</c>: builds
+    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--answer BUTTON]... [STEP ...]</c>: builds
     /// the symbol table from the file (SymbolFile), starts the plug-in whose DriverID is a device's driver
     /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
     /// Finish; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
@@ -19,20 +19,27 @@ namespace Host
     /// or sets a control of the window, NAME[ROW,COLUMN]=VALUE sets a cell of the grid in that control,
     /// NAME clicks it, ?NAME prints its text, next, back and finish press those buttons.
     /// With --close-after the window then goes through its pages with Next and Finish by itself, the
-    /// first step after that many seconds.
+    /// first step after that many seconds. --blocks reads the method's plug-in data blocks
+    /// (PlugInDataBlocks.Read), printed on close; each message box a page shows is answered with the
+    /// next --answer (else OK).
     /// </summary>
     public static class EditorVerb
     {
         public static int Run(string[] args)
         {
-            int at = Array.IndexOf(args, "--close-after");
-            double closeAfter = at >= 0 && at + 1 < args.Length ? double.Parse(args[at + 1], System.Globalization.CultureInfo.InvariantCulture) : -1;
-            int modeAt = Array.IndexOf(args, "--mode");
-            var mode = modeAt >= 0 && modeAt + 1 < args.Length ? (EditMode)Enum.Parse(typeof(EditMode), args[modeAt + 1]) : EditMode.InstrumentMethod;
-            var files = args.Where((a, i) => (at < 0 || (i != at && i != at + 1)) && (modeAt < 0 || (i != modeAt && i != modeAt + 1))).ToArray();
-            if (files.Length < 2)
+            var options = new List<KeyValuePair<string, string>>();
+            var files = new List<string>();
+            for (int i = 0; i < args.Length; i++)
+                if (args[i].StartsWith("--") && i + 1 < args.Length)
+                    options.Add(new KeyValuePair<string, string>(args[i], args[++i]));
+                else
+                    files.Add(args[i]);
+            Func<string, string[]> option = name => options.Where(o => o.Key == name).Select(o => o.Value).ToArray();
+            double closeAfter = option("--close-after").Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).DefaultIfEmpty(-1).Last();
+            var mode = option("--mode").Select(v => (EditMode)Enum.Parse(typeof(EditMode), v)).DefaultIfEmpty(EditMode.InstrumentMethod).Last();
+            if (files.Count < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode EditMethod] [STEP ...]");
+                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--answer BUTTON]... [STEP ...]");
                 return 2;
             }
             var devices = SymbolFile.Read(files[1]);
@@ -53,13 +60,29 @@ namespace Host
             if (session == null)
                 return 1;
             session.Method.Mode = mode;
-            session.Open();
-            Describe(session);
-            Application.EnableVisualStyles();
-            Application.Run(new EditorWindow(session, closeAfter, files.Skip(2).ToArray()));
-            session.Close();
+            foreach (string blocks in option("--blocks"))
+                session.Method.PlugInDataBlocks.Read(blocks);
+            using (new MessageBoxes(option("--answer")))
+            {
+                try
+                {
+                    session.Open();
+                }
+                catch (TypeLoadException ex)
+                {
+                    // A plug-in whose page holds WPF (ElementHost) cannot be compiled by Mono.
+                    Console.WriteLine("plug-in " + session.PlugIn.GetType().FullName + " found for driver " + session.Editor.DriverID + "; its Initialize cannot run here: " + ex.Message);
+                    return 1;
+                }
+                Describe(session);
+                Application.EnableVisualStyles();
+                Application.Run(new EditorWindow(session, closeAfter, files.Skip(2).ToArray()));
+                session.Close();
+            }
             Console.WriteLine("method steps:");
             session.Method.Write(Console.Out);
+            Console.WriteLine("data blocks:");
+            session.Method.PlugInDataBlocks.Write(Console.Out);
             return 0;
         }
 
@@ -67,11 +90,13 @@ namespace Host
         {
             Console.WriteLine("plug-in " + session.PlugIn.GetType().FullName + " on " + session.Editor.Symbol.Path);
             foreach (var model in session.Editor.Models)
-                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + "), views: "
+                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + (model.DeviceType == null ? "" : ", " + model.DeviceType) + "), views: "
                     + string.Join(", ", model.Views.Select(v => v.Order + " [" + string.Join(", ", v.Pages) + "]")));
             foreach (var detector in session.Editor.Detectors)
                 Console.WriteLine("detector " + detector.Symbol.Path + (detector.Selected ? " (selected)" : "") + ": "
                     + string.Join(", ", detector.Channels.Select(c => ((Symbol)c.Symbol).Name + (c.InitiallyActivated ? " (initially activated)" : ""))));
+            if (session.Editor.ReadyForInjectDevices.Count > 0)
+                Console.WriteLine("ready for inject: " + string.Join(", ", session.Editor.ReadyForInjectDevices.Select(s => s.Path)));
             Console.WriteLine("data acquisition channels: " + string.Join(", ", session.Editor.Channels.Select(c => ((Symbol)c.Symbol).Name)));
             Console.WriteLine("wizard pages: " + string.Join(", ", session.WizardPages.Select(p => p.Caption + " (help " + (int)p.TopicId + ")")));
         }

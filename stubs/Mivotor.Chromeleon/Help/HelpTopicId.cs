@@ -3,6 +3,7 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        MsSettings = 20400200,
         EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }
 }

@@ -17,7 +17,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     /// value the device reports), names=NAME:VALUE,... (named values), values=V,... (the legal values); a
     /// parameter takes the same keys. A PATH without a dot that is no device is the instrument's own (e.g.
     /// <c>command Wait</c>): the devices stand below one instrument symbol without a name, the root of the
-    /// symbol table. A channel is an IChannel. Blank lines and lines starting with # are skipped.
+    /// symbol table. A channel is an IChannel. info= (device: the driver's additional information, XML without spaces);
+    /// a string property's online= has environment variables such as %COMPUTERNAME% expanded. Blank lines and lines starting with # are skipped.
     /// </summary>
     public static class SymbolFile
     {
@@ -69,8 +70,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             switch (words[0])
             {
                 case "device":
-                    var device = new DeviceSymbol(name, parent, audit);
+                    var device = new DeviceSymbol(name, parent ?? instrument, audit);
                     device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
+                    if (keys.TryGetValue("info", out value))
+                        device.AdditionalInformation = value;
                     if (parent == instrument)
                         devices.Add(device);
                     group = device;
@@ -84,7 +87,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 case "property":
                     if (keys.TryGetValue("type", out value) && value == "string")
                     {
-                        new StringProperty(name, parent, audit) { OnlineValue = keys.TryGetValue("online", out value) ? value : null };
+                        new StringProperty(name, parent, audit) { OnlineValue = keys.TryGetValue("online", out value) ? Environment.ExpandEnvironmentVariables(value) : null };
                         break;
                     }
                     var dataType = Type(keys);

@@ -11,6 +11,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         string Path { get; }
         ISymbol Parent { get; }
         SymbolType Type { get; }
+        /// <summary>The driver's additional information on the symbol (XML), or an empty string.</summary>
+        string GetAdditionalInformation();
         AuditLevel AuditLevel { get; }
         ISymbolCollection Children { get; }
         /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
