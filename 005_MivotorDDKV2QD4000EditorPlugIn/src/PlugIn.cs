@@ -37,7 +37,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
             // The same page instance is shown both in the detector properties view and in the
             // wizard.
             IPage optionsPage = detectorDeviceModel.CreatePage(detectorDeviceModelPage, pageTitle, plugIn.Symbol);
-            detectorDeviceModel.EditorDeviceViews.Add(EditorViewOrder.DETECTOR_PROPERTIES).Pages.Add(optionsPage);
+            detectorDeviceModel.EditorDeviceViews.Add(EditorViewOrder.Detector).Pages.Add(optionsPage);
             detectorDeviceModel.WizardPages.Add(optionsPage, WizardPageOrder.DetectorPropertiesView);
         }
     }

@@ -136,7 +136,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
         private void WriteWaitForAcqReadyCommand()
         {
-            ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initialization, true);
+            ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, true);
 
             // A Wait on ReadyForAcq is added only when the initialization stage has none, so
             // finishing the wizard twice leaves a single Wait.
@@ -242,7 +242,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
             if (writable != null)
             {
-                ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initialization, true);
+                ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, true);
                 IPropertyStep cellControlStep = DDKHelper.FindStepInStage(GetSymbolPath(SymbolName.CellControl), initStage) as IPropertyStep;
                 // The step stores "1" for On and "0" for Off. ReadCellControl compares against the
                 // same string.
@@ -271,7 +271,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
         private void ReadCellControl()
         {
-            ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initialization, false);
+            ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
             IPropertyStep cellControlStep = DDKHelper.FindStepInStage(GetSymbolPath(SymbolName.CellControl), initStage) as IPropertyStep;
 
             // Without a CellControl step, the radio buttons keep their current state; the designer

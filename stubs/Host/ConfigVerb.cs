@@ -112,7 +112,7 @@ namespace Host
             }
         }
 
-        private static string Click(Control control)
+        internal static string Click(Control control)
         {
             if (control is ButtonBase)
             {
@@ -123,7 +123,7 @@ namespace Host
             return "cannot click " + control.Name;
         }
 
-        private static string Set(Control control, string value)
+        internal static string Set(Control control, string value)
         {
             switch (control)
             {

@@ -10,23 +10,34 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 namespace Host
 {
     /// <summary>
-    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]</c>: builds the symbol table from the
-    /// file (SymbolFile), starts the plug-in whose DriverID is a device's driver on a new method, shows
+    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--answer yes|no] [STEP ...]</c>:
+    /// builds the symbol table from the file (SymbolFile), starts the plug-in whose DriverID is a device's
+    /// driver on a new method (an EditMode, INSTRUMENT_METHOD unless --mode names another), shows
     /// its wizard pages (Back, Next, Finish; a check box per detector selects it) raising the page
-    /// events, and on close prints the method's steps. With --close-after the window goes through
+    /// events (Finish: validation of every page, then WizardFinishEvent on every page), and on close
+    /// prints the method's steps. With --close-after the window goes through
     /// its pages with Next and Finish by itself, the first step after that many seconds.
+    /// --answer answers the plug-in's yes/no questions (printed) in the user's place. The STEPs run
+    /// once the window shows: next, back, finish, use=true|false (the first detector's check box),
+    /// NAME=VALUE (types or selects in the current page's control NAME), NAME (clicks it).
     /// </summary>
     public static class EditorVerb
     {
         public static int Run(string[] args)
         {
-            int at = Array.IndexOf(args, "--close-after");
-            double closeAfter = at >= 0 && at + 1 < args.Length ? double.Parse(args[at + 1], System.Globalization.CultureInfo.InvariantCulture) : -1;
-            var files = args.Where((a, i) => at < 0 || (i != at && i != at + 1)).ToArray();
-            if (files.Length != 2)
+            var options = new[] { "--close-after", "--mode", "--answer" }.ToDictionary(o => o, o => Array.IndexOf(args, o));
+            Func<string, string> option = o => options[o] >= 0 && options[o] + 1 < args.Length ? args[options[o] + 1] : null;
+            double closeAfter = option("--close-after") == null ? -1 : double.Parse(option("--close-after"), System.Globalization.CultureInfo.InvariantCulture);
+            var files = args.Where((a, i) => !options.Values.Any(at => at >= 0 && (i == at || i == at + 1))).ToArray();
+            if (files.Length < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]");
+                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--answer yes|no] [STEP ...]");
                 return 2;
+            }
+            if (option("--answer") != null)
+            {
+                bool yes = option("--answer") == "yes";
+                Mivotor.DDK.V2.CommonPages.Channels.ChannelControl.AskUser = question => { Console.WriteLine("asked: " + question + " " + (yes ? "yes" : "no")); return yes; };
             }
             var devices = SymbolFile.Read(files[1]);
             // As the host does for a plug-in's folder: its own dependencies load from there.
@@ -45,10 +56,12 @@ namespace Host
             }
             if (session == null)
                 return 1;
+            if (option("--mode") != null)
+                session.Method.Mode = (EditMode)Enum.Parse(typeof(EditMode), option("--mode"));
             session.Open();
             Describe(session);
             Application.EnableVisualStyles();
-            Application.Run(new EditorWindow(session, closeAfter));
+            Application.Run(new EditorWindow(session, closeAfter, files.Skip(2).ToArray()));
             session.Close();
             Console.WriteLine("method steps:");
             session.Method.Write(Console.Out);
@@ -59,7 +72,7 @@ namespace Host
         {
             Console.WriteLine("plug-in " + session.PlugIn.GetType().FullName + " on " + session.Editor.Symbol.Path);
             foreach (var model in session.Editor.Models)
-                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + "), views: "
+                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + (model.DeviceName == model.Symbol.Name ? "" : ", " + model.DeviceName + ", type " + model.DeviceType) + "), views: "
                     + string.Join(", ", model.Views.Select(v => v.Order + " [" + string.Join(", ", v.Pages) + "]")));
             foreach (var detector in session.Editor.Detectors)
                 Console.WriteLine("detector " + detector.Symbol.Path + (detector.Selected ? " (selected)" : "") + ": "
@@ -77,10 +90,12 @@ namespace Host
             private readonly Button m_Next = new Button { Text = "Next >" };
             private readonly Button m_Finish = new Button { Text = "Finish" };
             private readonly double m_CloseAfter;
+            private readonly string[] m_Steps;
             private Page m_Current;
 
-            public EditorWindow(EditorSession session, double closeAfter)
+            public EditorWindow(EditorSession session, double closeAfter, string[] steps)
             {
+                m_Steps = steps;
                 m_Session = session;
                 m_CloseAfter = closeAfter;
                 ClientSize = new Size(640, 400);
@@ -104,7 +119,7 @@ namespace Host
                 m_Finish.Click += (s, e) => Finish();
                 foreach (var page in session.WizardPages)
                     page.VisibleChanged += (s, e) => { if (m_Current == null || !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
-                Shown += (s, e) => { Show(PageAt(0)); if (m_CloseAfter >= 0) CloseByItself(); };
+                Shown += (s, e) => { Show(PageAt(0)); RunSteps(); if (m_CloseAfter >= 0 && Visible) CloseByItself(); };
             }
 
             private Page[] Pages { get { return m_Session.WizardPages.Where(p => p.Visible).ToArray(); } }
@@ -174,8 +189,35 @@ namespace Host
                         return false;
                     }
                 Show(null);
+                m_Session.Finish();
                 Close();
                 return true;
+            }
+
+            private void RunSteps()
+            {
+                foreach (string step in m_Steps)
+                {
+                    Console.WriteLine("step: " + step);
+                    int eq = step.IndexOf('=');
+                    string name = eq < 0 ? step : step.Substring(0, eq);
+                    Control control = step == "next" || step == "back" || step == "finish" ? null
+                        : name == "use" ? Controls.OfType<FlowLayoutPanel>().SelectMany(p => p.Controls.OfType<CheckBox>()).FirstOrDefault()
+                        : m_Current?.Control.Controls.Find(name, true).FirstOrDefault();
+                    string fault = step == "next" ? (Next() ? null : "page not left")
+                        : step == "back" ? null
+                        : step == "finish" ? (Finish() ? null : "not finished")
+                        : control == null ? "no control " + name
+                        : !control.Enabled ? name + " is disabled"
+                        : eq < 0 ? ConfigVerb.Click(control) : ConfigVerb.Set(control, step.Substring(eq + 1));
+                    if (step == "back")
+                        Go(-1);
+                    if (fault != null)
+                        Console.WriteLine("step failed: " + fault);
+                    if (fault != null || step == "finish")
+                        return;
+                    Application.DoEvents();
+                }
             }
 
             private void CloseByItself()

@@ -3,5 +3,6 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        Ioc_IntroQD = 10400100,
     }
 }

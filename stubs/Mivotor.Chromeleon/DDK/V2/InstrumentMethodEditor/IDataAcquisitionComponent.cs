@@ -4,5 +4,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public interface IDataAcquisitionComponent
     {
         IChannelDescriptionCollection Channels { get; }
+        IDetectorCollection Detectors { get; }
     }
 }

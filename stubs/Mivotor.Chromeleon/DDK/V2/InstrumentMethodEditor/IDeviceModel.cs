@@ -6,6 +6,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IDeviceModel
     {
+        /// <summary>The name the editor shows for the device; Add sets the device symbol's name.</summary>
+        string DeviceName { get; set; }
+        string DeviceType { get; set; }
         IEditorDeviceViewCollection EditorDeviceViews { get; }
         IWizardPageCollection WizardPages { get; }
         /// <summary>Wraps a page control (an IInitPage) as a page of this device on the given symbol.</summary>

@@ -6,5 +6,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public interface IDeviceModelCollection
     {
         IDeviceModel Add(ISymbol symbol, DeviceIcon icon);
+        IDeviceModel Add(ISymbol symbol, System.Drawing.Icon icon);
     }
 }

@@ -7,6 +7,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>True while the method is open in the editor's pages.</summary>
         bool IsDeviceViewSessionOpen { get; }
+        EditMode Mode { get; }
+        /// <summary>Every symbol the method can use: the devices and the host's own commands (e.g. Wait).</summary>
+        ISymbol SymbolTable { get; }
         /// <summary>A new step for the symbol, not yet in any time step.</summary>
         ISymbolStep CreateStep(ISymbol symbol, IPageComponent component);
         IMethodStages Stages { get; }

@@ -4,12 +4,16 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
-    public interface IPageComponent
+    public interface IPageComponent : IEditorComponent
     {
         ISymbol Symbol { get; }
-        bool Enabled { get; set; }
+        IEditMethod EditMethod { get; }
+        /// <summary>A new step for the symbol, not yet in any time step.</summary>
+        ISymbolStep CreateStep(ISymbol symbol);
         event EventHandler<PageEnterArgs> PageEnterEvent;
         event EventHandler<PageLeaveArgs> PageLeaveEvent;
         event EventHandler<PageValidationArgs> PageValidationEvent;
+        /// <summary>Raised on every page when the wizard finishes, after all pages were validated.</summary>
+        event EventHandler<EventArgs> WizardFinishEvent;
     }
 }

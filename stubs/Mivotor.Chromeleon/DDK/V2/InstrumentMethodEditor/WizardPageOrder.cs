@@ -3,5 +3,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum WizardPageOrder
     {
+        DetectorPropertiesView = 400,
     }
 }

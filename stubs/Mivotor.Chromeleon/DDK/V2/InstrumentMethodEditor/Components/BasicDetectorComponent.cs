@@ -9,9 +9,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         public BasicDetectorComponent(IDeviceModel deviceModel, bool selected)
         {
             var model = (DeviceModel)deviceModel;
-            var detector = new Detector(model.Symbol, selected);
-            model.Editor.Detectors.Add(detector);
-            Detector = detector;
+            Detector = model.Editor.Add(model.Symbol, selected);
         }
 
         public IDetector Detector { get; private set; }

@@ -10,17 +10,21 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     {
         private readonly List<KeyValuePair<WizardPageOrder, Page>> m_WizardPages = new List<KeyValuePair<WizardPageOrder, Page>>();
 
-        internal DeviceModel(EditorPlugIn editor, ISymbol symbol, DeviceIcon icon)
+        internal DeviceModel(EditorPlugIn editor, ISymbol symbol, object icon)
         {
             Editor = editor;
             Symbol = symbol;
             Icon = icon;
             Views = new List<EditorDeviceView>();
+            DeviceName = symbol.Name;
         }
 
         public EditorPlugIn Editor { get; private set; }
         public ISymbol Symbol { get; private set; }
-        public DeviceIcon Icon { get; private set; }
+        /// <summary>A DeviceIcon, or the plug-in's own icon.</summary>
+        public object Icon { get; private set; }
+        public string DeviceName { get; set; }
+        public string DeviceType { get; set; }
         public IList<EditorDeviceView> Views { get; private set; }
         public IEditorDeviceViewCollection EditorDeviceViews { get { return this; } }
         public IWizardPageCollection WizardPages { get { return this; } }

@@ -27,12 +27,16 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler Changed;
 
         public bool IsDeviceViewSessionOpen { get; set; }
+        public EditMode Mode { get; set; }
+        public SymbolTable SymbolTable { get; set; }
+        ISymbol IEditMethod.SymbolTable { get { return SymbolTable; } }
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }
 
         public ISymbolStep CreateStep(ISymbol symbol, IPageComponent component)
         {
-            return new SymbolStep(symbol);
+            var command = symbol as Command;
+            return command != null ? new CommandStep(command, SymbolTable) : new SymbolStep(symbol);
         }
 
         /// <summary>A method holds every stage from the start, so create never has to make one.</summary>

@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent
+    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent, IDetectorCollection
     {
         public EditorPlugIn(ISymbol symbol)
         {
@@ -22,12 +22,27 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IDeviceModelCollection DeviceModels { get { return this; } }
         public ISystemComponent System { get { return this; } }
         public IDataAcquisitionComponent DataAcquisition { get { return this; } }
+        IDetectorCollection IDataAcquisitionComponent.Detectors { get { return this; } }
 
         public IDeviceModel Add(ISymbol symbol, DeviceIcon icon)
         {
             var model = new DeviceModel(this, symbol, icon);
             Models.Add(model);
             return model;
+        }
+
+        public IDeviceModel Add(ISymbol symbol, System.Drawing.Icon icon)
+        {
+            var model = new DeviceModel(this, symbol, icon);
+            Models.Add(model);
+            return model;
+        }
+
+        public IDetector Add(ISymbol symbol, bool selected)
+        {
+            var detector = new Detector(symbol, selected);
+            Detectors.Add(detector);
+            return detector;
         }
     }
 }

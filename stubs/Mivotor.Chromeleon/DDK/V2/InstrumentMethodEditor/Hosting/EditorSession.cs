@@ -18,7 +18,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 throw new InvalidOperationException(plugInAssembly.GetName().Name + " has no editor plug-in for driver " + device.DriverId + ".");
             PlugIn = (IInitEditorPlugIn)Activator.CreateInstance(type);
             Editor = new EditorPlugIn(device);
-            Method = new EditMethod();
+            Method = new EditMethod { SymbolTable = new SymbolTable(new[] { device }) };
         }
 
         public IInitEditorPlugIn PlugIn { get; private set; }
@@ -26,6 +26,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public EditMethod Method { get; private set; }
         /// <summary>The wizard pages of every device model, by rising order.</summary>
         public IList<Page> WizardPages { get; private set; }
+        /// <summary>Every page of the plug-in: its wizard pages, then those only in device views.</summary>
+        public IList<Page> Pages { get; private set; }
 
         /// <summary>
         /// As the host does: the plug-in's Initialize, a new method acquiring the initially activated
@@ -38,8 +40,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 foreach (var channel in detector.Channels.Where(c => c.InitiallyActivated))
                     Method.SetChannelActivated(channel, true);
             WizardPages = Editor.Models.SelectMany(m => m.OrderedWizardPages).OrderBy(p => p.Key).Select(p => p.Value).ToList();
-            var pages = WizardPages.Concat(Editor.Models.SelectMany(m => m.Views).SelectMany(v => v.Pages).Cast<Page>()).Distinct();
-            foreach (var page in pages.ToList())
+            Pages = WizardPages.Concat(Editor.Models.SelectMany(m => m.Views).SelectMany(v => v.Pages).Cast<Page>()).Distinct().ToList();
+            foreach (var page in Pages)
             {
                 page.Method = Method;
                 var init = page.Control as IInitPage;
@@ -48,6 +50,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 init.Initialize(page, Method);
             }
             Method.IsDeviceViewSessionOpen = true;
+        }
+
+        /// <summary>The wizard's Finish, once every page passed validation: WizardFinishEvent on every page.</summary>
+        public void Finish()
+        {
+            foreach (var page in Pages)
+                page.RaiseWizardFinish();
         }
 
         public void Close()

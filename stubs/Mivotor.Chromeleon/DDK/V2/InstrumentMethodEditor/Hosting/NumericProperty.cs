@@ -15,5 +15,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public NumericType DataType { get; private set; }
         ITypeNumeric INumericProperty.DataType { get { return DataType; } }
         public double? Default { get; set; }
+        public bool Writeable { get; set; } = true;
+        public double? Value { get; set; }
+        public double? OnlineValue { get { return Value; } }
     }
 }

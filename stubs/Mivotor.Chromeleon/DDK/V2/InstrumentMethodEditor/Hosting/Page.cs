@@ -30,6 +30,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>The method the page edits; set by the host before it initializes the page.</summary>
         public EditMethod Method { get; internal set; }
         public IPageComponent Component { get { return this; } }
+        public IEditMethod EditMethod { get { return Method; } }
 
         public bool Visible
         {
@@ -47,6 +48,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageEnterArgs> PageEnterEvent;
         public event EventHandler<PageLeaveArgs> PageLeaveEvent;
         public event EventHandler<PageValidationArgs> PageValidationEvent;
+        public event EventHandler<EventArgs> WizardFinishEvent;
 
         /// <summary>The page whose control is the given control or holds it, or null.</summary>
         public static Page Of(Control control)
@@ -56,6 +58,16 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             {
             }
             return page;
+        }
+
+        public ISymbolStep CreateStep(ISymbol symbol)
+        {
+            return Method.CreateStep(symbol, this);
+        }
+
+        public void RaiseWizardFinish()
+        {
+            WizardFinishEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public void RaiseEnter()

@@ -27,6 +27,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>Of a device: the id of its driver, which picks the editor plug-in.</summary>
         public string DriverId { get; set; }
         public IList<Symbol> Children { get { return m_Children; } }
+        ISymbolCollection ISymbol.Children { get { return new SymbolCollection(m_Children); } }
         public string Path { get { return Parent == null ? Name : Parent.Path + "." + Name; } }
 
         public ISymbol Child(string name)

@@ -9,9 +9,10 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
     /// <summary>
-    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, property or command,
+    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, channel, property or command,
     /// PATH is dotted from the device. Keys: driver= (device), audit= (level name or number),
-    /// and for a property type=int|double, min=, max=, digits= (double; default 2), unit=, default=.
+    /// for a property type=int|double, min=, max=, digits= (double; default 2), unit=, default=,
+    /// value= (the device's current value), writeable=false (a value the device only reports).
     /// Blank lines and lines starting with # are skipped.
     /// </summary>
     public static class SymbolFile
@@ -71,7 +72,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             switch (words[0])
             {
                 case "system": new Symbol(name, SymbolType.System, parent, audit); break;
-                case "command": new Symbol(name, SymbolType.Command, parent, audit); break;
+                case "channel": new Symbol(name, SymbolType.Channel, parent, audit); break;
+                case "command": new Command(name, parent, audit); break;
                 case "property":
                     string type = keys.TryGetValue("type", out value) ? value : "double";
                     if (type != "int" && type != "double")
@@ -81,6 +83,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     var property = new NumericProperty(name, parent, audit, dataType);
                     if (keys.TryGetValue("default", out value))
                         property.Default = dataType.Parse(value);
+                    if (keys.TryGetValue("value", out value))
+                        property.Value = Number(value);
+                    if (keys.TryGetValue("writeable", out value))
+                        property.Writeable = bool.Parse(value);
                     break;
                 default: throw new FormatException("unknown kind '" + words[0] + "'");
             }

@@ -1,10 +1,11 @@
 // Stand-in for the host program's symbol step (V2 method): a command, or a property with its value, in a time step.
 using System.Globalization;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class SymbolStep : ISymbolStep
+    public class SymbolStep : IPropertyStep
     {
         public SymbolStep(ISymbol symbol)
         {
@@ -16,6 +17,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public double? Value { get; set; }
         /// <summary>The time step holding this step, or null.</summary>
         public TimeStep Owner { get; internal set; }
+        public ISymbolValue SymbolValue { get { return new StepValue(this); } }
 
         public void Remove()
         {

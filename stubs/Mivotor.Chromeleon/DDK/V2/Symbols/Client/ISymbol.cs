@@ -8,6 +8,9 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
     {
         /// <summary>Dotted path from the device, e.g. "DET2487.UV_VIS_1.Autozero".</summary>
         string Path { get; }
+        /// <summary>The last part of the path.</summary>
+        string Name { get; }
+        ISymbolCollection Children { get; }
         AuditLevel AuditLevel { get; }
         /// <summary>The child of that name, or null.</summary>
         ISymbol Child(string name);

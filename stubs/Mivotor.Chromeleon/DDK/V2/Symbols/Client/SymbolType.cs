@@ -7,5 +7,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         System,
         Property,
         Command,
+        /// <summary>A data channel of a detector.</summary>
+        Channel,
     }
 }
