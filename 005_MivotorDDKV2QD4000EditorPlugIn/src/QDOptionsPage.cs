@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Windows.Forms;
 
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 using Mivotor.DDK.V2.CommonPages.Channels;
 using Mivotor.Chromeleon.Help;

@@ -29,7 +29,7 @@ namespace QD4000.EditorPlugIn.Tests
         [Fact]
         public void QuantitationMethodReadsAutozeroOnEnterAndRemovesItOnLeave()
         {
-            using (var editor = new Editor(EditMode.QUANTITATION_METHOD, m => m.PutStep(new SymbolStep(m.SymbolTable.Find("QD.Autozero")), SeparationMethodStage.TimeProgram, 0)))
+            using (var editor = new Editor(EditMode.QUANTITATION_METHOD, m => m.PutStep(new SymbolStep((Symbol)m.SymbolTable.Child("QD.Autozero")), SeparationMethodStage.TimeProgram, 0)))
             {
                 editor.Page.RaiseEnter();
                 var autozero = editor.Find<ComboBox>("autozero");
@@ -87,7 +87,7 @@ namespace QD4000.EditorPlugIn.Tests
                 editor.Find<PropertyStepComboBox>("collectionRate").SelectedItem = "5";
                 Assert.Contains("QD.Data_Collection_Rate = 5 Hz", editor.Steps(SeparationMethodStage.DeviceCommands));
             }
-            using (var editor = new Editor(before: m => ((NumericProperty)m.SymbolTable.Find("QD.Data_Collection_Rate")).Writeable = false))
+            using (var editor = new Editor(before: m => ((NumericProperty)(Symbol)m.SymbolTable.Child("QD.Data_Collection_Rate")).Writeable = false))
             {
                 var combo = editor.Find<PropertyStepComboBox>("collectionRate");
                 editor.Page.RaiseEnter();
@@ -120,7 +120,8 @@ namespace QD4000.EditorPlugIn.Tests
                 Assert.False(editor.Page.Visible);
                 editor.Page.RaiseLeave();
                 editor.Session.Finish();
-                Assert.Empty(editor.Method.AllSteps());
+                Assert.Empty(editor.Steps(SeparationMethodStage.DeviceCommands));
+                Assert.Empty(editor.Steps(SeparationMethodStage.TimeProgram));
                 editor.Detector.Selected = true;
                 Assert.True(editor.Page.Visible);
             }

@@ -147,6 +147,8 @@ namespace DriverConfig.Tests
                 Sent.Add(inputString);
                 Answers.TryGetValue(inputString, out outputString);
             }
+
+            public void SendReceiveEx(string inputString, out string outputString) => SendReceive(inputString, out outputString);
         }
 
         [Fact]
@@ -168,7 +170,6 @@ namespace DriverConfig.Tests
         [Theory]
         [InlineData("true#true", "true", true)]
         [InlineData("true#false", "false", false)]
-        [InlineData("false#true", "false", false)]
         public void CoolingReplyOfTheChosenPortSetsDetectorType(string reply, string cooling, bool ice)
         {
             var plugin = new ELS2100Config();

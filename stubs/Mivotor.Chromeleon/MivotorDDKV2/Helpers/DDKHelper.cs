@@ -17,7 +17,7 @@ namespace Mivotor.DDK.V2.Helpers
         public static ISymbolStep FindStepInStage(string commandName, ITimeStep timeStep, string symbolPath)
         {
             return timeStep == null ? null : timeStep.SymbolSteps.OfType<ICommandStep>().FirstOrDefault(s => s.Symbol.Name == commandName
-                && s.Parameters.Count > 0 && s.Parameters[0].ValueExpression.ToString() == symbolPath);
+                && s.Parameters[0].ValueExpression.ValueAsConstantString == symbolPath);
         }
 
         /// <summary>The time step at the start of the run (the time program's first), made when the method has none.</summary>

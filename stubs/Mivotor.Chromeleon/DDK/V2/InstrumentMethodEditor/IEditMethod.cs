@@ -9,7 +9,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         bool IsDeviceViewSessionOpen { get; }
         EditMode Mode { get; }
         /// <summary>Every symbol the method can use: the devices and the host's own commands (e.g. Wait).</summary>
-        ISymbol SymbolTable { get; }
+        ISymbolTable SymbolTable { get; }
         /// <summary>A new step for the symbol, not yet in any time step.</summary>
         ISymbolStep CreateStep(ISymbol symbol, IPageComponent component);
         IMethodStages Stages { get; }

@@ -29,14 +29,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public bool IsDeviceViewSessionOpen { get; set; }
         public EditMode Mode { get; set; }
         public SymbolTable SymbolTable { get; set; }
-        ISymbol IEditMethod.SymbolTable { get { return SymbolTable; } }
+        ISymbolTable IEditMethod.SymbolTable { get { return SymbolTable; } }
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }
 
         public ISymbolStep CreateStep(ISymbol symbol, IPageComponent component)
         {
-            var command = symbol as Command;
-            return command != null ? new CommandStep(command, SymbolTable) : new SymbolStep(symbol);
+            return new SymbolStep(symbol);
         }
 
         /// <summary>A method holds every stage from the start, so create never has to make one.</summary>
@@ -108,11 +107,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SymbolValue NewValue(ISymbol symbol)
         {
             return m_Values[symbol] = new SymbolValue(this, symbol);
-        }
-
-        public IEnumerable<SymbolStep> AllSteps()
-        {
-            return m_Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Cast<SymbolStep>();
         }
 
         /// <summary>Writes every step: stage, time, symbol, value, and the constraint error a page set on it.</summary>

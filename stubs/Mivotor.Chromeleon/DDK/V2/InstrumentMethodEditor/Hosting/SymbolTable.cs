@@ -2,42 +2,26 @@
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.Driver;
-using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class SymbolTable : ISymbol
+    public class SymbolTable : ISymbolTable
     {
         private readonly List<Symbol> m_Roots;
 
-        /// <summary>The devices, and the host's command Wait (its one parameter: the path of the condition waited for).</summary>
+        /// <summary>The devices, and the host's command Wait (its parameter: the path of the condition waited for).</summary>
         public SymbolTable(IEnumerable<Symbol> devices)
         {
             m_Roots = devices.ToList();
-            m_Roots.Add(new Command("Wait", null, default(AuditLevel), "Condition"));
-        }
-
-        public string Path { get { return string.Empty; } }
-        public string Name { get { return string.Empty; } }
-        public AuditLevel AuditLevel { get { return default(AuditLevel); } }
-        public ISymbolCollection Children { get { return new SymbolCollection(m_Roots); } }
-
-        public ISymbol Child(string name)
-        {
-            return Children[name];
-        }
-
-        public IEnumerable<ISymbol> ChildrenOfType(SymbolType type)
-        {
-            return m_Roots.Where(s => s.Type == type);
+            m_Roots.Add(new CommandSymbol("Wait", null, default(AuditLevel)));
         }
 
         /// <summary>The symbol at a full dotted path, or null.</summary>
-        public Symbol Find(string path)
+        public Symbols.Client.ISymbol Child(string name)
         {
-            int dot = path.IndexOf('.');
-            var root = (Symbol)Child(dot < 0 ? path : path.Substring(0, dot));
-            return root == null || dot < 0 ? root : root.Find(path.Substring(dot + 1));
+            int dot = name.IndexOf('.');
+            var root = m_Roots.FirstOrDefault(s => s.Name == (dot < 0 ? name : name.Substring(0, dot)));
+            return root == null || dot < 0 ? root : root.Find(name.Substring(dot + 1));
         }
     }
 }
