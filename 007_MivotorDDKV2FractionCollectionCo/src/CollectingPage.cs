@@ -443,7 +443,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
         /// <summary>
         /// Depending on whether the fraction collection mode is set to <see cref="FractionCollectionMode.Always"/> or not,
-        /// this page is either disabled (<see cref="FractionCollectionMode.None"/>) or 
+        /// this page is either disabled (<see cref="FractionCollectionMode.Off"/>) or 
         /// enabled (<see cref="FractionCollectionMode.Always"/> and <see cref="FractionCollectionMode.ByPeak"/>).
         /// </summary>
         /// <param name="updateScript">Specifies whether the script is to be updated with the current value.</param>
@@ -451,7 +451,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
         {
             var enabled = false;
             if (Context != null)
-                enabled = Context.FractionCollectionMode != FractionCollectionMode.None;
+                enabled = Context.FractionCollectionMode != FractionCollectionMode.Off;
 
             m_Page.Enabled = enabled;
 
@@ -546,7 +546,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
             var symbolFcDetResponseTime = m_DeviceSymbol.Child("DetectorResponseTime");
 
-            if (Context.FractionCollectionMode == FractionCollectionMode.None)
+            if (Context.FractionCollectionMode == FractionCollectionMode.Off)
             {
                 // With collection switched off, the stored response time is removed instead of
                 // being recomputed.

@@ -44,7 +44,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 				get
 				{
 					if ( s_WarningImage == null )
-						s_WarningImage = Resources.Error_16x16;
+						s_WarningImage = Resources.Warning_16x16;
 
 					return s_WarningImage;
 				}
@@ -459,7 +459,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 		protected virtual void SetSignalOverlays( Plot plot )
 		{
 			// Chromatograms are added from last to first.
-			foreach ( var simulatedChromatogram in Context.SimulatedChromatograms.Reverse() )
+			foreach ( var simulatedChromatogram in Enumerable.Reverse( Context.SimulatedChromatograms ) )
 			{
 				Context.PlotViewAdapter.AddChromatogram( simulatedChromatogram );
 			}
