@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Windows.Forms;
 
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 using Mivotor.DDK.V2.CommonPages.Channels;
@@ -61,12 +62,12 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
             switch (m_EditMethod.Mode)
             {
-                case EditMode.QUANTITATION_METHOD:
+                case EditMode.QuantitationMethod:
                     {
                         m_Page.Component.PageEnterEvent += OnPageEnter;
                         break;
                     }
-                case EditMode.INSTRUMENT_METHOD:
+                case EditMode.InstrumentMethod:
                     {
                         m_Page.Component.WizardFinishEvent += OnWizardFinish;
                         break;
@@ -100,7 +101,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
         /// </summary>
         private void OnPageLeave(object sender, PageLeaveArgs e)
         {
-            if (m_EditMethod.Mode == EditMode.QUANTITATION_METHOD)
+            if (m_EditMethod.Mode == EditMode.QuantitationMethod)
             {
                 CommitAutozero();
                 WriteCellControl();
@@ -113,7 +114,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
         private void OnPageEnter(object sender, PageEnterArgs e)
         {
-            if (m_EditMethod.Mode == EditMode.QUANTITATION_METHOD)
+            if (m_EditMethod.Mode == EditMode.QuantitationMethod)
             {
                 InitAutozero();
                 ReadCellControl();
@@ -181,12 +182,12 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
                 // In an instrument method, "Yes" is preselected whenever the device offers an
                 // Autozero command. In a quantitation method, it shows whether the run stage
                 // already holds an Autozero step.
-                if (m_EditMethod.Mode == EditMode.INSTRUMENT_METHOD)
+                if (m_EditMethod.Mode == EditMode.InstrumentMethod)
                 {
                     if (m_DeviceSymbol.Children[SymbolName.Autozero] is ICommand)
                         found = true;
                 }
-                else if (m_EditMethod.Mode == EditMode.QUANTITATION_METHOD)
+                else if (m_EditMethod.Mode == EditMode.QuantitationMethod)
                 {
                     ITimeStep runStage = DDKHelper.PrepareRunStage(m_EditMethod);
                     if (null != (DDKHelper.FindStepInStage(m_DeviceSymbol.Children[SymbolName.Autozero].Path, runStage)))
@@ -340,7 +341,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
         private void OnDetectorSelectedChanged(object sender, EventArgs e)
         {
             // This is needed so that the templates defaulting tool will not show the disabled detector option.
-            if (m_Page.Component.EditMethod.Mode == EditMode.INSTRUMENT_METHOD)
+            if (m_Page.Component.EditMethod.Mode == EditMode.InstrumentMethod)
             {
                 m_Page.Visible = m_Detector.Selected;
                 m_ChannelControl.NoDetector = !m_Detector.Selected;

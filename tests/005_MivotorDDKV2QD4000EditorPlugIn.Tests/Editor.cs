@@ -16,7 +16,7 @@ namespace QD4000.EditorPlugIn.Tests
     {
         private readonly Form m_Form = new Form();
 
-        public Editor(EditMode mode = EditMode.INSTRUMENT_METHOD, Action<EditMethod> before = null)
+        public Editor(EditMode mode = EditMode.InstrumentMethod, Action<EditMethod> before = null)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "samples", "005", "QD.symbols")))

@@ -29,7 +29,7 @@ namespace QD4000.EditorPlugIn.Tests
         [Fact]
         public void QuantitationMethodReadsAutozeroOnEnterAndRemovesItOnLeave()
         {
-            using (var editor = new Editor(EditMode.QUANTITATION_METHOD, m => m.PutStep(new SymbolStep((Symbol)m.SymbolTable.Child("QD.Autozero")), SeparationMethodStage.TimeProgram, 0)))
+            using (var editor = new Editor(EditMode.QuantitationMethod, m => m.PutStep(new SymbolStep((Symbol)m.SymbolTable.Child("QD.Autozero")), SeparationMethodStage.TimeProgram, 0)))
             {
                 editor.Page.RaiseEnter();
                 var autozero = editor.Find<ComboBox>("autozero");

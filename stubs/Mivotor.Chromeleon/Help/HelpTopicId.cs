@@ -4,5 +4,6 @@ namespace Mivotor.Chromeleon.Help
     public enum HelpTopicId
     {
         Ioc_IntroQD = 10400100,
+        EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }
 }

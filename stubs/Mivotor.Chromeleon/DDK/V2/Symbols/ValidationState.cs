@@ -9,5 +9,6 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         }
 
         public bool Failed { get; private set; }
+        public bool Success { get { return !Failed; } }
     }
 }

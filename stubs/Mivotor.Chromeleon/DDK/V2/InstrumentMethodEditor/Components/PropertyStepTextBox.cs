@@ -1,6 +1,7 @@
-// Stand-in for the host kit's text box of a property step (V2 editor components): its text is the property's value in the method.
+// Stand-in for the host kit's property text box (V2 editor components): a text box bound to a property of the page's symbol.
 using System;
 using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 {
@@ -11,26 +12,28 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         /// <summary>Dotted path of the property below the page's symbol.</summary>
         public string SymbolPath { get; set; }
 
-        /// <summary>Made on first use (at the latest when the box shows), once the page holds the box; every text change is written.</summary>
+        /// <summary>Made on first use, once the box is on its page.</summary>
         public PropertyStepTextController Controller
         {
-            get { Bind(); return m_Controller; }
+            get { return m_Controller ?? (m_Controller = Bind(Page.Of(this))); }
         }
 
         public IEditorComponent EditorComponent { get { return Controller.EditorComponent; } }
 
+        /// <summary>Every change of the text is written, also one the page makes.</summary>
+        private PropertyStepTextController Bind(Page page)
+        {
+            var controller = new PropertyStepTextController(page, this, SymbolPath);
+            TextChanged += (s, e) => controller.Write();
+            return controller;
+        }
+
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
-            Bind();
-        }
-
-        private void Bind()
-        {
-            if (m_Controller != null)
-                return;
-            m_Controller = PropertyStepBinding.Bind(this, SymbolPath);
-            TextChanged += (s, e) => m_Controller.Write();
+            var page = Page.Of(this);
+            if (m_Controller == null && page != null && page.Method != null && SymbolPath != null)
+                m_Controller = Bind(page);
         }
     }
 }

@@ -18,7 +18,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 throw new InvalidOperationException(plugInAssembly.GetName().Name + " has no editor plug-in for driver " + device.DriverId + ".");
             PlugIn = (IInitEditorPlugIn)Activator.CreateInstance(type);
             Editor = new EditorPlugIn(device);
-            Method = new EditMethod { SymbolTable = new SymbolTable(new[] { device }) };
+            Symbol root = device;
+            while (root.Parent != null)
+                root = root.Parent;
+            Method = new EditMethod { SymbolTable = root };
         }
 
         public IInitEditorPlugIn PlugIn { get; private set; }
@@ -26,8 +29,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public EditMethod Method { get; private set; }
         /// <summary>The wizard pages of every device model, by rising order.</summary>
         public IList<Page> WizardPages { get; private set; }
-        /// <summary>Every page of the plug-in: its wizard pages, then those only in device views.</summary>
-        public IList<Page> Pages { get; private set; }
 
         /// <summary>
         /// As the host does: the plug-in's Initialize, a new method acquiring the initially activated
@@ -36,12 +37,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void Open()
         {
             PlugIn.Initialize(Editor);
+            foreach (var model in Editor.Models)
+                model.Method = Method;
             foreach (var detector in Editor.Detectors.Where(d => d.Selected))
                 foreach (var channel in detector.Channels.Where(c => c.InitiallyActivated))
                     Method.SetChannelActivated(channel, true);
             WizardPages = Editor.Models.SelectMany(m => m.OrderedWizardPages).OrderBy(p => p.Key).Select(p => p.Value).ToList();
-            Pages = WizardPages.Concat(Editor.Models.SelectMany(m => m.Views).SelectMany(v => v.Pages).Cast<Page>()).Distinct().ToList();
-            foreach (var page in Pages)
+            var pages = WizardPages.Concat(Editor.Models.SelectMany(m => m.Views).SelectMany(v => v.Pages).Cast<Page>()).Distinct();
+            foreach (var page in pages.ToList())
             {
                 page.Method = Method;
                 var init = page.Control as IInitPage;
@@ -52,10 +55,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             Method.IsDeviceViewSessionOpen = true;
         }
 
-        /// <summary>The wizard's Finish, once every page passed validation: WizardFinishEvent on every page.</summary>
+        /// <summary>The wizard's Finish: every page hears of it before the method is written.</summary>
         public void Finish()
         {
-            foreach (var page in Pages)
+            foreach (var page in Editor.Models.SelectMany(m => m.Pages).ToList())
                 page.RaiseWizardFinish();
         }
 

@@ -29,7 +29,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IList<Symbol> Children { get { return m_Children; } }
         ISymbol ISymbol.Parent { get { return Parent; } }
         ISymbolCollection ISymbol.Children { get { return new SymbolCollection(m_Children); } }
-        public string Path { get { return Parent == null ? Name : Parent.Path + "." + Name; } }
+        /// <summary>Dotted from the device: the instrument at the root has no name and is not part of it.</summary>
+        public string Path { get { return Parent == null || Parent.Name.Length == 0 ? Name : Parent.Path + "." + Name; } }
 
         public ISymbol Child(string name)
         {

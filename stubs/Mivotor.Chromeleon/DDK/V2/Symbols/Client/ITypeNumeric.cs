@@ -10,10 +10,12 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         IRange<double> Range { get; }
         /// <summary>Values with a name (e.g. "Infinite"); a format that uses names writes the name for such a value.</summary>
         IDiscreteValues DiscreteValues { get; }
-        string Unit { get; }
+        string DefaultUnit { get; }
         int Digits { get; }
         /// <summary>The value as text in the type's digits (an empty text for null).</summary>
         string ToString(double? value, FormatInfo format);
+        /// <summary>The value in the type's digits, without unit.</summary>
+        string ToString(double value);
         bool IsValueInRange(double value);
     }
 
