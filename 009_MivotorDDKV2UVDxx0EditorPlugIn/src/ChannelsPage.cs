@@ -15,6 +15,7 @@ namespace Mivotor.DDK.V2.UVDxx0.EditorPlugIn
   using Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
   using Chromeleon.DDK.V2.Symbols;
   using Chromeleon.DDK.V2.Symbols.Client;
+  using SignalParameterHelpForm = Mivotor.DDK.V2.VWD3x00.EditorPlugIn.SignalParameterHelpForm;
 
   public class ChannelsPage : UserControl, IInitPage
   {
@@ -118,7 +119,7 @@ namespace Mivotor.DDK.V2.UVDxx0.EditorPlugIn
                                                             this.MaxPeakWidth.ToString("N2", NumberFormatInfo.CurrentInfo));
       // Setting Checked raises CheckedChanged. That handler does nothing unless a device view
       // session is open.
-      if (this.m_Page.Component.EditMethod.Mode == EditMode.EditSegment)
+      if (this.m_Page.Component.EditMethod.Mode == EditMode.EditMethod)
       {
         this.m_CheckBoxUseRecommendedValues.Checked = true;
       }
@@ -265,7 +266,7 @@ namespace Mivotor.DDK.V2.UVDxx0.EditorPlugIn
       this.m_Range3DMinWavelength.Enabled =
       this.m_Range3DMaxWavelength.Enabled = doEnable;
 
-      if (this.m_Page.Component.EditMethod.Mode == EditMode.EditSegment || userChanged)
+      if (this.m_Page.Component.EditMethod.Mode == EditMode.EditMethod || userChanged)
       {
         this.m_PropertyStepTextBox3DBunchWidth.Controller.EditorComponent.Enabled = doEnable;
         this.m_PropertyStepTextBox3DMinWavelength.Controller.EditorComponent.Enabled = doEnable;
@@ -354,7 +355,7 @@ namespace Mivotor.DDK.V2.UVDxx0.EditorPlugIn
       List<ISymbolStep> stepsToRemove = new List<ISymbolStep>();
 
       // Get the TimeTable stage.
-      var timeTableSteps = this.m_EditMethod.Stages.GetStage(SeparationMethodStage.TimeTable, false).TimeSteps;
+      var timeTableSteps = this.m_EditMethod.Stages.GetStage(SeparationMethodStage.TimeProgram, false).TimeSteps;
       if (timeTableSteps == null || timeTableSteps.Count == 0)
       {
         return 0;
@@ -431,7 +432,7 @@ namespace Mivotor.DDK.V2.UVDxx0.EditorPlugIn
           this.m_ComboBoxDcr.Enabled = false;
           this.m_TextBoxPeakwidth.Text = peakWidth.Value.ToString("N2", NumberFormatInfo.CurrentInfo);
         }
-        else if (this.m_Page.Component.EditMethod.Mode == EditMode.NewMethod)
+        else if (this.m_Page.Component.EditMethod.Mode == EditMode.InstrumentMethod)
         {
           this.m_CheckBoxUseRecommendedValues.Checked = false;
           this.m_ComboBoxDcr.Enabled = true;
@@ -462,7 +463,7 @@ namespace Mivotor.DDK.V2.UVDxx0.EditorPlugIn
     private void Component_PageValidationEvent(object sender, PageValidationArgs e)
     {
       // do the normal wavelength editing page checks
-      if (e.Context == PageEventContext.Save)
+      if (e.Context == PageEventContext.TagRows)
       {
         for (int i = 0; i < this.m_ChannelGridControl.ChannelsEditors.Count; i++)
         {

@@ -3,6 +3,7 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        UvPageChannels = 16400100,
         Ioc_IntroQD = 10400100,
         EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }

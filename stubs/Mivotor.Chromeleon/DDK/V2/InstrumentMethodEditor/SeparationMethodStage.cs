@@ -3,6 +3,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum SeparationMethodStage
     {
+        /// <summary>The first steps of a method, before the device settings (the stage keyed -10000).</summary>
+        Initial = -10000,
         /// <summary>Settings and commands sent to the devices before the run.</summary>
         DeviceCommands,
         /// <summary>Steps run before the injection, once the settings are sent.</summary>

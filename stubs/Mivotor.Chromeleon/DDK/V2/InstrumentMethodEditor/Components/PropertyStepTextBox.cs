@@ -19,11 +19,18 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         }
 
         public IEditorComponent EditorComponent { get { return Controller.EditorComponent; } }
+        /// <summary>The box shows the property's range as its tool tip.</summary>
+        public bool HasInfoProvider { get; set; }
+        /// <summary>The tool tip that shows the range; null: the box makes its own.</summary>
+        public ToolTip SymbolInfoToolTip { get; set; }
 
         /// <summary>Every change of the text is written, also one the page makes.</summary>
         private PropertyStepTextController Bind(Page page)
         {
             var controller = new PropertyStepTextController(page, this, SymbolPath);
+            var property = ((Symbol)page.Symbol).Find(SymbolPath) as NumericProperty;
+            if (HasInfoProvider && property != null)
+                (SymbolInfoToolTip ?? new ToolTip()).SetToolTip(this, property.DataType.RangeText);
             TextChanged += (s, e) => controller.Write();
             return controller;
         }

@@ -54,6 +54,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         }
 
         public override ISymbolValue SymbolValue { get { return m_Value; } }
+        /// <summary>The method's value of the property, or null when it holds none.</summary>
+        public double? ValueAsDouble { get { return m_Value.Value; } }
         /// <summary>The property's own part of the page: disabled, its value leaves the method; enabled again, the control's text is written.</summary>
         public IEditorComponent EditorComponent { get; private set; }
 

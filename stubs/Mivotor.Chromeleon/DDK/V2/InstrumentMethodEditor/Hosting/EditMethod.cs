@@ -19,7 +19,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>A new method holds every stage, each still without time steps.</summary>
         public EditMethod()
         {
-            foreach (SeparationMethodStage kind in Enum.GetValues(typeof(SeparationMethodStage)))
+            foreach (SeparationMethodStage kind in Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().OrderBy(k => (int)k))
                 m_Stages.Add(new Stage(this, kind));
         }
 

@@ -1,7 +1,7 @@
-// Stand-in for the host kit's editor of one channel in a channel grid (V2 editor components).
+// Stand-in for the host kit's editor of one channel in a channel grid (V2 editor).
 using System;
 
-namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IChannelEditor
     {
