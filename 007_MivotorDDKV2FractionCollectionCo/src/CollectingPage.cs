@@ -64,6 +64,42 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
 
         /// <summary>
+        /// Initializes the page with the host's page object and the edited method: looks up the
+        /// tube position symbol, binds the range labels and the pump selection, wires the property
+        /// step controllers and subscribes to the page events.
+        /// </summary>
+        /// <param name="page">The page object the host made for this control.</param>
+        /// <param name="editMethod">The edited method.</param>
+        public void Initialize(IPage page, IEditMethod editMethod)
+        {
+            m_Page = page;
+            m_EditMethod = editMethod;
+            Context.EditMethod = editMethod;
+            Logic.Initialize(page.Component, editMethod);
+
+            m_TubePositonSymbol = m_DeviceSymbol.Child("TubePosition");
+            new PropertyRangeTextController(page.Component, m_RangeLabelTubeMaxVolume, m_DeviceSymbol.Child("TubeMaxVolume") as IProperty);
+            new PropertyRangeTextController(page.Component, m_RangeLabelMaxTubesPerFraction, m_DeviceSymbol.Child("MaxTubesPerFraction") as IProperty);
+            new PropertyRangeTextController(page.Component, m_RangeLabelTotalNumberInstalled, m_DeviceSymbol.Child("TotalNumberInstalled") as IProperty);
+            InitPumpSelectionController();
+
+            WireUpChangedEventFor(m_TextBoxTubeMaxVolume);
+            WireUpChangedEventFor(m_TextBoxMaxTubesPerFraction);
+            WireUpChangedEventFor(m_TextBoxTotalNumberInstalled);
+            WireUpChangedEventFor(m_TextBoxTubeChangeDuration);
+            WireUpChangedEventFor(m_TextBoxDelayTime);
+            WireUpChangedEventFor(m_TextBoxDelayVolume);
+            WireUpChangedEventFor(m_TubeWrappingCheckBox);
+
+            m_Page.Component.PageEnterEvent += Component_PageEnterEvent;
+            m_Page.Component.PageLeaveEvent += Component_PageLeaveEvent;
+            m_Page.Component.PageValidationEvent += Component_PageValidationEvent;
+            m_Page.Component.DeviceViewSessionLeaveEvent += Component_DeviceViewSessionLeaveEvent;
+
+            UpdatePageEnabled(updateScript: false);
+        }
+
+        /// <summary>
         /// Gets or sets the delay mode.
         /// </summary>
         public DelayMode DelayMode

@@ -89,6 +89,34 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
         }
 
         /// <summary>
+        /// Initializes the page with the host's page object and the edited method: looks up the
+        /// device's fraction collection symbols, makes the validator of the collect period and
+        /// subscribes to the page events.
+        /// </summary>
+        /// <param name="page">The page object the host made for this control.</param>
+        /// <param name="editMethod">The edited method.</param>
+        public void Initialize(IPage page, IEditMethod editMethod)
+        {
+            m_Page = page;
+            m_EditMethod = editMethod;
+            Context.EditMethod = editMethod;
+            Logic.Initialize(page.Component, editMethod);
+
+            m_SymbolCollectFractions = m_DeviceSymbol.Child(SymbolCollectFractions);
+            m_SymbolCollectOutsidePeaks = m_DeviceSymbol.Child(SymbolCollectOutsidePeaks);
+            m_SymbolCollectPeriod = m_DeviceSymbol.Child(SymbolCollectPeriod);
+            m_SymbolFlushOn = m_DeviceSymbol.Child(SymbolFlushOn);
+            m_CollectPeriodValidator = new SymbolValueValidator(page.Component, m_TextBoxCollectPeriod, m_SymbolCollectPeriod);
+
+            m_Page.Component.PageEnterEvent += Component_PageEnterEvent;
+            m_Page.Component.PageLeaveEvent += Component_PageLeaveEvent;
+            m_Page.Component.DeviceViewSessionLeaveEvent += Component_DeviceViewSessionLeaveEvent;
+
+            // The mode follows the method's steps from the start, so the other pages see it too.
+            EvaluateProperties();
+        }
+
+        /// <summary>
         /// The list is reused through ref, so it is cleared rather than replaced. Steps keep stage
         /// and time-step order, and range parsing depends on that order. Only steps of this
         /// device's symbol are collected.

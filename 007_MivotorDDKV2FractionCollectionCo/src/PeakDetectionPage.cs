@@ -95,6 +95,32 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Initializes the page with the host's page object and the edited method: binds the peak
+        /// detection grid to the detection channels, wires the channel evaluation combo box and the
+        /// grid's events and subscribes to the page events.
+        /// </summary>
+        /// <param name="page">The page object the host made for this control.</param>
+        /// <param name="editMethod">The edited method.</param>
+        public void Initialize(IPage page, IEditMethod editMethod)
+        {
+            m_Page = page;
+            m_EditMethod = editMethod;
+            Context.EditMethod = editMethod;
+            Logic.Initialize(page.Component, editMethod);
+
+            m_PeakDetectionGrid.Init(page.Component, m_DetectionChannelSymbols, Logic);
+            m_PeakDetectionGrid.PeakDetectionPropertyChanged += PeakDetectionGrid_PeakDetectionPropertyChanged;
+            m_PeakDetectionGrid.CellSelectionChanged += PeakDetectionGrid_CellSelectionChanged;
+            WireUpChangedEventFor(m_ComboBoxChannelEvaluation);
+
+            m_Page.Component.PageEnterEvent += Component_PageEnterEvent;
+            m_Page.Component.PageLeaveEvent += Component_PageLeaveEvent;
+            m_Page.Component.DeviceViewSessionLeaveEvent += Component_DeviceViewSessionLeaveEvent;
+
+            UpdatePageEnabled(false);
+        }
+
         #endregion Constructor, Destructor
 
         #region Properties
