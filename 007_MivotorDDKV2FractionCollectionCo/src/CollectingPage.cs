@@ -64,6 +64,42 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
 
         /// <summary>
+        /// Initializes the page with the host's page object and the edited method: looks up the
+        /// tube position symbol, binds the range labels and the pump selection, wires the property
+        /// step controllers and subscribes to the page events.
+        /// </summary>
+        /// <param name="page">The page object the host made for this control.</param>
+        /// <param name="editMethod">The edited method.</param>
+        public void Initialize(IPage page, IEditMethod editMethod)
+        {
+            m_Page = page;
+            m_EditMethod = editMethod;
+            Context.EditMethod = editMethod;
+            Logic.Initialize(page.Component, editMethod);
+
+            m_TubePositonSymbol = m_DeviceSymbol.Child("TubePosition");
+            new PropertyRangeTextController(page.Component, m_RangeLabelTubeMaxVolume, m_DeviceSymbol.Child("TubeMaxVolume") as IProperty);
+            new PropertyRangeTextController(page.Component, m_RangeLabelMaxTubesPerFraction, m_DeviceSymbol.Child("MaxTubesPerFraction") as IProperty);
+            new PropertyRangeTextController(page.Component, m_RangeLabelTotalNumberInstalled, m_DeviceSymbol.Child("TotalNumberInstalled") as IProperty);
+            InitPumpSelectionController();
+
+            WireUpChangedEventFor(m_TextBoxTubeMaxVolume);
+            WireUpChangedEventFor(m_TextBoxMaxTubesPerFraction);
+            WireUpChangedEventFor(m_TextBoxTotalNumberInstalled);
+            WireUpChangedEventFor(m_TextBoxTubeChangeDuration);
+            WireUpChangedEventFor(m_TextBoxDelayTime);
+            WireUpChangedEventFor(m_TextBoxDelayVolume);
+            WireUpChangedEventFor(m_TubeWrappingCheckBox);
+
+            m_Page.Component.PageEnterEvent += Component_PageEnterEvent;
+            m_Page.Component.PageLeaveEvent += Component_PageLeaveEvent;
+            m_Page.Component.PageValidationEvent += Component_PageValidationEvent;
+            m_Page.Component.DeviceViewSessionLeaveEvent += Component_DeviceViewSessionLeaveEvent;
+
+            UpdatePageEnabled(updateScript: false);
+        }
+
+        /// <summary>
         /// Gets or sets the delay mode.
         /// </summary>
         public DelayMode DelayMode
@@ -443,7 +479,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
         /// <summary>
         /// Depending on whether the fraction collection mode is set to <see cref="FractionCollectionMode.Always"/> or not,
-        /// this page is either disabled (<see cref="FractionCollectionMode.None"/>) or 
+        /// this page is either disabled (<see cref="FractionCollectionMode.Off"/>) or 
         /// enabled (<see cref="FractionCollectionMode.Always"/> and <see cref="FractionCollectionMode.ByPeak"/>).
         /// </summary>
         /// <param name="updateScript">Specifies whether the script is to be updated with the current value.</param>
@@ -451,7 +487,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
         {
             var enabled = false;
             if (Context != null)
-                enabled = Context.FractionCollectionMode != FractionCollectionMode.None;
+                enabled = Context.FractionCollectionMode != FractionCollectionMode.Off;
 
             m_Page.Enabled = enabled;
 
@@ -546,7 +582,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
             var symbolFcDetResponseTime = m_DeviceSymbol.Child("DetectorResponseTime");
 
-            if (Context.FractionCollectionMode == FractionCollectionMode.None)
+            if (Context.FractionCollectionMode == FractionCollectionMode.Off)
             {
                 // With collection switched off, the stored response time is removed instead of
                 // being recomputed.

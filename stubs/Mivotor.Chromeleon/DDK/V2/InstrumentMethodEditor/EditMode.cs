@@ -11,5 +11,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         NewMethod,
         /// <summary>The method of a running instrument.</summary>
         Operation,
+        /// <summary>The instrument part of a quantitation (processing) method.</summary>
+        QuantitationMethod,
     }
 }

@@ -6,6 +6,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IDeviceModel
     {
+        /// <summary>The name the editor shows for the device; Add sets the device symbol's name.</summary>
+        string DeviceName { get; set; }
         IEditorDeviceViewCollection EditorDeviceViews { get; }
         IWizardPageCollection WizardPages { get; }
         /// <summary>The device's type as the editor names it.</summary>

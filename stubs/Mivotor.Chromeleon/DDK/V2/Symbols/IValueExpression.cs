@@ -21,6 +21,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         /// <summary>Take a number as a constant.</summary>
         ScalarConstants = 2,
         SkipTaskInvoke = 4,
+        /// <summary>Check the text as the method will run it (the stand-in keeps any text as the expression).</summary>
+        Validate = 8,
     }
 
     public enum ExpressionFormatOptions

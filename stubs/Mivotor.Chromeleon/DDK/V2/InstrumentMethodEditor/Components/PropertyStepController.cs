@@ -7,5 +7,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
     {
         /// <summary>The value the control edits.</summary>
         public abstract ISymbolValue SymbolValue { get; }
+        /// <summary>While set, entering the control shows the property's range beside it.</summary>
+        public bool ShowHelpBubble { get; set; } = true;
     }
 }

@@ -15,7 +15,24 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         /// <summary>Made on first use, once the box is on its page.</summary>
         public PropertyStepTextController Controller
         {
-            get { return m_Controller ?? (m_Controller = new PropertyStepTextController(Page.Of(this), this, SymbolPath)); }
+            get { return m_Controller ?? (m_Controller = Bind(Page.Of(this))); }
+        }
+
+        public IEditorComponent EditorComponent { get { return Controller.EditorComponent; } }
+        /// <summary>The box shows the property's range as its tool tip.</summary>
+        public bool HasInfoProvider { get; set; }
+        /// <summary>The tool tip that shows the range; null: the box makes its own.</summary>
+        public ToolTip SymbolInfoToolTip { get; set; }
+
+        /// <summary>Every change of the text is written, also one the page makes.</summary>
+        private PropertyStepTextController Bind(Page page)
+        {
+            var controller = new PropertyStepTextController(page, this, SymbolPath);
+            var property = ((Symbol)page.Symbol).Find(SymbolPath) as NumericProperty;
+            if (HasInfoProvider && property != null)
+                (SymbolInfoToolTip ?? new ToolTip()).SetToolTip(this, property.DataType.RangeText);
+            TextChanged += (s, e) => controller.Write();
+            return controller;
         }
 
         protected override void OnHandleCreated(EventArgs e)
@@ -23,7 +40,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             base.OnHandleCreated(e);
             var page = Page.Of(this);
             if (m_Controller == null && page != null && page.Method != null && SymbolPath != null)
-                m_Controller = new PropertyStepTextController(page, this, SymbolPath);
+                m_Controller = Bind(page);
         }
     }
 }
