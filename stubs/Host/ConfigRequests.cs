@@ -12,8 +12,11 @@ namespace Host
     /// <summary>Answers a configuration dialog's request where the project has no driver for its DriverID.</summary>
     public static class ConfigRequests
     {
-        /// <summary>The folder whose files are listed as simulation (virtual mode) files; none when unset.</summary>
+        /// <summary>The folder whose files are listed as simulation (virtual mode, demo) files; none when unset.</summary>
         public const string SimulationDirVariable = "HOST_SIMULATION_DIR";
+
+        /// <summary>The wavelength ranges the detector offers, '#'-separated, as its driver would read them from the device.</summary>
+        public const string WavelengthRangesVariable = "HOST_WAVELENGTH_RANGES";
 
         private static Mutex s_ConfigurationMutex;
         private static bool s_OnlyConfiguration;
@@ -30,7 +33,10 @@ namespace Host
                     return string.Join("#", SerialPort.GetPortNames());
                 case "GetMachineName":
                     return Environment.MachineName;
+                case "ListWavelengthRanges":
+                    return Environment.GetEnvironmentVariable(WavelengthRangesVariable) ?? "";
                 case "GetVirtualModeFiles":
+                case "ListDemoFileNames":
                     string dir = Environment.GetEnvironmentVariable(SimulationDirVariable);
                     return dir == null || !Directory.Exists(dir) ? "" : string.Join("#", Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(f => f));
                 case "IsUsedInXCalibur":

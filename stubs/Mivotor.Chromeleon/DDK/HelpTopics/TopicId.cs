@@ -7,5 +7,7 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         ELS2100Config_Signals,
         PumpDeviceConfigDlg,
         ferHVF_C,
+        ConfigSystemSettings,
+        ConfigSignals,
     }
 }
