@@ -1,60 +1,21 @@
-using System;
 using System.IO;
-using System.Linq;
-using Host;
-using Host.SmartX;
-using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
-using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX;
+using global::SmartX.Tests;
 
 namespace VVWD.SmartXPlugIn.Tests
 {
-    /// <summary>The plug-in started by the smartx start on the shipped VWD sample, or on a changed copy of it.</summary>
-    public class SmartX
+    /// <summary>The plug-in on this part's sample (samples/010), or on a changed copy of it.</summary>
+    public class SmartX : SmartXSample
     {
-        public static readonly string Samples = Path.Combine(Root(), "samples", "010");
+        public static readonly string Samples = SampleFolder("010");
 
         public SmartX(string symbols = null, string method = null, params string[] settings)
+            : base(typeof(Mivotor.DDK.V2.VVWD.SmartXPlugIn.PlugIn), symbols ?? Path.Combine(Samples, "VWD.symbols"), method ?? Path.Combine(Samples, "method.txt"), settings)
         {
-            Host = SmartXVerb.Start(typeof(Mivotor.DDK.V2.VVWD.SmartXPlugIn.PlugIn).Assembly.Location,
-                symbols ?? Path.Combine(Samples, "VWD.symbols"), method ?? Path.Combine(Samples, "method.txt"));
-            foreach (string setting in settings)
-                SmartXVerb.Apply(Host, setting);
         }
 
-        public SmartXHost Host { get; private set; }
-
-        /// <summary>The steps of a stage of the method built, "minutes  step"; empty when the stage is missing.</summary>
-        public string[] Steps(SmartXMethodType kind, string stage)
-        {
-            var found = Host.Build(kind).StageList.FirstOrDefault(s => s.Name == stage);
-            return found == null ? new string[0] : found.TimeSteps.Cast<TimeStep>()
-                .SelectMany(t => t.SymbolSteps.Select(s => t.Time.ToString("0.000", System.Globalization.CultureInfo.InvariantCulture) + "  " + s)).ToArray();
-        }
-
-        public string[] Stages(SmartXMethodType kind)
-        {
-            return Host.Build(kind).StageList.Select(s => s.Name).ToArray();
-        }
-
-        public ValueNode Value(SmartXMethodType kind, string id)
-        {
-            return (ValueNode)Host.FindNode(kind, id);
-        }
-
-        /// <summary>A copy of a sample file with one text replaced.</summary>
         public static string Changed(string file, string text, string by)
         {
-            string path = Path.Combine(Path.GetTempPath(), "smartx-010-" + Guid.NewGuid().ToString("N") + Path.GetExtension(file));
-            File.WriteAllText(path, File.ReadAllText(Path.Combine(Samples, file)).Replace(text, by));
-            return path;
-        }
-
-        private static string Root()
-        {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "Program.sln")))
-                dir = dir.Parent;
-            return dir.FullName;
+            return Changed(Samples, file, text, by);
         }
     }
 }
