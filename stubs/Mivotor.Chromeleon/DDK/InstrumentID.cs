@@ -1,8 +1,8 @@
-// Stand-in for the host kit's InstrumentID: the number of an instrument of the host's installation.
+// Stand-in for the host kit's InstrumentID: one bit of an instrument map (instrument 1 = 1, 2 = 2, 3 = 4, ...).
 namespace Mivotor.Chromeleon.DDK
 {
-    /// <summary>An instrument's number; the parts only cast integers to it and hand it on.</summary>
     public enum InstrumentID
     {
+        RunContext_InstrumentID_NONE = 0,
     }
 }

@@ -34,6 +34,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageLeaveArgs> PageLeaveEvent { add { } remove { } }
         public event EventHandler<PageValidationArgs> PageValidationEvent { add { } remove { } }
         public event EventHandler<EventArgs> WizardFinishEvent { add { } remove { } }
+        public event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent { add { } remove { } }
+        public event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent { add { } remove { } }
 
         /// <summary>
         /// Enables or disables the device's pages; with updateScript a disabled device's steps leave

@@ -48,6 +48,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageEnterArgs> PageEnterEvent;
         public event EventHandler<PageLeaveArgs> PageLeaveEvent;
         public event EventHandler<PageValidationArgs> PageValidationEvent;
+        public event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent;
+        public event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent;
+
+        public void RaiseSessionEnter()
+        {
+            DeviceViewSessionEnterEvent?.Invoke(this, new SessionEventArgs());
+        }
+
+        public void RaiseSessionLeave()
+        {
+            DeviceViewSessionLeaveEvent?.Invoke(this, new SessionEventArgs());
+        }
+
         public event EventHandler<EventArgs> WizardFinishEvent;
 
         public ISymbolStep CreateStep(ISymbol symbol)

@@ -30,7 +30,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public SeparationMethodStage Kind { get; private set; }
         public string Name { get; private set; }
-        public MethodTime Time { get; private set; }
+        public MethodTime Time { get; set; }
         public ITimeStepCollection TimeSteps { get { return m_TimeSteps; } }
 
         /// <summary>The time step at that time; with create, a new one is put in time order.</summary>

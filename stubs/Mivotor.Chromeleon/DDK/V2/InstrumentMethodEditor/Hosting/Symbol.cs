@@ -31,6 +31,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         ISymbolCollection ISymbol.Children { get { return new SymbolCollection(m_Children); } }
         /// <summary>Dotted from the device: the instrument at the root has no name and is not part of it.</summary>
         public string Path { get { return Parent == null || Parent.Name.Length == 0 ? Name : Parent.Path + "." + Name; } }
+        /// <summary>The driver's additional information (XML); empty when it gives none.</summary>
+        public string AdditionalInformation { get; set; } = string.Empty;
+
+        public string GetAdditionalInformation()
+        {
+            return AdditionalInformation;
+        }
 
         public ISymbol Child(string name)
         {
