@@ -30,6 +30,12 @@ namespace Host.SmartX
         public AuditLevel AuditLevel { get { return AuditLevel.AllUsers; } }
         public ISymbolCollection Children { get { return new SymbolCollection(m_Children); } }
 
+        /// <summary>The instrument's table carries no driver information.</summary>
+        public string GetAdditionalInformation()
+        {
+            return string.Empty;
+        }
+
         /// <summary>A device, a system command, or (dotted) a symbol below a device; null when none.</summary>
         public ISymbol Child(string name)
         {
