@@ -24,7 +24,6 @@ namespace Host.SmartX
 
         public string Name { get { return string.Empty; } }
         public string Path { get { return string.Empty; } }
-        public string GetAdditionalInformation() { return string.Empty; }
         public ISymbol Parent { get { return null; } }
         public SymbolType Type { get { return SymbolType.System; } }
         public AuditLevel AuditLevel { get { return AuditLevel.AllUsers; } }
