@@ -185,6 +185,10 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
             _solventDNameTextBox.Text = _configurationSettings.SolventDName;
 
 		    UnitConversion uc = new UnitConversion();
+			// The items and the grid columns below are added anew on each call on this instance.
+			_pressureUnitsComboBox.Items.Clear();
+			_signalsDataGridView.Columns.Clear();
+			_inputsDataGridView.Columns.Clear();
 			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.Pressure1));
 			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.Pressure3));
 			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.Pressure2));
@@ -972,10 +976,12 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
                 var errorMessages = new List<string>();
 
                 // Only direct children of each tab page are checked. The validated text boxes all
-                // sit directly on their tab pages; a control nested deeper would not be seen.
+                // sit directly on their tab pages; a control nested deeper would not be seen. The
+                // children are read first: Mono's ErrorProvider adds an icon control to the page for
+                // each control it is asked about, and the loop would go on over those.
                 foreach (TabPage tabPage in _tabControl.TabPages)
                 {
-                    foreach (Control control in tabPage.Controls)
+                    foreach (Control control in tabPage.Controls.Cast<Control>().ToList())
                     {
                         var errorText = _errorProvider.GetError(control);
                         if (!String.IsNullOrEmpty(errorText))

@@ -13,7 +13,8 @@ namespace Host
     /// <summary>
     /// <c>config PLUGIN.dll CONFIG.xml [STEP ...]</c>. The host loads the plug-in's assembly by path, creates the plug-in's <see cref="IConfigurationPlugin"/> class, sets its Configuration from
     /// CONFIG.xml and shows its dialog; what the dialog asks (<see cref="IConfigSendReceive"/>) goes to the
-    /// OnSendReceive of the driver class with the same DriverID beside the plug-in. Once the dialog shows, the STEPs run in order as a
+    /// OnSendReceive of the driver class with the same DriverID beside the plug-in (or, where the project has no such driver, of the
+    /// host's stand-in for it). Once the dialog shows, the STEPs run in order as a
     /// user would do them: <c>NAME=VALUE</c> types or selects VALUE in the control NAME (text box, combo box,
     /// check box, tab control), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
     /// and <c>cancel</c> press the dialog's OK or Cancel button. Without steps the dialog waits for the user.
@@ -61,8 +62,9 @@ namespace Host
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-                if (dialog == null)
+                // The plug-in's own form where it is one (not a waiting form it shows first), else the last modal form.
+                Form dialog = plugin as Form ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                if (dialog == null || !dialog.Visible)
                     return;
                 timer.Stop();
                 RunSteps(dialog, steps);
@@ -168,12 +170,14 @@ namespace Host
 
             public Exchange(string driverId, string configuration, string directory)
             {
-                Type type = DriverTypes(directory).FirstOrDefault(t => DriverId(t) == driverId);
+                // A driver the project lacks is answered by the host's stand-in for it (in this assembly).
+                Type type = DriverTypes(directory).Concat(typeof(ConfigVerb).Assembly.GetTypes().Where(t => typeof(IDriverSendReceive).IsAssignableFrom(t)))
+                    .FirstOrDefault(t => DriverId(t) == driverId);
                 if (type == null)
                     throw new InvalidOperationException("no driver with DriverID " + driverId);
-                var driver = (IDriver)Activator.CreateInstance(type);
-                driver.Configuration = configuration;
-                m_Driver = (IDriverSendReceive)driver;
+                m_Driver = (IDriverSendReceive)Activator.CreateInstance(type);
+                if (m_Driver is IDriver driver)
+                    driver.Configuration = configuration;
             }
 
             public IWin32Window ParentWindow => null;

@@ -5,5 +5,10 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
     {
         ELS2100Config_General,
         ELS2100Config_Signals,
+        GenLCscLpgPcfConfiguringGeneral,
+        GenLCscLpgPcfConfiguringDevices,
+        GenLCscLpgPcfConfiguringSolvents,
+        GenLCscLpgPcfConfiguringSignals,
+        GenLCscLpgPcfConfiguringInputs,
     }
 }
