@@ -189,9 +189,9 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
 			_pressureUnitsComboBox.Items.Clear();
 			_signalsDataGridView.Columns.Clear();
 			_inputsDataGridView.Columns.Clear();
-			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.Pressure1));
-			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.Pressure3));
-			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.Pressure2));
+			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.PhysUnitEnum_BAR));
+			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.PhysUnitEnum_MegaPascal));
+			_pressureUnitsComboBox.Items.Add(uc.PhysUnitName(UnitConversion.PhysUnitEnum.PhysUnitEnum_PSI));
             // Index 0 is set first because assigning SelectedItem a value that is not in the list
             // leaves the selection unchanged. An unknown stored unit therefore falls back to the
             // first entry, so the order of the three items above decides that fallback.
@@ -623,7 +623,7 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
                     // A delay from Definitions separates the release of the worker from the
                     // request.
                     Thread.Sleep(Definitions.DeviceEnumerationDelay);
-                    // responseString is captured by the lambda and filled by ref on the worker
+                    // responseString is captured by the lambda and filled as an out argument on the worker
                     // thread. It is read below only after ShowDialog returns, and that happens
                     // only after this call has finished and the form was closed.
                     sendReceive.SendReceiveEx(requestString, out responseString);

@@ -13,12 +13,15 @@ namespace Host
     /// <summary>
     /// <c>config PLUGIN.dll CONFIG.xml [STEP ...]</c>. The host loads the plug-in's assembly by path, creates the plug-in's <see cref="IConfigurationPlugin"/> class, sets its Configuration from
     /// CONFIG.xml and shows its dialog; what the dialog asks (<see cref="IConfigSendReceive"/>) goes to the
-    /// OnSendReceive of the driver class with the same DriverID beside the plug-in (or, where the project has no such driver, of the
-    /// host's stand-in for it). Once the dialog shows, the STEPs run in order as a
+    /// OnSendReceive of the driver class with the same DriverID beside the plug-in (or of the host's stand-in driver class for it,
+    /// as for 013). Once the dialog shows, the STEPs run in order as a
     /// user would do them: <c>NAME=VALUE</c> types or selects VALUE in the control NAME (text box, combo box,
     /// check box, tab control), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
-    /// and <c>cancel</c> press the dialog's OK or Cancel button. Without steps the dialog waits for the user.
-    /// On OK the new configuration XML and the report are printed.
+    /// and <c>cancel</c> press the dialog's OK or Cancel button, <c>tab=PAGE</c> selects a tab page by name or caption,
+    /// <c>validate</c> validates the fields as leaving them does and prints the errors shown. Without steps the dialog waits for the user.
+    /// On OK the new configuration XML and the report are printed (and the connect info, where the plug-in gives it). <c>--debug</c> before the steps opens the dialog
+    /// as the host does in debug mode. Where the project has no driver with the DriverID, the host answers itself
+    /// (<see cref="ConfigRequests"/>).
     /// </summary>
     public static class ConfigVerb
     {
@@ -26,7 +29,7 @@ namespace Host
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe config PLUGIN.dll CONFIG.xml [NAME=VALUE | NAME | F1 | ok | cancel ...]");
+                Console.Error.WriteLine("usage: Host.exe config PLUGIN.dll CONFIG.xml [--debug] [NAME=VALUE | NAME | F1 | ok | cancel ...]");
                 return 2;
             }
             string path = Path.GetFullPath(args[0]);
@@ -45,14 +48,17 @@ namespace Host
             string configuration = File.ReadAllText(args[1]);
             var plugin = (IConfigurationPlugin)Activator.CreateInstance(pluginType);
             plugin.Configuration = configuration;
-            var exchange = new Exchange(DriverId(pluginType), configuration, Path.GetDirectoryName(path));
-            if (!Show(plugin, exchange, args.Skip(2).ToArray()))
+            bool debug = args.Length > 2 && args[2] == "--debug";
+            var exchange = new Exchange(DriverId(pluginType), configuration, Path.GetDirectoryName(path)) { DebugMode = debug };
+            if (!Show(plugin, exchange, args.Skip(debug ? 3 : 2).ToArray()))
             {
                 Console.WriteLine("dialog cancelled");
                 return 1;
             }
             Console.WriteLine(plugin.Configuration);
             Console.WriteLine(plugin.ConfigurationReport);
+            if (plugin is IConfigurationDescriptors descriptors)
+                Console.WriteLine("connect info: " + descriptors.ConnectInfo);
             return 0;
         }
 
@@ -62,9 +68,9 @@ namespace Host
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
-                // The plug-in's own form where it is one (not a waiting form it shows first), else the last modal form.
-                Form dialog = plugin as Form ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-                if (dialog == null || !dialog.Visible)
+                // A form without a button (a waiting form the plug-in shows first) is not one a user acts on.
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && HasButton(f));
+                if (dialog == null)
                     return;
                 timer.Stop();
                 RunSteps(dialog, steps);
@@ -81,6 +87,11 @@ namespace Host
             }
         }
 
+        private static bool HasButton(Control control)
+        {
+            return control.Controls.Cast<Control>().Any(c => c is ButtonBase || HasButton(c));
+        }
+
         private static void RunSteps(Form dialog, string[] steps)
         {
             foreach (string step in steps)
@@ -92,6 +103,30 @@ namespace Host
                 {
                     ((Button)(step == "ok" ? dialog.AcceptButton : dialog.CancelButton)).PerformClick();
                     return;
+                }
+                if (step == "validate")
+                {
+                    // As leaving each field does: its Validating runs; the errors the dialog's ErrorProviders show are printed.
+                    Console.WriteLine("validate: " + (dialog.ValidateChildren() ? "passed" : "failed"));
+                    foreach (var provider in dialog.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                                 .Where(f => f.FieldType == typeof(ErrorProvider)).Select(f => (ErrorProvider)f.GetValue(dialog)))
+                        foreach (Control c in All(dialog).Where(c => (c is TextBoxBase || c is ComboBox) && provider.GetError(c) != ""))
+                            Console.WriteLine("error: " + c.Name + ": " + provider.GetError(c));
+                    continue;
+                }
+                if (name == "tab")
+                {
+                    // A tab page by its name or caption, in whichever tab control holds it.
+                    TabPage tab = All(dialog).OfType<TabPage>().FirstOrDefault(p => p.Name == step.Substring(eq + 1) || p.Text == step.Substring(eq + 1));
+                    if (tab == null)
+                    {
+                        Console.WriteLine("step failed: no tab " + step.Substring(eq + 1));
+                        dialog.DialogResult = DialogResult.Cancel;
+                        return;
+                    }
+                    ((TabControl)tab.Parent).SelectedTab = tab;
+                    Application.DoEvents();
+                    continue;
                 }
                 if (step == "F1")
                 {
@@ -114,7 +149,17 @@ namespace Host
             }
         }
 
-        private static string Click(Control control)
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control child in All(c))
+                    yield return child;
+            }
+        }
+
+        internal static string Click(Control control)
         {
             if (control is ButtonBase)
             {
@@ -125,7 +170,7 @@ namespace Host
             return "cannot click " + control.Name;
         }
 
-        private static string Set(Control control, string value)
+        internal static string Set(Control control, string value)
         {
             switch (control)
             {
@@ -136,13 +181,17 @@ namespace Host
                     tabs.SelectedTab = page;
                     return null;
                 case ComboBox combo when combo.DropDownStyle == ComboBoxStyle.DropDownList:
-                    int index = combo.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(value);
+                    int index = combo.Items.Cast<object>().Select(i => combo.GetItemText(i)).ToList().IndexOf(value);
                     if (index < 0)
                         return control.Name + " lists no " + value;
                     combo.SelectedIndex = index;
                     return null;
+                case NumericUpDown number:
+                    number.Value = decimal.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                    return null;
                 case CheckBox check:
-                    check.Checked = bool.Parse(value);
+                    // Through CheckState, as a click does: Mono raises CheckStateChanged only then.
+                    check.CheckState = bool.Parse(value) ? CheckState.Checked : CheckState.Unchecked;
                     return null;
                 case TextBoxBase _:
                 case ComboBox _:
@@ -161,7 +210,8 @@ namespace Host
 
         /// <summary>
         /// What the host hands the dialog: no parent window here, and each request goes to the driver part's
-        /// OnSendReceive (the driver class with the dialog's DriverID among the assemblies in a directory).
+        /// OnSendReceive (the driver class with the dialog's DriverID among the assemblies in a directory); where
+        /// there is none, the host answers (<see cref="ConfigRequests"/>).
         /// </summary>
         public sealed class Exchange : IConfigDriverExchange, IConfigSendReceive
         {
@@ -170,11 +220,11 @@ namespace Host
 
             public Exchange(string driverId, string configuration, string directory)
             {
-                // A driver the project lacks is answered by the host's stand-in for it (in this assembly).
+                // A driver the project lacks may have a stand-in driver class in this assembly (FluspeedDriver).
                 Type type = DriverTypes(directory).Concat(typeof(ConfigVerb).Assembly.GetTypes().Where(t => typeof(IDriverSendReceive).IsAssignableFrom(t)))
                     .FirstOrDefault(t => DriverId(t) == driverId);
                 if (type == null)
-                    throw new InvalidOperationException("no driver with DriverID " + driverId);
+                    return;
                 m_Driver = (IDriverSendReceive)Activator.CreateInstance(type);
                 if (m_Driver is IDriver driver)
                     driver.Configuration = configuration;
@@ -182,12 +232,17 @@ namespace Host
 
             public IWin32Window ParentWindow => null;
 
+            public bool DebugMode { get; set; }
+
             /// <summary>The requests sent so far, each with its reply ("request -> reply").</summary>
             public List<string> Requests { get; } = new List<string>();
 
             public void SendReceive(string inputString, out string outputString)
             {
-                m_Driver.OnSendReceive(m_Ddk, inputString, out outputString);
+                if (m_Driver == null)
+                    outputString = ConfigRequests.Answer(inputString);
+                else
+                    m_Driver.OnSendReceive(m_Ddk, inputString, out outputString);
                 Requests.Add(inputString + " -> " + outputString);
                 Console.WriteLine("send: " + Requests[Requests.Count - 1]);
             }

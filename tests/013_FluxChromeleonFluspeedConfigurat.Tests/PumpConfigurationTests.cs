@@ -215,6 +215,8 @@ namespace Fluspeed.Configuration.Tests
 
             public IWin32Window ParentWindow => null;
 
+            public bool DebugMode => false;
+
             public void SendReceive(string inputString, out string outputString) => SendReceiveEx(inputString, out outputString);
 
             public void SendReceiveEx(string inputString, out string outputString)
@@ -295,6 +297,8 @@ namespace Fluspeed.Configuration.Tests
         private sealed class NoSendReceive : IConfigDriverExchange
         {
             public IWin32Window ParentWindow => null;
+
+            public bool DebugMode => false;
         }
     }
 }

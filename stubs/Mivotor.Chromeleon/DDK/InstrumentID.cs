@@ -1,15 +1,8 @@
-// Stand-in for the host kit's InstrumentID: an instrument (timebase) of the host as a bit; a map of several is their sum.
-using System;
-
+// Stand-in for the host kit's InstrumentID: the number of an instrument of the host's installation.
 namespace Mivotor.Chromeleon.DDK
 {
-    [Flags]
-    public enum InstrumentID : long
+    /// <summary>An instrument's number; the parts only cast integers to it and hand it on.</summary>
+    public enum InstrumentID
     {
-        None = 0,
-        Instrument1 = 1,
-        Instrument2 = 2,
-        Instrument3 = 4,
-        Instrument4 = 8,
     }
 }

@@ -10,5 +10,7 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         GenLCscLpgPcfConfiguringSolvents,
         GenLCscLpgPcfConfiguringSignals,
         GenLCscLpgPcfConfiguringInputs,
+        PumpDeviceConfigDlg,
+        ferHVF_C,
     }
 }

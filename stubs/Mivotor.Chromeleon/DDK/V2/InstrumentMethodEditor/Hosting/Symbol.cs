@@ -27,11 +27,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>Of a device: the id of its driver, which picks the editor plug-in.</summary>
         public string DriverId { get; set; }
         public IList<Symbol> Children { get { return m_Children; } }
-        public string Path { get { return Parent == null ? Name : Parent.Path + "." + Name; } }
+        ISymbol ISymbol.Parent { get { return Parent; } }
+        ISymbolCollection ISymbol.Children { get { return new SymbolCollection(m_Children); } }
+        /// <summary>Dotted from the device: the instrument at the root has no name and is not part of it.</summary>
+        public string Path { get { return Parent == null || Parent.Name.Length == 0 ? Name : Parent.Path + "." + Name; } }
 
         public ISymbol Child(string name)
         {
-            return m_Children.FirstOrDefault(c => c.Name == name);
+            return name.IndexOf('.') >= 0 ? Find(name) : m_Children.FirstOrDefault(c => c.Name == name);
         }
 
         public IEnumerable<ISymbol> ChildrenOfType(SymbolType type)

@@ -9,16 +9,22 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
     /// <summary>
-    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, property or command,
-    /// PATH is dotted from the device. Keys: driver= (device), audit= (level name or number),
-    /// and for a property type=int|double, min=, max=, digits= (double; default 2), unit=, default=.
-    /// Blank lines and lines starting with # are skipped.
+    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, struct, channel,
+    /// option, property, command or parameter (of a command), PATH is dotted from the device (a device
+    /// may stand below another). Keys: driver= (device), audit= (level name or number), set=/get=
+    /// (device or structure: the child that setting/reading it goes to), and for a property
+    /// type=int|double|string, min=, max=, digits= (double; default 2), unit=, default=, online= (the
+    /// value the device reports), names=NAME:VALUE,... (named values), values=V,... (the legal values); a
+    /// parameter takes the same keys. A PATH without a dot that is no device is the instrument's own (e.g.
+    /// <c>command Wait</c>): the devices stand below one instrument symbol without a name, the root of the
+    /// symbol table. A channel is an IChannel. Blank lines and lines starting with # are skipped.
     /// </summary>
     public static class SymbolFile
     {
         public static IList<Symbol> Read(string fileName)
         {
             var devices = new List<Symbol>();
+            var instrument = new Symbol(string.Empty, SymbolType.Instrument, null, default(AuditLevel));
             int lineNo = 0;
             foreach (string raw in File.ReadAllLines(fileName))
             {
@@ -28,7 +34,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     continue;
                 try
                 {
-                    ReadLine(line, devices);
+                    ReadLine(line, instrument, devices);
                 }
                 catch (Exception ex) when (ex is FormatException || ex is KeyNotFoundException || ex is ArgumentException)
                 {
@@ -38,7 +44,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return devices;
         }
 
-        private static void ReadLine(string line, List<Symbol> devices)
+        private static void ReadLine(string line, Symbol instrument, List<Symbol> devices)
         {
             string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length < 2)
@@ -56,34 +62,62 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             string path = words[1];
             int dot = path.LastIndexOf('.');
             string name = path.Substring(dot + 1);
-            if (words[0] == "device")
-            {
-                if (dot >= 0)
-                    throw new FormatException("a device path has no dot");
-                var device = new Symbol(name, SymbolType.Device, null, audit);
-                device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
-                devices.Add(device);
-                return;
-            }
-            Symbol parent = dot < 0 ? null : FindParent(path.Substring(0, dot), devices);
+            Symbol parent = dot < 0 ? instrument : FindParent(path.Substring(0, dot), devices);
             if (parent == null)
                 throw new FormatException("no parent for '" + path + "'");
+            StructSymbol group = null;
             switch (words[0])
             {
-                case "system": new Symbol(name, SymbolType.System, parent, audit); break;
-                case "command": new Symbol(name, SymbolType.Command, parent, audit); break;
+                case "device":
+                    var device = new DeviceSymbol(name, parent, audit);
+                    device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
+                    if (parent == instrument)
+                        devices.Add(device);
+                    group = device;
+                    break;
+                case "system": group = new StructSymbol(name, SymbolType.System, parent, audit); break;
+                case "struct": group = new StructSymbol(name, SymbolType.Struct, parent, audit); break;
+                case "channel": group = new ChannelSymbol(name, parent, audit); break;
+                case "option": group = new StructSymbol(name, SymbolType.Option, parent, audit); break;
+                case "command": new CommandSymbol(name, parent, audit); break;
+                case "parameter": new NumericParameter(name, parent, Type(keys)); break;
                 case "property":
-                    string type = keys.TryGetValue("type", out value) ? value : "double";
-                    if (type != "int" && type != "double")
-                        throw new FormatException("property type must be int or double");
-                    int digits = type == "int" ? 0 : keys.TryGetValue("digits", out value) ? int.Parse(value, CultureInfo.InvariantCulture) : 2;
-                    var dataType = new NumericType(Number(keys["min"]), Number(keys["max"]), digits, keys.TryGetValue("unit", out value) ? value : null);
+                    if (keys.TryGetValue("type", out value) && value == "string")
+                    {
+                        new StringProperty(name, parent, audit) { OnlineValue = keys.TryGetValue("online", out value) ? value : null };
+                        break;
+                    }
+                    var dataType = Type(keys);
                     var property = new NumericProperty(name, parent, audit, dataType);
                     if (keys.TryGetValue("default", out value))
                         property.Default = dataType.Parse(value);
+                    if (keys.TryGetValue("online", out value))
+                        property.OnlineValue = dataType.Parse(value);
                     break;
                 default: throw new FormatException("unknown kind '" + words[0] + "'");
             }
+            if (group != null)
+            {
+                group.DefaultSetName = keys.TryGetValue("set", out value) ? value : null;
+                group.DefaultGetName = keys.TryGetValue("get", out value) ? value : null;
+            }
+        }
+
+        private static NumericType Type(Dictionary<string, string> keys)
+        {
+            string value;
+            string type = keys.TryGetValue("type", out value) ? value : "double";
+            if (type != "int" && type != "double")
+                throw new FormatException("property type must be int, double or string");
+            int digits = type == "int" ? 0 : keys.TryGetValue("digits", out value) ? int.Parse(value, CultureInfo.InvariantCulture) : 2;
+            var names = new List<KeyValuePair<string, double>>();
+            if (keys.TryGetValue("names", out value))
+                foreach (string pair in value.Split(','))
+                    names.Add(new KeyValuePair<string, double>(pair.Substring(0, pair.IndexOf(':')), Number(pair.Substring(pair.IndexOf(':') + 1))));
+            var dataType = new NumericType(Number(keys["min"]), Number(keys["max"]), digits, keys.TryGetValue("unit", out value) ? value : null, names);
+            if (keys.TryGetValue("values", out value))
+                dataType.Values = Array.ConvertAll(value.Split(','), dataType.Parse);
+            return dataType;
         }
 
         private static Symbol FindParent(string path, List<Symbol> devices)
