@@ -5,6 +5,8 @@ using System.Globalization;
 using System.Windows.Forms;
 
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 using Mivotor.DDK.V2.CommonPages.Channels;
 using Mivotor.Chromeleon.Help;
@@ -60,12 +62,12 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
             switch (m_EditMethod.Mode)
             {
-                case EditMode.QUANTITATION_METHOD:
+                case EditMode.QuantitationMethod:
                     {
                         m_Page.Component.PageEnterEvent += OnPageEnter;
                         break;
                     }
-                case EditMode.INSTRUMENT_METHOD:
+                case EditMode.InstrumentMethod:
                     {
                         m_Page.Component.WizardFinishEvent += OnWizardFinish;
                         break;
@@ -99,7 +101,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
         /// </summary>
         private void OnPageLeave(object sender, PageLeaveArgs e)
         {
-            if (m_EditMethod.Mode == EditMode.QUANTITATION_METHOD)
+            if (m_EditMethod.Mode == EditMode.QuantitationMethod)
             {
                 CommitAutozero();
                 WriteCellControl();
@@ -112,7 +114,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
         private void OnPageEnter(object sender, PageEnterArgs e)
         {
-            if (m_EditMethod.Mode == EditMode.QUANTITATION_METHOD)
+            if (m_EditMethod.Mode == EditMode.QuantitationMethod)
             {
                 InitAutozero();
                 ReadCellControl();
@@ -136,7 +138,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
         private void WriteWaitForAcqReadyCommand()
         {
-            ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initialization, true);
+            ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, true);
 
             // A Wait on ReadyForAcq is added only when the initialization stage has none, so
             // finishing the wizard twice leaves a single Wait.
@@ -180,12 +182,12 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
                 // In an instrument method, "Yes" is preselected whenever the device offers an
                 // Autozero command. In a quantitation method, it shows whether the run stage
                 // already holds an Autozero step.
-                if (m_EditMethod.Mode == EditMode.INSTRUMENT_METHOD)
+                if (m_EditMethod.Mode == EditMode.InstrumentMethod)
                 {
                     if (m_DeviceSymbol.Children[SymbolName.Autozero] is ICommand)
                         found = true;
                 }
-                else if (m_EditMethod.Mode == EditMode.QUANTITATION_METHOD)
+                else if (m_EditMethod.Mode == EditMode.QuantitationMethod)
                 {
                     ITimeStep runStage = DDKHelper.PrepareRunStage(m_EditMethod);
                     if (null != (DDKHelper.FindStepInStage(m_DeviceSymbol.Children[SymbolName.Autozero].Path, runStage)))
@@ -242,7 +244,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
             if (writable != null)
             {
-                ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initialization, true);
+                ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, true);
                 IPropertyStep cellControlStep = DDKHelper.FindStepInStage(GetSymbolPath(SymbolName.CellControl), initStage) as IPropertyStep;
                 // The step stores "1" for On and "0" for Off. ReadCellControl compares against the
                 // same string.
@@ -271,7 +273,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
 
         private void ReadCellControl()
         {
-            ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Initialization, false);
+            ITimeStep initStage = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
             IPropertyStep cellControlStep = DDKHelper.FindStepInStage(GetSymbolPath(SymbolName.CellControl), initStage) as IPropertyStep;
 
             // Without a CellControl step, the radio buttons keep their current state; the designer
@@ -339,7 +341,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
         private void OnDetectorSelectedChanged(object sender, EventArgs e)
         {
             // This is needed so that the templates defaulting tool will not show the disabled detector option.
-            if (m_Page.Component.EditMethod.Mode == EditMode.INSTRUMENT_METHOD)
+            if (m_Page.Component.EditMethod.Mode == EditMode.InstrumentMethod)
             {
                 m_Page.Visible = m_Detector.Selected;
                 m_ChannelControl.NoDetector = !m_Detector.Selected;

@@ -12,5 +12,7 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         GenLCscLpgPcfConfiguringInputs,
         PumpDeviceConfigDlg,
         ferHVF_C,
+        ConfigSystemSettings,
+        ConfigSignals,
     }
 }

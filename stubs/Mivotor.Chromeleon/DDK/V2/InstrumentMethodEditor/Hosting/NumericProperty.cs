@@ -15,6 +15,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public NumericType DataType { get; private set; }
         ITypeNumeric INumericProperty.DataType { get { return DataType; } }
         public double? Default { get; set; }
+        public bool Writeable { get; set; } = true;
         /// <summary>The value the device reports now (the symbols file's online=), or null.</summary>
         public double? OnlineValue { get; set; }
         /// <summary>The symbol table holds no value of its own: the present value is the one reported.</summary>
