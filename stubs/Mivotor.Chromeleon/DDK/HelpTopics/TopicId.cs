@@ -5,6 +5,11 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
     {
         ELS2100Config_General,
         ELS2100Config_Signals,
+        GenLCscLpgPcfConfiguringGeneral,
+        GenLCscLpgPcfConfiguringDevices,
+        GenLCscLpgPcfConfiguringSolvents,
+        GenLCscLpgPcfConfiguringSignals,
+        GenLCscLpgPcfConfiguringInputs,
         PumpDeviceConfigDlg,
         ferHVF_C,
         ConfigSystemSettings,
