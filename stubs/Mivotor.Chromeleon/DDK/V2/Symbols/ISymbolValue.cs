@@ -8,6 +8,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
     {
         /// <summary>The value as text; empty when the method holds none. Setting it writes the method.</summary>
         string BindingValue { get; set; }
+        /// <summary>The property (or parameter) the value is of.</summary>
+        Client.ISymbol Symbol { get; }
         /// <summary>Whether the value may be left empty; when not, empty text is refused.</summary>
         bool AllowNullValue { get; set; }
         /// <summary>Raised after a new value has been validated and written.</summary>

@@ -43,7 +43,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             var property = symbol as NumericProperty;
             var bubble = new ToolTip { IsBalloon = true };
             control.Enter += (s, e) => { if (ShowHelpBubble && property != null) bubble.Show(property.DataType.RangeText, control, 0, control.Height, 3000); };
-            EditorComponent = new PropertyComponent(component, this);
+            EditorComponent = new PropertyComponent(component, SetEnabled);
             m_Value.ConstraintError.Changed += (s, e) => ShowError(m_Value.ConstraintError.Message);
         }
 
@@ -60,7 +60,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         public IEditorComponent EditorComponent { get; private set; }
 
         /// <summary>Called by EditorComponent when it is switched.</summary>
-        internal void SetEnabled(bool enabled)
+        private void SetEnabled(bool enabled)
         {
             m_Control.Enabled = enabled;
             if (enabled)

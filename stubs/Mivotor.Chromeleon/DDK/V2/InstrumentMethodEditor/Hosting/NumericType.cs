@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class NumericType : ITypeNumeric, IRange<double>, IDiscreteValues
+    public class NumericType : ITypeNumeric, IRange<double>, IDiscreteValueCollection<double>
     {
         private readonly List<KeyValuePair<string, double>> m_Names = new List<KeyValuePair<string, double>>();
 
@@ -37,7 +37,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IRange<double> Range { get { return this; } }
         /// <summary>The legal values when the type has a list of them (a drop-down list offers them), else empty.</summary>
         public IList<double> Values { get; set; } = new double[0];
-        public IDiscreteValues DiscreteValues { get { return this; } }
+        /// <summary>The named values, then the legal values without a name; null when there are none.</summary>
+        public IDiscreteValueCollection<double> DiscreteValues { get { return Count == 0 ? null : this; } }
+        public int Count { get { return All.Count(); } }
+        public bool HasNamedValuesOnly { get { return All.All(v => v.Name.Length > 0); } }
 
         public string RangeText
         {
@@ -87,14 +90,45 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return null;
         }
 
-        IEnumerator<KeyValuePair<string, double>> IEnumerable<KeyValuePair<string, double>>.GetEnumerator()
+        public IDiscreteValue<double> Find(double value)
         {
-            return m_Names.GetEnumerator();
+            return All.FirstOrDefault(v => v.Value == value);
+        }
+
+        IDiscreteValue<double> IDiscreteValueCollection<double>.FindByName(string name)
+        {
+            return All.FirstOrDefault(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private IEnumerable<IDiscreteValue<double>> All
+        {
+            get
+            {
+                return m_Names.Select(n => new DiscreteValue(n.Key, n.Value))
+                    .Concat(Values.Where(v => !m_Names.Any(n => n.Value == v)).Select(v => new DiscreteValue(string.Empty, v)));
+            }
+        }
+
+        public IEnumerator<IDiscreteValue<double>> GetEnumerator()
+        {
+            return All.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return m_Names.GetEnumerator();
+            return GetEnumerator();
+        }
+
+        private class DiscreteValue : IDiscreteValue<double>
+        {
+            public DiscreteValue(string name, double value)
+            {
+                Name = name;
+                Value = value;
+            }
+
+            public string Name { get; private set; }
+            public double Value { get; private set; }
         }
     }
 }

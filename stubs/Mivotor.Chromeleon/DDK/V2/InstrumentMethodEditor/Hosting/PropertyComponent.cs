@@ -1,6 +1,5 @@
 // Stand-in for the host program's editor component of one property control (V2 editor): a part of its page whose value leaves the method while it is disabled.
 using System;
-using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
@@ -8,13 +7,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     public class PropertyComponent : IEditorComponent
     {
         private readonly IEditorComponent m_Page;
-        private readonly PropertyStepTextController m_Controller;
+        private readonly Action<bool> m_Switched;
         private bool m_Enabled = true;
 
-        public PropertyComponent(IEditorComponent page, PropertyStepTextController controller)
+        /// <param name="switched">Called with the new state when the component is switched with updateScript: the control takes its value out of the method or writes it again.</param>
+        public PropertyComponent(IEditorComponent page, Action<bool> switched)
         {
             m_Page = page;
-            m_Controller = controller;
+            m_Switched = switched;
         }
 
         public ISymbol Symbol { get { return m_Page.Symbol; } }
@@ -30,7 +30,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         {
             m_Enabled = enabled;
             if (updateScript)
-                m_Controller.SetEnabled(enabled);
+                m_Switched(enabled);
         }
 
         public ISymbolStep CreateStep(ISymbol symbol)

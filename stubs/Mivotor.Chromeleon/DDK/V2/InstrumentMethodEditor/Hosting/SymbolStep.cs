@@ -81,6 +81,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             public IConstraintError ConstraintError { get { return m_Error; } }
             public ValidationState ValidationState { get; private set; }
             public bool AllowNullValue { get; set; } = true;
+            public ISymbol Symbol { get { return m_Step.Symbol; } }
             public ISymbolValue SymbolValue { get { return this; } }
             public IValueExpression ValueExpression { get { return this; } }
 

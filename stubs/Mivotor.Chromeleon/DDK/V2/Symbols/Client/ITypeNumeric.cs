@@ -8,8 +8,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
     {
         /// <summary>The range of valid values, or null when any number is valid.</summary>
         IRange<double> Range { get; }
-        /// <summary>Values with a name (e.g. "Infinite"); a format that uses names writes the name for such a value.</summary>
-        IDiscreteValues DiscreteValues { get; }
+        /// <summary>The type's discrete values (some with a name, e.g. "Infinite"), or null when it has none; a format that uses names writes the name for such a value.</summary>
+        IDiscreteValueCollection<double> DiscreteValues { get; }
         string DefaultUnit { get; }
         int Digits { get; }
         /// <summary>The value as text in the type's digits (an empty text for null).</summary>
@@ -19,9 +19,21 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         bool IsValueInRange(double value);
     }
 
-    public interface IDiscreteValues : IEnumerable<KeyValuePair<string, double>>
+    public interface IDiscreteValueCollection<T> : IEnumerable<IDiscreteValue<T>>
     {
-        /// <summary>The value of that name, or null.</summary>
-        double? FindByName(string name);
+        int Count { get; }
+        /// <summary>True when every value has a name.</summary>
+        bool HasNamedValuesOnly { get; }
+        /// <summary>The discrete value equal to the value, or null.</summary>
+        IDiscreteValue<T> Find(T value);
+        /// <summary>The value of that name (case ignored), or null.</summary>
+        IDiscreteValue<T> FindByName(string name);
+    }
+
+    public interface IDiscreteValue<T>
+    {
+        /// <summary>The value's name, or empty.</summary>
+        string Name { get; }
+        T Value { get; }
     }
 }
