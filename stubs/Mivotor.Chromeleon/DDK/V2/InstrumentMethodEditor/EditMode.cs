@@ -7,6 +7,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         InstrumentMethod,
         /// <summary>An instrument method opened for editing.</summary>
         EditMethod,
+        /// <summary>A new method, as the MS editor plug-ins (041) ask for it.</summary>
+        NewMethod,
+        /// <summary>The method of a running instrument.</summary>
+        Operation,
         /// <summary>The instrument part of a quantitation (processing) method.</summary>
         QuantitationMethod,
     }

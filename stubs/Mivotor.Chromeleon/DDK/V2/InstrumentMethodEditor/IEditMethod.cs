@@ -14,5 +14,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component);
         IMethodStages Stages { get; }
         IMethodQueries Queries { get; }
+        /// <summary>The plug-ins' own data stored in the method.</summary>
+        DataBlocks.IPlugInDataBlockCollection PlugInDataBlocks { get; }
+        /// <summary>True when the method has changes not yet saved.</summary>
+        bool Modified { get; }
+        void SetModified();
+        /// <summary>Raised when the method is about to be saved: handlers add their errors and warnings.</summary>
+        event System.EventHandler<MethodValidationArgs> MethodValidationEvent;
     }
 }

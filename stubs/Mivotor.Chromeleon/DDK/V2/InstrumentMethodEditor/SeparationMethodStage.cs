@@ -11,6 +11,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         InjectPreparation,
         /// <summary>The timed steps of the run.</summary>
         TimeProgram,
+        /// <summary>The steps after the run, up to the end of the method.</summary>
+        PostRun,
         /// <summary>The steps of a smart startup method (SmartX).</summary>
         SmartStartup,
     }

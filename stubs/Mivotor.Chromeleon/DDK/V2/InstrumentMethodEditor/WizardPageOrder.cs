@@ -3,6 +3,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum WizardPageOrder
     {
+        ChromatographyConfiguration = 300,
+        MsDetectorPage = 500,
         DetectorPropertiesView = 400,
         UvDetectorChannels = 410,
     }

@@ -32,6 +32,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
 
         /// <summary>The time in minutes; Initial counts as 0.</summary>
         public double Minutes { get { return m_Minutes; } }
+        public double Seconds { get { return m_Minutes * 60; } }
         public bool Valid { get { return m_Kind != KindInvalid; } }
         public bool IsInitial { get { return m_Kind == KindInitial; } }
 

@@ -8,7 +8,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries
+    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
     {
         /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
         public const double DefaultAcqOffTime = 10.0;
@@ -29,6 +29,40 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public bool IsDeviceViewSessionOpen { get; set; }
         public EditMode Mode { get; set; }
         public ISymbol SymbolTable { get; set; }
+        public PlugInDataBlocks PlugInDataBlocks { get; } = new PlugInDataBlocks();
+        DataBlocks.IPlugInDataBlockCollection IEditMethod.PlugInDataBlocks { get { return PlugInDataBlocks; } }
+        public bool Modified { get; set; }
+
+        public void SetModified()
+        {
+            Modified = true;
+        }
+
+        public event EventHandler<MethodValidationArgs> MethodValidationEvent;
+        public Extensions.IEditMethodInfo EditMethodInfo { get { return this; } }
+
+        /// <summary>As before saving the method: the plug-ins add their errors and warnings.</summary>
+        public MethodValidationArgs RaiseMethodValidation()
+        {
+            var args = new MethodValidationArgs();
+            MethodValidationEvent?.Invoke(this, args);
+            return args;
+        }
+
+        /// <summary>From 0 to where PostRun starts, at least the last time step of the time program.</summary>
+        public Symbols.MethodTimeRange GetMethodRunTime()
+        {
+            var program = Stage(SeparationMethodStage.TimeProgram).TimeSteps;
+            var end = Symbols.MethodTime.FromMinutes(program.Count == 0 ? 0 : ((TimeStep)program[program.Count - 1]).Time);
+            var postRun = Stage(SeparationMethodStage.PostRun).Time;
+            return new Symbols.MethodTimeRange(Symbols.MethodTime.Zero, postRun > end ? postRun : end);
+        }
+
+        public IEnumerable<ITimeStep> GetAllTimeSteps()
+        {
+            return m_Stages.SelectMany(s => s.TimeSteps);
+        }
+
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }
 

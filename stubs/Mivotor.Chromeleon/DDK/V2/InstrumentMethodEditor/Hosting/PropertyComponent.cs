@@ -42,5 +42,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageLeaveArgs> PageLeaveEvent { add { m_Page.PageLeaveEvent += value; } remove { m_Page.PageLeaveEvent -= value; } }
         public event EventHandler<PageValidationArgs> PageValidationEvent { add { m_Page.PageValidationEvent += value; } remove { m_Page.PageValidationEvent -= value; } }
         public event EventHandler<EventArgs> WizardFinishEvent { add { m_Page.WizardFinishEvent += value; } remove { m_Page.WizardFinishEvent -= value; } }
+        public event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent { add { m_Page.DeviceViewSessionEnterEvent += value; } remove { m_Page.DeviceViewSessionEnterEvent -= value; } }
+        public event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent { add { m_Page.DeviceViewSessionLeaveEvent += value; } remove { m_Page.DeviceViewSessionLeaveEvent -= value; } }
     }
 }

@@ -28,6 +28,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>The time step holding this step, or null.</summary>
         public TimeStep Owner { get; internal set; }
 
+        public bool Removed { get { return Owner == null; } }
         public ISymbolValue SymbolValue { get { return m_Expression; } }
         public IValueExpression ValueExpression { get { return m_Expression; } }
         public IParameterListExpression ParameterListExpression { get { return this; } }

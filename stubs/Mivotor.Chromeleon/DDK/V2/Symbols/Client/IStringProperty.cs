@@ -5,5 +5,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
     {
         /// <summary>The text the device reports now, or null.</summary>
         string OnlineValue { get; }
+        /// <summary>The text the property holds (what editor plug-ins read, e.g. a model number).</summary>
+        string Value { get; }
     }
 }
