@@ -44,7 +44,9 @@ namespace QD4000.EditorPlugIn.Tests
         /// <summary>The wizard's Finish as the editor verb does it.</summary>
         public void Finish()
         {
-            Xunit.Assert.Null(Page.RaiseValidation(PageEventContext.TagRows).FailMessage);
+            // With no channel checked the page asks whether to go on: the user says Yes.
+            using (new MessageBoxes("Yes"))
+                Xunit.Assert.Null(Page.RaiseValidation(PageEventContext.TagRows).FailMessage);
             Page.RaiseLeave();
             Session.Finish();
         }

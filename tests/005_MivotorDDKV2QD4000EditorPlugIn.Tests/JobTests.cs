@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
-using Mivotor.DDK.V2.CommonPages.Channels;
 using Xunit;
 
 namespace QD4000.EditorPlugIn.Tests
@@ -10,11 +9,6 @@ namespace QD4000.EditorPlugIn.Tests
     /// <summary>One test per job of issue 17, through the plug-in as the host starts it.</summary>
     public class JobTests
     {
-        public JobTests()
-        {
-            ChannelControl.AskUser = question => true;
-        }
-
         [Fact]
         public void AutozeroDefaultsToYesAndIsWrittenAtRunStartOnFinish()
         {
@@ -100,9 +94,10 @@ namespace QD4000.EditorPlugIn.Tests
         public void ChannelsAreAcquiredOnLeaveAndNoneFailsWhenTheUserDeclines()
         {
             using (var editor = new Editor())
+            using (var user = new MessageBoxes("No"))
             {
-                ChannelControl.AskUser = question => false;
                 Assert.NotNull(editor.Page.RaiseValidation(PageEventContext.Next).FailMessage);
+                Assert.Single(user.Shown);
                 editor.Find<CheckBox>("CD_2").Checked = true;
                 Assert.Null(editor.Page.RaiseValidation(PageEventContext.Next).FailMessage);
                 editor.Page.RaiseLeave();

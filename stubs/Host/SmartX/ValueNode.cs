@@ -145,6 +145,8 @@ namespace Host.SmartX
             public ConstraintError Error { get { return m_Error; } }
             public ValidationState ValidationState { get; private set; }
             public bool AllowNullValue { get; set; } = true;
+            /// <summary>A SmartX setting stands for no symbol of the method's symbol table.</summary>
+            public ISymbol Symbol { get { return null; } }
 
             public double? Value
             {

@@ -16,10 +16,6 @@ namespace Mivotor.DDK.V2.CommonPages.Channels
         private Detector m_Detector;
         private bool m_NoDetector;
 
-        /// <summary>Asks the user a yes/no question; the host may answer in its place.</summary>
-        public static Func<string, bool> AskUser = question =>
-            MessageBox.Show(question, "Channels", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
-
         public ChannelControl()
         {
             var box = new GroupBox { Text = "Channels", Dock = DockStyle.Fill };
@@ -63,7 +59,8 @@ namespace Mivotor.DDK.V2.CommonPages.Channels
         /// <summary>Asks whether to go on with no channel acquired.</summary>
         public bool UserWantContinue()
         {
-            return AskUser("No channel of " + (m_Detector == null ? "the detector" : m_Detector.Symbol.Path) + " is selected: the method acquires no data from it. Continue?");
+            return MessageBox.Show("No channel of " + (m_Detector == null ? "the detector" : m_Detector.Symbol.Path) + " is selected: the method acquires no data from it. Continue?",
+                "Channels", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
         }
     }
 }
