@@ -129,12 +129,12 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
 
             m_Page.Component.PageEnterEvent += PageEnterEvent;
 
-            if (editMethod.Mode == EditMode.Method)
+            if (editMethod.Mode == EditMode.EditMethod)
                 Detector.SelectedChanged += DetectorSelectedChanged;
 
             m_Page.Component.PageValidationEvent += PageValidationEvent;
 
-            if (editMethod.Mode == EditMode.Method)
+            if (editMethod.Mode == EditMode.EditMethod)
                 m_Page.Enabled = true;
 
             InitDcrAndResponseTime();
@@ -177,7 +177,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
             // the channel description list instance from the detector may not be modified, thus we have to clone it
             m_ChannelDescriptions = new List<IChannelDescription>(Detector.Channels);
             // During program session, all channels must be switched off
-            if (m_ChannelDescriptions.Count > 0 && m_EditMethod.Mode == EditMode.Method)
+            if (m_ChannelDescriptions.Count > 0 && m_EditMethod.Mode == EditMode.EditMethod)
             {
                 for (int i = 0; i < m_ChannelDescriptions.Count; i++)
                 {
@@ -351,7 +351,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                     EnableMcpController(true);
                 }
             }
-            else if (m_EditMethod.Mode == EditMode.Method)
+            else if (m_EditMethod.Mode == EditMode.EditMethod)
             {
                 if (m_EditMethod.IsDeviceViewSessionOpen)
                 {
@@ -637,7 +637,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
             bool isEnabled = !m_CheckBoxUseRecommendedValues.Checked;
             m_DataCollectionRateCobo.Enabled = isEnabled;
             m_ResponseTimeCobo.Enabled = isEnabled;
-            if (m_Page.Component.EditMethod.Mode == EditMode.Method)
+            if (m_Page.Component.EditMethod.Mode == EditMode.EditMethod)
             {
                 // In Method mode, empty rate and response time values are allowed exactly while
                 // the recommendation check box is ticked.

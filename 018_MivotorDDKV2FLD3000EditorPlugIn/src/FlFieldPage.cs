@@ -176,7 +176,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
             DetermineAndExecuteChecks();
 
             // create the commands of the device
-            if (m_PlugIn != null && m_Page.Component.EditMethod.Mode == EditMode.Method)
+            if (m_PlugIn != null && m_Page.Component.EditMethod.Mode == EditMode.EditMethod)
             {
                 m_PlugIn.CreateCommands(m_Page);
             }
@@ -304,11 +304,11 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
             // is scanned. The Ex/Em difference is therefore tested against both the start and the
             // end emission wavelength.
             if (m_StartExcitationWlControl != null && m_StartEmissionWlControl != null &&            // Test "Difference EX/EM is limiting"
-                    !ConditionChecker.CheckDifferenceExEmWavelength(m_StartExcitationWlControl.GetSymbolValue(), m_StartEmissionWlControl.GetSymbolValue(), onlyForInformation: false))
+                    !ConditionChecker.CheckDifferenceExEmWavelength(m_StartExcitationWlControl.GetSymbolValue(), m_StartEmissionWlControl.GetSymbolValue(), extendedErrMsg: false))
                 return;
 
             if (m_StartExcitationWlControl != null && m_EndEmissionWlControl != null &&            // Test "Difference EX/EM is limiting"
-                    !ConditionChecker.CheckDifferenceExEmWavelength(m_StartExcitationWlControl.GetSymbolValue(), m_EndEmissionWlControl.GetSymbolValue(), onlyForInformation: false))
+                    !ConditionChecker.CheckDifferenceExEmWavelength(m_StartExcitationWlControl.GetSymbolValue(), m_EndEmissionWlControl.GetSymbolValue(), extendedErrMsg: false))
                 return;
 
             if (m_EndEmissionWlControl != null && m_ScanPmtControl != null &&              // Test "PMT Limitations is limiting"
@@ -329,7 +329,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 string message;
                 // GMEM mode empty difference
                 bool result = ConditionChecker.CheckScanDuration(m_StartEmissionWlControl.GetSymbolValue(), null, m_EndEmissionWlControl.GetSymbolValue(),
-                    m_ScanPmtControl != null ? m_ScanPmtControl.GetSymbolValue() : (double?)null,
+                    m_ScanPmtControl != null ? m_ScanPmtControl.GetSymbolValue() : null,
                     m_CurrentScanSpeed.Value, ScanTimeCalculator.ScanModes.Gmem, Get3DAcquisitionTime(), out duration, out message);
                 SetScanDurationErrorAndUpdateTextFields(result, duration, message);
             }
@@ -344,7 +344,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
             // In excitation mode emission stays at its start value. The highest excitation
             // wavelength, the end value, is the one tested against it.
             if (m_EndExcitationWlControl != null && m_StartEmissionWlControl != null &&            // Test "Difference Ex/Em is limiting"
-                    !ConditionChecker.CheckDifferenceExEmWavelength(m_EndExcitationWlControl.GetSymbolValue(), m_StartEmissionWlControl.GetSymbolValue(), onlyForInformation: false))
+                    !ConditionChecker.CheckDifferenceExEmWavelength(m_EndExcitationWlControl.GetSymbolValue(), m_StartEmissionWlControl.GetSymbolValue(), extendedErrMsg: false))
                 return;
 
             if (m_StartEmissionWlControl != null && m_ScanPmtControl != null &&              // Test "PMT Limitations is limiting"
@@ -364,8 +364,8 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 string message;
                 // GMEM mode, and an unimportant wavelength
                 bool result = ConditionChecker.CheckScanDuration(m_StartExcitationWlControl.GetSymbolValue(), null , m_EndExcitationWlControl.GetSymbolValue(),
-                    m_ScanPmtControl != null ? m_ScanPmtControl.GetSymbolValue() : (double?)null,
-                    m_CurrentScanSpeed.Value, ScanTimeCalculator.ScanModes.Gmem, Get3DAcquisitionTime(), out duration, out message);
+                    m_ScanPmtControl != null ? m_ScanPmtControl.GetSymbolValue() : null,
+                    m_CurrentScanSpeed.Value, ScanTimeCalculator.ScanModes.Gmex, Get3DAcquisitionTime(), out duration, out message);
                 SetScanDurationErrorAndUpdateTextFields(result, duration, message);
             }
         }
@@ -409,8 +409,8 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 string message;
                 // GMEM mode
                 bool result = ConditionChecker.CheckScanDuration(m_StartExcitationWlControl.GetSymbolValue(), m_ScanOffsetWlControl.GetSymbolValue() , m_EndExcitationWlControl.GetSymbolValue(),
-                    m_ScanPmtControl != null ? m_ScanPmtControl.GetSymbolValue() : (double?)null,
-                    m_CurrentScanSpeed.Value, ScanTimeCalculator.ScanModes.Gmem, Get3DAcquisitionTime(), out duration, out message);
+                    m_ScanPmtControl != null ? m_ScanPmtControl.GetSymbolValue() : null,
+                    m_CurrentScanSpeed.Value, ScanTimeCalculator.ScanModes.Sync, Get3DAcquisitionTime(), out duration, out message);
                 SetScanDurationErrorAndUpdateTextFields(result, duration, message);
             }
         }

@@ -187,7 +187,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
             m_InternalTrigger = true;
 
             // In Create mode the radio buttons are derived from which pages are currently active.
-            if (m_EditMethod.Mode == EditMode.Create)
+            if (m_EditMethod.Mode == EditMode.InstrumentMethod)
             {
                 m_3DOn = m_2DOn = false;
 
@@ -275,7 +275,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
             {
                 // In Create mode, any acquisition mode creates commands, and no acquisition
                 // removes the steps.
-                if (m_PlugIn != null && m_Page.Component.EditMethod.Mode == EditMode.Create)
+                if (m_PlugIn != null && m_Page.Component.EditMethod.Mode == EditMode.InstrumentMethod)
                 {
                     if (m_2DOn || m_3DOn)
                     {
@@ -365,7 +365,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
         private bool ConfirmUpdate(int mode)
         {
             // Outside Create mode every change is accepted without a prompt.
-            if ((m_EditMethod.Mode == EditMode.Create) && !m_InternalTrigger)
+            if ((m_EditMethod.Mode == EditMode.InstrumentMethod) && !m_InternalTrigger)
             {
                 // Since no acquisition is active, no confirmation is required.
                 if ((mode == (int)DATAACQMODE.NoData) && !rbNoDataAcq.Checked && !m_3DOn && !m_2DOn)

@@ -246,7 +246,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                     m_AutoZeroStep = editMethod.CreateStep( command, page.Component );
                     if ( m_AutoZeroStep != null )
                     {
-                        ITimeStep initalComponentTimedStep = editMethod.Stages.GetStage( SeparationMethodStage.InitialComponents, true ).TimeSteps[ 0 ];
+                        ITimeStep initalComponentTimedStep = editMethod.Stages.GetStage( SeparationMethodStage.Initial, true ).TimeSteps[ 0 ];
                         // Index 0 puts the autozero ahead of every other step in the first
                         // initial-components time step.
                         initalComponentTimedStep.SymbolSteps.Insert( 0, m_AutoZeroStep );
@@ -261,7 +261,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                     if ( m_BaselineStep != null )
                     {
                         (m_BaselineStep.SymbolValue as INumericSymbolValue).Value = 2;
-                        ITimeStep initalComponentTimedStep = editMethod.Stages.GetStage( SeparationMethodStage.InitialFlow, true ).TimeSteps[ 0 ];
+                        ITimeStep initalComponentTimedStep = editMethod.Stages.GetStage( SeparationMethodStage.DeviceCommands, true ).TimeSteps[ 0 ];
                         // Appended at the end of the first time step of the initial-flow stage.
                         initalComponentTimedStep.SymbolSteps.Add( m_BaselineStep );
                     }

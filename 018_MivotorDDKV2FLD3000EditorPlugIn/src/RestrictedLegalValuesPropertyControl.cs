@@ -133,7 +133,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
 
             // In Method mode, while the page is not active, a value outside the restricted set is
             // highlighted and not written to the step.
-            if (m_EditMethod.Mode == EditMode.Method && !m_PageIsActive && !CheckEnteredScanPmtValue(propertyValue.SelectedText))
+            if (m_EditMethod.Mode == EditMode.EditMethod && !m_PageIsActive && !CheckEnteredScanPmtValue(propertyValue.SelectedText))
             {
                 ShowWrongPmtValue();
                 return;
@@ -197,7 +197,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                     // Method mode flags an invalid stored value; DeviceView mode writes the shown
                     // text to the step; otherwise the stored value is shown only if the method
                     // already has steps for it.
-                    if (m_EditMethod.Mode == EditMode.Method && !CheckEnteredScanPmtValue(m_PropertyStep.PropertySymbolValue.BindingValue))
+                    if (m_EditMethod.Mode == EditMode.EditMethod && !CheckEnteredScanPmtValue(m_PropertyStep.PropertySymbolValue.BindingValue))
                     {
                         ShowWrongPmtValue();
                     }
@@ -279,7 +279,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 }
                 laPropertyName.Text = labelText;
                 // The step link is created in the initial-flow stage.
-                m_PropertyStep = comp.EditMethod.CreateStepLink( value, comp, SeparationMethodStage.InitialFlow );
+                m_PropertyStep = comp.EditMethod.CreateStepLink( value, comp, SeparationMethodStage.DeviceCommands );
             }
         }
 
@@ -322,7 +322,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                         m_RestrictedValues.Add(value.Name);
                     }
                 }
-                if (this.m_EditMethod.Mode == EditMode.Method)
+                if (this.m_EditMethod.Mode == EditMode.EditMethod)
                 {
                     dataSource.Add(String.Empty);
                 }

@@ -154,6 +154,15 @@ namespace Host.SmartX
                 set { m_Node.UpdateValue(value, ValueState.User); }
             }
 
+            /// <summary>A numeric setting takes a number in its type's range; any other text is taken as it is.</summary>
+            public ParseResult ValidateValue(string text)
+            {
+                var numeric = m_Node.Type as ITypeNumeric;
+                double value;
+                return numeric == null || (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) && numeric.IsValueInRange(value))
+                    ? new ParseResult(true, null) : new ParseResult(false, "'" + text + "' is no value of " + m_Node.DisplayName + ".");
+            }
+
             public string BindingValue
             {
                 get

@@ -3,6 +3,9 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        TheInstrumentComponentChannelsPage = 15700200,
+        TimetablePage_HTMLHelp = 15700300,
+        FlourescenceDetector_3D = 15700400,
         MsSettings = 20400200,
         UvPageChannels = 16400100,
         Ioc_IntroQD = 10400100,

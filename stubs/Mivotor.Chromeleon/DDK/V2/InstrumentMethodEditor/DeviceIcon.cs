@@ -3,6 +3,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum DeviceIcon
     {
+        FluorescenceDetector,
         UvDetector,
         MsDetector,
     }

@@ -13,5 +13,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         Operation,
         /// <summary>The instrument part of a quantitation (processing) method.</summary>
         QuantitationMethod,
+        /// <summary>A device's own settings, edited outside a method.</summary>
+        Device,
+        /// <summary>A device's view of a method, opened from the method.</summary>
+        DeviceView,
+        /// <summary>The settings of a running instrument, watched and changed.</summary>
+        Monitor,
+        /// <summary>The instrument's setup, when a device is added to it.</summary>
+        Setup,
+        /// <summary>The defaults a new method starts with.</summary>
+        Defaults,
     }
 }

@@ -8,5 +8,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ISymbol Symbol { get; }
         /// <summary>A new method acquires the channel.</summary>
         bool InitiallyActivated { get; set; }
+        string Name { get; }
+        /// <summary>An editor of the channel's acquisition in the component's method.</summary>
+        IChannelEditor CreateChannelEditor(IEditorComponent component);
     }
 }

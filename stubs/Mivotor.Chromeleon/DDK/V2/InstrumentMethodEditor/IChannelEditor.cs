@@ -8,7 +8,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         string Name { get; }
         IChannelDescription ChannelDescription { get; }
         /// <summary>True when the method acquires the channel.</summary>
-        bool Activated { get; }
+        bool Activated { get; set; }
+        /// <summary>Raised before the activation changes.</summary>
+        event EventHandler<EventArgs> ActivatedChanging;
+        /// <summary>The time the channel's acquisition starts (its AcqOn step).</summary>
+        IAcquisitionTimeEditor AcquisitionOnEditor { get; }
+        /// <summary>The time the channel's acquisition stops (its AcqOff step).</summary>
+        IAcquisitionTimeEditor AcquisitionOffEditor { get; }
         event EventHandler<EventArgs> ActivatedChanged;
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in for the host kit's detector of the instrument system (V2).
 using System;
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IDetector
     {
+        ISymbol Symbol { get; }
         IChannelDescriptionCollection Channels { get; }
         /// <summary>True when the method uses the detector.</summary>
         bool Selected { get; }

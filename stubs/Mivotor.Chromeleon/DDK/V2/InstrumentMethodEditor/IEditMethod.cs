@@ -12,6 +12,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ISymbol SymbolTable { get; }
         /// <summary>A new step for the symbol, not yet in any time step.</summary>
         ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component);
+        /// <summary>Links a control's property to its step in the stage (see IStepLink).</summary>
+        IStepLink CreateStepLink(INumericProperty property, IEditorComponent component, SeparationMethodStage stage);
         IMethodStages Stages { get; }
         IMethodQueries Queries { get; }
         /// <summary>The plug-ins' own data stored in the method.</summary>

@@ -9,6 +9,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ISymbol Symbol { get; }
         IEditMethod EditMethod { get; }
         bool Enabled { get; set; }
+        /// <summary>Whether the component takes part in the method now; null when that is not known.</summary>
+        bool? IsActive { get; }
+        /// <summary>The instrument system the component's device is in.</summary>
+        ISystemComponent SystemComponent { get; }
         /// <summary>Enables or disables the component; with updateScript the method's steps follow.</summary>
         void SetEnabled(bool enabled, bool updateScript);
         /// <summary>A new step for the symbol, made by this component, not yet in any time step.</summary>

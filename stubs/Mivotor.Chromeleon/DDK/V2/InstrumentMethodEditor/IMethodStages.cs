@@ -4,7 +4,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
-    public interface IMethodStages
+    public interface IMethodStages : IEnumerable<IStage>
     {
         /// <summary>The stage, or null when the method lacks it and create is false.</summary>
         IStage GetStage(SeparationMethodStage stage, bool create);

@@ -3,6 +3,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum WizardPageOrder
     {
+        Detector_General = 400,
         ChromatographyConfiguration = 300,
         MsDetectorPage = 500,
         DetectorPropertiesView = 400,

@@ -3,6 +3,9 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
 {
     public class FormatInfo
     {
+        /// <summary>Values by number, without names.</summary>
+        public static readonly FormatInfo DefaultFormat = new FormatInfo(false);
+
         /// <param name="useNames">Write a named value (e.g. "Infinite") by its name.</param>
         public FormatInfo(bool useNames)
         {

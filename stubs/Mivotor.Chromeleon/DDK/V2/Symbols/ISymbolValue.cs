@@ -8,6 +8,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
     {
         /// <summary>The value as text; empty when the method holds none. Setting it writes the method.</summary>
         string BindingValue { get; set; }
+        /// <summary>Whether the text would be a value, without writing it.</summary>
+        ParseResult ValidateValue(string text);
         /// <summary>The property (or parameter) the value is of.</summary>
         Client.ISymbol Symbol { get; }
         /// <summary>Whether the value may be left empty; when not, empty text is refused.</summary>

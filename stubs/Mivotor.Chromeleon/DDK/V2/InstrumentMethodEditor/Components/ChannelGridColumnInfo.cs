@@ -3,6 +3,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 {
     public class ChannelGridColumnInfo
     {
+        public ChannelGridColumnInfo(string propertyName, string displayName)
+            : this(propertyName, displayName, true)
+        {
+        }
+
         public ChannelGridColumnInfo(string propertyName, string displayName, bool editable)
         {
             PropertyName = propertyName;

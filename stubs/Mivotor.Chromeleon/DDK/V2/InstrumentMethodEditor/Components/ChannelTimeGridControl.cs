@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Interfaces;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
@@ -19,6 +20,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         private IList<ChannelGridColumnInfo> m_Columns;
         private bool m_Filling;
         private bool m_Editing;
+        private bool m_ShowChannelColumn = true;
 
         public ChannelTimeGridControl()
         {
@@ -34,6 +36,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         }
 
         public event EventHandler SelectionChanged;
+        /// <summary>Raised after a cell's text was taken into the method.</summary>
+        public event EventHandler CellValueChanged;
         public event EventHandler HasErrorChanged;
 
         public bool IsGridInitialized { get { return m_Method != null; } }
@@ -43,6 +47,33 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         public bool CanRemoveSelectedRows { get { return SelectedIndexes().Any(); } }
         public bool CanInsertRowAtSelection { get { return SelectedIndexes().Any(); } }
 
+        /// <summary>Shows the column of each row's channel (shown unless set false).</summary>
+        public bool ShowChannelColumn
+        {
+            get { return m_Grid.Columns.Count < 2 || m_Grid.Columns[1].Visible; }
+            set { m_ShowChannelColumn = value; if (m_Grid.Columns.Count > 1) m_Grid.Columns[1].Visible = value; }
+        }
+
+        /// <summary>Each row's channel and the values of its columns (null where the channel lacks the property).</summary>
+        public ChannelTimeGridRowValues[] GetRowValues()
+        {
+            Sync();
+            return m_Rows.Select(r => new ChannelTimeGridRowValues(new ChannelEditor(m_Method, r.Channel),
+                r.Steps.Select(s => s == null ? null : s.SymbolValue).ToList())).ToArray();
+        }
+
+        /// <summary>Takes the rows of the channel of that name out of the method.</summary>
+        public void RemoveScriptStepsForDeactivatedChannel(string channelName)
+        {
+            Sync();
+            Edit(() =>
+            {
+                foreach (var row in m_Rows.Where(r => ((Symbol)r.Channel.Symbol).Name == channelName).ToList())
+                    foreach (var step in row.Steps.Where(s => s != null))
+                        step.Remove();
+            });
+        }
+
         public void Init(IEditorComponent component, IList<IChannelDescription> channels, IList<ChannelGridColumnInfo> columns)
         {
             m_Method = ((Page)component).Method;
@@ -50,7 +81,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Columns = columns;
             m_Grid.Columns.Clear();
             m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Time [min]" });
-            m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Channel" });
+            m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Channel", Visible = m_ShowChannelColumn });
             foreach (var column in columns)
                 m_Grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = column.DisplayName, ReadOnly = !column.Editable });
             m_Method.Changed += (s, e) => { if (!m_Editing) Fill(); };
@@ -245,6 +276,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 m_Errors.Add(cell);
                 HasErrorChanged?.Invoke(this, EventArgs.Empty);
             }
+            CellValueChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private class Row

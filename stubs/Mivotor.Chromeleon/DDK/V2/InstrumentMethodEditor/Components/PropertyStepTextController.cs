@@ -125,9 +125,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             }
         }
 
+        /// <summary>Marks the control with the value's error (set unless turned off).</summary>
+        public bool ShowErrorProvider { get; set; } = true;
+
         private void ShowError(string message)
         {
-            m_Errors.SetError(m_Control, message ?? string.Empty);
+            m_Errors.SetError(m_Control, ShowErrorProvider ? message ?? string.Empty : string.Empty);
         }
     }
 }

@@ -33,6 +33,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         {
             public ISymbol Symbol { get; set; }
             public bool InitiallyActivated { get; set; }
+            public string Name { get { return Symbol.Name; } }
+
+            public IChannelEditor CreateChannelEditor(IEditorComponent component)
+            {
+                return new ChannelEditor((EditMethod)component.EditMethod, this);
+            }
         }
     }
 }

@@ -17,6 +17,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IChannelDescription ChannelDescription { get; private set; }
         public string Name { get { return ((Symbol)ChannelDescription.Symbol).Name; } }
         public event EventHandler<EventArgs> ActivatedChanged;
+        public event EventHandler<EventArgs> ActivatedChanging;
+        public IAcquisitionTimeEditor AcquisitionOnEditor { get { return new AcquisitionTimeEditor(m_Method, ChannelDescription, "AcqOn"); } }
+        public IAcquisitionTimeEditor AcquisitionOffEditor { get { return new AcquisitionTimeEditor(m_Method, ChannelDescription, "AcqOff"); } }
 
         /// <summary>Setting it switches the channel's acquisition in the method (EditMethod.SetChannelActivated).</summary>
         public bool Activated
@@ -26,6 +29,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             {
                 if (value == Activated)
                     return;
+                ActivatedChanging?.Invoke(this, EventArgs.Empty);
                 m_Method.SetChannelActivated(ChannelDescription, value);
                 Switched?.Invoke(this, EventArgs.Empty);
                 ActivatedChanged?.Invoke(this, EventArgs.Empty);

@@ -17,6 +17,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public ISymbol Symbol { get { return m_Model.Symbol; } }
         public IEditMethod EditMethod { get { return m_Model.Method; } }
+        public bool? IsActive { get { return m_Enabled; } }
+        public ISystemComponent SystemComponent { get { return m_Model.Editor; } }
 
         public ISymbolStep CreateStep(ISymbol symbol)
         {

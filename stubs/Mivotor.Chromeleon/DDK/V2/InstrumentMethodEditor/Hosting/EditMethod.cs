@@ -91,6 +91,36 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return s.TimeSteps.Count > 0 ? s.TimeSteps[0] : s.GetTimeStep(0, create);
         }
 
+        public IEnumerator<IStage> GetEnumerator()
+        {
+            return m_Stages.Cast<IStage>().GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        public bool HasTimedSteps(ISymbol symbol)
+        {
+            return FindStep(SeparationMethodStage.TimeProgram, symbol) != null;
+        }
+
+        /// <summary>The stages before the run: every stage ordered before the time program.</summary>
+        public bool HasInitialSteps(ISymbol symbol)
+        {
+            return m_Stages.Where(s => s.Kind < SeparationMethodStage.TimeProgram).Any(s => FindStep(s.Kind, symbol) != null);
+        }
+
+        /// <summary>Links the property to its step in the stage's first time step, made (without a value) when the stage has none.</summary>
+        public IStepLink CreateStepLink(INumericProperty property, IEditorComponent component, SeparationMethodStage stage)
+        {
+            var step = FindStep(stage, property);
+            if (step == null)
+                PutStep(step = new SymbolStep(property), stage, 0);
+            return new StepLink(property, component, step);
+        }
+
         public bool IsChannelActivated(IChannelDescription channel)
         {
             return FindStep(SeparationMethodStage.TimeProgram, channel.Symbol.Child("AcqOn")) != null;
@@ -172,8 +202,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
+        /// <summary>A change while the method is open in the editor marks it modified.</summary>
         internal void OnChanged()
         {
+            if (IsDeviceViewSessionOpen)
+                Modified = true;
             Changed?.Invoke(this, EventArgs.Empty);
         }
     }

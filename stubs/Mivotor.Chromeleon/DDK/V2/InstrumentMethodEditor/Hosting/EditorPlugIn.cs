@@ -27,6 +27,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IDataAcquisitionComponent DataAcquisition { get { return this; } }
         IDetectorCollection IDataAcquisitionComponent.Detectors { get { return this; } }
 
+        public IChannelDescription CreateChannelDescription(IDevice device)
+        {
+            return new ChannelDescriptionCollection().Add(device);
+        }
+
         public IDeviceModel Add(ISymbol symbol, DeviceIcon icon)
         {
             var model = new DeviceModel(this, symbol, icon);

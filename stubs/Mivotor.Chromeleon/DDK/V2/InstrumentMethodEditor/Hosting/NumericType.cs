@@ -77,6 +77,21 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return value;
         }
 
+        /// <summary>Whether the text is a value of the type (any text is one when there is no type).</summary>
+        public static ParseResult Check(NumericType type, string text)
+        {
+            try
+            {
+                if (type != null)
+                    type.Parse(text);
+                return new ParseResult(true, null);
+            }
+            catch (FormatException ex)
+            {
+                return new ParseResult(false, ex.Message);
+            }
+        }
+
         public bool IsValueInRange(double value)
         {
             return value >= Minimum && value <= Maximum;

@@ -31,6 +31,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public EditMethod Method { get; internal set; }
         public IEditorComponent Component { get { return this; } }
         public IEditMethod EditMethod { get { return Method; } }
+        public bool? IsActive { get { return Enabled; } }
+        public ISystemComponent SystemComponent { get { return Device.Editor; } }
 
         public bool Visible
         {

@@ -19,6 +19,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public ISymbol Symbol { get { return m_Page.Symbol; } }
         public IEditMethod EditMethod { get { return m_Page.EditMethod; } }
+        public bool? IsActive { get { return m_Enabled; } }
+        public ISystemComponent SystemComponent { get { return m_Page.SystemComponent; } }
 
         public bool Enabled
         {

@@ -92,6 +92,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 set { m_Step.Value = value; m_Step.Text = null; Changed(); }
             }
 
+            public ParseResult ValidateValue(string text)
+            {
+                return NumericType.Check(m_Type, text);
+            }
+
             public string BindingValue
             {
                 get { return m_Step.Value.HasValue && m_Type != null ? m_Type.ToString(m_Step.Value, null) : m_Step.Text ?? string.Empty; }

@@ -43,6 +43,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             set { BindingValue = value.HasValue && Symbol is NumericProperty ? ((NumericProperty)Symbol).DataType.ToString(value, null) : string.Empty; }
         }
 
+        /// <summary>The text is a value of the numeric property (a number in range or a value's name).</summary>
+        public ParseResult ValidateValue(string text)
+        {
+            var property = Symbol as NumericProperty;
+            return NumericType.Check(property == null ? null : property.DataType, text);
+        }
+
         /// <summary>Setting text writes the step (empty text removes it); FormatException when the text is no value of the property.</summary>
         public string BindingValue
         {
