@@ -170,7 +170,7 @@ namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
 
                     // Required values are only enforced when the user changes pages; other
                     // validation contexts skip this check.
-                    if (e.Context == PageEventContext.UserPageChange) {
+                    if (e.Context == PageEventContext.Next) {
                         //Check if recommended values exist for proeprty on channels
                         foreach (ChannelGridColumnInfo props in m_PropertiesToEdit) {
 
@@ -188,7 +188,7 @@ namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
             // If we get here, collect it since we passed validation
             for (int i = 0; i < m_ChannelGridControl.ChannelsEditors.Count; i++) {
                 IChannelEditor editor = m_ChannelGridControl.ChannelsEditors[i];
-                ISymbol parent = m_Page.Component.Symbol;
+                ISymbol parent = m_Page.Component.Symbol.Child(editor.Name);
                 if (editor.Activated) {
                     CreateAutozeroCommand(parent);
                 } else {
@@ -229,7 +229,7 @@ namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
                 ISymbol symAutozero = parentSymbol.Child("Autozero");
                 if (symAutozero != null) {
                     ISymbolStep autozeroStep = m_EditorMethod.CreateStep(symAutozero, m_Page.Component);
-                    ITimeStep stage = m_EditorMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.BeginMethod, true);
+                    ITimeStep stage = m_EditorMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, true);
                     if (FindStepInStage(symAutozero.Path, stage) == null) {
                         // Index 0 makes autozero the first step at method start. The
                         // FindStepInStage check above keeps the stage from holding two autozero
@@ -245,7 +245,7 @@ namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
                 ISymbol symAutozero = parentSymbol.Child("Autozero");
                 // Unlike the create path, this tolerates a null stage and a missing Autozero
                 // symbol.
-                ITimeStep stage = m_EditorMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.BeginMethod, false);
+                ITimeStep stage = m_EditorMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
                 if (stage != null && symAutozero != null) {
                     ISymbolStep autozeroStep = FindStepInStage(symAutozero.Path, stage);
                     if (autozeroStep != null) {
@@ -276,7 +276,7 @@ namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
             }
 
             List<ISymbolStep> stepsToRemove = new List<ISymbolStep>();
-            ITimeStepCollection timeTable = m_EditorMethod.Stages.GetStage(SeparationMethodStage.TimeTable, false).TimeSteps;
+            ITimeStepCollection timeTable = m_EditorMethod.Stages.GetStage(SeparationMethodStage.TimeProgram, false).TimeSteps;
             if (timeTable == null || timeTable.Count == 0) {
                 return 0;
             }

@@ -8,6 +8,7 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Extensions;
 using Mivotor.Chromeleon.Help;
+using Mivotor.DDK.V2.Wat2487.EditorPlugIn;
 
 namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
     /// <summary>
@@ -32,7 +33,7 @@ namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
             RegisterSystemComponents(plugIn);
 
             // Create a device view container for all the View Pages
-            IEditorDeviceView view = deviceModel.EditorDeviceViews.Add(EditorViewOrder.UVDetector);
+            IEditorDeviceView view = deviceModel.EditorDeviceViews.Add(EditorViewOrder.UvDetectorChannels);
 
             // Create Channel Page and Timetable page
             ChannelPage uv2000ChannelPage = new ChannelPage(m_DetectorComponent.Detector, plugIn.DriverID);
@@ -46,19 +47,19 @@ namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
                 pageSupport.TopicId = HelpTopicId.UVVSVYConfigurationChannels;
             
             // Each page is added to both the wizard and the device view.
-            deviceModel.WizardPages.Add(channelPage, WizardPageOrder.UVDetector);
+            deviceModel.WizardPages.Add(channelPage, WizardPageOrder.UvDetectorChannels);
             view.Pages.Add(channelPage);
 
             // The time table edits only Wavelength, while the channel page grid also edits Range
             // and Data_Collection_Rate.
             IList<ChannelGridColumnInfo> propertiesToEdit = new List<ChannelGridColumnInfo>();
             propertiesToEdit.Add(new ChannelGridColumnInfo("Wavelength", Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn.Properties.Resources.PropertyNameWavelength, true));
-            TimeTablePage uv2000TimeTablePage = new TimeTablePage(m_DetectorComponent.Detector, propertiesToEdit, plugIn.DriverID);
+            TimeTablePage uv2000TimeTablePage = new TimeTablePage(m_DetectorComponent.Detector, propertiesToEdit);
             IPage timeTablePage = deviceModel.CreatePage(uv2000TimeTablePage, Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn.Properties.Resources.PageCaptionTimeTable, plugIn.Symbol);
             pageSupport = timeTablePage as IPageHelpSupport;
             pageSupport.TopicId = HelpTopicId.UVConfigurationTimetable;
 
-            deviceModel.WizardPages.Add(timeTablePage, WizardPageOrder.UVDetector);
+            deviceModel.WizardPages.Add(timeTablePage, WizardPageOrder.UvDetectorChannels);
             view.Pages.Add(timeTablePage);
         }
 
@@ -66,7 +67,7 @@ namespace Mivotor.DDK.V2.Brimerel.UV2000.EditorPlugIn {
             bool initActive = true;
 
             // Multi-component symbols below AuditLight are ignored entirely.
-            foreach (ISymbol symbol in plugIn.Symbol.ChildrenOfType(SymbolType.MultiComponent).Where(symbol => symbol.AuditLevel >= AuditLevel.AuditLight)) {
+            foreach (ISymbol symbol in plugIn.Symbol.ChildrenOfType(SymbolType.System).Where(symbol => symbol.AuditLevel >= AuditLevel.MethodInfo)) {
                 if (IsDetectionChannel(symbol)) {
                     m_DetectorComponent.Detector.Channels.Add(symbol).InitiallyActivated = initActive;
                     // Only the first detection channel found starts activated; every later one

@@ -3,6 +3,9 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        UVConfigurationChannels = 16600100,
+        UVVSVYConfigurationChannels = 16600200,
+        UVConfigurationTimetable = 16600300,
         MsSettings = 20400200,
         EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }

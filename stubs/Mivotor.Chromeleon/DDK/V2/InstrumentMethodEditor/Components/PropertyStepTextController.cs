@@ -50,6 +50,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         }
 
         public override ISymbolValue SymbolValue { get { return m_Value; } }
+        /// <summary>The property's value in the method; null when the method sets none.</summary>
+        public double? ValueAsDouble { get { return m_Value.Value; } }
         /// <summary>A constraint error on the value fails the page's validation.</summary>
         public bool FailOnConstraintError { get; set; }
         /// <summary>Raised when the page shows and the control is tied to the method's step.</summary>
