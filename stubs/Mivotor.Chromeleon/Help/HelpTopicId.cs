@@ -7,6 +7,8 @@ namespace Mivotor.Chromeleon.Help
         UVVSVYConfigurationChannels = 16600200,
         UVConfigurationTimetable = 16600300,
         MsSettings = 20400200,
+        UvPageChannels = 16400100,
+        Ioc_IntroQD = 10400100,
         EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }
 }

@@ -5,6 +5,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         ChromatographyConfiguration = 300,
         MsDetectorPage = 500,
+        DetectorPropertiesView = 400,
         UvDetectorChannels = 410,
     }
 }

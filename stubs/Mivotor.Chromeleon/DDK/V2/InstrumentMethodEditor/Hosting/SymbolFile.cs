@@ -13,7 +13,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     /// option, property, command or parameter (of a command), PATH is dotted from the device (a device
     /// may stand below another). Keys: driver= (device), audit= (level name or number), set=/get=
     /// (device or structure: the child that setting/reading it goes to), and for a property
-    /// type=int|double|string, min=, max=, digits= (double; default 2), unit=, default=, online= (the
+    /// type=int|double|string, min=, max=, digits= (double; default 2), unit=, default=, writeable=false (a value the device only reports), online= (the
     /// value the device reports), names=NAME:VALUE,... (named values), values=V,... (the legal values); a
     /// parameter takes the same keys. A PATH without a dot that is no device is the instrument's own (e.g.
     /// <c>command Wait</c>): the devices stand below one instrument symbol without a name, the root of the
@@ -96,6 +96,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                         property.Default = dataType.Parse(value);
                     if (keys.TryGetValue("online", out value))
                         property.OnlineValue = dataType.Parse(value);
+                    if (keys.TryGetValue("writeable", out value))
+                        property.Writeable = bool.Parse(value);
                     break;
                 default: throw new FormatException("unknown kind '" + words[0] + "'");
             }

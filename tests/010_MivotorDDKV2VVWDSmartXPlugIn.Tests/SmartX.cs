@@ -1,0 +1,21 @@
+using System.IO;
+using global::SmartX.Tests;
+
+namespace VVWD.SmartXPlugIn.Tests
+{
+    /// <summary>The plug-in on this part's sample (samples/010), or on a changed copy of it.</summary>
+    public class SmartX : SmartXSample
+    {
+        public static readonly string Samples = SampleFolder("010");
+
+        public SmartX(string symbols = null, string method = null, params string[] settings)
+            : base(typeof(Mivotor.DDK.V2.VVWD.SmartXPlugIn.PlugIn), symbols ?? Path.Combine(Samples, "VWD.symbols"), method ?? Path.Combine(Samples, "method.txt"), settings)
+        {
+        }
+
+        public static string Changed(string file, string text, string by)
+        {
+            return Changed(Samples, file, text, by);
+        }
+    }
+}
