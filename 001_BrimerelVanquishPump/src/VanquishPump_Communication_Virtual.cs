@@ -197,7 +197,7 @@ namespace Brimerel.Vanquish.Pump
                                             new Pump4000DemoParameter("Flow2.TotalConsumptionE","0"),
                                             new Pump4000DemoParameter("Flow2.ConsumptionE", new string[7] { "1407768128", "7200", "MrSmith", "2000", "0", "0", "0"}),
                                             new Pump4000DemoParameter("Flow2.TotalConsumptionF","0"),
-                                            new Pump4000DemoParameter("Flow1.ConsumptionF", new string[7] { "1407768128", "7200", "MrSmith", "2000", "0", "0", "0"}),
+                                            new Pump4000DemoParameter("Flow2.ConsumptionF", new string[7] { "1407768128", "7200", "MrSmith", "2000", "0", "0", "0"}),
                                             new Pump4000DemoParameter("Flow2.WasteVolume", new string[7] { "0", "0", "", "0", "0", "0", "0"}),
                                             new Pump4000DemoParameter("Flow2.CounterValveA","453"),
                                             new Pump4000DemoParameter("Flow2.CounterValveB","365"),
@@ -1057,7 +1057,7 @@ namespace Brimerel.Vanquish.Pump
                 SendBusy(cmd);
                 int flowIndex = FlowIndex(cmd.ID);
                 m_diagnosticsRunning[flowIndex] = false;
-                m_simulationThread[flowIndex].Join();
+                m_simulationThread[flowIndex]?.Join();
                 SendOk(cmd);
             }
 
@@ -1199,7 +1199,7 @@ namespace Brimerel.Vanquish.Pump
                 // The status starts with "*" while the run is active. It ends with 1 on completion
                 // and 0 on abort; an override sets 2.
                 SendUnsolicited(String.Format("~{0}.Diagnostics.Tightness.Status={1},{2},{3},{4},{5}", 
-                    prefix, "*", SecondsSinceEpoch(), m_UTCOffsetInSeconds, remainingPars, param));
+                    prefix, "*", SecondsSinceEpoch(), m_UTCOffsetInSeconds, remainingPars, string.Join(",", param.m_currValues)));
 
                 int finalResultCode;
                 // Eleven steps, i = 0..10. The flag is checked before each step, so an abort is
@@ -1215,7 +1215,7 @@ namespace Brimerel.Vanquish.Pump
 
                         finalResultCode = 0;
                         SendUnsolicited(String.Format("~{0}.Diagnostics.Tightness.Status={1},{2},{3},{4},{5}",
-                            prefix, finalResultCode, SecondsSinceEpoch(), m_UTCOffsetInSeconds, remainingPars, param));
+                            prefix, finalResultCode, SecondsSinceEpoch(), m_UTCOffsetInSeconds, remainingPars, string.Join(",", param.m_currValues)));
 
                         SendUnsolicited(String.Format("~{0}.Diagnostics.ExecutionStatus=*", prefix));
                         string sendStr = cmd.SendString.Substring(0, cmd.SendString.IndexOf('=') + 1);
@@ -1245,7 +1245,7 @@ namespace Brimerel.Vanquish.Pump
                         4444, 3333, 1111, 1234, 1234, 1111, 1112));
 
                 SendUnsolicited(String.Format("~{0}.Diagnostics.Tightness.Status={1},{2},{3},{4},{5}", 
-                    prefix, finalResultCode, SecondsSinceEpoch(), m_UTCOffsetInSeconds, remainingPars, param));
+                    prefix, finalResultCode, SecondsSinceEpoch(), m_UTCOffsetInSeconds, remainingPars, string.Join(",", param.m_currValues)));
 
                 SendUnsolicited(String.Format("~{0}.Diagnostics.ExecutionStatus=*", prefix));
                 SendOk(cmd);

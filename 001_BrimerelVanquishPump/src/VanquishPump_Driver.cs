@@ -1783,9 +1783,6 @@ namespace Brimerel.Vanquish.Pump
             {
                 DumpWithSource("Driver", "Exception during get configuration call");
                 DumpException("Driver", ex);
-                // The error path also clears the address so OnSendReceive stops waiting. With the
-                // flag false, the document built below reports Error=true.
-                m_onSendReceiveUSBAddress = string.Empty;
                 m_bGotAllStatusInfoForCfg = false;
                 try
                 {
@@ -1799,6 +1796,9 @@ namespace Brimerel.Vanquish.Pump
                     DumpWithSource("Driver", "Exception during get configuration call");
                     DumpException("Driver", ex2);
                 }
+                // The error path also clears the address so OnSendReceive stops waiting, after the
+                // document is built (with the flag false it reports Error=true), so the reply is whole.
+                m_onSendReceiveUSBAddress = string.Empty;
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Vanquish framework's message parser: "[~]Name=!source,level,code[,"text"]" to an audit-trail entry
-// (text from the driver's firmware error list "Firmware_ErrorCode_<code>", else the device's own text).
+// (the device's own text, else the text of the driver's firmware error list "Firmware_ErrorCode_<code>").
 using System;
 using System.Resources;
 using Mivotor.Chromeleon.Symbols;
@@ -26,14 +26,14 @@ namespace Brimerel.Vanquish.Utils
             if (!int.TryParse(fields[1], out severity) || !int.TryParse(fields[2], out code))
                 return false;
             level = severity <= 0 ? AuditLevel.Normal : severity == 1 ? AuditLevel.Warning : AuditLevel.Error;
-            string text = null;
-            if (errorList != null)
+            string text = fields.Length > 3 ? fields[3] : null;
+            if (string.IsNullOrEmpty(text) && errorList != null)
             {
                 try { text = errorList.GetString("Firmware_ErrorCode_" + code); }
                 catch (MissingManifestResourceException) { }
             }
             if (string.IsNullOrEmpty(text))
-                text = fields.Length > 3 ? fields[3] : "Code " + code + ".";
+                text = "Code " + code + ".";
             message = text;
             return true;
         }

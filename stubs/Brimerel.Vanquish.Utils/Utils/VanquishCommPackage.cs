@@ -70,13 +70,14 @@ namespace Brimerel.Vanquish.Utils
         public bool IsBinary { get { return m_DataPackage != null; } }
         public bool HasResponse { get { return m_Response != null; } }
 
-        /// <summary>A data package as received, without its leading '@'.</summary>
+        /// <summary>A data package as received ('@', a 3-character channel ID, ...; the text is also its Response).</summary>
         public char[] DataPackage
         {
             get { return m_DataPackage; }
             set
             {
-                m_DataPackage = value != null && value.Length > 0 && value[0] == '@' ? new string(value, 1, value.Length - 1).ToCharArray() : value;
+                m_DataPackage = value;
+                m_Response = value == null ? null : new string(value);
                 Result = ECommunicationResults.Success;
             }
         }

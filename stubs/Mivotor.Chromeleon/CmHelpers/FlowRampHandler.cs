@@ -1,7 +1,9 @@
 // Stand-in for the host kit's CmHelpers flow ramp handlers: follow a pump device's flow handler on a timer. Where
-// asked (demo mode), the actual flow moves toward the nominal flow (0 while the motor is off) at a limited rate, and
+// asked (demo mode), the nominal flow and the solvent parts follow what the host sets (a value at once, a ramp over
+// its duration), the actual flow moves toward the nominal flow (0 while the motor is off) at a limited rate, and
 // every step is reported by FlowValuesUpdated (which a virtual device's pressure follows).
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using Mivotor.Chromeleon.Symbols;
 
@@ -72,9 +74,53 @@ namespace CmHelpers
         private Timer m_Timer;
         private double m_Actual;
 
+        private readonly object m_Lock = new object();
+        /// <summary>What the host set last, per property, and when.</summary>
+        private readonly System.Collections.Generic.Dictionary<IDoubleProperty, KeyValuePair<RampSegment, DateTime>> m_Targets =
+            new System.Collections.Generic.Dictionary<IDoubleProperty, KeyValuePair<RampSegment, DateTime>>();
+
         protected FlowRampHandler(IFlowHandler flowHandler)
         {
             m_FlowHandler = flowHandler;
+            Follow(flowHandler.FlowNominalProperty);
+            foreach (IDoubleProperty component in flowHandler.ComponentProperties)
+                Follow(component);
+        }
+
+        private void Follow(IDoubleProperty property)
+        {
+            property.OnSetProperty += args => SetTarget(property, new RampSegment(args));
+            property.OnSetRamp += args => SetTarget(property, new RampSegment(args));
+        }
+
+        private void SetTarget(IDoubleProperty property, RampSegment segment)
+        {
+            lock (m_Lock)
+                m_Targets[property] = new KeyValuePair<RampSegment, DateTime>(segment, DateTime.Now);
+        }
+
+        /// <summary>Nominal flow and parts follow the values and ramps set (where asked to).</summary>
+        private void FollowTargets()
+        {
+            KeyValuePair<IDoubleProperty, KeyValuePair<RampSegment, DateTime>>[] targets;
+            lock (m_Lock)
+                targets = System.Linq.Enumerable.ToArray(m_Targets);
+            foreach (var target in targets)
+            {
+                bool isFlow = target.Key == m_FlowHandler.FlowNominalProperty;
+                if (isFlow ? !UpdateFlowNominal : !UpdateSolventCompositions)
+                    continue;
+                RampSegment ramp = target.Value.Key;
+                double minutes = ramp.StartTime.Minutes + (DateTime.Now - target.Value.Value).TotalMinutes;
+                target.Key.Update(ramp.ValueAt(new RetentionTime(minutes)));
+            }
+            if (UpdateSolventCompositions && m_FlowHandler.ComponentProperties.Length > 1)
+            {
+                double rest = 0.0;
+                for (int i = 1; i < m_FlowHandler.ComponentProperties.Length; i++)
+                    rest += m_FlowHandler.ComponentProperties[i].Value ?? 0.0;
+                m_FlowHandler.ComponentProperties[0].Update(Math.Max(0.0, 100.0 - rest));
+            }
         }
 
         public static IFlowRampHandler CreateFlowRampHandler(IFlowHandler flowHandler, int numberOfSolvents, int flowUnitIndex)
@@ -108,6 +154,7 @@ namespace CmHelpers
         /// <summary>One step: the actual flow moves toward the nominal flow (0 with the motor off).</summary>
         public void Step()
         {
+            FollowTargets();
             double nominal = m_FlowHandler.FlowNominalProperty.Value ?? 0.0;
             bool motorOn = MotorOnProperty == null || (MotorOnProperty.Value ?? 1) != 0;
             double target = motorOn ? nominal : 0.0;

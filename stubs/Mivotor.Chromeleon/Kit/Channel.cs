@@ -22,9 +22,9 @@ namespace Mivotor.Chromeleon.Kit
             StepProperty = CreateProperty("Step", "", ddk.CreateDouble(0, double.MaxValue, 3));
             MaxAutoStepProperty = CreateProperty("MaxAutoStep", "", ddk.CreateDouble(0, double.MaxValue, 3));
             Command on = Add(new Command(this, "AcqOn", ""));
-            on.Before = () => { lock (Ddk.Lock) m_Data.Clear(); };
+            on.Before = () => { lock (Ddk.Lock) m_Data.Clear(); AcquisitionStateProperty.Update(1); };
             Command off = Add(new Command(this, "AcqOff", ""));
-            off.After = DataFinished;
+            off.After = () => { AcquisitionStateProperty.Update(0); DataFinished(); };
             AcquisitionOnCommand = on;
             AcquisitionOffCommand = off;
         }

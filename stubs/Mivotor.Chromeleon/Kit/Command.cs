@@ -72,6 +72,7 @@ namespace Mivotor.Chromeleon.Kit
                 handler(args);
             if (After != null)
                 After();
+            Device.RaiseSync(retentionTime, args.RunContext);
         }
 
         /// <summary>A preflight meets the command in a program.</summary>

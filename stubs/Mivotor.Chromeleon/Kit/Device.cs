@@ -38,6 +38,14 @@ namespace Mivotor.Chromeleon.Kit
             return new FlowHandler(this, (DoubleType)flowType, numberOfComponents);
         }
 
+        /// <summary>The host has handed the device every set of one time (a command line, a program step): the sync point.</summary>
+        public void RaiseSync(RetentionTime time, IRunContext runContext)
+        {
+            RuntimeEventHandler handler = OnSync;
+            if (handler != null)
+                handler(new RuntimeEventArgs(time, runContext));
+        }
+
         /// <summary>The host tells the device of an event of the instrument (a broadcast).</summary>
         public void RaiseBroadcast(Broadcast broadcast)
         {

@@ -1,5 +1,5 @@
-// Stand-in for the host program's flow handler of a pump device (behind IFlowHandler): the properties Flow (nominal),
-// Flow.Value (actual), %A..%F and their solvent names, created on the pump device.
+// Stand-in for the host program's flow handler of a pump device (behind IFlowHandler): the property Flow (nominal),
+// FlowValue (actual) and a struct per solvent, %A..%F, whose value is the solvent's part and whose Equate is its name.
 using Mivotor.Chromeleon.Symbols;
 
 namespace Mivotor.Chromeleon.Kit
@@ -10,7 +10,6 @@ namespace Mivotor.Chromeleon.Kit
 
         public FlowHandler(Device device, DoubleType flowType, int numberOfComponents)
         {
-            Ddk ddk = device.Ddk;
             FlowNominalProperty = device.CreateProperty("Flow", "Flow rate", flowType);
             DoubleType actualType = new DoubleType(flowType.LowerLimit, flowType.UpperLimit, flowType.Precision) { Unit = flowType.Unit };
             FlowValueProperty = device.CreateProperty("FlowValue", "Actual flow rate", actualType);
@@ -18,9 +17,12 @@ namespace Mivotor.Chromeleon.Kit
             EquateProperties = new IStringProperty[numberOfComponents];
             for (int i = 0; i < numberOfComponents; i++)
             {
-                DoubleType percent = new DoubleType(0, 100, 1) { Unit = "%" };
-                ComponentProperties[i] = device.CreateProperty("%" + s_Letters[i], "Part of solvent " + s_Letters[i], percent);
-                EquateProperties[i] = device.CreateProperty("%" + s_Letters[i] + ".Equate", "Name of solvent " + s_Letters[i], ddk.CreateString(30));
+                Struct component = device.Add(new Struct(device, "%" + s_Letters[i], "Solvent " + s_Letters[i]));
+                DoubleProperty part = component.Add(new DoubleProperty(device, component, "Value", "Part of solvent " + s_Letters[i], new DoubleType(0, 100, 1) { Unit = "%" }));
+                component.DefaultGetProperty = part;
+                component.DefaultSetProperty = part;
+                ComponentProperties[i] = part;
+                EquateProperties[i] = component.Add(new StringProperty(device, component, "Equate", "Name of solvent " + s_Letters[i], new StringType(30)));
             }
         }
 

@@ -73,7 +73,9 @@ namespace Mivotor.Chromeleon.Kit
             SetPropertyEventArgs args = CreateArgs(value);
             args.Property = this;
             args.RunContext = RunContext.Manual();
+            args.RetentionTime = new RetentionTime(0);
             OnSetProperty(args);
+            Device.RaiseSync(args.RetentionTime, args.RunContext);
         }
 
         protected abstract SetPropertyEventArgs CreateArgs(object value);

@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.Kit
             return null;
         }
 
-        private T Add<T>(T property) where T : Property
+        internal T Add<T>(T property) where T : Property
         {
             lock (Device.Ddk.Lock)
                 m_Properties.Add(property);

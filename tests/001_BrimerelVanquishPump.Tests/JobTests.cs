@@ -1,0 +1,121 @@
+using System.Linq;
+using Mivotor.Chromeleon.DDK.DiagnosticsV2;
+using Mivotor.Chromeleon.Kit;
+using Xunit;
+
+namespace Brimerel.Vanquish.Pump.Tests
+{
+    /// <summary>One test per job of the pump driver, in demo mode, through the entry class as the host starts it.</summary>
+    public class JobTests
+    {
+        [Fact]
+        public void ConnectReadsTheModulesStatus()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                Assert.True(host.Audited("Connected to VF-P20-A at Simulation, serial number 1234567"));
+                Assert.Equal("1234567", host.Get("PumpModule.SerialNo"));
+                Assert.StartsWith("1", host.Get("Pump.Ready"));
+            }
+        }
+
+        [Fact]
+        public void FlowAndGradientFollowTheHostsValues()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                host.Ddk.SetValue("Pump.Flow", "1.5");
+                host.Ddk.SetValue("Pump.Motor", "1");
+                host.Ddk.SetValue("Pump.%B", "40");
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump.FlowValue") == "1.500 ml/min"));
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump.%A") == "60.0 %"));
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump.FlowMode").StartsWith("3")));
+            }
+        }
+
+        [Fact]
+        public void PressureOverTheUpperLimitStopsTheFlow()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                host.Ddk.SetValue("Pump.Flow", "1.5");
+                host.Ddk.SetValue("Pump.Motor", "1");
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump.FlowMode").StartsWith("3")));
+                host.Ddk.SetValue("Pump.Pressure.UpperLimit", "50");
+                Assert.True(DriverHost.WaitFor(() => host.Audited("Upper pressure limit exceeded.")));
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump.FlowMode").StartsWith("1")));
+            }
+        }
+
+        [Fact]
+        public void PurgeEndsAfterThePurgeTime()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                host.Ddk.SetValue("Pump.PurgeTime", "1");
+                host.Ddk.SetValue("Pump.Purge", "1");
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump.FlowMode").StartsWith("5")));
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump.Purge").StartsWith("0"), 15));
+            }
+        }
+
+        [Fact]
+        public void PressureChannelRecordsTheDevicesDataPackages()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                host.Ddk.SetValue("Pump.Flow", "1.0");
+                host.Ddk.SetValue("Pump.Motor", "1");
+                Channel channel = (Channel)host.Ddk.Find("Pump_Pressure");
+                host.Ddk.RunCommand("Pump_Pressure.AcqOn");
+                Assert.True(DriverHost.WaitFor(() => channel.Data.Length >= 100));
+                host.Ddk.RunCommand("Pump_Pressure.AcqOff");
+                Assert.True(channel.Data.Max(p => p.Value) > 0);
+            }
+        }
+
+        [Fact]
+        public void SelfTestReportsItsResult()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                host.Ddk.RunCommand("Pump_Service.SelfTest");
+                Assert.True(DriverHost.WaitFor(() => host.Audited("Self test passed")));
+            }
+        }
+
+        [Fact]
+        public void TightnessTestRunsAndPasses()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                host.Ddk.RunCommand("Pump_Diagnostics.Basic_Tightness_Test_Run");
+                Assert.True(DriverHost.WaitFor(() => ((Diagnostics)host.Ddk.Diagnostics).LastResult.HasValue, 30));
+                Assert.Equal(Result.Passed, ((Diagnostics)host.Ddk.Diagnostics).LastResult);
+                Assert.StartsWith("1", host.Get("Pump_Diagnostics.Basic_Tightness_Test_Status"));
+            }
+        }
+
+        [Fact]
+        public void GetConfigReportsThatNoPumpAnswers()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                string reply;
+                host.Driver.OnSendReceive(host.Ddk, "<GetConfig><USBAdress>192.168.0.99</USBAdress></GetConfig>", out reply);
+                Assert.Equal("<SendReceiveResponse><GetConfig><Error>true</Error></GetConfig></SendReceiveResponse>", reply);
+            }
+        }
+
+        [Fact]
+        public void DualPumpHasTwoFlowUnits()
+        {
+            using (DriverHost host = new DriverHost(new VanquishDualPump()))
+            {
+                Assert.True(host.Audited("Connected to VF-P32-A at Simulation"));
+                Assert.NotNull(host.Ddk.Find("Pump1.Flow"));
+                Assert.NotNull(host.Ddk.Find("Pump2.Flow"));
+            }
+        }
+    }
+}
