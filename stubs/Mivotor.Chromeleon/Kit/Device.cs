@@ -46,6 +46,33 @@ namespace Mivotor.Chromeleon.Kit
                 handler(new RuntimeEventArgs(time, runContext));
         }
 
+        /// <summary>The host's events of a batch and its run: batchbegin, batchend, sequencestart, transfer, latch, sequenceend.</summary>
+        public void RaiseRunEvent(string kind, Batch batch, RetentionTime time = null)
+        {
+            switch (kind)
+            {
+                case "batchbegin":
+                    OnBatchPreflightBegin?.Invoke(new BatchPreflightEventArgs(batch));
+                    break;
+                case "batchend":
+                    OnBatchPreflightEnd?.Invoke(new BatchPreflightEventArgs(batch));
+                    break;
+                case "sequencestart":
+                    OnSequenceChange?.Invoke(null, new SequencePreflightEventArgs(batch, batch.RunContext));
+                    OnSequenceStart?.Invoke(new SequencePreflightEventArgs(batch, batch.RunContext));
+                    break;
+                case "transfer":
+                    OnTransferPreflightToRun?.Invoke(new PreflightEventArgs(batch.RunContext));
+                    break;
+                case "latch":
+                    OnLatch?.Invoke(new RuntimeEventArgs(time, batch.RunContext));
+                    break;
+                case "sequenceend":
+                    OnSequenceEnd?.Invoke(new SequencePreflightEventArgs(batch, batch.RunContext));
+                    break;
+            }
+        }
+
         /// <summary>The host tells the device of an event of the instrument (a broadcast).</summary>
         public void RaiseBroadcast(Broadcast broadcast)
         {
@@ -150,6 +177,10 @@ namespace Mivotor.Chromeleon.Kit
                 begin(new PreflightEventArgs(runContext));
             foreach (IProgramStep step in runContext.ProgramSteps)
             {
+                if (step is LatchStep)
+                    OnPreflightLatch?.Invoke(new PreflightEventArgs(runContext));
+                if (step.Retention.HundredthSeconds > 0)
+                    OnPreflightSync?.Invoke(new PreflightEventArgs(runContext));
                 CommandStep commandStep = step as CommandStep;
                 if (commandStep != null && ((Symbol)commandStep.Command).Device == this)
                     ((Command)commandStep.Command).Preflight(step.Retention, runContext);

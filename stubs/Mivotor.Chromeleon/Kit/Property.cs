@@ -67,15 +67,22 @@ namespace Mivotor.Chromeleon.Kit
         {
             if (!Settable)
                 throw new InvalidOperationException(Name + " is read-only.");
-            object value = Type.Parse(text);
+            Set(Type.Parse(text), new RetentionTime(0), RunContext.Manual());
+        }
+
+        /// <summary>The host sets the property, by hand or in a running program; the time's sync follows.</summary>
+        internal void Set(object value, RetentionTime time, IRunContext runContext)
+        {
             if (ImmediateNotReady)
                 Device.MarkNotReady();
             SetPropertyEventArgs args = CreateArgs(value);
             args.Property = this;
-            args.RunContext = RunContext.Manual();
-            args.RetentionTime = new RetentionTime(0);
-            OnSetProperty(args);
-            Device.RaiseSync(args.RetentionTime, args.RunContext);
+            args.RunContext = runContext;
+            args.RetentionTime = time;
+            SetPropertyEventHandler handler = OnSetProperty;
+            if (handler != null)
+                handler(args);
+            Device.RaiseSync(time, runContext);
         }
 
         protected abstract SetPropertyEventArgs CreateArgs(object value);
@@ -93,7 +100,7 @@ namespace Mivotor.Chromeleon.Kit
             handler(args);
         }
 
-        private static object ValueOf(IPropertyValue value)
+        internal static object ValueOf(IPropertyValue value)
         {
             if (value is IIntPropertyValue)
                 return ((IIntPropertyValue)value).Value;

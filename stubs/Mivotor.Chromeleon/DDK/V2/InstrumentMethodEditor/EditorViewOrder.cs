@@ -3,7 +3,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum EditorViewOrder
     {
+        ChromatographyConfiguration = 300,
         Detector = 400,
+        MsDetectorPage = 500,
         UvDetectorChannels = 410,
     }
 }

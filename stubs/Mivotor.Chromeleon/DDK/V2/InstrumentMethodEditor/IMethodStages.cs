@@ -1,4 +1,5 @@
 // Stand-in for the host kit's stages of an edited method (V2).
+using System.Collections.Generic;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
@@ -11,5 +12,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         IStage GetStage(SeparationMethodStage stage);
         /// <summary>The stage's first time step; with create, the stage and its step are made when missing.</summary>
         ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create);
+        /// <summary>The time steps of every stage, stage by stage.</summary>
+        IEnumerable<ITimeStep> GetAllTimeSteps();
     }
 }

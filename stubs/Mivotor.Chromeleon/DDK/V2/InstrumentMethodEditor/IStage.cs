@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         string Name { get; }
         /// <summary>Where the stage starts in the method.</summary>
-        MethodTime Time { get; }
+        MethodTime Time { get; set; }
         ITimeStepCollection TimeSteps { get; }
     }
 }

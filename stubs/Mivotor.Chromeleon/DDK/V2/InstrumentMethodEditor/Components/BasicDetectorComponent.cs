@@ -18,9 +18,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         public BasicDetectorComponent(IDeviceModel deviceModel, bool selected)
         {
             m_Model = (DeviceModel)deviceModel;
-            var detector = new Detector(m_Model.Symbol, selected);
-            m_Model.Editor.Detectors.Add(detector);
-            Detector = detector;
+            Detector = m_Model.Editor.Add(m_Model.Symbol, selected);
             DeviceComponent = new DeviceComponent(m_Model);
         }
 

@@ -40,6 +40,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                     e.Fail(m_Value.ConstraintError.Message, m_Control);
             };
             ((Page)component).Method.Changed += (s, e) => { if (!m_Control.Focused) Show(); };
+            var property = symbol as NumericProperty;
+            var bubble = new ToolTip { IsBalloon = true };
+            control.Enter += (s, e) => { if (ShowHelpBubble && property != null) bubble.Show(property.DataType.RangeText, control, 0, control.Height, 3000); };
+            EditorComponent = new PropertyComponent(component, this);
             m_Value.ConstraintError.Changed += (s, e) => ShowError(m_Value.ConstraintError.Message);
         }
 
@@ -50,6 +54,26 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         }
 
         public override ISymbolValue SymbolValue { get { return m_Value; } }
+        /// <summary>The method's value of the property, or null when it holds none.</summary>
+        public double? ValueAsDouble { get { return m_Value.Value; } }
+        /// <summary>The property's own part of the page: disabled, its value leaves the method; enabled again, the control's text is written.</summary>
+        public IEditorComponent EditorComponent { get; private set; }
+
+        /// <summary>Called by EditorComponent when it is switched.</summary>
+        internal void SetEnabled(bool enabled)
+        {
+            m_Control.Enabled = enabled;
+            if (enabled)
+                Write();
+            else
+                m_Value.BindingValue = string.Empty;
+        }
+
+        /// <summary>A value the device only reports is shown as the page sets it and never written.</summary>
+        private bool Writeable
+        {
+            get { var property = m_Value.Symbol as INumericProperty; return property == null || property.Writeable; }
+        }
         /// <summary>A constraint error on the value fails the page's validation.</summary>
         public bool FailOnConstraintError { get; set; }
         /// <summary>Raised when the page shows and the control is tied to the method's step.</summary>
@@ -75,6 +99,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 
         private void Show()
         {
+            if (!Writeable)
+                return;
             m_Showing = true;
             var combo = m_Control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
@@ -84,9 +110,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Showing = false;
         }
 
-        private void Write()
+        internal void Write()
         {
-            if (m_Showing || m_Control.Text == m_Value.BindingValue)
+            if (m_Showing || !EditorComponent.Enabled || !Writeable || m_Control.Text == m_Value.BindingValue)
                 return;
             try
             {
