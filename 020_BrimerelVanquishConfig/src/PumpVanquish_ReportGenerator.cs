@@ -3,7 +3,8 @@ using System.Diagnostics;
 using System.Resources;
 using System.Text;
 using System.Xml;
-using ConfigHelpers;
+using GalleVan.LC200Series.PelvaZa;
+using Brimerel.Vanquish.Pump;
 using Brimerel.Vanquish.Utils;
 using Mivotor.Chromeleon.DDK;
 

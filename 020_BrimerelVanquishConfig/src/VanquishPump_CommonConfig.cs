@@ -13,7 +13,9 @@ using System.Diagnostics;
 
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Utils.Controls;
+using Brimerel.Vanquish.Pump;
 using Mivotor.Chromeleon.DDK;
+using HelpTopics = Mivotor.Chromeleon.DDK.HelpTopics;
 using CsConfigHelpers = ConfigHelpers;
 
 namespace Brimerel.Vanquish.Config
@@ -62,7 +64,7 @@ namespace Brimerel.Vanquish.Config
         private VanquishUtilities.DialogState m_DialogState = VanquishUtilities.DialogState.NoError;
 
         // if it's a single pump configuration or a dual gradient pump configuration
-        private CfgPumpType m_pumpType = CfgPumpType.SinglePump;
+        private CfgPumpType m_pumpType = CfgPumpType.Isocratic;
         // current pump model ID
         private VPUMP_ModelIDs m_pumpModelID = VPUMP_ModelIDs.UNKNOWN;
 
@@ -540,7 +542,7 @@ namespace Brimerel.Vanquish.Config
 
 
         // Update property MaxNumberOfSolvents depending on the the number of solvents defined in the device configuration
-        private void UpdateMaxNoSolvents(CsConfigHelpers.PumpConfigSolventsCtrl ctrl)
+        private void UpdateMaxNoSolvents(GalleVan.LC200Series.PelvaZa.PumpConfigSolventsCtrl ctrl)
         {
             try
             {
@@ -2254,7 +2256,7 @@ namespace Brimerel.Vanquish.Config
         private void AdaptPressureAndFlowLimits(int flowIdx, VPUMPActConfiguration actCfg, Boolean isInitialConfiguration)
         {
             XmlNode limitsNode = m_ConfigurationParser.GetDeviceLimitsNode(m_cfgFlowUnitInternalName[flowIdx]);
-            CsConfigHelpers.FlowPressLimitsCtrl pfCtrl = 
+            GalleVan.LC200Series.PelvaZa.FlowPressLimitsCtrl pfCtrl = 
                 (flowIdx == 0) ? this.flowPressLimitsCtrl1 : this.flowPressLimitsCtrl2;
             XmlNode maxPressureNode = limitsNode.SelectSingleNode("Pressure/RangeMaximum");
             double maxPressureRangeLimit = double.Parse(maxPressureNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);

@@ -28,7 +28,7 @@ namespace Host
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe config PLUGIN.dll CONFIG.xml [--debug] [NAME=VALUE | NAME | F1 | ok | cancel ...]");
+                Console.Error.WriteLine("usage: Host.exe config PLUGIN.dll CONFIG.xml [--debug] [--driver ID] [NAME=VALUE | NAME | F1 | ok | cancel ...]");
                 return 2;
             }
             string path = Path.GetFullPath(args[0]);
@@ -38,18 +38,34 @@ namespace Host
                 string file = Path.Combine(Path.GetDirectoryName(path), new AssemblyName(e.Name).Name + ".dll");
                 return File.Exists(file) ? Assembly.LoadFrom(file) : null;
             };
-            Type pluginType = Assembly.LoadFrom(path).GetTypes().FirstOrDefault(t => typeof(IConfigurationPlugin).IsAssignableFrom(t) && !t.IsAbstract);
+            // Options before the steps: --debug (the host's debug mode), --driver ID (the plug-in class with that DriverID, where the assembly holds several).
+            int first = 2;
+            bool debug = false;
+            string driverId = null;
+            for (; first < args.Length && args[first].StartsWith("--"); ++first)
+                if (args[first] == "--debug")
+                    debug = true;
+                else if (args[first] == "--driver" && first + 1 < args.Length)
+                    driverId = args[++first];
+            Type pluginType = Assembly.LoadFrom(path).GetTypes().FirstOrDefault(t => typeof(IConfigurationPlugin).IsAssignableFrom(t) && !t.IsAbstract
+                                                                                 && (driverId == null || DriverId(t) == driverId));
             if (pluginType == null)
             {
-                Console.Error.WriteLine(args[0] + " holds no configuration plug-in");
+                Console.Error.WriteLine(args[0] + " holds no configuration plug-in" + (driverId == null ? "" : " for " + driverId));
                 return 2;
             }
             string configuration = File.ReadAllText(args[1]);
             var plugin = (IConfigurationPlugin)Activator.CreateInstance(pluginType);
             plugin.Configuration = configuration;
-            bool debug = args.Length > 2 && args[2] == "--debug";
             var exchange = new Exchange(DriverId(pluginType), configuration, Path.GetDirectoryName(path)) { DebugMode = debug };
-            if (!Show(plugin, exchange, args.Skip(debug ? 3 : 2).ToArray()))
+            // A device shared by instruments: the host tells it the instruments it serves, and their names, before the dialog.
+            var shared = plugin as IConfigurationPluginSharedInstruments;
+            if (shared != null)
+            {
+                shared.AttachedTo = exchange.InstrumentMap;
+                shared.InstrumentConfiguration = exchange;
+            }
+            if (!Show(plugin, exchange, args.Skip(first).ToArray()))
             {
                 Console.WriteLine("dialog cancelled");
                 return 1;
@@ -57,7 +73,12 @@ namespace Host
             Console.WriteLine(plugin.Configuration);
             Console.WriteLine(plugin.ConfigurationReport);
             if (plugin is IConfigurationDescriptors descriptors)
+            {
                 Console.WriteLine("connect info: " + descriptors.ConnectInfo);
+                if (shared != null)
+                    for (long bit = 1; bit <= exchange.InstrumentMap; bit <<= 1)
+                        Console.WriteLine("instrument info (" + exchange.GetInstrumentName((InstrumentID)bit) + "): " + descriptors.InstrumentInfo((InstrumentID)bit));
+            }
             return 0;
         }
 
@@ -144,7 +165,24 @@ namespace Host
                         .Invoke(dialog, new object[] { new HelpEventArgs(Cursor.Position) });
                     continue;
                 }
+                var cell = System.Text.RegularExpressions.Regex.Match(step, @"^([^=\[]+)\[(\d+),(\d+)\]=(.*)$");
+                if (cell.Success)
+                {
+                    // NAME[ROW,COLUMN]=VALUE edits a grid cell as the user does: the cell's validation runs when the edit ends.
+                    Console.WriteLine(EditCell((DataGridView)dialog.Controls.Find(cell.Groups[1].Value, true).First(),
+                        int.Parse(cell.Groups[2].Value), int.Parse(cell.Groups[3].Value), cell.Groups[4].Value));
+                    Application.DoEvents();
+                    continue;
+                }
                 Control control = dialog.Controls.Find(name, true).FirstOrDefault();
+                // Else a visible button by its caption (a message box's Yes, No, OK, Cancel): it closes the box, so the
+                // steps after it go to the dialog shown next, as after ok.
+                Button captioned = control == null && eq < 0 ? All(dialog).OfType<Button>().FirstOrDefault(b => b.Visible && b.Text == name) : null;
+                if (captioned != null)
+                {
+                    captioned.PerformClick();
+                    return;
+                }
                 string fault = control == null ? "no control " + name : !control.Enabled ? name + " is disabled" : null;
                 if (fault == null)
                     fault = eq < 0 ? Click(control) : Set(control, step.Substring(eq + 1));
@@ -178,6 +216,36 @@ namespace Host
             typeof(Control).GetMethod("OnValidating", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
             if (!e.Cancel)
                 typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>Edits one cell and ends the edit; says whether the grid took it, with the row's error.</summary>
+        private static string EditCell(DataGridView grid, int row, int column, string value)
+        {
+            grid.Focus();
+            grid.CurrentCell = grid[column, row];
+            grid.BeginEdit(false);
+            if (grid.CurrentCell is DataGridViewCheckBoxCell check)
+                check.EditingCellFormattedValue = bool.Parse(value);
+            else
+                grid.EditingControl.Text = value;
+            grid.NotifyCurrentCellDirty(true);
+            // Mono's grid marks the cell dirty only when a key is typed into it: as typing does.
+            typeof(DataGridView).GetField("isCurrentCellDirty", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(grid, true);
+            // Leaving the cell validates it; a refused value keeps the cell, and is then dropped.
+            bool taken;
+            try
+            {
+                grid.CurrentCell = null;
+                taken = grid.CurrentCell == null;
+            }
+            catch (InvalidOperationException)
+            {
+                taken = false;
+            }
+            if (!taken)
+                grid.CancelEdit();
+            string error = grid.Rows[row].ErrorText;
+            return grid.Name + "[" + row + "," + column + "]: " + (taken ? "taken" : "refused") + (error == "" ? "" : ": " + error);
         }
 
         internal static string Click(Control control)
@@ -234,8 +302,16 @@ namespace Host
         /// OnSendReceive (the driver class with the dialog's DriverID among the assemblies in a directory); where
         /// there is none, the host answers (<see cref="ConfigRequests"/>).
         /// </summary>
-        public sealed class Exchange : IConfigDriverExchange, IConfigSendReceive
+        public sealed class Exchange : IConfigDriverExchange, IConfigSendReceive, IInstrumentInfo
         {
+            /// <summary>The host's instruments, '#'-separated names (instrument 1, 2, ...); one instrument "HPLC" when unset.</summary>
+            public const string InstrumentsVariable = "HOST_INSTRUMENTS";
+
+            /// <summary>The ports other drivers of the instrument provide, '#'-separated DRIVER\PORT; none when unset.</summary>
+            public const string PortsVariable = "HOST_PORTS";
+
+            private readonly string[] m_Instruments = (Environment.GetEnvironmentVariable(InstrumentsVariable) ?? "HPLC").Split('#');
+
             private readonly IDriverSendReceive m_Driver;
             private readonly Ddk m_Ddk = new Ddk(Console.Out);
 
@@ -250,6 +326,25 @@ namespace Host
             }
 
             public IWin32Window ParentWindow => null;
+
+            /// <summary>Every instrument of the host: the device is attached to all of them.</summary>
+            public long InstrumentMap => (1L << m_Instruments.Length) - 1;
+
+            public string GetInstrumentName(InstrumentID instrument)
+            {
+                for (int i = 0; i < m_Instruments.Length; ++i)
+                    if ((long)instrument == 1L << i)
+                        return m_Instruments[i];
+                return "";
+            }
+
+            public void GetPortNames(PortTypes type, out string portNamesXml)
+            {
+                string ports = Environment.GetEnvironmentVariable(PortsVariable) ?? "";
+                portNamesXml = new System.Xml.Linq.XElement("PortNames", ports.Split(new[] { '#' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Split('\\'))
+                    .Select(p => new System.Xml.Linq.XElement("Driver", new System.Xml.Linq.XAttribute("name", p[0]),
+                        new System.Xml.Linq.XElement("Port", new System.Xml.Linq.XAttribute("name", p[1]))))).ToString();
+            }
 
             public bool DebugMode { get; set; }
 

@@ -30,6 +30,8 @@ namespace PelvaZa.Tests
 
             public bool DebugMode => Debug;
 
+            public void GetPortNames(PortTypes type, out string portNamesXml) => portNamesXml = "<PortNames/>";
+
             public void SendReceive(string inputString, out string outputString)
             {
                 Assert.Equal("ListComPorts", inputString);

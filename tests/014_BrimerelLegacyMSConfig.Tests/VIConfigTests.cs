@@ -40,6 +40,8 @@ namespace LegacyMSConfig.Tests
 
             public bool DebugMode => Debug;
 
+            public void GetPortNames(PortTypes type, out string portNamesXml) => portNamesXml = "<PortNames/>";
+
             public void SendReceive(string inputString, out string outputString)
             {
                 if (!Answers.TryGetValue(inputString, out outputString))

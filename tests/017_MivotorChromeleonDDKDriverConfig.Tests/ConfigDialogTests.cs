@@ -144,6 +144,8 @@ namespace DriverConfig.Tests
 
             public bool DebugMode => false;
 
+            public void GetPortNames(PortTypes type, out string portNamesXml) => portNamesXml = "<PortNames/>";
+
             public void SendReceive(string inputString, out string outputString)
             {
                 Sent.Add(inputString);

@@ -31,6 +31,8 @@ namespace ThermalDesorber.Tests
 
             public bool DebugMode => Debug;
 
+            public void GetPortNames(PortTypes type, out string portNamesXml) => portNamesXml = "<PortNames/>";
+
             public void SendReceive(string inputString, out string outputString) => throw new NotSupportedException();
 
             public void SendReceiveEx(string inputString, out string outputString)

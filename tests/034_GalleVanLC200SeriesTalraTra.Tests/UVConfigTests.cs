@@ -36,6 +36,8 @@ namespace TalraTra.Tests
 
             public bool DebugMode => false;
 
+            public void GetPortNames(PortTypes type, out string portNamesXml) => portNamesXml = "<PortNames/>";
+
             public void SendReceive(string inputString, out string outputString) => outputString = Answers[inputString];
 
             public void SendReceiveEx(string inputString, out string outputString) => SendReceive(inputString, out outputString);

@@ -11,6 +11,14 @@ namespace Brimerel.Vanquish.Utils
         public const AuditLevel AuditLog = AuditLevel.OperationalStatus;
         public const AuditLevel AuditTrail = AuditLevel.Normal;
 
+        /// <summary>Whether a configuration dialog may be closed with its module address as it stands.</summary>
+        public enum DialogState
+        {
+            NoError,
+            /// <summary>The configuration fits, but names no module address (accepted only in demo mode).</summary>
+            HasExitAndFitsButNoAddress,
+        }
+
         /// <summary>Writes a date/time property's value to the device's audit trail.</summary>
         public static void LogTimeInDateTimeLocalFormat(IStringProperty property, IDevice device)
         {

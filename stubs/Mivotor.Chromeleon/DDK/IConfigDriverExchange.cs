@@ -11,5 +11,8 @@ namespace Mivotor.Chromeleon.DDK
 
         /// <summary>True when the host runs in debug (service) mode; dialogs then show their expert settings.</summary>
         bool DebugMode { get; }
+
+        /// <summary>The ports of <paramref name="type"/> that the instrument's drivers provide: <c>PortNames/Driver[@name]/Port[@name]</c>.</summary>
+        void GetPortNames(PortTypes type, out string portNamesXml);
     }
 }

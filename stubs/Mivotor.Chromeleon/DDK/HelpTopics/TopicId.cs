@@ -9,5 +9,15 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         ferHVF_C,
         ConfigSystemSettings,
         ConfigSignals,
+        VanquishPump_General,
+        VanquishPump_Pump,
+        VanquishPump_Limits,
+        VanquishPump_Solvents,
+        VanquishPump_EluentConsumption,
+        VanquishPump_Oven,
+        VanquishPump_Columns,
+        VanquishPump_Signals,
+        VanquishPump_Relays,
+        VanquishPump_Inputs,
     }
 }
