@@ -13,7 +13,8 @@ namespace Host
     /// <summary>
     /// <c>config PLUGIN.dll CONFIG.xml [STEP ...]</c>. The host loads the plug-in's assembly by path, creates the plug-in's <see cref="IConfigurationPlugin"/> class, sets its Configuration from
     /// CONFIG.xml and shows its dialog; what the dialog asks (<see cref="IConfigSendReceive"/>) goes to the
-    /// OnSendReceive of the driver class with the same DriverID beside the plug-in. Once the dialog shows, the STEPs run in order as a
+    /// OnSendReceive of the driver class with the same DriverID beside the plug-in (or of the host's stand-in driver class for it,
+    /// as for 013). Once the dialog shows, the STEPs run in order as a
     /// user would do them: <c>NAME=VALUE</c> types or selects VALUE in the control NAME (text box, combo box,
     /// check box, number box, tab control) and leaves it (its validation runs), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
     /// and <c>cancel</c> press the dialog's OK or Cancel button, <c>tab=PAGE</c> selects a tab page by name or caption,
@@ -92,7 +93,8 @@ namespace Host
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
-                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                // A form without a button (a waiting form the plug-in shows) is not one a user acts on.
+                Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && HasButton(f));
                 if (dialog == null || dialog == current)
                     return;
                 current = dialog;
@@ -114,6 +116,11 @@ namespace Host
             {
                 timer.Dispose();
             }
+        }
+
+        private static bool HasButton(Control control)
+        {
+            return control.Controls.Cast<Control>().Any(c => c is ButtonBase || HasButton(c));
         }
 
         private static void RunSteps(Form dialog, Queue<string> steps)
@@ -317,12 +324,14 @@ namespace Host
 
             public Exchange(string driverId, string configuration, string directory)
             {
-                Type type = DriverTypes(directory).FirstOrDefault(t => DriverId(t) == driverId);
+                // A driver the project lacks may have a stand-in driver class in this assembly (FluspeedDriver).
+                Type type = DriverTypes(directory).Concat(typeof(ConfigVerb).Assembly.GetTypes().Where(t => typeof(IDriverSendReceive).IsAssignableFrom(t)))
+                    .FirstOrDefault(t => DriverId(t) == driverId);
                 if (type == null)
                     return;
-                var driver = (IDriver)Activator.CreateInstance(type);
-                driver.Configuration = configuration;
-                m_Driver = (IDriverSendReceive)driver;
+                m_Driver = (IDriverSendReceive)Activator.CreateInstance(type);
+                if (m_Driver is IDriver driver)
+                    driver.Configuration = configuration;
             }
 
             public IWin32Window ParentWindow => null;
