@@ -124,6 +124,10 @@ namespace Brimerel.TriPlus300HS.Device
         /// GcNotReadyIgnored
         /// </summary>
         GcNotReadyIgnored, // GC NOT Ready, vial ignored        
+        /// <summary>
+        /// Completed
+        /// </summary>
+        Completed,
     };
     #endregion
 

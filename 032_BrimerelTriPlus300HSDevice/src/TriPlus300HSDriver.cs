@@ -29,13 +29,13 @@ namespace Brimerel.TriPlus300HS.Device
             // with no entry here is ignored.
             mConfigurationErrorMessage = new List<ConfigurationMismatchMessage>()
             {
-                new ConfigurationMismatchMessage(FeatureToCheck.SerialNumber, AuditLevel.Error, Resources.BarcodeDoesNotMatch),
+                new ConfigurationMismatchMessage(FeatureToCheck.SerialNumber, AuditLevel.Error, Resources.SerialNumberDoesNotMatch),
                 new ConfigurationMismatchMessage(FeatureToCheck.Firmware, AuditLevel.Error, Resources.FirmwareDoesNotMatch),
                 new ConfigurationMismatchMessage(FeatureToCheck.ValidFirmware, AuditLevel.Error, Resources.FirmwareIsNotValid),
                 new ConfigurationMismatchMessage(FeatureToCheck.CompatibleFirmware, AuditLevel.Error, Resources.FirmwareIsNotCompatible),
                 new ConfigurationMismatchMessage(FeatureToCheck.PressureUnit, AuditLevel.Error, Resources.PressureUnitDoesNotMatch),
                 new ConfigurationMismatchMessage(FeatureToCheck.SamplerType, AuditLevel.Error, Resources.SamplerTypeDoesNotMatch),
-                new ConfigurationMismatchMessage(FeatureToCheck.Barcode, AuditLevel.Warning, Resources.SerialNumberDoesNotMatch),
+                new ConfigurationMismatchMessage(FeatureToCheck.Barcode, AuditLevel.Warning, Resources.BarcodeDoesNotMatch),
                 new ConfigurationMismatchMessage(FeatureToCheck.TrayCapacity, AuditLevel.Warning, Resources.TrayCapacityDoesNotMatch),
                 new ConfigurationMismatchMessage(FeatureToCheck.CarrierGasControl, AuditLevel.Error, Resources.CarrierGasControlDoesNotMatch),
                 new ConfigurationMismatchMessage(FeatureToCheck.MissingVial_ActionIsValid, AuditLevel.Error, Resources.MissingVialActionIsNotValid),

@@ -53,6 +53,12 @@ namespace Brimerel.Drivers.Libraries.Resources {
             }
         }
         
+        internal static string sounit {
+            get {
+                return ResourceManager.GetString("sounit", resourceCulture);
+            }
+        }
+        
         internal static string Bar {
             get {
                 return ResourceManager.GetString("Bar", resourceCulture);

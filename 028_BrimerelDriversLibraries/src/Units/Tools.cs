@@ -201,6 +201,7 @@ namespace Brimerel.Drivers.Libraries.Units
             {Unit.MilliAbsorbanceUnit , Libraries.Resources.UnitsResources.MilliAbsorbanceUnit },
             {Unit.MicroLiter , Libraries.Resources.UnitsResources.Microliter },
 			{Unit.MilliAbsorbancePerMinuteUnit, Libraries.Resources.UnitsResources.MilliAbsorbancePerMinuteUnit },
+			{Unit.sounit, Libraries.Resources.UnitsResources.sounit },
         };
 
         /// <summary>

@@ -183,6 +183,9 @@ namespace Brimerel.Drivers.Libraries.Units
         /// AU/min --> mAU/min
         /// </summary>
         [SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Milli")]
-        MilliAbsorbancePerMinuteUnit = 33
+        MilliAbsorbancePerMinuteUnit = 33,
+
+        [SuppressMessage("Microsoft.Naming", "CA1709:IdentifiersShouldBeCasedCorrectly", MessageId = "sounit", Justification = "No local dictionary")]
+        sounit = 34
     }
 }

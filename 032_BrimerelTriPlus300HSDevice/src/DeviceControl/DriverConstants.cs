@@ -101,6 +101,10 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
         /// Abort analysis by barcode read
         /// </summary>
         Abort,
+        /// <summary>
+        /// Alert
+        /// </summary>
+        alert,
     }
     #endregion
 

@@ -372,7 +372,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
             if (m_MasterDevice.Monitor.IsAborting.Value)
             {
                 var abortType = m_MasterDevice.Monitor.AbortType.Value;
-                if ((AlarmChanged != null) && (AbortTypes)abortType != AbortTypes.NO_ABORT)
+                if ((AlarmChanged != null) && (AbortTypes)abortType != AbortTypes.None)
                  AlarmChanged(this, new AlarmChangedEventArgs(new List<AlarmInfo>
                  {
                      new AlarmInfo(Resources.RunAbortedBySampler, GetAbortTypeErrorMessage(abortType), AuditLevel.Error)
@@ -746,7 +746,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 if (property == allProperties.CarrierNominalPressureProperty)
                 {
                     var prop = property as IDoubleProperty;
-                    if (prop != null && prop.DataType.Unit == PressureUnitTypeEnglishString.GetText(PressureUnitType.BAR))
+                    if (prop != null && prop.DataType.Unit == PressureUnitTypeEnglishString.GetText(PressureUnitType.Bar))
                     {
                         factor = 1000.0;
                         digit = 4;
@@ -876,9 +876,9 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
             // Digits used to round pressure values, per unit. Units not listed fall back to 3 in
             // GetDigitsForPressureProperty.
             m_DigitsPerPressureUnit = new Dictionary<PressureUnitType, int>(3);
-            m_DigitsPerPressureUnit.Add(PressureUnitType.BAR, 4);
-            m_DigitsPerPressureUnit.Add(PressureUnitType.PSI, 3);
-            m_DigitsPerPressureUnit.Add(PressureUnitType.KPSI, 2);
+            m_DigitsPerPressureUnit.Add(PressureUnitType.Bar, 4);
+            m_DigitsPerPressureUnit.Add(PressureUnitType.Psi, 3);
+            m_DigitsPerPressureUnit.Add(PressureUnitType.Kpa, 2);
         }
 
         /// <summary>
@@ -905,7 +905,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
             configuration.Barcode = m_MasterDevice.Setup.EnableBarcode.Value;
             configuration.StartOut = (RelayStateType)m_MasterDevice.Setup.RemoteLogicStartout.Value;
             configuration.ReadyIn = (RelayStateType)m_MasterDevice.Setup.RemoteLogicReady.Value;
-            configuration.SamplerType = m_MasterDevice.Setup.IsMasterASControl.Value ? ASSamplerType.AS : ASSamplerType.NO_AS;
+            configuration.SamplerType = m_MasterDevice.Setup.IsMasterASControl.Value ? ASSamplerType.AS : ASSamplerType.None;
             configuration.LeakTest = ParametersDictionaries.LeakTestInRunActionsDictionary[
                 (ActionFromProtocol)m_CurrentMethod.DeviceMethodManager.MethodSequenceActions.LeakTestAction.Value];
             configuration.MissingVial = ParametersDictionaries.MissingVialInRunActionsDictionary[
@@ -998,7 +998,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
 
             // Carrier fields are filled only when the device controls the carrier gas. Otherwise
             // they keep whatever the caller's object already held.
-            if (statusParameters.CarrierGasControl != CarrierGasControlType.NoControl)
+            if (statusParameters.CarrierGasControl != CarrierGasControlType.None)
             {
                 statusParameters.CarrierGas = (GasType)m_CurrentMethod.DeviceMethodManager.CarrierControl.CarrierGasType.Value;
                 statusParameters.CarrierColumnType = m_CurrentMethod.DeviceMethodManager.CarrierControl.ColumnType.Value;
@@ -1010,7 +1010,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 statusParameters.SHSFlow = m_CurrentMethod.DeviceMethodManager.CarrierControl.Flow.Value;
                 statusParameters.CarrierCtrl = m_CurrentMethod.DeviceMethodManager.CarrierControl.PressFlowControl.Value;
             }
-            if (statusParameters.CarrierGasControl == CarrierGasControlType.GC)
+            if (statusParameters.CarrierGasControl == CarrierGasControlType.Pressure)
             {
                 statusParameters.InjectionFlow = m_CurrentMethod.DeviceMethodManager.CarrierControl.InjectionFlow.Value;
                 statusParameters.InjectionTime = m_CurrentMethod.DeviceMethodManager.CarrierControl.FlowTime.Value;
@@ -1019,7 +1019,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 statusParameters.GCPressure = m_CurrentMethod.DeviceMethodManager.CarrierControl.GCPressure.Value;
             }
             else
-                if (statusParameters.CarrierGasControl == CarrierGasControlType.MHI)
+                if (statusParameters.CarrierGasControl == CarrierGasControlType.Flow)
                 {
                     statusParameters.FlowMode = m_CurrentMethod.DeviceMethodManager.CarrierControl.ControlMode.Value;
                     // The MHI pressure shown is the first row of the pressure rate table.
@@ -1171,7 +1171,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
 
             var carrierPressureControlType = (CarrierGasControlType)m_MasterDevice.Setup.CarrierControl.Value;
 
-            if (carrierPressureControlType != CarrierGasControlType.NoControl)
+            if (carrierPressureControlType != CarrierGasControlType.None)
             {
                 SetValuesAsRateTableToTheMethod(m_CurrentMethod.DeviceMethodManager.CarrierControl.OvenTempRateTable,
                     allProperties.GCNominalTemperatureProperty,
@@ -1185,7 +1185,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 // which column parameters are applied.
                 var columnTypeProp = (ColumnType)m_CurrentMethod.DeviceMethodManager.CarrierControl.ColumnType.Value;
                 
-                if (columnTypeProp == ColumnType.BPI)
+                if (columnTypeProp == ColumnType.Capillary)
                 {
                     SetAValueAsIntToTheMethod(m_CurrentMethod.DeviceMethodManager.CarrierControl.ColumnOutput,
                         allProperties.CarrierColumnOutputProperty);
@@ -1213,19 +1213,19 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 {
                     // GC carrier control uses the GC flow mode parameter; any other control type
                     // uses the control mode.
-                    var flowMode = carrierPressureControlType == CarrierGasControlType.GC
+                    var flowMode = carrierPressureControlType == CarrierGasControlType.Pressure
                                        ? m_CurrentMethod.DeviceMethodManager.CarrierControl.GCFlowMode
                                        : m_CurrentMethod.DeviceMethodManager.CarrierControl.ControlMode;
                     // The flow mode is written only for BPI columns. For other columns the mode
                     // already in the method stays, and the pressure branches below require BPI
                     // anyway.
-                    if (columnTypeProp == ColumnType.BPI)
+                    if (columnTypeProp == ColumnType.Capillary)
                     {
                         SetFlowModeToTheMethod(flowMode,
                             allProperties.FlowModeProperty);
                     }
 
-                    if (carrierPressureControlType == CarrierGasControlType.GC)
+                    if (carrierPressureControlType == CarrierGasControlType.Pressure)
                     {
                         SetAValueAsDoubleToTheMethod(m_CurrentMethod.DeviceMethodManager.CarrierControl.InjectionFlow,
                             allProperties.InjectionFlowProperty);
@@ -1234,7 +1234,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                         SetAValueAsDoubleToTheMethod(m_CurrentMethod.DeviceMethodManager.CarrierControl.Flow,
                             allProperties.CarrierNominalFlowProperty);
 
-                        if (flowMode.Value == (int)FlowModeStrings.PressureW && columnTypeProp == ColumnType.BPI)
+                        if (flowMode.Value == (int)FlowModeStrings.PressureW && columnTypeProp == ColumnType.Capillary)
                         {
                             SetAValueAsDoubleToTheMethod(m_CurrentMethod.DeviceMethodManager.CarrierControl.GCPressure,
                                 allProperties.GCPressureProperty);
@@ -1246,7 +1246,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                         }
                     }
                     else
-                        if (flowMode.Value == (int)FlowModeStrings.PressureW && columnTypeProp == ColumnType.BPI)
+                        if (flowMode.Value == (int)FlowModeStrings.PressureW && columnTypeProp == ColumnType.Capillary)
                         {
                             SetValuesAsRateTableToTheMethod(m_CurrentMethod.DeviceMethodManager.CarrierControl.PressRateTable,
                                 allProperties.CarrierNominalPressureProperty,

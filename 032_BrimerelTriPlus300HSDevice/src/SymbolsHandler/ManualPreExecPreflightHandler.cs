@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using global::BrimerelFisher.GcUtils;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.TriPlus300HS.Device.Properties;
 using MSCL = MasterSHSControlLib;

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.CommandService.Contracts;
-using Brimerel.TriPlus300HS.Device.Commands;
 using Brimerel.TriPlus300HS.Device.Properties;
 using Brimerel.TriPlus300HS.Device.TriPlus300HSStateMachine;
-using Brimerel.TriPlus300HS.Device.Utility;
 
 namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 {

@@ -38,20 +38,20 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 // PSI and any unrecognized configured unit both fall back to psi.
                 switch (parameters.Parameters.PressureUnit)
                 {
-                    case PressureUnitType.PSI:
+                    case PressureUnitType.Psi:
                     default:
-                        m_pressureUnit = Unit.psi;
+                        m_pressureUnit = Unit.PSI;
                         break;
-                    case PressureUnitType.bar:
-                        m_pressureUnit = Unit.bar;
+                    case PressureUnitType.Bar:
+                        m_pressureUnit = Unit.Bar;
                         break;
-                    case PressureUnitType.kPa:
-                        m_pressureUnit = Unit.kPa;
+                    case PressureUnitType.Kpa:
+                        m_pressureUnit = Unit.KPascal;
                         break;
                 }
 
                 // Read while the configuration lock is held. Only the MHE check uses it.
-                m_SkipVialActive = parameters.Parameters.MissingVial == MissingVialInRun.SkipVial;
+                m_SkipVialActive = parameters.Parameters.MissingVial == MissingVialInRun.Skip;
             }
 
             m_EventList = new List<SetPropertyEventArgs>();
@@ -446,7 +446,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 }
 
                 // An unknown column type skips this check.
-                if (numPressureEvnetsFound > 0 && columnFlowMode != null && columnFlowMode != (int)ColumnType.FS_or_megabore)
+                if (numPressureEvnetsFound > 0 && columnFlowMode != null && columnFlowMode != (int)ColumnType.Capillary)
                 {
                     OnPreflightMessage(AuditLevel.Error, Resources.IncorrectColumnFlowMode);
                 }
@@ -470,21 +470,21 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             {
                 // Every column type other than FS_or_megabore is reported as packed in the
                 // messages.
-                if (columnFlowMode.Value == (int) ColumnType.FS_or_megabore)
+                if (columnFlowMode.Value == (int) ColumnType.Capillary)
                 {
-                    CheckShouldExistIfValue(m_AllProperties.ColumnDiameterProperty, "ColumnDiameter", "ColumnType", ColumnType.FS_or_megabore.ToString());
-                    CheckShouldExistIfValue(m_AllProperties.ColumnLengthProperty, "ColumnLength", "ColumnType", ColumnType.FS_or_megabore.ToString());
-                    CheckShouldExistIfValue(m_AllProperties.CarrierColumnOutputProperty, "ColumnOutput", "ColumnType", ColumnType.FS_or_megabore.ToString());
-                    CheckShouldExistIfValue(m_AllProperties.FilmThicknessProperty, "FilmThickness", "ColumnType", ColumnType.FS_or_megabore.ToString());
-                    CheckShouldNotExistIfValue(m_AllProperties.MaxPressureProperty, "MaxPressure", "ColumnType", ColumnType.FS_or_megabore.ToString());
+                    CheckShouldExistIfValue(m_AllProperties.ColumnDiameterProperty, "ColumnDiameter", "ColumnType", ColumnType.Capillary.ToString());
+                    CheckShouldExistIfValue(m_AllProperties.ColumnLengthProperty, "ColumnLength", "ColumnType", ColumnType.Capillary.ToString());
+                    CheckShouldExistIfValue(m_AllProperties.CarrierColumnOutputProperty, "ColumnOutput", "ColumnType", ColumnType.Capillary.ToString());
+                    CheckShouldExistIfValue(m_AllProperties.FilmThicknessProperty, "FilmThickness", "ColumnType", ColumnType.Capillary.ToString());
+                    CheckShouldNotExistIfValue(m_AllProperties.MaxPressureProperty, "MaxPressure", "ColumnType", ColumnType.Capillary.ToString());
                 }
                 else
                 {
-                    CheckShouldNotExistIfValue(m_AllProperties.ColumnDiameterProperty, "ColumnDiameter", "ColumnType", ColumnType.packed.ToString());
-                    CheckShouldNotExistIfValue(m_AllProperties.ColumnLengthProperty, "ColumnLength", "ColumnType", ColumnType.packed.ToString());
-                    CheckShouldNotExistIfValue(m_AllProperties.CarrierColumnOutputProperty, "ColumnOutput", "ColumnType", ColumnType.packed.ToString());
-                    CheckShouldNotExistIfValue(m_AllProperties.FilmThicknessProperty, "FilmThickness", "ColumnType", ColumnType.packed.ToString());
-                    CheckShouldExistIfValue(m_AllProperties.MaxPressureProperty, "MaxPressure", "ColumnType", ColumnType.packed.ToString());
+                    CheckShouldNotExistIfValue(m_AllProperties.ColumnDiameterProperty, "ColumnDiameter", "ColumnType", ColumnType.Packed.ToString());
+                    CheckShouldNotExistIfValue(m_AllProperties.ColumnLengthProperty, "ColumnLength", "ColumnType", ColumnType.Packed.ToString());
+                    CheckShouldNotExistIfValue(m_AllProperties.CarrierColumnOutputProperty, "ColumnOutput", "ColumnType", ColumnType.Packed.ToString());
+                    CheckShouldNotExistIfValue(m_AllProperties.FilmThicknessProperty, "FilmThickness", "ColumnType", ColumnType.Packed.ToString());
+                    CheckShouldExistIfValue(m_AllProperties.MaxPressureProperty, "MaxPressure", "ColumnType", ColumnType.Packed.ToString());
                 }
             }
             else
@@ -499,7 +499,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             // The pressure limit is 1 psi per minute, converted to the configured unit. For
             // example, in kPa this is about 6.895 per minute, and in bar about 0.069. The flow and
             // temperature limits are per minute in the property's own unit and are not converted.
-            CheckRampRatesInRange(m_AllProperties.CarrierNominalPressureProperty, "Pressure", PressureConversion.ConvertTo(1,Unit.psi, m_pressureUnit));
+            CheckRampRatesInRange(m_AllProperties.CarrierNominalPressureProperty, "Pressure", PressureConversion.ConvertTo(1,Unit.PSI, m_pressureUnit));
             CheckRampRatesInRange(m_AllProperties.CarrierNominalFlowProperty, "Flow", 100);
             CheckRampRatesInRange(m_AllProperties.GCNominalTemperatureProperty, "Temperature", 140);
         }

@@ -94,8 +94,8 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             m_PressureUnitPrecision = new Dictionary<Unit, int>()
             {
                 {Unit.PSI, Constants.UnitPrecision.Unit_0},
-                {Unit.mBar, Constants.UnitPrecision.Unit_1},
-                {Unit.bar, Constants.UnitPrecision.Unit_2}
+                {Unit.Millibar, Constants.UnitPrecision.Unit_1},
+                {Unit.Bar, Constants.UnitPrecision.Unit_2}
             };
 
             // CreatePropertyType must run first. The Yes/No, On/Off and Ready/NotReady types it
@@ -223,7 +223,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var ovenTemperature = m_DDK.CreateInt(30, 300);
 
-            ovenTemperature.Unit = Tools.UnitToString(Unit.CUnit);
+            ovenTemperature.Unit = Tools.UnitToString(Unit.DegreeCelsius);
 
             OvenTemperatureNominalProperty = ovenStructure.CreateStandardProperty(
                 StandardPropertyID.SampleTemperatureSetpoint,
@@ -257,7 +257,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 350,
                 Constants.UnitPrecision.Unit_1);
 
-            ovenTemperatureValue.Unit = Tools.UnitToString(Unit.CUnit);
+            ovenTemperatureValue.Unit = Tools.UnitToString(Unit.DegreeCelsius);
 
             OvenTemperatureValueProperty = ovenStructure.CreateStandardProperty(
                 StandardPropertyID.SampleTemperature,
@@ -296,7 +296,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var manifoldTempRange = m_DDK.CreateInt(30, 300);
 
-            manifoldTempRange.Unit = Tools.UnitToString(Unit.CUnit);
+            manifoldTempRange.Unit = Tools.UnitToString(Unit.DegreeCelsius);
 
             ManifoldTemperatureNominalProperty = manifoldStructure.CreateStandardProperty(
                 StandardPropertyID.SampleTemperatureSetpoint,
@@ -326,7 +326,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 350,
                 Constants.UnitPrecision.Unit_1);
 
-            manifoldTemperatureValue.Unit = Tools.UnitToString(Unit.CUnit);
+            manifoldTemperatureValue.Unit = Tools.UnitToString(Unit.DegreeCelsius);
 
             ManifoldTemperatureValueProperty = manifoldStructure.CreateStandardProperty(
                 StandardPropertyID.SampleTemperature,
@@ -363,7 +363,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var transferLineTemperatureRange = m_DDK.CreateInt(30, 300);
 
-            transferLineTemperatureRange.Unit = Tools.UnitToString(Unit.CUnit);
+            transferLineTemperatureRange.Unit = Tools.UnitToString(Unit.DegreeCelsius);
 
             TransferLineTemperatureNominalProperty = transferLineStructure.CreateStandardProperty(
                 StandardPropertyID.SampleTemperatureSetpoint,
@@ -395,7 +395,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 350,
                 Constants.UnitPrecision.Unit_1);
 
-            transferLineTemperature.Unit = Tools.UnitToString(Unit.CUnit);
+            transferLineTemperature.Unit = Tools.UnitToString(Unit.DegreeCelsius);
 
             TransferLineTemperatureValueProperty = transferLineStructure.CreateStandardProperty(
                 StandardPropertyID.SampleTemperature,
@@ -445,7 +445,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             // range follows the unit. For example, 3.5 bar becomes 3500 when the unit is mBar.
             var LoopPressureMaximum =
                 PressureConversion.ConvertTo(3.5,
-                Unit.bar, m_CurrentUnit);
+                Unit.Bar, m_CurrentUnit);
 
             // The range is converted with m_CurrentUnit, but the unit text comes from the
             // configured pressure unit. Both must name the same unit, or the displayed limits will
@@ -467,10 +467,10 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var loopRateMinimimum =
                 PressureConversion.ConvertTo(0.1,
-                Unit.bar, m_CurrentUnit);
+                Unit.Bar, m_CurrentUnit);
 
             var loopRateMaximum = PressureConversion.ConvertTo(25,
-                Unit.bar, m_CurrentUnit);
+                Unit.Bar, m_CurrentUnit);
 
             var loopRateType = m_DDK.CreateDouble(loopRateMinimimum,
                 loopRateMaximum, m_PressureUnitPrecision[m_CurrentUnit]);
@@ -494,7 +494,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             // Loop fill time ranges from 0.2 to 5 min and starts at the lower bound.
             var loopFillTimeType = m_DDK.CreateDouble(0.2,
                 5, Constants.UnitPrecision.Unit_2);
-            loopFillTimeType.Unit = Tools.UnitToString(Unit.min);
+            loopFillTimeType.Unit = Tools.UnitToString(Unit.Minute);
 
             LoopFillTimeProperty = m_Device.CreateProperty("LoopFillTime",
                 Resources.LoopFillTimeHint,
@@ -507,7 +507,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var loopEquilibrationTimeType = m_DDK.CreateDouble(0,
                 999, Constants.UnitPrecision.Unit_2);
-            loopEquilibrationTimeType.Unit = Tools.UnitToString(Unit.min);
+            loopEquilibrationTimeType.Unit = Tools.UnitToString(Unit.Minute);
 
             LoopEquilibrationTimeProperty = m_Device.CreateProperty("LoopEquilibrationTime",
                 Resources.LoopEquilibrationTimeHint,
@@ -520,7 +520,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             
             var vialEquilibrationType = m_DDK.CreateDouble(0.5,
                 999, Constants.UnitPrecision.Unit_2);
-            vialEquilibrationType.Unit = Tools.UnitToString(Unit.min);
+            vialEquilibrationType.Unit = Tools.UnitToString(Unit.Minute);
 
             VialEquilibrationTimeProperty = m_Device.CreateProperty(
                 "VialEquilibrationTime",
@@ -556,7 +556,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var injectTimeType = m_DDK.CreateDouble(0.1,
                 999, Constants.UnitPrecision.Unit_2);
-            injectTimeType.Unit = Tools.UnitToString(Unit.min);
+            injectTimeType.Unit = Tools.UnitToString(Unit.Minute);
 
             InjectTimeProperty = m_Device.CreateProperty(
                 "InjectTime",
@@ -638,7 +638,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var purgeTimeType = m_DDK.CreateDouble(0,
                 999, Constants.UnitPrecision.Unit_2);
-            purgeTimeType.Unit = Tools.UnitToString(Unit.min);
+            purgeTimeType.Unit = Tools.UnitToString(Unit.Minute);
 
             PurgeTimeProperty = m_Device.CreateProperty(
                 "PurgeTimeOffset",
@@ -655,7 +655,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var purgeFlowType = m_DDK.CreateDouble(30.0,
                 300.0, Constants.UnitPrecision.Unit_1);
-            purgeFlowType.Unit = Tools.UnitToString(Unit.mlunit);
+            purgeFlowType.Unit = Tools.UnitToString(Unit.MilliliterPerMinute);
 
             PurgeFlowProperty = m_Device.CreateProperty("PurgeFlow",
                 Resources.PurgeFlowHint,
@@ -671,7 +671,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var cycleTimeType = m_DDK.CreateDouble(0.1,
                 999, Constants.UnitPrecision.Unit_2);
-            cycleTimeType.Unit = Tools.UnitToString(Unit.min);
+            cycleTimeType.Unit = Tools.UnitToString(Unit.Minute);
 
             GCCycleTimeProperty = m_Device.CreateProperty(
                 "GCCycleTime",
@@ -783,7 +783,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             #region Aux Volume Type Definition
 
             var auxVolumeValueType = m_DDK.CreateInt(1, 90);
-            auxVolumeValueType.Unit = Tools.UnitToString(Unit.ml);
+            auxVolumeValueType.Unit = Tools.UnitToString(Unit.Milliliter);
             
             #endregion
             AuxVolumeProperty = m_Device.CreateProperty(
@@ -801,7 +801,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             var auxTimeType = m_DDK.CreateDouble(0.1,
                 5, Constants.UnitPrecision.Unit_2);
-            auxTimeType.Unit = Tools.UnitToString(Unit.min);
+            auxTimeType.Unit = Tools.UnitToString(Unit.Minute);
 
             AuxTimeProperty = m_Device.CreateProperty(
                 "AuxTime",
@@ -819,10 +819,10 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             // Aux pressure ranges from 0.2 to 4 bar in the current unit, for example 200..4000 in
             // mBar. The initial value is the converted minimum, so it lies inside the range.
             var auxMinMaxPressure = PressureConversion.ConvertTo(0.2,
-                Unit.bar, m_CurrentUnit);
+                Unit.Bar, m_CurrentUnit);
 
             var auxMaxMaxPressure = PressureConversion.ConvertTo(4,
-                Unit.bar, m_CurrentUnit);
+                Unit.Bar, m_CurrentUnit);
 
             ITypeDouble auxPressureValueType =
                 m_DDK.CreateDouble(auxMinMaxPressure, auxMaxMaxPressure, m_PressureUnitPrecision[m_CurrentUnit]);
@@ -842,7 +842,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             #region AuxFlow
 
             var auxFlowType = m_DDK.CreateInt(10, 300);
-            auxFlowType.Unit = Tools.UnitToString(Unit.mlunit);
+            auxFlowType.Unit = Tools.UnitToString(Unit.MilliliterPerMinute);
 
             AuxFlowProperty = m_Device.CreateProperty(
                 "AuxFlow",
@@ -859,7 +859,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
             ITypeDouble pressureEquilibrationTimeType = m_DDK.CreateDouble(0.2,
                 5, Constants.UnitPrecision.Unit_2);
-            pressureEquilibrationTimeType.Unit = Tools.UnitToString(Unit.min);
+            pressureEquilibrationTimeType.Unit = Tools.UnitToString(Unit.Minute);
 
             PressureEquilibrationTimeProperty = m_Device.CreateProperty(
                 "PressureEquilibrationTime",
@@ -918,17 +918,17 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
             // branches below use it. In Flow mode, InjectionFlowProperty and
             // CarrierNominalFlowProperty share this single type object.
             var injectionFlowType = m_DDK.CreateDouble(10, 1000.0, Constants.UnitPrecision.Unit_2);
-            injectionFlowType.Unit = Tools.UnitToString(Unit.mlunit);
+            injectionFlowType.Unit = Tools.UnitToString(Unit.MilliliterPerMinute);
 
             // Carrier pressure ranges from 0.05 to 8.27 bar, converted to the current unit. The
             // same type serves GCPressure in Flow mode and the Pressure setpoint in Pressure mode.
             var minpress =
                 PressureConversion.ConvertTo(0.05,
-                Unit.bar, m_CurrentUnit);
+                Unit.Bar, m_CurrentUnit);
 
             var maxpress =
                 PressureConversion.ConvertTo(8.27,
-                Unit.bar, m_CurrentUnit);
+                Unit.Bar, m_CurrentUnit);
             
             ITypeDouble carrierPressureNominalType =
                 m_DDK.CreateDouble(minpress, maxpress, m_PressureUnitPrecision[m_CurrentUnit]);
@@ -981,7 +981,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
                 var ovenTempeature = m_DDK.CreateDouble(-100, 500, Constants.UnitPrecision.Unit_1);
 
-                ovenTempeature.Unit = Tools.UnitToString(Unit.CUnit);
+                ovenTempeature.Unit = Tools.UnitToString(Unit.DegreeCelsius);
 
                 GCNominalTemperatureProperty = gcOvenStructure.CreateStandardProperty(
                     StandardPropertyID.SampleTemperatureSetpoint,
@@ -1067,7 +1067,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 #region Column Diameter
 
                 var columnDiameterValue = m_DDK.CreateDouble(0.01,0.75,Constants.UnitPrecision.Unit_2);
-                columnDiameterValue.Unit = Tools.UnitToString(Unit.mm);
+                columnDiameterValue.Unit = Tools.UnitToString(Unit.Millimeter);
 
                 ColumnDiameterProperty = m_Device.CreateProperty("ColumnDiameter",
                     Resources.ColumnDiameterHint, columnDiameterValue);
@@ -1079,7 +1079,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 #region Column Length
 
                 var columnLengthValue = m_DDK.CreateDouble(1, 200, Constants.UnitPrecision.Unit_1);
-                columnLengthValue.Unit = Tools.UnitToString(Unit.m);
+                columnLengthValue.Unit = Tools.UnitToString(Unit.Meter);
 
                 ColumnLengthProperty = m_Device.CreateProperty("ColumnLength",
                     Resources.ColumnLengthHint,columnLengthValue);
@@ -1091,7 +1091,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 #region Film Thickness
 
                 var filmThicknessValue = m_DDK.CreateDouble(0.01, 50, Constants.UnitPrecision.Unit_2);
-                filmThicknessValue.Unit = Tools.UnitToString(Unit.um);
+                filmThicknessValue.Unit = Tools.UnitToString(Unit.Micrometer);
 
                 FilmThicknessProperty = m_Device.CreateProperty("FilmThickness",
                     Resources.FilmThicknessHint, filmThicknessValue);
@@ -1105,11 +1105,11 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 // The max pressure limit ranges from 2 to 6 bar, converted to the current unit.
                 var MinMaxPressure = PressureConversion.ConvertTo(
                     2,
-                    Unit.bar, m_CurrentUnit);
+                    Unit.Bar, m_CurrentUnit);
 
                 var MaxMaxPressure = PressureConversion.ConvertTo(
                     6,
-                    Unit.bar, m_CurrentUnit);
+                    Unit.Bar, m_CurrentUnit);
 
                 ITypeDouble maxPressureValue =
                     m_DDK.CreateDouble(MinMaxPressure, MaxMaxPressure, m_PressureUnitPrecision[m_CurrentUnit]);
@@ -1144,7 +1144,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 // Injection time
                 var injectionTimeType = m_DDK.CreateDouble(0,
                     999, Constants.UnitPrecision.Unit_2);
-                injectionTimeType.Unit = Tools.UnitToString(Unit.min);
+                injectionTimeType.Unit = Tools.UnitToString(Unit.Minute);
                 InjectionTimeProperty = m_Device.CreateProperty("InjectionTime",
                     Resources.InjectionTimeHint, injectionTimeType);
                 InjectionTimeProperty.Writeable = true;
@@ -1168,7 +1168,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 CarrierNominalFlowProperty.Update(40);
 
                 ITypeDouble carrierFlowValue = m_DDK.CreateDouble(0, 10000, Constants.UnitPrecision.Unit_2);
-                carrierFlowValue.Unit = Tools.UnitToString(Unit.mlunit);
+                carrierFlowValue.Unit = Tools.UnitToString(Unit.MilliliterPerMinute);
 
                 CarrierFlowProperty = carrierFlowStructure.CreateStandardProperty(
                     StandardPropertyID.SampleTemperature, 
@@ -1187,7 +1187,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
                 var carrierFlowType = m_DDK.CreateDouble(0.1,
                     100.0, Constants.UnitPrecision.Unit_2);
-                carrierFlowType.Unit = Tools.UnitToString(Unit.mlunit);
+                carrierFlowType.Unit = Tools.UnitToString(Unit.MilliliterPerMinute);
 
                 GCFlowProperty = m_Device.CreateProperty("GCFlow",
                     Resources.GCFlowHint,
@@ -1248,7 +1248,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                     ramp.RateStep = 1;
                     ramp.RateDigits = 0;
                 }
-                else if (m_CurrentUnit == Unit.bar)
+                else if (m_CurrentUnit == Unit.Bar)
                 {
                     ramp.RateStep = 0.0001f;
                     ramp.RateDigits = 4;
@@ -1261,7 +1261,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
                 // The rate limit is 1 bar expressed in the current unit, about 14.5 in PSI and
                 // 1000 in mBar.
-                var rateMax = (float)PressureConversion.ConvertTo(1, Unit.bar, m_CurrentUnit);
+                var rateMax = (float)PressureConversion.ConvertTo(1, Unit.Bar, m_CurrentUnit);
                 ramp.CoolingRateMax = rateMax;
                 ramp.RateMaximum = rateMax;
                 ramp.IsoTimeMax = 999.0f;
@@ -1286,7 +1286,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 CarrierNominalFlowProperty.Update(10);
 
                 var carrierFlowValue = m_DDK.CreateDouble(0, 10000, Constants.UnitPrecision.Unit_2);
-                carrierFlowValue.Unit = Tools.UnitToString(Unit.mlunit);
+                carrierFlowValue.Unit = Tools.UnitToString(Unit.MilliliterPerMinute);
 
                 CarrierFlowProperty = carrierFlowStructure.CreateStandardProperty(
                     StandardPropertyID.SampleTemperature,
@@ -1336,7 +1336,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 100000,
                 Constants.UnitPrecision.Unit_2);
 
-            hundredKDoubleValueType.Unit = Tools.UnitToString(Unit.min);
+            hundredKDoubleValueType.Unit = Tools.UnitToString(Unit.Minute);
 
             // The named values 0..11 must stay in step with this range. The initial value 0 is
             // "Ready".
@@ -1609,7 +1609,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                 m_DDK.CreateDouble(0,
                 10000, Constants.UnitPrecision.Unit_2);
 
-            currentAuxFlowValueType.Unit = Tools.UnitToString(Unit.mlunit);
+            currentAuxFlowValueType.Unit = Tools.UnitToString(Unit.MilliliterPerMinute);
 
             CurrentAuxFlowProperty = m_Device.CreateProperty(
                 "CurrentAuxFlow",
@@ -1816,7 +1816,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
               m_DDK.CreateDouble(0,
                              16.65,
                              Constants.UnitPrecision.Unit_2);
-            temperatureConditioningType.Unit = Tools.UnitToString(Unit.min);
+            temperatureConditioningType.Unit = Tools.UnitToString(Unit.Minute);
             TemperatureConditioningProperty = m_Device.CreateProperty(
                 "TemperatureConditioning",
                 Resources.TemperatureconditioningHint,

@@ -15,7 +15,6 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
     using Brimerel.TriPlus300HS.Configuration;
     using Brimerel.Drivers.Libraries;
     using Brimerel.Drivers.Libraries.Units;
-    using BrimerelFisher.GcUtils.BBaseUtils;
 
     /// <summary>
     /// This class is a bridge between the internal tree of symbols and the UI tree of symbols
@@ -440,7 +439,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
                 case WrongVialSizeInRun.Abort:
                     return new ErrorLogEventArgs(AuditLevel.Error, message);
 
-                case WrongVialSizeInRun.IgnoreError:
+                case WrongVialSizeInRun.Ignore:
                     return new ErrorLogEventArgs(AuditLevel.Message, message);
 
                 case WrongVialSizeInRun.Skip:
@@ -834,7 +833,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
                         // otherwise be compared as an unnamed value.
                         if (Enum.IsDefined(typeof(Status), m_AllProperties.StatusProperty.Value.Value)) {
                             Status currentDeviceStatus = (Status)m_AllProperties.StatusProperty.Value.Value;
-                            if (currentDeviceStatus != Status.Idle
+                            if (currentDeviceStatus != Status.Ready
                                 && currentDeviceStatus != Status.Waiting
                                 && m_StateMachineProxy.IsConnected()) {
                                 // if the current state is whatever other than Idle we raise a message to warn the user that
@@ -1254,7 +1253,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
 
             // Carrier symbols are only touched for the configured control type; unused ones keep
             // their last value.
-            if (carrierGasControlType != CarrierGasControlType.Inactive) {
+            if (carrierGasControlType != CarrierGasControlType.None) {
                 m_AllProperties.CarrierCtrlProperty.Update(e.StatusParameters.CarrierCtrl ? 1 : 0);
                 m_AllProperties.CarrierGasProperty.Update((Int32)e.StatusParameters.CarrierGas);
                 m_AllProperties.CarrierColumnTypeProperty.Update(e.StatusParameters.CarrierColumnType);
@@ -1266,14 +1265,14 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
                     ? m_AllProperties.CarrierNominalFlowProperty.DataType.Minimum
                     : e.StatusParameters.SHSFlow);
             }
-            if ((carrierGasControlType == CarrierGasControlType.PSSC)) {
+            if ((carrierGasControlType == CarrierGasControlType.Pressure)) {
                 m_AllProperties.InjectionFlowProperty.Update(e.StatusParameters.InjectionFlow);
                 m_AllProperties.InjectionTimeProperty.Update(e.StatusParameters.InjectionTime);
                 m_AllProperties.GCFlowProperty.Update(e.StatusParameters.GCFlow);
                 m_AllProperties.GCPressureProperty.Update(e.StatusParameters.GCPressure);
                 m_AllProperties.MaxPressureProperty.Update(e.StatusParameters.MaxPressure);
             }
-            if (carrierGasControlType == CarrierGasControlType.SHSiControlColumn) {
+            if (carrierGasControlType == CarrierGasControlType.Flow) {
                 m_AllProperties.CarrierColumnOutputProperty.Update(e.StatusParameters.CarrierColumnOutput);
                 m_AllProperties.ColumnDiameterProperty.Update(e.StatusParameters.ColumnDiameter);
                 m_AllProperties.ColumnLengthProperty.Update(e.StatusParameters.ColumnLength);
@@ -1362,8 +1361,8 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
             this.m_DeviceStateLock = new object();
 
             this.m_UnitDictionary = new Dictionary<PressureUnitType, Unit>();
-            this.m_UnitDictionary.Add(PressureUnitType.Kpa, Unit.KiloPascal);
-            this.m_UnitDictionary.Add(PressureUnitType.Psi, Unit.Psi);
+            this.m_UnitDictionary.Add(PressureUnitType.Kpa, Unit.KPascal);
+            this.m_UnitDictionary.Add(PressureUnitType.Psi, Unit.PSI);
             this.m_UnitDictionary.Add(PressureUnitType.Bar, Unit.Bar);
             // kPa is only a default until CreateSymbolsTree applies the configured unit.
             this.m_PressureUnit = this.m_UnitDictionary[PressureUnitType.Kpa];
@@ -1475,7 +1474,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
             var vialsPerSlice = 18;
 
             using (var accessor = configuration.Lock) {
-                if (accessor.Parameters.SamplerType != ASSamplerType.NotPresent || accessor.Parameters.IsDemoModeActive) {
+                if (accessor.Parameters.SamplerType != ASSamplerType.None || accessor.Parameters.IsDemoModeActive) {
                     // Any capacity other than SixtyVials is treated as 120 vials.
                     vialsPerSlice = accessor.Parameters.TrayCapacity == TrayCapacityType.SixtyVials ? 60 : 120;
                 }

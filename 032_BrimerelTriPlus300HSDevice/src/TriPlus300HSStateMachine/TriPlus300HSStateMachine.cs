@@ -9,7 +9,6 @@ using Brimerel.TriPlus300HS.Device.DeviceControl;
 using Brimerel.TriPlus300HS.Device.SequenceManagerTools;
 using Brimerel.TriPlus300HS.Device.SymbolsHandler;
 using Brimerel.TriPlus300HS.Device.Properties;
-using Brimerel.TriPlus300HS.Device.SymbolDictionaries;
 using Brimerel.TriPlus300HS.Device.TriPlus300HSStateMachine.States;
 
 namespace Brimerel.TriPlus300HS.Device.TriPlus300HSStateMachine

@@ -10,7 +10,6 @@ using Brimerel.TriPlus300HS.Device.DeviceControl;
 using Brimerel.TriPlus300HS.Device.SequenceManagerTools;
 using Brimerel.TriPlus300HS.Device.SymbolsHandler;
 using Brimerel.TriPlus300HS.Device.Properties;
-using Brimerel.TriPlus300HS.Device.SymbolDictionaries;
 
 namespace Brimerel.TriPlus300HS.Device.TriPlus300HSStateMachine
 {

@@ -12,5 +12,7 @@ namespace Mivotor.Chromeleon.DDK
         ITypeDouble CreateDouble(double lowerLimit, double upperLimit, int precision);
         /// <summary>The driver tells the host that its instrument is no longer connected.</summary>
         void Disconnect();
+        /// <summary>Raised for a Disconnect line of a program while it is checked.</summary>
+        event CommandEventHandler OnPreflightDisconnect;
     }
 }

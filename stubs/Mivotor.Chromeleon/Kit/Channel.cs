@@ -30,7 +30,6 @@ namespace Mivotor.Chromeleon.Kit
         }
 
         public DoubleType SignalType { get; private set; }
-        public IDevice Owner { get; private set; }
         public string PhysicalQuantity { get; set; }
         public IDoubleProperty SignalFactorProperty { get; private set; }
         public IIntProperty TimeStepFactorProperty { get; private set; }

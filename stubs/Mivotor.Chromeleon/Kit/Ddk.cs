@@ -2,6 +2,7 @@
 // trail, and gives the host stand-in (stubs/Host) get/set/do/tree/preflight on it. Thread-safe: drivers call it from their own threads.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -38,6 +39,8 @@ namespace Mivotor.Chromeleon.Kit
         {
             get { lock (Lock) return m_AuditTrail.ToArray(); }
         }
+
+        public event CommandEventHandler OnPreflightDisconnect;
 
         public IDevice CreateDevice(string name, string helpText)
         {
@@ -135,22 +138,29 @@ namespace Mivotor.Chromeleon.Kit
             property.Set(text);
         }
 
-        /// <summary>Runs a command by hand (retention time 0). Commands of this kit take no parameters.</summary>
+        /// <summary>Runs a command by hand (retention time 0), with its parameters given as name=value.</summary>
         public void RunCommand(string path, params string[] parameters)
         {
             Command command = Find(path) as Command;
             if (command == null)
                 throw new ArgumentException(path + " is no command");
-            if (parameters.Length > 0)
-                throw new ArgumentException(path + " takes no parameter " + parameters[0]);
-            command.Run(new RetentionTime(0));
+            command.Run(new RetentionTime(0), command.ParseValues(parameters));
+        }
+
+        /// <summary>The host sends a broadcast (Abort, Stop, ...) to every device.</summary>
+        public void Broadcast(Broadcast broadcast)
+        {
+            foreach (Device device in Devices)
+                device.Broadcast(broadcast, null);
         }
 
         /// <summary>
-        /// Runs a preflight check of a program on every device. flags: comma-separated of semantic, ready, preexec, manual;
-        /// program: steps separated by ';', each "[minutes] Device.Command" or "[minutes] Device.Property=value".
+        /// Runs a preflight check of a program on every device. flags: comma-separated of semantic, ready, preexec, manual
+        /// (and transfer: the checked program is then handed to the run); program: steps separated by ';', each
+        /// "[minutes] Device.Command [name=value ...]", "[minutes] Device.Property=value", "[minutes] Device.Property=start..end/minutes"
+        /// (a ramp), "[minutes] Disconnect" or "[minutes] BROADCAST" (Inject, Hold, ...).
         /// </summary>
-        public void Preflight(string flags, string program)
+        public RunContext Preflight(string flags, string program)
         {
             List<string> flagList = new List<string>(flags.ToLowerInvariant().Split(','));
             List<IProgramStep> steps = new List<IProgramStep>();
@@ -167,13 +177,25 @@ namespace Mivotor.Chromeleon.Kit
                     time = new RetentionTime((int)Math.Round(minutes * 6000));
                     step = step.Substring(blank + 1).Trim();
                 }
-                int equals = step.IndexOf('=');
+                Broadcast broadcast;
+                if (step == "Disconnect")
+                {
+                    steps.Add(new CommandStep(time, null));
+                    continue;
+                }
+                if (Enum.TryParse(step, out broadcast))
+                {
+                    steps.Add(new BroadcastStep(time, broadcast));
+                    continue;
+                }
+                string[] words = step.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                int equals = words[0].IndexOf('=');
                 if (equals < 0)
                 {
-                    Command command = Find(step) as Command;
+                    Command command = Find(words[0]) as Command;
                     if (command == null)
                         throw new ArgumentException(step + " is no command");
-                    steps.Add(new CommandStep(time, command));
+                    steps.Add(new CommandStep(time, command, command.ParseValues(words.Skip(1))));
                     continue;
                 }
                 Symbol symbol = Find(step.Substring(0, equals).Trim());
@@ -183,12 +205,27 @@ namespace Mivotor.Chromeleon.Kit
                 if (property == null)
                     throw new ArgumentException(step + " sets no property");
                 string value = step.Substring(equals + 1).Trim();
-                steps.Add(new PropertyAssignmentStep(time, property, property.ToPropertyValue(value.Length == 0 ? null : property.Type.Parse(value))));
+                int range = value.IndexOf("..", StringComparison.Ordinal);
+                if (range > 0 && property is DoubleProperty)
+                {
+                    string[] end = value.Substring(range + 2).Split('/');
+                    steps.Add(new RampStep(time, (DoubleProperty)property, (double)property.Type.Parse(value.Substring(0, range)),
+                        (double)property.Type.Parse(end[0]), new RetentionTime((int)Math.Round(double.Parse(end[1], CultureInfo.InvariantCulture) * 6000))));
+                    continue;
+                }
+                steps.Add(new PropertyAssignmentStep(time, property, value.Length == 0 ? null : property.Type.Parse(value)));
             }
             RunContext context = new RunContext(flagList.Contains("semantic"), flagList.Contains("ready"),
                 flagList.Contains("preexec"), flagList.Contains("manual"), steps);
+            foreach (IProgramStep step in steps)
+            {
+                CommandStep disconnect = step as CommandStep;
+                if (disconnect != null && disconnect.Command == null && OnPreflightDisconnect != null)
+                    OnPreflightDisconnect(new CommandEventArgs(null, step.Retention, context, null));
+            }
             foreach (Device device in Devices)
-                device.RunPreflight(context);
+                device.RunPreflight(context, flagList.Contains("transfer"));
+            return context;
         }
 
         public string Tree()

@@ -15,6 +15,15 @@ namespace Mivotor.Chromeleon.Kit
             Store(value);
         }
 
+        public void Update(double? value)
+        {
+            Store(value);
+        }
+
+        double? IDoubleProperty.Value { get { return (double?)Value; } }
+        ITypeDouble IDoubleProperty.DataType { get { return (DoubleType)Type; } }
+        public bool RampSyntax { get; set; }
+
         protected override SetPropertyEventArgs CreateArgs(object value)
         {
             return new SetDoublePropertyEventArgs((double?)value);

@@ -17,6 +17,8 @@ namespace Mivotor.Chromeleon.Kit
         public double LowerLimit { get; private set; }
         public double UpperLimit { get; private set; }
         public int Precision { get; private set; }
+        public double Minimum { get { return LowerLimit; } }
+        public double Maximum { get { return UpperLimit; } }
 
         public override object Parse(string text)
         {

@@ -6,10 +6,17 @@ namespace Mivotor.Chromeleon.Kit
     public class DoubleValue : IDoublePropertyValue
     {
         public DoubleValue(double? value)
+            : this(value, null)
+        {
+        }
+
+        public DoubleValue(double? value, IProperty property)
         {
             Value = value;
+            Property = property;
         }
 
         public double? Value { get; private set; }
+        public IProperty Property { get; private set; }
     }
 }

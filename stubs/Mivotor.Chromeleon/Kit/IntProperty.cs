@@ -15,6 +15,13 @@ namespace Mivotor.Chromeleon.Kit
             Store(value);
         }
 
+        public void Update(int? value)
+        {
+            Store(value);
+        }
+
+        int? IIntProperty.Value { get { return (int?)Value; } }
+
         protected override SetPropertyEventArgs CreateArgs(object value)
         {
             return new SetIntPropertyEventArgs((int?)value);

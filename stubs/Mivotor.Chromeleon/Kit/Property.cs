@@ -19,12 +19,12 @@ namespace Mivotor.Chromeleon.Kit
 
         public DataType Type { get; private set; }
         IDataType IProperty.DataType { get { return Type; } }
-        public ISymbol Owner { get; internal set; }
         public AuditLevel AuditLevel { get; set; }
         public bool ImmediateNotReady { get; set; }
         public bool Writeable { get; set; }
         public event SetPropertyEventHandler OnSetProperty;
-
+        public event SetPropertyEventHandler OnPreflightSetProperty;
+        public event SetRampEventHandler OnPreflightSetRamp;
         /// <summary>The value last updated by the driver (null before the first update).</summary>
         public object Value
         {
@@ -50,7 +50,30 @@ namespace Mivotor.Chromeleon.Kit
             object value = Type.Parse(text);
             if (ImmediateNotReady)
                 Device.MarkNotReady();
-            OnSetProperty(CreateArgs(value));
+            SetPropertyEventArgs args = CreateArgs(value);
+            args.Property = this;
+            OnSetProperty(args);
+        }
+
+        /// <summary>A program being checked assigns the property (or ramps it) at a time.</summary>
+        internal void Preflight(IRunContext runContext, RetentionTime time, object value, SetRampEventArgs ramp)
+        {
+            SetPropertyEventArgs args = ramp ?? CreateArgs(value);
+            args.Property = this;
+            args.RunContext = runContext;
+            args.RetentionTime = time;
+            if (ramp != null)
+            {
+                SetRampEventHandler handler = OnPreflightSetRamp;
+                if (handler != null)
+                    handler(ramp);
+            }
+            else
+            {
+                SetPropertyEventHandler handler = OnPreflightSetProperty;
+                if (handler != null)
+                    handler(args);
+            }
         }
 
         protected abstract SetPropertyEventArgs CreateArgs(object value);

@@ -15,6 +15,13 @@ namespace Mivotor.Chromeleon.Kit
             Store(value);
         }
 
+        string IStringProperty.Value { get { return (string)Value; } }
+
+        public void LogValue()
+        {
+            Device.AuditMessage(AuditLevel, Name + " = " + Text);
+        }
+
         protected override SetPropertyEventArgs CreateArgs(object value)
         {
             return new SetStringPropertyEventArgs((string)value);

@@ -13,6 +13,7 @@ namespace Mivotor.Chromeleon.Kit
         {
         }
 
+        public AuditLevel AuditLevel { get; set; }
         public IProperty DefaultSetProperty { get; set; }
         public IProperty DefaultGetProperty { get; set; }
 
@@ -29,6 +30,21 @@ namespace Mivotor.Chromeleon.Kit
         public IDoubleProperty CreateStandardProperty(StandardPropertyID id, ITypeDouble dataType)
         {
             return Add(new DoubleProperty(Device, this, Device.StandardName(id), "", (DoubleType)dataType));
+        }
+
+        public IIntProperty CreateProperty(string name, string helpText, ITypeInt dataType)
+        {
+            return Add(new IntProperty(Device, this, name, helpText, (IntType)dataType));
+        }
+
+        public IDoubleProperty CreateProperty(string name, string helpText, ITypeDouble dataType)
+        {
+            return Add(new DoubleProperty(Device, this, name, helpText, (DoubleType)dataType));
+        }
+
+        public IStringProperty CreateProperty(string name, string helpText, ITypeString dataType)
+        {
+            return Add(new StringProperty(Device, this, name, helpText, (StringType)dataType));
         }
 
         public Property Find(string name)

@@ -8,12 +8,14 @@ namespace Mivotor.Chromeleon.Kit
         protected Symbol(Device device, string name, string helpText)
         {
             Device = device;
+            Owner = device;
             Name = name;
             HelpText = helpText;
         }
 
         public string Name { get; private set; }
-        public string HelpText { get; private set; }
+        public string HelpText { get; set; }
+        public ISymbol Owner { get; internal set; }
         /// <summary>The device the symbol belongs to (for a device, itself).</summary>
         public Device Device { get; private set; }
 

@@ -12,5 +12,16 @@ namespace Mivotor.Chromeleon.Symbols
         AuditWarning = 5,
         AuditWarningAudit = 6,
         AuditArchiveProtocol = 7,
+        // Further levels the parts name: of messages (Error, Message, Trace, ExtraInfo), and of
+        // who sees a symbol's entries (None, Advanced, Expert, Service, AuditTrail).
+        Error = 8,
+        Message = 9,
+        Trace = 10,
+        ExtraInfo = 11,
+        None = 12,
+        Advanced = 13,
+        Expert = 14,
+        Service = 15,
+        AuditTrail = 16,
     }
 }

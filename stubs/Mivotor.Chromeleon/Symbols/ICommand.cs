@@ -5,5 +5,10 @@ namespace Mivotor.Chromeleon.Symbols
     {
         bool ImmediateNotReady { get; set; }
         event CommandEventHandler OnCommand;
+        /// <summary>Raised for each run of the command while a program is checked.</summary>
+        event CommandEventHandler OnPreflightCommand;
+        AuditLevel AuditLevel { get; set; }
+        /// <summary>The command's parameter of that name, or null.</summary>
+        IParameter FindParameter(string name);
     }
 }

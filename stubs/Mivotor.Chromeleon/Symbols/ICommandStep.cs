@@ -4,5 +4,7 @@ namespace Mivotor.Chromeleon.Symbols
     public interface ICommandStep : IProgramStep
     {
         ICommand Command { get; }
+        /// <summary>The value the step gives the parameter, or null.</summary>
+        IParameterValue ParameterValue(IParameter parameter);
     }
 }

@@ -3,6 +3,8 @@ namespace Mivotor.Chromeleon.Symbols
 {
     public interface IDoublePropertyValue : IPropertyValue
     {
+        /// <summary>The property the value is for (a ramp's start and end value), or null.</summary>
+        IProperty Property { get; }
         double? Value { get; }
     }
 }

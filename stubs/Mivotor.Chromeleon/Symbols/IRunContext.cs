@@ -9,7 +9,14 @@ namespace Mivotor.Chromeleon.Symbols
         bool IsReadyCheck { get; }
         bool IsPreExecCheck { get; }
         bool IsManual { get; }
-        IEnumerable<IProgramStep> ProgramSteps { get; }
+        IProgramSteps ProgramSteps { get; }
+        /// <summary>Whatever a driver keeps with the checked program.</summary>
+        object CustomData { get; set; }
+        /// <summary>The program time the current step runs at.</summary>
+        RetentionTime ProgramTime { get; }
+        bool IsSample { get; }
+        bool IsEmergency { get; }
+        bool IsPowerFailure { get; }
         IPrecondition Precondition(IDevice device);
     }
 }

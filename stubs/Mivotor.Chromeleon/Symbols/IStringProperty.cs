@@ -4,5 +4,8 @@ namespace Mivotor.Chromeleon.Symbols
     public interface IStringProperty : IProperty
     {
         void Update(string value);
+        string Value { get; }
+        /// <summary>Writes the current value to the audit trail.</summary>
+        void LogValue();
     }
 }

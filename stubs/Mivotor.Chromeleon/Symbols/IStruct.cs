@@ -5,6 +5,10 @@ namespace Mivotor.Chromeleon.Symbols
     {
         IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt dataType);
         IDoubleProperty CreateStandardProperty(StandardPropertyID id, ITypeDouble dataType);
+        IIntProperty CreateProperty(string name, string helpText, ITypeInt dataType);
+        IDoubleProperty CreateProperty(string name, string helpText, ITypeDouble dataType);
+        IStringProperty CreateProperty(string name, string helpText, ITypeString dataType);
+        AuditLevel AuditLevel { get; set; }
         IProperty DefaultSetProperty { get; set; }
         IProperty DefaultGetProperty { get; set; }
     }

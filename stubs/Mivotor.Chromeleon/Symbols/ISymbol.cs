@@ -4,5 +4,7 @@ namespace Mivotor.Chromeleon.Symbols
     public interface ISymbol
     {
         string Name { get; }
+        /// <summary>The symbol it belongs to (a device's properties, commands and structs: the device; a struct's properties: the struct); null for a device.</summary>
+        ISymbol Owner { get; }
     }
 }

@@ -3,5 +3,7 @@ namespace Mivotor.Chromeleon.Symbols
 {
     public interface ITypeDouble : IDataType
     {
+        double Minimum { get; }
+        double Maximum { get; }
     }
 }

@@ -7,5 +7,9 @@ namespace Mivotor.Chromeleon.Symbols
         IntControl_Ready,
         CurrentLimitValueRO,
         CurrentReadbackRO,
+        EditInfo,
+        IsReady,
+        SampleTemperature,
+        SampleTemperatureSetpoint,
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Brimerel.Drivers.Libraries;
 using Brimerel.TriPlus300HS.Device.DeviceControl;
 using Brimerel.TriPlus300HS.Device.SequenceManagerTools;
-using Brimerel.TriPlus300HS.Device.SymbolDictionaries;
 using Brimerel.TriPlus300HS.Device.SymbolsHandler;
 using Brimerel.TriPlus300HS.Configuration;
 using Mivotor.Chromeleon.Symbols;
