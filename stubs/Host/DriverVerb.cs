@@ -1,11 +1,13 @@
 // Stand-in for the host program driving an instrument driver: `driver ASSEMBLY [-c CONFIG.xml] [COMMANDFILE]`.
 using System;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Kit;
+using Mivotor.Chromeleon.Symbols;
 
 namespace Host
 {
@@ -13,7 +15,8 @@ namespace Host
     /// Loads the driver part by path, finds its [DriverID] class, sets its configuration (from CONFIG.xml, else the
     /// driver's own default), calls InitPorts (where it has one), Init and Connect as the host does, then reads commands
     /// from COMMANDFILE or standard input: tree | get Device.Property | set Device.Property value |
-    /// do Device.Command [name=value ...] | send text | wait seconds | preflight flags steps | quit.
+    /// do Device.Command [name=value ...] | send text | wait seconds | preflight flags steps |
+    /// sequence POSITION ... | run SAMPLE | sequence end | broadcast NAME | quit.
     /// Audit lines and what the host gets from the driver are printed as they come.
     /// </summary>
     public static class DriverVerb
@@ -131,6 +134,18 @@ namespace Host
                     string reply;
                     sendReceive.OnSendReceive(ddk, rest, out reply);
                     ddk.Write("reply: " + reply);
+                    break;
+                case "sequence":
+                    if (words.Length == 2 && words[1] == "end")
+                        ddk.EndSequence();
+                    else
+                        ddk.StartSequence(words.Skip(1).ToList());
+                    break;
+                case "run":
+                    ddk.RunSample(int.Parse(words[1], CultureInfo.InvariantCulture));
+                    break;
+                case "broadcast":
+                    ddk.Broadcast((Broadcast)Enum.Parse(typeof(Broadcast), words[1]));
                     break;
                 case "wait":
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)));

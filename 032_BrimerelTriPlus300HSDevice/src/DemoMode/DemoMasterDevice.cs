@@ -39,6 +39,7 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
 		private bool m_IsBusy;
 
         private readonly TriPlus300HSStateMachine.TriPlus300HSStateMachine m_StateMachine;
+        private Mivotor.Chromeleon.Symbols.IInjectHandler m_SampleInfosInjectHandler;
 		/// <summary>
 		/// Volatile so that the worker loop sees a stop requested from another thread without
 		/// needing a lock.
@@ -240,10 +241,12 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
 
 		public void SendMethod(MethodManager methodManager)
 		{
-			// Created once and then reused by every later method.
-			if (m_ListOfSampleInfos == null)
+			// Created once and then reused by every later method; a list made before the sequence
+			// handed over the inject handler is made again with it, or its vials never inject.
+			if (m_ListOfSampleInfos == null || (m_SampleInfosInjectHandler == null && m_StateMachine.InjectHandler != null))
 			{
-				m_ListOfSampleInfos = new SampleInfoList(this, m_StateMachine.InjectHandler);
+				m_SampleInfosInjectHandler = m_StateMachine.InjectHandler;
+				m_ListOfSampleInfos = new SampleInfoList(this, m_SampleInfosInjectHandler);
 			}
 
             ((BooleanStatusWrapper)Monitor.IsReady).SetValue(false);

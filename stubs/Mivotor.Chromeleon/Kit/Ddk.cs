@@ -147,6 +147,58 @@ namespace Mivotor.Chromeleon.Kit
             command.Run(new RetentionTime(0), command.ParseValues(parameters));
         }
 
+        /// <summary>The running sequence, or null.</summary>
+        public SequencePreflight Sequence { get; private set; }
+
+        /// <summary>
+        /// Starts a sequence of one sample per vial position: each sample's program is an Inject from
+        /// its position. The devices see the batch preflight, each sample, then the sequence start.
+        /// </summary>
+        public void StartSequence(IList<string> positions)
+        {
+            var samples = new List<SamplePreflight>();
+            for (int i = 0; i < positions.Count; i++)
+            {
+                var steps = new List<IProgramStep>();
+                foreach (Device device in Devices)
+                    if (device.InjectHandler != null)
+                        steps.Add(new CommandStep(new RetentionTime(0), device.InjectHandler.InjectCommand,
+                            ((Command)device.InjectHandler.InjectCommand).ParseValues(new[] { "Position=" + positions[i] })));
+                samples.Add(new SamplePreflight(i + 1, positions[i], new RunContext(false, true, true, false, steps)));
+            }
+            Sequence = new SequencePreflight(samples);
+            foreach (Device device in Devices)
+                device.SequenceStart(Sequence);
+        }
+
+        /// <summary>
+        /// Runs sample N of the sequence: its program is checked and handed to the run, then its
+        /// Inject runs with the sample's position.
+        /// </summary>
+        public void RunSample(int number)
+        {
+            if (Sequence == null)
+                throw new InvalidOperationException("no sequence is running");
+            Sequence.RunningIndex = number - 1;
+            SamplePreflight sample = (SamplePreflight)Sequence.Samples[number - 1];
+            foreach (Device device in Devices)
+                device.RunPreflight(sample.RunContext, true);
+            foreach (IProgramStep step in sample.RunContext.ProgramSteps)
+            {
+                CommandStep inject = (CommandStep)step;
+                ((Command)inject.Command).Run(step.Retention, inject.Values);
+            }
+        }
+
+        public void EndSequence()
+        {
+            if (Sequence == null)
+                throw new InvalidOperationException("no sequence is running");
+            foreach (Device device in Devices)
+                device.SequenceEnd(Sequence);
+            Sequence = null;
+        }
+
         /// <summary>The host sends a broadcast (Abort, Stop, ...) to every device.</summary>
         public void Broadcast(Broadcast broadcast)
         {

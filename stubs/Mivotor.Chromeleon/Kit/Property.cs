@@ -1,5 +1,6 @@
 // Stand-in for the host program's property symbol (behind IProperty): keeps the value the driver updates and calls OnSetProperty when the host sets one.
 using System;
+using System.Collections.Generic;
 using Mivotor.Chromeleon.Symbols;
 
 namespace Mivotor.Chromeleon.Kit
@@ -52,6 +53,9 @@ namespace Mivotor.Chromeleon.Kit
                 Device.MarkNotReady();
             SetPropertyEventArgs args = CreateArgs(value);
             args.Property = this;
+            // A value set by hand comes with a manual run context of no steps.
+            args.RunContext = new RunContext(false, false, false, true, new List<IProgramStep>());
+            args.RetentionTime = new RetentionTime(0);
             OnSetProperty(args);
         }
 
