@@ -1,5 +1,6 @@
 // Stand-in for the host program's instrument method editor: shows an editor plug-in's pages in wizard order on a new method.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -10,22 +11,35 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 namespace Host
 {
     /// <summary>
-    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]</c>: builds the symbol table from the
-    /// file (SymbolFile), starts the plug-in whose DriverID is a device's driver on a new method, shows
-    /// its wizard pages (Back, Next, Finish; a check box per detector selects it) raising the page
-    /// events, and on close prints the method's steps. With --close-after the window goes through
-    /// its pages with Next and Finish by itself, the first step after that many seconds.
+    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--answer BUTTON]... [STEP ...]</c>: builds
+    /// the symbol table from the file (SymbolFile), starts the plug-in whose DriverID is a device's driver
+    /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
+    /// Finish; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
+    /// close prints the method's steps. STEPs run in order once the window shows: NAME=VALUE types into
+    /// or sets a control of the window, NAME[ROW,COLUMN]=VALUE sets a cell of the grid in that control,
+    /// NAME clicks it, ?NAME prints its text, next, back and finish press those buttons.
+    /// With --close-after the window then goes through its pages with Next and Finish by itself, the
+    /// first step after that many seconds. --blocks reads the method's plug-in data blocks
+    /// (PlugInDataBlocks.Read), printed on close; each message box a page shows is answered with the
+    /// next --answer (else OK).
     /// </summary>
     public static class EditorVerb
     {
         public static int Run(string[] args)
         {
-            int at = Array.IndexOf(args, "--close-after");
-            double closeAfter = at >= 0 && at + 1 < args.Length ? double.Parse(args[at + 1], System.Globalization.CultureInfo.InvariantCulture) : -1;
-            var files = args.Where((a, i) => at < 0 || (i != at && i != at + 1)).ToArray();
-            if (files.Length != 2)
+            var options = new List<KeyValuePair<string, string>>();
+            var files = new List<string>();
+            for (int i = 0; i < args.Length; i++)
+                if (args[i].StartsWith("--") && i + 1 < args.Length)
+                    options.Add(new KeyValuePair<string, string>(args[i], args[++i]));
+                else
+                    files.Add(args[i]);
+            Func<string, string[]> option = name => options.Where(o => o.Key == name).Select(o => o.Value).ToArray();
+            double closeAfter = option("--close-after").Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).DefaultIfEmpty(-1).Last();
+            var mode = option("--mode").Select(v => (EditMode)Enum.Parse(typeof(EditMode), v)).DefaultIfEmpty(EditMode.InstrumentMethod).Last();
+            if (files.Count < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS]");
+                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--answer BUTTON]... [STEP ...]");
                 return 2;
             }
             var devices = SymbolFile.Read(files[1]);
@@ -45,13 +59,30 @@ namespace Host
             }
             if (session == null)
                 return 1;
-            session.Open();
-            Describe(session);
-            Application.EnableVisualStyles();
-            Application.Run(new EditorWindow(session, closeAfter));
-            session.Close();
+            session.Method.Mode = mode;
+            foreach (string blocks in option("--blocks"))
+                session.Method.PlugInDataBlocks.Read(blocks);
+            using (new MessageBoxes(option("--answer")))
+            {
+                try
+                {
+                    session.Open();
+                }
+                catch (TypeLoadException ex)
+                {
+                    // A plug-in whose page holds WPF (ElementHost) cannot be compiled by Mono.
+                    Console.WriteLine("plug-in " + session.PlugIn.GetType().FullName + " found for driver " + session.Editor.DriverID + "; its Initialize cannot run here: " + ex.Message);
+                    return 1;
+                }
+                Describe(session);
+                Application.EnableVisualStyles();
+                Application.Run(new EditorWindow(session, closeAfter, files.Skip(2).ToArray()));
+                session.Close();
+            }
             Console.WriteLine("method steps:");
             session.Method.Write(Console.Out);
+            Console.WriteLine("data blocks:");
+            session.Method.PlugInDataBlocks.Write(Console.Out);
             return 0;
         }
 
@@ -59,11 +90,13 @@ namespace Host
         {
             Console.WriteLine("plug-in " + session.PlugIn.GetType().FullName + " on " + session.Editor.Symbol.Path);
             foreach (var model in session.Editor.Models)
-                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + "), views: "
+                Console.WriteLine("device model " + model.Symbol.Path + " (" + model.Icon + (model.DeviceType == null ? "" : ", " + model.DeviceType) + "), views: "
                     + string.Join(", ", model.Views.Select(v => v.Order + " [" + string.Join(", ", v.Pages) + "]")));
             foreach (var detector in session.Editor.Detectors)
                 Console.WriteLine("detector " + detector.Symbol.Path + (detector.Selected ? " (selected)" : "") + ": "
                     + string.Join(", ", detector.Channels.Select(c => ((Symbol)c.Symbol).Name + (c.InitiallyActivated ? " (initially activated)" : ""))));
+            if (session.Editor.ReadyForInjectDevices.Count > 0)
+                Console.WriteLine("ready for inject: " + string.Join(", ", session.Editor.ReadyForInjectDevices.Select(s => s.Path)));
             Console.WriteLine("data acquisition channels: " + string.Join(", ", session.Editor.Channels.Select(c => ((Symbol)c.Symbol).Name)));
             Console.WriteLine("wizard pages: " + string.Join(", ", session.WizardPages.Select(p => p.Caption + " (help " + (int)p.TopicId + ")")));
         }
@@ -77,19 +110,21 @@ namespace Host
             private readonly Button m_Next = new Button { Text = "Next >" };
             private readonly Button m_Finish = new Button { Text = "Finish" };
             private readonly double m_CloseAfter;
+            private readonly Queue<string> m_Steps;
             private Page m_Current;
 
-            public EditorWindow(EditorSession session, double closeAfter)
+            public EditorWindow(EditorSession session, double closeAfter, string[] steps)
             {
                 m_Session = session;
                 m_CloseAfter = closeAfter;
+                m_Steps = new Queue<string>(steps);
                 ClientSize = new Size(640, 400);
                 StartPosition = FormStartPosition.Manual;
                 Location = new Point(0, 0);
                 var top = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 28 };
                 foreach (var detector in session.Editor.Detectors)
                 {
-                    var use = new CheckBox { Text = "use " + detector.Symbol.Path, Checked = detector.Selected, AutoSize = true };
+                    var use = new CheckBox { Name = "use:" + detector.Symbol.Path, Text = "use " + detector.Symbol.Path, Checked = detector.Selected, AutoSize = true };
                     Detector d = detector;
                     use.CheckedChanged += (s, e) => { Console.WriteLine("detector " + d.Symbol.Path + (use.Checked ? " selected" : " deselected")); d.Selected = use.Checked; };
                     top.Controls.Add(use);
@@ -104,7 +139,7 @@ namespace Host
                 m_Finish.Click += (s, e) => Finish();
                 foreach (var page in session.WizardPages)
                     page.VisibleChanged += (s, e) => { if (m_Current == null || !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
-                Shown += (s, e) => { Show(PageAt(0)); if (m_CloseAfter >= 0) CloseByItself(); };
+                Shown += (s, e) => { Show(PageAt(0)); if (m_Steps.Count > 0) RunSteps(); else if (m_CloseAfter >= 0) CloseByItself(); };
             }
 
             private Page[] Pages { get { return m_Session.WizardPages.Where(p => p.Visible).ToArray(); } }
@@ -173,9 +208,64 @@ namespace Host
                             Show(page);
                         return false;
                     }
+                m_Session.Finish();
                 Show(null);
                 Close();
                 return true;
+            }
+
+            /// <summary>One step a tick, so that the window handles what each one does before the next.</summary>
+            private void RunSteps()
+            {
+                var timer = new Timer { Interval = 300 };
+                timer.Tick += (s, e) =>
+                {
+                    if (IsDisposed || m_Steps.Count == 0)
+                    {
+                        timer.Stop();
+                        if (!IsDisposed && m_CloseAfter >= 0)
+                            CloseByItself();
+                        return;
+                    }
+                    string step = m_Steps.Dequeue();
+                    Console.WriteLine("step: " + step);
+                    if (step == "next" || step == "back" || step == "finish")
+                    {
+                        (step == "next" ? m_Next : step == "back" ? m_Back : m_Finish).PerformClick();
+                        return;
+                    }
+                    if (step.StartsWith("?"))
+                    {
+                        Control shown = Controls.Find(step.Substring(1), true).FirstOrDefault();
+                        Console.WriteLine(shown == null ? "no control " + step.Substring(1) : shown.Name + ": " + shown.Text);
+                        return;
+                    }
+                    int eq = step.IndexOf('=');
+                    var cell = System.Text.RegularExpressions.Regex.Match(step, @"^([^=\[]+)\[(\d+),(\d+)\]=(.*)$");
+                    if (cell.Success)
+                    {
+                        // A cell of the grid inside the named control: typed and committed as the user does.
+                        var grid = Controls.Find(cell.Groups[1].Value, true).SelectMany(c => c is DataGridView ? new[] { c } : c.Controls.Cast<Control>()).OfType<DataGridView>().FirstOrDefault();
+                        if (grid == null)
+                            Console.WriteLine("step failed: no grid in " + cell.Groups[1].Value);
+                        else
+                        {
+                            var target = grid.Rows[int.Parse(cell.Groups[2].Value)].Cells[int.Parse(cell.Groups[3].Value)];
+                            target.Value = target is DataGridViewCheckBoxCell ? (object)bool.Parse(cell.Groups[4].Value) : cell.Groups[4].Value;
+                        }
+                        return;
+                    }
+                    Control control = Controls.Find(eq < 0 ? step : step.Substring(0, eq), true).FirstOrDefault();
+                    string fault = control == null ? "no control " + step : !control.Enabled ? control.Name + " is disabled" : null;
+                    if (fault == null)
+                        fault = eq < 0 ? ConfigVerb.Click(control) : ConfigVerb.Set(control, step.Substring(eq + 1));
+                    if (fault == null && eq >= 0)
+                        // Typing ends as leaving the control does: its value is validated.
+                        typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+                    if (fault != null)
+                        Console.WriteLine("step failed: " + fault);
+                };
+                timer.Start();
             }
 
             private void CloseByItself()

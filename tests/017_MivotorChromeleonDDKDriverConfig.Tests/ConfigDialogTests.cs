@@ -142,11 +142,15 @@ namespace DriverConfig.Tests
 
             public IWin32Window ParentWindow => null;
 
+            public bool DebugMode => false;
+
             public void SendReceive(string inputString, out string outputString)
             {
                 Sent.Add(inputString);
                 Answers.TryGetValue(inputString, out outputString);
             }
+
+            public void SendReceiveEx(string inputString, out string outputString) => SendReceive(inputString, out outputString);
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         {
             using (var host = new DriverHost())
             {
-                host.Ddk.Preflight("preexec,transfer", "0 TriPlus300HS.VialEquilibrationTime=0.7");
+                host.Ddk.Preflight("sample,preexec,transfer", "0 TriPlus300HS.VialEquilibrationTime=0.7");
                 Assert.True(DriverHost.WaitFor(() => host.Get("VialEquilibrationTime") == "0.70 min"));
             }
         }
@@ -54,7 +54,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
             using (var host = new DriverHost())
             {
                 // The method goes to the demo before the sequence hands over the inject handler.
-                host.Ddk.Preflight("preexec,transfer", "0 TriPlus300HS.VialEquilibrationTime=0.5");
+                host.Ddk.Preflight("sample,preexec,transfer", "0 TriPlus300HS.VialEquilibrationTime=0.5");
                 host.Ddk.StartSequence(new[] { "1", "2" });
                 host.Ddk.RunSample(1);
                 Assert.True(DriverHost.WaitFor(() => host.Ddk.AuditTrail.Length > 0 && host.Audited("Vial bar code: BC:"), 150));

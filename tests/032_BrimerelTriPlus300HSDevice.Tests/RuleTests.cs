@@ -86,7 +86,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
             public void GetConfiguration(ConfigurationParameters configuration) { configuration.DeserializeFromXml(m_Configuration.SerializeToXml()); }
             public void SendConfiguration(ConfigurationParameters configuration) { }
             public void LogDebugMessage(string line, params object[] args) { }
-            public void LogConfigurationMessage(AuditLevel level, string message) { Messages.Add(level + ": " + message); }
+            public void LogConfigurationMessage(AuditLevel level, string message) { Messages.Add((level == AuditLevel.Error ? "Error" : "Warning") + ": " + message); }
             public void Dispose() { }
         }
     }

@@ -6,8 +6,6 @@ namespace Mivotor.Chromeleon.Kit
 {
     public class CommandStep : ICommandStep
     {
-        private readonly IDictionary<IParameter, IParameterValue> m_Values;
-
         public CommandStep(RetentionTime retention, ICommand command)
             : this(retention, command, null)
         {
@@ -17,17 +15,17 @@ namespace Mivotor.Chromeleon.Kit
         {
             Retention = retention;
             Command = command;
-            m_Values = values ?? new Dictionary<IParameter, IParameterValue>();
+            Values = values ?? new Dictionary<IParameter, IParameterValue>();
         }
 
         public RetentionTime Retention { get; private set; }
         public ICommand Command { get; private set; }
-        public IDictionary<IParameter, IParameterValue> Values { get { return m_Values; } }
+        public IDictionary<IParameter, IParameterValue> Values { get; private set; }
 
         public IParameterValue ParameterValue(IParameter parameter)
         {
             IParameterValue value;
-            return parameter != null && m_Values.TryGetValue(parameter, out value) ? value : null;
+            return parameter != null && Values.TryGetValue(parameter, out value) ? value : null;
         }
     }
 }

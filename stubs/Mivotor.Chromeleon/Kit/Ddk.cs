@@ -16,10 +16,15 @@ namespace Mivotor.Chromeleon.Kit
         private readonly List<Device> m_Devices = new List<Device>();
         private readonly List<string> m_AuditTrail = new List<string>();
         private readonly TextWriter m_Output;
+        private readonly List<Port> m_Ports = new List<Port>();
+        private readonly Diagnostics m_Diagnostics;
+
+        public event CommandEventHandler OnPreflightDisconnect;
 
         public Ddk(TextWriter output)
         {
             m_Output = output;
+            m_Diagnostics = new Diagnostics(this);
             IsConnected = true;
         }
 
@@ -40,8 +45,6 @@ namespace Mivotor.Chromeleon.Kit
             get { lock (Lock) return m_AuditTrail.ToArray(); }
         }
 
-        public event CommandEventHandler OnPreflightDisconnect;
-
         public IDevice CreateDevice(string name, string helpText)
         {
             return Add(new Device(this, name, helpText));
@@ -52,9 +55,64 @@ namespace Mivotor.Chromeleon.Kit
             return Add(new Channel(this, name, helpText, (DoubleType)signalType));
         }
 
-        public ITypeString CreateString(int maxLength)
+        public IDevice CreateDeviceOnInstrument(string name, string helpText, long instrumentMap)
         {
-            return new StringType(maxLength);
+            return Add(new Device(this, name, helpText) { InstrumentMap = instrumentMap });
+        }
+
+        public IChannel CreateChannelOnInstrument(string name, string helpText, ITypeDouble signalType, long instrumentMap)
+        {
+            return Add(new Channel(this, name, helpText, (DoubleType)signalType) { InstrumentMap = instrumentMap });
+        }
+
+        public IInputPort_Provider CreateInputPort(IPortProvidingDriver driver, string name)
+        {
+            return AddPort(driver, name);
+        }
+
+        public IPumpStrokePort_Provider CreatePumpStrokePort(IPortProvidingDriver driver, string name)
+        {
+            return AddPort(driver, name);
+        }
+
+        private Port AddPort(IPortProvidingDriver driver, string name)
+        {
+            Port port = new Port(this, driver.GetType().Name, name);
+            lock (Lock)
+                m_Ports.Add(port);
+            return port;
+        }
+
+        /// <summary>The ports the drivers provide.</summary>
+        public IList<Port> Ports
+        {
+            get { lock (Lock) return m_Ports.ToArray(); }
+        }
+
+        /// <summary>The instrument the driver runs on: instrument 1.</summary>
+        public long? InstrumentMap { get { return 1; } }
+
+        public void AuditMessage(AuditLevel level, string text)
+        {
+            string line = "audit [" + LevelName(level) + "] " + text;
+            lock (Lock)
+            {
+                m_AuditTrail.Add(line);
+                Write(line);
+            }
+        }
+
+        public string GetInstrumentName(InstrumentID instrument)
+        {
+            return "Instrument" + (long)instrument;
+        }
+
+        public DDK.DiagnosticsV2.IDiagnostics Diagnostics { get { return m_Diagnostics; } }
+        public ILogger Logger { get { return m_Diagnostics; } }
+
+        public ITypeString CreateString(int maximumLength)
+        {
+            return new StringType(maximumLength);
         }
 
         public ITypeInt CreateInt(int lowerLimit, int upperLimit)
@@ -62,9 +120,9 @@ namespace Mivotor.Chromeleon.Kit
             return new IntType(lowerLimit, upperLimit);
         }
 
-        public ITypeDouble CreateDouble(double lowerLimit, double upperLimit, int precision)
+        public ITypeDouble CreateDouble(double minimum, double maximum, int digits)
         {
-            return new DoubleType(lowerLimit, upperLimit, precision);
+            return new DoubleType(minimum, maximum, digits);
         }
 
         public void Disconnect()
@@ -76,12 +134,21 @@ namespace Mivotor.Chromeleon.Kit
 
         internal void Audit(Device device, AuditLevel level, string text)
         {
-            string line = "audit " + device.Name + " [" + level + "] " + text;
+            string line = "audit " + device.Name + " [" + LevelName(level) + "] " + text;
             lock (Lock)
             {
                 m_AuditTrail.Add(line);
                 Write(line);
             }
+        }
+
+        private static readonly string[] s_LevelNames = { "Normal", "Warning", "Abort", "Emergency", "AuditMessage", "AuditWarning", "AuditWarningAudit", "AuditArchiveProtocol", "Debug" };
+
+        /// <summary>One name per level (the parts' aliases share the values); status flags are left out.</summary>
+        private static string LevelName(AuditLevel level)
+        {
+            int value = (int)level & 0xFF;
+            return level == AuditLevel.AuditOff ? "AuditOff" : value < s_LevelNames.Length ? s_LevelNames[value] : value.ToString();
         }
 
         /// <summary>Prints a line of the host, in turn with the driver's audit lines.</summary>
@@ -138,81 +205,22 @@ namespace Mivotor.Chromeleon.Kit
             property.Set(text);
         }
 
-        /// <summary>Runs a command by hand (retention time 0), with its parameters given as name=value.</summary>
+        /// <summary>Runs a command by hand (retention time 0) with "name=value" parameters.</summary>
         public void RunCommand(string path, params string[] parameters)
         {
             Command command = Find(path) as Command;
             if (command == null)
                 throw new ArgumentException(path + " is no command");
-            command.Run(new RetentionTime(0), command.ParseValues(parameters));
-        }
-
-        /// <summary>The running sequence, or null.</summary>
-        public SequencePreflight Sequence { get; private set; }
-
-        /// <summary>
-        /// Starts a sequence of one sample per vial position: each sample's program is an Inject from
-        /// its position. The devices see the batch preflight, each sample, then the sequence start.
-        /// </summary>
-        public void StartSequence(IList<string> positions)
-        {
-            var samples = new List<SamplePreflight>();
-            for (int i = 0; i < positions.Count; i++)
-            {
-                var steps = new List<IProgramStep>();
-                foreach (Device device in Devices)
-                    if (device.InjectHandler != null)
-                        steps.Add(new CommandStep(new RetentionTime(0), device.InjectHandler.InjectCommand,
-                            ((Command)device.InjectHandler.InjectCommand).ParseValues(new[] { "Position=" + positions[i] })));
-                samples.Add(new SamplePreflight(i + 1, positions[i], new RunContext(false, true, true, false, steps)));
-            }
-            Sequence = new SequencePreflight(samples);
-            foreach (Device device in Devices)
-                device.SequenceStart(Sequence);
+            command.Run(new RetentionTime(0), parameters, null);
         }
 
         /// <summary>
-        /// Runs sample N of the sequence: its program is checked and handed to the run, then its
-        /// Inject runs with the sample's position.
+        /// Runs a preflight check of a program on every device. flags: comma-separated of semantic, ready, preexec, manual,
+        /// sample (the program of a sample) and transfer (the checked program is then handed to the run); program: steps separated by ';', each
+        /// "[minutes] Device.Command [name=value ...]", "[minutes] Device.Property=value",
+        /// "[minutes] Device.Property=start..end/minutes" (a ramp), "[minutes] Disconnect" or "[minutes] BROADCAST".
         /// </summary>
-        public void RunSample(int number)
-        {
-            if (Sequence == null)
-                throw new InvalidOperationException("no sequence is running");
-            Sequence.RunningIndex = number - 1;
-            SamplePreflight sample = (SamplePreflight)Sequence.Samples[number - 1];
-            foreach (Device device in Devices)
-                device.RunPreflight(sample.RunContext, true);
-            foreach (IProgramStep step in sample.RunContext.ProgramSteps)
-            {
-                CommandStep inject = (CommandStep)step;
-                ((Command)inject.Command).Run(step.Retention, inject.Values);
-            }
-        }
-
-        public void EndSequence()
-        {
-            if (Sequence == null)
-                throw new InvalidOperationException("no sequence is running");
-            foreach (Device device in Devices)
-                device.SequenceEnd(Sequence);
-            Sequence = null;
-        }
-
-        /// <summary>The host sends a broadcast (Abort, Stop, ...) to every device.</summary>
-        public void Broadcast(Broadcast broadcast)
-        {
-            foreach (Device device in Devices)
-                device.Broadcast(broadcast, null);
-        }
-
-        /// <summary>
-        /// Runs a preflight check of a program on every device. flags: comma-separated of semantic, ready, preexec, manual
-        /// (and transfer: the checked program is then handed to the run); program: steps separated by ';', each
-        /// "[minutes] Device.Command [name=value ...]", "[minutes] Device.Property=value", "[minutes] Device.Property=start..end/minutes"
-        /// (a ramp), "[minutes] Disconnect" or "[minutes] BROADCAST" (Inject, Hold, ...).
-        /// </summary>
-        public RunContext Preflight(string flags, string program)
+        public void Preflight(string flags, string program)
         {
             List<string> flagList = new List<string>(flags.ToLowerInvariant().Split(','));
             List<IProgramStep> steps = new List<IProgramStep>();
@@ -262,22 +270,79 @@ namespace Mivotor.Chromeleon.Kit
                 {
                     string[] end = value.Substring(range + 2).Split('/');
                     steps.Add(new RampStep(time, (DoubleProperty)property, (double)property.Type.Parse(value.Substring(0, range)),
-                        (double)property.Type.Parse(end[0]), new RetentionTime((int)Math.Round(double.Parse(end[1], CultureInfo.InvariantCulture) * 6000))));
+                        (double)property.Type.Parse(end[0]), new RetentionTime(double.Parse(end[1], CultureInfo.InvariantCulture))));
                     continue;
                 }
-                steps.Add(new PropertyAssignmentStep(time, property, value.Length == 0 ? null : property.Type.Parse(value)));
+                steps.Add(new PropertyAssignmentStep(time, property, property.ToPropertyValue(value.Length == 0 ? null : property.Type.Parse(value))));
             }
             RunContext context = new RunContext(flagList.Contains("semantic"), flagList.Contains("ready"),
-                flagList.Contains("preexec"), flagList.Contains("manual"), steps);
+                flagList.Contains("preexec"), flagList.Contains("manual"), steps) { IsSample = flagList.Contains("sample") };
             foreach (IProgramStep step in steps)
             {
                 CommandStep disconnect = step as CommandStep;
                 if (disconnect != null && disconnect.Command == null && OnPreflightDisconnect != null)
-                    OnPreflightDisconnect(new CommandEventArgs(null, step.Retention, context, null));
+                    OnPreflightDisconnect(new CommandEventArgs(step.Retention, null, null, context));
             }
             foreach (Device device in Devices)
                 device.RunPreflight(context, flagList.Contains("transfer"));
-            return context;
+        }
+
+        /// <summary>The running sequence, or null.</summary>
+        public SequencePreflight Sequence { get; private set; }
+
+        /// <summary>
+        /// Starts a sequence of one sample per vial position: each sample's program is an Inject from its position
+        /// (a sample run, ready and pre-exec checked). The devices see the batch preflight, each sample, the sequence start.
+        /// </summary>
+        public void StartSequence(IList<string> positions)
+        {
+            var samples = new List<SamplePreflight>();
+            for (int i = 0; i < positions.Count; i++)
+            {
+                var steps = new List<IProgramStep>();
+                foreach (Device device in Devices)
+                    if (device.InjectHandler != null)
+                    {
+                        Command inject = (Command)device.InjectHandler.InjectCommand;
+                        steps.Add(new CommandStep(new RetentionTime(0), inject, inject.ParseValues(new[] { "Position=" + positions[i] })));
+                    }
+                samples.Add(new SamplePreflight(i + 1, positions[i], new RunContext(false, true, true, false, steps) { IsSample = true }));
+            }
+            Sequence = new SequencePreflight(samples);
+            foreach (Device device in Devices)
+                device.SequenceStart(Sequence);
+        }
+
+        /// <summary>Runs sample N of the sequence: its program is checked and handed to the run, then its Inject runs.</summary>
+        public void RunSample(int number)
+        {
+            if (Sequence == null)
+                throw new InvalidOperationException("no sequence is running");
+            Sequence.RunningIndex = number - 1;
+            SamplePreflight sample = (SamplePreflight)Sequence.Samples[number - 1];
+            foreach (Device device in Devices)
+                device.RunPreflight(sample.RunContext, true);
+            foreach (IProgramStep step in sample.RunContext.ProgramSteps)
+            {
+                CommandStep inject = (CommandStep)step;
+                ((Command)inject.Command).Run(step.Retention, inject.Values, sample.RunContext);
+            }
+        }
+
+        public void EndSequence()
+        {
+            if (Sequence == null)
+                throw new InvalidOperationException("no sequence is running");
+            foreach (Device device in Devices)
+                device.SequenceEnd(Sequence);
+            Sequence = null;
+        }
+
+        /// <summary>The host sends a broadcast (Abort, Stop, ...) to every device.</summary>
+        public void Broadcast(Broadcast broadcast)
+        {
+            foreach (Device device in Devices)
+                device.RaiseBroadcast(broadcast);
         }
 
         public string Tree()

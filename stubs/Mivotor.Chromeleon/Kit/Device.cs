@@ -18,15 +18,21 @@ namespace Mivotor.Chromeleon.Kit
         }
 
         public Ddk Ddk { get; private set; }
-        public event PreflightEventHandler OnPreflightEnd;
+        public long InstrumentMap { get; internal set; } = 1;
         public event PreflightEventHandler OnPreflightBegin;
+        public event PreflightEventHandler OnPreflightEnd;
         public event PreflightEventHandler OnTransferPreflightToRun;
+        public event PreflightEventHandler OnPreflightSync;
+        public event PreflightEventHandler OnPreflightLatch;
+        public event RuntimeEventHandler OnSync;
+        public event RuntimeEventHandler OnLatch;
+        public event BatchPreflightEventHandler OnBatchPreflightBegin;
+        public event BatchPreflightEventHandler OnBatchPreflightEnd;
+        public event SequencePreflightEventHandler OnSequenceStart;
+        public event SequenceChangeEventHandler OnSequenceChange;
+        public event SequencePreflightEventHandler OnSequenceEnd;
         public event BroadcastEventHandler OnBroadcast;
         public event BroadcastEventHandler OnPreflightBroadcast;
-        public event SequencePreflightEventHandler OnSequenceStart;
-        public event SequencePreflightEventHandler OnSequenceEnd;
-        public event SequenceChangeEventHandler OnSequenceChange;
-        public event BatchPreflightEventHandler OnBatchPreflightBegin;
         public event SamplePreflightEventHandler OnBatchPreflightSample;
 
         public bool DelayTermination { get; set; }
@@ -37,6 +43,60 @@ namespace Mivotor.Chromeleon.Kit
         /// <summary>The reason the driver gave when it last aborted the running sample, or null.</summary>
         public string AbortedSample { get; private set; }
         public InjectHandler InjectHandler { get; private set; }
+
+        public IInjectHandler CreateInjectHandler(ITypeDouble speedType, ITypeInt volumeType)
+        {
+            InjectHandler = new InjectHandler(this, (DoubleType)speedType, (IntType)volumeType);
+            return InjectHandler;
+        }
+
+        public void AbortSample(string message)
+        {
+            lock (Ddk.Lock)
+                AbortedSample = message;
+            Ddk.Audit(this, AuditLevel.Abort, "sample aborted: " + message);
+        }
+
+        public void SetAuditContextSample(int sample)
+        {
+            lock (Ddk.Lock)
+                AuditContextSample = sample;
+        }
+
+        /// <summary>The host starts a sequence: the batch preflight, each sample, then the sequence start.</summary>
+        public void SequenceStart(ISequencePreflight sequence)
+        {
+            BatchPreflightEventHandler begin = OnBatchPreflightBegin;
+            if (begin != null)
+                begin(new BatchPreflightEventArgs((IBatchPreflight)sequence));
+            SamplePreflightEventHandler sample = OnBatchPreflightSample;
+            if (sample != null)
+                foreach (ISamplePreflight s in sequence.Samples)
+                    sample(new SamplePreflightEventArgs(s));
+            SequencePreflightEventHandler handler = OnSequenceStart;
+            if (handler != null)
+                handler(new SequencePreflightEventArgs(sequence, RunContext.Manual()));
+        }
+
+        public void SequenceEnd(ISequencePreflight sequence)
+        {
+            SequencePreflightEventHandler handler = OnSequenceEnd;
+            if (handler != null)
+                handler(new SequencePreflightEventArgs(sequence, RunContext.Manual()));
+        }
+
+        public IFlowHandler CreateFlowHandler(ITypeDouble flowType, int numberOfComponents, int numberOfFlowUnits)
+        {
+            return new FlowHandler(this, (DoubleType)flowType, numberOfComponents);
+        }
+
+        /// <summary>The host tells the device of an event of the instrument (a broadcast).</summary>
+        public void RaiseBroadcast(Broadcast broadcast)
+        {
+            BroadcastEventHandler handler = OnBroadcast;
+            if (handler != null)
+                handler(new BroadcastEventArgs(broadcast, RunContext.Manual()));
+        }
 
         /// <summary>Shown in the symbol table (a channel may be excluded).</summary>
         public virtual bool Visible { get { return true; } }
@@ -78,9 +138,30 @@ namespace Mivotor.Chromeleon.Kit
         public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt dataType)
         {
             IntProperty property = Add(new IntProperty(this, this, StandardName(id), "", (IntType)dataType));
-            if (id == StandardPropertyID.IntControl_Ready || id == StandardPropertyID.IsReady)
+            if (id == StandardPropertyID.IntControl_Ready)
                 m_Ready = property;
             return property;
+        }
+
+        public AuditLevel AuditLevel { get; set; }
+        public IDevice OwnerDevice { get; private set; }
+
+        public void SetOwner(IDevice owner)
+        {
+            OwnerDevice = owner;
+        }
+
+        public IIntProperty CreateBooleanProperty(string name, string helpText, string falseName, string trueName)
+        {
+            IntType type = new IntType(0, 1);
+            type.AddNamedValue(falseName, 0);
+            type.AddNamedValue(trueName, 1);
+            return Add(new IntProperty(this, this, name, helpText, type));
+        }
+
+        public void AuditSetProperty(RetentionTime retentionTime, AuditLevel level, string propertyName, string newValue)
+        {
+            AuditMessage(level, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F3} min  {1} = {2}", retentionTime == null ? 0.0 : retentionTime.Minutes, propertyName, newValue));
         }
 
         public ICommand CreateCommand(string name, string helpText)
@@ -105,93 +186,45 @@ namespace Mivotor.Chromeleon.Kit
                 m_Ready.Update(0);
         }
 
-        public IInjectHandler CreateInjectHandler(ITypeDouble speedType, ITypeInt volumeType)
-        {
-            InjectHandler = new InjectHandler(this, (DoubleType)speedType, (IntType)volumeType);
-            return InjectHandler;
-        }
-
-        public void AbortSample(string message)
-        {
-            lock (Ddk.Lock)
-                AbortedSample = message;
-            Ddk.Audit(this, AuditLevel.Abort, "sample aborted: " + message);
-        }
-
-        public void SetAuditContextSample(int sample)
-        {
-            lock (Ddk.Lock)
-                AuditContextSample = sample;
-        }
-
-        /// <summary>
-        /// Checks a program: OnPreflightBegin, then each of the device's steps in turn (an assignment, a ramp,
-        /// a command, a broadcast), then OnPreflightEnd; with transfer, OnTransferPreflightToRun last.
-        /// </summary>
+        /// <summary>A preflight of a program: begin, the program's steps (property and command handlers), end.</summary>
         public void RunPreflight(IRunContext runContext)
         {
             RunPreflight(runContext, false);
         }
 
+        /// <summary>
+        /// With transfer, OnTransferPreflightToRun follows the end: the checked program is handed to the run.
+        /// Broadcast steps go to OnPreflightBroadcast; the run context's program time is each step's.
+        /// </summary>
         public void RunPreflight(IRunContext runContext, bool transfer)
         {
-            Raise(OnPreflightBegin, runContext);
-            RunContext context = runContext as RunContext;
+            PreflightEventHandler begin = OnPreflightBegin;
+            if (begin != null)
+                begin(new PreflightEventArgs(runContext));
             foreach (IProgramStep step in runContext.ProgramSteps)
             {
+                RunContext context = runContext as RunContext;
                 if (context != null)
                     context.ProgramTime = step.Retention;
-                PropertyAssignmentStep assignment = step as PropertyAssignmentStep;
-                RampStep ramp = step as RampStep;
-                CommandStep command = step as CommandStep;
                 IBroadcastStep broadcast = step as IBroadcastStep;
-                if (assignment != null && assignment.Property.Device == this)
-                    assignment.Property.Preflight(runContext, step.Retention, assignment.RawValue, null);
-                else if (ramp != null && ramp.Property.Device == this)
-                    ramp.Property.Preflight(runContext, step.Retention, null, ramp.Args);
-                else if (command != null && ((Command)command.Command).Device == this)
-                    ((Command)command.Command).Preflight(runContext, step.Retention, command.Values);
-                else if (broadcast != null && OnPreflightBroadcast != null)
+                if (broadcast != null && OnPreflightBroadcast != null)
                     OnPreflightBroadcast(new BroadcastEventArgs(broadcast.Broadcast, runContext));
+                RampStep ramp = step as RampStep;
+                if (ramp != null && ramp.Property.Device == this)
+                    ramp.Property.SetRamp(ramp.Start, ramp.End, ramp.Duration.Minutes, runContext, true);
+                CommandStep commandStep = step as CommandStep;
+                if (commandStep != null && commandStep.Command != null && ((Symbol)commandStep.Command).Device == this)
+                    ((Command)commandStep.Command).Preflight(step.Retention, runContext, commandStep.Values);
+                PropertyAssignmentStep assignment = step as PropertyAssignmentStep;
+                if (assignment != null && ((Symbol)assignment.Property).Device == this)
+                    ((Property)assignment.Property).Preflight(assignment.Value, step.Retention, runContext);
             }
-            Raise(OnPreflightEnd, runContext);
-            if (transfer)
-                Raise(OnTransferPreflightToRun, runContext);
-        }
-
-        private static void Raise(PreflightEventHandler handler, IRunContext runContext)
-        {
+            PreflightEventHandler handler = OnPreflightEnd;
             if (handler != null)
                 handler(new PreflightEventArgs(runContext));
-        }
-
-        /// <summary>The host sends a broadcast to every device in a run.</summary>
-        public void Broadcast(Broadcast broadcast, IRunContext runContext)
-        {
-            BroadcastEventHandler handler = OnBroadcast;
-            if (handler != null)
-                handler(new BroadcastEventArgs(broadcast, runContext));
-        }
-
-        public void SequenceStart(ISequencePreflight sequence)
-        {
-            BatchPreflightEventHandler begin = OnBatchPreflightBegin;
-            if (begin != null)
-                begin(new BatchPreflightEventArgs(sequence));
-            SamplePreflightEventHandler sample = OnBatchPreflightSample;
-            if (sample != null)
-                foreach (ISamplePreflight s in sequence.Samples)
-                    sample(new SamplePreflightEventArgs(s));
-            SequencePreflightEventHandler handler = OnSequenceStart;
-            if (handler != null)
-                handler(new SequencePreflightEventArgs(sequence));
-        }
-
-        public void SequenceEnd(ISequencePreflight sequence)
-        {
-            SequencePreflightEventHandler handler = OnSequenceEnd;
-            if (handler != null)
-                handler(new SequencePreflightEventArgs(sequence));
+            PreflightEventHandler toRun = OnTransferPreflightToRun;
+            if (transfer && toRun != null)
+                toRun(new PreflightEventArgs(runContext));
         }
 
         internal T Add<T>(T symbol) where T : Symbol
@@ -209,10 +242,13 @@ namespace Mivotor.Chromeleon.Kit
                 case StandardPropertyID.IntControl_Ready: return "Ready";
                 case StandardPropertyID.CurrentLimitValueRO: return "Nominal";
                 case StandardPropertyID.CurrentReadbackRO: return "Value";
+                case StandardPropertyID.SerialNumber: return "SerialNo";
+                case StandardPropertyID.Fluidics: return "Fluidics";
+                case StandardPropertyID.LowerLimit: return "LowerLimit";
+                case StandardPropertyID.HighLimit: return "UpperLimit";
+                case StandardPropertyID.ErrorLimit: return "ErrorLimit";
+                case StandardPropertyID.WarningLimit: return "WarningLimit";
                 case StandardPropertyID.EditInfo: return "EditInfo";
-                case StandardPropertyID.IsReady: return "Ready";
-                case StandardPropertyID.SampleTemperature: return "Value";
-                case StandardPropertyID.SampleTemperatureSetpoint: return "Nominal";
                 default: throw new ArgumentOutOfRangeException("id");
             }
         }

@@ -10,19 +10,12 @@ namespace Mivotor.Chromeleon.Kit
         {
         }
 
-        public void Update(double value)
-        {
-            Store(value);
-        }
-
+        double? IDoubleProperty.Value { get { return (double?)Value; } }
+        ITypeDouble IDoubleProperty.DataType { get { return (DoubleType)Type; } }
         public void Update(double? value)
         {
             Store(value);
         }
-
-        double? IDoubleProperty.Value { get { return (double?)Value; } }
-        ITypeDouble IDoubleProperty.DataType { get { return (DoubleType)Type; } }
-        public bool RampSyntax { get; set; }
 
         protected override SetPropertyEventArgs CreateArgs(object value)
         {
@@ -31,7 +24,7 @@ namespace Mivotor.Chromeleon.Kit
 
         public override IPropertyValue ToPropertyValue(object value)
         {
-            return new DoubleValue((double?)value);
+            return new DoubleValue((double?)value) { Property = this };
         }
     }
 }

@@ -5,18 +5,13 @@ namespace Mivotor.Chromeleon.Kit
 {
     public class DoubleValue : IDoublePropertyValue
     {
-        public DoubleValue(double? value)
-            : this(value, null)
-        {
-        }
+        public IProperty Property { get; set; }
 
-        public DoubleValue(double? value, IProperty property)
+        public DoubleValue(double? value)
         {
             Value = value;
-            Property = property;
         }
 
         public double? Value { get; private set; }
-        public IProperty Property { get; private set; }
     }
 }

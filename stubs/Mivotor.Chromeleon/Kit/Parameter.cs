@@ -1,54 +1,50 @@
-// Stand-in for the host program's command parameters (behind IIntParameter, IDoubleParameter) and their values.
-using System.Globalization;
+// Stand-in for the host program's command parameters (behind IIntParameter etc.) and their values.
 using Mivotor.Chromeleon.Symbols;
 
 namespace Mivotor.Chromeleon.Kit
 {
-    public abstract class Parameter : IParameter
+    public class Parameter : IIntParameter, IDoubleParameter, IStringParameter
     {
-        protected Parameter(string name, DataType type)
+        public Parameter(string name, string helpText, DataType dataType)
         {
             Name = name;
-            Type = type;
+            HelpText = helpText;
+            ValueType = dataType;
         }
 
         public string Name { get; private set; }
-        public DataType Type { get; private set; }
+        public string HelpText { get; private set; }
+        public DataType ValueType { get; private set; }
+        public IDataType DataType { get { return ValueType; } }
+        public ISymbol Owner { get { return null; } }
+        public SymbolType Type { get { return SymbolType.PROPERTY; } }
+        public bool Required { get; set; }
 
-        public abstract IParameterValue Parse(string text);
-    }
-
-    public class IntParameter : Parameter, IIntParameter
-    {
-        public IntParameter(string name, IntType type) : base(name, type) { }
-
-        public override IParameterValue Parse(string text)
+        /// <summary>The value of a "name=text" of a command line.</summary>
+        public IParameterValue ToValue(string text)
         {
-            return new IntParameterValue((int)Type.Parse(text));
+            object value = ValueType.Parse(text);
+            if (value is int)
+                return new ParameterValue(this, value);
+            if (value is double)
+                return new ParameterValue(this, value);
+            return new ParameterValue(this, value);
         }
     }
 
-    public class DoubleParameter : Parameter, IDoubleParameter
+    public class ParameterValue : IIntParameterValue, IDoubleParameterValue, IStringParameterValue
     {
-        public DoubleParameter(string name, DoubleType type) : base(name, type) { }
+        private readonly object m_Value;
 
-        public override IParameterValue Parse(string text)
+        public ParameterValue(IParameter parameter, object value)
         {
-            return new DoubleParameterValue((double)Type.Parse(text));
+            Parameter = parameter;
+            m_Value = value;
         }
-    }
 
-    public class IntParameterValue : IIntParameterValue
-    {
-        public IntParameterValue(int? value) { Value = value; }
-        public int? Value { get; private set; }
-        public override string ToString() { return Value.HasValue ? Value.Value.ToString(CultureInfo.InvariantCulture) : ""; }
-    }
-
-    public class DoubleParameterValue : IDoubleParameterValue
-    {
-        public DoubleParameterValue(double? value) { Value = value; }
-        public double? Value { get; private set; }
-        public override string ToString() { return Value.HasValue ? Value.Value.ToString(CultureInfo.InvariantCulture) : ""; }
+        public IParameter Parameter { get; private set; }
+        int? IIntParameterValue.Value { get { return m_Value as int?; } }
+        double? IDoubleParameterValue.Value { get { return m_Value is int ? (int)m_Value : m_Value as double?; } }
+        string IStringParameterValue.Value { get { return m_Value as string; } }
     }
 }

@@ -5,19 +5,15 @@ namespace Mivotor.Chromeleon.Kit
 {
     public class PropertyAssignmentStep : IPropertyAssignmentStep
     {
-        public PropertyAssignmentStep(RetentionTime retention, Property property, object value)
+        public PropertyAssignmentStep(RetentionTime retention, IProperty property, IPropertyValue value)
         {
             Retention = retention;
             Property = property;
-            RawValue = value;
-            Value = property.ToPropertyValue(value);
+            Value = value;
         }
 
         public RetentionTime Retention { get; private set; }
-        public Property Property { get; private set; }
-        IProperty IPropertyAssignmentStep.Property { get { return Property; } }
+        public IProperty Property { get; private set; }
         public IPropertyValue Value { get; private set; }
-        /// <summary>The value as the property's type parsed it (null: undefined).</summary>
-        public object RawValue { get; private set; }
     }
 }

@@ -9,18 +9,18 @@ namespace Mivotor.Chromeleon.Kit
         {
             Retention = retention;
             Property = property;
-            StartValue = new DoubleValue(start, property);
-            EndValue = new DoubleValue(end, property);
+            Start = start;
+            End = end;
             Duration = duration;
-            Args = new SetDoubleRampEventArgs(start, end, duration);
         }
 
         public RetentionTime Retention { get; private set; }
         public DoubleProperty Property { get; private set; }
-        public IDoublePropertyValue StartValue { get; private set; }
-        public IDoublePropertyValue EndValue { get; private set; }
+        public double Start { get; private set; }
+        public double End { get; private set; }
         public RetentionTime Duration { get; private set; }
-        public SetDoubleRampEventArgs Args { get; private set; }
+        public IPropertyValue StartValue { get { return Property.ToPropertyValue(Start); } }
+        public IPropertyValue EndValue { get { return Property.ToPropertyValue(End); } }
     }
 
     public class BroadcastStep : IBroadcastStep

@@ -10,16 +10,12 @@ namespace Mivotor.Chromeleon.Kit
         {
         }
 
+        string IStringProperty.Value { get { return (string)Value; } }
+        ITypeString IStringProperty.DataType { get { return (StringType)Type; } }
+
         public void Update(string value)
         {
             Store(value);
-        }
-
-        string IStringProperty.Value { get { return (string)Value; } }
-
-        public void LogValue()
-        {
-            Device.AuditMessage(AuditLevel, Name + " = " + Text);
         }
 
         protected override SetPropertyEventArgs CreateArgs(object value)

@@ -13,7 +13,6 @@ namespace Mivotor.Chromeleon.Kit
         {
         }
 
-        public AuditLevel AuditLevel { get; set; }
         public IProperty DefaultSetProperty { get; set; }
         public IProperty DefaultGetProperty { get; set; }
 
@@ -22,15 +21,7 @@ namespace Mivotor.Chromeleon.Kit
             get { lock (Device.Ddk.Lock) return m_Properties.ToArray(); }
         }
 
-        public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt dataType)
-        {
-            return Add(new IntProperty(Device, this, Device.StandardName(id), "", (IntType)dataType));
-        }
-
-        public IDoubleProperty CreateStandardProperty(StandardPropertyID id, ITypeDouble dataType)
-        {
-            return Add(new DoubleProperty(Device, this, Device.StandardName(id), "", (DoubleType)dataType));
-        }
+        public AuditLevel AuditLevel { get; set; }
 
         public IIntProperty CreateProperty(string name, string helpText, ITypeInt dataType)
         {
@@ -45,6 +36,16 @@ namespace Mivotor.Chromeleon.Kit
         public IStringProperty CreateProperty(string name, string helpText, ITypeString dataType)
         {
             return Add(new StringProperty(Device, this, name, helpText, (StringType)dataType));
+        }
+
+        public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt dataType)
+        {
+            return Add(new IntProperty(Device, this, Device.StandardName(id), "", (IntType)dataType));
+        }
+
+        public IDoubleProperty CreateStandardProperty(StandardPropertyID id, ITypeDouble dataType)
+        {
+            return Add(new DoubleProperty(Device, this, Device.StandardName(id), "", (DoubleType)dataType));
         }
 
         public Property Find(string name)

@@ -8,14 +8,17 @@ namespace Mivotor.Chromeleon.Kit
         protected Symbol(Device device, string name, string helpText)
         {
             Device = device;
-            Owner = device;
             Name = name;
             HelpText = helpText;
         }
 
         public string Name { get; private set; }
+        public virtual ISymbol Owner { get { return Device == this ? null : Device; } }
+        public SymbolType Type
+        {
+            get { return this is Device ? SymbolType.DEVICE : this is Property ? SymbolType.PROPERTY : this is Command ? SymbolType.COMMAND : SymbolType.STRUCT; }
+        }
         public string HelpText { get; set; }
-        public ISymbol Owner { get; internal set; }
         /// <summary>The device the symbol belongs to (for a device, itself).</summary>
         public Device Device { get; private set; }
 

@@ -1,4 +1,5 @@
-// Stand-in for the host kit's CommandEventArgs: what OnCommand receives (the command, the retention time it runs at, its parameters' values, in a program the run context).
+// Stand-in for the host kit's CommandEventArgs: what OnCommand receives (the retention time the command runs at,
+// the command, its parameter values, the run it belongs to).
 using System;
 using System.Collections.Generic;
 
@@ -9,22 +10,23 @@ namespace Mivotor.Chromeleon.Symbols
         private readonly IDictionary<IParameter, IParameterValue> m_Values;
 
         public CommandEventArgs(RetentionTime retentionTime)
-            : this(null, retentionTime, null, null)
+            : this(retentionTime, null, null, null)
         {
         }
 
-        public CommandEventArgs(ICommand command, RetentionTime retentionTime, IRunContext runContext, IDictionary<IParameter, IParameterValue> values)
+        public CommandEventArgs(RetentionTime retentionTime, ICommand command, IDictionary<IParameter, IParameterValue> values, IRunContext runContext)
         {
-            Command = command;
             RetentionTime = retentionTime;
-            RunContext = runContext;
+            Command = command;
             m_Values = values ?? new Dictionary<IParameter, IParameterValue>();
+            RunContext = runContext;
         }
 
-        public ICommand Command { get; private set; }
         public RetentionTime RetentionTime { get; private set; }
+        public ICommand Command { get; private set; }
         public IRunContext RunContext { get; private set; }
 
+        /// <summary>The value given for a parameter, or null when none was given.</summary>
         public IParameterValue ParameterValue(IParameter parameter)
         {
             IParameterValue value;

@@ -5,10 +5,12 @@ namespace Mivotor.Chromeleon.Symbols
     {
         bool ImmediateNotReady { get; set; }
         event CommandEventHandler OnCommand;
-        /// <summary>Raised for each run of the command while a program is checked.</summary>
+        /// <summary>Raised when a preflight meets the command in a program.</summary>
         event CommandEventHandler OnPreflightCommand;
         AuditLevel AuditLevel { get; set; }
-        /// <summary>The command's parameter of that name, or null.</summary>
+        IIntParameter AddParameter(string name, string helpText, ITypeInt dataType);
+        IDoubleParameter AddParameter(string name, string helpText, ITypeDouble dataType);
+        IStringParameter AddParameter(string name, string helpText, ITypeString dataType);
         IParameter FindParameter(string name);
     }
 }

@@ -9,22 +9,39 @@ namespace Mivotor.Chromeleon.Symbols
         IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString dataType);
         IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt dataType);
         ICommand CreateCommand(string name, string helpText);
+        /// <summary>An int property of 0 (falseName) and 1 (trueName).</summary>
+        IIntProperty CreateBooleanProperty(string name, string helpText, string falseName, string trueName);
+        /// <summary>The device this one belongs to in the symbol table.</summary>
+        void SetOwner(IDevice owner);
+        AuditLevel AuditLevel { get; set; }
+        /// <summary>Writes a property change of a program step to the audit trail.</summary>
+        void AuditSetProperty(RetentionTime retentionTime, AuditLevel level, string propertyName, string newValue);
         IStruct CreateStruct(string name, string helpText);
         void AuditMessage(AuditLevel level, string text);
-        /// <summary>Raised at the end of a preflight check of a program.</summary>
-        event PreflightEventHandler OnPreflightEnd;
+        /// <summary>The instruments the device belongs to (one bit each).</summary>
+        long InstrumentMap { get; }
+        /// <summary>A pump device's flow handler: flow and solvent components.</summary>
+        IFlowHandler CreateFlowHandler(ITypeDouble flowType, int numberOfComponents, int numberOfFlowUnits);
+        /// <summary>Raised at the start and at the end of a preflight check of a program.</summary>
         event PreflightEventHandler OnPreflightBegin;
-        /// <summary>Raised when a checked program is handed to the run.</summary>
+        event PreflightEventHandler OnPreflightEnd;
+        /// <summary>A checked program is about to run.</summary>
         event PreflightEventHandler OnTransferPreflightToRun;
+        /// <summary>The preflight meets a Sync / Latch step; the run reaches it.</summary>
+        event PreflightEventHandler OnPreflightSync;
+        event PreflightEventHandler OnPreflightLatch;
+        event RuntimeEventHandler OnSync;
+        event RuntimeEventHandler OnLatch;
+        event BatchPreflightEventHandler OnBatchPreflightBegin;
+        event BatchPreflightEventHandler OnBatchPreflightEnd;
+        event SequencePreflightEventHandler OnSequenceStart;
+        event SequenceChangeEventHandler OnSequenceChange;
+        event SequencePreflightEventHandler OnSequenceEnd;
         event BroadcastEventHandler OnBroadcast;
         event BroadcastEventHandler OnPreflightBroadcast;
-        event SequencePreflightEventHandler OnSequenceStart;
-        event SequencePreflightEventHandler OnSequenceEnd;
-        event SequenceChangeEventHandler OnSequenceChange;
-        event BatchPreflightEventHandler OnBatchPreflightBegin;
         event SamplePreflightEventHandler OnBatchPreflightSample;
         IInjectHandler CreateInjectHandler(ITypeDouble speedType, ITypeInt volumeType);
-        /// <summary>While true, the host waits (up to TerminationTimeout seconds) before it ends the sample.</summary>
+        /// <summary>While true the host waits, up to TerminationTimeout seconds, before it ends the sample.</summary>
         bool DelayTermination { get; set; }
         int TerminationTimeout { get; set; }
         bool ImmediateNotReady { get; set; }

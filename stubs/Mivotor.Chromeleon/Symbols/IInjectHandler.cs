@@ -1,4 +1,4 @@
-// Stand-in for the host kit's IInjectHandler: the inject command and position/volume properties of a sampler.
+// Stand-in for the host kit's IInjectHandler: the inject command and the position/volume properties of a sampler.
 namespace Mivotor.Chromeleon.Symbols
 {
     public interface IInjectHandler

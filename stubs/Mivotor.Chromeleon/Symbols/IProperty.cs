@@ -4,14 +4,20 @@ namespace Mivotor.Chromeleon.Symbols
     public interface IProperty : ISymbol
     {
         IDataType DataType { get; }
+        /// <summary>The same as DataType.</summary>
+        IDataType ValueType { get; }
         string HelpText { get; set; }
+        /// <summary>The device the property belongs to.</summary>
+        IDevice Device { get; }
+        /// <summary>The property takes ramps ("from a to b in t").</summary>
+        bool RampSyntax { get; set; }
+        event SetRampEventHandler OnSetRamp;
+        event SetRampEventHandler OnPreflightSetRamp;
         AuditLevel AuditLevel { get; set; }
         bool ImmediateNotReady { get; set; }
         bool Writeable { get; set; }
         event SetPropertyEventHandler OnSetProperty;
-        /// <summary>Raised for each assignment of the property while a program is checked.</summary>
+        /// <summary>Raised when a preflight meets a program step that sets the property.</summary>
         event SetPropertyEventHandler OnPreflightSetProperty;
-        /// <summary>Raised for each ramp of the property while a program is checked.</summary>
-        event SetRampEventHandler OnPreflightSetRamp;
     }
 }

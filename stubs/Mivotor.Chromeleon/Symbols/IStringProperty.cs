@@ -4,8 +4,8 @@ namespace Mivotor.Chromeleon.Symbols
     public interface IStringProperty : IProperty
     {
         void Update(string value);
+        /// <summary>The value last updated (null before the first update).</summary>
         string Value { get; }
-        /// <summary>Writes the current value to the audit trail.</summary>
-        void LogValue();
+        new ITypeString DataType { get; }
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for the host kit's command parameters and their values in a program (IParameter, IIntParameter, ...).
+// Stand-in for the host kit's command parameters: named values a command takes ("do Dev.Cmd Speed=5").
 namespace Mivotor.Chromeleon.Symbols
 {
-    public interface IParameter
+    public interface IParameter : ISymbol
     {
-        string Name { get; }
+        IDataType DataType { get; }
+        bool Required { get; set; }
     }
 
     public interface IIntParameter : IParameter
@@ -14,8 +15,13 @@ namespace Mivotor.Chromeleon.Symbols
     {
     }
 
+    public interface IStringParameter : IParameter
+    {
+    }
+
     public interface IParameterValue
     {
+        IParameter Parameter { get; }
     }
 
     public interface IIntParameterValue : IParameterValue
@@ -30,6 +36,11 @@ namespace Mivotor.Chromeleon.Symbols
 
     /// <summary>A string property's value in a program.</summary>
     public interface IStringPropertyValue : IPropertyValue
+    {
+        string Value { get; }
+    }
+
+    public interface IStringParameterValue : IParameterValue
     {
         string Value { get; }
     }

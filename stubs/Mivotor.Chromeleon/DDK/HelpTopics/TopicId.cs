@@ -5,5 +5,9 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
     {
         ELS2100Config_General,
         ELS2100Config_Signals,
+        PumpDeviceConfigDlg,
+        ferHVF_C,
+        ConfigSystemSettings,
+        ConfigSignals,
     }
 }

@@ -7,36 +7,100 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 {
-    public class PropertyStepTextController
+    public class PropertyStepTextController : PropertyStepController
     {
         private readonly Control m_Control;
         private readonly SymbolValue m_Value;
         private readonly ErrorProvider m_Errors = new ErrorProvider();
         private bool m_Showing;
+        private bool m_Connected;
 
         /// <summary>
-        /// A drop-down list gets the current value as its one item; the page may fill the list after.
-        /// The value is shown again on every page enter; text the user picks or types is written.
+        /// A drop-down list gets the current value as an item when it lacks it; the page may fill the list after.
+        /// The value is shown again on every page enter and whenever the method changes; text the user
+        /// picks or types is written. The step is connected while the page is shown (from its enter to
+        /// its leave).
         /// </summary>
-        public PropertyStepTextController(IPageComponent component, Control control, ISymbol symbol)
+        public PropertyStepTextController(IEditorComponent component, Control control, ISymbol symbol)
         {
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
             var combo = control as ComboBox;
-            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0)
+            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && combo.Items.IndexOf(m_Value.BindingValue) < 0)
                 combo.Items.Add(m_Value.BindingValue);
             Show();
             if (combo != null)
                 combo.SelectedIndexChanged += (s, e) => Write();
             control.Validated += (s, e) => Write();
-            component.PageEnterEvent += (s, e) => Show();
+            component.PageEnterEvent += (s, e) => { Connect(); Show(); };
+            component.PageLeaveEvent += (s, e) => Disconnect();
+            component.PageValidationEvent += (s, e) =>
+            {
+                if (FailOnConstraintError && m_Value.ConstraintError.HasError)
+                    e.Fail(m_Value.ConstraintError.Message, m_Control);
+            };
+            ((Page)component).Method.Changed += (s, e) => { if (!m_Control.Focused) Show(); };
+            var property = symbol as NumericProperty;
+            var bubble = new ToolTip { IsBalloon = true };
+            control.Enter += (s, e) => { if (ShowHelpBubble && property != null) bubble.Show(property.DataType.RangeText, control, 0, control.Height, 3000); };
+            EditorComponent = new PropertyComponent(component, this);
             m_Value.ConstraintError.Changed += (s, e) => ShowError(m_Value.ConstraintError.Message);
         }
 
-        public ISymbolValue SymbolValue { get { return m_Value; } }
+        /// <summary>The property at a dotted path below the component's symbol.</summary>
+        public PropertyStepTextController(IEditorComponent component, Control control, string symbolPath)
+            : this(component, control, ((Symbol)component.Symbol).Find(symbolPath))
+        {
+        }
+
+        public override ISymbolValue SymbolValue { get { return m_Value; } }
+        /// <summary>The method's value of the property, or null when it holds none.</summary>
+        public double? ValueAsDouble { get { return m_Value.Value; } }
+        /// <summary>The property's own part of the page: disabled, its value leaves the method; enabled again, the control's text is written.</summary>
+        public IEditorComponent EditorComponent { get; private set; }
+
+        /// <summary>Called by EditorComponent when it is switched.</summary>
+        internal void SetEnabled(bool enabled)
+        {
+            m_Control.Enabled = enabled;
+            if (enabled)
+                Write();
+            else
+                m_Value.BindingValue = string.Empty;
+        }
+
+        /// <summary>A value the device only reports is shown as the page sets it and never written.</summary>
+        private bool Writeable
+        {
+            get { var property = m_Value.Symbol as INumericProperty; return property == null || property.Writeable; }
+        }
+        /// <summary>A constraint error on the value fails the page's validation.</summary>
+        public bool FailOnConstraintError { get; set; }
+        /// <summary>Raised when the page shows and the control is tied to the method's step.</summary>
+        public event EventHandler<EventArgs> PropertyStepConnected;
+        /// <summary>Raised when the page is left, before the control lets go of the step.</summary>
+        public event EventHandler<EventArgs> PropertyStepDisconnecting;
+
+        private void Connect()
+        {
+            if (m_Connected)
+                return;
+            m_Connected = true;
+            PropertyStepConnected?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void Disconnect()
+        {
+            if (!m_Connected)
+                return;
+            PropertyStepDisconnecting?.Invoke(this, EventArgs.Empty);
+            m_Connected = false;
+        }
 
         private void Show()
         {
+            if (!Writeable)
+                return;
             m_Showing = true;
             var combo = m_Control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
@@ -46,9 +110,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Showing = false;
         }
 
-        private void Write()
+        internal void Write()
         {
-            if (m_Showing || m_Control.Text == m_Value.BindingValue)
+            if (m_Showing || !EditorComponent.Enabled || !Writeable || m_Control.Text == m_Value.BindingValue)
                 return;
             try
             {

@@ -10,20 +10,28 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     {
         private readonly List<KeyValuePair<WizardPageOrder, Page>> m_WizardPages = new List<KeyValuePair<WizardPageOrder, Page>>();
 
-        internal DeviceModel(EditorPlugIn editor, ISymbol symbol, DeviceIcon icon)
+        internal DeviceModel(EditorPlugIn editor, ISymbol symbol, object icon)
         {
             Editor = editor;
             Symbol = symbol;
             Icon = icon;
             Views = new List<EditorDeviceView>();
+            DeviceName = symbol.Name;
         }
 
         public EditorPlugIn Editor { get; private set; }
         public ISymbol Symbol { get; private set; }
-        public DeviceIcon Icon { get; private set; }
+        /// <summary>A DeviceIcon, or the plug-in's own icon.</summary>
+        public object Icon { get; private set; }
+        public string DeviceName { get; set; }
+        public string DeviceType { get; set; }
         public IList<EditorDeviceView> Views { get; private set; }
         public IEditorDeviceViewCollection EditorDeviceViews { get { return this; } }
         public IWizardPageCollection WizardPages { get { return this; } }
+        /// <summary>The method the device's pages edit; set by the host when it opens the session.</summary>
+        public EditMethod Method { get; internal set; }
+        /// <summary>Every page made for the device.</summary>
+        public IList<Page> Pages { get; } = new List<Page>();
 
         /// <summary>The wizard pages by rising order, pages of one order as added.</summary>
         public IEnumerable<KeyValuePair<WizardPageOrder, Page>> OrderedWizardPages
@@ -33,7 +41,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public IPage CreatePage(Control pageControl, string caption, ISymbol symbol)
         {
-            return new Page(this, pageControl, caption, symbol);
+            var page = new Page(this, pageControl, caption, symbol);
+            Pages.Add(page);
+            return page;
         }
 
         public IEditorDeviceView Add(EditorViewOrder order)

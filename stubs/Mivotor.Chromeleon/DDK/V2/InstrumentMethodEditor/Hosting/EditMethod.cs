@@ -8,7 +8,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries
+    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
     {
         /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
         public const double DefaultAcqOffTime = 10.0;
@@ -19,24 +19,68 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>A new method holds every stage, each still without time steps.</summary>
         public EditMethod()
         {
-            foreach (SeparationMethodStage kind in Enum.GetValues(typeof(SeparationMethodStage)))
+            foreach (SeparationMethodStage kind in Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().OrderBy(k => (int)k))
                 m_Stages.Add(new Stage(this, kind));
         }
 
-        /// <summary>Raised whenever a step is added to or taken from a time step.</summary>
+        /// <summary>Raised whenever a step is added to or taken from a time step, or a page changes a step's value.</summary>
         public event EventHandler Changed;
 
         public bool IsDeviceViewSessionOpen { get; set; }
+        public EditMode Mode { get; set; }
+        public ISymbol SymbolTable { get; set; }
+        public PlugInDataBlocks PlugInDataBlocks { get; } = new PlugInDataBlocks();
+        DataBlocks.IPlugInDataBlockCollection IEditMethod.PlugInDataBlocks { get { return PlugInDataBlocks; } }
+        public bool Modified { get; set; }
+
+        public void SetModified()
+        {
+            Modified = true;
+        }
+
+        public event EventHandler<MethodValidationArgs> MethodValidationEvent;
+        public Extensions.IEditMethodInfo EditMethodInfo { get { return this; } }
+
+        /// <summary>As before saving the method: the plug-ins add their errors and warnings.</summary>
+        public MethodValidationArgs RaiseMethodValidation()
+        {
+            var args = new MethodValidationArgs();
+            MethodValidationEvent?.Invoke(this, args);
+            return args;
+        }
+
+        /// <summary>From 0 to where PostRun starts, at least the last time step of the time program.</summary>
+        public Symbols.MethodTimeRange GetMethodRunTime()
+        {
+            var program = Stage(SeparationMethodStage.TimeProgram).TimeSteps;
+            var end = Symbols.MethodTime.FromMinutes(program.Count == 0 ? 0 : ((TimeStep)program[program.Count - 1]).Time);
+            var postRun = Stage(SeparationMethodStage.PostRun).Time;
+            return new Symbols.MethodTimeRange(Symbols.MethodTime.Zero, postRun > end ? postRun : end);
+        }
+
+        public IEnumerable<ITimeStep> GetAllTimeSteps()
+        {
+            return m_Stages.SelectMany(s => s.TimeSteps);
+        }
+
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }
 
-        public ISymbolStep CreateStep(ISymbol symbol, IPageComponent component)
+        public ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component)
         {
             return new SymbolStep(symbol);
         }
 
-        /// <summary>A method holds every stage from the start, so create never has to make one.</summary>
+        /// <summary>A method holds every stage from the start, so create never has to make one; with create, a stage without time steps gets one at 0.</summary>
         public IStage GetStage(SeparationMethodStage stage, bool create)
+        {
+            var s = Stage(stage);
+            if (create && s.TimeSteps.Count == 0)
+                s.GetTimeStep(0, true);
+            return s;
+        }
+
+        public IStage GetStage(SeparationMethodStage stage)
         {
             return Stage(stage);
         }
@@ -104,6 +148,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SymbolValue NewValue(ISymbol symbol)
         {
             return m_Values[symbol] = new SymbolValue(this, symbol);
+        }
+
+        public IEnumerable<SymbolStep> AllSteps()
+        {
+            return m_Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Cast<SymbolStep>();
         }
 
         /// <summary>Writes every step: stage, time, symbol, value, and the constraint error a page set on it.</summary>

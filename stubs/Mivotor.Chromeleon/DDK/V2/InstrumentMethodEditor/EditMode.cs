@@ -1,0 +1,17 @@
+// Stand-in for the host kit's edit mode of a method editor session (V2).
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public enum EditMode
+    {
+        /// <summary>A new instrument method made with the wizard.</summary>
+        InstrumentMethod,
+        /// <summary>An instrument method opened for editing.</summary>
+        EditMethod,
+        /// <summary>A new method, as the MS editor plug-ins (041) ask for it.</summary>
+        NewMethod,
+        /// <summary>The method of a running instrument.</summary>
+        Operation,
+        /// <summary>The instrument part of a quantitation (processing) method.</summary>
+        QuantitationMethod,
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the host kit's symbol step (V2): one property setting or command in a time step of a method.
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
+{
+    public interface ISymbolStep
+    {
+        ISymbol Symbol { get; }
+        /// <summary>Takes the step out of its time step.</summary>
+        void Remove();
+        /// <summary>True once the step is taken out of its time step.</summary>
+        bool Removed { get; }
+    }
+}
