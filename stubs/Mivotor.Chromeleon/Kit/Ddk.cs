@@ -248,6 +248,11 @@ namespace Mivotor.Chromeleon.Kit
                     steps.Add(new BroadcastStep(time, broadcast));
                     continue;
                 }
+                if (step == "Latch")
+                {
+                    steps.Add(new LatchStep(time));
+                    continue;
+                }
                 string[] words = step.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 int equals = words[0].IndexOf('=');
                 if (equals < 0)
@@ -283,8 +288,16 @@ namespace Mivotor.Chromeleon.Kit
                 if (disconnect != null && disconnect.Command == null && OnPreflightDisconnect != null)
                     OnPreflightDisconnect(new CommandEventArgs(step.Retention, null, null, context));
             }
+            Batch batch = new Batch(context);
+            bool inBatch = flagList.Contains("batch");
+            foreach (Device device in Devices)
+                device.RaiseRunEvent(inBatch ? "batchbegin" : null, batch);
             foreach (Device device in Devices)
                 device.RunPreflight(context, flagList.Contains("transfer"));
+            foreach (Device device in Devices)
+                device.RaiseRunEvent(inBatch ? "batchend" : null, batch);
+            if (flagList.Contains("run"))
+                Run(batch, steps);
         }
 
         /// <summary>The running sequence, or null.</summary>
@@ -343,6 +356,31 @@ namespace Mivotor.Chromeleon.Kit
         {
             foreach (Device device in Devices)
                 device.RaiseBroadcast(broadcast);
+        }
+
+        /// <summary>Runs a checked program as a sequence of one injection: each time's steps, then that time's sync (or latch).</summary>
+        private void Run(Batch batch, List<IProgramStep> steps)
+        {
+            foreach (Device device in Devices)
+                device.RaiseRunEvent("sequencestart", batch);
+            foreach (Device device in Devices)
+                device.RaiseRunEvent("transfer", batch);
+            steps.Sort((a, b) => a.Retention.HundredthSeconds.CompareTo(b.Retention.HundredthSeconds));
+            foreach (IProgramStep step in steps)
+            {
+                if (step is LatchStep)
+                    foreach (Device device in Devices)
+                        device.RaiseRunEvent("latch", batch, step.Retention);
+                else if (step is CommandStep)
+                    ((Command)((CommandStep)step).Command).Run(step.Retention, new string[0], batch.RunContext);
+                else
+                {
+                    PropertyAssignmentStep assignment = (PropertyAssignmentStep)step;
+                    ((Property)assignment.Property).Set(Property.ValueOf(assignment.Value), step.Retention, batch.RunContext);
+                }
+            }
+            foreach (Device device in Devices)
+                device.RaiseRunEvent("sequenceend", batch);
         }
 
         public string Tree()
