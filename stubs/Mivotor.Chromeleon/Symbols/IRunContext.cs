@@ -29,7 +29,8 @@ namespace Mivotor.Chromeleon.Symbols
         bool IsManual { get; }
         bool IsSample { get; }
         bool IsEmergency { get; }
-        IEnumerable<IProgramStep> ProgramSteps { get; }
+        bool IsPowerFailure { get; }
+        IProgramSteps ProgramSteps { get; }
         IPrecondition Precondition(IDevice device);
         /// <summary>The time of the step being checked (null outside a program).</summary>
         RetentionTime ProgramTime { get; }
