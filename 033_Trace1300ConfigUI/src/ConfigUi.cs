@@ -225,7 +225,7 @@ namespace Trace1300.ConfigUI
 
         internal bool EnableDeviceTypeControls
         {
-            get { return this.Config.OperationMode == OperationMode.Server; }
+            get { return this.Config.OperationMode == OperationMode.OfflineRead; }
         }
 
         /// <summary>
@@ -310,7 +310,7 @@ namespace Trace1300.ConfigUI
         {
             get
             {
-                return this.Config.OperationMode != OperationMode.Server ? this.m_GcCfg.IpAddress : Resources.DemoMode;
+                return this.Config.OperationMode != OperationMode.OfflineRead ? this.m_GcCfg.IpAddress : Resources.DemoMode;
             }
         }
 
@@ -1404,7 +1404,7 @@ namespace Trace1300.ConfigUI
         /// </summary>
         public bool CheckDemoFileIsSelected()
         {
-            if ((this.m_GcCfg.OperationMode == OperationMode.Server) || (this.m_GcCfg.OperationMode == OperationMode.Local))
+            if ((this.m_GcCfg.OperationMode == OperationMode.OfflineRead) || (this.m_GcCfg.OperationMode == OperationMode.OfflineWrite))
             {
                 if (string.IsNullOrEmpty(this.m_GcCfg.SelectedSimulationFileName))
                 {
@@ -1422,7 +1422,7 @@ namespace Trace1300.ConfigUI
         /// </summary>
         public bool CheckIpAddress()
         {
-            if ((this.m_GcCfg.OperationMode == OperationMode.PC) || (this.m_GcCfg.OperationMode == OperationMode.Local))
+            if ((this.m_GcCfg.OperationMode == OperationMode.Online) || (this.m_GcCfg.OperationMode == OperationMode.OfflineWrite))
             {
                 IPAddress address;
                 if ((Config.IpAddress == null)

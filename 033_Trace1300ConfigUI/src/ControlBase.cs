@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Forms;
-using BrimerelFisher.GcUtils;
+using GcUtils;
+using ConfigurationHelper = GcUtils.ConfigurationHelper;
 using CmHelpers;
 
 namespace Trace1300.ConfigUI

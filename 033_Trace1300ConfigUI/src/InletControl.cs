@@ -3,10 +3,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using BrimerelFisher.GcUtils.ConfigurationHelper;
-using BrimerelFisher.GcUtils.Defines;
-using GcUtils = BrimerelFisher.GcUtils;
-using BrimerelFisher.CmHelpers;
+using GcUtils.ConfigurationHelper;
+using GcUtils.Defines;
+using CmHelpers;
 using Trace1300Utils;
 
 namespace Trace1300.ConfigUI

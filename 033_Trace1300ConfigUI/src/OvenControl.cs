@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using GcUtils.ConfigurationHelper;
 using GcUtils;
+using Defines = GcUtils.Defines;
 
 namespace Trace1300.ConfigUI
 {
@@ -49,9 +50,11 @@ namespace Trace1300.ConfigUI
                 m_ConfigUi = configUi;
                 m_BindingSource.Add(m_ConfigUi.Config);
 
-                numericUpDownMaximumTemperature.DataBindings.Add("Value", m_BindingSource,
+                // Bound to the configuration itself: Mono's binding throws on a three-level path
+                // through a BindingSource (the same path on the object binds).
+                numericUpDownMaximumTemperature.DataBindings.Add("Value", m_ConfigUi.Config,
                     "OvenConfig.TemperatureConfig.UpperLimit", true, DataSourceUpdateMode.OnPropertyChanged);
-                numericUpDownMinimumTemperature.DataBindings.Add("Value", m_BindingSource,
+                numericUpDownMinimumTemperature.DataBindings.Add("Value", m_ConfigUi.Config,
                     "OvenConfig.TemperatureConfig.LowerLimit", true, DataSourceUpdateMode.OnPropertyChanged);
 
                 checkBoxUseCryo.DataBindings.Add("CheckState", m_BindingSource, "OvenConfig.HasCryogenics", true, DataSourceUpdateMode.OnPropertyChanged);
@@ -115,10 +118,10 @@ namespace Trace1300.ConfigUI
             {
                 switch (m_ConfigUi.Config.UsedCryoType)
                 {
-                    case Defines.CryoGasType.Cryo1:
+                    case Defines.CryoGasType.Liquid_N2:
                         result = -100;
                         break;
-                    case Defines.CryoGasType.Cryo2:
+                    case Defines.CryoGasType.Liquid_CO2:
                         result = -50;
                         break;
                 }

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using GcUtils.ConfigurationHelper;
 using System.Collections.Generic;
 using GcUtils;
+using Defines = GcUtils.Defines;
 using System.Drawing;
 using System.Security.Permissions;
 using Trace1300.ConfigUI.Properties;

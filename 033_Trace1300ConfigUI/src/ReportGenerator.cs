@@ -427,10 +427,10 @@ namespace Trace1300.ConfigUI
                 sb.AppendFormat(CultureInfo.InvariantCulture, "{0}ADC full scale: {1}", GetLevel(level + 1), gdiCfg.SelectedAdcFullScale);
                 sb.AppendLine();
             }
-            else if (cfg.Type != DetectorType.Fid &&
-                cfg.Type != DetectorType.Tcd &&
-                cfg.Type != DetectorType.Ecd &&
-                cfg.Type != DetectorType.Discharge)
+            else if (cfg.Type != DetectorType.FID &&
+                cfg.Type != DetectorType.TCD &&
+                cfg.Type != DetectorType.ECD &&
+                cfg.Type != DetectorType.PDHID)
             {
                 sb.AppendFormat(CultureInfo.InvariantCulture, "{0}Makeup gas type: {1}", GetLevel(level + 1), cfg.SelectedMakeUpFlowGasType);
                 sb.AppendLine();
@@ -583,11 +583,11 @@ namespace Trace1300.ConfigUI
         {
             switch (mode)
             {
-                case OperationMode.Off:
+                case OperationMode.Online:
                     return "Off";
-                case OperationMode.ReadOnly:
+                case OperationMode.OfflineRead:
                     return "Read";
-                case OperationMode.FullSimulation:
+                case OperationMode.OfflineWrite:
                     return "Write";
                 default:
                     return "Unknown";

@@ -1,6 +1,8 @@
 namespace Trace1300.ConfigUI
 {
     using GcUtils;
+    using ConfigurationHelper = GcUtils.ConfigurationHelper;
+    using Defines = GcUtils.Defines;
     using System;
     using System.ComponentModel;
     using System.Globalization;

@@ -1,6 +1,7 @@
 namespace Trace1300.ConfigUI
 {
     using GcUtils;
+    using Defines = GcUtils.Defines;
     using System;
     using System.Linq;
     using System.Windows.Forms;

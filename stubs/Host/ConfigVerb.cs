@@ -48,6 +48,8 @@ namespace Host
             string configuration = File.ReadAllText(args[1]);
             var plugin = (IConfigurationPlugin)Activator.CreateInstance(pluginType);
             plugin.Configuration = configuration;
+            if (plugin is IConfigurationPluginSharedInstruments shared)
+                shared.InstrumentConfiguration = new HostInstruments(2);
             bool debug = args.Length > 2 && args[2] == "--debug";
             var exchange = new Exchange(DriverId(pluginType), configuration, Path.GetDirectoryName(path)) { DebugMode = debug };
             if (!Show(plugin, exchange, args.Skip(debug ? 3 : 2).ToArray()))
@@ -80,7 +82,17 @@ namespace Host
                 // Run outside the tick, so that the timer still ticks while a button's message box is open.
                 dialog.BeginInvoke((Action)(() =>
                 {
-                    RunSteps(dialog, queue);
+                    try
+                    {
+                        RunSteps(dialog, queue);
+                    }
+                    catch (Exception ex)
+                    {
+                        // What a step's handler throws is printed (Mono drops it with the BeginInvoke), and the dialog is cancelled.
+                        Console.WriteLine("step failed: " + ex);
+                        queue.Clear();
+                        dialog.DialogResult = DialogResult.Cancel;
+                    }
                     if (queue.Count == 0)
                         timer.Stop();
                 }));

@@ -147,6 +147,21 @@ namespace CmHelpers
             return PhysUnitConvert(from, to, value);
         }
 
+        /// <summary>A difference in <paramref name="from"/> given in the base unit of its dimension (bar for a pressure).</summary>
+        public double PhysUnitConvertToBaseDiff(PhysUnitEnum from, double value)
+        {
+            return value * Get(from).Factor / Get(BaseUnit(from)).Factor;
+        }
+
+        private static PhysUnitEnum BaseUnit(PhysUnitEnum unit)
+        {
+            string dimension = Get(unit).Dimension;
+            foreach (KeyValuePair<PhysUnitEnum, Unit> u in s_Units)
+                if (u.Value.Dimension == dimension)
+                    return u.Key;
+            return unit;
+        }
+
         public double PhysUnitConvert(PhysUnitEnum from, PhysUnitEnum to, double value)
         {
             if (from == to)
@@ -175,6 +190,17 @@ namespace CmHelpers
         public static UnitConversion.PhysUnitEnum PhysUnitFindName(this string name)
         {
             return s_Conversion.PhysUnitFindName(name);
+        }
+
+        /// <summary>The unit's name in plain (ASCII) letters.</summary>
+        public static string PhysUnitLatin(UnitConversion.PhysUnitEnum unit)
+        {
+            return s_Conversion.PhysUnitName(unit).Replace('µ', 'u').Replace("°", "deg ").Replace("²", "2");
+        }
+
+        public static bool PhysUnitIsConvertible(UnitConversion.PhysUnitEnum from, UnitConversion.PhysUnitEnum to)
+        {
+            return s_Conversion.PhysUnitIsConvertible(from, to);
         }
 
         public static UnitConversion.PhysUnitEnum PhysUnitFindLatin(string name)

@@ -1,8 +1,13 @@
 // Stand-in for the host kit's IInstrumentInfo: the host's instruments, handed to a configuration plug-in.
 namespace Mivotor.Chromeleon.DDK
 {
-    /// <summary>What the host tells a configuration plug-in about its instruments (no member is called yet).</summary>
+    /// <summary>What the host tells a configuration plug-in about its instruments.</summary>
     public interface IInstrumentInfo
     {
+        /// <summary>The instruments of the installation, one bit each.</summary>
+        InstrumentID InstrumentMap { get; }
+
+        /// <summary>The name of the instrument (or instruments) <paramref name="instrument"/>.</summary>
+        string GetInstrumentName(InstrumentID instrument);
     }
 }

@@ -4,5 +4,10 @@ namespace Mivotor.Chromeleon.DDK
     public enum InstrumentID
     {
         RunContext_InstrumentID_NONE = 0,
+        None = RunContext_InstrumentID_NONE,
+        Instrument1 = 1,
+        Instrument2 = 2,
+        Instrument3 = 4,
+        Instrument4 = 8,
     }
 }

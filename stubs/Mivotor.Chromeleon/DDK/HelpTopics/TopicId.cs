@@ -14,5 +14,14 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         ferHVF_C,
         ConfigSystemSettings,
         ConfigSignals,
+        TraceConfigurationGeneral,
+        TraceConfigurationTimebase,
+        TraceConfigurationOven,
+        TraceConfigurationInlets,
+        TraceConfigurationDetectors,
+        TraceConfigurationAuxHeaters,
+        TraceConfigurationAuxCarriers,
+        TraceConfigurationRelays,
+        TraceConfigurationSignals,
     }
 }

@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Xml;
+using Host;
+using Mivotor.Chromeleon.DDK;
+using Trace1300.ConfigUI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Trace1300.ConfigUI.Tests
+{
+    /// <summary>
+    /// The TRACE 1300 dialog as the host opens it: Configuration and the host's instruments set, ShowConfigurationDialog
+    /// with the host's exchange (answered by its stand-in TRACE 1300 driver), the steps run once it shows.
+    /// </summary>
+    public class ConfigUiTests
+    {
+        private static readonly string Sample = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Trace1300Config.xml"));
+
+        private static ConfigUi Plugin(string xml)
+        {
+            var plugin = new ConfigUi { Configuration = xml, InstrumentConfiguration = new HostInstruments(2) };
+            return plugin;
+        }
+
+        /// <summary>Opens the dialog; the driver holds <paramref name="driverXml"/> (the sample where null).</summary>
+        private static bool Open(ConfigUi plugin, out ConfigVerb.Exchange exchange, string driverXml, params string[] steps)
+        {
+            exchange = new ConfigVerb.Exchange("TRACE1300Series", driverXml ?? Sample, AppDomain.CurrentDomain.BaseDirectory);
+            return ConfigVerb.Show(plugin, exchange, steps);
+        }
+
+        private static string Node(string xml, string path)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.SelectSingleNode("/Configuration/Driver/Trace1300Config/" + path).InnerText;
+        }
+
+        private static string Output(Action action)
+        {
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void Job1_OpeningAsksTheDemoFilesAndShowsEveryTab()
+        {
+            var plugin = Plugin(Sample);
+            Assert.False(Open(plugin, out var exchange, null, "tab=Aux heaters", "tab=Signals", "tab=Relays", "cancel"));
+            Assert.Contains("<RequestType>RequestFileNames</RequestType>", exchange.Requests[0]);
+        }
+
+        [Fact]
+        public void Job2_GeneralSettingsReachTheConfiguration()
+        {
+            var plugin = Plugin(Sample);
+            Assert.True(Open(plugin, out _, null, "textBoxDeviceName=GC_Left", "radioButtonDemoOff", "ok"));
+            string xml = plugin.Configuration;
+            Assert.Equal("GC_Left", Node(xml, "OvenConfig/ModuleName"));
+            Assert.Equal("Online", Node(xml, "OperationMode"));
+            Assert.Equal("127.0.0.1", plugin.ConnectInfo);
+        }
+
+        [Fact]
+        public void Job4_AuxiliaryCarrierLeftUnused()
+        {
+            var plugin = Plugin(Sample);
+            Assert.True(Open(plugin, out _, null, "tab=tabPageAuxiliaryCarriers", "checkBoxCarrierUsed1_1=False", "ok"));
+            Assert.Equal("false", Node(plugin.Configuration, "InstalledAuxModuleConfigs/AuxModuleConfig/AuxPressure1/IsUsed"));
+        }
+
+        [Fact]
+        public void Job7_GetTakesTheInstrumentsFirmwareAndKeepsTheNames()
+        {
+            var plugin = Plugin(Sample);
+            string instrument = Sample.Replace("<MainFirmwareVersion>1.2</MainFirmwareVersion>", "<MainFirmwareVersion>2.5</MainFirmwareVersion>");
+            Assert.True(Open(plugin, out var exchange, instrument, "textBoxDeviceName=GC_Left", "buttonGet", "ok", "ok"));
+            Assert.Equal("2.5", Node(plugin.Configuration, "MainFirmwareVersion"));
+            Assert.Equal("GC_Left", Node(plugin.Configuration, "OvenConfig/ModuleName"));
+            Assert.Contains("<RequestType>SetConfiguration</RequestType>", exchange.Requests[exchange.Requests.Count - 1]);
+        }
+
+        [Theory]
+        [InlineData("textBoxDeviceName=GC Left")]
+        [InlineData("textBoxDeviceName=FrontInlet")]
+        public void Job8_InvalidOrRepeatedNameKeepsTheDialogOpen(string step)
+        {
+            var plugin = Plugin(Sample);
+            Assert.False(Open(plugin, out var exchange, null, step, "ok", "ok", "cancel"));
+            Assert.DoesNotContain(exchange.Requests, r => r.Contains("SetConfiguration"));
+        }
+
+        [Fact]
+        public void Job9_ReportNamesModeInstrumentsAndModules()
+        {
+            string report = Plugin(Sample).ConfigurationReport;
+            Assert.Contains("Simulation mode: Read", report);
+            Assert.Contains("Front instrument: Instrument_1", report);
+            Assert.Contains("Module name: FID_Front (Detector)", report);
+        }
+
+        [Fact]
+        public void Job10_HelpFollowsTheTab()
+        {
+            string output = Output(() => Open(Plugin(Sample), out _, null, "tab=tabPageOven", "F1", "cancel"));
+            Assert.Contains("help: TraceConfigurationOven", output);
+        }
+
+        [Fact]
+        public void DemoReadShowsNoAddressAndTheTimebasesNameTheirSide()
+        {
+            var plugin = Plugin(Sample);
+            Assert.Equal("Demo mode", plugin.ConnectInfo);
+            Assert.Equal("Front and back", plugin.InstrumentInfo(InstrumentID.Instrument1));
+            Assert.Equal("", plugin.InstrumentInfo(InstrumentID.Instrument2));
+        }
+
+        [Fact]
+        public void AttachingMovesOnlyTheSideMoreThanOneBitAway()
+        {
+            var plugin = Plugin(Sample.Replace("<BackTimebaseVector>1</BackTimebaseVector>", "<BackTimebaseVector>3</BackTimebaseVector>"));
+            plugin.AttachedTo = 7;
+            Assert.Equal("4", Node(plugin.Configuration, "FrontTimebaseVector"));
+            Assert.Equal("3", Node(plugin.Configuration, "BackTimebaseVector"));
+        }
+    }
+}
