@@ -101,7 +101,17 @@ namespace Host
                 // Run outside the tick, so that the timer still ticks while a button's message box is open.
                 dialog.BeginInvoke((Action)(() =>
                 {
-                    RunSteps(dialog, queue);
+                    try
+                    {
+                        RunSteps(dialog, queue);
+                    }
+                    catch (Exception ex)
+                    {
+                        // What a step's handler throws is printed (Mono drops it with the BeginInvoke), and the dialog is cancelled.
+                        Console.WriteLine("step failed: " + ex);
+                        queue.Clear();
+                        dialog.DialogResult = DialogResult.Cancel;
+                    }
                     if (queue.Count == 0)
                         timer.Stop();
                 }));
@@ -338,6 +348,8 @@ namespace Host
 
             /// <summary>Every instrument of the host: the device is attached to all of them.</summary>
             public long InstrumentMap => (1L << m_Instruments.Length) - 1;
+
+            InstrumentID IInstrumentInfo.InstrumentMap => (InstrumentID)InstrumentMap;
 
             public string GetInstrumentName(InstrumentID instrument)
             {

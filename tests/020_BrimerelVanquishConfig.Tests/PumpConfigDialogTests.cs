@@ -40,6 +40,7 @@ namespace VanquishConfig.Tests
             }
 
             public string GetInstrumentName(InstrumentID instrument) => (long)instrument == 1 ? "HPLC" : (long)instrument == 2 ? "UHPLC" : "";
+            public InstrumentID InstrumentMap => (InstrumentID)3;
 
             public void SendReceive(string inputString, out string outputString)
             {

@@ -4,7 +4,10 @@ namespace Mivotor.Chromeleon.DDK
     /// <summary>What the host tells a configuration plug-in about its instruments.</summary>
     public interface IInstrumentInfo
     {
-        /// <summary>The name of the instrument <paramref name="instrument"/> (one bit); empty where the host has none.</summary>
+        /// <summary>The instruments of the installation, one bit each.</summary>
+        InstrumentID InstrumentMap { get; }
+
+        /// <summary>The name of the instrument (or instruments) <paramref name="instrument"/>.</summary>
         string GetInstrumentName(InstrumentID instrument);
     }
 }

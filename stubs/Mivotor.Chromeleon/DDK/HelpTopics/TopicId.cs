@@ -24,5 +24,14 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         VanquishPump_Signals,
         VanquishPump_Relays,
         VanquishPump_Inputs,
+        TraceConfigurationGeneral,
+        TraceConfigurationTimebase,
+        TraceConfigurationOven,
+        TraceConfigurationInlets,
+        TraceConfigurationDetectors,
+        TraceConfigurationAuxHeaters,
+        TraceConfigurationAuxCarriers,
+        TraceConfigurationRelays,
+        TraceConfigurationSignals,
     }
 }
