@@ -145,7 +145,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
             for (int count = 1; count <= totalScans; count++)
             {
 
-                ScanData scanData = rawFile.GetRawScan(count).ToScanData();
+                ScanData scanData = rawFile.GetRawScan(scanNumbers[count - 1]).ToScanData();
 
                 var newPointList = new DataPointList();
 
@@ -156,15 +156,15 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                 }
 
                 // SpectrumMetaData
-                var time = rawFile.RTFromScanNumber(count);
+                var time = rawFile.RTFromScanNumber(scanNumbers[count - 1]);
                 var spectrumMetaData = new SpectrumMetadata(time)
                 {
                     ScanAxis = new Axis(),
                     SignalAxis = new Axis()
                 };
 
-                spectralFieldMetadata.ScanAxis.Unit = Resources.Axis_Unit_NM;
-                spectralFieldMetadata.SignalAxis.Unit = Resources.Axis_Unit_UAU;
+                spectrumMetaData.ScanAxis.Unit = Resources.Axis_Unit_NM;
+                spectrumMetaData.SignalAxis.Unit = Resources.Axis_Unit_UAU;
 
                 sfWriter.AppendSpectrum(newPointList, (ISpectrumMetadata)spectrumMetaData);
             }

@@ -54,7 +54,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                             return null;
                         }
 
-                        var seq = new Sequence { Parent = parent };
+                        var seq = new Mivotor.Chromeleon.Data.Sequence { Parent = parent };
                         converter = seq;
                         // Keep track of this proc method...            
                         var procMethod = converter.ProcessingMethods.AddNew() as IProcessingMethod;

@@ -37,7 +37,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
 
             // The privilege is checked before any file is opened. Without it, the user sees an
             // event and nothing is imported.
-            if (!Logon.LogonData.HasPrivilege("ImportNonChromeleonData"))
+            if (!Mivotor.Chromeleon.Common.UserManagement.Logon.LogonData.HasPrivilege("ImportNonChromeleonData"))
             {
                 ImportHelper.RaiseImportEvent(this, ImportEventArgs.GeneralError(Brimerel.DataImport.Utilities.Properties.Resources.NoPrivilege_NonCMBX));
                 return null;
