@@ -82,6 +82,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             public IConstraintError ConstraintError { get { return m_Error; } }
             public ValidationState ValidationState { get; private set; }
             public bool AllowNullValue { get; set; } = true;
+            public ISymbol Symbol { get { return m_Step.Symbol; } }
             public ISymbolValue SymbolValue { get { return this; } }
             public IValueExpression ValueExpression { get { return this; } }
 
@@ -89,6 +90,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             {
                 get { return m_Step.Value; }
                 set { m_Step.Value = value; m_Step.Text = null; Changed(); }
+            }
+
+            public ParseResult ValidateValue(string text)
+            {
+                return NumericType.Check(m_Type, text);
             }
 
             public string BindingValue
