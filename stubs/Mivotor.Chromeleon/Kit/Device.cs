@@ -32,6 +32,58 @@ namespace Mivotor.Chromeleon.Kit
         public event SequenceChangeEventHandler OnSequenceChange;
         public event SequencePreflightEventHandler OnSequenceEnd;
         public event BroadcastEventHandler OnBroadcast;
+        public event BroadcastEventHandler OnPreflightBroadcast;
+        public event SamplePreflightEventHandler OnBatchPreflightSample;
+
+        public bool DelayTermination { get; set; }
+        public int TerminationTimeout { get; set; }
+        public bool ImmediateNotReady { get; set; }
+        /// <summary>The sample audit messages belong to (0: none).</summary>
+        public int AuditContextSample { get; private set; }
+        /// <summary>The reason the driver gave when it last aborted the running sample, or null.</summary>
+        public string AbortedSample { get; private set; }
+        public InjectHandler InjectHandler { get; private set; }
+
+        public IInjectHandler CreateInjectHandler(ITypeDouble speedType, ITypeInt volumeType)
+        {
+            InjectHandler = new InjectHandler(this, (DoubleType)speedType, (IntType)volumeType);
+            return InjectHandler;
+        }
+
+        public void AbortSample(string message)
+        {
+            lock (Ddk.Lock)
+                AbortedSample = message;
+            Ddk.Audit(this, AuditLevel.Abort, "sample aborted: " + message);
+        }
+
+        public void SetAuditContextSample(int sample)
+        {
+            lock (Ddk.Lock)
+                AuditContextSample = sample;
+        }
+
+        /// <summary>The host starts a sequence: the batch preflight, each sample, then the sequence start.</summary>
+        public void SequenceStart(ISequencePreflight sequence)
+        {
+            BatchPreflightEventHandler begin = OnBatchPreflightBegin;
+            if (begin != null)
+                begin(new BatchPreflightEventArgs((IBatchPreflight)sequence));
+            SamplePreflightEventHandler sample = OnBatchPreflightSample;
+            if (sample != null)
+                foreach (ISamplePreflight s in sequence.Samples)
+                    sample(new SamplePreflightEventArgs(s));
+            SequencePreflightEventHandler handler = OnSequenceStart;
+            if (handler != null)
+                handler(new SequencePreflightEventArgs(sequence, RunContext.Manual()));
+        }
+
+        public void SequenceEnd(ISequencePreflight sequence)
+        {
+            SequencePreflightEventHandler handler = OnSequenceEnd;
+            if (handler != null)
+                handler(new SequencePreflightEventArgs(sequence, RunContext.Manual()));
+        }
 
         public IFlowHandler CreateFlowHandler(ITypeDouble flowType, int numberOfComponents, int numberOfFlowUnits)
         {
@@ -172,18 +224,36 @@ namespace Mivotor.Chromeleon.Kit
         /// <summary>A preflight of a program: begin, the program's steps (property and command handlers), end.</summary>
         public void RunPreflight(IRunContext runContext)
         {
+            RunPreflight(runContext, false);
+        }
+
+        /// <summary>
+        /// With transfer, OnTransferPreflightToRun follows the end: the checked program is handed to the run.
+        /// Broadcast steps go to OnPreflightBroadcast; the run context's program time is each step's.
+        /// </summary>
+        public void RunPreflight(IRunContext runContext, bool transfer)
+        {
             PreflightEventHandler begin = OnPreflightBegin;
             if (begin != null)
                 begin(new PreflightEventArgs(runContext));
             foreach (IProgramStep step in runContext.ProgramSteps)
             {
+                RunContext context = runContext as RunContext;
+                if (context != null)
+                    context.ProgramTime = step.Retention;
+                IBroadcastStep broadcast = step as IBroadcastStep;
+                if (broadcast != null && OnPreflightBroadcast != null)
+                    OnPreflightBroadcast(new BroadcastEventArgs(broadcast.Broadcast, runContext));
+                RampStep ramp = step as RampStep;
+                if (ramp != null && ramp.Property.Device == this)
+                    ramp.Property.SetRamp(ramp.Start, ramp.End, ramp.Duration.Minutes, runContext, true);
                 if (step is LatchStep)
                     OnPreflightLatch?.Invoke(new PreflightEventArgs(runContext));
                 if (step.Retention.HundredthSeconds > 0)
                     OnPreflightSync?.Invoke(new PreflightEventArgs(runContext));
                 CommandStep commandStep = step as CommandStep;
-                if (commandStep != null && ((Symbol)commandStep.Command).Device == this)
-                    ((Command)commandStep.Command).Preflight(step.Retention, runContext);
+                if (commandStep != null && commandStep.Command != null && ((Symbol)commandStep.Command).Device == this)
+                    ((Command)commandStep.Command).Preflight(step.Retention, runContext, commandStep.Values);
                 PropertyAssignmentStep assignment = step as PropertyAssignmentStep;
                 if (assignment != null && ((Symbol)assignment.Property).Device == this)
                     ((Property)assignment.Property).Preflight(assignment.Value, step.Retention, runContext);
@@ -191,6 +261,9 @@ namespace Mivotor.Chromeleon.Kit
             PreflightEventHandler handler = OnPreflightEnd;
             if (handler != null)
                 handler(new PreflightEventArgs(runContext));
+            PreflightEventHandler toRun = OnTransferPreflightToRun;
+            if (transfer && toRun != null)
+                toRun(new PreflightEventArgs(runContext));
         }
 
         internal T Add<T>(T symbol) where T : Symbol
@@ -214,6 +287,7 @@ namespace Mivotor.Chromeleon.Kit
                 case StandardPropertyID.HighLimit: return "UpperLimit";
                 case StandardPropertyID.ErrorLimit: return "ErrorLimit";
                 case StandardPropertyID.WarningLimit: return "WarningLimit";
+                case StandardPropertyID.EditInfo: return "EditInfo";
                 default: throw new ArgumentOutOfRangeException("id");
             }
         }

@@ -29,5 +29,12 @@ namespace Mivotor.Chromeleon.Kit
         public IList<IBatchEntryPreflight> Entries { get { return new IBatchEntryPreflight[] { this }; } }
         public IList<ISamplePreflight> Samples { get { return new ISamplePreflight[] { this }; } }
         public ISamplePreflight EmergencyProgramPreflight { get { return null; } }
+        public ISamplePreflight RunningSample { get { return this; } }
+        public int RunningIndex { get { return 0; } }
+        public int? FirstPreparingIndex { get; set; }
+        public int? LastPreparingIndex { get; set; }
+        public bool UpdatesWanted { get; set; }
+        public string Position { get { return "1"; } }
+        public SampleType SampleType { get { return SampleType.Unknown; } }
     }
 }
