@@ -85,6 +85,18 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
+        public void Job9_DebugModeWritesTheDumpFileBesideTheDriver()
+        {
+            string folder = System.IO.Path.GetDirectoryName(typeof(TriPlus300HSDriver).Assembly.Location);
+            foreach (string old in System.IO.Directory.GetFiles(folder, "TriPlus300HS_*.dmp"))
+                System.IO.File.Delete(old);
+            using (new DriverHost(DriverHost.Demo.Replace("<PressureUnit>", "<EnableDebugMode>True</EnableDebugMode><PressureUnit>"), false))
+                Assert.NotEmpty(System.IO.Directory.GetFiles(folder, "TriPlus300HS_*.dmp"));
+            foreach (string dump in System.IO.Directory.GetFiles(folder, "TriPlus300HS_*.dmp"))
+                System.IO.File.Delete(dump);
+        }
+
+        [Fact]
         public void Job9_WithoutDemoModeTheAbsentDeviceFailsTheConnect()
         {
             using (var host = new DriverHost("<TriPlus300HSConfiguration><IsDemoModeActive>False</IsDemoModeActive><PressureUnit>Bar</PressureUnit></TriPlus300HSConfiguration>", false))
