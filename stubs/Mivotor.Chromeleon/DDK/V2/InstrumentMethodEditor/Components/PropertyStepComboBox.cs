@@ -27,12 +27,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 m_Controller = Bind(page);
         }
 
-        /// <summary>The list holds the property's legal values, then the controller shows the method's one.</summary>
+        /// <summary>The list holds the property's discrete values (a named one by its name), then the controller shows the method's one.</summary>
         private PropertyStepTextController Bind(Page page)
         {
             var property = ((Symbol)page.Symbol).Find(SymbolPath) as NumericProperty;
-            if (property != null)
-                Items.AddRange(property.DataType.Values.Select(v => (object)property.DataType.ToString(v)).ToArray());
+            if (property != null && property.DataType.DiscreteValues != null)
+                Items.AddRange(property.DataType.DiscreteValues.Select(v => (object)(v.Name.Length > 0 ? v.Name : property.DataType.ToString(v.Value))).ToArray());
             return new PropertyStepTextController(page, this, SymbolPath);
         }
     }

@@ -26,8 +26,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
             var combo = control as ComboBox;
-            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && combo.Items.IndexOf(m_Value.BindingValue) < 0)
-                combo.Items.Add(m_Value.BindingValue);
+            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && combo.Items.IndexOf(DisplayText) < 0)
+                combo.Items.Add(DisplayText);
             Show();
             if (combo != null)
                 combo.SelectedIndexChanged += (s, e) => Write();
@@ -104,10 +104,21 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Showing = true;
             var combo = m_Control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
-                combo.SelectedIndex = combo.Items.IndexOf(m_Value.BindingValue);
+                combo.SelectedIndex = combo.Items.IndexOf(DisplayText);
             else
-                m_Control.Text = m_Value.BindingValue;
+                m_Control.Text = DisplayText;
             m_Showing = false;
+        }
+
+        /// <summary>The value as the control shows it: a named value by its name.</summary>
+        private string DisplayText
+        {
+            get
+            {
+                var property = m_Value.Symbol as NumericProperty;
+                var value = m_Value.Value;
+                return property != null && value.HasValue ? property.DataType.ToString(value, new FormatInfo(true)) : m_Value.BindingValue;
+            }
         }
 
         internal void Write()

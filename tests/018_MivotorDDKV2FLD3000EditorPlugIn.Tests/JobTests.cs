@@ -1,0 +1,92 @@
+using System.Linq;
+using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
+using Mivotor.DDK.V2.FLD3000.EditorPlugIn.Properties;
+using Xunit;
+
+namespace FLD3000.EditorPlugIn.Tests
+{
+    /// <summary>One test per job of issue 22, through the plug-in as the host starts it.</summary>
+    public class JobTests
+    {
+        [Fact]
+        public void FlowCellTemperatureFollowsItsControlCheckBox()
+        {
+            using (var editor = new Editor())
+            {
+                editor.General.RaiseEnter();
+                var temperature = Editor.Find<PropertyStepTextBox>(editor.General, "tebo_flowCellTemp");
+                Editor.Find<PropertyStepCheckBox>(editor.General, "m_tempCtrlCheckBo").Checked = true;
+                Assert.True(temperature.Enabled);
+                temperature.Text = "30";
+                Assert.Contains("FLD.FlowCell.Temperature.Nominal = 30.0 °C", editor.Steps(SeparationMethodStage.DeviceCommands));
+                Editor.Find<PropertyStepCheckBox>(editor.General, "m_tempCtrlCheckBo").Checked = false;
+                Assert.False(temperature.Enabled);
+            }
+        }
+
+        [Fact]
+        public void PeakWidthGivesRateAndResponseTime()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Channels.RaiseEnter();
+                editor.Channel(0).Activated = true;
+                Editor.Find<CheckBox>(editor.Channels, "m_CheckBoxUseRecommendedValues").Checked = true;
+                Editor.Find<TextBox>(editor.Channels, "m_TextBoxPeakwidth").Text = "0.05";
+                var steps = editor.Steps(SeparationMethodStage.DeviceCommands);
+                Assert.Contains("FLD.Data_Collection_Rate.Nominal = 10.0 Hz", steps);
+                Assert.Contains("FLD.ResponseTime = 1.0 s", steps);
+            }
+        }
+
+        [Fact]
+        public void FastRateSwitchesTheLampModeToStandard()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Channels.RaiseEnter();
+                editor.Channel(0).Activated = true;
+                Editor.Find<ComboBox>(editor.Channels, "m_LampModeController").SelectedItem = "LongLife";
+                Editor.Find<CheckBox>(editor.Channels, "m_CheckBoxUseRecommendedValues").Checked = true;
+                Editor.Find<TextBox>(editor.Channels, "m_TextBoxPeakwidth").Text = "0.01";
+                Assert.Equal("Standard", Editor.Find<ComboBox>(editor.Channels, "m_LampModeController").Text);
+                Assert.Equal(Resources.ToolTipLampModeChangedToStandard, Editor.Find<Label>(editor.Channels, "laRecommendedLampMode").Text);
+                Assert.Contains("FLD.LampMode = 2", editor.Steps(SeparationMethodStage.DeviceCommands));
+            }
+        }
+
+        [Fact]
+        public void FinishOfAChangedMethodAddsAutoZeroAndBaselineBehaviorOnce()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Channel(0).Activated = true;
+                editor.Session.Finish();
+                editor.Session.Finish();
+                Assert.Equal(new[] { "FLD.AutoZero" }, editor.Steps(SeparationMethodStage.Initial));
+                Assert.Single(editor.Steps(SeparationMethodStage.DeviceCommands), "FLD.BaselineBehavior = 2");
+            }
+        }
+
+        [Fact]
+        public void EmissionTooCloseToExcitationIsMarked()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Channels.RaiseEnter();
+                editor.Channel(0).Activated = true;
+                var grid = Editor.Find<ChannelGridControl>(editor.Channels, "m_channelGridControl");
+                var table = (DataGridView)grid.Controls[0];
+                var cell = table.Rows[0].Cells[table.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == Resources.ColumnName_Emission).Index];
+                var emission = (SymbolValue)grid.GetSymbolValue("EmWavelength", 0);
+                cell.Value = "285";
+                Assert.True(emission.ConstraintError.HasError);
+                cell.Value = "340";
+                Assert.False(emission.ConstraintError.HasError);
+            }
+        }
+    }
+}
