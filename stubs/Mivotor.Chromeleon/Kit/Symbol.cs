@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Kit
 
         public string Name { get; private set; }
         public virtual ISymbol Owner { get { return Device == this ? null : Device; } }
-        public SymbolType Type
+        SymbolType ISymbol.Type
         {
             get { return this is Device ? SymbolType.DEVICE : this is Property ? SymbolType.PROPERTY : this is Command ? SymbolType.COMMAND : SymbolType.STRUCT; }
         }
