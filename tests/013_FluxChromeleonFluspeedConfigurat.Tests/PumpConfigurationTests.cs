@@ -217,6 +217,8 @@ namespace Fluspeed.Configuration.Tests
 
             public bool DebugMode => false;
 
+            public void GetPortNames(PortTypes type, out string portNamesXml) => portNamesXml = "<PortNames/>";
+
             public void SendReceive(string inputString, out string outputString) => SendReceiveEx(inputString, out outputString);
 
             public void SendReceiveEx(string inputString, out string outputString)
@@ -299,6 +301,8 @@ namespace Fluspeed.Configuration.Tests
             public IWin32Window ParentWindow => null;
 
             public bool DebugMode => false;
+
+            public void GetPortNames(PortTypes type, out string portNamesXml) => portNamesXml = "<PortNames/>";
         }
     }
 }

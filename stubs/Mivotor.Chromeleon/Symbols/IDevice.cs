@@ -38,5 +38,16 @@ namespace Mivotor.Chromeleon.Symbols
         event SequenceChangeEventHandler OnSequenceChange;
         event SequencePreflightEventHandler OnSequenceEnd;
         event BroadcastEventHandler OnBroadcast;
+        event BroadcastEventHandler OnPreflightBroadcast;
+        event SamplePreflightEventHandler OnBatchPreflightSample;
+        IInjectHandler CreateInjectHandler(ITypeDouble speedType, ITypeInt volumeType);
+        /// <summary>While true the host waits, up to TerminationTimeout seconds, before it ends the sample.</summary>
+        bool DelayTermination { get; set; }
+        int TerminationTimeout { get; set; }
+        bool ImmediateNotReady { get; set; }
+        /// <summary>The driver aborts the running sample, with its reason.</summary>
+        void AbortSample(string message);
+        /// <summary>Audit messages from now on belong to that sample of the sequence (0: none).</summary>
+        void SetAuditContextSample(int sample);
     }
 }

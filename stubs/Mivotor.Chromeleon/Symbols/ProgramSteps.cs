@@ -6,10 +6,22 @@ namespace Mivotor.Chromeleon.Symbols
     {
         IPropertyValue StartValue { get; }
         IPropertyValue EndValue { get; }
+        RetentionTime Duration { get; }
     }
 
     /// <summary>A Latch step: the run waits for a device's signal.</summary>
     public interface ILatchStep : IProgramStep
+    {
+    }
+
+    /// <summary>A step that sends a broadcast (Inject, Hold, ...).</summary>
+    public interface IBroadcastStep : IProgramStep
+    {
+        Broadcast Broadcast { get; }
+    }
+
+    /// <summary>A Sync step: the run waits for the other devices.</summary>
+    public interface ISyncStep : IProgramStep
     {
     }
 }
