@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
             var combo = control as ComboBox;
-            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && combo.Items.IndexOf(DisplayText) < 0)
+            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && !combo.Items.Contains(DisplayText) && !combo.Items.Contains(m_Value.BindingValue))
                 combo.Items.Add(DisplayText);
             Show();
             if (combo != null)
@@ -104,7 +104,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Showing = true;
             var combo = m_Control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
-                combo.SelectedIndex = combo.Items.IndexOf(DisplayText);
+                combo.SelectedIndex = combo.Items.Contains(DisplayText) ? combo.Items.IndexOf(DisplayText) : combo.Items.IndexOf(m_Value.BindingValue);
             else
                 m_Control.Text = DisplayText;
             m_Showing = false;
