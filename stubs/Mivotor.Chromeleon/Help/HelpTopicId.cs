@@ -3,6 +3,9 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        DD_DLGD_MainPage_Channels_VM = 35001100,
+        DD_21LD_ChannelPage_LearnMore_CMD = 35001200,
+        SeqTranslationDialog = 35001500,
         EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }
 }

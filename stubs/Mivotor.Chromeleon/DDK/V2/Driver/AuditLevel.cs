@@ -4,13 +4,23 @@ namespace Mivotor.Chromeleon.DDK.V2.Driver
     /// <summary>
     /// Higher values reach further; a symbol at MethodInfo or above belongs to the method's
     /// information; Invisible is the lowest level the method editor still knows of, and below it
-    /// (e.g. -100) a symbol is hidden from the editor. Other values are plain numbers.
+    /// (Masked) a symbol is hidden from the editor. Other values are plain numbers. Warning and
+    /// Error are the levels of a message to the user.
     /// </summary>
     public enum AuditLevel
     {
+        Masked = -128,
         Invisible = -64,
         MethodInfo = -32,
         /// <summary>Shown to every user.</summary>
         AllUsers = 0,
+        /// <summary>A user's symbol: the same level as AllUsers.</summary>
+        User = AllUsers,
+        /// <summary>A symbol of the device's service.</summary>
+        Device = 16,
+        /// <summary>A symbol of the system's service.</summary>
+        System = 32,
+        Warning = 100,
+        Error = 200,
     }
 }

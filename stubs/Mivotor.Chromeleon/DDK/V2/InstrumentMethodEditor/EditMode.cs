@@ -7,5 +7,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         InstrumentMethod,
         /// <summary>An instrument method opened for editing.</summary>
         EditMethod,
+        /// <summary>The name some plug-ins give InstrumentMethod.</summary>
+        Create = InstrumentMethod,
+        /// <summary>The name some plug-ins give InstrumentMethod.</summary>
+        Standard = InstrumentMethod,
+        /// <summary>The name some plug-ins give EditMethod.</summary>
+        Edit = EditMethod,
+        /// <summary>The name some plug-ins give EditMethod.</summary>
+        Editing = EditMethod,
+        /// <summary>A device's settings edited from its configuration.</summary>
+        ConfigureDevice,
+        /// <summary>The method is only looked at (data analysis).</summary>
+        Analysis,
     }
 }

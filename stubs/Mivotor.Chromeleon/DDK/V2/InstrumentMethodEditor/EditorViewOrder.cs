@@ -5,5 +5,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         Detector = 400,
         UvDetectorChannels = 410,
+        DetectorImpl = 420,
     }
 }

@@ -8,5 +8,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ISymbol Symbol { get; }
         /// <summary>A new method acquires the channel.</summary>
         bool InitiallyActivated { get; set; }
+        /// <summary>The channel's command that starts its acquisition.</summary>
+        ICommand AcquisitionOnCommand { get; }
     }
 }

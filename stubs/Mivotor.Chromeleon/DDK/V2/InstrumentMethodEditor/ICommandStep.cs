@@ -27,6 +27,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 
     public interface ICommandParameterValue
     {
+        /// <summary>The value as text.</summary>
+        string BindingValue { get; }
         ISymbolValue SymbolValue { get; }
         IValueExpression ValueExpression { get; }
     }

@@ -1,10 +1,13 @@
 // Stand-in for the host kit's detector of the instrument system (V2).
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 using System;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IDetector
     {
+        /// <summary>The detector's device.</summary>
+        ISymbol Symbol { get; }
         IChannelDescriptionCollection Channels { get; }
         /// <summary>True when the method uses the detector.</summary>
         bool Selected { get; }

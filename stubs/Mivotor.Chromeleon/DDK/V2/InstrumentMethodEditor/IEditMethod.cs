@@ -1,4 +1,6 @@
 // Stand-in for the host kit's edited instrument method (V2).
+using System;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
@@ -10,6 +12,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         EditMode Mode { get; }
         /// <summary>The root of the instrument's symbols: its devices and the instrument's own commands (e.g. Wait).</summary>
         ISymbol SymbolTable { get; }
+        /// <summary>True once a page changed the method.</summary>
+        bool Modified { get; }
+        void SetModified();
+        /// <summary>Raised before the method is saved.</summary>
+        event EventHandler<MethodValidationArgs> MethodValidationEvent;
+        /// <summary>The time step of the timed program at that time, made when missing.</summary>
+        ITimeStep GetOrCreateTimeStep(MethodTime time);
+        /// <summary>A step of the command that the method keeps at the given place of the stage.</summary>
+        ISymbolStep CreateStepLink(ICommand command, IEditorComponent component, SeparationMethodStage stage, StepLinkPosition position);
         /// <summary>A new step for the symbol, not yet in any time step.</summary>
         ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component);
         IMethodStages Stages { get; }

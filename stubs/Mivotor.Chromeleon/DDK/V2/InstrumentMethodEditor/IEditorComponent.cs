@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         IEditMethod EditMethod { get; }
         bool Enabled { get; set; }
         /// <summary>Enables or disables the component; with updateScript the method's steps follow.</summary>
-        void SetEnabled(bool enabled, bool updateScript);
+        void SetEnabled(bool enabled, bool synchronizeValue);
         /// <summary>A new step for the symbol, made by this component, not yet in any time step.</summary>
         ISymbolStep CreateStep(ISymbol symbol);
         event EventHandler<PageEnterArgs> PageEnterEvent;
@@ -18,5 +18,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         event EventHandler<PageValidationArgs> PageValidationEvent;
         /// <summary>Raised when the wizard finishes, before the method is written.</summary>
         event EventHandler<EventArgs> WizardFinishEvent;
+        /// <summary>Raised when the host opens the method in its pages (a device view session).</summary>
+        event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent;
+        event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent;
+        event EventHandler<EnabledChangedEventArgs> EnabledChanged;
     }
 }

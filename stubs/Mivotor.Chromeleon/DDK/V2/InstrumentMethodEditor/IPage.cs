@@ -6,5 +6,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         IEditorComponent Component { get; }
         /// <summary>A page that is not visible is skipped by the wizard.</summary>
         bool Visible { get; set; }
+        bool Enabled { get; set; }
     }
 }

@@ -9,5 +9,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         IList<ISymbolStep> SymbolSteps { get; }
         MethodTime Time { get; }
+        IStage Stage { get; }
     }
 }

@@ -4,5 +4,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public enum WizardPageOrder
     {
         UvDetectorChannels = 410,
+        DetectorImpl = 420,
     }
 }

@@ -10,5 +10,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         }
 
         public bool UseNames { get; set; }
+
+        /// <summary>A value in its type's digits, by number.</summary>
+        public static readonly FormatInfo DefaultFormat = new FormatInfo(false);
     }
 }

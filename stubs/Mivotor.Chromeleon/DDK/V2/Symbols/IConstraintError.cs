@@ -6,5 +6,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         void SetError(string message);
         void SetError(string message, ConstraintErrorSeverity severity);
         void ResetError();
+        bool HasError { get; }
+        ConstraintErrorSeverity Severity { get; }
     }
 }

@@ -32,6 +32,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
 
         /// <summary>The time in minutes; Initial counts as 0.</summary>
         public double Minutes { get { return m_Minutes; } }
+        /// <summary>The time in milliseconds.</summary>
+        public long Ticks { get { return (long)Math.Round(m_Minutes * 60000); } }
         public bool Valid { get { return m_Kind != KindInvalid; } }
         public bool IsInitial { get { return m_Kind == KindInitial; } }
 

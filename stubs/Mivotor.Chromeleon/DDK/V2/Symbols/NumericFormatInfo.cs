@@ -3,7 +3,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
 {
     public class NumericFormatInfo : FormatInfo
     {
-        public static readonly NumericFormatInfo DefaultFormat = new NumericFormatInfo();
+        public static new readonly NumericFormatInfo DefaultFormat = new NumericFormatInfo();
 
         public NumericFormatInfo()
             : base(false)

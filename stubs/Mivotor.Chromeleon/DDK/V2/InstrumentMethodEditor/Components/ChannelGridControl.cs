@@ -39,7 +39,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         /// <summary>The channels given to Init, a row each.</summary>
         public IList<IChannelDescription> Channels { get; private set; } = new List<IChannelDescription>();
         /// <summary>Raised after a cell's new value (activation, time or property) is in the method.</summary>
-        public event EventHandler CellValueChanged;
+        public event EventHandler<GridCellValueChangedEventArgs> CellValueChanged;
         /// <summary>Raised for a channel's property whose value object is new or whose value was typed.</summary>
         public event EventHandler<ChannelGridPropertyChangedArgs> PropertyValueChanged;
 
@@ -93,6 +93,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             Init(component, channels, propertyNames.Select(n => new ChannelGridColumnInfo(n, n, true)).ToList());
         }
 
+        /// <summary>Shows or hides the channel's row.</summary>
+        public void SetChannelRowVisible(IChannelDescription channel, bool visible)
+        {
+            int index = Channels.IndexOf(channel);
+            if (index >= 0 && index < m_Grid.Rows.Count)
+            {
+                m_Grid.CurrentCell = null;
+                m_Grid.Rows[index].Visible = visible;
+            }
+        }
+
         /// <summary>The number a property of an activated channel holds in the method, or null.</summary>
         public double? GetValue(string propertyName, int channelIndex)
         {
@@ -109,7 +120,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             if (ChannelsEditors[index].Activated)
                 foreach (var column in m_Columns)
                     PropertyValueChanged?.Invoke(this, new ChannelGridPropertyChangedArgs(index, column.PropertyName));
-            CellValueChanged?.Invoke(this, EventArgs.Empty);
+            CellValueChanged?.Invoke(this, new GridCellValueChangedEventArgs(index, 0));
         }
 
         private void Fill()
@@ -165,7 +176,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                     PropertyValueChanged?.Invoke(this, new ChannelGridPropertyChangedArgs(e.RowIndex, column.PropertyName));
                 }
                 Fill();
-                CellValueChanged?.Invoke(this, EventArgs.Empty);
+                CellValueChanged?.Invoke(this, new GridCellValueChangedEventArgs(e.RowIndex, e.ColumnIndex));
             }
             catch (FormatException ex)
             {

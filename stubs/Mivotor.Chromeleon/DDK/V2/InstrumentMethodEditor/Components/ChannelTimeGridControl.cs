@@ -79,6 +79,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                     foreach (var step in m_Rows[index].Steps.Where(s => s != null))
                         step.Remove();
             });
+            OnRowsRemoved();
+        }
+
+        /// <summary>Called after a typed cell's value is in the method.</summary>
+        protected virtual void OnCellValueChanged(int row, int column)
+        {
+        }
+
+        /// <summary>Called after the selected rows left the method.</summary>
+        protected virtual void OnRowsRemoved()
+        {
         }
 
         /// <summary>Puts the rows in time order; rows of one time keep their order.</summary>
@@ -237,6 +248,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                         step.Value = text.Length == 0 ? (double?)null : ((NumericProperty)step.Symbol).DataType.Parse(text);
                     }
                 });
+                OnCellValueChanged(e.RowIndex, e.ColumnIndex);
             }
             catch (FormatException ex)
             {

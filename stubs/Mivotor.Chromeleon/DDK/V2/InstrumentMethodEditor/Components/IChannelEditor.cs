@@ -8,7 +8,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         string Name { get; }
         IChannelDescription ChannelDescription { get; }
         /// <summary>True when the method acquires the channel.</summary>
-        bool Activated { get; }
+        bool Activated { get; set; }
+        /// <summary>The channel's AcqOn time.</summary>
+        IAcquisitionTimeEditor AcquisitionOnEditor { get; }
+        /// <summary>The channel's AcqOff time.</summary>
+        IAcquisitionTimeEditor AcquisitionOffEditor { get; }
         event EventHandler<EventArgs> ActivatedChanged;
     }
 }

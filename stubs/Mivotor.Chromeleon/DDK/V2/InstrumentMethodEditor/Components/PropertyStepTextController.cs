@@ -14,6 +14,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         private readonly ErrorProvider m_Errors = new ErrorProvider();
         private bool m_Showing;
         private bool m_Connected;
+        private bool m_ShowHelpBubble;
+        private readonly ToolTip m_ToolTip = new ToolTip();
 
         /// <summary>
         /// A drop-down list gets the current value as an item when it lacks it; the page may fill the list after.
@@ -25,6 +27,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         {
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
+            EditorComponent = new PropertyComponent((Page)component, symbol, control);
             var combo = control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && combo.Items.IndexOf(m_Value.BindingValue) < 0)
                 combo.Items.Add(m_Value.BindingValue);
@@ -50,6 +53,24 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         }
 
         public override ISymbolValue SymbolValue { get { return m_Value; } }
+        /// <summary>The value as a number, or null.</summary>
+        public double? ValueAsDouble { get { return m_Value.Value; } }
+        /// <summary>True while the page shows and the control is tied to the method's step.</summary>
+        public bool IsPropertyStepConnected { get { return m_Connected; } }
+        /// <summary>The control's own component on its page: enabling it enables the control.</summary>
+        public IEditorComponent EditorComponent { get; private set; }
+
+        /// <summary>The property's help text shows as the control's tool tip.</summary>
+        public bool ShowHelpBubble
+        {
+            get { return m_ShowHelpBubble; }
+            set
+            {
+                m_ShowHelpBubble = value;
+                m_ToolTip.SetToolTip(m_Control, value ? ((Symbol)m_Value.Symbol).HelpText : null);
+            }
+        }
+
         /// <summary>A constraint error on the value fails the page's validation.</summary>
         public bool FailOnConstraintError { get; set; }
         /// <summary>Raised when the page shows and the control is tied to the method's step.</summary>

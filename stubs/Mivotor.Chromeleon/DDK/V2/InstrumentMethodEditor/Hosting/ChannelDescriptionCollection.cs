@@ -33,6 +33,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         {
             public ISymbol Symbol { get; set; }
             public bool InitiallyActivated { get; set; }
+            public ICommand AcquisitionOnCommand { get { return Symbol.Child("AcqOn") as ICommand; } }
         }
     }
 }

@@ -34,6 +34,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageLeaveArgs> PageLeaveEvent { add { } remove { } }
         public event EventHandler<PageValidationArgs> PageValidationEvent { add { } remove { } }
         public event EventHandler<EventArgs> WizardFinishEvent { add { } remove { } }
+        public event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent { add { } remove { } }
+        public event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent { add { } remove { } }
+        public event EventHandler<EnabledChangedEventArgs> EnabledChanged;
 
         /// <summary>
         /// Enables or disables the device's pages; with updateScript a disabled device's steps leave
@@ -41,7 +44,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// </summary>
         public void SetEnabled(bool enabled, bool updateScript)
         {
+            bool changed = m_Enabled != enabled;
             m_Enabled = enabled;
+            if (changed)
+                EnabledChanged?.Invoke(this, new EnabledChangedEventArgs());
             foreach (var page in m_Model.Pages)
                 page.Enabled = enabled;
             if (!updateScript || m_Model.Method == null)

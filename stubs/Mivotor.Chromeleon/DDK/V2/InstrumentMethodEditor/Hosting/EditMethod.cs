@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
@@ -27,6 +28,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler Changed;
 
         public bool IsDeviceViewSessionOpen { get; set; }
+        public bool Modified { get; private set; }
+        public event EventHandler<MethodValidationArgs> MethodValidationEvent;
         public EditMode Mode { get; set; }
         public ISymbol SymbolTable { get; set; }
         public IMethodStages Stages { get { return this; } }
@@ -46,9 +49,63 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return s;
         }
 
+        /// <summary>Null when the stage has no time steps: the method has none of that kind.</summary>
         public IStage GetStage(SeparationMethodStage stage)
         {
-            return Stage(stage);
+            var s = Stage(stage);
+            return s.TimeSteps.Count == 0 ? null : s;
+        }
+
+        public IEnumerable<ITimeStep> GetAllTimeSteps()
+        {
+            return m_Stages.SelectMany(s => s.TimeSteps);
+        }
+
+        public IEnumerator<IStage> GetEnumerator()
+        {
+            return m_Stages.Cast<IStage>().GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        public void SetModified()
+        {
+            Modified = true;
+        }
+
+        public ITimeStep GetOrCreateTimeStep(MethodTime time)
+        {
+            return Stage(SeparationMethodStage.TimeProgram).GetTimeStep(time.Minutes, true);
+        }
+
+        /// <summary>The command's step first (Before) or last in the stage's first time step.</summary>
+        public ISymbolStep CreateStepLink(ICommand command, IEditorComponent component, SeparationMethodStage stage, StepLinkPosition position)
+        {
+            var step = new SymbolStep(command);
+            var time = (TimeStep)GetFirstTimeStepOfStage(stage, true);
+            time.SymbolSteps.Insert(position == StepLinkPosition.Before ? 0 : time.SymbolSteps.Count, step);
+            return step;
+        }
+
+        public bool HasInitialSteps(ISymbol symbol)
+        {
+            return m_Stages.Where(s => s.Kind != SeparationMethodStage.TimeProgram).SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Any(s => s.Symbol == symbol);
+        }
+
+        public bool HasTimedSteps(ISymbol symbol)
+        {
+            return FindStep(SeparationMethodStage.TimeProgram, symbol) != null;
+        }
+
+        /// <summary>Raises the validation before saving; the returned arguments hold the errors.</summary>
+        public MethodValidationArgs Validate()
+        {
+            var args = new MethodValidationArgs();
+            MethodValidationEvent?.Invoke(this, args);
+            return args;
         }
 
         public ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create)
@@ -62,9 +119,16 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return FindStep(SeparationMethodStage.TimeProgram, channel.Symbol.Child("AcqOn")) != null;
         }
 
+        /// <summary>The stage of that kind; one of another kind (a number) is made in its order when first asked for.</summary>
         public Stage Stage(SeparationMethodStage kind)
         {
-            return m_Stages.First(s => s.Kind == kind);
+            var stage = m_Stages.FirstOrDefault(s => s.Kind == kind);
+            if (stage == null)
+            {
+                stage = new Stage(this, kind);
+                m_Stages.Insert(m_Stages.Count(s => s.Kind < kind), stage);
+            }
+            return stage;
         }
 
         /// <summary>The first step of the symbol in the stage, or null.</summary>
@@ -140,6 +204,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         internal void OnChanged()
         {
+            Modified = true;
             Changed?.Invoke(this, EventArgs.Empty);
         }
     }

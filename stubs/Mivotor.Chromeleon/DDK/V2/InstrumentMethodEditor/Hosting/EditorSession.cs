@@ -51,8 +51,23 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 if (init == null)
                     throw new InvalidOperationException("page '" + page.Caption + "' is no IInitPage.");
                 init.Initialize(page, Method);
+                // Page controls nested in the page that are pages themselves are initialized with it.
+                foreach (var nested in Nested(page.Control).OfType<IInitPage>())
+                    nested.Initialize(page, Method);
             }
             Method.IsDeviceViewSessionOpen = true;
+            foreach (var page in pages)
+                page.RaiseSession(true);
+        }
+
+        private static IEnumerable<Control> Nested(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (var grandChild in Nested(child))
+                    yield return grandChild;
+            }
         }
 
         /// <summary>The wizard's Finish: every page hears of it before the method is written.</summary>
@@ -65,6 +80,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void Close()
         {
             Method.IsDeviceViewSessionOpen = false;
+            foreach (var page in WizardPages.Concat(Editor.Models.SelectMany(m => m.Pages)).Distinct())
+                page.RaiseSession(false);
         }
     }
 }

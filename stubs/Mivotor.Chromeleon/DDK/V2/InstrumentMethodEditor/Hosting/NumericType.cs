@@ -74,6 +74,35 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return value;
         }
 
+        public string FormatRange(FormatInfo format)
+        {
+            return ("[" + ToString(Minimum, null) + " .. " + ToString(Maximum, null) + (format is NumericFormatInfo && ((NumericFormatInfo)format).UseUnits ? " " + Unit : "")).TrimEnd() + "]";
+        }
+
+        public ParseResult TryParse(string text, out double? value, FormatInfo format)
+        {
+            value = null;
+            if (string.IsNullOrWhiteSpace(text))
+                return new ParseResult(true, string.Empty);
+            try
+            {
+                value = Parse(text.Trim());
+                return new ParseResult(true, string.Empty);
+            }
+            catch (FormatException ex)
+            {
+                return new ParseResult(false, ex.Message);
+            }
+        }
+
+        public IDiscreteValue<double> Find(double value)
+        {
+            foreach (var pair in m_Names)
+                if (pair.Value == value)
+                    return new NamedValue(pair.Key, pair.Value);
+            return null;
+        }
+
         public bool IsValueInRange(double value)
         {
             return value >= Minimum && value <= Maximum;
@@ -87,14 +116,26 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return null;
         }
 
-        IEnumerator<KeyValuePair<string, double>> IEnumerable<KeyValuePair<string, double>>.GetEnumerator()
+        IEnumerator<IDiscreteValue<double>> IEnumerable<IDiscreteValue<double>>.GetEnumerator()
         {
-            return m_Names.GetEnumerator();
+            return m_Names.Select(n => (IDiscreteValue<double>)new NamedValue(n.Key, n.Value)).GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return m_Names.GetEnumerator();
+            return ((IEnumerable<IDiscreteValue<double>>)this).GetEnumerator();
+        }
+
+        private class NamedValue : IDiscreteValue<double>
+        {
+            public NamedValue(string name, double value)
+            {
+                Name = name;
+                Value = value;
+            }
+
+            public string Name { get; private set; }
+            public double Value { get; private set; }
         }
     }
 }

@@ -41,7 +41,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public bool Enabled
         {
             get { return Control.Enabled; }
-            set { Control.Enabled = value; }
+            set
+            {
+                if (Control.Enabled == value)
+                    return;
+                Control.Enabled = value;
+                EnabledChanged?.Invoke(this, new EnabledChangedEventArgs());
+            }
         }
 
         public event EventHandler VisibleChanged;
@@ -49,6 +55,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageLeaveArgs> PageLeaveEvent;
         public event EventHandler<PageValidationArgs> PageValidationEvent;
         public event EventHandler<EventArgs> WizardFinishEvent;
+        public event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent;
+        public event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent;
+        public event EventHandler<EnabledChangedEventArgs> EnabledChanged;
 
         public ISymbolStep CreateStep(ISymbol symbol)
         {
@@ -74,6 +83,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void RaiseEnter()
         {
             PageEnterEvent?.Invoke(this, new PageEnterArgs());
+        }
+
+        /// <summary>The host opened (true) or closed the method in its pages.</summary>
+        public void RaiseSession(bool enter)
+        {
+            (enter ? DeviceViewSessionEnterEvent : DeviceViewSessionLeaveEvent)?.Invoke(this, new SessionEventArgs());
         }
 
         public void RaiseWizardFinish()

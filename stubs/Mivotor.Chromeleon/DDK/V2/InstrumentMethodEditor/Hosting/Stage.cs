@@ -47,7 +47,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
             if (!create)
                 return null;
-            var added = new TimeStep(m_Method, time);
+            var added = new TimeStep(m_Method, time, this);
             m_TimeSteps.Insert(i, added);
             return added;
         }

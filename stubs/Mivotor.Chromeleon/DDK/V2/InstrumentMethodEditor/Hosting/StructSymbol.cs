@@ -57,6 +57,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public string OnlineValue { get; set; }
+        /// <summary>The symbol table holds no value of its own: the present value is the one reported.</summary>
+        public string Value { get { return OnlineValue; } }
         public IType ValueType { get { return StringType.Instance; } }
     }
 

@@ -26,11 +26,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public AuditLevel AuditLevel { get; private set; }
         /// <summary>Of a device: the id of its driver, which picks the editor plug-in.</summary>
         public string DriverId { get; set; }
+        /// <summary>What the driver tells of the symbol beyond its type (the symbols file's info=).</summary>
+        public string AdditionalInformation { get; set; }
+        public string HelpText { get; set; }
         public IList<Symbol> Children { get { return m_Children; } }
         ISymbol ISymbol.Parent { get { return Parent; } }
         ISymbolCollection ISymbol.Children { get { return new SymbolCollection(m_Children); } }
         /// <summary>Dotted from the device: the instrument at the root has no name and is not part of it.</summary>
         public string Path { get { return Parent == null || Parent.Name.Length == 0 ? Name : Parent.Path + "." + Name; } }
+
+        public string GetAdditionalInformation()
+        {
+            return AdditionalInformation ?? string.Empty;
+        }
 
         public ISymbol Child(string name)
         {

@@ -27,6 +27,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public string Text { get; set; }
         /// <summary>The time step holding this step, or null.</summary>
         public TimeStep Owner { get; internal set; }
+        public ITimeStep TimeStep { get { return Owner; } }
+        public bool Removed { get; private set; }
 
         public ISymbolValue SymbolValue { get { return m_Expression; } }
         public IValueExpression ValueExpression { get { return m_Expression; } }
@@ -47,7 +49,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void Remove()
         {
             if (Owner != null)
+            {
                 Owner.SymbolSteps.Remove(this);
+                Removed = true;
+            }
         }
 
         public override string ToString()

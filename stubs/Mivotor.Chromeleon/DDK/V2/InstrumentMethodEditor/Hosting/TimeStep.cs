@@ -10,13 +10,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     {
         private readonly StepList m_Steps;
 
-        internal TimeStep(EditMethod method, double time)
+        internal TimeStep(EditMethod method, double time, Stage stage)
         {
             Time = time;
+            Stage = stage;
             m_Steps = new StepList(this, method);
         }
 
         public double Time { get; private set; }
+        public IStage Stage { get; private set; }
         public IList<ISymbolStep> SymbolSteps { get { return m_Steps; } }
         MethodTime ITimeStep.Time { get { return MethodTime.FromMinutes(Time); } }
 

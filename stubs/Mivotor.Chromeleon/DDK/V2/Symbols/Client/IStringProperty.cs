@@ -5,5 +5,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
     {
         /// <summary>The text the device reports now, or null.</summary>
         string OnlineValue { get; }
+        /// <summary>The property's present value, or null.</summary>
+        string Value { get; }
     }
 }

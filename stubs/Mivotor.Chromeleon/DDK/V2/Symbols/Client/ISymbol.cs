@@ -13,6 +13,9 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         SymbolType Type { get; }
         AuditLevel AuditLevel { get; }
         ISymbolCollection Children { get; }
+        /// <summary>What the driver tells of the symbol beyond its type, e.g. "MappedToFirmwareChannel=2".</summary>
+        string GetAdditionalInformation();
+        string HelpText { get; }
         /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
         ISymbol Child(string name);
         IEnumerable<ISymbol> ChildrenOfType(SymbolType type);

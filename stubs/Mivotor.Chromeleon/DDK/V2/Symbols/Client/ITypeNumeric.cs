@@ -17,11 +17,23 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         /// <summary>The value in the type's digits, without unit.</summary>
         string ToString(double value);
         bool IsValueInRange(double value);
+        /// <summary>The range as text, e.g. "[1 .. 10 Hz]".</summary>
+        string FormatRange(FormatInfo format);
+        /// <summary>The value of a text (null for an empty one); the result says why the text is none.</summary>
+        ParseResult TryParse(string text, out double? value, FormatInfo format);
     }
 
-    public interface IDiscreteValues : IEnumerable<KeyValuePair<string, double>>
+    public interface IDiscreteValues : IEnumerable<IDiscreteValue<double>>
     {
         /// <summary>The value of that name, or null.</summary>
         double? FindByName(string name);
+        /// <summary>The named value equal to the value, or null.</summary>
+        IDiscreteValue<double> Find(double value);
+    }
+
+    public interface IDiscreteValue<T>
+    {
+        string Name { get; }
+        T Value { get; }
     }
 }

@@ -225,7 +225,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
 
             // The model type fixes how many UV channels the DCR calculation accounts for: 2 for
             // Standard, 4 for every other model.
-            if (m_ModelType == ModelSelectorModelType.Standard)
+            if (m_ModelType == ModelSelectorModelType.DualChannelDetector)
             {
                 m_MaxNumberOfUvChannels = 2;
             }
@@ -1458,7 +1458,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
         private double? GetProposedDataRate(ModelSelectorModelType modelSelector, List<Brimerel.Vanquish.VWD.DcrCalculation.EntryWavelength> tableWavelengths, Brimerel.Vanquish.VWD.DcrCalculation.MaxDcrCalculationSettings maxDcrCalculationSettings)
         {
             Brimerel.Vanquish.VWD.DcrCalculation.CalculationResult calculatedDCR = Brimerel.Vanquish.VWD.DcrCalculation.CalculateMaxDCR(modelSelector, m_MaxNumberOfUvChannels, maxDcrCalculationSettings, tableWavelengths);
-            if (calculatedDCR.code != Brimerel.Vanquish.VWD.DcrCalculation.CalculationResult.Code.OK)
+            if (calculatedDCR.code != Brimerel.Vanquish.VWD.DcrCalculation.CalculationResultEnum.Success)
             {
                 return null;
             }
@@ -1473,7 +1473,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
         {
             INumericSymbolValue dcrValue = m_DcrController.SymbolValue as INumericSymbolValue;
             Brimerel.Vanquish.VWD.DcrCalculation.CalculationResult calculatedDCR = Brimerel.Vanquish.VWD.DcrCalculation.CalculateMaxDCR(m_ModelType, m_MaxNumberOfUvChannels, maxDcrCalculationSettings, tableWavelengths);
-            if (calculatedDCR.code != Brimerel.Vanquish.VWD.DcrCalculation.CalculationResult.Code.OK)
+            if (calculatedDCR.code != Brimerel.Vanquish.VWD.DcrCalculation.CalculationResultEnum.Success)
             {
                 return null;
             }
@@ -1550,7 +1550,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
             try
             {
                 if ((m_DcrController.SymbolValue.ConstraintError.HasError &&
-                     (m_DcrController.SymbolValue.ConstraintError.Severity == ConstraintErrorSeverity.Constraint)) ||
+                     (m_DcrController.SymbolValue.ConstraintError.Severity == ConstraintErrorSeverity.Error)) ||
                     (string.IsNullOrEmpty(m_ComboBoxDcr.Text)))
                 {
                     UpdateProposedAcquisitionParametersToMaxPossibleDcr();
@@ -1929,9 +1929,9 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
         private bool ErrorProvidersHaveOnlyWarnings()
         {
             bool returnValue = true;
-            if ((m_DcrController.SymbolValue.ConstraintError.HasError && (m_DcrController.SymbolValue.ConstraintError.Severity == ConstraintErrorSeverity.Constraint))
-                || (m_ResponseTimeController.SymbolValue.ConstraintError.HasError && (m_ResponseTimeController.SymbolValue.ConstraintError.Severity == ConstraintErrorSeverity.Constraint))
-                || (m_PeakWidthController.SymbolValue.ConstraintError.HasError && (m_PeakWidthController.SymbolValue.ConstraintError.Severity == ConstraintErrorSeverity.Constraint))
+            if ((m_DcrController.SymbolValue.ConstraintError.HasError && (m_DcrController.SymbolValue.ConstraintError.Severity == ConstraintErrorSeverity.Error))
+                || (m_ResponseTimeController.SymbolValue.ConstraintError.HasError && (m_ResponseTimeController.SymbolValue.ConstraintError.Severity == ConstraintErrorSeverity.Error))
+                || (m_PeakWidthController.SymbolValue.ConstraintError.HasError && (m_PeakWidthController.SymbolValue.ConstraintError.Severity == ConstraintErrorSeverity.Error))
                 || (!string.IsNullOrEmpty(m_ErrorProvider.GetError(m_ChannelsGrid))))
             {
                 returnValue = false;

@@ -316,7 +316,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
             string symbolPath = m_Detector.Symbol.Child("Scan").Path;
             // Only the first step found is shown and any further ones are ignored. An empty result
             // leaves the box unchanged.
-            List<ISymbolStep> allSymbolSteps = Utils.ScriptGetAllSymbolSteps(m_EditMethod, symbolPath, SeparationMethodStage.OnSCALeftDetectorScan);
+            List<ISymbolStep> allSymbolSteps = Utils.ScriptGetAllSymbolSteps(m_EditMethod, symbolPath, SeparationMethodStage.TimeProgram);
             if (allSymbolSteps.Count > 0)
             {
                 foreach (ISymbolStep symbolStep in allSymbolSteps)

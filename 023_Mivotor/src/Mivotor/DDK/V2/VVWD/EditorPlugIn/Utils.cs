@@ -215,7 +215,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
                     // Only run-stage wavelength steps are removed. Wavelengths set in other stages
                     // stay.
                     string symbolNamePath = chanDesc.Symbol.Child("Wavelength").Path;
-                    foreach (ISymbolStep step in ScriptGetAllSymbolSteps(editMethod, symbolNamePath, SeparationMethodStage.CM_Run))
+                    foreach (ISymbolStep step in ScriptGetAllSymbolSteps(editMethod, symbolNamePath, SeparationMethodStage.TimeProgram))
                     {
                         if (step.Removed == false)
                         {
@@ -271,7 +271,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
         internal static int CountStageRunWavelength(IDetector detector, IChannelDescription channelDescr, IEditMethod editMethod)
         {
             string symbolNamePath = channelDescr.Symbol.Child("Wavelength").Path;
-            List<ISymbolStep>  steps = ScriptGetAllSymbolSteps(editMethod, symbolNamePath, SeparationMethodStage.CM_Run);
+            List<ISymbolStep>  steps = ScriptGetAllSymbolSteps(editMethod, symbolNamePath, SeparationMethodStage.TimeProgram);
             return steps.Count;
         }
 

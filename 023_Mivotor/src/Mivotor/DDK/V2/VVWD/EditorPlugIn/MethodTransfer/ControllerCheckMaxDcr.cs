@@ -22,7 +22,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
         {
             this.m_ModelSelector = modelSelector;
             // VWD03 is checked over 2 channels, every other model over 4.
-            m_MaxUvVisChannels = m_ModelSelector == ModelSelectorModelType.VWD03 ? 2 : 4;
+            m_MaxUvVisChannels = m_ModelSelector == ModelSelectorModelType.DualChannelDetector ? 2 : 4;
         }
         #endregion
 
@@ -99,7 +99,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
                 DcrCalculation.CalculateMaxDCR(m_ModelSelector, m_MaxUvVisChannels, maxDcrCalculationSettings,
                     tableWavelengths);
 
-            // Only Success_NothingChanged goes on to the proposal; every other result, including a
+            // Only Success goes on to the proposal; every other result, including a
             // wavelength range failure, yields null, so callers cannot distinguish a failure from
             // "no check due".
             switch (maxDcrResult.code)
@@ -107,7 +107,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
                 case DcrCalculation.CalculationResultEnum.Failed_CheckWavelengthRange:
                 default:
                     return null;
-                case DcrCalculation.CalculationResultEnum.Success_NothingChanged:
+                case DcrCalculation.CalculationResultEnum.Success:
                     break;
             }
 
@@ -130,7 +130,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
             {
                 GratingConstantGrid = 1800.0,
                 GratingConstantTransmissionRatio = 4.2,
-                DcrLimit = m_ModelSelector == ModelSelectorModelType.VWD03 ? 125.0 : 250.0
+                DcrLimit = m_ModelSelector == ModelSelectorModelType.DualChannelDetector ? 125.0 : 250.0
             };
         }
         #endregion

@@ -54,7 +54,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
             
             // All channel loops stop at this cap. With the single-channel model, only the first 2
             // matching channels are tracked.
-            this.m_MaxUvVisChannels = this.m_ModelSelector == ModelSelectorModelType.SingleChannelDetector ? 2 : 4;
+            this.m_MaxUvVisChannels = this.m_ModelSelector == ModelSelectorModelType.DualChannelDetector ? 2 : 4;
 
             this.m_TrackedProperties = new TrackedProperties();
             this.m_ControllerCheckMaxDcr = new ControllerCheckMaxDcr(m_ModelSelector);
@@ -151,7 +151,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
             IEditMethod editMethod,
             Dictionary<ISymbolStep, int> wavelengthStepToReplace)
         {
-            var separationMethod = editMethod.Stages.GetStage(SeparationMethodStage.SeparationMethod);
+            var separationMethod = editMethod.Stages.GetStage(SeparationMethodStage.TimeProgram);
             if (separationMethod == null) return;
             
             var timeSteps = separationMethod.TimeSteps;

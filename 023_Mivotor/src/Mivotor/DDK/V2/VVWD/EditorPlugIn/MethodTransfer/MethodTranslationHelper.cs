@@ -32,7 +32,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
       // Walks up until the next ancestor is the instrument module. The result is the symbol
       // directly under the module. It is the topmost ancestor if no module is found, and null for
       // a null child.
-      while ((parent != null) && (parent.Parent != null) && (parent.Parent.Type != SymbolType.InstrumentModule))
+      while ((parent != null) && (parent.Parent != null) && (parent.Parent.Type != SymbolType.Instrument))
       {
         parent = parent.Parent;
       }

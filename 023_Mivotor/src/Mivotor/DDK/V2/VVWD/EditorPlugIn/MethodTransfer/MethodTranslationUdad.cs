@@ -16,6 +16,14 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
     /// </summary>
     internal class MethodTranslationUdad : MethodTransferBase
     {
+        // Names of the source's wellness structures and channel children, as CMSymbolName has them.
+        private const string MR_UVLAMP_OPERATION_TIME = Brimerel.Vanquish.VWD.CMSymbolName.UVLampOperationTime;
+        private const string MR_VISLAMP_OPERATION_TIME = Brimerel.Vanquish.VWD.CMSymbolName.VISLampOperationTime;
+        private const string MR_QUALIFICATION = Brimerel.Vanquish.VWD.CMSymbolName.Qualification;
+        private const string MR_SERVICE = Brimerel.Vanquish.VWD.CMSymbolName.Service;
+        private const string C_SIGNAL = Brimerel.Vanquish.VWD.CMSymbolName.Signal;
+        private const string C_WAVELENGTH = Brimerel.Vanquish.VWD.CMSymbolName.Wavelength;
+
         internal MethodTranslationUdad(ISymbol mainDevice) : base(mainDevice) { }
 
         /// <summary>

@@ -1,4 +1,4 @@
-using Brimerel.Vanquish.VWD.DcrCalculation;
+using static Brimerel.Vanquish.VWD.DcrCalculation;
 using System.Collections.Generic;
 namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
 {

@@ -1,5 +1,6 @@
 namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
 {
+  using Chromeleon.DDK.V2.Driver;
   using Chromeleon.DDK.V2.InstrumentMethodEditor;
   using Chromeleon.DDK.V2.InstrumentMethodEditor.Extensions;
   using Chromeleon.DDK.V2.InstrumentMethodTransfer;
@@ -272,7 +273,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
       }
       
       // UDAD/UVWD/VDAD/VVWD: Ticket [VHPS-5002] DCR MAX Increase to e.g. 80 Hz only prompting on send to Vanquish: Info and warning should happen regardless of the setting.
-      List<IMethodTransferAction> transferActions = this.AnalyzeDcr(this.m_TargetDeviceSymbol, this.m_EditMethod, this.m_SourceDeviceSymbol, SeparationMethodStage.InstrumentSetup);
+      List<IMethodTransferAction> transferActions = this.AnalyzeDcr(this.m_TargetDeviceSymbol, this.m_EditMethod, this.m_SourceDeviceSymbol, SeparationMethodStage.DeviceCommands);
       // Stays null when the instrument setup DCR needs no change. The checks below then use the
       // DCR already in the method.
       double? dcr = null;
@@ -389,22 +390,22 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
 
       if (sourceSymbolDcr != null)
       {
-        stepListDcr = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolDcr.Path, SeparationMethodStage.InstrumentSetup);        
+        stepListDcr = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolDcr.Path, SeparationMethodStage.DeviceCommands);        
       }
 
       if (sourceSymbolTc != null)
       {
-        stepListTc = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolTc.Path, SeparationMethodStage.InstrumentSetup);
+        stepListTc = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolTc.Path, SeparationMethodStage.DeviceCommands);
       }
 
       if (sourceSymbolRt != null)
       {
-        stepListRt = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolRt.Path, SeparationMethodStage.InstrumentSetup);
+        stepListRt = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolRt.Path, SeparationMethodStage.DeviceCommands);
       }
 
       if (sourceSymbolPw != null)
       {
-        stepListPw = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolPw.Path, SeparationMethodStage.InstrumentSetup);
+        stepListPw = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolPw.Path, SeparationMethodStage.DeviceCommands);
       }
       
       double? dcrNew = null;
@@ -416,7 +417,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
         dcrNew = newDcr;
         // newDcr comes from an action on a DCR step in the instrument setup stage, so at least one
         // DCR step is expected here.
-        page.StoredActions.AddAction(new TranslationActionStepChangeValue(stepListDcr[0], this.m_TargetDeviceSymbol.Child("Data_Collection_Rate") as INumericProperty, dcrNew));
+        page.StoredActions.AddAction(new TranslationActionStepChangeValue(stepListDcr[0], this.m_TargetDeviceSymbol.Child("Data_Collection_Rate") as INumericProperty, dcrNew, 0));
       }
       else if (stepListDcr != null && 0 < stepListDcr.Count)
       {
@@ -442,7 +443,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
         // is set.
         if (stepListPw != null && 0 < stepListPw.Count)
         {
-          page.StoredActions.AddAction(new TranslationActionStepChangeValue(stepListPw[0], this.m_TargetDeviceSymbol.Child("PeakWidth") as INumericProperty, pwNew));
+          page.StoredActions.AddAction(new TranslationActionStepChangeValue(stepListPw[0], this.m_TargetDeviceSymbol.Child("PeakWidth") as INumericProperty, pwNew, 0));
         }
         else
         {
@@ -452,7 +453,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
 
         if (stepListRt != null && 0 < stepListRt.Count)
         {          
-          page.StoredActions.AddAction(new TranslationActionStepChangeValue(stepListRt[0], this.m_TargetDeviceSymbol.Child("ResponseTime") as INumericProperty, rtNew));
+          page.StoredActions.AddAction(new TranslationActionStepChangeValue(stepListRt[0], this.m_TargetDeviceSymbol.Child("ResponseTime") as INumericProperty, rtNew, 0));
         }
         else
         {
@@ -473,7 +474,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
 
         if (rtNew.HasValue)
         {
-          page.StoredActions.AddAction(new TranslationActionStepChangeValue(stepListTc[0], this.m_TargetDeviceSymbol.Child("ResponseTime") as INumericProperty, rtNew));          
+          page.StoredActions.AddAction(new TranslationActionStepChangeValue(stepListTc[0], this.m_TargetDeviceSymbol.Child("ResponseTime") as INumericProperty, rtNew, 0));          
         }     
       }
     }
@@ -795,22 +796,22 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
 
       if (sourceSymbolDcr != null)
       {
-        stepListDcr = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolDcr.Path, SeparationMethodStage.InstrumentSetup);
+        stepListDcr = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolDcr.Path, SeparationMethodStage.DeviceCommands);
       }
 
       if (sourceSymbolTc != null)
       {
-        stepListTc = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolTc.Path, SeparationMethodStage.InstrumentSetup);
+        stepListTc = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolTc.Path, SeparationMethodStage.DeviceCommands);
       }
 
       if (sourceSymbolRt != null)
       {
-        stepListRt = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolRt.Path, SeparationMethodStage.InstrumentSetup);
+        stepListRt = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolRt.Path, SeparationMethodStage.DeviceCommands);
       }
 
       if (sourceSymbolPw != null)
       {
-        stepListPw = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolPw.Path, SeparationMethodStage.InstrumentSetup);
+        stepListPw = Utils.ScriptGetAllSymbolSteps(editMethod, sourceSymbolPw.Path, SeparationMethodStage.DeviceCommands);
       }
 
       double? dcrNew = null;

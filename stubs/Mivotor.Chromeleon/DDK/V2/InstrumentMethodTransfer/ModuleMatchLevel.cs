@@ -1,0 +1,10 @@
+// Stand-in for the host kit's match level of a source and a target module (V2 method transfer): the host takes the best.
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodTransfer
+{
+    public enum ModuleMatchLevel
+    {
+        NoMatch,
+        HighMatch,
+        HighestMatch,
+    }
+}
