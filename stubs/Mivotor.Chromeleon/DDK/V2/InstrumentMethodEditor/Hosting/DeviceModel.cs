@@ -24,8 +24,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IList<EditorDeviceView> Views { get; private set; }
         public IEditorDeviceViewCollection EditorDeviceViews { get { return this; } }
         public IWizardPageCollection WizardPages { get { return this; } }
-        /// <summary>The method the device's pages edit; set by the host when it opens the session.</summary>
-        public EditMethod Method { get; internal set; }
+        /// <summary>The method the device's pages edit.</summary>
+        public EditMethod Method { get { return Editor.Method; } }
         /// <summary>Every page made for the device.</summary>
         public IList<Page> Pages { get; } = new List<Page>();
 

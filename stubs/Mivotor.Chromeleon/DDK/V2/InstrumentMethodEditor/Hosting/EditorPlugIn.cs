@@ -15,6 +15,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public ISymbol Symbol { get; private set; }
+        /// <summary>The method the plug-in's pages edit; the host sets it before Initialize.</summary>
+        public EditMethod Method { get; set; }
         public IList<DeviceModel> Models { get; private set; }
         public IList<Detector> Detectors { get; private set; }
         /// <summary>Data acquisition channels outside a detector.</summary>

@@ -22,6 +22,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             while (root.Parent != null)
                 root = root.Parent;
             Method = new EditMethod { SymbolTable = root };
+            Editor.Method = Method;
         }
 
         public IInitEditorPlugIn PlugIn { get; private set; }
@@ -37,8 +38,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void Open()
         {
             PlugIn.Initialize(Editor);
-            foreach (var model in Editor.Models)
-                model.Method = Method;
             foreach (var detector in Editor.Detectors.Where(d => d.Selected))
                 foreach (var channel in detector.Channels.Where(c => c.InitiallyActivated))
                     Method.SetChannelActivated(channel, true);
@@ -80,8 +79,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void Close()
         {
             Method.IsDeviceViewSessionOpen = false;
-            foreach (var page in WizardPages.Concat(Editor.Models.SelectMany(m => m.Pages)).Distinct())
+            var pages = WizardPages.Concat(Editor.Models.SelectMany(m => m.Pages)).Distinct().ToList();
+            foreach (var page in pages)
                 page.RaiseSession(false);
+            // The editor is closed: its pages' controls go with it.
+            foreach (var page in pages)
+                page.Control.Dispose();
         }
     }
 }

@@ -14,7 +14,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     /// may stand below another). Keys: driver= (device), audit= (level name or number), set=/get=
     /// (device or structure: the child that setting/reading it goes to), and for a property
     /// type=int|double|string, min=, max=, digits= (double; default 2), unit=, default=, online= (the
-    /// value the device reports), names=NAME:VALUE,... (named values), values=V,... (the legal values); a
+    /// value the device reports), names=NAME:VALUE,... (named values), values=V,... (the legal values), info= (what the driver tells beyond the type), help= (help text, _ for
+    /// blanks); a
     /// parameter takes the same keys. A PATH without a dot that is no device is the instrument's own (e.g.
     /// <c>command Wait</c>): the devices stand below one instrument symbol without a name, the root of the
     /// symbol table. A channel is an IChannel. Blank lines and lines starting with # are skipped.
@@ -96,6 +97,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     break;
                 default: throw new FormatException("unknown kind '" + words[0] + "'");
             }
+            var symbol = group ?? (parent == null ? null : (Symbol)parent.Child(name));
+            if (symbol != null && keys.TryGetValue("info", out value))
+                symbol.AdditionalInformation = value;
+            if (symbol != null && keys.TryGetValue("help", out value))
+                symbol.HelpText = value.Replace('_', ' ');
             if (group != null)
             {
                 group.DefaultSetName = keys.TryGetValue("set", out value) ? value : null;
