@@ -35,21 +35,9 @@ namespace Host
                 Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode EditMethod] [STEP ...]");
                 return 2;
             }
-            var devices = SymbolFile.Read(files[1]);
-            // As the host does for a plug-in's folder: its own dependencies load from there.
-            string folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(files[0]));
-            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
-            {
-                string path = System.IO.Path.Combine(folder, new AssemblyName(e.Name).Name + ".dll");
-                return System.IO.File.Exists(path) ? Assembly.LoadFrom(path) : null;
-            };
-            var assembly = Assembly.LoadFrom(files[0]);
-            EditorSession session = null;
-            foreach (var device in devices)
-            {
-                try { session = new EditorSession(device, assembly); break; }
-                catch (InvalidOperationException ex) { Console.WriteLine(ex.Message); }
-            }
+            if (Array.IndexOf(args, "--transfer") >= 0)
+                return EditorTransferMode.Run(args);
+            var session = Start(files[0], files[1]);
             if (session == null)
                 return 1;
             session.Method.Mode = mode;
@@ -61,6 +49,26 @@ namespace Host
             Console.WriteLine("method steps:");
             session.Method.Write(Console.Out);
             return 0;
+        }
+
+        /// <summary>The plug-in of the assembly for the first device of the symbols file it serves, or null.</summary>
+        internal static EditorSession Start(string plugInFile, string symbolsFile)
+        {
+            var devices = SymbolFile.Read(symbolsFile);
+            // As the host does for a plug-in's folder: its own dependencies load from there.
+            string folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(plugInFile));
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string path = System.IO.Path.Combine(folder, new AssemblyName(e.Name).Name + ".dll");
+                return System.IO.File.Exists(path) ? Assembly.LoadFrom(path) : null;
+            };
+            var assembly = Assembly.LoadFrom(plugInFile);
+            foreach (var device in devices)
+            {
+                try { return new EditorSession(device, assembly); }
+                catch (InvalidOperationException ex) { Console.WriteLine(ex.Message); }
+            }
+            return null;
         }
 
         private static void Describe(EditorSession session)

@@ -14,8 +14,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Driver
         MethodInfo = -32,
         /// <summary>Shown to every user.</summary>
         AllUsers = 0,
-        /// <summary>A user's symbol: the same level as AllUsers.</summary>
-        User = AllUsers,
+        /// <summary>A symbol a user defined himself (a method transfer drops it).</summary>
+        User = 8,
         /// <summary>A symbol of the device's service.</summary>
         Device = 16,
         /// <summary>A symbol of the system's service.</summary>

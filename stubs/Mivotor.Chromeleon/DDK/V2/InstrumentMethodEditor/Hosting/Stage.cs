@@ -13,7 +13,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         {
             m_Method = method;
             Kind = kind;
-            Name = kind.ToString();
+            // The host calls the stage of the settings before the run by its own name.
+            Name = kind == SeparationMethodStage.DeviceCommands ? "InstrumentSetup" : kind.ToString();
             Time = MethodTime.Zero;
             m_TimeSteps = new TimeStepList(this);
         }
