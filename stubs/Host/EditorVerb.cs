@@ -14,7 +14,7 @@ namespace Host
     /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode EditMethod] [STEP ...]</c>: builds
     /// the symbol table from the file (SymbolFile), starts the plug-in whose DriverID is a device's driver
     /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
-    /// Finish; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
+    /// Finish; with --mode EditMethod the device views' pages instead; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
     /// close prints the method's steps. STEPs run in order once the window shows: NAME=VALUE types into
     /// or sets a control of the window, NAME[ROW,COLUMN]=VALUE sets a cell of the grid in that control,
     /// NAME clicks it, ?NAME prints its text, next, back and finish press those buttons.
@@ -120,12 +120,20 @@ namespace Host
                 m_Back.Click += (s, e) => Go(-1);
                 m_Next.Click += (s, e) => Next();
                 m_Finish.Click += (s, e) => Finish();
-                foreach (var page in session.WizardPages)
+                foreach (var page in PagesOf(session))
                     page.VisibleChanged += (s, e) => { if (m_Current == null || !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
                 Shown += (s, e) => { Show(PageAt(0)); if (m_Steps.Count > 0) RunSteps(); else if (m_CloseAfter >= 0) CloseByItself(); };
             }
 
-            private Page[] Pages { get { return m_Session.WizardPages.Where(p => p.Visible).ToArray(); } }
+            private Page[] Pages { get { return PagesOf(m_Session).Where(p => p.Visible).ToArray(); } }
+
+            /// <summary>A new method goes through the wizard's pages; an edited one through the device views' pages.</summary>
+            private static IList<Page> PagesOf(EditorSession session)
+            {
+                return session.Method.Mode == EditMode.EditMethod
+                    ? session.Editor.Models.SelectMany(m => m.Views).SelectMany(v => v.Pages).Cast<Page>().Distinct().ToList()
+                    : session.WizardPages;
+            }
 
             private Page PageAt(int index)
             {

@@ -21,7 +21,7 @@ namespace Mivotor.Chromeleon.DDK.V2.SharedComponents.AdvancedControls.Frame
             PropertyLabel = new Label { Text = labelText, AutoSize = true, Location = new Point(0, 4), Name = "laPropertyName" };
             editControl.Location = new Point(120, 0);
             editControl.Width = 100;
-            editControl.Name = "propertyValue";
+            editControl.Name = property.Name + "Value";
             Size = new Size(330, 26);
             Controls.Add(PropertyLabel);
             Controls.Add(editControl);

@@ -1,0 +1,63 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Mivotor.Chromeleon.DDK.V2.Driver;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
+using Mivotor.DDK.V2.VVWD.EditorPlugIn;
+using Xunit;
+
+namespace VVWD.EditorPlugIn.Tests
+{
+    /// <summary>The rate, response time and peak width records, and the transfer's refusal, that the jobs rest on.</summary>
+    public class RuleTests
+    {
+        private static DcrCalculatorVVWD Calculator(double modelType)
+        {
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            var device = new Symbol("VWD", Mivotor.Chromeleon.DDK.V2.Symbols.Client.SymbolType.Device, null, default(AuditLevel));
+            NumericProperty Property(string name, double max, int digits) => new NumericProperty(name, device, default(AuditLevel), new NumericType(0, max, digits, null));
+            var model = Property("ModelType", 1, 0);
+            model.OnlineValue = modelType;
+            return new DcrCalculatorVVWD(Property("Data_Collection_Rate", 250, 1), Property("ResponseTime", 20, 3), Property("PeakWidth", 10, 3), model, new EditMethod());
+        }
+
+        [Fact]
+        public void EachValueGivesTheRecordOfTheLargestLegalRateItAllows()
+        {
+            var calculator = Calculator(1);
+            calculator.CalcFromDcr("10");
+            Assert.Equal(new[] { "10.0", "0.400", "0.067" }, new[] { calculator.GetDcrBindingValue(null), calculator.GetResponseTimeBindingValue(null), calculator.GetPeakWidthBindingValue(null) });
+            calculator.CalcFromPeakWidth("0.1");          // 40 points in 6 s: 6.7 Hz, down to 5 Hz
+            Assert.Equal("5.0", calculator.GetDcrBindingValue(null));
+            calculator.CalcFromResponseTime("3");         // 4 / 3 s: 1.3 Hz, down to 1 Hz
+            Assert.Equal("0.667", calculator.GetPeakWidthBindingValue(null));
+            Assert.True(calculator.IsMatchingDcrListItem("10", "0.4", "0.067"));
+            Assert.False(calculator.IsMatchingDcrListItem("10", "0.5", "0.067"));
+            Assert.Null(calculator.GetPeakWidthFromDcrAndResponseTime(10, 2));
+        }
+
+        [Fact]
+        public void TheDualChannelModelStopsAt125Hz()
+        {
+            Assert.Equal(250, Calculator(1).GetMaxPossibleDcr());
+            Assert.Equal(125, Calculator(0).GetMaxPossibleDcr());
+            Assert.Equal(125, Calculator(0).DcrRecordsEx.Last().DataCollectionRate);
+        }
+
+        [Fact]
+        public void TransferFromAnUnknownDriverIsDeclined()
+        {
+            using (var editor = new Editor())
+            {
+                var source = SymbolFile.Read(Editor.Sample("VWD3000.symbols")).First();
+                source.DriverId = "Other.Detector";
+                var log = new StringWriter();
+                Assert.False(new MethodTransfer((Symbol)editor.Session.Editor.Symbol).Run((ISupportPlugInInfo)editor.Session.PlugIn, source, new EditMethod(), editor.Method, editor.Channels, log));
+                Assert.Equal("translation from Other.Detector: NotPossible", log.ToString().Trim());
+            }
+        }
+    }
+}
