@@ -219,7 +219,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
             if (this.m_PreparationMode == PreparationMode.InRun)
             {
                 this.m_LabelDescription.Text = Properties.Resources.DescriptionPrepareNextInjection;
-                double duration = m_EditMethod.Stages.GetStage(SeparationMethodStage.Run).Duration.Minutes;
+                double duration = m_EditMethod.Stages.GetStage(SeparationMethodStage.TimeProgram).Duration.Minutes;
                 // In the run, the allowed time runs from 0.01 min to the run stage's duration.
                 m_TypePreparationTime = m_EditMethod.ChromeleonTypes.CreateNumericType(
                     0.01,

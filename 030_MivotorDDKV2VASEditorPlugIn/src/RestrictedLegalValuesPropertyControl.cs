@@ -161,7 +161,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
             {
                 if (comboBoxPropertyValue.SelectedIndex != thisIndex)
                 {
-                    string[] udpList = Utils.GetUdpCommands(
+                    var udpList = Utils.GetUdpCommands(
                         m_PropertyStep.Symbol.Parent);
                     if (Utils.HasAnyInitialStep(m_EditMethod, udpList))
                     {

@@ -251,7 +251,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
                 return (idleVolume != null);
             }
 
-            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Setpoint, false);
+            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
             return GetSymbolStep(firstTimeStep, idleVolume) is IPropertyStep;
         }
 
@@ -341,7 +341,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
         {
             INumericProperty idleVolume = m_SamplerSymbol.Child("IdleVolume") as INumericProperty;
 
-            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Setpoint, false);
+            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
             IPropertyStep symbolStep = GetSymbolStep(firstTimeStep, idleVolume) as IPropertyStep;
             if (symbolStep != null)
             {
@@ -379,7 +379,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
             {
                 INumericProperty lowerValveCurrentPositionSymbol = m_LowerValveSymbol.Child("CurrentPosition") as INumericProperty;
 
-                ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Setpoint, false);
+                ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
                 IPropertyStep symbolStep = GetSymbolStep(firstTimeStep, lowerValveCurrentPositionSymbol) as IPropertyStep;
 
                 // Position "1_2" is written only for volumes above 230, and "6_1" otherwise. This
@@ -405,7 +405,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
                 INumericProperty lowerValveCurrentPositionSymbol = m_LowerValveSymbol.Child("CurrentPosition") as INumericProperty;
                 if (lowerValveCurrentPositionSymbol != null)
                 {
-                    ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Setpoint, false);
+                    ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
                     IPropertyStep symbolStep = GetSymbolStep(firstTimeStep, lowerValveCurrentPositionSymbol) as IPropertyStep;
                     if (symbolStep != null)
                     {
@@ -420,7 +420,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
             INumericProperty idleVolume = m_SamplerSymbol.Child("IdleVolume") as INumericProperty;
             if (idleVolume != null)
             {
-                ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Setpoint, false);
+                ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
                 IPropertyStep symbolStep = GetSymbolStep(firstTimeStep, idleVolume) as IPropertyStep;
                 if (symbolStep != null)
                 {
@@ -432,7 +432,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
         private void RemoveWaitCommand()
         {
             ISymbol samplerSymbol = m_EditMethod.SymbolTable.Child("Wait");
-            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Setpoint, false);
+            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
 
             ICommandStep commandStep = GetCommandStep(firstTimeStep, samplerSymbol);
             if (commandStep != null)
@@ -444,7 +444,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
         private void WriteWaitCommand()
         {
             ISymbol samplerSymbol = m_EditMethod.SymbolTable.Child("Wait");
-            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Setpoint, false);
+            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
 
             // A new command is built every time, but it is added only when no ready wait exists
             // yet. This avoids duplicates, and an existing command is kept unchanged.
@@ -465,7 +465,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
         private string ReadSamplerIdleVolumeProperty()
         {
             // Retrieve relative idle volume stored as sampler symbol IdleVolume, directly from method
-            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Setpoint, false);
+            ITimeStep firstTimeStep = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, false);
 
             INumericProperty idleVolume = m_SamplerSymbol.Child("IdleVolume") as INumericProperty;
             IPropertyStep symbolStep = GetSymbolStep(firstTimeStep, idleVolume) as IPropertyStep;

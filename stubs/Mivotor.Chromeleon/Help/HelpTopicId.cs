@@ -6,6 +6,8 @@ namespace Mivotor.Chromeleon.Help
         DD_DLGD_MainPage_Channels_VM = 35001100,
         DD_21LD_ChannelPage_LearnMore_CMD = 35001200,
         SeqTranslationDialog = 35001500,
+        PlugInUltimateTranslate = 35001600,
+        SeriesInstrumentsUserDefinedProgram_Topic = 35001700,
         EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }
 }

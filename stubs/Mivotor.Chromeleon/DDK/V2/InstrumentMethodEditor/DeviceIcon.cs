@@ -4,5 +4,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public enum DeviceIcon
     {
         UvDetector,
+        Sampler,
     }
 }

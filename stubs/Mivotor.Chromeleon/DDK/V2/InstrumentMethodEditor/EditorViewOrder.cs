@@ -3,6 +3,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum EditorViewOrder
     {
+        /// <summary>The device view of a sampler's own method settings.</summary>
+        LocalMethod = 200,
         Detector = 400,
         UvDetectorChannels = 410,
         DetectorImpl = 420,

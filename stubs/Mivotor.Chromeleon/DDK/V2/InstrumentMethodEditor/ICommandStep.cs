@@ -1,4 +1,5 @@
 // Stand-in for the host kit's command step (V2 method): a command with its parameter list.
+using System.Collections.Generic;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
@@ -19,7 +20,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         void Parse(string text, bool bindingValues);
     }
 
-    public interface ICommandParameterValues
+    public interface ICommandParameterValues : IEnumerable<ICommandParameterValue>
     {
         ICommandParameterValue this[int index] { get; }
         ICommandParameterValue this[INumericParameter parameter] { get; }
@@ -28,7 +29,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public interface ICommandParameterValue
     {
         /// <summary>The value as text.</summary>
-        string BindingValue { get; }
+        string BindingValue { get; set; }
+        /// <summary>The parameter.</summary>
+        INumericParameter Symbol { get; }
         ISymbolValue SymbolValue { get; }
         IValueExpression ValueExpression { get; }
     }

@@ -21,6 +21,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ITimeStep GetOrCreateTimeStep(MethodTime time);
         /// <summary>A step of the command that the method keeps at the given place of the stage.</summary>
         ISymbolStep CreateStepLink(ICommand command, IEditorComponent component, SeparationMethodStage stage, StepLinkPosition position);
+        /// <summary>The property's value in the first time step of the stage, kept for the component.</summary>
+        IStepLink CreateStepLink(INumericProperty property, IEditorComponent component, SeparationMethodStage stage);
+        /// <summary>Makes data types for values a page edits.</summary>
+        IChromeleonTypes ChromeleonTypes { get; }
         /// <summary>A new step for the symbol, not yet in any time step.</summary>
         ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component);
         IMethodStages Stages { get; }

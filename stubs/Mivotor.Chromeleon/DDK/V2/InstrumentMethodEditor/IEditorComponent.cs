@@ -8,6 +8,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         ISymbol Symbol { get; }
         IEditMethod EditMethod { get; }
+        /// <summary>The instrument system the component belongs to.</summary>
+        ISystemComponent SystemComponent { get; }
         bool Enabled { get; set; }
         /// <summary>Enables or disables the component; with updateScript the method's steps follow.</summary>
         void SetEnabled(bool enabled, bool synchronizeValue);

@@ -7,7 +7,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         string Name { get; }
         /// <summary>Where the stage starts in the method.</summary>
-        MethodTime Time { get; }
+        MethodTime Time { get; set; }
+        /// <summary>How long the stage lasts: to its last time step.</summary>
+        MethodTime Duration { get; }
         ITimeStepCollection TimeSteps { get; }
     }
 }

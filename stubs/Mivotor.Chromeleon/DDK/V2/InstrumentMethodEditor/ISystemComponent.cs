@@ -4,5 +4,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public interface ISystemComponent
     {
         IDataAcquisitionComponent DataAcquisition { get; }
+        IPumpSubsystem PumpSubsystem { get; }
+        IInjectorSubsystem InjectorSubsystem { get; }
     }
 }

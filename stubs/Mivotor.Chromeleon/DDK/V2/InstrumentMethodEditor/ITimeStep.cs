@@ -7,8 +7,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface ITimeStep
     {
-        IList<ISymbolStep> SymbolSteps { get; }
+        ISymbolStepCollection SymbolSteps { get; }
         MethodTime Time { get; }
         IStage Stage { get; }
+        /// <summary>Takes the time step and its steps out of the stage.</summary>
+        void Remove();
     }
 }

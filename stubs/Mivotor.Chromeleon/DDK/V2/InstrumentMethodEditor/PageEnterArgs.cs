@@ -3,7 +3,7 @@ using System;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
-    public class PageEnterArgs : EventArgs
+    public class PageEnterArgs : PageEventArgs
     {
     }
 }

@@ -7,5 +7,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         Next,
         /// <summary>The host is about to write the method's rows (steps): the wizard's Finish.</summary>
         TagRows,
+        /// <summary>The user goes back to the previous page.</summary>
+        Previous,
+        /// <summary>The method's settings are written (a method transfer's setpoint).</summary>
+        MethodSetpoint,
     }
 }

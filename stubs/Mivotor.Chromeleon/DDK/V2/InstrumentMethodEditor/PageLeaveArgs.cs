@@ -3,7 +3,7 @@ using System;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
-    public class PageLeaveArgs : EventArgs
+    public class PageLeaveArgs : PageEventArgs
     {
     }
 }

@@ -3,17 +3,27 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum SeparationMethodStage
     {
+        /// <summary>A sampler's steps before everything else, first of four (pneumatic) stages.</summary>
+        Pneumatic1 = -4,
+        Pneumatic2 = -3,
+        Pneumatic3 = -2,
+        /// <summary>A sampler's steps just before the settings.</summary>
+        Pneumatic4 = -1,
         /// <summary>Settings and commands sent to the devices before the run.</summary>
         DeviceCommands,
         /// <summary>Settings for the run put in place before the injection is prepared.</summary>
         Preparation,
         /// <summary>Steps run before the injection, once the settings are sent.</summary>
         InjectPreparation,
+        /// <summary>The column's equilibration before the injection; its start may move.</summary>
+        Equilibration,
         /// <summary>A data acquisition stage of its own, which methods made here do not have.</summary>
         Acquisition,
         /// <summary>The timed steps of the run.</summary>
         TimeProgram,
         /// <summary>The steps of a smart startup method (SmartX).</summary>
         SmartStartup,
+        /// <summary>The last of the stages.</summary>
+        Last = SmartStartup,
     }
 }

@@ -3,6 +3,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum WizardPageOrder
     {
+        /// <summary>A sampler's general settings.</summary>
+        General = 200,
         UvDetectorChannels = 410,
         DetectorImpl = 420,
     }

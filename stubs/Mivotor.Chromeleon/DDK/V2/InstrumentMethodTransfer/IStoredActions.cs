@@ -12,6 +12,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodTransfer
         void AddPropertyStepAction(INumericProperty property, double? value);
         /// <summary>Sets the property to the value in the target method's stage of that name at that time.</summary>
         void AddPropertyStepAction(string stageName, MethodTime time, INumericProperty property, double? value, string description = null);
+        /// <summary>Sets a text property to the value in the target method's stage of that name at that time.</summary>
+        void AddPropertyStepAction(string stageName, MethodTime time, IStringProperty property, string value, string description);
         void RemoveAll();
     }
 }

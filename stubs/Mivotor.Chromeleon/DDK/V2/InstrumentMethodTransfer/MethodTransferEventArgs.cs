@@ -21,6 +21,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodTransfer
         public IEditMethod EditMethod { get; set; }
         public ModuleMatchLevel MatchLevel { get; set; }
         public string DefaultTargetDevicePath { get; set; }
+        /// <summary>Further target devices the source device may go to.</summary>
+        public System.Collections.Generic.List<string> MatchingTargetDevicePaths { get; } = new System.Collections.Generic.List<string>();
     }
 
     /// <summary>The target symbol a source symbol's steps go to; a null path drops them.</summary>

@@ -6,5 +6,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodTransfer
         NoMatch,
         HighMatch,
         HighestMatch,
+        /// <summary>A module of the same series in the same place.</summary>
+        SeriesPerfectMatch,
+        /// <summary>The same module.</summary>
+        Full,
     }
 }

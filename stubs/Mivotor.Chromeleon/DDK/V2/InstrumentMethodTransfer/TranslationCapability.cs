@@ -5,5 +5,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodTransfer
     {
         NotPossible,
         Possible,
+        /// <summary>The plug-in maps each source symbol itself.</summary>
+        MappedTranslation,
+        /// <summary>The plug-in takes the method over without asking.</summary>
+        IrresistibleTranslation,
     }
 }

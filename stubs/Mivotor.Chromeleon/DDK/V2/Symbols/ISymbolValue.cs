@@ -10,6 +10,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         string BindingValue { get; set; }
         /// <summary>Whether the value may be left empty; when not, empty text is refused.</summary>
         bool AllowNullValue { get; set; }
+        /// <summary>Whether the text is a value of the property; the value stays as it is.</summary>
+        ParseResult ValidateValue(string text);
         /// <summary>Raised after a new value has been validated and written.</summary>
         event EventHandler<ValidationEventArgs> OnValidation;
         /// <summary>Whether the last text given could not be taken.</summary>

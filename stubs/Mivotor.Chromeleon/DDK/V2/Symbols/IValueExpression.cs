@@ -1,4 +1,6 @@
 // Stand-in for the host kit's value expression of a step (V2): a constant, a symbol's value or a small expression, as text.
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
+
 namespace Mivotor.Chromeleon.DDK.V2.Symbols
 {
     public interface IValueExpression
@@ -12,16 +14,6 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         void Parse(string text, ExpressionParseOptions options);
     }
 
-    [System.Flags]
-    public enum ExpressionParseOptions
-    {
-        None = 0,
-        /// <summary>Take the text as a value's binding text (a number in the property's format).</summary>
-        BindingValues = 1,
-        /// <summary>Take a number as a constant.</summary>
-        ScalarConstants = 2,
-        SkipTaskInvoke = 4,
-    }
 
     public enum ExpressionFormatOptions
     {

@@ -16,6 +16,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public ISymbol Symbol { get { return m_Model.Symbol; } }
+        public ISystemComponent SystemComponent { get { return m_Model.Editor; } }
         public IEditMethod EditMethod { get { return m_Model.Method; } }
 
         public ISymbolStep CreateStep(ISymbol symbol)

@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries
+    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, IChromeleonTypes
     {
         /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
         public const double DefaultAcqOffTime = 10.0;
@@ -20,7 +20,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>A new method holds every stage, each still without time steps.</summary>
         public EditMethod()
         {
-            foreach (SeparationMethodStage kind in Enum.GetValues(typeof(SeparationMethodStage)))
+            foreach (var kind in Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().Distinct().OrderBy(k => (int)k))
                 m_Stages.Add(new Stage(this, kind));
         }
 
@@ -88,6 +88,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             var time = (TimeStep)GetFirstTimeStepOfStage(stage, true);
             time.SymbolSteps.Insert(position == StepLinkPosition.Before ? 0 : time.SymbolSteps.Count, step);
             return step;
+        }
+
+        public IChromeleonTypes ChromeleonTypes { get { return this; } }
+
+        ITypeNumeric IChromeleonTypes.CreateNumericType(double minimum, double maximum, int digits, string unit)
+        {
+            return new NumericType(minimum, maximum, digits, unit);
+        }
+
+        /// <summary>The property's value in the stage's first time step, the step made when the value is first set.</summary>
+        public IStepLink CreateStepLink(INumericProperty property, IEditorComponent component, SeparationMethodStage stage)
+        {
+            return new StepLink(this, property, component, stage);
         }
 
         public bool HasInitialSteps(ISymbol symbol)

@@ -1,10 +1,11 @@
 // Stand-in for the host program's editor side handed to a plug-in (V2): device symbol, device models, detectors and data acquisition.
 using System.Collections.Generic;
+using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent
+    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent, IPumpSubsystem, IInjectorSubsystem, IInjectorDeviceCollection
     {
         public EditorPlugIn(ISymbol symbol)
         {
@@ -24,6 +25,51 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IDeviceModelCollection DeviceModels { get { return this; } }
         public ISystemComponent System { get { return this; } }
         public IDataAcquisitionComponent DataAcquisition { get { return this; } }
+        public IPumpSubsystem PumpSubsystem { get { return this; } }
+        public IInjectorSubsystem InjectorSubsystem { get { return this; } }
+        public IInjectorDeviceCollection InjectorDevices { get { return this; } }
+        /// <summary>The plug-in's injectors (BasicInjectorComponent puts them here).</summary>
+        public IList<InjectorDevice> Injectors { get; } = new List<InjectorDevice>();
+        public event System.EventHandler<InjectorSelectionChangeArgs> OnApplyInjectorSelection;
+
+        /// <summary>The instrument's devices that deliver a flow.</summary>
+        public IList<IPumpDescription> Pumps
+        {
+            get
+            {
+                var root = (Symbol)Symbol;
+                while (root.Parent != null)
+                    root = root.Parent;
+                return root.Children.Where(d => d.Type == SymbolType.Device && Symbols.DeviceHelper.GenericPump.IsFlowDevice(d))
+                    .Select(d => (IPumpDescription)new PumpDescription(d)).ToList();
+            }
+        }
+
+        public System.Collections.Generic.IEnumerator<IInjectorDevice> GetEnumerator()
+        {
+            return Injectors.Cast<IInjectorDevice>().GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        /// <summary>Raised by an injector whose selection the user changed.</summary>
+        internal void ApplyInjectorSelection(InjectorDevice injector)
+        {
+            OnApplyInjectorSelection?.Invoke(injector, new InjectorSelectionChangeArgs(injector.Selected ? DeviceSelectionChangeContext.AddDevice : DeviceSelectionChangeContext.RemoveDevice, true));
+        }
+
+        private class PumpDescription : IPumpDescription
+        {
+            public PumpDescription(ISymbol device)
+            {
+                DeviceSymbol = (IDevice)device;
+            }
+
+            public IDevice DeviceSymbol { get; private set; }
+        }
 
         public IDeviceModel Add(ISymbol symbol, DeviceIcon icon)
         {

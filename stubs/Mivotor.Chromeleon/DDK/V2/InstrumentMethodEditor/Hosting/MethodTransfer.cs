@@ -85,6 +85,23 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             });
         }
 
+        public void AddPropertyStepAction(string stageName, MethodTime time, IStringProperty property, string value, string description)
+        {
+            if (property == null)
+                return;
+            m_PropertyActions.Add(method =>
+            {
+                var stage = stageName == null ? method.Stage(SeparationMethodStage.DeviceCommands) : method.Cast<Stage>().FirstOrDefault(s => s.Name == stageName);
+                if (stage == null)
+                    return;
+                var timeStep = stage.GetTimeStep(time.Minutes, true);
+                var step = timeStep.SymbolSteps.OfType<SymbolStep>().FirstOrDefault(s => s.Symbol == property);
+                if (step == null)
+                    timeStep.SymbolSteps.Add(step = new SymbolStep(property));
+                step.Text = value;
+            });
+        }
+
         public void RemoveAll()
         {
             Actions.Clear();

@@ -116,9 +116,39 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return null;
         }
 
+        /// <summary>The named values, then the legal values without a name.</summary>
+        private IEnumerable<IDiscreteValue<double>> Discrete
+        {
+            get
+            {
+                return m_Names.Select(n => (IDiscreteValue<double>)new NamedValue(n.Key, n.Value))
+                    .Concat(Values.Where(v => m_Names.All(n => n.Value != v)).Select(v => (IDiscreteValue<double>)new NamedValue(null, v)));
+            }
+        }
+
+        public bool HasNamedValuesOnly { get { return m_Names.Count > 0 && Values.All(v => m_Names.Any(n => n.Value == v)); } }
+        public int Count { get { return Discrete.Count(); } }
+
+        public bool Contains(IDiscreteValue<double> value)
+        {
+            return value != null && Discrete.Any(d => d.Value == value.Value);
+        }
+
+        public double? Parse(string text, NumericFormatInfo format, bool allowEmpty)
+        {
+            if (string.IsNullOrWhiteSpace(text) && allowEmpty)
+                return null;
+            return Parse((text ?? string.Empty).Trim());
+        }
+
+        public IDiscreteValue<double>[] ToArray()
+        {
+            return Discrete.ToArray();
+        }
+
         IEnumerator<IDiscreteValue<double>> IEnumerable<IDiscreteValue<double>>.GetEnumerator()
         {
-            return m_Names.Select(n => (IDiscreteValue<double>)new NamedValue(n.Key, n.Value)).GetEnumerator();
+            return Discrete.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()

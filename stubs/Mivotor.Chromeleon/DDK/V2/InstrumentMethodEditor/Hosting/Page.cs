@@ -30,6 +30,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>The method the page edits; set by the host before it initializes the page.</summary>
         public EditMethod Method { get; internal set; }
         public IEditorComponent Component { get { return this; } }
+        public ISystemComponent SystemComponent { get { return Device.Editor; } }
         public IEditMethod EditMethod { get { return Method; } }
 
         public bool Visible

@@ -20,6 +20,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public ISymbol Symbol { get { return m_Page.Symbol; } }
+        public ISystemComponent SystemComponent { get { return m_Page.Device.Editor; } }
         public IEditMethod EditMethod { get { return m_Page.Method; } }
 
         public bool Enabled

@@ -31,7 +31,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public SeparationMethodStage Kind { get; private set; }
         public string Name { get; private set; }
-        public MethodTime Time { get; private set; }
+        public MethodTime Time { get; set; }
+        public MethodTime Duration { get { return m_TimeSteps.Count == 0 ? MethodTime.Zero : MethodTime.FromMinutes(((TimeStep)m_TimeSteps[m_TimeSteps.Count - 1]).Time); } }
         public ITimeStepCollection TimeSteps { get { return m_TimeSteps; } }
 
         /// <summary>The time step at that time; with create, a new one is put in time order.</summary>

@@ -34,6 +34,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             : base(name, SymbolType.Command, parent, auditLevel)
         {
         }
+
+        public ISymbol FindParameter(string name)
+        {
+            return Child(name);
+        }
     }
 
     /// <summary>A numeric parameter of a command.</summary>
@@ -46,7 +51,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public NumericType DataType { get; private set; }
+        ITypeNumeric INumericParameter.DataType { get { return DataType; } }
         public IType ValueType { get { return DataType; } }
+        /// <summary>The symbols file's required= (default true).</summary>
+        public bool Required { get; set; } = true;
     }
 
     public class StringProperty : Symbol, IStringProperty

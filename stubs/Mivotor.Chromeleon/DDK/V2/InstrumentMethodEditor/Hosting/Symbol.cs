@@ -45,9 +45,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return name.IndexOf('.') >= 0 ? Find(name) : m_Children.FirstOrDefault(c => c.Name == name);
         }
 
-        public IEnumerable<ISymbol> ChildrenOfType(SymbolType type)
+        public ISymbolCollection ChildrenOfType(SymbolType type)
         {
-            return m_Children.Where(c => c.Type == type).Cast<ISymbol>();
+            return new SymbolCollection(m_Children.Where(c => c.Type == type).ToList());
         }
 
         /// <summary>The symbol at a dotted path below this one, or null.</summary>

@@ -1,5 +1,7 @@
 // Stand-in for the host program's symbol step (V2 method): a command with its parameters, or a property with its value, in a time step.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Globalization;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
@@ -46,6 +48,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         ICommandParameterValue ICommandParameterValues.this[int index] { get { return m_Expression; } }
         ICommandParameterValue ICommandParameterValues.this[INumericParameter parameter] { get { return m_Expression; } }
 
+        /// <summary>One view per parameter of the command; all of them stand in the step's one parameter list.</summary>
+        public IEnumerator<ICommandParameterValue> GetEnumerator()
+        {
+            var command = Symbol as Symbol;
+            var parameters = command == null ? Enumerable.Empty<INumericParameter>() : command.Children.OfType<INumericParameter>();
+            return parameters.Select(p => (ICommandParameterValue)new ParameterView(m_Expression, p)).GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
         public void Remove()
         {
             if (Owner != null)
@@ -87,6 +102,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             public ValidationState ValidationState { get; private set; }
             public bool AllowNullValue { get; set; } = true;
             public ISymbolValue SymbolValue { get { return this; } }
+            /// <summary>The command's first parameter, or null.</summary>
+            public INumericParameter Symbol { get { return (m_Step.Symbol as Symbol)?.Children.OfType<INumericParameter>().FirstOrDefault(); } }
+
+            public ParseResult ValidateValue(string text)
+            {
+                double? value;
+                return m_Type == null ? new ParseResult(true, string.Empty) : m_Type.TryParse(text, out value, null);
+            }
             public IValueExpression ValueExpression { get { return this; } }
 
             public double? Value
@@ -158,6 +181,29 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 m_Error.ResetError();
                 OnValidation?.Invoke(this, new ValidationEventArgs());
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("BindingValue"));
+            }
+        }
+    
+        /// <summary>A parameter of a command step, its value the step's parameter list.</summary>
+        private class ParameterView : ICommandParameterValue
+        {
+            private readonly StepExpression m_Expression;
+
+            public ParameterView(StepExpression expression, INumericParameter parameter)
+            {
+                m_Expression = expression;
+                Symbol = parameter;
+            }
+
+            public INumericParameter Symbol { get; private set; }
+            public ISymbolValue SymbolValue { get { return m_Expression; } }
+            public IValueExpression ValueExpression { get { return m_Expression; } }
+
+            /// <summary>Setting null leaves the list as it is.</summary>
+            public string BindingValue
+            {
+                get { return m_Expression.BindingValue; }
+                set { if (value != null) m_Expression.BindingValue = value; }
             }
         }
     }

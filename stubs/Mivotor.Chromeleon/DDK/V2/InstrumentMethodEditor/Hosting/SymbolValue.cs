@@ -28,6 +28,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public ValidationState ValidationState { get; private set; }
         public bool AllowNullValue { get; set; } = true;
 
+        public ParseResult ValidateValue(string text)
+        {
+            var property = Symbol as NumericProperty;
+            if (string.IsNullOrWhiteSpace(text))
+                return new ParseResult(AllowNullValue, AllowNullValue ? string.Empty : Symbol.Path + " needs a value.");
+            if (property == null)
+                return new ParseResult(false, Symbol.Path + " takes no value.");
+            double? value;
+            return property.DataType.TryParse(text, out value, null);
+        }
+
         public SymbolStep Step
         {
             get

@@ -19,12 +19,25 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public double Time { get; private set; }
         public IStage Stage { get; private set; }
-        public IList<ISymbolStep> SymbolSteps { get { return m_Steps; } }
+        public ISymbolStepCollection SymbolSteps { get { return m_Steps; } }
+
+        public void Remove()
+        {
+            while (m_Steps.Count > 0)
+                m_Steps.RemoveAt(m_Steps.Count - 1);
+            ((Stage)Stage).TimeSteps.Remove(this);
+        }
         MethodTime ITimeStep.Time { get { return MethodTime.FromMinutes(Time); } }
 
         /// <summary>Keeps each step's Owner and tells the method of every change.</summary>
-        private class StepList : Collection<ISymbolStep>
+        private class StepList : Collection<ISymbolStep>, ISymbolStepCollection
         {
+            public void Insert(ISymbolStep newStep, ISymbolStep before)
+            {
+                int index = IndexOf(before);
+                Insert(index < 0 ? Count : index, newStep);
+            }
+
             private readonly TimeStep m_TimeStep;
             private readonly EditMethod m_Method;
 

@@ -10,6 +10,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
             public static INumericProperty GetFlowSymbol(ISymbol pump) { return Symbols.DeviceHelper.GenericPump.GetFlowSymbol(pump); }
             public static IEnumerable<IStruct> GetSolventSymbols(ISymbol pump, bool writableSymbolsOnly) { return Symbols.DeviceHelper.GenericPump.GetSolventSymbols(pump, writableSymbolsOnly); }
             public static bool IsReadOnly(IStruct solvent) { return Symbols.DeviceHelper.GenericPump.IsReadOnly(solvent); }
+            public static bool IsFlowDevice(ISymbol symbol) { return Symbols.DeviceHelper.GenericPump.IsFlowDevice(symbol); }
         }
     }
 }

@@ -3,5 +3,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
 {
     public interface ICommand : ISymbol
     {
+        /// <summary>The parameter of that name, or null.</summary>
+        ISymbol FindParameter(string name);
     }
 }

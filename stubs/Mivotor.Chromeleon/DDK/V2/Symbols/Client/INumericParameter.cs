@@ -4,5 +4,8 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
     public interface INumericParameter : ISymbol
     {
         IType ValueType { get; }
+        ITypeNumeric DataType { get; }
+        /// <summary>True when a command step must give the parameter.</summary>
+        bool Required { get; }
     }
 }

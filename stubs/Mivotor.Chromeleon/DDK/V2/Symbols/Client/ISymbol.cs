@@ -18,6 +18,6 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         string HelpText { get; }
         /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
         ISymbol Child(string name);
-        IEnumerable<ISymbol> ChildrenOfType(SymbolType type);
+        ISymbolCollection ChildrenOfType(SymbolType type);
     }
 }

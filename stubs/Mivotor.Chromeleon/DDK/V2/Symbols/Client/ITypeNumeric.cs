@@ -21,9 +21,21 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         string FormatRange(FormatInfo format);
         /// <summary>The value of a text (null for an empty one); the result says why the text is none.</summary>
         ParseResult TryParse(string text, out double? value, FormatInfo format);
+        /// <summary>The value of a text; null for an empty one when allowed, FormatException when it is none.</summary>
+        double? Parse(string text, NumericFormatInfo format, bool allowEmpty);
     }
 
-    public interface IDiscreteValues : IEnumerable<IDiscreteValue<double>>
+    /// <summary>The legal values of a type, those with a name first.</summary>
+    public interface IDiscreteValueCollection<T> : IEnumerable<IDiscreteValue<T>>
+    {
+        /// <summary>True when every legal value has a name.</summary>
+        bool HasNamedValuesOnly { get; }
+        int Count { get; }
+        bool Contains(IDiscreteValue<T> value);
+        IDiscreteValue<T>[] ToArray();
+    }
+
+    public interface IDiscreteValues : IDiscreteValueCollection<double>
     {
         /// <summary>The value of that name, or null.</summary>
         double? FindByName(string name);

@@ -6,6 +6,12 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         /// <summary>The instrument: the root of the symbol table, holding the devices.</summary>
         Instrument,
         Device,
+        /// <summary>A device on its own in the instrument (not part of another's module).</summary>
+        StandaloneDevice,
+        /// <summary>A group of a command's parameters or of properties.</summary>
+        ParameterGroup,
+        /// <summary>A text property.</summary>
+        Text,
         System,
         Property,
         Command,

@@ -21,6 +21,12 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.DeviceHelper
         }
 
         /// <summary>A solvent channel that nothing sets (no DefaultSetProperty) is read-only.</summary>
+        /// <summary>True for a device that delivers a flow: it has a Flow property.</summary>
+        public static bool IsFlowDevice(ISymbol symbol)
+        {
+            return GetFlowSymbol(symbol) != null;
+        }
+
         public static bool IsReadOnly(IStruct solvent)
         {
             return solvent.DefaultSetProperty == null;

@@ -10,7 +10,6 @@ using Mivotor.Chromeleon.DDK.V2.SharedComponents.AdvancedControls.Frame;
 using Mivotor.Chromeleon.DDK.V2.SharedComponents.AdvancedControls.Helper;
 using Mivotor.Chromeleon.DDK.V2.SharedComponents.AdvancedControls.Layout;
 using Mivotor.Chromeleon.DDK.V2.SharedComponents.PlausibilityCheck;
-using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 using Mivotor.HelpManager;
 using Mivotor.DDK.V2.VVWD.EditorPlugIn.Properties;
