@@ -97,7 +97,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return new NumericType(minimum, maximum, digits, unit);
         }
 
-        /// <summary>The property's value in the stage's first time step, the step made when the value is first set.</summary>
+        /// <summary>The property's step in the stage's first time step, made now (with the property's default) when missing.</summary>
         public IStepLink CreateStepLink(INumericProperty property, IEditorComponent component, SeparationMethodStage stage)
         {
             return new StepLink(this, property, component, stage);

@@ -1,4 +1,4 @@
-// Stand-in for the host program's step link (V2 method): a property's step in the first time step of a stage, made when its value is first set.
+// Stand-in for the host program's step link (V2 method): a property's step in the first time step of a stage, which the method keeps for a component.
 using System.ComponentModel;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
@@ -17,6 +17,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             m_Stage = stage;
             Symbol = property;
             Component = component;
+            if (ConnectedStep == null)
+                method.PutStep(new SymbolStep(property) { Value = (property as NumericProperty)?.Default }, stage, 0);
         }
 
         public ISymbol Symbol { get; private set; }
@@ -31,18 +33,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
-        /// <summary>The step's value; with no step yet, one is put into the stage for it.</summary>
+        /// <summary>The step's value, or null once the step left the method.</summary>
         public ISymbolValue PropertySymbolValue
         {
             get
             {
                 var step = ConnectedStep as SymbolStep;
-                if (step == null)
-                {
-                    step = new SymbolStep(Symbol);
-                    m_Method.PutStep(step, m_Stage, 0);
-                }
-                return step.SymbolValue;
+                return step == null ? null : step.SymbolValue;
             }
         }
     }

@@ -23,7 +23,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     public class DeviceSymbol : StructSymbol, IDevice
     {
         public DeviceSymbol(string name, Symbol parent, AuditLevel auditLevel)
-            : base(name, SymbolType.Device, parent, auditLevel)
+            : this(name, parent, auditLevel, SymbolType.Device)
+        {
+        }
+
+        /// <param name="type">Device, or StandaloneDevice for a module of its own below the main device.</param>
+        public DeviceSymbol(string name, Symbol parent, AuditLevel auditLevel, SymbolType type)
+            : base(name, type, parent, auditLevel)
         {
         }
     }

@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
     /// <summary>
-    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, struct, channel,
+    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, standalone (a module below a device), system, struct, channel,
     /// option, property, command or parameter (of a command), PATH is dotted from the device (a device
     /// may stand below another). Keys: driver= (device), audit= (level name or number), set=/get=
     /// (device or structure: the child that setting/reading it goes to), and for a property
@@ -70,7 +70,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             switch (words[0])
             {
                 case "device":
-                    var device = new DeviceSymbol(name, parent, audit);
+                case "standalone":
+                    var device = new DeviceSymbol(name, parent, audit, words[0] == "device" ? SymbolType.Device : SymbolType.StandaloneDevice);
                     device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
                     if (parent == instrument)
                         devices.Add(device);

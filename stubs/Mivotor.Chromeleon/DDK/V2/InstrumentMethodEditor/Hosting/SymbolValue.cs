@@ -33,6 +33,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             var property = Symbol as NumericProperty;
             if (string.IsNullOrWhiteSpace(text))
                 return new ParseResult(AllowNullValue, AllowNullValue ? string.Empty : Symbol.Path + " needs a value.");
+            if (Symbol is IStringProperty)
+                return new ParseResult(true, string.Empty);
             if (property == null)
                 return new ParseResult(false, Symbol.Path + " takes no value.");
             double? value;
@@ -61,6 +63,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             {
                 var property = Symbol as NumericProperty;
                 double? value = Value;
+                if (Symbol is IStringProperty)
+                    return Step?.Text ?? string.Empty;
                 return value.HasValue && property != null ? property.DataType.ToString(value.Value, null) : string.Empty;
             }
             set
@@ -73,6 +77,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     if (step == null)
                         return;
                     step.Remove();
+                }
+                else if (Symbol is IStringProperty)
+                {
+                    // A text property keeps the text as it is given.
+                    if (step == null)
+                        m_Method.PutStep(new SymbolStep(Symbol) { Text = value }, SeparationMethodStage.DeviceCommands, 0);
+                    else
+                    {
+                        step.Text = value;
+                        m_Method.OnChanged();
+                    }
                 }
                 else
                 {
