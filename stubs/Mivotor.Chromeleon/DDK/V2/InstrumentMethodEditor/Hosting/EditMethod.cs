@@ -17,11 +17,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         private readonly List<Stage> m_Stages = new List<Stage>();
         private readonly Dictionary<ISymbol, SymbolValue> m_Values = new Dictionary<ISymbol, SymbolValue>();
 
-        /// <summary>A new method holds every stage, each still without time steps.</summary>
+        /// <summary>A new method holds every stage, each still without time steps but the settings' initial one.</summary>
         public EditMethod()
         {
             foreach (var kind in Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().Distinct().OrderBy(k => (int)k))
                 m_Stages.Add(new Stage(this, kind));
+            Stage(SeparationMethodStage.DeviceCommands).GetTimeStep(0, true);
         }
 
         /// <summary>Raised whenever a step is added to or taken from a time step, or a page changes a step's value.</summary>
