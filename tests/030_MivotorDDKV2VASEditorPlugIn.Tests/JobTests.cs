@@ -113,5 +113,22 @@ namespace VAS.EditorPlugIn.Tests
             Assert.Contains("AS.Sampler.IdleVolume = 100 µl", Steps(SeparationMethodStage.DeviceCommands));
             Assert.Contains(Steps(SeparationMethodStage.DeviceCommands), s => s.StartsWith("Wait"));
         }
+    
+        [Fact]
+        public void AWps3000MethodIsTakenOverWithItsValveCommandAsSwitchValve()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "samples", "030", "WPS3000.symbols")))
+                dir = Path.GetDirectoryName(dir);
+            var source = SymbolFile.Read(Path.Combine(dir, "samples", "030", "WPS3000.symbols")).First();
+            var sourceMethod = new EditMethod { SymbolTable = source.Parent };
+            MethodFile.Read(Path.Combine(dir, "samples", "030", "WPS3000.method"), source.Parent, sourceMethod);
+            var log = new StringWriter();
+            Assert.True(new MethodTransfer((Symbol)m_Session.Editor.Symbol).Run((ISupportPlugInInfo)m_Session.PlugIn, source, sourceMethod, m_Session.Method, m_Session.WizardPages[0], log));
+            Assert.Contains("target of WPS: AS.Sampler (SeriesPerfectMatch)", log.ToString());
+            Assert.Contains("dropped: WPS.PunctureSpeed", log.ToString());
+            Assert.Contains("AS.Sampler.DrawSpeed = 4.0 µl/s", Steps(SeparationMethodStage.DeviceCommands));
+            Assert.Contains("AS.Sampler.SwitchValve 2", Steps(SeparationMethodStage.TimeProgram));
+        }
     }
 }

@@ -21,6 +21,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn.MethodTransfer
         /// tells apart repeated commands at the same time.
         /// </summary>
         readonly int m_NumOccurrenceInTimeStep;
+        readonly string m_Parameter;
         internal readonly string SymbolPath;   // the path of the command for which this step was created
         public readonly double? Value;
         readonly string m_Description;
@@ -44,6 +45,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn.MethodTransfer
             Symbol = symbol;
             Value = numericValueToSet;
             m_NumOccurrenceInTimeStep = numOccurrenceInTimeStep;
+            m_Parameter = parameter;
             m_Description = string.Format(Resources.Command, step.Symbol.Name);
             m_Description2 = NewStepToString(Symbol, parameter, Value);
         }
@@ -85,7 +87,12 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn.MethodTransfer
                                         double? oldValue = MethodTranslationHelper.ExtractDoubleValue(symbolStep);
                                         if (oldValue != this.Value)
                                         {
-                                            MethodTranslationHelper.SetDoubleValue(symbolStep, this.Value);
+                                            // The value goes to the command's parameter; a command step is no property step.
+                                            var parameter = (symbolStep.Symbol as ICommand)?.FindParameter(m_Parameter) as INumericParameter;
+                                            var commandStep = symbolStep as ICommandStep;
+                                            if (parameter == null || commandStep == null || !this.Value.HasValue)
+                                                return false;
+                                            commandStep.Parameters[parameter].ValueExpression.Parse(this.Value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
                                             return true;
                                         }
                                         // this value was already correct, no need to do anything

@@ -132,7 +132,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             var capability = new QueryTranslationCapabilitiesEventArgs { SourceDriverID = sourceDevice.DriverId, Result = TranslationCapability.NotPossible };
             OnQueryTranslationCapabilities?.Invoke(this, capability);
             log.WriteLine("translation from " + sourceDevice.DriverId + ": " + capability.Result);
-            if (capability.Result != TranslationCapability.Possible)
+            if (capability.Result == TranslationCapability.NotPossible)
                 return false;
             var query = new QueryTargetDeviceEventArgs { SourceDriverID = sourceDevice.DriverId, SourceDevice = sourceDevice as IDevice, EditMethod = targetMethod };
             OnQueryTargetDevice?.Invoke(this, query);

@@ -45,9 +45,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return name.IndexOf('.') >= 0 ? Find(name) : m_Children.FirstOrDefault(c => c.Name == name);
         }
 
+        /// <summary>A standalone device is a device too.</summary>
         public ISymbolCollection ChildrenOfType(SymbolType type)
         {
-            return new SymbolCollection(m_Children.Where(c => c.Type == type).ToList());
+            return new SymbolCollection(m_Children.Where(c => c.Type == type || (type == SymbolType.Device && c.Type == SymbolType.StandaloneDevice)).ToList());
         }
 
         /// <summary>The symbol at a dotted path below this one, or null.</summary>
