@@ -2,6 +2,7 @@
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Extensions;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 
 namespace Host

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Mivotor.Chromeleon.DDK.V2.Driver;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Extensions;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.DDK.V2.VVWD.EditorPlugIn;

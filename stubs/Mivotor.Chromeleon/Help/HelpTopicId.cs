@@ -8,6 +8,9 @@ namespace Mivotor.Chromeleon.Help
         SeqTranslationDialog = 35001500,
         PlugInUltimateTranslate = 35001600,
         SeriesInstrumentsUserDefinedProgram_Topic = 35001700,
+        MsSettings = 20400200,
+        UvPageChannels = 16400100,
+        Ioc_IntroQD = 10400100,
         EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
     }
 }

@@ -5,5 +5,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         UvDetector,
         Sampler,
+        MsDetector,
     }
 }

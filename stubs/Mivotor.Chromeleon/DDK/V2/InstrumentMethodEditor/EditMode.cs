@@ -19,5 +19,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ConfigureDevice,
         /// <summary>The method is only looked at (data analysis).</summary>
         Analysis,
+        /// <summary>A new method, as the MS editor plug-ins (041) ask for it.</summary>
+        NewMethod,
+        /// <summary>The method of a running instrument.</summary>
+        Operation,
+        /// <summary>The instrument part of a quantitation (processing) method.</summary>
+        QuantitationMethod,
     }
 }

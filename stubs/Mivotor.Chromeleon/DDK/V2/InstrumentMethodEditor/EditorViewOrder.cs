@@ -5,7 +5,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>The device view of a sampler's own method settings.</summary>
         LocalMethod = 200,
+        ChromatographyConfiguration = 300,
         Detector = 400,
+        MsDetectorPage = 500,
         UvDetectorChannels = 410,
         DetectorImpl = 420,
     }

@@ -12,11 +12,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         EditMode Mode { get; }
         /// <summary>The root of the instrument's symbols: its devices and the instrument's own commands (e.g. Wait).</summary>
         ISymbol SymbolTable { get; }
-        /// <summary>True once a page changed the method.</summary>
-        bool Modified { get; }
-        void SetModified();
-        /// <summary>Raised before the method is saved.</summary>
-        event EventHandler<MethodValidationArgs> MethodValidationEvent;
         /// <summary>The time step of the timed program at that time, made when missing.</summary>
         ITimeStep GetOrCreateTimeStep(MethodTime time);
         /// <summary>A step of the command that the method keeps at the given place of the stage.</summary>
@@ -29,5 +24,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component);
         IMethodStages Stages { get; }
         IMethodQueries Queries { get; }
+        /// <summary>The plug-ins' own data stored in the method.</summary>
+        DataBlocks.IPlugInDataBlockCollection PlugInDataBlocks { get; }
+        /// <summary>True when the method has changes not yet saved.</summary>
+        bool Modified { get; }
+        void SetModified();
+        /// <summary>Raised when the method is about to be saved: handlers add their errors and warnings.</summary>
+        event System.EventHandler<MethodValidationArgs> MethodValidationEvent;
     }
 }

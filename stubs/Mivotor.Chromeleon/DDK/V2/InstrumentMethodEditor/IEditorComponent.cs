@@ -18,11 +18,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         event EventHandler<PageEnterArgs> PageEnterEvent;
         event EventHandler<PageLeaveArgs> PageLeaveEvent;
         event EventHandler<PageValidationArgs> PageValidationEvent;
-        /// <summary>Raised when the wizard finishes, before the method is written.</summary>
-        event EventHandler<EventArgs> WizardFinishEvent;
-        /// <summary>Raised when the host opens the method in its pages (a device view session).</summary>
+        /// <summary>Raised when the editor opens the method's device views, and when it closes them.</summary>
         event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent;
         event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent;
+        /// <summary>Raised when the wizard finishes, before the method is written.</summary>
+        event EventHandler<EventArgs> WizardFinishEvent;
         event EventHandler<EnabledChangedEventArgs> EnabledChanged;
     }
 }

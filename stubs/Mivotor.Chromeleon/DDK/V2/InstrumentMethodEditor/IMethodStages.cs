@@ -10,9 +10,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         IStage GetStage(SeparationMethodStage stage, bool create);
         /// <summary>The stage, or null when the method lacks it.</summary>
         IStage GetStage(SeparationMethodStage stage);
-        /// <summary>Every time step of every stage, in stage order.</summary>
-        IEnumerable<ITimeStep> GetAllTimeSteps();
         /// <summary>The stage's first time step; with create, the stage and its step are made when missing.</summary>
         ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create);
+        /// <summary>The time steps of every stage, stage by stage.</summary>
+        IEnumerable<ITimeStep> GetAllTimeSteps();
     }
 }

@@ -15,11 +15,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         IDevice DeviceSymbol { get; }
     }
 
-    public interface IInjectorSubsystem
-    {
-        IInjectorDeviceCollection InjectorDevices { get; }
-    }
-
     public interface IInjectorDeviceCollection : IEnumerable<IInjectorDevice>
     {
         /// <summary>Raised after the selection of one of the injectors is applied.</summary>
@@ -32,15 +27,4 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         ITypeNumeric CreateNumericType(double minimum, double maximum, int digits, string unit);
     }
 
-    /// <summary>What a method knows beyond its steps: how the instrument's modules are connected.</summary>
-    public interface IEditMethodExtensions
-    {
-        IFluidicsInformation FluidicsInformation { get; }
-    }
-
-    public interface IFluidicsInformation
-    {
-        /// <summary>True when liquid flows from the one device to the other.</summary>
-        bool HasConnection(IDevice from, IDevice to);
-    }
 }

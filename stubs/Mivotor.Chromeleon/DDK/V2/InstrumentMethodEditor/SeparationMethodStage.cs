@@ -9,6 +9,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         Pneumatic3 = -2,
         /// <summary>A sampler's steps just before the settings.</summary>
         Pneumatic4 = -1,
+        /// <summary>The first steps of a method, before the device settings (the stage keyed -10000).</summary>
+        Initial = -10000,
         /// <summary>Settings and commands sent to the devices before the run.</summary>
         DeviceCommands,
         /// <summary>Settings for the run put in place before the injection is prepared.</summary>
@@ -21,6 +23,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         Acquisition,
         /// <summary>The timed steps of the run.</summary>
         TimeProgram,
+        /// <summary>The steps after the run, up to the end of the method.</summary>
+        PostRun,
         /// <summary>The steps of a smart startup method (SmartX).</summary>
         SmartStartup,
         /// <summary>The last of the stages.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the host kit's arguments of a device view session's enter and leave events (V2).
+// Stand-in for the host kit's arguments of the device view session events (V2 editor).
 using System;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor

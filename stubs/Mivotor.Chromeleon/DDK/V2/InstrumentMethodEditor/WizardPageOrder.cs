@@ -5,6 +5,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>A sampler's general settings.</summary>
         General = 200,
+        ChromatographyConfiguration = 300,
+        MsDetectorPage = 500,
+        DetectorPropertiesView = 400,
         UvDetectorChannels = 410,
         DetectorImpl = 420,
     }

@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, IChromeleonTypes
+    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, IChromeleonTypes, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
     {
         /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
         public const double DefaultAcqOffTime = 10.0;
@@ -29,10 +29,42 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler Changed;
 
         public bool IsDeviceViewSessionOpen { get; set; }
-        public bool Modified { get; private set; }
-        public event EventHandler<MethodValidationArgs> MethodValidationEvent;
         public EditMode Mode { get; set; }
         public ISymbol SymbolTable { get; set; }
+        public PlugInDataBlocks PlugInDataBlocks { get; } = new PlugInDataBlocks();
+        DataBlocks.IPlugInDataBlockCollection IEditMethod.PlugInDataBlocks { get { return PlugInDataBlocks; } }
+        public bool Modified { get; set; }
+
+        public void SetModified()
+        {
+            Modified = true;
+        }
+
+        public event EventHandler<MethodValidationArgs> MethodValidationEvent;
+        public Extensions.IEditMethodInfo EditMethodInfo { get { return this; } }
+
+        /// <summary>As before saving the method: the plug-ins add their errors and warnings.</summary>
+        public MethodValidationArgs RaiseMethodValidation()
+        {
+            var args = new MethodValidationArgs();
+            MethodValidationEvent?.Invoke(this, args);
+            return args;
+        }
+
+        /// <summary>From 0 to where PostRun starts, at least the last time step of the time program.</summary>
+        public Symbols.MethodTimeRange GetMethodRunTime()
+        {
+            var program = Stage(SeparationMethodStage.TimeProgram).TimeSteps;
+            var end = Symbols.MethodTime.FromMinutes(program.Count == 0 ? 0 : ((TimeStep)program[program.Count - 1]).Time);
+            var postRun = Stage(SeparationMethodStage.PostRun).Time;
+            return new Symbols.MethodTimeRange(Symbols.MethodTime.Zero, postRun > end ? postRun : end);
+        }
+
+        public IEnumerable<ITimeStep> GetAllTimeSteps()
+        {
+            return m_Stages.SelectMany(s => s.TimeSteps);
+        }
+
         public IMethodStages Stages { get { return this; } }
         public IMethodQueries Queries { get { return this; } }
 
@@ -57,11 +89,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return s.TimeSteps.Count == 0 ? null : s;
         }
 
-        public IEnumerable<ITimeStep> GetAllTimeSteps()
-        {
-            return m_Stages.SelectMany(s => s.TimeSteps);
-        }
-
         public IEnumerator<IStage> GetEnumerator()
         {
             return m_Stages.Cast<IStage>().GetEnumerator();
@@ -70,11 +97,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
-        }
-
-        public void SetModified()
-        {
-            Modified = true;
         }
 
         public ITimeStep GetOrCreateTimeStep(MethodTime time)
@@ -92,6 +114,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public IChromeleonTypes ChromeleonTypes { get { return this; } }
+        /// <summary>The stand-in's symbols files tell no connections.</summary>
+        public Extensions.IFluidicsInformation FluidicsInformation { get { return null; } }
 
         ITypeNumeric IChromeleonTypes.CreateNumericType(double minimum, double maximum, int digits, string unit)
         {
@@ -112,14 +136,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public bool HasTimedSteps(ISymbol symbol)
         {
             return FindStep(SeparationMethodStage.TimeProgram, symbol) != null;
-        }
-
-        /// <summary>Raises the validation before saving; the returned arguments hold the errors.</summary>
-        public MethodValidationArgs Validate()
-        {
-            var args = new MethodValidationArgs();
-            MethodValidationEvent?.Invoke(this, args);
-            return args;
         }
 
         public ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create)

@@ -5,7 +5,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent, IPumpSubsystem, IInjectorSubsystem, IInjectorDeviceCollection
+    public class EditorPlugIn : IEditorPlugIn, IDeviceModelCollection, ISystemComponent, IDataAcquisitionComponent, IPumpSubsystem, IInjectorSubsystem, IInjectorDeviceCollection, Extensions.ITransferPlugInInfo, IDetectorCollection
     {
         public EditorPlugIn(ISymbol symbol)
         {
@@ -18,6 +18,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public ISymbol Symbol { get; private set; }
         /// <summary>The method the plug-in's pages edit; the host sets it before Initialize.</summary>
         public EditMethod Method { get; set; }
+        public string DriverID { get { return ((Symbol)Symbol).DriverId; } }
+        public IInjectorSubsystem InjectorSubsystem { get { return this; } }
+        public ICollection<ISymbol> ReadyForInjectDevices { get; } = new List<ISymbol>();
         public IList<DeviceModel> Models { get; private set; }
         public IList<Detector> Detectors { get; private set; }
         /// <summary>Data acquisition channels outside a detector.</summary>
@@ -26,7 +29,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public ISystemComponent System { get { return this; } }
         public IDataAcquisitionComponent DataAcquisition { get { return this; } }
         public IPumpSubsystem PumpSubsystem { get { return this; } }
-        public IInjectorSubsystem InjectorSubsystem { get { return this; } }
+        private MethodTransfer m_Transfer;
+        /// <summary>The host's method transfer for this device; nothing asks it while the method is only edited.</summary>
+        public InstrumentMethodTransfer.IMethodTransferInfo MethodTransferInfo { get { return m_Transfer ?? (m_Transfer = new MethodTransfer((Symbol)Symbol)); } }
         public IInjectorDeviceCollection InjectorDevices { get { return this; } }
         /// <summary>The plug-in's injectors (BasicInjectorComponent puts them here).</summary>
         public IList<InjectorDevice> Injectors { get; } = new List<InjectorDevice>();
@@ -70,12 +75,27 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
             public IDevice DeviceSymbol { get; private set; }
         }
+        IDetectorCollection IDataAcquisitionComponent.Detectors { get { return this; } }
 
         public IDeviceModel Add(ISymbol symbol, DeviceIcon icon)
         {
             var model = new DeviceModel(this, symbol, icon);
             Models.Add(model);
             return model;
+        }
+
+        public IDeviceModel Add(ISymbol symbol, System.Drawing.Icon icon)
+        {
+            var model = new DeviceModel(this, symbol, icon);
+            Models.Add(model);
+            return model;
+        }
+
+        public IDetector Add(ISymbol symbol, bool selected)
+        {
+            var detector = new Detector(symbol, selected);
+            Detectors.Add(detector);
+            return detector;
         }
     }
 }

@@ -12,8 +12,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>Creates the plug-in class of the assembly whose DriverID is the device's driver id.</summary>
         public EditorSession(Symbol device, Assembly plugInAssembly)
         {
-            Type type = plugInAssembly.GetTypes().FirstOrDefault(t => typeof(IInitEditorPlugIn).IsAssignableFrom(t)
-                && t.GetCustomAttributes(typeof(V2.Driver.DriverIDAttribute), false).Cast<V2.Driver.DriverIDAttribute>().Any(a => a.ID == device.DriverId));
+            // The attribute first: a type that cannot load (a page with a WPF field under Mono) is not asked about its interfaces.
+            Type type = plugInAssembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes(typeof(V2.Driver.DriverIDAttribute), false).Cast<V2.Driver.DriverIDAttribute>().Any(a => a.ID == device.DriverId)
+                && typeof(IInitEditorPlugIn).IsAssignableFrom(t));
             if (type == null)
                 throw new InvalidOperationException(plugInAssembly.GetName().Name + " has no editor plug-in for driver " + device.DriverId + ".");
             PlugIn = (IInitEditorPlugIn)Activator.CreateInstance(type);
@@ -32,11 +33,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IList<Page> WizardPages { get; private set; }
 
         /// <summary>
-        /// As the host does: the plug-in's Initialize, a new method acquiring the initially activated
+        /// As the host does: the plug-in's information, its Initialize, a new method acquiring the initially activated
         /// channels of the selected detectors, then Initialize on every page, and the session opened.
         /// </summary>
         public void Open()
         {
+            (PlugIn as Extensions.ISupportPlugInInfo)?.InitializePlugInInfo(Editor);
             PlugIn.Initialize(Editor);
             foreach (var detector in Editor.Detectors.Where(d => d.Selected))
                 foreach (var channel in detector.Channels.Where(c => c.InitiallyActivated))
@@ -56,7 +58,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
             Method.IsDeviceViewSessionOpen = true;
             foreach (var page in pages)
-                page.RaiseSession(true);
+                page.RaiseSessionEnter();
         }
 
         private static IEnumerable<Control> Nested(Control control)
@@ -81,7 +83,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             Method.IsDeviceViewSessionOpen = false;
             var pages = WizardPages.Concat(Editor.Models.SelectMany(m => m.Pages)).Distinct().ToList();
             foreach (var page in pages)
-                page.RaiseSession(false);
+                page.RaiseSessionLeave();
             // The editor is closed: its pages' controls go with it.
             foreach (var page in pages)
                 page.Control.Dispose();

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.DDK.V2.Driver;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Extensions;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodTransfer;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;

@@ -55,9 +55,20 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<PageEnterArgs> PageEnterEvent;
         public event EventHandler<PageLeaveArgs> PageLeaveEvent;
         public event EventHandler<PageValidationArgs> PageValidationEvent;
-        public event EventHandler<EventArgs> WizardFinishEvent;
         public event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent;
         public event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent;
+
+        public void RaiseSessionEnter()
+        {
+            DeviceViewSessionEnterEvent?.Invoke(this, new SessionEventArgs());
+        }
+
+        public void RaiseSessionLeave()
+        {
+            DeviceViewSessionLeaveEvent?.Invoke(this, new SessionEventArgs());
+        }
+
+        public event EventHandler<EventArgs> WizardFinishEvent;
         public event EventHandler<EnabledChangedEventArgs> EnabledChanged;
 
         public ISymbolStep CreateStep(ISymbol symbol)
@@ -84,12 +95,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void RaiseEnter()
         {
             PageEnterEvent?.Invoke(this, new PageEnterArgs());
-        }
-
-        /// <summary>The host opened (true) or closed the method in its pages.</summary>
-        public void RaiseSession(bool enter)
-        {
-            (enter ? DeviceViewSessionEnterEvent : DeviceViewSessionLeaveEvent)?.Invoke(this, new SessionEventArgs());
         }
 
         public void RaiseWizardFinish()

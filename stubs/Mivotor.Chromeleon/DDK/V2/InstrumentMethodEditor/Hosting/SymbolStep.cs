@@ -30,8 +30,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>The time step holding this step, or null.</summary>
         public TimeStep Owner { get; internal set; }
         public ITimeStep TimeStep { get { return Owner; } }
-        public bool Removed { get; private set; }
-
+        public bool Removed { get { return Owner == null; } }
         public ISymbolValue SymbolValue { get { return m_Expression; } }
         public IValueExpression ValueExpression { get { return m_Expression; } }
         public IParameterListExpression ParameterListExpression { get { return this; } }
@@ -64,10 +63,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public void Remove()
         {
             if (Owner != null)
-            {
                 Owner.SymbolSteps.Remove(this);
-                Removed = true;
-            }
         }
 
         public override string ToString()

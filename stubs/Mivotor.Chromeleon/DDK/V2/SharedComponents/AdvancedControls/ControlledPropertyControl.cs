@@ -12,7 +12,6 @@ namespace Mivotor.Chromeleon.DDK.V2.SharedComponents.AdvancedControls.Frame
     public class ControlledPropertyControl : UserControl
     {
         private PropertyStepTextController m_Controller;
-        private PropertyComponent m_Component;
 
         protected ControlledPropertyControl(ISymbol property, string labelText, Control editControl)
         {
@@ -36,7 +35,7 @@ namespace Mivotor.Chromeleon.DDK.V2.SharedComponents.AdvancedControls.Frame
         /// <summary>The property's own component on the page: enabling it enables the control.</summary>
         public IEditorComponent EditorComponent
         {
-            get { return m_Component ?? (m_Component = new PropertyComponent(Page.Of(this), Property, this)); }
+            get { return Controller.EditorComponent; }
         }
 
         public PropertyStepTextController Controller

@@ -10,7 +10,9 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         /// <summary>Take a number as a constant.</summary>
         ScalarConstants = 2,
         SkipTaskInvoke = 4,
+        /// <summary>Check the text as the method will run it (the stand-in keeps any text as the expression).</summary>
+        Validate = 8,
         /// <summary>Read a number in the data type the step has now.</summary>
-        UseCurrentDataType = 8,
+        UseCurrentDataType = 16,
     }
 }

@@ -11,10 +11,10 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         string Path { get; }
         ISymbol Parent { get; }
         SymbolType Type { get; }
+        /// <summary>The driver's additional information on the symbol (XML), or an empty string.</summary>
+        string GetAdditionalInformation();
         AuditLevel AuditLevel { get; }
         ISymbolCollection Children { get; }
-        /// <summary>What the driver tells of the symbol beyond its type, e.g. "MappedToFirmwareChannel=2".</summary>
-        string GetAdditionalInformation();
         string HelpText { get; }
         /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
         ISymbol Child(string name);

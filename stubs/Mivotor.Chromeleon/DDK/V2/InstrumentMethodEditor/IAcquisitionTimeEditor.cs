@@ -1,5 +1,5 @@
-// Stand-in for the host kit's editor of a channel's acquisition start or stop time (V2 editor components).
-namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
+// Stand-in for the host kit's editor of a channel's acquisition start or stop time (V2 editor).
+namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IAcquisitionTimeEditor
     {
