@@ -112,7 +112,7 @@ namespace VAS.EditorPlugIn.Tests
             Find<TextBox>(transfer, "m_TextBoxVolume").Text = "100";
             transfer.RaiseLeave();
             Assert.Contains("AS.Sampler.IdleVolume = 100 µl", Steps(SeparationMethodStage.DeviceCommands));
-            Assert.Contains(Steps(SeparationMethodStage.DeviceCommands), s => s.StartsWith("Wait"));
+            Assert.Contains("Wait AS.Sampler.Ready Hold Infinite", Steps(SeparationMethodStage.DeviceCommands));
         }
     
         [Fact]

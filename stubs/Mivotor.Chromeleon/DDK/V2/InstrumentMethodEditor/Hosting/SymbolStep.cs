@@ -44,7 +44,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         /// <summary>The parameter values of a command step stand in its one parameter list.</summary>
-        ICommandParameterValue ICommandParameterValues.this[int index] { get { return m_Expression; } }
+        /// <summary>The first parameter is the whole list until a later one is given; then each is one word of it.</summary>
+        ICommandParameterValue ICommandParameterValues.this[int index] { get { return index == 0 ? (ICommandParameterValue)m_Expression : new ListParameter(this, index); } }
         ICommandParameterValue ICommandParameterValues.this[INumericParameter parameter] { get { return m_Expression; } }
 
         /// <summary>One view per parameter of the command; all of them stand in the step's one parameter list.</summary>
@@ -200,6 +201,56 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             {
                 get { return m_Expression.BindingValue; }
                 set { if (value != null) m_Expression.BindingValue = value; }
+            }
+        }
+    
+        /// <summary>A later parameter of a command step: its word of the step's parameter list.</summary>
+        private class ListParameter : ICommandParameterValue, IValueExpression
+        {
+            private readonly SymbolStep m_Step;
+            private readonly int m_Index;
+
+            public ListParameter(SymbolStep step, int index)
+            {
+                m_Step = step;
+                m_Index = index;
+            }
+
+            public INumericParameter Symbol { get { return (m_Step.Symbol as Symbol)?.Children.OfType<INumericParameter>().ElementAtOrDefault(m_Index); } }
+            public ISymbolValue SymbolValue { get { return m_Step.m_Expression; } }
+            public IValueExpression ValueExpression { get { return this; } }
+            public double? ValueAsConstantDouble { get { double value; return double.TryParse(ValueAsConstantString, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : (double?)null; } }
+            public string ValueAsConstantString { get { var words = Words(); return m_Index < words.Count ? words[m_Index] : null; } }
+
+            public string BindingValue
+            {
+                get { return ValueAsConstantString ?? string.Empty; }
+                set { if (value != null) Parse(value); }
+            }
+
+            public string Format(ExpressionFormatOptions options)
+            {
+                return BindingValue;
+            }
+
+            public void Parse(string text)
+            {
+                Parse(text, ExpressionParseOptions.None);
+            }
+
+            /// <summary>Puts the text in its place of the list (empty places before it stay empty).</summary>
+            public void Parse(string text, ExpressionParseOptions options)
+            {
+                var words = Words();
+                while (words.Count <= m_Index)
+                    words.Add(string.Empty);
+                words[m_Index] = text;
+                m_Step.Text = string.Join(" ", words);
+            }
+
+            private List<string> Words()
+            {
+                return string.IsNullOrEmpty(m_Step.Text) ? new List<string>() : m_Step.Text.Split(' ').ToList();
             }
         }
     }
