@@ -233,6 +233,11 @@ namespace Mivotor.Chromeleon.Kit
                     step = step.Substring(blank + 1).Trim();
                 }
                 int equals = step.IndexOf('=');
+                if (step == "Latch")
+                {
+                    steps.Add(new LatchStep(time));
+                    continue;
+                }
                 if (equals < 0)
                 {
                     Command command = Find(step) as Command;
@@ -252,8 +257,41 @@ namespace Mivotor.Chromeleon.Kit
             }
             RunContext context = new RunContext(flagList.Contains("semantic"), flagList.Contains("ready"),
                 flagList.Contains("preexec"), flagList.Contains("manual"), steps);
+            Batch batch = new Batch(context);
+            bool inBatch = flagList.Contains("batch");
+            foreach (Device device in Devices)
+                device.RaiseRunEvent(inBatch ? "batchbegin" : null, batch);
             foreach (Device device in Devices)
                 device.RunPreflight(context);
+            foreach (Device device in Devices)
+                device.RaiseRunEvent(inBatch ? "batchend" : null, batch);
+            if (flagList.Contains("run"))
+                Run(batch, steps);
+        }
+
+        /// <summary>Runs a checked program as a sequence of one injection: each time's steps, then that time's sync (or latch).</summary>
+        private void Run(Batch batch, List<IProgramStep> steps)
+        {
+            foreach (Device device in Devices)
+                device.RaiseRunEvent("sequencestart", batch);
+            foreach (Device device in Devices)
+                device.RaiseRunEvent("transfer", batch);
+            steps.Sort((a, b) => a.Retention.HundredthSeconds.CompareTo(b.Retention.HundredthSeconds));
+            foreach (IProgramStep step in steps)
+            {
+                if (step is LatchStep)
+                    foreach (Device device in Devices)
+                        device.RaiseRunEvent("latch", batch, step.Retention);
+                else if (step is CommandStep)
+                    ((Command)((CommandStep)step).Command).Run(step.Retention, new string[0], batch.RunContext);
+                else
+                {
+                    PropertyAssignmentStep assignment = (PropertyAssignmentStep)step;
+                    ((Property)assignment.Property).Set(Property.ValueOf(assignment.Value), step.Retention, batch.RunContext);
+                }
+            }
+            foreach (Device device in Devices)
+                device.RaiseRunEvent("sequenceend", batch);
         }
 
         public string Tree()

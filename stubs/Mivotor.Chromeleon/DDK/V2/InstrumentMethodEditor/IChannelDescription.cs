@@ -10,5 +10,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         bool InitiallyActivated { get; set; }
         /// <summary>The channel's command that starts its acquisition.</summary>
         ICommand AcquisitionOnCommand { get; }
+        string Name { get; }
+        /// <summary>An editor of the channel's acquisition in the component's method.</summary>
+        IChannelEditor CreateChannelEditor(IEditorComponent component);
     }
 }

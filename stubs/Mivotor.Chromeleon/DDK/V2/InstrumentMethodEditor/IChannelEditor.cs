@@ -9,9 +9,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         IChannelDescription ChannelDescription { get; }
         /// <summary>True when the method acquires the channel.</summary>
         bool Activated { get; set; }
-        /// <summary>The channel's AcqOn time.</summary>
+        /// <summary>Raised before the activation changes.</summary>
+        event EventHandler<EventArgs> ActivatedChanging;
+        /// <summary>The time the channel's acquisition starts (its AcqOn step).</summary>
         IAcquisitionTimeEditor AcquisitionOnEditor { get; }
-        /// <summary>The channel's AcqOff time.</summary>
+        /// <summary>The time the channel's acquisition stops (its AcqOff step).</summary>
         IAcquisitionTimeEditor AcquisitionOffEditor { get; }
         event EventHandler<EventArgs> ActivatedChanged;
     }

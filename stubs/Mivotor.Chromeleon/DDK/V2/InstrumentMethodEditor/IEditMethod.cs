@@ -22,6 +22,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         IChromeleonTypes ChromeleonTypes { get; }
         /// <summary>A new step for the symbol, not yet in any time step.</summary>
         ISymbolStep CreateStep(ISymbol symbol, IEditorComponent component);
+        /// <summary>Links a control's property to its step in the stage (see IStepLink).</summary>
         IMethodStages Stages { get; }
         IMethodQueries Queries { get; }
         /// <summary>The plug-ins' own data stored in the method.</summary>

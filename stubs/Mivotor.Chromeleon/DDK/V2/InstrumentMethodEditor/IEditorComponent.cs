@@ -11,6 +11,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         /// <summary>The instrument system the component belongs to.</summary>
         ISystemComponent SystemComponent { get; }
         bool Enabled { get; set; }
+        /// <summary>Whether the component takes part in the method now; null when that is not known.</summary>
+        bool? IsActive { get; }
+        /// <summary>The instrument system the component's device is in.</summary>
         /// <summary>Enables or disables the component; with updateScript the method's steps follow.</summary>
         void SetEnabled(bool enabled, bool synchronizeValue);
         /// <summary>A new step for the symbol, made by this component, not yet in any time step.</summary>

@@ -5,6 +5,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>A sampler's general settings.</summary>
         General = 200,
+        Detector_General = 400,
         ChromatographyConfiguration = 300,
         MsDetectorPage = 500,
         DetectorPropertiesView = 400,

@@ -8,10 +8,13 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
     {
         /// <summary>The value as text; empty when the method holds none. Setting it writes the method.</summary>
         string BindingValue { get; set; }
+        /// <summary>Whether the text would be a value, without writing it.</summary>
+        ParseResult ValidateValue(string text);
+        /// <summary>The property (or parameter) the value is of.</summary>
+        Client.ISymbol Symbol { get; }
         /// <summary>Whether the value may be left empty; when not, empty text is refused.</summary>
         bool AllowNullValue { get; set; }
         /// <summary>Whether the text is a value of the property; the value stays as it is.</summary>
-        ParseResult ValidateValue(string text);
         /// <summary>Raised after a new value has been validated and written.</summary>
         event EventHandler<ValidationEventArgs> OnValidation;
         /// <summary>Whether the last text given could not be taken.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the host kit's result of reading a value's text (V2 symbols).
+// Stand-in for the host kit's result of checking a text as a value (V2 symbols).
 namespace Mivotor.Chromeleon.DDK.V2.Symbols
 {
     public class ParseResult
@@ -10,7 +10,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         }
 
         public bool Success { get; private set; }
-        /// <summary>Why the text is no value; empty on success.</summary>
+        /// <summary>Why the text is no value; null on success.</summary>
         public string ErrorMessage { get; private set; }
     }
 }

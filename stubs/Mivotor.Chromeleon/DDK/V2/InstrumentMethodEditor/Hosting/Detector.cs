@@ -16,6 +16,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public ISymbol Symbol { get; private set; }
+        IDevice IDetector.Symbol { get { return (IDevice)Symbol; } }
         public IChannelDescriptionCollection Channels { get; private set; }
         public event EventHandler<EventArgs> SelectedChanged;
         public event EventHandler<DetectorSelectionChangedArgs> OnApplyDetectorSelection;

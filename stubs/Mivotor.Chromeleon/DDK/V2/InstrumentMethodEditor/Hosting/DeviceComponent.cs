@@ -18,6 +18,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public ISymbol Symbol { get { return m_Model.Symbol; } }
         public ISystemComponent SystemComponent { get { return m_Model.Editor; } }
         public IEditMethod EditMethod { get { return m_Model.Method; } }
+        public bool? IsActive { get { return m_Enabled; } }
 
         public ISymbolStep CreateStep(ISymbol symbol)
         {

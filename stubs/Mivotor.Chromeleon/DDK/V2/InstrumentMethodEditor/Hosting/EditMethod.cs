@@ -89,16 +89,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return s.TimeSteps.Count == 0 ? null : s;
         }
 
-        public IEnumerator<IStage> GetEnumerator()
-        {
-            return m_Stages.Cast<IStage>().GetEnumerator();
-        }
-
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
-
         public ITimeStep GetOrCreateTimeStep(MethodTime time)
         {
             return Stage(SeparationMethodStage.TimeProgram).GetTimeStep(time.Minutes, true);
@@ -122,15 +112,20 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return new NumericType(minimum, maximum, digits, unit);
         }
 
-        /// <summary>The property's step in the stage's first time step, made now (with the property's default) when missing.</summary>
-        public IStepLink CreateStepLink(INumericProperty property, IEditorComponent component, SeparationMethodStage stage)
+        public ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create)
         {
-            return new StepLink(this, property, component, stage);
+            var s = Stage(stage);
+            return s.TimeSteps.Count > 0 ? s.TimeSteps[0] : s.GetTimeStep(0, create);
         }
 
-        public bool HasInitialSteps(ISymbol symbol)
+        public IEnumerator<IStage> GetEnumerator()
         {
-            return m_Stages.Where(s => s.Kind != SeparationMethodStage.TimeProgram).SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Any(s => s.Symbol == symbol);
+            return m_Stages.Cast<IStage>().GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         public bool HasTimedSteps(ISymbol symbol)
@@ -138,10 +133,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return FindStep(SeparationMethodStage.TimeProgram, symbol) != null;
         }
 
-        public ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create)
+        /// <summary>The stages before the run: every stage ordered before the time program.</summary>
+        public bool HasInitialSteps(ISymbol symbol)
         {
-            var s = Stage(stage);
-            return s.TimeSteps.Count > 0 ? s.TimeSteps[0] : s.GetTimeStep(0, create);
+            return m_Stages.Where(s => s.Kind < SeparationMethodStage.TimeProgram).Any(s => FindStep(s.Kind, symbol) != null);
+        }
+
+        /// <summary>Links the property to its step in the stage's first time step, made (without a value) when the stage has none.</summary>
+        public IStepLink CreateStepLink(INumericProperty property, IEditorComponent component, SeparationMethodStage stage)
+        {
+            var step = FindStep(stage, property);
+            if (step == null)
+                PutStep(step = new SymbolStep(property), stage, 0);
+            return new StepLink(property, component, step);
         }
 
         public bool IsChannelActivated(IChannelDescription channel)
@@ -232,9 +236,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
+        /// <summary>A change while the method is open in the editor marks it modified.</summary>
         internal void OnChanged()
         {
-            Modified = true;
+            if (IsDeviceViewSessionOpen)
+                Modified = true;
             Changed?.Invoke(this, EventArgs.Empty);
         }
     }

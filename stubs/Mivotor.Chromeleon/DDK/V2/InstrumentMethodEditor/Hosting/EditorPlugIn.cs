@@ -77,6 +77,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
         IDetectorCollection IDataAcquisitionComponent.Detectors { get { return this; } }
 
+        public IChannelDescription CreateChannelDescription(IDevice device)
+        {
+            return new ChannelDescriptionCollection().Add(device);
+        }
+
         public IDeviceModel Add(ISymbol symbol, DeviceIcon icon)
         {
             var model = new DeviceModel(this, symbol, icon);

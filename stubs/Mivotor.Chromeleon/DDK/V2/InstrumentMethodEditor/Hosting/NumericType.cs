@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class NumericType : ITypeNumeric, IRange<double>, IDiscreteValues
+    public class NumericType : ITypeNumeric, IRange<double>, IDiscreteValueCollection<double>
     {
         private readonly List<KeyValuePair<string, double>> m_Names = new List<KeyValuePair<string, double>>();
 
@@ -37,7 +37,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IRange<double> Range { get { return this; } }
         /// <summary>The legal values when the type has a list of them (a drop-down list offers them), else empty.</summary>
         public IList<double> Values { get; set; } = new double[0];
-        public IDiscreteValues DiscreteValues { get { return this; } }
+        /// <summary>The named values, then the legal values without a name; null when there are none.</summary>
+        public IDiscreteValueCollection<double> DiscreteValues { get { return Count == 0 ? null : this; } }
+        public int Count { get { return All.Count(); } }
+        public bool HasNamedValuesOnly { get { return All.All(v => v.Name.Length > 0); } }
 
         public string RangeText
         {
@@ -74,20 +77,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return value;
         }
 
-        public string FormatRange(FormatInfo format)
+        /// <summary>Whether the text is a value of the type (any text is one when there is no type).</summary>
+        public static ParseResult Check(NumericType type, string text)
         {
-            return ("[" + ToString(Minimum, null) + " .. " + ToString(Maximum, null) + (format is NumericFormatInfo && ((NumericFormatInfo)format).UseUnits ? " " + Unit : "")).TrimEnd() + "]";
-        }
-
-        public ParseResult TryParse(string text, out double? value, FormatInfo format)
-        {
-            value = null;
-            if (string.IsNullOrWhiteSpace(text))
-                return new ParseResult(true, string.Empty);
             try
             {
-                value = Parse(text.Trim());
-                return new ParseResult(true, string.Empty);
+                if (type != null)
+                    type.Parse(text);
+                return new ParseResult(true, null);
             }
             catch (FormatException ex)
             {
@@ -95,12 +92,38 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
-        public IDiscreteValue<double> Find(double value)
+        public string FormatRange(FormatInfo format)
         {
-            foreach (var pair in m_Names)
-                if (pair.Value == value)
-                    return new NamedValue(pair.Key, pair.Value);
-            return null;
+            return ("[" + ToString(Minimum, null) + " .. " + ToString(Maximum, null) + (format is NumericFormatInfo && ((NumericFormatInfo)format).UseUnits ? " " + Unit : "")).TrimEnd() + "]";
+        }
+
+        /// <summary>An empty text is no value (null) but no error.</summary>
+        public ParseResult TryParse(string text, out double? value, FormatInfo format)
+        {
+            value = null;
+            if (string.IsNullOrWhiteSpace(text))
+                return new ParseResult(true, string.Empty);
+            var result = Check(this, text.Trim());
+            if (result.Success)
+                value = Parse(text.Trim());
+            return result;
+        }
+
+        public double? Parse(string text, NumericFormatInfo format, bool allowEmpty)
+        {
+            if (string.IsNullOrWhiteSpace(text) && allowEmpty)
+                return null;
+            return Parse((text ?? string.Empty).Trim());
+        }
+
+        public bool Contains(IDiscreteValue<double> value)
+        {
+            return value != null && All.Any(d => d.Value == value.Value);
+        }
+
+        public IDiscreteValue<double>[] ToArray()
+        {
+            return All.ToArray();
         }
 
         public bool IsValueInRange(double value)
@@ -116,49 +139,38 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return null;
         }
 
-        /// <summary>The named values, then the legal values without a name.</summary>
-        private IEnumerable<IDiscreteValue<double>> Discrete
+        public IDiscreteValue<double> Find(double value)
+        {
+            return All.FirstOrDefault(v => v.Value == value);
+        }
+
+        IDiscreteValue<double> IDiscreteValueCollection<double>.FindByName(string name)
+        {
+            return All.FirstOrDefault(v => string.Equals(v.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private IEnumerable<IDiscreteValue<double>> All
         {
             get
             {
-                return m_Names.Select(n => (IDiscreteValue<double>)new NamedValue(n.Key, n.Value))
-                    .Concat(Values.Where(v => m_Names.All(n => n.Value != v)).Select(v => (IDiscreteValue<double>)new NamedValue(null, v)));
+                return m_Names.Select(n => new DiscreteValue(n.Key, n.Value))
+                    .Concat(Values.Where(v => !m_Names.Any(n => n.Value == v)).Select(v => new DiscreteValue(string.Empty, v)));
             }
         }
 
-        public bool HasNamedValuesOnly { get { return m_Names.Count > 0 && Values.All(v => m_Names.Any(n => n.Value == v)); } }
-        public int Count { get { return Discrete.Count(); } }
-
-        public bool Contains(IDiscreteValue<double> value)
+        public IEnumerator<IDiscreteValue<double>> GetEnumerator()
         {
-            return value != null && Discrete.Any(d => d.Value == value.Value);
-        }
-
-        public double? Parse(string text, NumericFormatInfo format, bool allowEmpty)
-        {
-            if (string.IsNullOrWhiteSpace(text) && allowEmpty)
-                return null;
-            return Parse((text ?? string.Empty).Trim());
-        }
-
-        public IDiscreteValue<double>[] ToArray()
-        {
-            return Discrete.ToArray();
-        }
-
-        IEnumerator<IDiscreteValue<double>> IEnumerable<IDiscreteValue<double>>.GetEnumerator()
-        {
-            return Discrete.GetEnumerator();
+            return All.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
         {
-            return ((IEnumerable<IDiscreteValue<double>>)this).GetEnumerator();
+            return GetEnumerator();
         }
 
-        private class NamedValue : IDiscreteValue<double>
+        private class DiscreteValue : IDiscreteValue<double>
         {
-            public NamedValue(string name, double value)
+            public DiscreteValue(string name, double value)
             {
                 Name = name;
                 Value = value;

@@ -32,6 +32,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public IEditorComponent Component { get { return this; } }
         public ISystemComponent SystemComponent { get { return Device.Editor; } }
         public IEditMethod EditMethod { get { return Method; } }
+        public bool? IsActive { get { return Enabled; } }
 
         public bool Visible
         {

@@ -98,21 +98,21 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             public IConstraintError ConstraintError { get { return m_Error; } }
             public ValidationState ValidationState { get; private set; }
             public bool AllowNullValue { get; set; } = true;
+            public ISymbol Symbol { get { return m_Step.Symbol; } }
             public ISymbolValue SymbolValue { get { return this; } }
             /// <summary>The command's first parameter, or null.</summary>
-            public INumericParameter Symbol { get { return (m_Step.Symbol as Symbol)?.Children.OfType<INumericParameter>().FirstOrDefault(); } }
-
-            public ParseResult ValidateValue(string text)
-            {
-                double? value;
-                return m_Type == null ? new ParseResult(true, string.Empty) : m_Type.TryParse(text, out value, null);
-            }
+            INumericParameter ICommandParameterValue.Symbol { get { return (m_Step.Symbol as Symbol)?.Children.OfType<INumericParameter>().FirstOrDefault(); } }
             public IValueExpression ValueExpression { get { return this; } }
 
             public double? Value
             {
                 get { return m_Step.Value; }
                 set { m_Step.Value = value; m_Step.Text = null; Changed(); }
+            }
+
+            public ParseResult ValidateValue(string text)
+            {
+                return NumericType.Check(m_Type, text);
             }
 
             public string BindingValue
