@@ -43,9 +43,11 @@ namespace Host.SmartX
             return top == null || dot < 0 ? top : top.Child(name.Substring(dot + 1));
         }
 
-        public IEnumerable<ISymbol> ChildrenOfType(SymbolType type)
+        public ISymbolCollection ChildrenOfType(SymbolType type)
         {
-            return m_Children.Where(c => c.Type == type);
+            return new SymbolCollection(m_Children.Where(c => c.Type == type).ToList());
         }
+
+        public string HelpText { get { return string.Empty; } }
     }
 }

@@ -5,6 +5,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         FluorescenceDetector,
         UvDetector,
+        Sampler,
         MsDetector,
     }
 }

@@ -7,6 +7,18 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         InstrumentMethod,
         /// <summary>An instrument method opened for editing.</summary>
         EditMethod,
+        /// <summary>The name some plug-ins give InstrumentMethod.</summary>
+        Create = InstrumentMethod,
+        /// <summary>The name some plug-ins give InstrumentMethod.</summary>
+        Standard = InstrumentMethod,
+        /// <summary>The name some plug-ins give EditMethod.</summary>
+        Edit = EditMethod,
+        /// <summary>The name some plug-ins give EditMethod.</summary>
+        Editing = EditMethod,
+        /// <summary>A device's settings edited from its configuration.</summary>
+        ConfigureDevice,
+        /// <summary>The method is only looked at (data analysis).</summary>
+        Analysis,
         /// <summary>A new method, as the MS editor plug-ins (041) ask for it.</summary>
         NewMethod,
         /// <summary>The method of a running instrument.</summary>

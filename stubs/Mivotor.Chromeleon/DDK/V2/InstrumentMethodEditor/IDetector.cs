@@ -6,7 +6,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public interface IDetector
     {
-        ISymbol Symbol { get; }
+        /// <summary>The detector's device.</summary>
+        IDevice Symbol { get; }
         IChannelDescriptionCollection Channels { get; }
         /// <summary>True when the method uses the detector.</summary>
         bool Selected { get; }

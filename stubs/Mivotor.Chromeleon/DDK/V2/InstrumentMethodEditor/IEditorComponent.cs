@@ -8,13 +8,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         ISymbol Symbol { get; }
         IEditMethod EditMethod { get; }
+        /// <summary>The instrument system the component belongs to.</summary>
+        ISystemComponent SystemComponent { get; }
         bool Enabled { get; set; }
         /// <summary>Whether the component takes part in the method now; null when that is not known.</summary>
         bool? IsActive { get; }
         /// <summary>The instrument system the component's device is in.</summary>
-        ISystemComponent SystemComponent { get; }
         /// <summary>Enables or disables the component; with updateScript the method's steps follow.</summary>
-        void SetEnabled(bool enabled, bool updateScript);
+        void SetEnabled(bool enabled, bool synchronizeValue);
         /// <summary>A new step for the symbol, made by this component, not yet in any time step.</summary>
         ISymbolStep CreateStep(ISymbol symbol);
         event EventHandler<PageEnterArgs> PageEnterEvent;
@@ -25,5 +26,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent;
         /// <summary>Raised when the wizard finishes, before the method is written.</summary>
         event EventHandler<EventArgs> WizardFinishEvent;
+        event EventHandler<EnabledChangedEventArgs> EnabledChanged;
     }
 }

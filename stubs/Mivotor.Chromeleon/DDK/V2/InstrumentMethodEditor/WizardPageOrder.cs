@@ -3,10 +3,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
 {
     public enum WizardPageOrder
     {
+        /// <summary>A sampler's general settings.</summary>
+        General = 200,
         Detector_General = 400,
         ChromatographyConfiguration = 300,
         MsDetectorPage = 500,
         DetectorPropertiesView = 400,
         UvDetectorChannels = 410,
+        DetectorImpl = 420,
     }
 }

@@ -13,5 +13,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         }
 
         public bool UseNames { get; set; }
+
+        /// <summary>A value in its type's digits, by number.</summary>
     }
 }

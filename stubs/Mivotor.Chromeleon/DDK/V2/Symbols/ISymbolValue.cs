@@ -14,6 +14,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
         Client.ISymbol Symbol { get; }
         /// <summary>Whether the value may be left empty; when not, empty text is refused.</summary>
         bool AllowNullValue { get; set; }
+        /// <summary>Whether the text is a value of the property; the value stays as it is.</summary>
         /// <summary>Raised after a new value has been validated and written.</summary>
         event EventHandler<ValidationEventArgs> OnValidation;
         /// <summary>Whether the last text given could not be taken.</summary>

@@ -16,9 +16,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public ISymbol Symbol { get { return m_Model.Symbol; } }
+        public ISystemComponent SystemComponent { get { return m_Model.Editor; } }
         public IEditMethod EditMethod { get { return m_Model.Method; } }
         public bool? IsActive { get { return m_Enabled; } }
-        public ISystemComponent SystemComponent { get { return m_Model.Editor; } }
 
         public ISymbolStep CreateStep(ISymbol symbol)
         {
@@ -38,6 +38,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public event EventHandler<EventArgs> WizardFinishEvent { add { } remove { } }
         public event EventHandler<SessionEventArgs> DeviceViewSessionEnterEvent { add { } remove { } }
         public event EventHandler<SessionEventArgs> DeviceViewSessionLeaveEvent { add { } remove { } }
+        public event EventHandler<EnabledChangedEventArgs> EnabledChanged;
 
         /// <summary>
         /// Enables or disables the device's pages; with updateScript a disabled device's steps leave
@@ -45,7 +46,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// </summary>
         public void SetEnabled(bool enabled, bool updateScript)
         {
+            bool changed = m_Enabled != enabled;
             m_Enabled = enabled;
+            if (changed)
+                EnabledChanged?.Invoke(this, new EnabledChangedEventArgs());
             foreach (var page in m_Model.Pages)
                 page.Enabled = enabled;
             if (!updateScript || m_Model.Method == null)

@@ -4,11 +4,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
+    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, IChromeleonTypes, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
     {
         /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
         public const double DefaultAcqOffTime = 10.0;
@@ -16,11 +17,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         private readonly List<Stage> m_Stages = new List<Stage>();
         private readonly Dictionary<ISymbol, SymbolValue> m_Values = new Dictionary<ISymbol, SymbolValue>();
 
-        /// <summary>A new method holds every stage, each still without time steps.</summary>
+        /// <summary>A new method holds every stage, each still without time steps but the settings' initial one.</summary>
         public EditMethod()
         {
-            foreach (SeparationMethodStage kind in Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().OrderBy(k => (int)k))
+            foreach (var kind in Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().Distinct().OrderBy(k => (int)k))
                 m_Stages.Add(new Stage(this, kind));
+            Stage(SeparationMethodStage.DeviceCommands).GetTimeStep(0, true);
         }
 
         /// <summary>Raised whenever a step is added to or taken from a time step, or a page changes a step's value.</summary>
@@ -80,9 +82,34 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return s;
         }
 
+        /// <summary>Null when the stage has no time steps: the method has none of that kind.</summary>
         public IStage GetStage(SeparationMethodStage stage)
         {
-            return Stage(stage);
+            var s = Stage(stage);
+            return s.TimeSteps.Count == 0 ? null : s;
+        }
+
+        public ITimeStep GetOrCreateTimeStep(MethodTime time)
+        {
+            return Stage(SeparationMethodStage.TimeProgram).GetTimeStep(time.Minutes, true);
+        }
+
+        /// <summary>The command's step first (Before) or last in the stage's first time step.</summary>
+        public ISymbolStep CreateStepLink(ICommand command, IEditorComponent component, SeparationMethodStage stage, StepLinkPosition position)
+        {
+            var step = new SymbolStep(command);
+            var time = (TimeStep)GetFirstTimeStepOfStage(stage, true);
+            time.SymbolSteps.Insert(position == StepLinkPosition.Before ? 0 : time.SymbolSteps.Count, step);
+            return step;
+        }
+
+        public IChromeleonTypes ChromeleonTypes { get { return this; } }
+        /// <summary>The stand-in's symbols files tell no connections.</summary>
+        public Extensions.IFluidicsInformation FluidicsInformation { get { return null; } }
+
+        ITypeNumeric IChromeleonTypes.CreateNumericType(double minimum, double maximum, int digits, string unit)
+        {
+            return new NumericType(minimum, maximum, digits, unit);
         }
 
         public ITimeStep GetFirstTimeStepOfStage(SeparationMethodStage stage, bool create)
@@ -126,9 +153,16 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return FindStep(SeparationMethodStage.TimeProgram, channel.Symbol.Child("AcqOn")) != null;
         }
 
+        /// <summary>The stage of that kind; one of another kind (a number) is made in its order when first asked for.</summary>
         public Stage Stage(SeparationMethodStage kind)
         {
-            return m_Stages.First(s => s.Kind == kind);
+            var stage = m_Stages.FirstOrDefault(s => s.Kind == kind);
+            if (stage == null)
+            {
+                stage = new Stage(this, kind);
+                m_Stages.Insert(m_Stages.Count(s => s.Kind < kind), stage);
+            }
+            return stage;
         }
 
         /// <summary>The first step of the symbol in the stage, or null.</summary>

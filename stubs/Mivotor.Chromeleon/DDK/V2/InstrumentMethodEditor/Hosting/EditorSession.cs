@@ -23,6 +23,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             while (root.Parent != null)
                 root = root.Parent;
             Method = new EditMethod { SymbolTable = root };
+            Editor.Method = Method;
         }
 
         public IInitEditorPlugIn PlugIn { get; private set; }
@@ -39,8 +40,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         {
             (PlugIn as Extensions.ISupportPlugInInfo)?.InitializePlugInInfo(Editor);
             PlugIn.Initialize(Editor);
-            foreach (var model in Editor.Models)
-                model.Method = Method;
             foreach (var detector in Editor.Detectors.Where(d => d.Selected))
                 foreach (var channel in detector.Channels.Where(c => c.InitiallyActivated))
                     Method.SetChannelActivated(channel, true);
@@ -53,10 +52,23 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 if (init == null)
                     throw new InvalidOperationException("page '" + page.Caption + "' is no IInitPage.");
                 init.Initialize(page, Method);
+                // Page controls nested in the page that are pages themselves are initialized with it.
+                foreach (var nested in Nested(page.Control).OfType<IInitPage>())
+                    nested.Initialize(page, Method);
             }
             Method.IsDeviceViewSessionOpen = true;
             foreach (var page in pages)
                 page.RaiseSessionEnter();
+        }
+
+        private static IEnumerable<Control> Nested(Control control)
+        {
+            foreach (Control child in control.Controls)
+            {
+                yield return child;
+                foreach (var grandChild in Nested(child))
+                    yield return grandChild;
+            }
         }
 
         /// <summary>The wizard's Finish: every page hears of it before the method is written.</summary>
@@ -68,9 +80,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public void Close()
         {
-            foreach (var page in WizardPages)
-                page.RaiseSessionLeave();
             Method.IsDeviceViewSessionOpen = false;
+            var pages = WizardPages.Concat(Editor.Models.SelectMany(m => m.Pages)).Distinct().ToList();
+            foreach (var page in pages)
+                page.RaiseSessionLeave();
+            // The editor is closed: its pages' controls go with it.
+            foreach (var page in pages)
+                page.Control.Dispose();
         }
     }
 }

@@ -92,6 +92,40 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
+        public string FormatRange(FormatInfo format)
+        {
+            return ("[" + ToString(Minimum, null) + " .. " + ToString(Maximum, null) + (format is NumericFormatInfo && ((NumericFormatInfo)format).UseUnits ? " " + Unit : "")).TrimEnd() + "]";
+        }
+
+        /// <summary>An empty text is no value (null) but no error.</summary>
+        public ParseResult TryParse(string text, out double? value, FormatInfo format)
+        {
+            value = null;
+            if (string.IsNullOrWhiteSpace(text))
+                return new ParseResult(true, string.Empty);
+            var result = Check(this, text.Trim());
+            if (result.Success)
+                value = Parse(text.Trim());
+            return result;
+        }
+
+        public double? Parse(string text, NumericFormatInfo format, bool allowEmpty)
+        {
+            if (string.IsNullOrWhiteSpace(text) && allowEmpty)
+                return null;
+            return Parse((text ?? string.Empty).Trim());
+        }
+
+        public bool Contains(IDiscreteValue<double> value)
+        {
+            return value != null && All.Any(d => d.Value == value.Value);
+        }
+
+        public IDiscreteValue<double>[] ToArray()
+        {
+            return All.ToArray();
+        }
+
         public bool IsValueInRange(double value)
         {
             return value >= Minimum && value <= Maximum;

@@ -30,9 +30,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>The method the page edits; set by the host before it initializes the page.</summary>
         public EditMethod Method { get; internal set; }
         public IEditorComponent Component { get { return this; } }
+        public ISystemComponent SystemComponent { get { return Device.Editor; } }
         public IEditMethod EditMethod { get { return Method; } }
         public bool? IsActive { get { return Enabled; } }
-        public ISystemComponent SystemComponent { get { return Device.Editor; } }
 
         public bool Visible
         {
@@ -43,7 +43,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public bool Enabled
         {
             get { return Control.Enabled; }
-            set { Control.Enabled = value; }
+            set
+            {
+                if (Control.Enabled == value)
+                    return;
+                Control.Enabled = value;
+                EnabledChanged?.Invoke(this, new EnabledChangedEventArgs());
+            }
         }
 
         public event EventHandler VisibleChanged;
@@ -64,6 +70,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public event EventHandler<EventArgs> WizardFinishEvent;
+        public event EventHandler<EnabledChangedEventArgs> EnabledChanged;
 
         public ISymbolStep CreateStep(ISymbol symbol)
         {

@@ -13,7 +13,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         {
             m_Method = method;
             Kind = kind;
-            Name = kind.ToString();
+            // The host calls the stage of the settings before the run by its own name.
+            Name = kind == SeparationMethodStage.DeviceCommands ? "InstrumentSetup" : kind.ToString();
             Time = MethodTime.Zero;
             m_TimeSteps = new TimeStepList(this);
         }
@@ -31,6 +32,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SeparationMethodStage Kind { get; private set; }
         public string Name { get; private set; }
         public MethodTime Time { get; set; }
+        public MethodTime Duration { get { return m_TimeSteps.Count == 0 ? MethodTime.Zero : MethodTime.FromMinutes(((TimeStep)m_TimeSteps[m_TimeSteps.Count - 1]).Time); } }
         public ITimeStepCollection TimeSteps { get { return m_TimeSteps; } }
 
         /// <summary>The time step at that time; with create, a new one is put in time order.</summary>
@@ -47,7 +49,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
             if (!create)
                 return null;
-            var added = new TimeStep(m_Method, time);
+            var added = new TimeStep(m_Method, time, this);
             m_TimeSteps.Insert(i, added);
             return added;
         }

@@ -23,7 +23,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     public class DeviceSymbol : StructSymbol, IDevice
     {
         public DeviceSymbol(string name, Symbol parent, AuditLevel auditLevel)
-            : base(name, SymbolType.Device, parent, auditLevel)
+            : this(name, parent, auditLevel, SymbolType.Device)
+        {
+        }
+
+        /// <param name="type">Device, or StandaloneDevice for a module of its own below the main device.</param>
+        public DeviceSymbol(string name, Symbol parent, AuditLevel auditLevel, SymbolType type)
+            : base(name, type, parent, auditLevel)
         {
         }
     }
@@ -33,6 +39,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public CommandSymbol(string name, Symbol parent, AuditLevel auditLevel)
             : base(name, SymbolType.Command, parent, auditLevel)
         {
+        }
+
+        public ISymbol FindParameter(string name)
+        {
+            return Child(name);
         }
     }
 
@@ -46,7 +57,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         public NumericType DataType { get; private set; }
+        ITypeNumeric INumericParameter.DataType { get { return DataType; } }
         public IType ValueType { get { return DataType; } }
+        /// <summary>The symbols file's required= (default true).</summary>
+        public bool Required { get; set; } = true;
     }
 
     public class StringProperty : Symbol, IStringProperty

@@ -15,8 +15,9 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         string GetAdditionalInformation();
         AuditLevel AuditLevel { get; }
         ISymbolCollection Children { get; }
+        string HelpText { get; }
         /// <summary>The child of that name (a dotted name reaches further down), or null.</summary>
         ISymbol Child(string name);
-        IEnumerable<ISymbol> ChildrenOfType(SymbolType type);
+        ISymbolCollection ChildrenOfType(SymbolType type);
     }
 }
