@@ -166,8 +166,8 @@ namespace BrimerelFisher.Foundation.VIExtension
                         // matches when the addressees include All, AllDevices or its own peer
                         // type.
                         foreach (KeyValuePair<int, VIExtensionInfo> item in this._viExtensionCallbacks
-                                    .Where(value => (CommunicationState.Faulted != value.Value.Callback.State)
-                                        && !(CommunicationState.Closed == value.Value.Callback.State))
+                                    .Where(value => (CommunicationState.Faulted != ((ICommunicationObject)value.Value.Callback).State)
+                                        && !(CommunicationState.Closed == ((ICommunicationObject)value.Value.Callback).State))
                                     .Where(value => e.Addressees.Contains(PeerType.All)
                                         || e.Addressees.Contains(PeerType.AllDevices)
                                         || e.Addressees.Contains(value.Value.PeerType)))
@@ -465,8 +465,8 @@ namespace BrimerelFisher.Foundation.VIExtension
                     {
                         // Entries whose channel is already Faulted or Closed are dropped before
                         // pinging. Otherwise OnPinged would throw on them and end the pass early.
-                        hashCodes = this._viExtensionCallbacks.Where(value => (CommunicationState.Faulted == value.Value.Callback.State)
-                                        || (CommunicationState.Closed == value.Value.Callback.State))
+                        hashCodes = this._viExtensionCallbacks.Where(value => (CommunicationState.Faulted == ((ICommunicationObject)value.Value.Callback).State)
+                                        || (CommunicationState.Closed == ((ICommunicationObject)value.Value.Callback).State))
                                         .Select(value => value.Key).ToList();
                         if (0 < hashCodes.Count)
                         {
