@@ -2,6 +2,7 @@
 
 using Brimerel.GCMS.Hermes.Controls.Config;
 using Mivotor.Chromeleon.DDK;
+using HelpTopics = Mivotor.Chromeleon.DDK.HelpTopics;
 using System;
 using System.Linq;
 using System.Globalization;

@@ -23,5 +23,12 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         TraceConfigurationAuxCarriers,
         TraceConfigurationRelays,
         TraceConfigurationSignals,
+        GENERAL_TABGENERAL,
+        GENERAL_TABHANDSHAKE,
+        GENERAL_TABINLETS,
+        GENERAL_TABDETECTORS,
+        GENERAL_TABVALVEOVEN,
+        GENERAL_TABAUXCARRIER,
+        GENERAL_TABAUXTEMP,
     }
 }
