@@ -20,8 +20,9 @@ namespace Trace1300.ConfigUI.Tests
 
         private static ConfigUi Plugin(string xml)
         {
-            var plugin = new ConfigUi { Configuration = xml, InstrumentConfiguration = new HostInstruments(2) };
-            return plugin;
+            // The host's exchange is also its list of instruments (one, HPLC, here).
+            var host = new ConfigVerb.Exchange("TRACE1300Series", xml, AppDomain.CurrentDomain.BaseDirectory);
+            return new ConfigUi { Configuration = xml, InstrumentConfiguration = host };
         }
 
         /// <summary>Opens the dialog; the driver holds <paramref name="driverXml"/> (the sample where null).</summary>
@@ -107,7 +108,7 @@ namespace Trace1300.ConfigUI.Tests
         {
             string report = Plugin(Sample).ConfigurationReport;
             Assert.Contains("Simulation mode: Read", report);
-            Assert.Contains("Front instrument: Instrument_1", report);
+            Assert.Contains("Front instrument: HPLC", report);
             Assert.Contains("Module name: FID_Front (Detector)", report);
         }
 

@@ -7,7 +7,7 @@ namespace Mivotor.Chromeleon.DDK
         /// <summary>The instruments of the installation, one bit each.</summary>
         InstrumentID InstrumentMap { get; }
 
-        /// <summary>The name of the instrument (or instruments) <paramref name="instrument"/>.</summary>
+        /// <summary>The name of the instrument <paramref name="instrument"/> (one bit); empty where the host has none.</summary>
         string GetInstrumentName(InstrumentID instrument);
     }
 }

@@ -14,7 +14,7 @@ namespace Mivotor.Chromeleon.Kit
             IsReadyCheck = ready;
             IsPreExecCheck = preExec;
             IsManual = manual;
-            ProgramSteps = steps;
+            ProgramSteps = new Steps(steps);
             InstrumentMethodType = manual ? InstrumentMethodTypeID.MeManual : InstrumentMethodTypeID.MeInstrumentMethod;
             InstrumentID = (InstrumentID)1;
         }
@@ -31,7 +31,8 @@ namespace Mivotor.Chromeleon.Kit
         public bool IsManual { get; private set; }
         public bool IsSample { get; set; }
         public bool IsEmergency { get; set; }
-        public IEnumerable<IProgramStep> ProgramSteps { get; private set; }
+        public bool IsPowerFailure { get { return false; } }
+        public IProgramSteps ProgramSteps { get; private set; }
         public RetentionTime ProgramTime { get; set; }
         public InstrumentMethodTypeID InstrumentMethodType { get; set; }
         public InstrumentID InstrumentID { get; set; }
@@ -46,6 +47,20 @@ namespace Mivotor.Chromeleon.Kit
         public IPrecondition Precondition(IDevice device)
         {
             return new Precondition();
+        }
+
+        private class Steps : IProgramSteps
+        {
+            private readonly IList<IProgramStep> m_Steps;
+
+            public Steps(IList<IProgramStep> steps)
+            {
+                m_Steps = steps;
+            }
+
+            public int Count { get { return m_Steps.Count; } }
+            public IEnumerator<IProgramStep> GetEnumerator() { return m_Steps.GetEnumerator(); }
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
         }
     }
 }

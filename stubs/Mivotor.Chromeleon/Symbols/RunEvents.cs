@@ -17,6 +17,15 @@ namespace Mivotor.Chromeleon.Symbols
     {
         string Name { get; }
         IList<ISamplePreflight> Samples { get; }
+        IList<IBatchEntryPreflight> Entries { get; }
+        ISamplePreflight RunningSample { get; }
+        /// <summary>The running sample's index in Samples.</summary>
+        int RunningIndex { get; }
+        /// <summary>The samples the host prepares ahead of the running one (indexes into Samples).</summary>
+        int? FirstPreparingIndex { get; set; }
+        int? LastPreparingIndex { get; set; }
+        /// <summary>The driver wants the host to tell it of changes.</summary>
+        bool UpdatesWanted { get; set; }
     }
 
     /// <summary>A sample (injection) of a sequence or batch.</summary>
@@ -27,6 +36,9 @@ namespace Mivotor.Chromeleon.Symbols
         /// <summary>Where the sample's sequence lies, and the sample's number in it.</summary>
         string LocalUrl { get; }
         int Number { get; }
+        /// <summary>The vial position the sample is injected from.</summary>
+        string Position { get; }
+        SampleType SampleType { get; }
     }
 
     /// <summary>An entry of a batch.</summary>
@@ -40,6 +52,7 @@ namespace Mivotor.Chromeleon.Symbols
         IList<IBatchEntryPreflight> Entries { get; }
         /// <summary>The preflight of the emergency program (null when there is none).</summary>
         ISamplePreflight EmergencyProgramPreflight { get; }
+        bool UpdatesWanted { get; set; }
     }
 
     public class SequencePreflightEventArgs : EventArgs

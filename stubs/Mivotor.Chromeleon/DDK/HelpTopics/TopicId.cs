@@ -30,5 +30,15 @@ namespace Mivotor.Chromeleon.DDK.HelpTopics
         GENERAL_TABVALVEOVEN,
         GENERAL_TABAUXCARRIER,
         GENERAL_TABAUXTEMP,
+        VanquishPump_General,
+        VanquishPump_Pump,
+        VanquishPump_Limits,
+        VanquishPump_Solvents,
+        VanquishPump_EluentConsumption,
+        VanquishPump_Oven,
+        VanquishPump_Columns,
+        VanquishPump_Signals,
+        VanquishPump_Relays,
+        VanquishPump_Inputs,
     }
 }
