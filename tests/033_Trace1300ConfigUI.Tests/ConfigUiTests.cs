@@ -136,5 +136,45 @@ namespace Trace1300.ConfigUI.Tests
             Assert.Equal("4", Node(plugin.Configuration, "FrontTimebaseVector"));
             Assert.Equal("3", Node(plugin.Configuration, "BackTimebaseVector"));
         }
+
+        [Fact]
+        public void Job3_And6_TimebaseAndSignalsReachTheConfiguration()
+        {
+            string before = Environment.GetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable);
+            Environment.SetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable, "HPLC#GC2");
+            try
+            {
+                var plugin = Plugin(Sample);
+                Assert.True(Open(plugin, out _, null, "tab=tabPageTimebase", "comboBoxBackTimebase=GC2", "tab=tabPageSignals", "comboBoxRemoteStartIn=Rising edge", "ok"));
+                Assert.Equal("2", Node(plugin.Configuration, "BackTimebaseVector"));
+                Assert.Equal("EdgeRising", Node(plugin.Configuration, "SignalSettings/RemoteStartIn"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable, before);
+            }
+        }
+
+        [Theory]
+        [InlineData(false, "pA", 1.0, "The user-defined signal unit is not known. Keep it?")]
+        [InlineData(false, null, 1e6, "With these signal settings the signal range exceeds what the data interface can carry. Keep them?")]
+        [InlineData(true, null, 1e6, null)]
+        [InlineData(false, null, 1.0, null)]
+        public void Job5_SignalSettingsMustFitTheDataInterface(bool int64, string unknownUnit, double factor, string warning)
+        {
+            var plugin = Plugin(int64 ? Sample.Replace("<UseInt64DataInterface>false", "<UseInt64DataInterface>true") : Sample);
+            var signal = new GcUtils.ConfigurationHelper.SignalConfig
+            {
+                DeviceUnit = unknownUnit == null ? CmHelpers.UnitConversion.PhysUnitEnum.bar : CmHelpers.UnitConversion.PhysUnitEnum.Unknown,
+                UserDefinedUnit = CmHelpers.UnitConversion.PhysUnitEnum.bar,
+                UnknownUnitName = unknownUnit,
+                Digits = 3,
+                LowerLimit = -1000,
+                UpperLimit = 10000,
+                Factor = factor,
+            };
+            string result = plugin.ValidateSignalSettings(signal, GcUtils.Defines.DetectorType.FID);
+            Assert.Equal(warning, string.IsNullOrEmpty(result) ? null : result);
+        }
     }
 }
