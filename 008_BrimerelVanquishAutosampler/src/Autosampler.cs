@@ -1,10 +1,7 @@
 using System.Diagnostics;
 
-using Mivotor.Chromeleon.Protocols.Vanquish;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Utils.Collections;
 
-using Brimerel.Vanquish.Autosampler.Diagnostics;
 
 using Brimerel.Vanquish.Autosampler.Helper_Classes;
 
@@ -17,7 +14,6 @@ using Brimerel.Vanquish.Autosampler.Modules;
 
 using Brimerel.Vanquish.Communication;
 
-using Brimerel.Vanquish.Shared.ValvoFen.DefectsXManager;
 
 namespace Brimerel.Vanquish.Autosampler
 {

@@ -22,7 +22,7 @@ namespace Brimerel.Vanquish.Autosampler
             // the registered ID. GetType() with inherit false means a subclass without its own
             // attribute would pass null. The built-in default configuration seeds the shared
             // driver.
-            m_commonDriverClass = new VanquishSampler_Driver(this, Brimerel.Vanquish.Autosampler.Properties.Resources.Sampler_DefaultConfig, (GetType().GetCustomAttribute<DriverIDAttribute>(false))?.DriverID);
+            m_commonDriverClass = new VanquishSampler_Driver(this, Brimerel.Vanquish.Autosampler.Properties.Resources.Sampler_DefaultConfig, (GetType().GetCustomAttribute<DriverIDAttribute>(false))?.ID);
         }
 
         public string Configuration

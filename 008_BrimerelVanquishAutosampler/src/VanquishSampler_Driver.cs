@@ -1464,7 +1464,7 @@ namespace Brimerel.Vanquish.Autosampler
               AuditLevel Level = default(AuditLevel);
               int intErr = 0;
 
-              if (ParseErrorMessage.GetErrorMessageInfo(cmd.Response, ref intErr, ref Source, ref Level))
+              if (ParseErrorMessage.GetErrorMessageInfo(cmd.Response, out intErr, out Source, out Level))
               {
                 // Only Abort-level messages end a running acquisition through
                 // Main.HandleAbortError. Errors and warnings are only written.

@@ -4,11 +4,10 @@ using System.Collections.Generic;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 
-using CmHelpers.UnitConversion;
+using static CmHelpers.UnitConversion;
 
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Utils.Modules;
-using Brimerel.Vanquish.Utils.PropertyHandling;
 using Brimerel.Vanquish.Autosampler;
 using Brimerel.Vanquish.Autosampler.ChargerControl;
 using Brimerel.Vanquish.Autosampler.Interfaces;

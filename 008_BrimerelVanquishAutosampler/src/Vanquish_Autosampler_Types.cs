@@ -71,6 +71,7 @@ namespace Brimerel.Vanquish.Autosampler
         MainDevice = 0,
         LeftInjectionUnit = 1,
         RightInjectionUnit = 2,
+    Main = MainDevice,
     }
 
     /// <summary>

@@ -309,6 +309,14 @@ namespace Mivotor.Pump4000Utils
         /// <param name="desiredParameter">name of the parameter to be accessed</param>
         /// <param name="defaultValue">Default if parameter is not present</param>
         /// <returns>value</returns>
+        /// <summary>
+        /// Gets an integer device parameter not below minValue (minValue where the parameter is missing or lower)
+        /// </summary>
+        public int IntDeviceParameter(string desiredDevice, string desiredParameter, int? defaultValue = null, int minValue = int.MinValue)
+        {
+            return Math.Max(minValue, IntDeviceParameter(desiredDevice, desiredParameter, defaultValue ?? minValue));
+        }
+
         public double DoubleDeviceParameter(string desiredDevice, string desiredParameter, double defaultValue)
         {
             double returnVal;

@@ -15,7 +15,10 @@ namespace Brimerel.Vanquish.Autosampler.ChargerControl
     DoorOpen,
     InventoryScan,
     Unpowered,
-    Error
+    Error,
+    PendingInventory,
+    NotConnected,
+    Emergency,
   }
 
   /// <summary>
@@ -89,7 +92,8 @@ namespace Brimerel.Vanquish.Autosampler.ChargerControl
     /// <summary>
     /// Door in closed position.
     /// </summary>
-    Closed
+    Closed,
+    NotSupported,
   }
 
 

@@ -509,6 +509,13 @@ namespace Brimerel.Vanquish.Autosampler.ChargerControl
     /// </summary>
     internal class ChargerStatus
     {
+        /// <summary>The charger's error state: no error, or the error the controller reports.</summary>
+        internal enum ChargerErrorState
+        {
+            NoError = 0,
+            Error = 1,
+        }
+
         private LightweightController.MoverStatusFlags m_statusFlags;
         private LightweightController.MoverStateSummary m_stateSummary;
         private LightweightController.TCStatusFlags m_tempStatusFlags;

@@ -1,6 +1,5 @@
 using System;
 using Mivotor.Chromeleon.Symbols;
-using Brimerel.Vanquish.Autosampler.Device;
 using Brimerel.Vanquish.Autosampler.Modules;
 using Brimerel.Vanquish.Autosampler.Properties;
 

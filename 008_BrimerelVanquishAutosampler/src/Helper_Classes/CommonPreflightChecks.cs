@@ -61,27 +61,27 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
             string otherInstrumentsRunning = string.Empty;
             // samplers must hold at least one entry, and a second is optional. A sampler not
             // running a sequence counts as Undefined.
-            var s1RunningAs = samplers[0].SequenceRunning ? samplers[0].Instrument : RunContext_InstrumentID.Undefined;
+            var s1RunningAs = samplers[0].SequenceRunning ? samplers[0].Instrument : InstrumentID.Undefined;
             var s2RunningAs =
-                (samplers.Length > 1) ? (samplers[1].SequenceRunning ? samplers[1].Instrument : RunContext_InstrumentID.Undefined) : RunContext_InstrumentID.Undefined;
+                (samplers.Length > 1) ? (samplers[1].SequenceRunning ? samplers[1].Instrument : InstrumentID.Undefined) : InstrumentID.Undefined;
             bool isManualProgram = runContext.IsManual;
             // Only manual programs are checked. For any other program the result is always empty.
             if (isManualProgram)
             {
                 // && binds before ||, so this is true when either running sampler belongs to an
                 // instrument other than the program's.
-                if (runContext.InstrumentID != s1RunningAs && RunContext_InstrumentID.Undefined != s1RunningAs ||
-                    runContext.InstrumentID != s2RunningAs && RunContext_InstrumentID.Undefined != s2RunningAs)
+                if (runContext.InstrumentID != s1RunningAs && InstrumentID.Undefined != s1RunningAs ||
+                    runContext.InstrumentID != s2RunningAs && InstrumentID.Undefined != s2RunningAs)
                 {
                     // at least one is running as instrument and the program is run on the other
 
-                    if ((RunContext_InstrumentID.Undefined == s1RunningAs) ||
-                        (RunContext_InstrumentID.Undefined == s2RunningAs))
+                    if ((InstrumentID.Undefined == s1RunningAs) ||
+                        (InstrumentID.Undefined == s2RunningAs))
                     {
                         // A name is returned only when exactly one sampler runs a sequence. If
                         // both run, the result stays empty. Example: sampler 1 running as
                         // instrument A, sampler 2 idle and a manual program on B give A's name.
-                        RunContext_InstrumentID instrument = RunContext_InstrumentID.Undefined != s1RunningAs ? s1RunningAs : s2RunningAs;
+                        InstrumentID instrument = InstrumentID.Undefined != s1RunningAs ? s1RunningAs : s2RunningAs;
                         otherInstrumentsRunning = ddk.GetInstrumentName((InstrumentID)System.Convert.ToInt32(instrument));
                     }
                 }

@@ -15,5 +15,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
     /// This information has been prepared for the next injection.
     /// </summary>
     Next,
+    Current = This,
+    InjectPathOpen = This,
   }
 }

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.DDK;
 using System;
 using Mivotor.Chromeleon.Symbols;
 
@@ -9,9 +10,9 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
   internal class RackRequiredInfo : IComparable
   {
     private readonly DateTime m_requiredAt;
-    private readonly RunContext_InstrumentID m_instrumentID;
+    private readonly InstrumentID m_instrumentID;
 
-    internal RackRequiredInfo(DateTime reqAt, RunContext_InstrumentID instrumentID)
+    internal RackRequiredInfo(DateTime reqAt, InstrumentID instrumentID)
     {
       m_requiredAt = reqAt;
       m_instrumentID = instrumentID;
@@ -60,7 +61,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
       }
     }
 
-    internal RunContext_InstrumentID Instrument
+    internal InstrumentID Instrument
     {
       get
       {

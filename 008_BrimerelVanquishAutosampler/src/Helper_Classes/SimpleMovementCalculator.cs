@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.DDK;
 using System.Collections.Generic;
 using System.Threading;
 using Mivotor.Chromeleon.Symbols;
@@ -24,13 +25,13 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
 
         private readonly AutoResetEvent m_MovementToChargerDoneHandler = new AutoResetEvent(false);
         private readonly AutoResetEvent m_MovementToSamplerDoneHandler = new AutoResetEvent(false);
-        private readonly Dictionary<RunContext_InstrumentID, ISequenceData> m_Sequences = new Dictionary<RunContext_InstrumentID, ISequenceData>();
+        private readonly Dictionary<InstrumentID, ISequenceData> m_Sequences = new Dictionary<InstrumentID, ISequenceData>();
 
         internal INamedIntList NamedPositions { get; set; }
 
         #region Interface ILocalAgent
 
-        public void OnBroadcast(RunContext_InstrumentID instrumentId, Broadcast broadcast)
+        public void OnBroadcast(InstrumentID instrumentId, Broadcast broadcast)
         {
             // leave alone
         }
@@ -38,7 +39,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
         #endregion
         #region Interface ISamplerMgrLocalAgent
 
-        public void SequenceUpdate(RunContext_InstrumentID instrumentId, ISequenceData sequenceData)
+        public void SequenceUpdate(InstrumentID instrumentId, ISequenceData sequenceData)
         {
             if (sequenceData.Injections.Count > 0)
             {

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using System;
 using System.Collections.Generic;
@@ -32,20 +33,20 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
     private bool m_bMoverErrorOccured;
 
     // Last SequenceData per Instrument
-    private Dictionary<RunContext_InstrumentID, MovementSequenceData> m_currentSequenceData = new Dictionary<RunContext_InstrumentID, MovementSequenceData>();
+    private Dictionary<InstrumentID, MovementSequenceData> m_currentSequenceData = new Dictionary<InstrumentID, MovementSequenceData>();
 
     // Estimate pace of run per instrument
-    private Dictionary<RunContext_InstrumentID, double?> m_timeToNextSampling = new Dictionary<RunContext_InstrumentID, double?>();
-    private Dictionary<RunContext_InstrumentID, double?> m_durationInjectWait = new Dictionary<RunContext_InstrumentID, double?>();
-    private Dictionary<RunContext_InstrumentID, DateTime?> m_InjectWaitStartTime = new Dictionary<RunContext_InstrumentID, DateTime?>();
+    private Dictionary<InstrumentID, double?> m_timeToNextSampling = new Dictionary<InstrumentID, double?>();
+    private Dictionary<InstrumentID, double?> m_durationInjectWait = new Dictionary<InstrumentID, double?>();
+    private Dictionary<InstrumentID, DateTime?> m_InjectWaitStartTime = new Dictionary<InstrumentID, DateTime?>();
 
     // Required racks:
     private SortedList<RackRequiredInfo, int> m_racksToBeNeeded = new SortedList<RackRequiredInfo, int>();
-    private Dictionary<RunContext_InstrumentID, int?> m_currentChargerInjPosition = new Dictionary<RunContext_InstrumentID, int?>();
+    private Dictionary<InstrumentID, int?> m_currentChargerInjPosition = new Dictionary<InstrumentID, int?>();
 
     // sampling information per instrument
     private bool[] m_bSamplingInProgress = new bool[2];
-    private RunContext_InstrumentID[] m_instruments = new RunContext_InstrumentID[2];
+    private InstrumentID[] m_instruments = new InstrumentID[2];
 
     // Thread-Safety  
     private object m_externalDataUpdateSyncObj = new object();
@@ -57,19 +58,19 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
     internal VanquishPendingMovementCalculator(
       IList<TrayColorIndex> trayCandidates,
       MyCurrentTime gct,
-      RunContext_InstrumentID id1,
-      RunContext_InstrumentID id2, int alvirioDelayTime)
+      InstrumentID id1,
+      InstrumentID id2, int alvirioDelayTime)
     {
       m_TrayCandidates = trayCandidates;
       // One ReservedRackSegementInfo per tray candidate:
       m_reservedRackSegmentInfo = new List<ReservedRackSegementInfo>();
-      if (id1 != RunContext_InstrumentID.None)
+      if (id1 != InstrumentID.None)
       {
         m_currentSequenceData[id1] = null;
         m_durationInjectWait[id1] = 0.0;               // accumulated duration of wait time during injection
         m_currentChargerInjPosition[id1] = null;
       }
-      if (id2 != RunContext_InstrumentID.None)
+      if (id2 != InstrumentID.None)
       {
         m_currentSequenceData[id2] = null;
         m_durationInjectWait[id2] = 0.0;             // accumulated duration of wait time during injection
@@ -81,8 +82,8 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
       m_instruments[1] = id2;
       // Dual mode needs two distinct, non-None instruments. With the same ID given twice, the
       // dictionaries hold a single entry.
-      m_bInDualMode = id1 != RunContext_InstrumentID.None
-                   && id2 != RunContext_InstrumentID.None
+      m_bInDualMode = id1 != InstrumentID.None
+                   && id2 != InstrumentID.None
                    && id1 != id2;
       m_ALVIRIOChecker = new ALVIRIOEnvironmentChecker(m_bInDualMode, gct, alvirioDelayTime);
       GetCurrentTime = gct;
@@ -101,7 +102,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
     #region IPendingMovementCalculator Implementation
 
     // No Change in Inventory-Data:
-    public void OnBroadcast(RunContext_InstrumentID instrumentId, Broadcast broadcast)
+    public void OnBroadcast(InstrumentID instrumentId, Broadcast broadcast)
     {
       // is inject response was missed for a any reason, trigger the event:
       if (m_currentSequenceData[instrumentId] != null && broadcast == Broadcast.Injecting_via_Tray)
@@ -160,7 +161,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
     /// instrumentId must be one of the non-None IDs given to the constructor; any other ID throws
     /// KeyNotFoundException on the dictionary read.
     /// </summary>
-    public void SequenceUpdate(RunContext_InstrumentID instrumentId, ISequenceData sequenceData)
+    public void SequenceUpdate(InstrumentID instrumentId, ISequenceData sequenceData)
     {
       // check whether the profile is officially starting:
       m_ALVIRIOChecker.SequenceUpdate(sequenceData.Injections.Count);
@@ -336,7 +337,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
           // Actually calculate current value of time until next sampling start 
           // -> Values in list m_timeToNextSampling will be updated
           CalculateTimesToNextSampling();
-          foreach (RunContext_InstrumentID key in m_currentSequenceData.Keys)
+          foreach (InstrumentID key in m_currentSequenceData.Keys)
           {
             // Keeps the smallest non-null value across instruments; an instrument with no estimate
             // never wins. The result is null only when every instrument has no estimate.
@@ -634,7 +635,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
 
     private void CalculateTimesToNextSampling()
     {
-      foreach (RunContext_InstrumentID key in m_currentSequenceData.Keys)
+      foreach (InstrumentID key in m_currentSequenceData.Keys)
       {
         ISequenceData currentSequence = (m_currentSequenceData[key] != null ? m_currentSequenceData[key].SequenceData : null);
 
@@ -710,7 +711,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
       //  2) Cycle through all injections, compare with chargher handover points
       //  3) store the time of very first occurence, plus method information
       //  4) everytime a charger position is hit, decrement the total time by the method time of the previous position
-      foreach (RunContext_InstrumentID key in m_currentSequenceData.Keys)
+      foreach (InstrumentID key in m_currentSequenceData.Keys)
       {
         int injectionidx = 0;
         // Calculation of elapsed time between injections is created based on the SequenceData 
@@ -834,7 +835,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
       }
     }
 
-    private void UpdateVASReservedSegmentInformation(RunContext_InstrumentID id,
+    private void UpdateVASReservedSegmentInformation(InstrumentID id,
                                                      bool bIgnoreFirst)
     {
       // this information is used to determine the priority of removal of a rack

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.DDK;
 using System;
 
 using Mivotor.Chromeleon.Symbols;
@@ -10,9 +11,9 @@ namespace Brimerel.Vanquish.Autosampler.Interfaces
 
   internal interface IPendingMovementCalculator
   {
-    void OnBroadcast(RunContext_InstrumentID instrumentId, Broadcast broadcast);
+    void OnBroadcast(InstrumentID instrumentId, Broadcast broadcast);
 
-    void SequenceUpdate(RunContext_InstrumentID instrumentId, ISequenceData sequenceData);
+    void SequenceUpdate(InstrumentID instrumentId, ISequenceData sequenceData);
 
     void DriverConnectStateUpdate(bool isConnected);
 

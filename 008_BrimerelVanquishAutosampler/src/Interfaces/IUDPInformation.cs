@@ -27,7 +27,8 @@ namespace Brimerel.Vanquish.Autosampler.Interfaces
     /// <summary>
     /// Position generation for UDP InVialMix step.
     /// </summary>
-    UdpInVialMix
+    UdpInVialMix,
+    AutomaticGeneration,
   }
 
 

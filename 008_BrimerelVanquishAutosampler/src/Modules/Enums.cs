@@ -75,6 +75,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
     /// The Valve is between the two defined positions. Valid connection may not be available.
     /// </summary>
     Moving,
+    Load = Bypass,
   }
 
   /// <summary>
@@ -204,6 +205,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
     /// at the external charger.
     /// </summary>
     WaitingCarouselFree = 0x030000,
+    IsUndocked = Undocked,
   }
 
   /// <summary>
@@ -230,6 +232,9 @@ namespace Brimerel.Vanquish.Autosampler.Modules
     /// Valve design Hook-HF
     /// </summary>
     HookHF = 3,
+    Mudra14 = 4,
+    /// <summary>The last design (for range checks).</summary>
+    Last = Mudra14,
   }
 
   /// <summary>
@@ -289,7 +294,9 @@ namespace Brimerel.Vanquish.Autosampler.Modules
     /// <summary>
     /// Represents the left SamplerUnit of a dual-channel autosampler.
     /// </summary>
-    Left  = 1
+    Left  = 1,
+    Internal = Right,
+    External = Left,
   }
 
 
@@ -338,7 +345,9 @@ namespace Brimerel.Vanquish.Autosampler.Modules
     /// </summary>
     MissingVialErrorOccurred = 254,
 
-    SamplePrepErrorOccurred = 255
+    SamplePrepErrorOccurred = 255,
+    SamplePrepFinished = 5,
+    Pending = 6,
   }
 
   /// <summary>
@@ -522,7 +531,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
     /// Normal is 0 and is the default.
     /// </summary>
     Normal,
-    Custom
+    Custom,
+    Partial,
   }
 
   /// <summary>

@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.DDK;
 using System.Collections.Generic;
 using System.Linq;
 using Mivotor.Chromeleon.Symbols;
@@ -13,7 +14,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         /// Holds at most one running sequence per instrument; starting or changing a sequence on
         /// the same instrument replaces the earlier entry.
         /// </summary>
-        private readonly IDictionary<RunContext_InstrumentID, ISequencePreflight> m_ActiveSequences;
+        private readonly IDictionary<InstrumentID, ISequencePreflight> m_ActiveSequences;
         private IList<IProperty> m_SharedProperties;
         private IDevice m_Device;
         private IIntProperty m_TempControl;
@@ -21,7 +22,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 
         internal SharedTemperatureChecker()
         {
-            m_ActiveSequences = new Dictionary<RunContext_InstrumentID, ISequencePreflight>();
+            m_ActiveSequences = new Dictionary<InstrumentID, ISequencePreflight>();
         }
 
         public void Init(IDriverInfo driverInfo, IDevice owner, IIntProperty tempControl,
@@ -52,7 +53,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         {
             if (args.SequencePreflight != null)
             {
-                RunContext_InstrumentID instrument = args.SequencePreflight.InstrumentID;
+                InstrumentID instrument = args.SequencePreflight.InstrumentID;
                 m_ActiveSequences[instrument] = args.SequencePreflight;
                 var message = string.Format("Module {0} Device_OnSequenceStart, added {1}", m_Device.Name, instrument);
                 m_DriverInfo.DumpWithSource("SharedTempChecker", message);
@@ -67,14 +68,14 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         {
             if (newSequenceArgs != null && newSequenceArgs.SequencePreflight != null)
             {
-                RunContext_InstrumentID instrument = newSequenceArgs.SequencePreflight.InstrumentID;
+                InstrumentID instrument = newSequenceArgs.SequencePreflight.InstrumentID;
                 m_ActiveSequences[instrument] = newSequenceArgs.SequencePreflight;
                 var message = string.Format("Module {0} Device_OnSequenceChange, changed {1}", m_Device.Name, instrument);
                 m_DriverInfo.DumpWithSource("SharedTempChecker", message);
             }
             else if (oldSequenceArgs != null && oldSequenceArgs.SequencePreflight != null)
             {
-                RunContext_InstrumentID instrument = oldSequenceArgs.SequencePreflight.InstrumentID;
+                InstrumentID instrument = oldSequenceArgs.SequencePreflight.InstrumentID;
                 m_ActiveSequences.Remove(instrument);
                 var message = string.Format("Module {0} Device_OnSequenceChange, removed {1}", m_Device.Name, instrument);
                 m_DriverInfo.DumpWithSource("SharedTempChecker", message);
@@ -85,7 +86,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         {
             if (args.SequencePreflight != null)
             {
-                RunContext_InstrumentID instrument = args.SequencePreflight.InstrumentID;
+                InstrumentID instrument = args.SequencePreflight.InstrumentID;
                 m_ActiveSequences.Remove(instrument);
                 var message = string.Format("Module {0} Device_OnSequenceEnd, removed {1}", m_Device.Name, instrument);
                 m_DriverInfo.DumpWithSource("SharedTempChecker", message);
@@ -99,8 +100,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
             // The batch is checked only when another instrument's running sequence actually
             // assigns a value to a shared property. Otherwise even a batch whose own values differ
             // gets no message.
-            RunContext_InstrumentID instrumentTemp = CheckModuleIsUsedByOtherInstrument(args.BatchPreflight.InstrumentID);
-            if (instrumentTemp != RunContext_InstrumentID.INSTRUMENT_ID_INVALID)
+            InstrumentID instrumentTemp = CheckModuleIsUsedByOtherInstrument(args.BatchPreflight.InstrumentID);
+            if (instrumentTemp != InstrumentID.INSTRUMENT_ID_INVALID)
             {
                 var message = string.Format("Module {0} Device_OnBatchPreflightEnd, module is used already in {1}", m_Device.Name, instrumentTemp);
                 m_DriverInfo.DumpWithSource("SharedTempChecker", message);
@@ -116,8 +117,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 if (m_TempControl.Value != null && m_TempControl.Value > 0)
                 {
                     // Manual commands during a ready check only warn; they never block.
-                    RunContext_InstrumentID instrumentTemp = CheckModuleIsUsedByOtherInstrument(args.RunContext.InstrumentID);
-                    if (instrumentTemp != RunContext_InstrumentID.INSTRUMENT_ID_INVALID)
+                    InstrumentID instrumentTemp = CheckModuleIsUsedByOtherInstrument(args.RunContext.InstrumentID);
+                    if (instrumentTemp != InstrumentID.INSTRUMENT_ID_INVALID)
                     {
                         m_Device.AuditMessage(AuditLevel.Warning, string.Format(AuditMessages.Warning_SharedTemperatureManual, m_DriverInfo.DDK.GetInstrumentName(instrumentTemp), CmHelpers.PreflightHelper.BuildQualifiedSymbolName(args.Property, m_Device)));
                     }
@@ -125,7 +126,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
             }
         }
 
-        private RunContext_InstrumentID CheckModuleIsUsedByOtherInstrument(RunContext_InstrumentID checkedInstrument)
+        private InstrumentID CheckModuleIsUsedByOtherInstrument(InstrumentID checkedInstrument)
         {
             // The checked instrument's own running sequences are excluded, so reusing the module
             // on the same instrument never counts as sharing.
@@ -139,7 +140,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 }
             }
 
-            return RunContext_InstrumentID.INSTRUMENT_ID_INVALID;
+            return InstrumentID.INSTRUMENT_ID_INVALID;
         }
 
         /// <summary>
@@ -202,7 +203,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         }
 
         private void CheckRunningSequencesAgainstBatch(IList<SharedPropertyState> batchPropertyStates,
-            RunContext_InstrumentID batchInstrumentId)
+            InstrumentID batchInstrumentId)
         {
             // Computed over all shared properties. The no-value warning fires only when the batch
             // assigns none of them.
@@ -266,8 +267,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         private bool BatchValueMatchesRunningSequenceValue(
             SharedPropertyState batchPropertyState,
             IPropertyAssignmentStep stepOfRunningSequence,
-            RunContext_InstrumentID batchInstrumentId,
-            DDK.InstrumentID runningSequenceInstrumentId)
+            InstrumentID batchInstrumentId,
+            InstrumentID runningSequenceInstrumentId)
         {
             double? runningSequenceTemperatureValue =
                 CmHelpers.PreflightHelper.GetDoubleValueFromPropertyStep(stepOfRunningSequence);
@@ -323,7 +324,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         /// Lists every other instrument with a tracked sequence, whether or not its sequence uses a
         /// shared property.
         /// </summary>
-        private string GetOtherRunningInstrumentsList(RunContext_InstrumentID instrumentToCheck)
+        private string GetOtherRunningInstrumentsList(InstrumentID instrumentToCheck)
         {
             var sb = new System.Text.StringBuilder();
             foreach (var instrument in m_ActiveSequences.Keys)
@@ -353,7 +354,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 
             return sb.ToString();
         }
-        private string GetAllComparedInstrumentsList(RunContext_InstrumentID instrumentToCheck)
+        private string GetAllComparedInstrumentsList(InstrumentID instrumentToCheck)
         {
             var sb = new System.Text.StringBuilder();
             // The batch instrument comes first. A batch on A with sequences running on B and C
@@ -370,11 +371,11 @@ namespace Brimerel.Vanquish.Autosampler.Modules
             return sb.ToString();
         }
 
-        private void AppendInstrumentName(System.Text.StringBuilder builder, RunContext_InstrumentID instrumentId)
+        private void AppendInstrumentName(System.Text.StringBuilder builder, InstrumentID instrumentId)
         {
             // Invalid IDs are skipped. A separator goes in only between names, so there is never a
             // leading comma.
-            if (instrumentId != RunContext_InstrumentID.INSTRUMENT_ID_INVALID)
+            if (instrumentId != InstrumentID.INSTRUMENT_ID_INVALID)
             {
                 if (builder.Length > 0)
                 {

@@ -3,7 +3,6 @@ using Brimerel.Vanquish.Autosampler.Helper_Classes;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Autosampler.Properties;
-using Brimerel.Vanquish.Autosampler.Helper_Classes.SequencePreflight;
 using Brimerel.Vanquish.Autosampler.Interfaces;
 
 namespace Brimerel.Vanquish.Autosampler.Modules

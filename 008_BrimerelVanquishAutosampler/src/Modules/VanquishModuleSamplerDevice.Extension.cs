@@ -4,7 +4,6 @@ using System.Resources;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Utils;
-using Brimerel.Vanquish.Utils.Diagnostics;
 using Brimerel.Vanquish.Autosampler.Properties;
 using Brimerel.Vanquish.Autosampler.Helper_Classes;
 

@@ -12,8 +12,6 @@ using Brimerel.Automation.Motion.Devices.LightweightControllerClient;
 using Brimerel.Vanquish.Autosampler.ChargerControl;
 using Brimerel.Vanquish.Autosampler.Helper_Classes;
 using CmHelpers;
-using Mivotor.Chromeleon.SymbolsHelpers;
-using Brimerel.Vanquish.Autosampler.Hardware.Local;
 using Brimerel.Vanquish.Autosampler.Interfaces;
 using Brimerel.Vanquish.Autosampler.Properties;
 using Brimerel.Vanquish.Utils;
@@ -3172,7 +3170,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
     /// <summary>
     /// Returns only 0 or 1, matching the two slots of m_currentBPf.
     /// </summary>
-    private int GetBpfIndexFromInstrumentID(RunContext_InstrumentID id)
+    private int GetBpfIndexFromInstrumentID(InstrumentID id)
     {
       // Non-configured sampler never matches the InstrumentID index [0]
       // If configured, but InstrumentID being equal the sampler description, index assigned is [1] 

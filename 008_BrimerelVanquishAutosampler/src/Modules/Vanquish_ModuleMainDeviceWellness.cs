@@ -133,7 +133,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 			// the service interval.
 			ITypeDouble typeDouble = driver.DDK.CreateDouble(0.0, 3650.0, 0);
 			typeDouble.Unit = UnitConversionEx.PhysUnitName(UnitConversion.PhysUnitEnum.PU_day);
-			PerformanceIntervalConfig config_Qualification;
+			PerformanceIntervalConfig config_Qualification = new PerformanceIntervalConfig();
             config_Qualification.serviceIdentifier = WearPartID.WearPart_Qualification;
             // 24 × 3600 = 86400 seconds per day. The interval limit is entered in days, so the
             // 3650-day maximum is 315,360,000 s.
@@ -157,7 +157,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 				m_subModules.Add(m_qualificationStruct);
 			}
 
-			PerformanceIntervalConfig config_Service;
+			PerformanceIntervalConfig config_Service = new PerformanceIntervalConfig();
 			config_Service.serviceIdentifier = WearPartID.WearPart_Service;
 			config_Service.factor = 24.0 * 3600.0;
 			config_Service.resetCmdHelp = WearPartID.HID_cmd_ServiceDone; 
@@ -205,7 +205,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 			}
 
 			#region Wearpart Drain pump tube
-			PerformanceCounterConfig config_DrainPumpTube;
+			PerformanceCounterConfig config_DrainPumpTube = new PerformanceCounterConfig();
 			config_DrainPumpTube.wearPart			= WearPartID.WearPart_DrainPumpTube;
 			config_DrainPumpTube.checkedPropertyInternalName = "DrainPump.TubeHours";
 			// For example, 600 minutes reported for the tube equals 10 hours.

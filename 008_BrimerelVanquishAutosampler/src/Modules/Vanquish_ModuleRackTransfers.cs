@@ -1,3 +1,4 @@
+using Mivotor.Pump4000Utils;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -18,7 +19,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         /// One live sequence preflight per instrument. Sequence events and sampler broadcasts both
         /// use it, so every access goes through m_SequencePreflightsLock.
         /// </summary>
-        private readonly Dictionary<RunContext_InstrumentID, ISequencePreflight> m_SequencePreflights = new Dictionary<RunContext_InstrumentID, ISequencePreflight>();
+        private readonly Dictionary<InstrumentID, ISequencePreflight> m_SequencePreflights = new Dictionary<InstrumentID, ISequencePreflight>();
         private readonly object m_SequencePreflightsLock = new object();
 
         private IDevice m_Owner;
@@ -128,8 +129,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                     chargerFla.RemoveRange(numberOfTraysBeingCharged, 4 - numberOfTraysBeingCharged);
 
                 // An injection unit with no sampler device gets instrument id 0.
-                var injectionUnit1Instrument = (RunContext_InstrumentID)(m_Driver.Main.SamplerDevice(1) != null ? m_Driver.Main.SamplerDevice(1).Instrument : 0);
-                var injectionUnit2Instrument = (RunContext_InstrumentID)(m_Driver.Main.SamplerDevice(2) != null ? m_Driver.Main.SamplerDevice(2).Instrument : 0);
+                var injectionUnit1Instrument = (InstrumentID)(m_Driver.Main.SamplerDevice(1) != null ? m_Driver.Main.SamplerDevice(1).Instrument : 0);
+                var injectionUnit2Instrument = (InstrumentID)(m_Driver.Main.SamplerDevice(2) != null ? m_Driver.Main.SamplerDevice(2).Instrument : 0);
 
                 PendingMovementCalculator = new VanquishPendingMovementCalculator(chargerFla, new MyCurrentTime(() => DateTime.UtcNow), injectionUnit1Instrument, injectionUnit2Instrument, ((ConfigurationParser)m_Driver.Cfg).IntDeviceParameter("Charger", "ALVIRIODelay", minValue: 10));
             }
@@ -157,7 +158,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
             m_SequenceDataCollector.OnSequenceEnd(args.SequencePreflight);
         }
 
-        private void OnBroadcast(RunContext_InstrumentID instId, BroadcastEventArgs args)
+        private void OnBroadcast(InstrumentID instId, BroadcastEventArgs args)
         {
             // Only EntryChanged refreshes the collector, and only while a sequence is running on
             // that instrument. The calculator receives every broadcast.

@@ -8,7 +8,7 @@ using Brimerel.Vanquish.Autosampler.Properties;
 using Brimerel.Vanquish.Utils;
 
 using CmHelpers;
-using CmHelpers.UnitConversion;
+using static CmHelpers.UnitConversion;
 
 namespace Brimerel.Vanquish.Autosampler.Modules
 {

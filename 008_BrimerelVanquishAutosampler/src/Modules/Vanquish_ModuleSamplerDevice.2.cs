@@ -4,17 +4,14 @@ using System.Linq;
 using System.Timers;
 
 using Mivotor.Chromeleon.DDK;
-using Mivotor.Chromeleon.Devices;
 using Mivotor.Chromeleon.Symbols;
 
 using Brimerel.Vanquish.Autosampler.ChargerControl;
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Utils.Modules;
-using Brimerel.Vanquish.Utils.Properties;
 
 using CmHelpers;
 using static CmHelpers.UnitConversion;
-using Brimerel.Vanquish.Autosampler.Modules.FluidicProperties;
 using Brimerel.Vanquish.Autosampler.Interfaces;
 
 /// @cond NoDocumentation

@@ -526,7 +526,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 AuditLevel auditLevel = AuditLevel.RealtimeDisplay;
                 if (cmd.Result == Utils.ECommunicationResults.RESULT_ERROR)
                 {
-                    if (Utils.ParseErrorMessage.ParseMessage(cmd.Response, m_CommLink.FirmwareErrorList, ref msg, ref src, ref auditLevel))
+                    if (Utils.ParseErrorMessage.ParseMessage(cmd.Response, m_CommLink.FirmwareErrorList, out msg, out src, out auditLevel))
                     {
                         IDevice dev = m_CommLink.GetDeviceFromSource(src);
                         if (dev != null)
@@ -552,7 +552,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 AuditLevel auditLevel = AuditLevel.RealtimeDisplay;
                 if (cmd.Result == Utils.ECommunicationResults.RESULT_ERROR)
                 {
-                    if (Utils.ParseErrorMessage.ParseMessage(cmd.Response, m_CommLink.FirmwareErrorList, ref src, ref msg, ref auditLevel))
+                    if (Utils.ParseErrorMessage.ParseMessage(cmd.Response, m_CommLink.FirmwareErrorList, out src, out msg, out auditLevel))
                         m_DDKSamplerDevice.AuditMessage(auditLevel, src);
                 }
 
@@ -581,7 +581,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 AuditLevel auditLevel = AuditLevel.RealtimeDisplay;
                 if (cmd.Result == Utils.ECommunicationResults.RESULT_ERROR)
                 {
-                    if (Utils.ParseErrorMessage.ParseMessage(cmd.Response, m_CommLink.FirmwareErrorList, ref msg, ref src, ref auditLevel))
+                    if (Utils.ParseErrorMessage.ParseMessage(cmd.Response, m_CommLink.FirmwareErrorList, out msg, out src, out auditLevel))
                     {
                         m_DDKSamplerDevice.AuditMessage(auditLevel, msg);
                     }

@@ -1,10 +1,9 @@
+using Mivotor.Pump4000Utils;
 using System.Collections.Generic;
 using System.Text;
 using System.Timers;
 using Brimerel.Vanquish.Utils;
-using Brimerel.Vanquish.Utils.Alarms;
 using Brimerel.Vanquish.Utils.Modules;
-using Brimerel.Vanquish.Autosampler.CmdAndProps;
 using Brimerel.Vanquish.Autosampler.Helper_Classes;
 using Brimerel.Vanquish.Autosampler.Interfaces;
 using Mivotor.Chromeleon.DDK;
@@ -78,7 +77,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 			{
 				m_bNominalHPGSyncVal = false;
 			}
-			m_prop_Fluidics.Update(GetFluidicDescription(updateTraceLines: false));
+			m_prop_Fluidics.Update(GetFluidicDescription(isCheckForLength: false));
 			return true;
 		}
 
@@ -435,7 +434,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 			string text2;
 			if (package.Result == ECommunicationResults.Error)
 			{
-				ParseErrorMessage.ParseMessage(package.Response, m_CommLink.FirmwareErrorList, out text, out text2, ref filterLevel);
+				ParseErrorMessage.ParseMessage(package.Response, m_CommLink.FirmwareErrorList, out text, out text2, out filterLevel);
 				// Errors parsed at Information level or below are not audited.
 				if (filterLevel > AuditLevel.Information)
 				{

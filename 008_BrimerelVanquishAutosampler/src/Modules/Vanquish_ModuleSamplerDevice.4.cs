@@ -1,5 +1,6 @@
 #region Using directives
 
+using Mivotor.Pump4000Utils;
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.DDK;
@@ -579,7 +580,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 {
                     var prep = samplePfs[i];
                     var nextPrep = samplePfs[i + 1];
-                    if (InjectionsAreInSameSequence(prep, nextPrep) && ((prep.RunContext.ProgramSteps)).MethodContainsCommand("PrepareNextInjection"))
+                    if (InjectionsAreInSameSequence(prep, nextPrep) && MethodUtils.MethodContainsCommand(prep.RunContext.ProgramSteps, "PrepareNextInjection"))
                     {
                         CheckInjectionForUnspecifiedProperties(nextPrep);    
                     }
@@ -620,7 +621,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         {
             // Blank injections are checked only when their program has the blank inject option.
             if (injectionPreflight.SampleType == SampleType.Blank
-                && !((IBatchEntryPreflight) injectionPreflight).RunContext.ProgramSteps.HasBlankInjectOption())
+                && !MethodUtils.HasBlankInjectOption(((IBatchEntryPreflight) injectionPreflight).RunContext.ProgramSteps))
             {
                 return;
             }

@@ -7,7 +7,6 @@ using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Autosampler.Helper_Classes;
 using Brimerel.Vanquish.Autosampler.Interfaces;
-using Brimerel.Vanquish.Autosampler.UI;
 using Brimerel.Automation.Motion.Devices.LightweightControllerClient;
 
 #endregion Includes

@@ -414,7 +414,7 @@ internal partial class Vanquish_ModuleSamplerDevice : IVanquishSampler_Injection
 		int iErrorNmbr = 0;
 		string errorText = null;
 		AuditLevel iAuditLevel = AuditLevel.Normal;
-		ParseErrorMessage.GetErrorMessageInfo(cmd.Response, ref iErrorNmbr, ref errorText, ref iAuditLevel);
+		ParseErrorMessage.GetErrorMessageInfo(cmd.Response, out iErrorNmbr, out errorText, out iAuditLevel);
 		switch (iAuditLevel)
 		{
 		case AuditLevel.Error:

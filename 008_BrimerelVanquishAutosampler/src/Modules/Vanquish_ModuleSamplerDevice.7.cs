@@ -14,7 +14,7 @@ using Brimerel.Vanquish.Autosampler.Interfaces;
 using Brimerel.Vanquish.Autosampler.Properties;
 using CmHelpers;
 using System.Globalization;
-using CmHelpers.UnitConversion;
+using static CmHelpers.UnitConversion;
 
 #endregion
 
@@ -112,8 +112,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                     AuditLevel warningLevel = AuditLevel.Critical;
                     errorMsg = AuditMessages.Error_Unknown;
                     // formatString takes the setting name as {0} and the error text as {1}.
-                    if (ParseErrorMessage.ParseMessage(cmd.Response, this.m_CommLink.FirmwareErrorList, ref errorMsg,
-                        ref deviceErrorDescription, ref warningLevel))
+                    if (ParseErrorMessage.ParseMessage(cmd.Response, this.m_CommLink.FirmwareErrorList, out errorMsg,
+                        out deviceErrorDescription, out warningLevel))
                     {
                         // It is a preset error, issue that message
                         m_DDKSamplerDevice.AuditMessage(warningLevel, String.Format(formatString, name, errorMsg));

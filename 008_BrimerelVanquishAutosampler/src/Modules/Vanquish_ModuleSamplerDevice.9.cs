@@ -6,10 +6,8 @@ using Brimerel.Vanquish.Autosampler.Properties;
 using Brimerel.Vanquish.Autosampler.Helper_Classes;
 using Brimerel.Vanquish.Autosampler.Interfaces;
 
-using Brimerel.Vanquish.Autosampler.Runnables;
 using Mivotor.Chromeleon.DDK;
 using Brimerel.Vanquish.Utils;
-using Brimerel.Vanquish.Autosampler.Helper_Classes.SequencePreflight;
 
 using Mivotor.Chromeleon.Symbols;
 
@@ -212,7 +210,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 string errorMessage;
                 if (UserBarCodeRackDetection.IsValidAutomaticRackDetectionRun(currentSample, rackBarcode, samplePositionOnTrayGuid, out errorMessage))
                 {
-                    if (m_trayCfg.CheckRackWithGuidAvailability(rackBarcode, m_DDKSamplerDevice, refreshAllCarousels: true))
+                    if (m_trayCfg.CheckRackWithGuidAvailability(rackBarcode, m_DDKSamplerDevice, bForceError: true))
                     {
                         TrayColorIndex colorIndex;
                         // Only the colour index is used from this call, and only for the audit

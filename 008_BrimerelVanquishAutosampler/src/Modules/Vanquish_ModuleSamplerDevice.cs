@@ -7,11 +7,9 @@ using System.Timers;
 using Mivotor.Chromeleon;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
-using Mivotor.Chromeleon.Utils;
 
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Autosampler.Interfaces;
-using Brimerel.Vanquish.Autosampler.Commands;
 
 using Timer = System.Timers.Timer;
 

@@ -355,7 +355,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 #region parse error message
                 string strError = null, strFix = null;
                 ResourceManager rM = new System.Resources.ResourceManager("Brimerel.Vanquish.Autosampler.Properties.DriverErrorCodes", GetType().Assembly);
-                if (ParseErrorMessage.ParseMessage(cmd.Response, rM, ref strError, ref strFix, ref level))
+                if (ParseErrorMessage.ParseMessage(cmd.Response, rM, out strError, out strFix, out level))
                 {
                     sResult = AuditMessages.GetServiceCodeErrorWithResult + strError;
                     level = AuditLevel.MessageLevel_Error;
@@ -497,7 +497,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 // The audit level is taken from the parsed error message.
                 AuditLevel auditLevel = default(AuditLevel);
                 ResourceManager rM = new System.Resources.ResourceManager("Brimerel.Vanquish.Autosampler.Properties.DriverErrorCodes", GetType().Assembly);
-                ParseErrorMessage.ParseMessage(cmd.Response, rM, ref strError, ref strFix, ref auditLevel);
+                ParseErrorMessage.ParseMessage(cmd.Response, rM, out strError, out strFix, out auditLevel);
                 DDKMainDevice.AuditMessage(auditLevel, String.Format(AuditMessages.Error_ServiceCode, strError));
                 m_prop_ServiceCode.Update(0); /* Access rights not granted - revert value */
             }

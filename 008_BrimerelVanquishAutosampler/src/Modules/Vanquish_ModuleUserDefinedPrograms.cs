@@ -7,7 +7,6 @@ using System.Linq;
 
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
-using BrimerelFisher.Vanquish.Utils;
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Autosampler;
 using Brimerel.Vanquish.Autosampler.Interfaces;
@@ -1425,7 +1424,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 string fwMsgFullSource = null;
                 if (cmd.Result == ECommunicationResults.Rejected && cmd.HasResponse)
                 {
-                    ParseErrorMessage.ParseMessage(cmd.Response, m_commLink.FirmwareErrorList, ref fwMessage, ref fwMsgFullSource, ref fwMsgAuditLevel);
+                    ParseErrorMessage.ParseMessage(cmd.Response, m_commLink.FirmwareErrorList, out fwMessage, out fwMsgFullSource, out fwMsgAuditLevel);
                 }
                 string auditMessageText_F = String.Format(Brimerel.Vanquish.Autosampler.Properties.AuditMessages.Error_UDP_DefinitionRejected_F, fwMessage);
                 // This is assigned, not OR-ed. A rejection that the firmware rates below
@@ -2002,7 +2001,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 Mivotor.Chromeleon.Symbols.AuditLevel fwMsgAuditLevel = default(Mivotor.Chromeleon.Symbols.AuditLevel);
                 string fwMessageSource = null;
                 // If the firmware response cannot be parsed, a generic error text is used.
-                if (!ParseErrorMessage.ParseMessage(cmd.Response, m_commLink.FirmwareErrorList, ref fwMessage, ref fwMessageSource, ref fwMsgAuditLevel))
+                if (!ParseErrorMessage.ParseMessage(cmd.Response, m_commLink.FirmwareErrorList, out fwMessage, out fwMessageSource, out fwMsgAuditLevel))
                 {
                     fwMessage = Brimerel.Vanquish.Autosampler.Properties.AuditMessages.Error_UDP_OtherError;
                 }

@@ -26,5 +26,7 @@ namespace Brimerel.Vanquish.Communication
         void TriggerNoMoreData();
         void TriggerProcessSendQueue();
         void DumpWithTime(string line, params object[] args);
+        /// <summary>Writes to the audit trail of the driver's main device.</summary>
+        void AuditMessage(Mivotor.Chromeleon.Symbols.AuditLevel level, string text);
     }
 }

@@ -30,6 +30,8 @@ namespace Brimerel.Vanquish.Utils
     public interface IVanquish_Property
     {
         bool UpdateParameter(VanquishCommPackage package);
+        /// <summary>The device's name of the value ("Sampler.WashTime").</summary>
+        string InternalSymbolName { get; }
     }
 
     /// <summary>The link to the device: the driver's main device sends through it.</summary>
@@ -51,5 +53,15 @@ namespace Brimerel.Vanquish.Utils
         IDDK DDK { get; }
         IDevice DDKMainDevice { get; }
         string DriverID { get; }
+    }
+}
+
+namespace Brimerel.Vanquish.Utils
+{
+    /// <summary>The link of a driver whose main device is the driver itself (the sampler's).</summary>
+    public interface IVanquish_CommunicationLinkBL : IVanquish_CommunicationLink
+    {
+        /// <summary>Sends commands as one batch.</summary>
+        void TaskSend(System.Collections.Generic.Queue<VanquishCommPackage> commands);
     }
 }

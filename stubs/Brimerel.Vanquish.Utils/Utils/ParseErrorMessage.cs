@@ -38,6 +38,18 @@ namespace Brimerel.Vanquish.Utils
             return true;
         }
 
+        /// <summary>The code, text and level of a device message.</summary>
+        public static bool GetErrorMessageInfo(string response, out int errorID, out string message, out AuditLevel level)
+        {
+            string source;
+            errorID = 0;
+            if (!ParseMessage(response, null, out message, out source, out level))
+                return false;
+            string[] fields = SplitFields(response.Substring(response.IndexOf("=!", StringComparison.Ordinal) + 2));
+            int.TryParse(fields[2], out errorID);
+            return true;
+        }
+
         /// <summary>Writes a device message to the audit trail of the device it comes from.</summary>
         public static void ParseAndWriteMessage(IVanquish_CommunicationLink link, string response)
         {

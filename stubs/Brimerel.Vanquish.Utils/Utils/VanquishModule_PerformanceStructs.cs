@@ -5,11 +5,12 @@ using Mivotor.Chromeleon.Symbols;
 
 namespace Brimerel.Vanquish.Utils
 {
-    public class PerformanceCounterConfig
+    public struct PerformanceCounterConfig
     {
         public string wearPart;
         public string checkedPropertyInternalName;
-        public double factor = 1.0;
+        /// <summary>Device counts per unit of the struct's value (0: 1).</summary>
+        public double factor;
         public string lastDateHelp;
         public string lastDateName;
         public string resetCmdHelp;
@@ -23,10 +24,36 @@ namespace Brimerel.Vanquish.Utils
         public string serviceIdentifier;
     }
 
-    public class PerformanceIntervalConfig : PerformanceCounterConfig
+    /// <summary>The configuration of an interval struct: the counter's fields, and the text added to its warning.</summary>
+    public struct PerformanceIntervalConfig
     {
-        /// <summary>Text added to the warning when the interval is over.</summary>
+        public string wearPart;
+        public string checkedPropertyInternalName;
+        public double factor;
+        public string lastDateHelp;
+        public string lastDateName;
+        public string resetCmdHelp;
+        public string resetCmdInternalName;
+        public string resetCmdName;
+        public string structHelp;
+        public string structInternalName;
+        public string structName;
+        public PredPerfCounterType type;
+        public bool canUpdateLimits;
+        public string serviceIdentifier;
         public string additionalMessage;
+
+        internal PerformanceCounterConfig AsCounter()
+        {
+            return new PerformanceCounterConfig
+            {
+                wearPart = wearPart, checkedPropertyInternalName = checkedPropertyInternalName, factor = factor,
+                lastDateHelp = lastDateHelp, lastDateName = lastDateName, resetCmdHelp = resetCmdHelp,
+                resetCmdInternalName = resetCmdInternalName, resetCmdName = resetCmdName, structHelp = structHelp,
+                structInternalName = structInternalName, structName = structName, type = type,
+                canUpdateLimits = canUpdateLimits, serviceIdentifier = serviceIdentifier,
+            };
+        }
     }
 
     public enum PredPerfCounterType
@@ -34,6 +61,8 @@ namespace Brimerel.Vanquish.Utils
         Manual = 0,
         Automatic = 1,
         WarnAndError = 2,
+        Count = 3,
+        Hours = 4,
     }
 
     public class VanquishModule_LimitStruct : VanquishModule_Base
@@ -106,7 +135,7 @@ namespace Brimerel.Vanquish.Utils
     public class VanquishModule_IntervalStruct : VanquishModule_LimitStruct
     {
         public VanquishModule_IntervalStruct(PerformanceIntervalConfig config, AuditLevel auditLevel, IDataType type)
-            : base(config, auditLevel, type)
+            : base(config.AsCounter(), auditLevel, type)
         {
         }
     }
@@ -118,6 +147,12 @@ namespace Brimerel.Vanquish.Utils
         private readonly int m_Index;
         private readonly bool m_Settable;
         private Vanquish_PropertyInt m_Status;
+
+        /// <summary>An LED bar whose status the module shows without properties of its own.</summary>
+        public VanquishModule_LedBar(string prefix)
+            : this(prefix, 0, false)
+        {
+        }
 
         public VanquishModule_LedBar(string prefix, int index, bool settable)
         {

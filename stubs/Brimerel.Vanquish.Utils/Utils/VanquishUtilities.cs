@@ -11,6 +11,12 @@ namespace Brimerel.Vanquish.Utils
         public const AuditLevel AuditLog = AuditLevel.OperationalStatus;
         public const AuditLevel AuditTrail = AuditLevel.Normal;
 
+        /// <summary>"Device.Property" of a property (as the host names it).</summary>
+        public static string GetSymbolPathAndName(IProperty property)
+        {
+            return property.Device == null ? property.Name : property.Device.Name + "." + property.Name;
+        }
+
         /// <summary>Writes a date/time property's value to the device's audit trail.</summary>
         public static void LogTimeInDateTimeLocalFormat(IStringProperty property, IDevice device)
         {

@@ -18,6 +18,10 @@ namespace Brimerel.Vanquish.Utils
         private bool m_Unsolicited;
 
         public event ValueUpdatedEventHandler ValueUpdated;
+        /// <summary>Raised when the host sets a new value, before it is sent to the device.</summary>
+        public event ValueUpdatedEventHandler ValueToUpdate;
+
+        public string InternalSymbolName { get { return m_InternalName; } }
         /// <summary>Raised when a preflight sets the value (the value the run will give it).</summary>
         public event ValueUpdatedEventHandler PreflightValueToUpdate;
 
@@ -67,7 +71,12 @@ namespace Brimerel.Vanquish.Utils
             BaseProperty.Writeable = !readOnly;
             if (!readOnly)
                 BaseProperty.OnSetProperty += OnSetProperty;
-            BaseProperty.OnPreflightSetProperty += args => RaisePreflightValueToUpdate(PreflightArgs(args));
+            BaseProperty.OnPreflightSetProperty += args =>
+            {
+                ValueUpdatedEventArgs update = PreflightArgs(args);
+                update.RunContext = args.RunContext;
+                RaisePreflightValueToUpdate(update);
+            };
         }
 
         /// <summary>The value a preflight sets, as the ValueUpdated arguments of this type.</summary>
@@ -75,6 +84,9 @@ namespace Brimerel.Vanquish.Utils
 
         private void OnSetProperty(SetPropertyEventArgs args)
         {
+            ValueUpdatedEventArgs update = PreflightArgs(args);
+            update.RunContext = args.RunContext;
+            ValueToUpdate?.Invoke(this, update);
             SetFromHost(args);
         }
 
@@ -239,7 +251,7 @@ namespace Brimerel.Vanquish.Utils
 
         protected override ValueUpdatedEventArgs PreflightArgs(SetPropertyEventArgs args)
         {
-            return new ValueUpdatedEventArgsInt(m_MyProperty.Value, ((SetIntPropertyEventArgs)args).NewValue);
+            return new ValueUpdatedEventArgsInt(m_MyProperty.Value, ((SetIntPropertyEventArgs)args).NewValue.GetValueOrDefault());
         }
     }
 
@@ -317,7 +329,7 @@ namespace Brimerel.Vanquish.Utils
 
         protected override ValueUpdatedEventArgs PreflightArgs(SetPropertyEventArgs args)
         {
-            return new ValueUpdatedEventArgsDouble(m_MyProperty.Value, ((SetDoublePropertyEventArgs)args).NewValue);
+            return new ValueUpdatedEventArgsDouble(m_MyProperty.Value, ((SetDoublePropertyEventArgs)args).NewValue.GetValueOrDefault());
         }
     }
 

@@ -7,6 +7,7 @@ namespace CmHelpers
 {
     public class UnitConversion
     {
+
         public enum PhysUnitEnum
         {
             Unknown = 0, None = Unknown, Undefined = Unknown, Invalid = Unknown, idx = Unknown, QUANTITY = Unknown,
@@ -177,7 +178,7 @@ namespace CmHelpers
             return s_Conversion.PhysUnitFindName(name);
         }
 
-        public static UnitConversion.PhysUnitEnum PhysUnitFindLatin(string name)
+        public static UnitConversion.PhysUnitEnum PhysUnitFindLatin(this string name)
         {
             return s_Conversion.PhysUnitFindLatin(name);
         }

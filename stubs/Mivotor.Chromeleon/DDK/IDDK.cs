@@ -14,6 +14,11 @@ namespace Mivotor.Chromeleon.DDK
         IChannel CreateChannelOnInstrument(string name, string helpText, ITypeDouble signalType, long instrumentMap);
         IInputPort_Provider CreateInputPort(IPortProvidingDriver driver, string name);
         IPumpStrokePort_Provider CreatePumpStrokePort(IPortProvidingDriver driver, string name);
+        /// <summary>A user driver allocates another driver's port by name (null when there is none).</summary>
+        IPort AllocatePort(IPortUsingDriver driver, PortTypes type, string name);
+        void FreePort(IPortUsingDriver driver, IPort port);
+        /// <summary>Asks for a property of another driver's device; the answer comes to the callback.</summary>
+        void RequestPropertyValue(string instrumentName, string deviceName, string propertyName, RequestPropertyValueCallback callback);
         /// <summary>The instruments the driver is configured for (one bit each).</summary>
         long? InstrumentMap { get; }
         /// <summary>Writes to the audit trail of the driver (not of a device).</summary>

@@ -6,6 +6,7 @@ namespace Mivotor.Chromeleon.DDK
     public enum LogLevel
     {
         Trace = 0,
+        Debug = Trace,
         Info = 1,
         Warning = 2,
         Error = 3,

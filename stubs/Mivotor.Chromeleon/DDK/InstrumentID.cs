@@ -3,6 +3,7 @@ namespace Mivotor.Chromeleon.DDK
 {
     public enum InstrumentID
     {
-        RunContext_InstrumentID_NONE = 0,
+        RunContext_InstrumentID_NONE = 0, None = RunContext_InstrumentID_NONE, Undefined = RunContext_InstrumentID_NONE,
+        INSTRUMENT_ID_INVALID = -1,
     }
 }

@@ -17,17 +17,13 @@ namespace Mivotor.Chromeleon.DDK
     }
 
     /// <summary>A port as its user sees it.</summary>
-    public interface IPort_User
+    public interface IPort_User : IPort
     {
-        string PortName { get; }
-        string DriverName { get; }
     }
 
     /// <summary>A port as its provider sees it.</summary>
-    public interface IPort_Provider
+    public interface IPort_Provider : IPort
     {
-        string PortName { get; }
-        string DriverName { get; }
         /// <summary>The users that have allocated the port.</summary>
         IList<IPort_User> AllocatedBy { get; }
     }

@@ -16,6 +16,7 @@ namespace Mivotor.Chromeleon.Kit
 
         public bool ImmediateNotReady { get; set; }
         public AuditLevel AuditLevel { get; set; }
+        IDevice ICommand.Device { get { return Device; } }
         public event CommandEventHandler OnCommand;
         public event CommandEventHandler OnPreflightCommand;
 

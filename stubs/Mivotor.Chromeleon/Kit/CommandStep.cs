@@ -13,5 +13,11 @@ namespace Mivotor.Chromeleon.Kit
 
         public RetentionTime Retention { get; private set; }
         public ICommand Command { get; private set; }
+
+        /// <summary>The steps of this kit give no parameter values.</summary>
+        public IParameterValue ParameterValue(IParameter parameter)
+        {
+            return null;
+        }
     }
 }

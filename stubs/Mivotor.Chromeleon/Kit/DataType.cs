@@ -10,6 +10,7 @@ namespace Mivotor.Chromeleon.Kit
         public double? Maximum { get; set; }
         public bool NamedValuesOnly { get; set; }
         public abstract void AddNamedValue(string name, double value);
+        public virtual INamedIntList NamedValues { get { return new IntType(0, 0).NamedValues; } }
 
         /// <summary>Parses a value typed by the user; throws FormatException or ArgumentException.</summary>
         public abstract object Parse(string text);

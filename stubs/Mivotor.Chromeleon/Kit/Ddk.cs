@@ -72,6 +72,40 @@ namespace Mivotor.Chromeleon.Kit
             return AddPort(driver, name);
         }
 
+        public IPort AllocatePort(IPortUsingDriver driver, PortTypes type, string name)
+        {
+            foreach (Port port in Ports)
+                if (port.PortName == name)
+                {
+                    port.AllocatedBy.Add(port);
+                    return port;
+                }
+            return null;
+        }
+
+        public void FreePort(IPortUsingDriver driver, IPort port)
+        {
+            Port p = port as Port;
+            if (p != null)
+                p.AllocatedBy.Remove(p);
+        }
+
+        /// <summary>The value of Device.Property of this host's symbol table (the instrument name aside).</summary>
+        public void RequestPropertyValue(string instrumentName, string deviceName, string propertyName, RequestPropertyValueCallback callback)
+        {
+            string value = null;
+            bool found = true;
+            try
+            {
+                value = GetValue(deviceName + "." + propertyName);
+            }
+            catch (ArgumentException)
+            {
+                found = false;
+            }
+            callback(new RequestPropertyValueArgs((InstrumentID)1, found, value));
+        }
+
         private Port AddPort(IPortProvidingDriver driver, string name)
         {
             Port port = new Port(this, driver.GetType().Name, name);

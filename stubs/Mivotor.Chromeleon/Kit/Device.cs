@@ -33,6 +33,13 @@ namespace Mivotor.Chromeleon.Kit
         public event SequencePreflightEventHandler OnSequenceEnd;
         public event BroadcastEventHandler OnBroadcast;
 
+        public event SamplePreflightEventHandler OnBatchPreflightSample;
+
+        public IInjectHandler CreateInjectHandler(ITypeDouble volumeType, ITypeInt positionType)
+        {
+            return new InjectHandler(this, (DoubleType)volumeType, (IntType)positionType);
+        }
+
         public IFlowHandler CreateFlowHandler(ITypeDouble flowType, int numberOfComponents, int numberOfFlowUnits)
         {
             return new FlowHandler(this, (DoubleType)flowType, numberOfComponents);
@@ -53,6 +60,9 @@ namespace Mivotor.Chromeleon.Kit
             {
                 case "batchbegin":
                     OnBatchPreflightBegin?.Invoke(new BatchPreflightEventArgs(batch));
+                    break;
+                case "batchsample":
+                    OnBatchPreflightSample?.Invoke(new SamplePreflightEventArgs(batch));
                     break;
                 case "batchend":
                     OnBatchPreflightEnd?.Invoke(new BatchPreflightEventArgs(batch));
@@ -127,6 +137,32 @@ namespace Mivotor.Chromeleon.Kit
         }
 
         public AuditLevel AuditLevel { get; set; }
+        public bool DelayTermination { get; set; }
+        public int TerminationTimeout { get; set; }
+        public int AuditContextSample { get; private set; }
+        public event BroadcastEventHandler OnPreflightBroadcast;
+        public System.Collections.Generic.IEnumerable<ISymbol> Children { get { return Symbols; } }
+
+        public ISymbol Child(string name)
+        {
+            return Find(name);
+        }
+
+        public void AbortSample(string reason)
+        {
+            Ddk.Write(Name + ": sample aborted: " + reason);
+        }
+
+        public void SetAuditContextSample(int line)
+        {
+            AuditContextSample = line;
+        }
+
+        /// <summary>A preflight meets a broadcast step of the program.</summary>
+        public void PreflightBroadcast(Broadcast broadcast, IRunContext runContext)
+        {
+            OnPreflightBroadcast?.Invoke(new BroadcastEventArgs(broadcast, runContext));
+        }
         public IDevice OwnerDevice { get; private set; }
 
         public void SetOwner(IDevice owner)
@@ -147,6 +183,11 @@ namespace Mivotor.Chromeleon.Kit
             AuditMessage(level, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F3} min  {1} = {2}", retentionTime == null ? 0.0 : retentionTime.Minutes, propertyName, newValue));
         }
 
+        public ICommand CreateStandardCommand(StandardCommandID id)
+        {
+            return Add(new Command(this, id.ToString(), ""));
+        }
+
         public ICommand CreateCommand(string name, string helpText)
         {
             return Add(new Command(this, name, helpText));
@@ -157,7 +198,7 @@ namespace Mivotor.Chromeleon.Kit
             return Add(new Struct(this, name, helpText));
         }
 
-        public void AuditMessage(AuditLevel level, string text)
+        public override void AuditMessage(AuditLevel level, string text)
         {
             Ddk.Audit(this, level, text);
         }
@@ -214,6 +255,10 @@ namespace Mivotor.Chromeleon.Kit
                 case StandardPropertyID.HighLimit: return "UpperLimit";
                 case StandardPropertyID.ErrorLimit: return "ErrorLimit";
                 case StandardPropertyID.WarningLimit: return "WarningLimit";
+                case StandardPropertyID.TrayDescription: return "TrayDescription";
+                case StandardPropertyID.Temperature: return "Temperature";
+                case StandardPropertyID.TemperatureSetpoint: return "TemperatureSetpoint";
+                case StandardPropertyID.InjectBlankInjectionOption: return "BlankInjection";
                 default: throw new ArgumentOutOfRangeException("id");
             }
         }

@@ -24,6 +24,39 @@ namespace Mivotor.Chromeleon.Kit
             AddNamedValue(name, (int)value);
         }
 
+        public override INamedIntList NamedValues { get { return new NamedIntList(m_Named); } }
+
+        private class NamedIntList : INamedIntList, INamedInt
+        {
+            private readonly List<KeyValuePair<string, int>> m_List;
+            private readonly int m_Index;
+
+            public NamedIntList(List<KeyValuePair<string, int>> list, int index = -1)
+            {
+                m_List = list;
+                m_Index = index;
+            }
+
+            public int Count { get { return m_List.Count; } }
+            public INamedInt this[int index] { get { return new NamedIntList(m_List, index); } }
+            public string Name { get { return m_List[m_Index].Key; } }
+            public int Value { get { return m_List[m_Index].Value; } }
+
+            public INamedInt Find(int value)
+            {
+                int i = m_List.FindIndex(p => p.Value == value);
+                return i < 0 ? null : this[i];
+            }
+
+            public IEnumerator<INamedInt> GetEnumerator()
+            {
+                for (int i = 0; i < m_List.Count; i++)
+                    yield return this[i];
+            }
+
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+        }
+
         public void AddNamedValue(string name, int value)
         {
             m_Named.Add(new KeyValuePair<string, int>(name, value));

@@ -17,8 +17,11 @@ namespace Mivotor.Chromeleon.Kit
         public DataType ValueType { get; private set; }
         public IDataType DataType { get { return ValueType; } }
         public ISymbol Owner { get { return null; } }
+        public void AuditMessage(AuditLevel level, string text) { }
         public SymbolType Type { get { return SymbolType.PROPERTY; } }
         public bool Required { get; set; }
+        public AuditLevel AuditLevel { get; set; }
+        IDataType IParameter.ValueType { get { return ValueType; } }
 
         /// <summary>The value of a "name=text" of a command line.</summary>
         public IParameterValue ToValue(string text)

@@ -5,7 +5,7 @@ using Mivotor.Chromeleon.DDK;
 
 namespace Mivotor.Chromeleon.Kit
 {
-    public class Port : IInputPort_Provider, IPumpStrokePort_Provider, IPort_User
+    public class Port : IInputPort_Provider, IPumpStrokePort_Provider, IPumpStrokePort_User
     {
         private readonly Ddk m_Ddk;
         private readonly List<IPort_User> m_Users = new List<IPort_User>();
@@ -34,9 +34,29 @@ namespace Mivotor.Chromeleon.Kit
             m_Ddk.Write("port " + PortName + ": " + (high ? "high" : "low"));
         }
 
+        public event PortEventHandler OnSyncPoint;
+        public event PortErrorHandler OnStrokeError;
+
         public void FireSyncPoint()
         {
             m_Ddk.Write("port " + PortName + ": sync point");
+            OnSyncPoint?.Invoke(this);
+        }
+
+        /// <summary>The user asks the pump for a sync cycle (the pump fires the sync point when its stroke is there).</summary>
+        public void StartSyncCycle()
+        {
+            StartSyncCycle(this);
+        }
+
+        public bool IsReady(out int errorCode, out string errorMessage)
+        {
+            errorCode = 0;
+            errorMessage = string.Empty;
+            if (OnIsReady == null || OnIsReady(out errorCode, out errorMessage))
+                return true;
+            OnStrokeError?.Invoke(this, errorCode, errorMessage);
+            return false;
         }
 
         /// <summary>A user (e.g. a sampler) allocates the stroke port and asks for a sync cycle.</summary>
@@ -54,6 +74,6 @@ namespace Mivotor.Chromeleon.Kit
 
         public string PumpDeviceName { get { return OnGetPumpDeviceName == null ? null : OnGetPumpDeviceName(); } }
         public bool IsSyncing { get { return OnIsSyncing != null && OnIsSyncing(); } }
-        public bool IsVirtualMode { get { return OnIsVirtualMode != null && OnIsVirtualMode(); } }
+        public bool IsVirtualMode() { return OnIsVirtualMode != null && OnIsVirtualMode(); }
     }
 }

@@ -10,11 +10,11 @@ namespace Mivotor.Chromeleon.Kit
     {
         public RunContext(bool semantic, bool ready, bool preExec, bool manual, IList<IProgramStep> steps)
         {
+            ProgramSteps = new ProgramSteps(steps);
             IsSemanticCheck = semantic;
             IsReadyCheck = ready;
             IsPreExecCheck = preExec;
             IsManual = manual;
-            ProgramSteps = steps;
             InstrumentMethodType = manual ? InstrumentMethodTypeID.MeManual : InstrumentMethodTypeID.MeInstrumentMethod;
             InstrumentID = (InstrumentID)1;
         }
@@ -30,8 +30,9 @@ namespace Mivotor.Chromeleon.Kit
         public bool IsPreExecCheck { get; private set; }
         public bool IsManual { get; private set; }
         public bool IsSample { get; set; }
+        public bool IsExecution { get; set; }
         public bool IsEmergency { get; set; }
-        public IEnumerable<IProgramStep> ProgramSteps { get; private set; }
+        public IProgramSteps ProgramSteps { get; private set; }
         public RetentionTime ProgramTime { get; set; }
         public InstrumentMethodTypeID InstrumentMethodType { get; set; }
         public InstrumentID InstrumentID { get; set; }

@@ -26,8 +26,23 @@ namespace Mivotor.Chromeleon.Kit
         public IRunContext RunContext { get; private set; }
         public string LocalUrl { get { return "Sequence"; } }
         public int Number { get { return 1; } }
-        public IList<IBatchEntryPreflight> Entries { get { return new IBatchEntryPreflight[] { this }; } }
+        public IBatchEntryPreflightList Entries { get { return new EntryList { this }; } }
         public IList<ISamplePreflight> Samples { get { return new ISamplePreflight[] { this }; } }
+        public SampleType SampleType { get { return SampleType.InjectVial; } }
+        public IList<ICustomVariable> CustomInjectionVariables { get { return new ICustomVariable[0]; } }
+        public string Position { get; set; }
+        public double InjectVolume { get; set; }
+        public bool UpdatesWanted { get; set; }
+        public object CustomData { get; set; }
+        public int RunningIndex { get; set; } = -1;
+        public ISamplePreflight RunningSample { get { return RunningIndex == 0 ? this : null; } }
+        public string RunningID { get { return RunningIndex == 0 ? LocalUrl + "#1" : null; } }
+        public int? LastPreparingIndex { get; set; }
+        public Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get { return RunContext.InstrumentID; } }
+
+        private class EntryList : List<IBatchEntryPreflight>, IBatchEntryPreflightList
+        {
+        }
         public ISamplePreflight EmergencyProgramPreflight { get { return null; } }
     }
 }

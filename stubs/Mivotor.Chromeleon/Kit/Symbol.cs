@@ -22,6 +22,11 @@ namespace Mivotor.Chromeleon.Kit
         /// <summary>The device the symbol belongs to (for a device, itself).</summary>
         public Device Device { get; private set; }
 
+        public virtual void AuditMessage(AuditLevel level, string text)
+        {
+            Device.Ddk.Audit(Device, level, text);
+        }
+
         internal void SetDevice(Device device)
         {
             Device = device;

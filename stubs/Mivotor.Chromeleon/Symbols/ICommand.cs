@@ -8,6 +8,8 @@ namespace Mivotor.Chromeleon.Symbols
         /// <summary>Raised when a preflight meets the command in a program.</summary>
         event CommandEventHandler OnPreflightCommand;
         AuditLevel AuditLevel { get; set; }
+        IDevice Device { get; }
+        string HelpText { get; set; }
         IIntParameter AddParameter(string name, string helpText, ITypeInt dataType);
         IDoubleParameter AddParameter(string name, string helpText, ITypeDouble dataType);
         IStringParameter AddParameter(string name, string helpText, ITypeString dataType);

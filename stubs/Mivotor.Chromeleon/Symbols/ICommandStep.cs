@@ -4,5 +4,7 @@ namespace Mivotor.Chromeleon.Symbols
     public interface ICommandStep : IProgramStep
     {
         ICommand Command { get; }
+        /// <summary>The value the step gives a parameter of the command, or null.</summary>
+        IParameterValue ParameterValue(IParameter parameter);
     }
 }

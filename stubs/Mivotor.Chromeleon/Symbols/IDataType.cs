@@ -9,5 +9,7 @@ namespace Mivotor.Chromeleon.Symbols
         /// <summary>Only the named values may be set.</summary>
         bool NamedValuesOnly { get; set; }
         void AddNamedValue(string name, double value);
+        /// <summary>The named values of an int type (empty for other types).</summary>
+        INamedIntList NamedValues { get; }
     }
 }

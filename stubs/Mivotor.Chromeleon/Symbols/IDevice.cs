@@ -9,11 +9,24 @@ namespace Mivotor.Chromeleon.Symbols
         IStringProperty CreateStandardProperty(StandardPropertyID id, ITypeString dataType);
         IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt dataType);
         ICommand CreateCommand(string name, string helpText);
+        ICommand CreateStandardCommand(StandardCommandID id);
         /// <summary>An int property of 0 (falseName) and 1 (trueName).</summary>
         IIntProperty CreateBooleanProperty(string name, string helpText, string falseName, string trueName);
         /// <summary>The device this one belongs to in the symbol table.</summary>
         void SetOwner(IDevice owner);
         AuditLevel AuditLevel { get; set; }
+        /// <summary>The host waits for the device (up to TerminationTimeout s) before it ends a run.</summary>
+        bool DelayTermination { get; set; }
+        int TerminationTimeout { get; set; }
+        /// <summary>The driver aborts the running sample, saying why.</summary>
+        void AbortSample(string reason);
+        /// <summary>The following audit entries belong to the sample at this line of the sequence.</summary>
+        void SetAuditContextSample(int line);
+        /// <summary>The device's symbols; one by name (null when there is none).</summary>
+        System.Collections.Generic.IEnumerable<ISymbol> Children { get; }
+        ISymbol Child(string name);
+        /// <summary>A preflight meets a broadcast step.</summary>
+        event BroadcastEventHandler OnPreflightBroadcast;
         /// <summary>Writes a property change of a program step to the audit trail.</summary>
         void AuditSetProperty(RetentionTime retentionTime, AuditLevel level, string propertyName, string newValue);
         IStruct CreateStruct(string name, string helpText);
@@ -22,6 +35,10 @@ namespace Mivotor.Chromeleon.Symbols
         long InstrumentMap { get; }
         /// <summary>A pump device's flow handler: flow and solvent components.</summary>
         IFlowHandler CreateFlowHandler(ITypeDouble flowType, int numberOfComponents, int numberOfFlowUnits);
+        /// <summary>A sampler device's inject function: Position, Volume and the Inject command.</summary>
+        IInjectHandler CreateInjectHandler(ITypeDouble volumeType, ITypeInt positionType);
+        /// <summary>A batch preflight meets one of its samples.</summary>
+        event SamplePreflightEventHandler OnBatchPreflightSample;
         /// <summary>Raised at the start and at the end of a preflight check of a program.</summary>
         event PreflightEventHandler OnPreflightBegin;
         event PreflightEventHandler OnPreflightEnd;

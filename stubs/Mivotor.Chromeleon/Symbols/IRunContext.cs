@@ -27,9 +27,11 @@ namespace Mivotor.Chromeleon.Symbols
         bool IsReadyCheck { get; }
         bool IsPreExecCheck { get; }
         bool IsManual { get; }
+        /// <summary>The program runs (not a check).</summary>
+        bool IsExecution { get; }
         bool IsSample { get; }
         bool IsEmergency { get; }
-        IEnumerable<IProgramStep> ProgramSteps { get; }
+        IProgramSteps ProgramSteps { get; }
         IPrecondition Precondition(IDevice device);
         /// <summary>The time of the step being checked (null outside a program).</summary>
         RetentionTime ProgramTime { get; }

@@ -7,5 +7,7 @@ namespace Mivotor.Chromeleon.Symbols
         /// <summary>The symbol this one belongs to (a property's device or struct; null for a device).</summary>
         ISymbol Owner { get; }
         SymbolType Type { get; }
+        /// <summary>Writes to the audit trail of the symbol's device.</summary>
+        void AuditMessage(AuditLevel level, string text);
     }
 }

@@ -4,7 +4,9 @@ namespace Mivotor.Chromeleon.Symbols
     public interface IParameter : ISymbol
     {
         IDataType DataType { get; }
+        IDataType ValueType { get; }
         bool Required { get; set; }
+        AuditLevel AuditLevel { get; set; }
     }
 
     public interface IIntParameter : IParameter

@@ -1,15 +1,10 @@
 // Stand-in for the host kit's property display attributes: how the host shows a value (an interval as hh:mm, a wide
 // text field). The host kit keeps them with the property.
 using System.Collections.Generic;
+using CmHelpers;
 
 namespace Mivotor.Chromeleon.Symbols
 {
-    public enum EIntervalFormat
-    {
-        hh_mm,
-        dd_hh_mm,
-    }
-
     /// <summary>A symbol that takes display attributes.</summary>
     public interface IAttributeDefinition
     {

@@ -17,6 +17,14 @@ namespace Mivotor.Chromeleon.Symbols
     {
         string Name { get; }
         IList<ISamplePreflight> Samples { get; }
+        IBatchEntryPreflightList Entries { get; }
+        /// <summary>The index of the running sample (-1 before the first), the sample, its ID, the last prepared index.</summary>
+        int RunningIndex { get; }
+        ISamplePreflight RunningSample { get; }
+        string RunningID { get; }
+        int? LastPreparingIndex { get; set; }
+        bool UpdatesWanted { get; set; }
+        Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get; }
     }
 
     /// <summary>A sample (injection) of a sequence or batch.</summary>
@@ -27,6 +35,12 @@ namespace Mivotor.Chromeleon.Symbols
         /// <summary>Where the sample's sequence lies, and the sample's number in it.</summary>
         string LocalUrl { get; }
         int Number { get; }
+        SampleType SampleType { get; }
+        /// <summary>The injection's custom variables (columns of the sequence).</summary>
+        IList<ICustomVariable> CustomInjectionVariables { get; }
+        /// <summary>The vial position and the volume of the injection.</summary>
+        string Position { get; }
+        double InjectVolume { get; }
     }
 
     /// <summary>An entry of a batch.</summary>
@@ -37,7 +51,11 @@ namespace Mivotor.Chromeleon.Symbols
     /// <summary>The batch the host checks before it starts it.</summary>
     public interface IBatchPreflight
     {
-        IList<IBatchEntryPreflight> Entries { get; }
+        IBatchEntryPreflightList Entries { get; }
+        Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get; }
+        /// <summary>The driver wants to hear of changes of the batch; data it keeps with the batch.</summary>
+        bool UpdatesWanted { get; set; }
+        object CustomData { get; set; }
         /// <summary>The preflight of the emergency program (null when there is none).</summary>
         ISamplePreflight EmergencyProgramPreflight { get; }
     }
@@ -149,6 +167,7 @@ namespace Mivotor.Chromeleon.Symbols
 
         public Broadcast Broadcast { get; private set; }
         public IRunContext RunContext { get; private set; }
+        public Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get { return RunContext == null ? Mivotor.Chromeleon.DDK.InstrumentID.None : RunContext.InstrumentID; } }
     }
 
     public class RuntimeEventArgs : EventArgs

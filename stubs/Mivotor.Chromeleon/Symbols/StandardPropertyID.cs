@@ -14,6 +14,10 @@ namespace Mivotor.Chromeleon.Symbols
         HighLimit,
         ErrorLimit,
         WarningLimit,
+        TrayDescription,
+        Temperature,
+        TemperatureSetpoint,
+        InjectBlankInjectionOption,
         Model = Elements_ModelNo, DeviceModel = Elements_ModelNo, DeviceModelNumber = Elements_ModelNo, SymbolModelCode = Elements_ModelNo,
         ModelInfo = Elements_ModelNo, DeviceSubType = Elements_ModelNo,
         Ready = IntControl_Ready, SymbolReadyForInject = IntControl_Ready,
@@ -21,5 +25,6 @@ namespace Mivotor.Chromeleon.Symbols
         DeviceSerialNumber = SerialNumber, SymbolSerialNumber = SerialNumber,
         SymbolFluidics = Fluidics,
         Low = LowerLimit,
+        TemperatureValue = Temperature, TemperatureEx = Temperature,
     }
 }

@@ -8,5 +8,6 @@ namespace Mivotor.Chromeleon.Symbols
         COMMAND,
         STRUCT,
         FLUIDICS_COMPONENT,
+        Container,
     }
 }

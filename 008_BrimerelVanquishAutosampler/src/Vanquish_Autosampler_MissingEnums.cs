@@ -1,0 +1,59 @@
+namespace Brimerel.Vanquish.Autosampler
+{
+    /// <summary>The sampler's own enumerations the code uses: status groups, rack form factors, valve configurations,
+    /// user-defined-program types and modes, injection, sync and run-mode states.</summary>
+    public enum SamplerStatusGroup
+    {
+        Combinded = 0,
+        IsUndocked = 1,
+    }
+
+    public enum RackformFactory
+    {
+        NoFormfactor = 0,
+    }
+
+    public enum VAS_ValveHookGrooveConfig
+    {
+        CORE = 0,
+        HV = 1,
+    }
+
+    public enum UDPInjectTypes
+    {
+        Normal = 0,
+        Custom = 1,
+    }
+
+    public enum UDPModes
+    {
+        Single = 0,
+    }
+
+    public enum EInjectionState
+    {
+        InjectionEnded = 0,
+    }
+
+    public enum SetModuleValve_Mode
+    {
+        Inject = 0,
+    }
+
+    public enum ESyncState
+    {
+        SyncPump = 0,
+    }
+
+    public enum ERunModeStates
+    {
+        RunBeforeValve = 0,
+    }
+
+    public enum BuzzerVolumeSteps
+    {
+        Standard = 0,
+        Loud = 1,
+        Mute = 2,
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Mivotor.Chromeleon.Kit;
+using Xunit;
+
+namespace Brimerel.Vanquish.Autosampler.Tests
+{
+    /// <summary>One test per job of the sampler driver, in demo mode, through the entry class as the host starts it.</summary>
+    public class JobTests
+    {
+        private sealed class Host : IDisposable
+        {
+            public readonly VanquishSampler Driver = new VanquishSampler();
+            public readonly StringWriter Output = new StringWriter();
+            public readonly Ddk Ddk;
+
+            public Host()
+            {
+                Ddk = new Ddk(TextWriter.Synchronized(Output));
+                Driver.InitPorts(Ddk);
+                Driver.Init(Ddk);
+                Driver.Connect();
+            }
+
+            public bool Audited(string text) { return Ddk.AuditTrail.Any(line => line.Contains(text)); }
+
+            public void Dispose()
+            {
+                Driver.Disconnect();
+                Driver.Exit();
+            }
+        }
+
+        private static bool WaitFor(Func<bool> condition, double seconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed.TotalSeconds > seconds)
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        [Fact]
+        public void ConnectReadsTheModulesStatus()
+        {
+            using (Host host = new Host())
+            {
+                Assert.True(host.Audited("Connected to: VH-A10-A"));
+                Assert.Equal("1234567", host.Ddk.GetValue("Sampler.SerialNo"));
+            }
+        }
+
+        [Fact]
+        public void InjectIsReportedToTheHostWhenTheDeviceAnswers()
+        {
+            using (Host host = new Host())
+            {
+                host.Ddk.RunCommand("Sampler_1.Inject", "Position=1", "Volume=5");
+                Assert.True(WaitFor(() => host.Output.ToString().Contains("Sampler_1: injection done"), 40));
+                Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler_1.Ready").StartsWith("1"), 5));
+            }
+        }
+
+        [Fact]
+        public void WashEnds()
+        {
+            using (Host host = new Host())
+            {
+                host.Ddk.RunCommand("Sampler_1.Wash");
+                Assert.True(WaitFor(() => host.Audited("wash ended"), 10));
+            }
+        }
+    }
+}
