@@ -62,7 +62,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             using (Host host = new Host())
             {
                 host.Ddk.RunCommand("Sampler_1.Inject", "Position=1", "Volume=5");
-                Assert.True(WaitFor(() => host.Output.ToString().Contains("Sampler_1: injection done"), 40));
+                Assert.True(WaitFor(() => host.Output.ToString().Contains("inject response from Sampler_1"), 40));
                 Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler_1.Ready").StartsWith("1"), 5));
             }
         }

@@ -4,13 +4,6 @@ using System;
 
 namespace Mivotor.Chromeleon.DDK
 {
-    public enum PortTypes
-    {
-        SerialPort = 0,
-        PumpStroke = 1,
-        Input = 2,
-    }
-
     public interface IPort
     {
         string PortName { get; }

@@ -1,6 +1,7 @@
 // Stand-in for the host program's command (behind ICommand): runs the driver's handler with the parameter values given.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Mivotor.Chromeleon.Symbols;
 
 namespace Mivotor.Chromeleon.Kit
@@ -63,7 +64,13 @@ namespace Mivotor.Chromeleon.Kit
         /// <summary>Runs the command with "name=value" parameters, in a manual run unless a run context is given.</summary>
         public void Run(RetentionTime retentionTime, string[] parameters, IRunContext runContext)
         {
-            CommandEventArgs args = new CommandEventArgs(retentionTime, this, Values(parameters), runContext ?? RunContext.Manual());
+            Run(retentionTime, Values(parameters), runContext);
+        }
+
+        /// <summary>Runs the command with parameter values, in a manual run unless a run context is given.</summary>
+        public void Run(RetentionTime retentionTime, IDictionary<IParameter, IParameterValue> values, IRunContext runContext)
+        {
+            CommandEventArgs args = new CommandEventArgs(retentionTime, this, values, runContext ?? RunContext.Manual());
             if (ImmediateNotReady)
                 Device.MarkNotReady();
             if (Before != null)
@@ -79,9 +86,20 @@ namespace Mivotor.Chromeleon.Kit
         /// <summary>A preflight meets the command in a program.</summary>
         public void Preflight(RetentionTime retentionTime, IRunContext runContext)
         {
+            Preflight(retentionTime, runContext, null);
+        }
+
+        public void Preflight(RetentionTime retentionTime, IRunContext runContext, IDictionary<IParameter, IParameterValue> values)
+        {
             CommandEventHandler handler = OnPreflightCommand;
             if (handler != null)
-                handler(new CommandEventArgs(retentionTime, this, null, runContext));
+                handler(new CommandEventArgs(retentionTime, this, values, runContext));
+        }
+
+        /// <summary>The values of "name=value" texts, as a program step gives them.</summary>
+        public IDictionary<IParameter, IParameterValue> ParseValues(IEnumerable<string> parameters)
+        {
+            return Values(parameters.ToArray());
         }
 
         private IDictionary<IParameter, IParameterValue> Values(string[] parameters)

@@ -2,6 +2,7 @@
 // trail, and gives the host stand-in (stubs/Host) get/set/do/tree/preflight on it. Thread-safe: drivers call it from their own threads.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.IO;
 using System.Text;
@@ -17,6 +18,8 @@ namespace Mivotor.Chromeleon.Kit
         private readonly TextWriter m_Output;
         private readonly List<Port> m_Ports = new List<Port>();
         private readonly Diagnostics m_Diagnostics;
+
+        public event CommandEventHandler OnPreflightDisconnect;
 
         public Ddk(TextWriter output)
         {
@@ -246,8 +249,10 @@ namespace Mivotor.Chromeleon.Kit
         }
 
         /// <summary>
-        /// Runs a preflight check of a program on every device. flags: comma-separated of semantic, ready, preexec, manual;
-        /// program: steps separated by ';', each "[minutes] Device.Command" or "[minutes] Device.Property=value".
+        /// Runs a preflight check of a program on every device. flags: comma-separated of semantic, ready, preexec, manual,
+        /// sample (the program of a sample) and transfer (the checked program is then handed to the run); program: steps separated by ';', each
+        /// "[minutes] Device.Command [name=value ...]", "[minutes] Device.Property=value",
+        /// "[minutes] Device.Property=start..end/minutes" (a ramp), "[minutes] Disconnect" or "[minutes] BROADCAST".
         /// </summary>
         public void Preflight(string flags, string program)
         {
@@ -266,18 +271,30 @@ namespace Mivotor.Chromeleon.Kit
                     time = new RetentionTime((int)Math.Round(minutes * 6000));
                     step = step.Substring(blank + 1).Trim();
                 }
-                int equals = step.IndexOf('=');
+                Broadcast broadcast;
+                if (step == "Disconnect")
+                {
+                    steps.Add(new CommandStep(time, null));
+                    continue;
+                }
+                if (Enum.TryParse(step, out broadcast))
+                {
+                    steps.Add(new BroadcastStep(time, broadcast));
+                    continue;
+                }
                 if (step == "Latch")
                 {
                     steps.Add(new LatchStep(time));
                     continue;
                 }
+                string[] words = step.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                int equals = words[0].IndexOf('=');
                 if (equals < 0)
                 {
-                    Command command = Find(step) as Command;
+                    Command command = Find(words[0]) as Command;
                     if (command == null)
                         throw new ArgumentException(step + " is no command");
-                    steps.Add(new CommandStep(time, command));
+                    steps.Add(new CommandStep(time, command, command.ParseValues(words.Skip(1))));
                     continue;
                 }
                 Symbol symbol = Find(step.Substring(0, equals).Trim());
@@ -287,20 +304,92 @@ namespace Mivotor.Chromeleon.Kit
                 if (property == null)
                     throw new ArgumentException(step + " sets no property");
                 string value = step.Substring(equals + 1).Trim();
+                int range = value.IndexOf("..", StringComparison.Ordinal);
+                if (range > 0 && property is DoubleProperty)
+                {
+                    string[] end = value.Substring(range + 2).Split('/');
+                    steps.Add(new RampStep(time, (DoubleProperty)property, (double)property.Type.Parse(value.Substring(0, range)),
+                        (double)property.Type.Parse(end[0]), new RetentionTime(double.Parse(end[1], CultureInfo.InvariantCulture))));
+                    continue;
+                }
                 steps.Add(new PropertyAssignmentStep(time, property, property.ToPropertyValue(value.Length == 0 ? null : property.Type.Parse(value))));
             }
             RunContext context = new RunContext(flagList.Contains("semantic"), flagList.Contains("ready"),
-                flagList.Contains("preexec"), flagList.Contains("manual"), steps);
+                flagList.Contains("preexec"), flagList.Contains("manual"), steps) { IsSample = flagList.Contains("sample") };
+            foreach (IProgramStep step in steps)
+            {
+                CommandStep disconnect = step as CommandStep;
+                if (disconnect != null && disconnect.Command == null && OnPreflightDisconnect != null)
+                    OnPreflightDisconnect(new CommandEventArgs(step.Retention, null, null, context));
+            }
             Batch batch = new Batch(context);
             bool inBatch = flagList.Contains("batch");
             foreach (Device device in Devices)
                 device.RaiseRunEvent(inBatch ? "batchbegin" : null, batch);
             foreach (Device device in Devices)
-                device.RunPreflight(context);
+                device.RunPreflight(context, flagList.Contains("transfer"));
             foreach (Device device in Devices)
                 device.RaiseRunEvent(inBatch ? "batchend" : null, batch);
             if (flagList.Contains("run"))
                 Run(batch, steps);
+        }
+
+        /// <summary>The running sequence, or null.</summary>
+        public SequencePreflight Sequence { get; private set; }
+
+        /// <summary>
+        /// Starts a sequence of one sample per vial position: each sample's program is an Inject from its position
+        /// (a sample run, ready and pre-exec checked). The devices see the batch preflight, each sample, the sequence start.
+        /// </summary>
+        public void StartSequence(IList<string> positions)
+        {
+            var samples = new List<SamplePreflight>();
+            for (int i = 0; i < positions.Count; i++)
+            {
+                var steps = new List<IProgramStep>();
+                foreach (Device device in Devices)
+                    if (device.InjectHandler != null)
+                    {
+                        Command inject = (Command)device.InjectHandler.InjectCommand;
+                        steps.Add(new CommandStep(new RetentionTime(0), inject, inject.ParseValues(new[] { "Position=" + positions[i] })));
+                    }
+                samples.Add(new SamplePreflight(i + 1, positions[i], new RunContext(false, true, true, false, steps) { IsSample = true }));
+            }
+            Sequence = new SequencePreflight(samples);
+            foreach (Device device in Devices)
+                device.SequenceStart(Sequence);
+        }
+
+        /// <summary>Runs sample N of the sequence: its program is checked and handed to the run, then its Inject runs.</summary>
+        public void RunSample(int number)
+        {
+            if (Sequence == null)
+                throw new InvalidOperationException("no sequence is running");
+            Sequence.RunningIndex = number - 1;
+            SamplePreflight sample = (SamplePreflight)Sequence.Samples[number - 1];
+            foreach (Device device in Devices)
+                device.RunPreflight(sample.RunContext, true);
+            foreach (IProgramStep step in sample.RunContext.ProgramSteps)
+            {
+                CommandStep inject = (CommandStep)step;
+                ((Command)inject.Command).Run(step.Retention, inject.Values, sample.RunContext);
+            }
+        }
+
+        public void EndSequence()
+        {
+            if (Sequence == null)
+                throw new InvalidOperationException("no sequence is running");
+            foreach (Device device in Devices)
+                device.SequenceEnd(Sequence);
+            Sequence = null;
+        }
+
+        /// <summary>The host sends a broadcast (Abort, Stop, ...) to every device.</summary>
+        public void Broadcast(Broadcast broadcast)
+        {
+            foreach (Device device in Devices)
+                device.RaiseBroadcast(broadcast);
         }
 
         /// <summary>Runs a checked program as a sequence of one injection: each time's steps, then that time's sync (or latch).</summary>

@@ -10,11 +10,11 @@ namespace Mivotor.Chromeleon.Kit
     {
         public RunContext(bool semantic, bool ready, bool preExec, bool manual, IList<IProgramStep> steps)
         {
-            ProgramSteps = new ProgramSteps(steps);
             IsSemanticCheck = semantic;
             IsReadyCheck = ready;
             IsPreExecCheck = preExec;
             IsManual = manual;
+            ProgramSteps = new Steps(steps);
             InstrumentMethodType = manual ? InstrumentMethodTypeID.MeManual : InstrumentMethodTypeID.MeInstrumentMethod;
             InstrumentID = (InstrumentID)1;
         }
@@ -32,6 +32,7 @@ namespace Mivotor.Chromeleon.Kit
         public bool IsSample { get; set; }
         public bool IsExecution { get; set; }
         public bool IsEmergency { get; set; }
+        public bool IsPowerFailure { get { return false; } }
         public IProgramSteps ProgramSteps { get; private set; }
         public RetentionTime ProgramTime { get; set; }
         public InstrumentMethodTypeID InstrumentMethodType { get; set; }
@@ -47,6 +48,20 @@ namespace Mivotor.Chromeleon.Kit
         public IPrecondition Precondition(IDevice device)
         {
             return new Precondition();
+        }
+
+        private class Steps : IProgramSteps
+        {
+            private readonly IList<IProgramStep> m_Steps;
+
+            public Steps(IList<IProgramStep> steps)
+            {
+                m_Steps = steps;
+            }
+
+            public int Count { get { return m_Steps.Count; } }
+            public IEnumerator<IProgramStep> GetEnumerator() { return m_Steps.GetEnumerator(); }
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
         }
     }
 }

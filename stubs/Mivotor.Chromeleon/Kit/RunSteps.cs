@@ -30,7 +30,7 @@ namespace Mivotor.Chromeleon.Kit
         public IList<ISamplePreflight> Samples { get { return new ISamplePreflight[] { this }; } }
         public SampleType SampleType { get { return SampleType.InjectVial; } }
         public IList<ICustomVariable> CustomInjectionVariables { get { return new ICustomVariable[0]; } }
-        public string Position { get; set; }
+        public string Position { get; set; } = "1";
         public double InjectVolume { get; set; }
         public bool UpdatesWanted { get; set; }
         public object CustomData { get; set; }
@@ -40,9 +40,11 @@ namespace Mivotor.Chromeleon.Kit
         public int? LastPreparingIndex { get; set; }
         public Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get { return RunContext.InstrumentID; } }
 
-        private class EntryList : List<IBatchEntryPreflight>, IBatchEntryPreflightList
+        internal class EntryList : List<IBatchEntryPreflight>, IBatchEntryPreflightList
         {
         }
+
         public ISamplePreflight EmergencyProgramPreflight { get { return null; } }
+        public int? FirstPreparingIndex { get; set; }
     }
 }

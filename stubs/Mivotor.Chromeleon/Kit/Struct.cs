@@ -21,6 +21,23 @@ namespace Mivotor.Chromeleon.Kit
             get { lock (Device.Ddk.Lock) return m_Properties.ToArray(); }
         }
 
+        public AuditLevel AuditLevel { get; set; }
+
+        public IIntProperty CreateProperty(string name, string helpText, ITypeInt dataType)
+        {
+            return Add(new IntProperty(Device, this, name, helpText, (IntType)dataType));
+        }
+
+        public IDoubleProperty CreateProperty(string name, string helpText, ITypeDouble dataType)
+        {
+            return Add(new DoubleProperty(Device, this, name, helpText, (DoubleType)dataType));
+        }
+
+        public IStringProperty CreateProperty(string name, string helpText, ITypeString dataType)
+        {
+            return Add(new StringProperty(Device, this, name, helpText, (StringType)dataType));
+        }
+
         public IIntProperty CreateStandardProperty(StandardPropertyID id, ITypeInt dataType)
         {
             return Add(new IntProperty(Device, this, Device.StandardName(id), "", (IntType)dataType));

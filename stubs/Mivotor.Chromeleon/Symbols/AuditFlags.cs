@@ -48,13 +48,4 @@ namespace Mivotor.Chromeleon.Symbols
         string Text { get; }
     }
 
-    /// <summary>A Sync step of a program.</summary>
-    public interface ISyncStep : IProgramStep
-    {
-    }
-
-    public interface IStringPropertyValue : IPropertyValue
-    {
-        string Value { get; }
-    }
 }

@@ -15,30 +15,18 @@ namespace Mivotor.Chromeleon.Symbols
         /// <summary>The device this one belongs to in the symbol table.</summary>
         void SetOwner(IDevice owner);
         AuditLevel AuditLevel { get; set; }
-        /// <summary>The host waits for the device (up to TerminationTimeout s) before it ends a run.</summary>
-        bool DelayTermination { get; set; }
-        int TerminationTimeout { get; set; }
-        /// <summary>The driver aborts the running sample, saying why.</summary>
-        void AbortSample(string reason);
-        /// <summary>The following audit entries belong to the sample at this line of the sequence.</summary>
-        void SetAuditContextSample(int line);
         /// <summary>The device's symbols; one by name (null when there is none).</summary>
         System.Collections.Generic.IEnumerable<ISymbol> Children { get; }
         ISymbol Child(string name);
-        /// <summary>A preflight meets a broadcast step.</summary>
-        event BroadcastEventHandler OnPreflightBroadcast;
+
         /// <summary>Writes a property change of a program step to the audit trail.</summary>
         void AuditSetProperty(RetentionTime retentionTime, AuditLevel level, string propertyName, string newValue);
         IStruct CreateStruct(string name, string helpText);
-        void AuditMessage(AuditLevel level, string text);
         /// <summary>The instruments the device belongs to (one bit each).</summary>
         long InstrumentMap { get; }
         /// <summary>A pump device's flow handler: flow and solvent components.</summary>
         IFlowHandler CreateFlowHandler(ITypeDouble flowType, int numberOfComponents, int numberOfFlowUnits);
-        /// <summary>A sampler device's inject function: Position, Volume and the Inject command.</summary>
-        IInjectHandler CreateInjectHandler(ITypeDouble volumeType, ITypeInt positionType);
-        /// <summary>A batch preflight meets one of its samples.</summary>
-        event SamplePreflightEventHandler OnBatchPreflightSample;
+
         /// <summary>Raised at the start and at the end of a preflight check of a program.</summary>
         event PreflightEventHandler OnPreflightBegin;
         event PreflightEventHandler OnPreflightEnd;
@@ -55,5 +43,16 @@ namespace Mivotor.Chromeleon.Symbols
         event SequenceChangeEventHandler OnSequenceChange;
         event SequencePreflightEventHandler OnSequenceEnd;
         event BroadcastEventHandler OnBroadcast;
+        event BroadcastEventHandler OnPreflightBroadcast;
+        event SamplePreflightEventHandler OnBatchPreflightSample;
+        IInjectHandler CreateInjectHandler(ITypeDouble speedType, ITypeInt volumeType);
+        /// <summary>While true the host waits, up to TerminationTimeout seconds, before it ends the sample.</summary>
+        bool DelayTermination { get; set; }
+        int TerminationTimeout { get; set; }
+        bool ImmediateNotReady { get; set; }
+        /// <summary>The driver aborts the running sample, with its reason.</summary>
+        void AbortSample(string message);
+        /// <summary>Audit messages from now on belong to that sample of the sequence (0: none).</summary>
+        void SetAuditContextSample(int sample);
     }
 }

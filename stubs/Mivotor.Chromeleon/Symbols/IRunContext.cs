@@ -31,6 +31,7 @@ namespace Mivotor.Chromeleon.Symbols
         bool IsExecution { get; }
         bool IsSample { get; }
         bool IsEmergency { get; }
+        bool IsPowerFailure { get; }
         IProgramSteps ProgramSteps { get; }
         IPrecondition Precondition(IDevice device);
         /// <summary>The time of the step being checked (null outside a program).</summary>

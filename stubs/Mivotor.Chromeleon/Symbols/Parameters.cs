@@ -36,6 +36,12 @@ namespace Mivotor.Chromeleon.Symbols
         double? Value { get; }
     }
 
+    /// <summary>A string property's value in a program.</summary>
+    public interface IStringPropertyValue : IPropertyValue
+    {
+        string Value { get; }
+    }
+
     public interface IStringParameterValue : IParameterValue
     {
         string Value { get; }

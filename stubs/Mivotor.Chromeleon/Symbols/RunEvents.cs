@@ -18,12 +18,15 @@ namespace Mivotor.Chromeleon.Symbols
         string Name { get; }
         IList<ISamplePreflight> Samples { get; }
         IBatchEntryPreflightList Entries { get; }
-        /// <summary>The index of the running sample (-1 before the first), the sample, its ID, the last prepared index.</summary>
-        int RunningIndex { get; }
         ISamplePreflight RunningSample { get; }
-        string RunningID { get; }
+        /// <summary>The running sample's index in Samples.</summary>
+        int RunningIndex { get; }
+        /// <summary>The samples the host prepares ahead of the running one (indexes into Samples).</summary>
+        int? FirstPreparingIndex { get; set; }
         int? LastPreparingIndex { get; set; }
+        /// <summary>The driver wants the host to tell it of changes.</summary>
         bool UpdatesWanted { get; set; }
+        string RunningID { get; }
         Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get; }
     }
 
@@ -35,11 +38,11 @@ namespace Mivotor.Chromeleon.Symbols
         /// <summary>Where the sample's sequence lies, and the sample's number in it.</summary>
         string LocalUrl { get; }
         int Number { get; }
-        SampleType SampleType { get; }
-        /// <summary>The injection's custom variables (columns of the sequence).</summary>
-        IList<ICustomVariable> CustomInjectionVariables { get; }
-        /// <summary>The vial position and the volume of the injection.</summary>
+        /// <summary>The vial position the sample is injected from.</summary>
         string Position { get; }
+        SampleType SampleType { get; }
+        /// <summary>The injection's custom variables (columns of the sequence), and its volume.</summary>
+        IList<ICustomVariable> CustomInjectionVariables { get; }
         double InjectVolume { get; }
     }
 

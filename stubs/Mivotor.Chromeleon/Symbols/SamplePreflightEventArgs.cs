@@ -1,0 +1,21 @@
+// Stand-in for the host kit's SamplePreflightEventArgs and its handler: a sample of a batch the host checks.
+using System;
+
+namespace Mivotor.Chromeleon.Symbols
+{
+    public class SamplePreflightEventArgs : EventArgs
+    {
+        public SamplePreflightEventArgs(ISamplePreflight samplePreflight)
+        {
+            SamplePreflight = samplePreflight;
+        }
+
+        public ISamplePreflight SamplePreflight { get; private set; }
+        public IBatchEntryPreflight BatchEntryPreflight { get { return SamplePreflight as IBatchEntryPreflight; } }
+        /// <summary>The batch the sample belongs to (where the host's sample is its own batch).</summary>
+        public IBatchPreflight BatchPreflight { get { return SamplePreflight as IBatchPreflight; } }
+        public IRunContext RunContext { get { return SamplePreflight.RunContext; } }
+    }
+
+    public delegate void SamplePreflightEventHandler(SamplePreflightEventArgs args);
+}
