@@ -76,5 +76,28 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 Assert.True(WaitFor(() => host.Audited("wash ended"), 10));
             }
         }
+
+        [Fact]
+        public void ResetScansTheCarousel()
+        {
+            using (Host host = new Host())
+            {
+                host.Ddk.RunCommand("Sampler.Reset");
+                Assert.True(WaitFor(() => host.Audited("scanning carousel ok"), 10));
+            }
+        }
+
+        [Fact]
+        public void UserDefinedProgramAndServiceCodeRun()
+        {
+            using (Host host = new Host())
+            {
+                host.Ddk.RunCommand("Sampler_1.UDP_Begin");
+                host.Ddk.RunCommand("Sampler_1.UDP_Wait", "Duration=0.1");
+                host.Ddk.RunCommand("Sampler_1.UDP_End");
+                host.Ddk.RunCommand("Sampler_Service.GetServiceCode");
+                Assert.True(WaitFor(() => host.Audited("service code result"), 10));
+            }
+        }
     }
 }
