@@ -11,6 +11,12 @@ namespace Brimerel.Vanquish.Utils
         public const AuditLevel AuditLog = AuditLevel.OperationalStatus;
         public const AuditLevel AuditTrail = AuditLevel.Normal;
 
+        /// <summary>"Device.Property" of a property (as the host names it).</summary>
+        public static string GetSymbolPathAndName(IProperty property)
+        {
+            return property.Device == null ? property.Name : property.Device.Name + "." + property.Name;
+        }
+
         /// <summary>Whether a configuration dialog may be closed with its module address as it stands.</summary>
         public enum DialogState
         {

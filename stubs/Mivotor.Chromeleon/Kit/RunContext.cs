@@ -30,6 +30,7 @@ namespace Mivotor.Chromeleon.Kit
         public bool IsPreExecCheck { get; private set; }
         public bool IsManual { get; private set; }
         public bool IsSample { get; set; }
+        public bool IsExecution { get; set; }
         public bool IsEmergency { get; set; }
         public bool IsPowerFailure { get { return false; } }
         public IProgramSteps ProgramSteps { get; private set; }

@@ -26,6 +26,8 @@ namespace Mivotor.Chromeleon.Kit
         public string Position { get; private set; }
         public SampleType SampleType { get; private set; }
         public IRunContext RunContext { get; private set; }
+        public IList<ICustomVariable> CustomInjectionVariables { get { return new ICustomVariable[0]; } }
+        public double InjectVolume { get; set; }
     }
 
     public class SequencePreflight : ISequencePreflight, IBatchPreflight
@@ -39,12 +41,23 @@ namespace Mivotor.Chromeleon.Kit
 
         public string Name { get { return "sequence"; } }
         public IList<ISamplePreflight> Samples { get { return m_Samples.Cast<ISamplePreflight>().ToList(); } }
-        public IList<IBatchEntryPreflight> Entries { get { return m_Samples.Cast<IBatchEntryPreflight>().ToList(); } }
+        public IBatchEntryPreflightList Entries
+        {
+            get
+            {
+                Batch.EntryList list = new Batch.EntryList();
+                list.AddRange(m_Samples);
+                return list;
+            }
+        }
         public ISamplePreflight EmergencyProgramPreflight { get { return null; } }
         public ISamplePreflight RunningSample { get { return m_Samples[RunningIndex]; } }
         public int RunningIndex { get; internal set; }
         public int? FirstPreparingIndex { get; set; }
         public int? LastPreparingIndex { get; set; }
         public bool UpdatesWanted { get; set; }
+        public object CustomData { get; set; }
+        public string RunningID { get { return RunningSample.LocalUrl; } }
+        public Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get { return RunningSample.RunContext.InstrumentID; } }
     }
 }

@@ -8,6 +8,10 @@ namespace Mivotor.Chromeleon.Symbols
         Blank,
         Validate,
         Matrix,
-        Spiked
+        Spiked,
+        /// <summary>An injection from a vial (of a batch of this host).</summary>
+        InjectVial,
+        /// <summary>A blank run: the program runs without an injection.</summary>
+        BlankRun
     }
 }

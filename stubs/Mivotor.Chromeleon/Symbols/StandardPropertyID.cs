@@ -14,6 +14,10 @@ namespace Mivotor.Chromeleon.Symbols
         HighLimit,
         ErrorLimit,
         WarningLimit,
+        TrayDescription,
+        Temperature,
+        TemperatureSetpoint,
+        InjectBlankInjectionOption,
         EditInfo,
         IsReady = IntControl_Ready,
         SampleTemperature = CurrentReadbackRO,
@@ -25,5 +29,6 @@ namespace Mivotor.Chromeleon.Symbols
         DeviceSerialNumber = SerialNumber, SymbolSerialNumber = SerialNumber,
         SymbolFluidics = Fluidics,
         Low = LowerLimit,
+        TemperatureValue = Temperature, TemperatureEx = Temperature,
     }
 }
