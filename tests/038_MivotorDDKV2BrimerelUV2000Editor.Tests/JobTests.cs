@@ -42,10 +42,10 @@ namespace UV2000.EditorPlugIn.Tests
             using (var editor = new Editor())
             {
                 editor.Channels.RaiseEnter();
-                editor.DetectionMode.SelectedItem = "UV_only";
+                editor.DetectionMode.SelectedItem = "1";
                 editor.Value("Wavelength", 0).BindingValue = "500";
                 Assert.Equal(Resources.WvlBelow450, editor.Channels.RaiseValidation(PageEventContext.TagRows).FailMessage);
-                editor.DetectionMode.SelectedItem = "VIS_only";
+                editor.DetectionMode.SelectedItem = "2";
                 editor.Value("Wavelength", 0).BindingValue = "300";
                 Assert.Equal(Resources.WvlAbove366, editor.Channels.RaiseValidation(PageEventContext.TagRows).FailMessage);
                 editor.Value("Wavelength", 0).BindingValue = "750";

@@ -14,7 +14,7 @@ namespace UV2000.EditorPlugIn.Tests
             using (var editor = new Editor())
             {
                 editor.Channels.RaiseEnter();
-                editor.DetectionMode.SelectedItem = "Normal";
+                editor.DetectionMode.SelectedItem = "0";
                 editor.Channel(1).Activated = true;
                 editor.Value("Wavelength", 1).BindingValue = "280";
                 Assert.Equal(Resources.SecondChannelWithDetectionModeNormal, editor.Channels.RaiseValidation(PageEventContext.TagRows).FailMessage);
@@ -27,7 +27,7 @@ namespace UV2000.EditorPlugIn.Tests
             using (var editor = new Editor("UVVSVY"))
             {
                 editor.Channels.RaiseEnter();
-                editor.DetectionMode.SelectedItem = "VIS_only";
+                editor.DetectionMode.SelectedItem = "2";
                 editor.Value("Wavelength", 0).BindingValue = "750";
                 Assert.Equal(Resources.WvlAbove366_Below700, editor.Channels.RaiseValidation(PageEventContext.TagRows).FailMessage);
             }
