@@ -74,7 +74,7 @@ namespace Trace1300.ConfigUI
                 // The binding source only ever holds the one config being edited.
                 m_BindingSource.Add(m_Config);
 
-                checkBoxInstalled.DataBindings.Add("CheckState", m_BindingSource, "IsUsed", true, DataSourceUpdateMode.OnPropertyChanged);
+                checkBoxInstalled.DataBindings.Add("Checked", m_BindingSource, "IsUsed", true, DataSourceUpdateMode.OnPropertyChanged);
                 textBoxName.DataBindings.Add("Text", m_BindingSource, "ModuleName");
                 BindComboBox(comboBoxType, m_BindingSource, "Type", m_ConfigUi.SupportedDetectorTypes, type => type.ToString());
 

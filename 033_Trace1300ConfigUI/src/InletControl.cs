@@ -99,7 +99,7 @@ namespace Trace1300.ConfigUI
 					textBoxColumnName.DataBindings.Add("Text", m_ColumnBindingSource, "ModuleName");
 				}
 
-				checkBoxInstalled.DataBindings.Add("CheckState", m_BindingSource, "IsUsed", true, DataSourceUpdateMode.OnPropertyChanged);
+				checkBoxInstalled.DataBindings.Add("Checked", m_BindingSource, "IsUsed", true, DataSourceUpdateMode.OnPropertyChanged);
 				textBoxName.DataBindings.Add("Text", m_BindingSource, "ModuleName");
 				BindComboBox<InletType>(comboBoxType, m_BindingSource, "Type", m_ConfigUi.SupportedInletTypes, type => type.ToString());
 				numericUpDownMaximumTemperature.DataBindings.Add("Value", m_BindingSource, "TemperatureConfig.UpperLimit", true, DataSourceUpdateMode.OnPropertyChanged);
@@ -118,10 +118,10 @@ namespace Trace1300.ConfigUI
 				{
 					BindComboBox<GasType>(comboBoxGasType, m_BindingSource, "UsedGasType", template.SupportedGasTypes, gas => gas.ToString());
 				}
-				checkBoxUseCryo.DataBindings.Add("CheckState", m_BindingSource, "HasCryogenics", true, DataSourceUpdateMode.OnPropertyChanged);
-				checkBoxSupportsBackflush.DataBindings.Add("CheckState", m_BindingSource, "SupportsBackFlush", true, DataSourceUpdateMode.OnPropertyChanged);
-				checkBoxHasGasSwitchingValve.DataBindings.Add("CheckState", m_BindingSource, "HasGasSamplingValve", true, DataSourceUpdateMode.OnPropertyChanged);
-				checkBoxSupportsHeConservation.DataBindings.Add("CheckState", m_BindingSource, "SupportsHeConservation", true, DataSourceUpdateMode.OnPropertyChanged);
+				checkBoxUseCryo.DataBindings.Add("Checked", m_BindingSource, "HasCryogenics", true, DataSourceUpdateMode.OnPropertyChanged);
+				checkBoxSupportsBackflush.DataBindings.Add("Checked", m_BindingSource, "SupportsBackFlush", true, DataSourceUpdateMode.OnPropertyChanged);
+				checkBoxHasGasSwitchingValve.DataBindings.Add("Checked", m_BindingSource, "HasGasSamplingValve", true, DataSourceUpdateMode.OnPropertyChanged);
+				checkBoxSupportsHeConservation.DataBindings.Add("Checked", m_BindingSource, "SupportsHeConservation", true, DataSourceUpdateMode.OnPropertyChanged);
 				m_PreviousInletType = m_Config.Type;
 			}
 			finally

@@ -57,11 +57,11 @@ namespace Trace1300.ConfigUI
                 numericUpDownMinimumTemperature.DataBindings.Add("Value", m_ConfigUi.Config,
                     "OvenConfig.TemperatureConfig.LowerLimit", true, DataSourceUpdateMode.OnPropertyChanged);
 
-                checkBoxUseCryo.DataBindings.Add("CheckState", m_BindingSource, "OvenConfig.HasCryogenics", true, DataSourceUpdateMode.OnPropertyChanged);
+                checkBoxUseCryo.DataBindings.Add("Checked", m_BindingSource, "OvenConfig.HasCryogenics", true, DataSourceUpdateMode.OnPropertyChanged);
                 // Without a valve oven config, the checkbox stays unbound and disabled.
                 if (m_ConfigUi.Config.ValveOvenConfig != null)
                 {
-                    checkBoxValveOven.DataBindings.Add("CheckState", m_BindingSource, "ValveOvenConfig.IsUsed", true, DataSourceUpdateMode.OnPropertyChanged);
+                    checkBoxValveOven.DataBindings.Add("Checked", m_BindingSource, "ValveOvenConfig.IsUsed", true, DataSourceUpdateMode.OnPropertyChanged);
                 }
                 else
                 {

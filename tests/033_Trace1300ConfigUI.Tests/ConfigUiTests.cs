@@ -176,5 +176,13 @@ namespace Trace1300.ConfigUI.Tests
             string result = plugin.ValidateSignalSettings(signal, GcUtils.Defines.DetectorType.FID);
             Assert.Equal(warning, string.IsNullOrEmpty(result) ? null : result);
         }
+
+        [Fact]
+        public void Job5_SignalFormChangesTheDetectorsSignal()
+        {
+            var plugin = Plugin(Sample);
+            Assert.True(Open(plugin, out _, null, "tab=tabPageFrontDetector", "buttonSignal", "numericUpDownFactor=2", "ok", "ok"));
+            Assert.Equal("2", Node(plugin.Configuration, "InstalledDetectorConfigs/DetectorConfig/SignalConfig/Factor"));
+        }
     }
 }
