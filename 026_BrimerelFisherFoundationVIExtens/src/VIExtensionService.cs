@@ -193,6 +193,14 @@ namespace BrimerelFisher.Foundation.VIExtension
                                         }
                                     }
                                     break;
+                                    case EnterpriseServiceEvent.Pinged:
+                                    {
+                                        lock (this._callbackLock)
+                                        {
+                                            item.Value.Callback.OnPinged(e.Originator.IsEntity ? e.Originator.EntityId.ToString() : e.Originator.StringRepresentation);
+                                        }
+                                    }
+                                    break;
                                 }
                             }
                         }
@@ -404,6 +412,7 @@ namespace BrimerelFisher.Foundation.VIExtension
 
         public void WriteLog(Severity severity, string xmlMessage)
         {
+            Tracing.WriteLine(Tracing.Severity.Information, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "VIExtensionService.WriteLog", severity + ": " + xmlMessage);
         }
 
         private void OnClientFaulted(object sender, EventArgs e)

@@ -402,8 +402,21 @@ namespace Host
                         continue;
                     }
                     foreach (Type t in types)
-                        if (typeof(IDriverSendReceive).IsAssignableFrom(t) && !t.IsAbstract)
+                        if (IsDriver(t))
                             yield return t;
+                }
+            }
+
+            /// <summary>False also for a type that Mono cannot load (one built on WPF, such as 026's user controls).</summary>
+            private static bool IsDriver(Type t)
+            {
+                try
+                {
+                    return typeof(IDriverSendReceive).IsAssignableFrom(t) && !t.IsAbstract;
+                }
+                catch (TypeLoadException)
+                {
+                    return false;
                 }
             }
         }
