@@ -43,19 +43,21 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
                 if (channel_data.base_channel != channel_data.channel_no)
                 {
                     //Don't need to read anything as it will reference the parent trace.
-                    return;
                 }
-                if (channel_data.threed_flag)
+                else if (channel_data.threed_flag)
                 {
                     ReadIn3DTrace(_FileName, spectra);
                     RD.RawDataFile = raw_data_file.Name;
+                    RD.RawDataFileIsTemp = true;
                 }
                 else
                 {
                     ReadIn2DTrace(_FileName);
                 }
             }
-            File.Delete(tempFile); //note : only the current process will have access to this temporary file
+            // The temporary file stays while the result names it; Cleanup deletes it then.
+            if (RD.RawDataFile != tempFile)
+                File.Delete(tempFile); //note : only the current process will have access to this temporary file
 
         }
 
@@ -241,8 +243,8 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
                 rawDataTraceOut.RawDataPoints.get_Point(indxPoints + 1, ref x, ref y);
                 pairs.RawData[indxPoints ] = new RawDataPair(x, y);
             }
-            // Writes a second temporary file, separate from the one the constructor creates. This
-            // method does not delete it.
+            // Writes a second temporary file, separate from the one the constructor creates.
+            // Cleanup deletes it.
             Save2DDataToDisk(pairs);
         }
 
@@ -257,6 +259,7 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
                 binaryformatter.AssemblyFormat = System.Runtime.Serialization.Formatters.FormatterAssemblyStyle.Simple;
                 binaryformatter.Serialize(raw_data_file, pairs);
                 RD.RawDataFile = raw_data_file.Name;
+                RD.RawDataFileIsTemp = true;
             }
         }
         #endregion

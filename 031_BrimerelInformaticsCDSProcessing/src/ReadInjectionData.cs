@@ -6,8 +6,8 @@ using Brimerel.Informatics.CDS.Processing.AtlasWorkbookData;
 namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
 {
     /// <summary>
-    /// Builds one ChannelData per virtual channel of the injection. Each ReadChannelData is only
-    /// constructed here, so its ReadAllData has not run when the entry is stored.
+    /// Builds one ChannelData per virtual channel of the injection, with its peak results and raw
+    /// data read.
     /// </summary>
     internal class ReadInjectionData
     {
@@ -52,6 +52,7 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
                     adr_vchannel_table.current.base_channel = 1; // currently 1 based numbering.
                 }
                 ReadChannelData rcd = new ReadChannelData(ADR, DataId, adr_vchannel_table.current);
+                rcd.ReadAllData();
                 ID.ChannelDataEntries[indxChannel - 1] = rcd.ReadData();
             }
         }

@@ -224,7 +224,7 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
             // stored CalcEntries.
             foreach (cfs_calc_data calc in MD.CalcEntries)
             {
-                if (calc.comp_type == ComponentType.Unidentified)
+                if (calc.comp_type == ComponentType.UnidentifiedPeak)
                 {
                     calc.rf_mode = MD.CalmEntries.uncal_pk_rsp_type;
                     break;

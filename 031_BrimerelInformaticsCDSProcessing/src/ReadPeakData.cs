@@ -1,4 +1,3 @@
-using Brimerel.Informatics.CDS.Core.DataSetMgr;
 using Brimerel.Informatics.CDS.Processing.AtlasDataId;
 using Brimerel.Informatics.CDS.Processing.AtlasDataReaders;
 using Brimerel.Informatics.CDS.Processing.AtlasWorkbookData;
@@ -213,7 +212,7 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
             // the stored row is updated.
             foreach (cfs_calc_data calc in PD.SQCalcEntries)
             {
-                if (calc.comp_type == ComponentType.Unidentified)
+                if (calc.comp_type == ComponentType.UnidentifiedPeak)
                 {
                     calc.rf_mode = PD.SQCalmEntries[0].uncal_pk_rsp_type;
                     break;

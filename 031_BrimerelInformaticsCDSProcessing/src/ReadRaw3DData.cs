@@ -105,7 +105,9 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
 					RD.RawDataFileIsTemp = true;
 				}
 			}
-			File.Delete(tempFileName);
+			// The temporary file stays while the result names it; Cleanup deletes it then.
+			if (!RD.RawDataFileIsTemp)
+				File.Delete(tempFileName);
 		}    // ReadRaw3DData() 
 
 		private static readonly ILog Log = LogManager.GetLogger(typeof(ReadRaw3DData));

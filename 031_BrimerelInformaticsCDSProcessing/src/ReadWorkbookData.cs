@@ -69,6 +69,12 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
         public void Dispose()
         {
             CloseWorkbook();
+            // The channels' temporary raw data files go with the data read.
+            if (_wbData != null && _wbData.SampleDataEntries != null)
+                foreach (SampleData sample in _wbData.SampleDataEntries)
+                    foreach (InjectionData injection in sample.InjectionDataEntries)
+                        foreach (ChannelData channel in injection.ChannelDataEntries)
+                            ((ReadChannelData)channel.ReaderHelper).Cleanup();
             this._ADR = null;
             this._Id = null;
             this._pmMethodArr = null;
@@ -201,9 +207,10 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
             AdrCalm = (ADR_CALMTable)ADR.GetSpecificRS(DRSID.CALM, samNo, 1, 1);
             AdrCalm.MoveFirst();
             bool isIstd = false;
-            // True only when a calibration type is set and is not ISTD.
-            if (AdrCalm.current.cal_type != CalibrationTypeEnum.NONE &&
-                AdrCalm.current.cal_type != CalibrationTypeEnum.ISTD)
+            // True only for the internal-standard types: a calibration type is set and is not
+            // external standard.
+            if (AdrCalm.current.cal_type != CalibrationTypeEnum.Uncalibrated &&
+                AdrCalm.current.cal_type != CalibrationTypeEnum.ExternalStandard)
                 isIstd = true;
 
             return isIstd;
@@ -584,7 +591,7 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
             int injectionNumber = injst.sam_inj_no;
 
             // check to see if the injection was not acquired.
-            if (injst.acq_status != AcquisitionState.ACQU_SUCCESSFUL)
+            if (injst.acq_status != AcquisitionState.Acquired)
             {
                 reasonMessage = Properties.Resources.WARN_InjectionNotAcquired;
             }

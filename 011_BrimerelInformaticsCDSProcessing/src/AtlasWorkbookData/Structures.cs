@@ -5,8 +5,8 @@ using Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 namespace Brimerel.Informatics.CDS.Processing.AtlasWorkbookData
 {
     /// <summary>
-    /// Under binary serialization every field must be serializable, so ReaderHelper has to hold a
-    /// serializable object or null, or serializing the whole ChannelData throws.
+    /// Under binary serialization every field must be serializable; ReaderHelper, the reader that
+    /// filled the channel, is left out of it.
     /// </summary>
     [Serializable]
     class ChannelData
@@ -50,6 +50,7 @@ namespace Brimerel.Informatics.CDS.Processing.AtlasWorkbookData
         private WorkbookRawData[] _RawDataEntries;
         private PeakResultsData[] _PeakResultsDataEntries;
 
+        [NonSerialized]
         private object _readerHelper;
     }
 

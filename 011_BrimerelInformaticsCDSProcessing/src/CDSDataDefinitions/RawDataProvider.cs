@@ -3,7 +3,7 @@ using Brimerel.DataImport.Utilities;
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
     /// <summary>
-    /// This enum is public. Its implicit values 0 to 6 follow declaration order, so inserting a
+    /// This enum is public. Its implicit values 0 to 8 follow declaration order, so inserting a
     /// member renumbers those after it.
     /// </summary>
     public enum RawDataProvider
@@ -21,6 +21,10 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         [EnumDisplayName("TurboChrom Data Provider")]
         TurboChrom,
         [EnumDisplayName("Atlas DS2K Provider")]
-        DS2K
+        DS2K,
+        [EnumDisplayName("3D Raw Data Provider")]
+        ThreeDRio,
+        [EnumDisplayName("Unknown Provider")]
+        Unknown
     }
 }
