@@ -39,8 +39,9 @@ namespace VanquishConfig.Tests
                     p => "<Driver name=\"Sampler\"><Port name=\"" + p + "\"/></Driver>")) + "</PortNames>";
             }
 
-            public string GetInstrumentName(InstrumentID instrument) => (long)instrument == 1 ? "HPLC" : (long)instrument == 2 ? "UHPLC" : "";
             public InstrumentID InstrumentMap => (InstrumentID)3;
+
+            public string GetInstrumentName(InstrumentID instrument) => (long)instrument == 1 ? "HPLC" : (long)instrument == 2 ? "UHPLC" : "";
 
             public void SendReceive(string inputString, out string outputString)
             {

@@ -3,6 +3,11 @@ namespace Mivotor.Chromeleon.Help
 {
     public enum HelpTopicId
     {
+        DD_DLGD_MainPage_Channels_VM = 35001100,
+        DD_21LD_ChannelPage_LearnMore_CMD = 35001200,
+        SeqTranslationDialog = 35001500,
+        PlugInUltimateTranslate = 35001600,
+        SeriesInstrumentsUserDefinedProgram_Topic = 35001700,
         TheInstrumentComponentChannelsPage = 15700200,
         TimetablePage_HTMLHelp = 15700300,
         FlourescenceDetector_3D = 15700400,

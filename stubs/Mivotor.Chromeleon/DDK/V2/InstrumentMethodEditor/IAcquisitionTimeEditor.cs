@@ -7,6 +7,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>The time (min) of the channel's AcqOn or AcqOff step; setting it moves the step; null while the channel is not acquired.</summary>
         INumericSymbolValue AcquisitionTimeValue { get; }
+        /// <summary>True without a step, or with the step at its default time.</summary>
+        bool Default { get; }
         /// <summary>Puts the step back at its default time (AcqOn 0, AcqOff where the other channels stop).</summary>
         void SetDefault();
     }

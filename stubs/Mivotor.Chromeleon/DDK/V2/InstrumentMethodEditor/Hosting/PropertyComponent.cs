@@ -19,8 +19,9 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public ISymbol Symbol { get { return m_Page.Symbol; } }
         public IEditMethod EditMethod { get { return m_Page.EditMethod; } }
-        public bool? IsActive { get { return m_Enabled; } }
         public ISystemComponent SystemComponent { get { return m_Page.SystemComponent; } }
+        public event EventHandler<EnabledChangedEventArgs> EnabledChanged;
+        public bool? IsActive { get { return m_Enabled; } }
 
         public bool Enabled
         {
@@ -30,7 +31,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         public void SetEnabled(bool enabled, bool updateScript)
         {
+            bool changed = m_Enabled != enabled;
             m_Enabled = enabled;
+            if (changed)
+                EnabledChanged?.Invoke(this, new EnabledChangedEventArgs());
             if (updateScript)
                 m_Switched(enabled);
         }

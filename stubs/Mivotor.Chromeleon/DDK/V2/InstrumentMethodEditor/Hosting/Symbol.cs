@@ -26,6 +26,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public AuditLevel AuditLevel { get; private set; }
         /// <summary>Of a device: the id of its driver, which picks the editor plug-in.</summary>
         public string DriverId { get; set; }
+        public string HelpText { get; set; }
         public IList<Symbol> Children { get { return m_Children; } }
         ISymbol ISymbol.Parent { get { return Parent; } }
         ISymbolCollection ISymbol.Children { get { return new SymbolCollection(m_Children); } }
@@ -39,14 +40,16 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return AdditionalInformation;
         }
 
+
         public ISymbol Child(string name)
         {
             return name.IndexOf('.') >= 0 ? Find(name) : m_Children.FirstOrDefault(c => c.Name == name);
         }
 
-        public IEnumerable<ISymbol> ChildrenOfType(SymbolType type)
+        /// <summary>A standalone device is a device too.</summary>
+        public ISymbolCollection ChildrenOfType(SymbolType type)
         {
-            return m_Children.Where(c => c.Type == type).Cast<ISymbol>();
+            return new SymbolCollection(m_Children.Where(c => c.Type == type || (type == SymbolType.Device && c.Type == SymbolType.StandaloneDevice)).ToList());
         }
 
         /// <summary>The symbol at a dotted path below this one, or null.</summary>

@@ -28,6 +28,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public ValidationState ValidationState { get; private set; }
         public bool AllowNullValue { get; set; } = true;
 
+        public ParseResult ValidateValue(string text)
+        {
+            var property = Symbol as NumericProperty;
+            if (string.IsNullOrWhiteSpace(text))
+                return new ParseResult(AllowNullValue, AllowNullValue ? string.Empty : Symbol.Path + " needs a value.");
+            if (Symbol is IStringProperty)
+                return new ParseResult(true, string.Empty);
+            if (property == null)
+                return new ParseResult(false, Symbol.Path + " takes no value.");
+            double? value;
+            return property.DataType.TryParse(text, out value, null);
+        }
+
         public SymbolStep Step
         {
             get
@@ -43,13 +56,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             set { BindingValue = value.HasValue && Symbol is NumericProperty ? ((NumericProperty)Symbol).DataType.ToString(value, null) : string.Empty; }
         }
 
-        /// <summary>The text is a value of the numeric property (a number in range or a value's name).</summary>
-        public ParseResult ValidateValue(string text)
-        {
-            var property = Symbol as NumericProperty;
-            return NumericType.Check(property == null ? null : property.DataType, text);
-        }
-
         /// <summary>Setting text writes the step (empty text removes it); FormatException when the text is no value of the property.</summary>
         public string BindingValue
         {
@@ -57,6 +63,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             {
                 var property = Symbol as NumericProperty;
                 double? value = Value;
+                if (Symbol is IStringProperty)
+                    return Step?.Text ?? string.Empty;
                 return value.HasValue && property != null ? property.DataType.ToString(value.Value, null) : string.Empty;
             }
             set
@@ -69,6 +77,17 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     if (step == null)
                         return;
                     step.Remove();
+                }
+                else if (Symbol is IStringProperty)
+                {
+                    // A text property keeps the text as it is given.
+                    if (step == null)
+                        m_Method.PutStep(new SymbolStep(Symbol) { Text = value }, SeparationMethodStage.DeviceCommands, 0);
+                    else
+                    {
+                        step.Text = value;
+                        m_Method.OnChanged();
+                    }
                 }
                 else
                 {

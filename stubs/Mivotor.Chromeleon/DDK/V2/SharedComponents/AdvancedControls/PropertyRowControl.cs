@@ -17,6 +17,8 @@ namespace Mivotor.Chromeleon.DDK.V2.SharedComponents.AdvancedControls
             m_Label = new Label { Text = labelText, AutoSize = true, Location = new Point(0, 4) };
             editor.Location = new Point(m_Label.PreferredWidth + 6, 0);
             editor.Width = 120;
+            // Named after the property, as a step of the editor verb finds it.
+            editor.Name = property.Name + "Value";
             Controls.Add(m_Label);
             Controls.Add(editor);
             Size = new Size(editor.Right + 4, editor.Height + 4);
