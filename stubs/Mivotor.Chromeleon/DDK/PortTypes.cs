@@ -4,5 +4,7 @@ namespace Mivotor.Chromeleon.DDK
     public enum PortTypes
     {
         SerialPort,
+        PumpStroke,
+        Input,
     }
 }

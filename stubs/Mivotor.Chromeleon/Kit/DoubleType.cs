@@ -21,11 +21,11 @@ namespace Mivotor.Chromeleon.Kit
         public int Digits { get { return Precision; } set { Precision = value; } }
 
         /// <summary>Named values of the type (an enumeration kept as a double).</summary>
-        public IDictionary<double, string> NamedValues { get; } = new Dictionary<double, string>();
+        public IDictionary<double, string> NamedDoubleValues { get; } = new Dictionary<double, string>();
 
         public override void AddNamedValue(string name, double value)
         {
-            NamedValues[value] = name;
+            NamedDoubleValues[value] = name;
         }
 
         public override object Parse(string text)

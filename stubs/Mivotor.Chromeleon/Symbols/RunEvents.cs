@@ -17,7 +17,7 @@ namespace Mivotor.Chromeleon.Symbols
     {
         string Name { get; }
         IList<ISamplePreflight> Samples { get; }
-        IList<IBatchEntryPreflight> Entries { get; }
+        IBatchEntryPreflightList Entries { get; }
         ISamplePreflight RunningSample { get; }
         /// <summary>The running sample's index in Samples.</summary>
         int RunningIndex { get; }
@@ -26,6 +26,8 @@ namespace Mivotor.Chromeleon.Symbols
         int? LastPreparingIndex { get; set; }
         /// <summary>The driver wants the host to tell it of changes.</summary>
         bool UpdatesWanted { get; set; }
+        string RunningID { get; }
+        Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get; }
     }
 
     /// <summary>A sample (injection) of a sequence or batch.</summary>
@@ -39,6 +41,9 @@ namespace Mivotor.Chromeleon.Symbols
         /// <summary>The vial position the sample is injected from.</summary>
         string Position { get; }
         SampleType SampleType { get; }
+        /// <summary>The injection's custom variables (columns of the sequence), and its volume.</summary>
+        IList<ICustomVariable> CustomInjectionVariables { get; }
+        double InjectVolume { get; }
     }
 
     /// <summary>An entry of a batch.</summary>
@@ -49,10 +54,13 @@ namespace Mivotor.Chromeleon.Symbols
     /// <summary>The batch the host checks before it starts it.</summary>
     public interface IBatchPreflight
     {
-        IList<IBatchEntryPreflight> Entries { get; }
+        IBatchEntryPreflightList Entries { get; }
+        Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get; }
+        /// <summary>The driver wants to hear of changes of the batch; data it keeps with the batch.</summary>
+        bool UpdatesWanted { get; set; }
+        object CustomData { get; set; }
         /// <summary>The preflight of the emergency program (null when there is none).</summary>
         ISamplePreflight EmergencyProgramPreflight { get; }
-        bool UpdatesWanted { get; set; }
     }
 
     public class SequencePreflightEventArgs : EventArgs
@@ -162,6 +170,7 @@ namespace Mivotor.Chromeleon.Symbols
 
         public Broadcast Broadcast { get; private set; }
         public IRunContext RunContext { get; private set; }
+        public Mivotor.Chromeleon.DDK.InstrumentID InstrumentID { get { return RunContext == null ? Mivotor.Chromeleon.DDK.InstrumentID.None : RunContext.InstrumentID; } }
     }
 
     public class RuntimeEventArgs : EventArgs

@@ -8,5 +8,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     {
         /// <summary>The devices whose readiness the injection waits for.</summary>
         ICollection<ISymbol> ReadyForInjectDevices { get; }
+        IInjectorDeviceCollection InjectorDevices { get; }
     }
 }

@@ -12,6 +12,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         /// <summary>Set by a handler: the method may be saved in spite of its errors.</summary>
         public bool AllowSavingMethodWithErrors { get; set; }
 
+        public void AddErrorMessage(string message)
+        {
+            Errors.Add(message);
+        }
+
         public void AddErrorMessage(string message, IPage page, string symbolName)
         {
             Errors.Add(symbolName + ": " + message);

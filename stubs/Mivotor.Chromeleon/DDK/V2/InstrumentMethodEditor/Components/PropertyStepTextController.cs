@@ -26,7 +26,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
             var combo = control as ComboBox;
-            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && combo.Items.IndexOf(DisplayText) < 0)
+            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && !combo.Items.Contains(DisplayText) && !combo.Items.Contains(m_Value.BindingValue))
                 combo.Items.Add(DisplayText);
             Show();
             if (combo != null)
@@ -54,6 +54,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         }
 
         public override ISymbolValue SymbolValue { get { return m_Value; } }
+        /// <summary>True while the page shows and the control is tied to the method's step.</summary>
+        public bool IsPropertyStepConnected { get { return m_Connected; } }
         /// <summary>The method's value of the property, or null when it holds none.</summary>
         public double? ValueAsDouble { get { return m_Value.Value; } }
         /// <summary>The property's own part of the page: disabled, its value leaves the method; enabled again, the control's text is written.</summary>
@@ -104,7 +106,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Showing = true;
             var combo = m_Control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
-                combo.SelectedIndex = combo.Items.IndexOf(DisplayText);
+                combo.SelectedIndex = combo.Items.Contains(DisplayText) ? combo.Items.IndexOf(DisplayText) : combo.Items.IndexOf(m_Value.BindingValue);
             else
                 m_Control.Text = DisplayText;
             m_Showing = false;

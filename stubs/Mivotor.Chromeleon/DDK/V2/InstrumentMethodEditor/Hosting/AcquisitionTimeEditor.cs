@@ -60,12 +60,26 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 ? new ParseResult(true, null) : new ParseResult(false, "'" + text + "' is no time.");
         }
 
+        public bool Default
+        {
+            get { var step = Step; return step == null || step.Owner.Time == DefaultTime; }
+        }
+
         public void SetDefault()
         {
             if (Step == null)
                 return;
-            Value = ((Symbol)Symbol).Name == "AcqOn" ? 0 : m_Method.Stage(SeparationMethodStage.TimeProgram).TimeSteps.Cast<TimeStep>()
-                .Where(t => t.SymbolSteps.Any(s => ((Symbol)s.Symbol).Name == "AcqOff" && s.Symbol != Symbol)).Select(t => t.Time).DefaultIfEmpty(EditMethod.DefaultAcqOffTime).Max();
+            Value = DefaultTime;
+        }
+
+        /// <summary>AcqOn 0, AcqOff where the other channels stop.</summary>
+        private double DefaultTime
+        {
+            get
+            {
+                return ((Symbol)Symbol).Name == "AcqOn" ? 0 : m_Method.Stage(SeparationMethodStage.TimeProgram).TimeSteps.Cast<TimeStep>()
+                    .Where(t => t.SymbolSteps.Any(s => ((Symbol)s.Symbol).Name == "AcqOff" && s.Symbol != Symbol)).Select(t => t.Time).DefaultIfEmpty(EditMethod.DefaultAcqOffTime).Max();
+            }
         }
     }
 }

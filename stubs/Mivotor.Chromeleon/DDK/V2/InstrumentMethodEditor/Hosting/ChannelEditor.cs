@@ -1,4 +1,5 @@
 // Stand-in for the host program's channel editor (V2 editor): a channel's row in a channel grid; switching it writes the method.
+using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 using System;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
 
@@ -13,6 +14,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             m_Method = method;
             ChannelDescription = channel;
         }
+
 
         public IChannelDescription ChannelDescription { get; private set; }
         public string Name { get { return ((Symbol)ChannelDescription.Symbol).Name; } }

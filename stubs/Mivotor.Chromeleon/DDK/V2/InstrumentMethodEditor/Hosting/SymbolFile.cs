@@ -9,12 +9,13 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
     /// <summary>
-    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, system, struct, channel,
+    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, standalone (a module below a device), system, struct, channel,
     /// option, property, command or parameter (of a command), PATH is dotted from the device (a device
     /// may stand below another). Keys: driver= (device), audit= (level name or number), set=/get=
     /// (device or structure: the child that setting/reading it goes to), and for a property
     /// type=int|double|string, min=, max=, digits= (double; default 2), unit=, default=, writeable=false (a value the device only reports), online= (the
-    /// value the device reports), names=NAME:VALUE,... (named values), values=V,... (the legal values); a
+    /// value the device reports), names=NAME:VALUE,... (named values), values=V,... (the legal values), info= (what the driver tells beyond the type), help= (help text, _ for
+    /// blanks); a
     /// parameter takes the same keys. A PATH without a dot that is no device is the instrument's own (e.g.
     /// <c>command Wait</c>): the devices stand below one instrument symbol without a name, the root of the
     /// symbol table. A channel is an IChannel. info= (device: the driver's additional information, XML without spaces);
@@ -70,7 +71,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             switch (words[0])
             {
                 case "device":
-                    var device = new DeviceSymbol(name, parent ?? instrument, audit);
+                case "standalone":
+                    var device = new DeviceSymbol(name, parent ?? instrument, audit, words[0] == "device" ? SymbolType.Device : SymbolType.StandaloneDevice);
                     device.DriverId = keys.TryGetValue("driver", out value) ? value : name;
                     if (keys.TryGetValue("info", out value))
                         device.AdditionalInformation = value;
@@ -101,6 +103,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     break;
                 default: throw new FormatException("unknown kind '" + words[0] + "'");
             }
+            var symbol = group ?? (parent == null ? null : (Symbol)parent.Child(name));
+            if (symbol != null && keys.TryGetValue("info", out value))
+                symbol.AdditionalInformation = value;
+            if (symbol != null && keys.TryGetValue("help", out value))
+                symbol.HelpText = value.Replace('_', ' ');
             if (group != null)
             {
                 group.DefaultSetName = keys.TryGetValue("set", out value) ? value : null;

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
@@ -26,6 +28,16 @@ namespace Mivotor.Chromeleon.DDK.V2.SharedComponents.AdvancedControls
             m_Combo.Items.AddRange(m_Values.Select(v => (object)(v.Name.Length > 0 ? v.Name : type.ToString(v.Value))).ToArray());
             m_Combo.SelectedIndexChanged += (s, e) => { Write(); ApplyConditions(); };
         }
+
+        public ComboBox PropertyValueComboBox { get { return m_Combo; } }
+
+        /// <summary>The property's own part of the page (made on first use, once a page holds the list).</summary>
+        public IEditorComponent EditorComponent
+        {
+            get { return (m_Controller ?? (m_Controller = new PropertyStepTextController(Page, m_Combo, Property))).EditorComponent; }
+        }
+
+        private PropertyStepTextController m_Controller;
 
         /// <summary>The discrete value picked, or null.</summary>
         public double? SelectedValue { get { return m_Combo.SelectedIndex < 0 ? (double?)null : m_Values[m_Combo.SelectedIndex].Value; } }

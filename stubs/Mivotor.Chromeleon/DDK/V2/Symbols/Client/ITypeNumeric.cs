@@ -17,6 +17,12 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         /// <summary>The value in the type's digits, without unit.</summary>
         string ToString(double value);
         bool IsValueInRange(double value);
+        /// <summary>The range as text, e.g. "[1 .. 10 Hz]".</summary>
+        string FormatRange(FormatInfo format);
+        /// <summary>The value of a text (null for an empty one); the result says why the text is none.</summary>
+        ParseResult TryParse(string text, out double? value, FormatInfo format);
+        /// <summary>The value of a text; null for an empty one when allowed, FormatException when it is none.</summary>
+        double? Parse(string text, NumericFormatInfo format, bool allowEmpty);
     }
 
     public interface IDiscreteValueCollection<T> : IEnumerable<IDiscreteValue<T>>
@@ -28,6 +34,9 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         IDiscreteValue<T> Find(T value);
         /// <summary>The value of that name (case ignored), or null.</summary>
         IDiscreteValue<T> FindByName(string name);
+        /// <summary>True when a discrete value equals the value's.</summary>
+        bool Contains(IDiscreteValue<T> value);
+        IDiscreteValue<T>[] ToArray();
     }
 
     public interface IDiscreteValue<T>
