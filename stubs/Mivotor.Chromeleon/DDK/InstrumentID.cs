@@ -3,8 +3,8 @@ namespace Mivotor.Chromeleon.DDK
 {
     public enum InstrumentID
     {
-        RunContext_InstrumentID_NONE = 0,
-        None = RunContext_InstrumentID_NONE,
+        RunContext_InstrumentID_NONE = 0, None = RunContext_InstrumentID_NONE, Undefined = RunContext_InstrumentID_NONE,
+        INSTRUMENT_ID_INVALID = -1,
         Instrument1 = 1,
         Instrument2 = 2,
         Instrument3 = 4,

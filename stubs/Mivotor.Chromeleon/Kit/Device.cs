@@ -106,6 +106,9 @@ namespace Mivotor.Chromeleon.Kit
                 case "batchbegin":
                     OnBatchPreflightBegin?.Invoke(new BatchPreflightEventArgs(batch));
                     break;
+                case "batchsample":
+                    OnBatchPreflightSample?.Invoke(new SamplePreflightEventArgs(batch));
+                    break;
                 case "batchend":
                     OnBatchPreflightEnd?.Invoke(new BatchPreflightEventArgs(batch));
                     break;
@@ -179,6 +182,18 @@ namespace Mivotor.Chromeleon.Kit
         }
 
         public AuditLevel AuditLevel { get; set; }
+        public System.Collections.Generic.IEnumerable<ISymbol> Children { get { return Symbols; } }
+
+        public ISymbol Child(string name)
+        {
+            return Find(name);
+        }
+
+        /// <summary>A preflight meets a broadcast step of the program.</summary>
+        public void PreflightBroadcast(Broadcast broadcast, IRunContext runContext)
+        {
+            OnPreflightBroadcast?.Invoke(new BroadcastEventArgs(broadcast, runContext));
+        }
         public IDevice OwnerDevice { get; private set; }
 
         public void SetOwner(IDevice owner)
@@ -199,6 +214,11 @@ namespace Mivotor.Chromeleon.Kit
             AuditMessage(level, string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F3} min  {1} = {2}", retentionTime == null ? 0.0 : retentionTime.Minutes, propertyName, newValue));
         }
 
+        public ICommand CreateStandardCommand(StandardCommandID id)
+        {
+            return Add(new Command(this, id.ToString(), ""));
+        }
+
         public ICommand CreateCommand(string name, string helpText)
         {
             return Add(new Command(this, name, helpText));
@@ -209,7 +229,7 @@ namespace Mivotor.Chromeleon.Kit
             return Add(new Struct(this, name, helpText));
         }
 
-        public void AuditMessage(AuditLevel level, string text)
+        public override void AuditMessage(AuditLevel level, string text)
         {
             Ddk.Audit(this, level, text);
         }
@@ -287,6 +307,10 @@ namespace Mivotor.Chromeleon.Kit
                 case StandardPropertyID.HighLimit: return "UpperLimit";
                 case StandardPropertyID.ErrorLimit: return "ErrorLimit";
                 case StandardPropertyID.WarningLimit: return "WarningLimit";
+                case StandardPropertyID.TrayDescription: return "TrayDescription";
+                case StandardPropertyID.Temperature: return "Temperature";
+                case StandardPropertyID.TemperatureSetpoint: return "TemperatureSetpoint";
+                case StandardPropertyID.InjectBlankInjectionOption: return "BlankInjection";
                 case StandardPropertyID.EditInfo: return "EditInfo";
                 default: throw new ArgumentOutOfRangeException("id");
             }

@@ -27,6 +27,8 @@ namespace Mivotor.Chromeleon.Symbols
         bool IsReadyCheck { get; }
         bool IsPreExecCheck { get; }
         bool IsManual { get; }
+        /// <summary>The program runs (not a check).</summary>
+        bool IsExecution { get; }
         bool IsSample { get; }
         bool IsEmergency { get; }
         bool IsPowerFailure { get; }

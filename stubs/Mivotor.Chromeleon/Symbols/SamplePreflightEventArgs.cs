@@ -11,6 +11,10 @@ namespace Mivotor.Chromeleon.Symbols
         }
 
         public ISamplePreflight SamplePreflight { get; private set; }
+        public IBatchEntryPreflight BatchEntryPreflight { get { return SamplePreflight as IBatchEntryPreflight; } }
+        /// <summary>The batch the sample belongs to (where the host's sample is its own batch).</summary>
+        public IBatchPreflight BatchPreflight { get { return SamplePreflight as IBatchPreflight; } }
+        public IRunContext RunContext { get { return SamplePreflight.RunContext; } }
     }
 
     public delegate void SamplePreflightEventHandler(SamplePreflightEventArgs args);
