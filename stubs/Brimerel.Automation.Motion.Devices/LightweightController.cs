@@ -32,7 +32,6 @@ namespace Brimerel.Automation.Motion.Devices.LightweightControllerClient
         {
             INVALID,
             INFO,
-            Info,
         }
 
         public enum LogPositionType

@@ -17,9 +17,11 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             public readonly StringWriter Output = new StringWriter();
             public readonly Ddk Ddk;
 
-            public Host()
+            public Host(Func<string, string> configure = null)
             {
                 Ddk = new Ddk(TextWriter.Synchronized(Output));
+                if (configure != null)
+                    Driver.Configuration = configure(Driver.Configuration);
                 Driver.InitPorts(Ddk);
                 Driver.Init(Ddk);
                 Driver.Connect();
@@ -97,6 +99,19 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 host.Ddk.RunCommand("Sampler_1.UDP_End");
                 host.Ddk.RunCommand("Sampler_Service.GetServiceCode");
                 Assert.True(WaitFor(() => host.Audited("service code result"), 10));
+            }
+        }
+    
+        [Fact]
+        public void ChargerConnectsScansAndReadsItsEventLog()
+        {
+            using (Host host = new Host(config => config.Replace("\"Charger\">false<", "\"Charger\">true<")))
+            {
+                Assert.True(host.Audited("end inventory scan"));
+                host.Ddk.RunCommand("Charger.ReadChargerEventLog");
+                Assert.True(WaitFor(() => host.Ddk.AuditTrail.Count(line => line.Contains("read service logs end")) == 2, 10));
+                host.Ddk.RunCommand("Charger.Stop");
+                Assert.True(host.Audited("Emergency stop"));
             }
         }
     }

@@ -431,11 +431,11 @@ namespace Brimerel.Vanquish.Autosampler.ChargerControl
         }
 
         /// <summary>
-        /// The log always reads as one empty Info message with no continuation parts.
+        /// The log is empty: the first read answers INVALID, the end of the log, with no continuation parts.
         /// </summary>
         public void LogMessageGet(out LightweightController.LogMessageType messageType, out uint timestamp, out bool multipart, out string result)
         {
-            messageType = LightweightController.LogMessageType.Info;
+            messageType = LightweightController.LogMessageType.INVALID;
             timestamp = 0;
             multipart = false;
             result = string.Empty;
@@ -645,7 +645,7 @@ namespace Brimerel.Vanquish.Autosampler.ChargerControl
 
         public void TCLogMessageGet(out LightweightController.LogMessageType messageType, out uint timestamp, out bool multipart, out string result)
         {
-            messageType = LightweightController.LogMessageType.Info;
+            messageType = LightweightController.LogMessageType.INFO;
             timestamp = 0;
             multipart = false;
             result = string.Empty;
