@@ -4,8 +4,10 @@ namespace Brimerel.Vanquish.Autosampler
     /// user-defined-program types and modes, injection, sync and run-mode states.</summary>
     public enum SamplerStatusGroup
     {
-        Combinded = 0,
-        IsUndocked = 1,
+        /// <summary>Every bit of the status: the state in the low byte and the combined states above it.</summary>
+        Combinded = 0x0300FF,
+        /// <summary>The state byte, where Undocked is one state.</summary>
+        IsUndocked = 0xFF,
     }
 
     public enum RackformFactory

@@ -114,5 +114,18 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 Assert.True(host.Audited("Emergency stop"));
             }
         }
+    
+        [Fact]
+        public void ExternalRackTransferIsPreparedAndCompleted()
+        {
+            using (Host host = new Host(config => config.Replace("<Parameter name=\"Charger\">",
+                "<Parameter name=\"ExternalRackTransfer\">true</Parameter><Parameter name=\"Charger\">")))
+            {
+                host.Ddk.RunCommand("Sampler.PrepareExternalTransfer", "Position=Green");
+                Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler.ExternalRackTransferStatus").StartsWith("2"), 10));
+                host.Ddk.RunCommand("Sampler.ExternalTransferCompleted");
+                Assert.True(WaitFor(() => host.Audited("rack transfer transfer completed"), 10));
+            }
+        }
     }
 }
