@@ -127,5 +127,16 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 Assert.True(WaitFor(() => host.Audited("rack transfer transfer completed"), 10));
             }
         }
+    
+        [Fact]
+        public void SettingARackTypeRebuildsTheTrayDescription()
+        {
+            using (Host host = new Host())
+            {
+                Assert.DoesNotContain("tray{\"Green\"", host.Ddk.GetValue("Sampler_1.TrayDescription"));
+                host.Ddk.SetValue("Sampler.RackType_Green", "102");
+                Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler_1.TrayDescription").Contains("tray{\"Green\""), 10));
+            }
+        }
     }
 }
