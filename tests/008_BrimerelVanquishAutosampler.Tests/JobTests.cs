@@ -138,5 +138,15 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler_1.TrayDescription").Contains("tray{\"Green\""), 10));
             }
         }
+    
+        [Fact]
+        public void SequenceStartChecksEachSampleAgainstTheTrays()
+        {
+            using (Host host = new Host())
+            {
+                host.Ddk.StartSequence(new[] { "1", "2" });
+                host.Ddk.EndSequence();
+            }
+        }
     }
 }

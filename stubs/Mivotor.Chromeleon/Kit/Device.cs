@@ -72,7 +72,7 @@ namespace Mivotor.Chromeleon.Kit
             SamplePreflightEventHandler sample = OnBatchPreflightSample;
             if (sample != null)
                 foreach (ISamplePreflight s in sequence.Samples)
-                    sample(new SamplePreflightEventArgs(s));
+                    sample(new SamplePreflightEventArgs(s, (IBatchPreflight)sequence));
             SequencePreflightEventHandler handler = OnSequenceStart;
             if (handler != null)
                 handler(new SequencePreflightEventArgs(sequence, RunContext.Manual()));

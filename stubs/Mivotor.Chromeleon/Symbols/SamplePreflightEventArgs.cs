@@ -5,15 +5,18 @@ namespace Mivotor.Chromeleon.Symbols
 {
     public class SamplePreflightEventArgs : EventArgs
     {
-        public SamplePreflightEventArgs(ISamplePreflight samplePreflight)
+        public SamplePreflightEventArgs(ISamplePreflight samplePreflight, IBatchPreflight batchPreflight = null)
         {
             SamplePreflight = samplePreflight;
+            m_batchPreflight = batchPreflight;
         }
+
+        private readonly IBatchPreflight m_batchPreflight;
 
         public ISamplePreflight SamplePreflight { get; private set; }
         public IBatchEntryPreflight BatchEntryPreflight { get { return SamplePreflight as IBatchEntryPreflight; } }
-        /// <summary>The batch the sample belongs to (where the host's sample is its own batch).</summary>
-        public IBatchPreflight BatchPreflight { get { return SamplePreflight as IBatchPreflight; } }
+        /// <summary>The batch the sample belongs to: the sequence, or the sample where it is its own batch.</summary>
+        public IBatchPreflight BatchPreflight { get { return m_batchPreflight ?? SamplePreflight as IBatchPreflight; } }
         public IRunContext RunContext { get { return SamplePreflight.RunContext; } }
     }
 
