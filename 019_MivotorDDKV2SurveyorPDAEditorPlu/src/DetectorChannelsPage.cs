@@ -450,7 +450,7 @@ namespace Mivotor.DDK.V2.SurveyorPDA.EditorPlugIn
             {
                 // The Autozero command is inserted at index 0 of the first time step of the
                 // equilibration stage, so it comes before the other commands in that step.
-                ITimeStep step = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.DeviceCommands, true);
+                ITimeStep step = m_EditMethod.Stages.GetFirstTimeStepOfStage(SeparationMethodStage.Equilibration, true);
                 ICommand command = m_Page.Component.Symbol.Child(m_CommandAutoZero) as ICommand;
                 ICommandStep cmd = m_Page.Component.CreateStep(command) as ICommandStep;
                 step.SymbolSteps.Insert(0, cmd);

@@ -63,7 +63,8 @@ namespace SurveyorPDA.EditorPlugIn.Tests
             using (var editor = new Editor())
             {
                 editor.Session.Finish();
-                Assert.Equal("PDA.Autozero", editor.Steps(SeparationMethodStage.DeviceCommands)[0]);
+                Assert.Equal("PDA.Autozero", editor.Steps(SeparationMethodStage.Equilibration)[0]);
+                Assert.DoesNotContain("PDA.Autozero", editor.Steps(SeparationMethodStage.DeviceCommands));
             }
         }
 
