@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
+using Mivotor.DDK.V2.FLD3000.EditorPlugIn;
 using Mivotor.DDK.V2.FLD3000.EditorPlugIn.Properties;
 using Xunit;
 
@@ -69,6 +70,32 @@ namespace FLD3000.EditorPlugIn.Tests
                 Assert.Equal(new[] { "FLD.AutoZero" }, editor.Steps(SeparationMethodStage.Initial));
                 Assert.Single(editor.Steps(SeparationMethodStage.DeviceCommands), "FLD.BaselineBehavior = 2");
             }
+        }
+
+        [Fact]
+        public void EmissionScanTakesTheStandardSignalAndTheSlowSpeedTakesLongest()
+        {
+            using (var editor = new Editor())
+            {
+                var page = editor.Session.Editor.Models.SelectMany(m => m.Pages).Single(p => p.Control is FlFieldPage);
+                page.RaiseEnter();
+                Choose(page, "ScanModeValue", "Emission");
+                foreach (var box in new[] { "ScanStartExWavelengthValue=250", "ScanStartEmWavelengthValue=300", "ScanEndEmWavelengthValue=500" })
+                {
+                    var text = Editor.Find<TextBox>(page, box.Split('=')[0]);
+                    text.Text = box.Split('=')[1];
+                    typeof(Control).GetMethod("OnValidated", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(text, new object[] { System.EventArgs.Empty });
+                }
+                Choose(page, "ScanSpeedValue", "Slow");
+                Assert.Equal("39.00 s", Editor.Find<Label>(page, "laCalculatedScanDuration").Text);
+                Assert.Contains("FLD.ScanSignalType = 0", editor.Steps(SeparationMethodStage.DeviceCommands));
+            }
+        }
+
+        private static void Choose(Page page, string combo, string item)
+        {
+            var box = Editor.Find<ComboBox>(page, combo);
+            box.SelectedIndex = box.Items.Cast<object>().Select(box.GetItemText).ToList().IndexOf(item);
         }
 
         [Fact]
