@@ -48,6 +48,8 @@ namespace VVWD.EditorPlugIn.Tests
             {
                 editor.Session.Finish();
                 Assert.Equal(new[] { "VWD.BaselineBehavior = 1" }, editor.Steps(SeparationMethodStage.Preparation));
+                var baseline = editor.Method.Stage(SeparationMethodStage.Preparation).TimeSteps.SelectMany(t => t.SymbolSteps).OfType<SymbolStep>().Single();
+                Assert.Equal(((NumericProperty)baseline.Symbol).DataType.Parse("Append"), baseline.Value);
                 Assert.Equal(new[] { "VWD.Autozero" }, editor.Steps(SeparationMethodStage.InjectPreparation));
             }
         }
