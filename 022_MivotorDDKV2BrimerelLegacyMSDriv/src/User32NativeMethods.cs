@@ -45,7 +45,7 @@ namespace Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn
         public class HelpInfo
         {
             public int cbSize = Marshal.SizeOf(typeof(HelpInfo));
-            public int iContextType = 2;
+            public int iContextType = 1; // HELPINFO_WINDOW (2 is a menu item)
             public int iCtrlId;
             public IntPtr hItemHandle;
             public IntPtr dwContextId;
