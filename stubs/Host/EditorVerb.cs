@@ -276,8 +276,9 @@ namespace Host
                     if (fault == null)
                         fault = eq < 0 ? ConfigVerb.Click(control) : ConfigVerb.Set(control, step.Substring(eq + 1));
                     if (fault == null && eq >= 0)
-                        // Typing ends as leaving the control does: its value is validated.
-                        typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+                        // Typing ends as leaving the control does: Leave, then its value is validated.
+                        foreach (string raise in new[] { "OnLeave", "OnValidated" })
+                            typeof(Control).GetMethod(raise, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
                     if (fault != null)
                         Console.WriteLine("step failed: " + fault);
                 };
