@@ -17,7 +17,6 @@ namespace Brimerel.Vanquish.Utils.Modules
     public class VanquishModule_LockingSupport : VanquishModule_Base
     {
         private readonly string m_Prefix;
-        private readonly bool m_Demo;
         private Vanquish_PropertyString m_LockedBy;
 
         public class LockedByEventArgs : EventArgs
@@ -35,13 +34,12 @@ namespace Brimerel.Vanquish.Utils.Modules
         public VanquishModule_LockingSupport(string prefix, bool demo)
         {
             m_Prefix = prefix;
-            m_Demo = demo;
         }
 
         public override void Init(IDriverInfo driverInfo, IVanquish_CommunicationLink commLink, IDevice owner)
         {
             base.Init(driverInfo, commLink, owner);
-            m_LockedBy = new Vanquish_PropertyString(driverInfo.DDK, owner, m_Prefix == "Shared" ? "LockedBy" : "LockedBy", "Who holds the lock of the module", AuditLevel.Normal, 64);
+            m_LockedBy = new Vanquish_PropertyString(driverInfo.DDK, owner, "LockedBy", "Who holds the lock of the module", AuditLevel.Normal, 64);
             m_LockedBy.InitSymbol(commLink, m_Prefix + ".LockedBy", true);
             m_LockedBy.ValueUpdated += (sender, args) =>
             {

@@ -6,7 +6,6 @@ namespace Brimerel.Vanquish.Utils.Modules
 {
     public class VanquishModule_Relay : VanquishModule_Base
     {
-        private readonly int m_Index;
         private readonly string m_Name;
         private readonly string m_InternalName;
         private Vanquish_PropertyInt m_State;
@@ -19,7 +18,6 @@ namespace Brimerel.Vanquish.Utils.Modules
         public VanquishModule_Relay(int index, string name, int ioIndex)
             : this("Relay" + (ioIndex > 0 ? ioIndex : index), name)
         {
-            m_Index = index;
         }
 
         /// <summary>A relay the device names internalName ("Sampler.Relay1").</summary>

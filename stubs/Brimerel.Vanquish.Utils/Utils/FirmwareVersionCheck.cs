@@ -2,15 +2,19 @@
 // ("VERSION=x.yy" in its first lines), compared with the module's firmware.
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Mivotor.Chromeleon.Symbols;
 
 namespace Brimerel.Vanquish.Utils
 {
     public class FirmwareVersionCheck
     {
+        /// <summary>Reads the firmware file beside the driver that creates the check.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public FirmwareVersionCheck(string hexFileName)
         {
-            string path = Path.Combine(Path.GetDirectoryName(typeof(FirmwareVersionCheck).Assembly.Location), hexFileName);
+            string path = Path.Combine(Path.GetDirectoryName(Assembly.GetCallingAssembly().Location), hexFileName);
             if (!File.Exists(path))
                 return;
             foreach (string line in File.ReadAllLines(path))

@@ -107,7 +107,13 @@ namespace Brimerel.Vanquish.Utils
             m_Properties.Add(m_Warning);
             if (m_Config.lastDateName != null)
                 m_LastDate = owner.CreateProperty(m_Config.lastDateName, m_Config.lastDateHelp, driverInfo.DDK.CreateString(64));
-            if (m_Config.resetCmdName != null)
+            else if (m_Config.checkedPropertyInternalName == null)
+            {
+                // An interval (no counter): the struct reads as the date of its last reset, its Value is the time since.
+                m_LastDate = m_Struct.CreateProperty("LastDate", m_Config.structHelp, driverInfo.DDK.CreateString(64));
+                m_Struct.DefaultGetProperty = m_LastDate;
+            }
+            if (!string.IsNullOrEmpty(m_Config.resetCmdName))
             {
                 ICommand reset = owner.CreateCommand(m_Config.resetCmdName, m_Config.resetCmdHelp);
                 reset.OnCommand += args => commLink.TaskSend(new VanquishCommPackage(m_Config.resetCmdInternalName, OnReset));
@@ -127,8 +133,12 @@ namespace Brimerel.Vanquish.Utils
                 return;
             string[] values = package.Response.Substring(package.Response.IndexOf('=') + 1).Split(',');
             long seconds;
-            if (values.Length > 0 && long.TryParse(values[0], out seconds) && seconds > 0)
-                m_LastDate.Update(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(seconds).ToLocalTime().ToString("g"));
+            if (values.Length == 0 || !long.TryParse(values[0], out seconds) || seconds <= 0)
+                return;
+            DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(seconds);
+            m_LastDate.Update(date.ToLocalTime().ToString("g"));
+            if (m_Config.checkedPropertyInternalName == null)
+                m_Value.Property.Update(Math.Floor((DateTime.UtcNow - date).TotalSeconds / (m_Config.factor == 0 ? 1.0 : m_Config.factor)));
         }
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for the host kit's CmHelpers preflight data of pump flow handlers: what a preflight found of each flow
-// unit's program (flow and gradient ramps, curve settings), kept in the run context's custom data.
+// unit's program (flow and gradient ramps, curve settings), kept in the run context's custom data; the host's flow
+// ramp handler writes the ramps, the time step and the solvent used, the driver its own flags.
 using Mivotor.Chromeleon.Symbols;
 
 namespace CmHelpers
@@ -20,6 +21,9 @@ namespace CmHelpers
         public bool bAtLeastOneSolventSetAtThisTimeStep;
         public int? nCurveSetAtThisTimeStep;
         public int noOfRamps;
+        /// <summary>Solvent used per component (ml) from the program's start to m_UsedUntil (minutes).</summary>
+        internal double[] m_Used;
+        internal double m_UsedUntil;
 
         public bool AtLeastOneSolventSet
         {

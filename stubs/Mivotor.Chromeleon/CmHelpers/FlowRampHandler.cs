@@ -1,7 +1,9 @@
 // Stand-in for the host kit's CmHelpers flow ramp handlers: follow a pump device's flow handler on a timer. Where
 // asked (demo mode), the nominal flow and the solvent parts follow what the host sets (a value at once, a ramp over
 // its duration), the actual flow moves toward the nominal flow (0 while the motor is off) at a limited rate, and
-// every step is reported by FlowValuesUpdated (which a virtual device's pressure follows).
+// every step is reported by FlowValuesUpdated (which a virtual device's pressure follows). In a preflight, the flow and
+// gradient a program sets are kept per time step in the run context's FlowHandlerRunContext (at the flow unit's index),
+// with the solvent the program uses; at the end of a batch preflight the batch's use is raised to the consumption modules.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -79,18 +81,132 @@ namespace CmHelpers
         private readonly System.Collections.Generic.Dictionary<IDoubleProperty, KeyValuePair<RampSegment, DateTime>> m_Targets =
             new System.Collections.Generic.Dictionary<IDoubleProperty, KeyValuePair<RampSegment, DateTime>>();
 
-        protected FlowRampHandler(IFlowHandler flowHandler)
+        private readonly int m_FlowUnitIndex;
+        private IIntProperty m_Curve;
+
+        protected FlowRampHandler(IFlowHandler flowHandler, int flowUnitIndex)
         {
             m_FlowHandler = flowHandler;
+            m_FlowUnitIndex = flowUnitIndex;
             Follow(flowHandler.FlowNominalProperty);
             foreach (IDoubleProperty component in flowHandler.ComponentProperties)
                 Follow(component);
+            IDevice device = flowHandler.FlowNominalProperty.Device;
+            device.OnPreflightLatch += args => NewTimeStep(Data(args.RunContext), args.RunContext.ProgramTime);
+            device.OnPreflightEnd += args => ProgramEnd(args.RunContext);
+            device.OnBatchPreflightEnd += BatchPreflightEnd;
         }
 
         private void Follow(IDoubleProperty property)
         {
             property.OnSetProperty += args => SetTarget(property, new RampSegment(args));
             property.OnSetRamp += args => SetTarget(property, new RampSegment(args));
+            property.OnPreflightSetProperty += args => PreflightSet(property, args);
+            property.OnPreflightSetRamp += args => PreflightSet(property, args);
+        }
+
+        private FlowHandlerPreflightData Data(IRunContext runContext)
+        {
+            FlowHandlerRunContext context = runContext == null ? null : runContext.CustomData as FlowHandlerRunContext;
+            return context == null ? null : context.FlowHandlerPreflightData(m_FlowUnitIndex);
+        }
+
+        /// <summary>A program's step sets the flow or a solvent part: it holds from its time step on.</summary>
+        private void PreflightSet(IDoubleProperty property, SetPropertyEventArgs args)
+        {
+            FlowHandlerPreflightData data = Data(args.RunContext);
+            if (data == null)
+                return;
+            RetentionTime time = args.RetentionTime ?? args.RunContext.ProgramTime ?? new RetentionTime(0);
+            NewTimeStep(data, time);
+            RampSegment segment = new RampSegment(args) { StartTime = time };
+            int component = Array.IndexOf(m_FlowHandler.ComponentProperties, property);
+            if (component < 0)
+                data.m_flowRamp = segment;
+            else if (component < data.m_gradientRamps.Length)
+            {
+                data.m_gradientRamps[component] = segment;
+                data.bAtLeastOneSolventSetAtThisTimeStep = true;
+            }
+        }
+
+        /// <summary>At a new time, the solvent used so far is added up and the time step starts without a solvent set.</summary>
+        private void NewTimeStep(FlowHandlerPreflightData data, RetentionTime time)
+        {
+            if (data == null || time == null || (data.retTimeThisTimestep != null && data.retTimeThisTimestep.HundredthSeconds == time.HundredthSeconds))
+                return;
+            AddUse(data, time.Minutes);
+            data.retTimeThisTimestep = time;
+            data.bAtLeastOneSolventSetAtThisTimeStep = false;
+        }
+
+        /// <summary>Flow of each component (ml/min) at a time of the program: what the program set, else the pump's values.</summary>
+        private double[] FlowsAt(FlowHandlerPreflightData data, double minutes)
+        {
+            RetentionTime time = new RetentionTime(minutes);
+            int n = m_FlowHandler.ComponentProperties.Length;
+            double flow = data.m_flowRamp != null ? data.m_flowRamp.ValueAt(time) : m_FlowHandler.FlowNominalProperty.Value ?? 0.0;
+            double[] flows = new double[n];
+            double rest = 0.0;
+            for (int i = 1; i < n; i++)
+            {
+                RampSegment ramp = i < data.m_gradientRamps.Length ? data.m_gradientRamps[i] : null;
+                double part = ramp != null ? ramp.ValueAt(time) : m_FlowHandler.ComponentProperties[i].Value ?? 0.0;
+                flows[i] = flow * part / 100.0;
+                rest += part;
+            }
+            flows[0] = flow * Math.Max(0.0, 100.0 - rest) / 100.0;
+            return flows;
+        }
+
+        /// <summary>Adds the solvent used from m_UsedUntil to the time (midpoints of 1/100 min steps).</summary>
+        private void AddUse(FlowHandlerPreflightData data, double minutes)
+        {
+            if (data.m_Used == null)
+                data.m_Used = new double[m_FlowHandler.ComponentProperties.Length];
+            int steps = (int)Math.Ceiling((minutes - data.m_UsedUntil) * 100.0);
+            for (int k = 0; k < steps; k++)
+            {
+                double step = (minutes - data.m_UsedUntil) / steps;
+                double[] flows = FlowsAt(data, data.m_UsedUntil + (k + 0.5) * step);
+                for (int i = 0; i < flows.Length; i++)
+                    data.m_Used[i] += flows[i] * step;
+            }
+            data.m_UsedUntil = Math.Max(data.m_UsedUntil, minutes);
+        }
+
+        /// <summary>The program ends with its last step.</summary>
+        private void ProgramEnd(IRunContext runContext)
+        {
+            FlowHandlerPreflightData data = Data(runContext);
+            if (data == null)
+                return;
+            double end = 0.0;
+            foreach (IProgramStep step in runContext.ProgramSteps)
+                end = Math.Max(end, step.Retention.Minutes);
+            AddUse(data, end);
+        }
+
+        /// <summary>The solvent the batch's programs use, and the flow of each component after the last one.</summary>
+        private void BatchPreflightEnd(BatchPreflightEventArgs args)
+        {
+            int n = m_FlowHandler.ComponentProperties.Length;
+            double[] used = new double[n];
+            double[] after = new double[n];
+            double total = 0.0;
+            foreach (IBatchEntryPreflight entry in args.BatchPreflight.Entries)
+            {
+                FlowHandlerPreflightData data = Data(entry.RunContext);
+                if (data == null || data.m_Used == null)
+                    continue;
+                for (int i = 0; i < n; i++)
+                {
+                    used[i] += data.m_Used[i];
+                    total += data.m_Used[i];
+                }
+                after = FlowsAt(data, data.m_UsedUntil);
+            }
+            RaiseBatchConsumption(new ConsumptionCalculationArgs(used, after, total));
         }
 
         private void SetTarget(IDoubleProperty property, RampSegment segment)
@@ -125,15 +241,31 @@ namespace CmHelpers
 
         public static IFlowRampHandler CreateFlowRampHandler(IFlowHandler flowHandler, int numberOfSolvents, int flowUnitIndex)
         {
-            return new FlowRampHandler(flowHandler);
+            return new FlowRampHandler(flowHandler, flowUnitIndex);
         }
 
         public event FlowUpdatedEventHandler FlowValuesUpdated;
         public event EventHandler<ConsumptionCalculationArgs> OnBatchPreflightEluentConsumptionUpdate;
         public IIntProperty MotorOnProperty { get; set; }
-        public IIntProperty CurveProperty { get; set; }
         public int[] SolventSelectorMask { get; set; }
         public bool UpdateFlowNominal { get; set; }
+
+        /// <summary>The pump's gradient curve: a program's step that sets it is kept as the curve of its time step.</summary>
+        public IIntProperty CurveProperty
+        {
+            get { return m_Curve; }
+            set
+            {
+                m_Curve = value;
+                if (value != null)
+                    value.OnPreflightSetProperty += args =>
+                    {
+                        FlowHandlerPreflightData data = Data(args.RunContext);
+                        if (data != null)
+                            data.nCurveSetAtThisTimeStep = ((SetIntPropertyEventArgs)args).NewValue;
+                    };
+            }
+        }
         public bool UpdateFlowActual { get; set; }
         public bool UpdateSolventCompositions { get; set; }
 
@@ -186,8 +318,9 @@ namespace CmHelpers
     {
         private readonly IIntProperty[] m_Selectors;
 
+        /// <summary>An HPG pump has one flow unit here (index 0).</summary>
         private HPGFlowRampHandler(IFlowHandler flowHandler, IIntProperty[] selectors)
-            : base(flowHandler)
+            : base(flowHandler, 0)
         {
             m_Selectors = selectors;
         }

@@ -38,6 +38,7 @@ namespace Mivotor.Chromeleon.Kit
             SetRampEventArgs args = new SetDoubleRampEventArgs(start, end, new RetentionTime(minutes));
             args.Property = this;
             args.RunContext = runContext;
+            args.RetentionTime = runContext == null ? null : runContext.ProgramTime;
             SetRampEventHandler handler = preflight ? OnPreflightSetRamp : OnSetRamp;
             if (handler != null)
                 handler(args);
