@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.DiagnosticsV2;
 using Mivotor.Chromeleon.Kit;
@@ -104,6 +105,48 @@ namespace Brimerel.Vanquish.Pump.Tests
                 string reply;
                 host.Driver.OnSendReceive(host.Ddk, "<GetConfig><USBAdress>192.168.0.99</USBAdress></GetConfig>", out reply);
                 Assert.Equal("<SendReceiveResponse><GetConfig><Error>true</Error></GetConfig></SendReceiveResponse>", reply);
+            }
+        }
+
+        [Fact]
+        public void WellnessIntervalsShowTheDatesTheDeviceReports()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                // The virtual pump's last qualification was 10 days before it started.
+                DateTime before = DateTime.Parse(host.Get("PumpModule_Wellness.Qualification"));
+                Assert.InRange(before, DateTime.Now.AddDays(-10).AddMinutes(-2), DateTime.Now.AddDays(-10));
+                Assert.Equal("10 d", host.Get("PumpModule_Wellness.Qualification.Value"));
+                Assert.NotEqual("(undefined)", host.Get("Pump_Wellness.LastLubrication"));
+                host.Ddk.RunCommand("PumpModule_Wellness.QualificationDone");
+                Assert.True(DriverHost.WaitFor(() => host.Get("PumpModule_Wellness.Qualification.Value") == "0 d"));
+                Assert.InRange(DateTime.Parse(host.Get("PumpModule_Wellness.Qualification")), DateTime.Now.AddMinutes(-2), DateTime.Now);
+            }
+        }
+
+        [Fact]
+        public void BatchPreflightEstimatesTheSolventEachChannelUsesInTheSequence()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                // 2 ml/min for 5 min while %B goes from 0 to 40 %: 2 ml of B, 8 ml of A.
+                host.Ddk.Preflight("batch,ready", "0 Pump.Flow=2.0;0 Pump.%B=0..40/5;5 Pump.Flow=2.0");
+                host.Ddk.StartSequence(new[] { "1" });
+                Assert.Equal("8 ml", host.Get("Pump.%A_EstimatedUseInSequence"));
+                Assert.Equal("2 ml", host.Get("Pump.%B_EstimatedUseInSequence"));
+                Assert.Equal("0 ml", host.Get("Pump.%C_EstimatedUseInSequence"));
+            }
+        }
+
+        [Fact]
+        public void RelayFollowsTheHostsState()
+        {
+            using (DriverHost host = new DriverHost(new VanquishQuaternaryPump(), true,
+                "<Parameter name=\"Enabled\">false</Parameter><Parameter name=\"Name\">Pump_Relay_1", "<Parameter name=\"Enabled\">true</Parameter><Parameter name=\"Name\">Pump_Relay_1"))
+            {
+                Assert.Equal("0", host.Get("Pump_Relay_1.State"));
+                host.Ddk.SetValue("Pump_Relay_1.State", "1");
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump_Relay_1.State") == "1"));
             }
         }
 

@@ -249,15 +249,20 @@ namespace Mivotor.Chromeleon.Kit
 
         /// <summary>
         /// With transfer, OnTransferPreflightToRun follows the end: the checked program is handed to the run.
-        /// Broadcast steps go to OnPreflightBroadcast; the run context's program time is each step's.
+        /// Broadcast steps go to OnPreflightBroadcast; the run context's program time is each step's; each time step ends with OnPreflightSync.
         /// </summary>
         public void RunPreflight(IRunContext runContext, bool transfer)
         {
             PreflightEventHandler begin = OnPreflightBegin;
             if (begin != null)
                 begin(new PreflightEventArgs(runContext));
+            RetentionTime stepTime = null;
             foreach (IProgramStep step in runContext.ProgramSteps)
             {
+                // A time step ends (sync) where the next begins.
+                if (stepTime != null && step.Retention.HundredthSeconds != stepTime.HundredthSeconds)
+                    OnPreflightSync?.Invoke(new PreflightEventArgs(runContext));
+                stepTime = step.Retention;
                 RunContext context = runContext as RunContext;
                 if (context != null)
                     context.ProgramTime = step.Retention;
@@ -269,8 +274,6 @@ namespace Mivotor.Chromeleon.Kit
                     ramp.Property.SetRamp(ramp.Start, ramp.End, ramp.Duration.Minutes, runContext, true);
                 if (step is LatchStep)
                     OnPreflightLatch?.Invoke(new PreflightEventArgs(runContext));
-                if (step.Retention.HundredthSeconds > 0)
-                    OnPreflightSync?.Invoke(new PreflightEventArgs(runContext));
                 CommandStep commandStep = step as CommandStep;
                 if (commandStep != null && commandStep.Command != null && ((Symbol)commandStep.Command).Device == this)
                     ((Command)commandStep.Command).Preflight(step.Retention, runContext, commandStep.Values);
@@ -278,6 +281,8 @@ namespace Mivotor.Chromeleon.Kit
                 if (assignment != null && ((Symbol)assignment.Property).Device == this)
                     ((Property)assignment.Property).Preflight(assignment.Value, step.Retention, runContext);
             }
+            if (stepTime != null)
+                OnPreflightSync?.Invoke(new PreflightEventArgs(runContext));
             PreflightEventHandler handler = OnPreflightEnd;
             if (handler != null)
                 handler(new PreflightEventArgs(runContext));
