@@ -206,7 +206,13 @@ namespace CmHelpers
                 }
                 after = FlowsAt(data, data.m_UsedUntil);
             }
-            RaiseBatchConsumption(new ConsumptionCalculationArgs(used, after, total));
+            RaiseBatchConsumption(new ConsumptionCalculationArgs(ToChannels(used), ToChannels(after), total));
+        }
+
+        /// <summary>Per solvent channel (the eluent consumption modules' index) from per component.</summary>
+        protected virtual double[] ToChannels(double[] perComponent)
+        {
+            return perComponent;
         }
 
         private void SetTarget(IDoubleProperty property, RampSegment segment)
@@ -331,6 +337,16 @@ namespace CmHelpers
         }
 
         public event SolventNamePropertyCallback OnSolventNamePropertyCallback;
+
+        /// <summary>The channels are A1, B1, A2, B2, A3, B3: each component goes to the channel its selector picks.</summary>
+        protected override double[] ToChannels(double[] perComponent)
+        {
+            double[] channels = new double[3 * perComponent.Length];
+            for (int c = 0; c < perComponent.Length && m_Selectors != null && c < m_Selectors.Length; c++)
+                if (m_Selectors[c] != null)
+                    channels[((m_Selectors[c].Value ?? 1) - 1) * perComponent.Length + c] += perComponent[c];
+            return channels;
+        }
 
         /// <summary>The index (0 = A, 1 = B) of a solvent selector property.</summary>
         public int GetSelectorIndexFromProperty(IIntProperty selector)
