@@ -165,9 +165,9 @@ namespace CmHelpers
             if (data.m_Used == null)
                 data.m_Used = new double[m_FlowHandler.ComponentProperties.Length];
             int steps = (int)Math.Ceiling((minutes - data.m_UsedUntil) * 100.0);
+            double step = steps > 0 ? (minutes - data.m_UsedUntil) / steps : 0.0;
             for (int k = 0; k < steps; k++)
             {
-                double step = (minutes - data.m_UsedUntil) / steps;
                 double[] flows = FlowsAt(data, data.m_UsedUntil + (k + 0.5) * step);
                 for (int i = 0; i < flows.Length; i++)
                     data.m_Used[i] += flows[i] * step;
