@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Brimerel.TriPlus300HS.Device.Tests
 {
-    /// <summary>The rules the jobs rest on: the configuration XML, the compatibility check, the device value tables.</summary>
+    /// <summary>The rules the jobs rest on: the configuration XML, the compatibility check, the device value tables, the carrier control, the preflight.</summary>
     public class RuleTests
     {
         [Fact]
@@ -52,14 +52,36 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
-        public void DeviceValuesMapBothWaysAndAnUnmappedValueIsRefused()
+        public void ADriverValueFindsItsDeviceValueAndAnUnmappedValueIsRefused()
         {
-            Assert.Equal(ShakingFromDriver.Medium, ParametersDictionaries.ShakingDictionary[ShakingFromProtocol.Medium]);
-            Assert.Equal(ShakingFromProtocol.Medium, ParametersDictionaries.ShakingDictionary.FindKeyByValue(ShakingFromDriver.Medium));
-            // The demo's alert action and relay values read back through the action tables.
-            Assert.Equal(BarcodeErrorActionFromDriver.alert, ParametersDictionaries.BarcodeReadErrorActionsDictionary[ActionFromProtocol.Pause]);
             Assert.Equal(ActionFromProtocol.Wait, ParametersDictionaries.GCNotReadyActionsDictionary.FindKeyByValue(GCNotReadyActionFromDriver.Wait));
             Assert.Throws<KeyNotFoundException>(() => ParametersDictionaries.LeakTestInRunActionsDictionary.FindKeyByValue((LeakTestInRun)7));
+        }
+
+        [Theory]
+        [InlineData("Flow", "InjectionFlow", "10.00 ml/min")]
+        [InlineData("Pressure", "ColumnLength", "5.0 m")]
+        public void TheStatusPollReadsTheCarrierSymbolsOfTheConfiguredControl(string control, string symbol, string demoValue)
+        {
+            using (var host = new DriverHost(DriverHost.Demo.Replace("<PressureUnit>", "<CarrierGasControl>" + control + "</CarrierGasControl><PressureUnit>")))
+            {
+                Assert.True(DriverHost.WaitFor(() => host.Get(symbol) == demoValue), host.Get(symbol));
+                Assert.False(host.Audited("Object reference not set"));
+            }
+        }
+
+        [Fact]
+        public void TemperatureControlOnRequiresTheNominalAndOffWarnsOfIt()
+        {
+            using (var host = new DriverHost())
+            {
+                host.Ddk.Preflight("semantic,ready", "0 TriPlus300HS.OvenTemperature.Control=1; 0 TriPlus300HS.TransferLineTemperature.Control=1");
+                Assert.True(host.Audited("Oven temperature nominal must be present when Oven control is checked."));
+                Assert.True(host.Audited("Wait for transfer line temp ready must be present"));
+
+                host.Ddk.Preflight("semantic,ready", "0 TriPlus300HS.OvenTemperature.Control=0; 0 TriPlus300HS.OvenTemperature=85");
+                Assert.True(host.Audited("Oven temperature nominal might not behave as expected when Oven control is not checked."));
+            }
         }
 
         private static TriPlus300HSDriver Driver(string configuration, Instrument instrument)

@@ -40,11 +40,11 @@ namespace Brimerel.TriPlus300HS.Configuration
         VolumeConstFlow
     }
 
-    /// <summary>How the manifold and transfer line temperatures are set: by the method's own values, or following the instrument's controller.</summary>
+    /// <summary>How the oven, manifold and transfer line temperatures are set, as their Control symbol (Off 0, On 1): following the instrument's controller, or by the method's own values.</summary>
     public enum MachinePartTemperatureControl
     {
-        ByFlowListParameters,
-        FollowInstrumentTemperatureController
+        FollowInstrumentTemperatureController,
+        ByFlowListParameters
     }
 
     /// <summary>What the carrier control of the method follows: nothing, the carrier flow or the column outlet.</summary>

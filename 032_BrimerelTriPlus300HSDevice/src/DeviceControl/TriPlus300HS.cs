@@ -1010,7 +1010,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 statusParameters.SHSFlow = m_CurrentMethod.DeviceMethodManager.CarrierControl.Flow.Value;
                 statusParameters.CarrierCtrl = m_CurrentMethod.DeviceMethodManager.CarrierControl.PressFlowControl.Value;
             }
-            if (statusParameters.CarrierGasControl == CarrierGasControlType.Pressure)
+            if (statusParameters.CarrierGasControl == CarrierGasControlType.Flow)
             {
                 statusParameters.InjectionFlow = m_CurrentMethod.DeviceMethodManager.CarrierControl.InjectionFlow.Value;
                 statusParameters.InjectionTime = m_CurrentMethod.DeviceMethodManager.CarrierControl.FlowTime.Value;
@@ -1019,7 +1019,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 statusParameters.GCPressure = m_CurrentMethod.DeviceMethodManager.CarrierControl.GCPressure.Value;
             }
             else
-                if (statusParameters.CarrierGasControl == CarrierGasControlType.Flow)
+                if (statusParameters.CarrierGasControl == CarrierGasControlType.Pressure)
                 {
                     statusParameters.FlowMode = m_CurrentMethod.DeviceMethodManager.CarrierControl.ControlMode.Value;
                     // The MHI pressure shown is the first row of the pressure rate table.
@@ -1213,7 +1213,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 {
                     // GC carrier control uses the GC flow mode parameter; any other control type
                     // uses the control mode.
-                    var flowMode = carrierPressureControlType == CarrierGasControlType.Pressure
+                    var flowMode = carrierPressureControlType == CarrierGasControlType.Flow
                                        ? m_CurrentMethod.DeviceMethodManager.CarrierControl.GCFlowMode
                                        : m_CurrentMethod.DeviceMethodManager.CarrierControl.ControlMode;
                     // The flow mode is written only for BPI columns. For other columns the mode
@@ -1225,7 +1225,7 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                             allProperties.FlowModeProperty);
                     }
 
-                    if (carrierPressureControlType == CarrierGasControlType.Pressure)
+                    if (carrierPressureControlType == CarrierGasControlType.Flow)
                     {
                         SetAValueAsDoubleToTheMethod(m_CurrentMethod.DeviceMethodManager.CarrierControl.InjectionFlow,
                             allProperties.InjectionFlowProperty);

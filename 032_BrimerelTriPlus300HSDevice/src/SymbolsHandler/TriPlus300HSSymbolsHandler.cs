@@ -1265,14 +1265,14 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
                     ? m_AllProperties.CarrierNominalFlowProperty.DataType.Minimum
                     : e.StatusParameters.SHSFlow);
             }
-            if ((carrierGasControlType == CarrierGasControlType.Pressure)) {
+            if ((carrierGasControlType == CarrierGasControlType.Flow)) {
                 m_AllProperties.InjectionFlowProperty.Update(e.StatusParameters.InjectionFlow);
                 m_AllProperties.InjectionTimeProperty.Update(e.StatusParameters.InjectionTime);
                 m_AllProperties.GCFlowProperty.Update(e.StatusParameters.GCFlow);
                 m_AllProperties.GCPressureProperty.Update(e.StatusParameters.GCPressure);
                 m_AllProperties.MaxPressureProperty.Update(e.StatusParameters.MaxPressure);
             }
-            if (carrierGasControlType == CarrierGasControlType.Flow) {
+            if (carrierGasControlType == CarrierGasControlType.Pressure) {
                 m_AllProperties.CarrierColumnOutputProperty.Update(e.StatusParameters.CarrierColumnOutput);
                 m_AllProperties.ColumnDiameterProperty.Update(e.StatusParameters.ColumnDiameter);
                 m_AllProperties.ColumnLengthProperty.Update(e.StatusParameters.ColumnLength);
