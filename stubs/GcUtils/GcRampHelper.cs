@@ -1,20 +1,10 @@
 // Stand-in for the maker's GcUtils.GcRampHelper: the ramp syntax (rates, iso times, limits) a GC driver gives a struct symbol.
-using System.Runtime.CompilerServices;
 using Mivotor.Chromeleon.Symbols;
 
 namespace GcUtils
 {
     public static class GcRampHelper
     {
-        private static readonly ConditionalWeakTable<ISymbol, RampAttributes> Attached = new ConditionalWeakTable<ISymbol, RampAttributes>();
-
-        /// <summary>The ramp attributes attached to the symbol, or null.</summary>
-        public static RampAttributes Of(ISymbol symbol)
-        {
-            RampAttributes attributes;
-            return Attached.TryGetValue(symbol, out attributes) ? attributes : null;
-        }
-
         public class RampAttributes
         {
             public int MaxRampNo { get; set; }
@@ -45,10 +35,9 @@ namespace GcUtils
                 IsoTimeStep = 0.01f;
             }
 
+            /// <summary>Hands the ramp syntax to the host's method editor, which is not rebuilt (README): nothing here reads it.</summary>
             public void AttachGcRampAttributesToSymbol(ISymbol symbol)
             {
-                Attached.Remove(symbol);
-                Attached.Add(symbol, this);
             }
         }
     }
