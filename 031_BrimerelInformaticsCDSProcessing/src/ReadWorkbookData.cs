@@ -69,12 +69,21 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
         public void Dispose()
         {
             CloseWorkbook();
-            // The channels' temporary raw data files go with the data read.
+            // The channels' temporary raw data files go with the data read. A read that failed
+            // partway leaves null the entries it did not reach.
             if (_wbData != null && _wbData.SampleDataEntries != null)
-                foreach (SampleData sample in _wbData.SampleDataEntries)
-                    foreach (InjectionData injection in sample.InjectionDataEntries)
-                        foreach (ChannelData channel in injection.ChannelDataEntries)
+            {
+                foreach (SampleData sample in _wbData.SampleDataEntries.Where(s => s != null))
+                {
+                    foreach (InjectionData injection in sample.InjectionDataEntries.Where(i => i != null))
+                    {
+                        foreach (ChannelData channel in injection.ChannelDataEntries.Where(c => c != null))
+                        {
                             ((ReadChannelData)channel.ReaderHelper).Cleanup();
+                        }
+                    }
+                }
+            }
             this._ADR = null;
             this._Id = null;
             this._pmMethodArr = null;

@@ -35,6 +35,18 @@ namespace ReadAtlasWorkbook.Tests
         }
 
         [Fact]
+        public void AReadThatFailsPartwayEndsWithItsOwnErrorThroughTheDispose()
+        {
+            DataId id = CopyWithout("00010002.r01");
+            var error = Assert.Throws<FormatException>(() =>
+            {
+                using (var reader = new ReadWorkbookData(id))
+                    reader.ReadData();
+            });
+            Assert.StartsWith("No raw data trace could be read", error.Message);
+        }
+
+        [Fact]
         public void WithoutAnInstrumentIdNoInstrumentMethodIsReadAndTheUserIsWarned()
         {
             var warnings = new List<string>();
