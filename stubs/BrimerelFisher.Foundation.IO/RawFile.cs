@@ -44,7 +44,8 @@ namespace BrimerelFisher.Foundation.IO
                 foreach (string line in lines.Skip(1))
                     Read(line);
             }
-            catch (Exception ex) when (ex is IOException || ex is FormatException || ex is ArgumentException || ex is UnauthorizedAccessException || ex is IndexOutOfRangeException)
+            catch (Exception ex) when (ex is IOException || ex is FormatException || ex is ArgumentException || ex is UnauthorizedAccessException || ex is IndexOutOfRangeException
+                || ex is InvalidOperationException) // a trace or scan line before any instrument line
             {
                 Close();
                 return false;

@@ -55,6 +55,14 @@ namespace XcaliburImportPlugin.Tests
                 Assert.Null(import.Run(new XcaliburRawImporter(), Import.Sample("broken.raw")));
                 Assert.Equal(new[] { string.Format(Resources.UnableToOpenRawFile, new FileInfo(Import.Sample("broken.raw")).FullName) }, import.Events);
             }
+            string traceFirst = Path.Combine(Path.GetTempPath(), "xcal-" + Guid.NewGuid() + ".raw");
+            File.WriteAllText(traceFirst, "xraw\ntrace Analog1 0.0:0.1 0.5:0.4\ninstrument Analog\n");
+            using (var import = new Import())
+            {
+                Assert.Null(import.Run(new XcaliburRawImporter(), traceFirst));
+                Assert.Equal(new[] { string.Format(Resources.UnableToOpenRawFile, traceFirst) }, import.Events);
+            }
+            File.Delete(traceFirst);
         }
 
         [Fact]
