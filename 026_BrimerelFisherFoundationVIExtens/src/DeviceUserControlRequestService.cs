@@ -407,6 +407,11 @@ namespace BrimerelFisher.Foundation.VIExtension
         /// </summary>
         public void PublishEvent(string userControlIdentifier, string eventMessage)
         {
+            // The event goes back to the client's response address, as its neighbours answer.
+            using (var responseScope = new ResponseScope<IDeviceUserControlResponse>(DefaultBinding))
+            {
+                responseScope.Response.OnEvent(userControlIdentifier, eventMessage, null);
+            }
         }
 
         /// <summary>
