@@ -78,7 +78,7 @@ namespace Host
             return null;
         }
 
-        /// <summary>One KIND:SETTINGS-ID=VALUE (see the class); an unknown kind or node is reported and skipped.</summary>
+        /// <summary>One KIND:SETTINGS-ID=VALUE (see the class); an unknown kind or node is reported and skipped, a value the node refuses is printed as its error.</summary>
         public static void Apply(SmartXHost host, string setting)
         {
             int colon = setting.IndexOf(':'), eq = setting.IndexOf('=');
@@ -96,7 +96,7 @@ namespace Host
             else if (node is CustomGradientNode)
                 ((CustomGradientNode)node).Set(value);
             else
-                ((ValueNode)node).Set(value);
+                ((ValueNode)node).Value.BindingValue = value; // as the settings dialog: a value out of range is recorded as the node's error
         }
 
         private static void Write(SettingsNode node, string indent)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace VVWD.SmartXPlugIn.Tests
 {
-    /// <summary>The rules the jobs rest on: lamps from the base method's wavelengths, the detector's selection, demo mode, PeakWidth.</summary>
+    /// <summary>The rules the jobs rest on: lamps from the base method's wavelengths, the detector's selection, demo mode, PeakWidth, a setting's range.</summary>
     public class RuleTests
     {
         private const SmartXMethodType Startup = SmartXMethodType.Startup;
@@ -25,6 +25,14 @@ namespace VVWD.SmartXPlugIn.Tests
             var smartX = new SmartX(null, SmartX.Changed("method.txt", "TimeProgram 0 VWD.UV_VIS_1.AcqOn", ""));
             Assert.Empty(smartX.Stages(Startup));
             Assert.Empty(smartX.Stages(SmartXMethodType.Standby));
+        }
+
+        [Fact]
+        public void AMinimumIntensityOutOfRangeIsRefusedAndTheChosenOneStays()
+        {
+            var smartX = new SmartX(null, null, "startup:VWD.UVRelIntensity.Value=on", "startup:VWD.UVRelIntensity.Value=150");
+            Assert.EndsWith("error: '150' is outside [0.0 .. 100.0 %].", smartX.Value(Startup, "VWD.UVRelIntensity.Value").Describe());
+            Assert.Contains("0.800  If VWD.UVRelIntensity.Value < 30.0", smartX.Steps(Startup, "LampCheck"));
         }
 
         [Fact]
