@@ -171,7 +171,7 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
         }
 
         /// <summary>
-        /// A channel is a command symbol that has a Wavelength child.
+        /// A channel is a structure symbol that has a Wavelength child.
         /// </summary>
         private bool IsChannel(ISymbol symbol)
         {
