@@ -534,10 +534,12 @@ namespace GalleVan.LC200Series.PelvaZa
 
             nFI = new CultureInfo(Thread.CurrentThread.CurrentCulture.LCID).NumberFormat;
             nFI.NumberDecimalDigits   = curFlowPrecision;
-            m_LimitsNode.SelectSingleNode("Flow/RangeMinimum").InnerText = m_flowRangeMinimum.ToString(CultureInfo.InvariantCulture);
+            // The range goes back to the XML in its RangeUnit, whatever unit the fields hold now.
+            CmHelpers.UnitConversion.PhysUnitEnum xmlRangeUnit = pumpConv.PhysUnitFindLatin(m_LimitsNode.SelectSingleNode("Flow/RangeUnit").InnerText);
+            m_LimitsNode.SelectSingleNode("Flow/RangeMinimum").InnerText = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), xmlRangeUnit, m_flowRangeMinimum).ToString(CultureInfo.InvariantCulture);
             // Only the single range goes back to the XML. The factor is never written; it is
             // recovered at load by comparing Maximum with RangeMaximum.
-            m_LimitsNode.SelectSingleNode("Flow/RangeMaximum").InnerText = m_flowRangeMaximum.ToString(CultureInfo.InvariantCulture);
+            m_LimitsNode.SelectSingleNode("Flow/RangeMaximum").InnerText = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), xmlRangeUnit, m_flowRangeMaximum).ToString(CultureInfo.InvariantCulture);
             lblFlowRange.Text = string.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.FlowRange, roundMin.ToString("N", nFI), roundMax.ToString("N", nFI), pumpConv.PhysUnitName(newFlowUnit));
             if (bFlowChanged)
             {
@@ -565,6 +567,7 @@ namespace GalleVan.LC200Series.PelvaZa
             CmHelpers.UnitConversion pumpConv = new CmHelpers.UnitConversion();
             m_flowRangeMinimum = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(curFlowRangeTextUnit), pumpConv.PhysUnitFindLatin(cboFlowUnit.Text), m_flowRangeMinimum);
             m_flowRangeMaximum = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(curFlowRangeTextUnit), pumpConv.PhysUnitFindLatin(cboFlowUnit.Text), m_flowRangeMaximum);
+            m_flowRangeUnit = cboFlowUnit.Text;
 
             // Shows the converted range times the factor, e.g. a range of 0 to 10 with factor 2
             // shows 0 to 20.

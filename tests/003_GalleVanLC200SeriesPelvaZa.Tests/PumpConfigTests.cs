@@ -143,6 +143,17 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
+        public void Job4_AFlowUnitChangeKeepsTheRangeInItsRangeUnit()
+        {
+            // ul/min shows the range as 0..10000, doubled 0..20000; the XML keeps 10 ml/min as the single range.
+            IConfigurationPlugin plugin = Open(Sample, new Replies { Debug = true }, "tab=Limits", "cboFlowUnit=ul/min", "checkBoxDoubleFlow=True", "ok");
+            Assert.Equal("ul/min", Node(plugin.Configuration, "ALDETRALimits/Flow/Unit"));
+            Assert.Equal("ml/min", Node(plugin.Configuration, "ALDETRALimits/Flow/RangeUnit"));
+            Assert.Equal("10", Node(plugin.Configuration, "ALDETRALimits/Flow/RangeMaximum"));
+            Assert.Equal("10000", Node(plugin.Configuration, "ALDETRALimits/Flow/Maximum"));
+        }
+
+        [Fact]
         public void Job4_ASingleFlowRangeRejectsADoubledMaximumAndAMinimumAboveTheMaximum()
         {
             IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
