@@ -291,6 +291,7 @@ namespace Brimerel.Vanquish.Config
             resources.ApplyResources(this.coBo_WPSPurgePort2, "coBo_WPSPurgePort2");
             this.coBo_WPSPurgePort2.Name = "coBo_WPSPurgePort2";
             this.coBo_WPSPurgePort2.Validating += new System.ComponentModel.CancelEventHandler(this.coBo_WPSPurgePort_Validating);
+            this.coBo_WPSPurgePort2.SelectedIndexChanged += new System.EventHandler(this.coBo_WPSPurgePort_SelectedIndexChanged);
             // 
             // instrumentComboCtrlPump2
             // 

@@ -166,11 +166,14 @@ namespace VanquishConfig.Tests
             string output = ConsoleOutput.Of(() =>
             {
                 IConfigurationPluginSharedInstruments plugin = Open(Sample("DualPump.xml"), exchange, "tab=taPa_Pump",
-                    "coBo_WPSPurgePort2=Valve1 (Sampler)", "coBo_WPSPurgePort1=Valve1 (Sampler)", "validate", "coBo_WPSPurgePort1=Valve2 (Sampler)", "ok");
+                    "coBo_WPSPurgePort2=Valve1 (Sampler)", "coBo_WPSPurgePort1=Valve1 (Sampler)", "validate", "coBo_WPSPurgePort1=Valve2 (Sampler)",
+                    "coBo_WPSPurgePort2=Valve2 (Sampler)", "validate", "coBo_WPSPurgePort2=Valve1 (Sampler)", "ok");
                 Assert.Equal("Sampler\\Valve2", Node(plugin.Configuration, "Device[@name=\"Pump1\"]/Parameter[@name=\"PurgePort\"]"));
                 Assert.Equal("Sampler\\Valve1", Node(plugin.Configuration, "Device[@name=\"Pump2\"]/Parameter[@name=\"PurgePort\"]"));
             });
             Assert.Contains("error: coBo_WPSPurgePort1: Both pumps cannot purge through the same port.", output);
+            // A clash made on the right pump is shown on its combo as well.
+            Assert.Contains("error: coBo_WPSPurgePort2: Both pumps cannot purge through the same port.", output);
         }
 
         [Fact]
