@@ -59,7 +59,7 @@ namespace Norrato.ThermalDesorber
             m_BindingSource.Add(config);
             textBoxDeviceName.DataBindings.Add("Text", m_BindingSource, "DeviceName");
             BindComboBox(comboBoxPressureUnit, "SelectedValue", m_BindingSource, "SelectedPressureUnit", config.SupportPressureUnits, UnitConversionEx.PhysUnitName);
-            checkBoxEnableLogging.DataBindings.Add("CheckState", m_BindingSource, "EnableLogging", true, DataSourceUpdateMode.OnPropertyChanged);
+            checkBoxEnableLogging.DataBindings.Add("Checked", m_BindingSource, "EnableLogging", true, DataSourceUpdateMode.OnPropertyChanged);
             EnableDisableControls();
             BindLoadUnloadProperties(numericUpDownLoadTemperature, LoadTemp, labelLoadTemperature, labelRangeLoadTemp);
             BindLoadUnloadProperties(numericUpDownUnloadTemperature, UltrAUnloadTemp, labelUnloadTemperature, labelRangeUnloadTemp);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using CmHelpers;
 
 namespace Norrato.ThermalDesorber
@@ -14,7 +13,7 @@ namespace Norrato.ThermalDesorber
         {
             DeviceName = "TD";
             SelectedPressureUnit = UnitConversion.PhysUnitEnum.PhysUnitEnum_BAR;
-            SupportPressureUnits = new List<UnitConversion.PhysUnitEnum>
+            SupportPressureUnits = new[]
             {
                 UnitConversion.PhysUnitEnum.PhysUnitEnum_BAR, UnitConversion.PhysUnitEnum.PhysUnitEnum_KiloPascal, UnitConversion.PhysUnitEnum.PhysUnitEnum_PSI,
             };
@@ -42,7 +41,7 @@ namespace Norrato.ThermalDesorber
 
         public UnitConversion.PhysUnitEnum SelectedPressureUnit { get; set; }
 
-        public List<UnitConversion.PhysUnitEnum> SupportPressureUnits { get; set; }
+        public UnitConversion.PhysUnitEnum[] SupportPressureUnits { get; set; }
 
         public bool EnableLogging { get; set; }
 

@@ -89,14 +89,14 @@ namespace Norrato.ThermalDesorber
             m_BindingSource.Add(config);
 
             // Text bindings use the default mode and write back on validation. The check boxes
-            // write back as soon as they change, with formatting enabled so the bool properties
-            // convert to CheckState.
+            // write back as soon as they change; they bind Checked, a bool like the properties
+            // (Mono formats no bool into CheckState).
             numericUpDownStandbyTimeout.DataBindings.Add("Text", m_BindingSource, "StandbyTimeout");
-            checkBoxStandbySplitOn.DataBindings.Add("CheckState", m_BindingSource, "StandbySplitOn", true, DataSourceUpdateMode.OnPropertyChanged);
+            checkBoxStandbySplitOn.DataBindings.Add("Checked", m_BindingSource, "StandbySplitOn", true, DataSourceUpdateMode.OnPropertyChanged);
             numericUpDownStandbyFlow.DataBindings.Add("Text", m_BindingSource, "StandbySplitFlow");
             numericUpDownFlowPathTemp.DataBindings.Add("Text", m_BindingSource, "StandbyFlowPathTemp");
             numericUpDownTrapLowTemp.DataBindings.Add("Text", m_BindingSource, "StandbyTrapLowTemp");
-            checkBoxPelteirTimout.DataBindings.Add("CheckState", m_BindingSource, "EnablePeltierTimeout", true, DataSourceUpdateMode.OnPropertyChanged);
+            checkBoxPelteirTimout.DataBindings.Add("Checked", m_BindingSource, "EnablePeltierTimeout", true, DataSourceUpdateMode.OnPropertyChanged);
             numericUpDownPeltierTimeout.DataBindings.Add("text", m_BindingSource, "PeltierTimeout");
             numericUpDownKoriTrapLowTemp.DataBindings.Add("Text", m_BindingSource, "StandbyKoriTrapLowTemp");
             numericUpDownCanisterLinesTemp.DataBindings.Add("Text", m_BindingSource, "CanisterLinesTemp");

@@ -141,6 +141,26 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
+        public void Job4_AStoredConfigurationShowsItsFlagsAndKeepsItsUnitList()
+        {
+            // Stored with the flags on: they show ticked, so unticking them writes them off; the unit list stays three long.
+            string xml = new ConfigHelper().SetConfiguration(Xml, new NorratoTDConfig { EnableLogging = true, StandbySplitOn = true });
+            for (int round = 0; round < 2; ++round)
+            {
+                var plugin = new ConfigUIPlugin { Configuration = xml };
+                Assert.True(ConfigVerb.Show(plugin, new Replies { Debug = true }, "ok"));
+                xml = plugin.Configuration;
+            }
+            var reopened = new ConfigUIPlugin { Configuration = xml };
+            Assert.True(ConfigVerb.Show(reopened, new Replies { Debug = true },
+                "tab=tabPageAdditional", "checkBoxEnableLogging=False", "tab=tabPageStandby", "checkBoxStandbySplitOn=False", "ok"));
+            NorratoTDConfig config = Config(reopened);
+            Assert.False(config.EnableLogging);
+            Assert.False(config.StandbySplitOn);
+            Assert.Equal(3, config.SupportPressureUnits.Count());
+        }
+
+        [Fact]
         public void Job5_TheAnalysisResultIsStoredAndItsFailureRefusesTheConfiguration()
         {
             Assert.Equal("<PropertyEntries count=\"7\" />", Config(Open(new Replies(), true, "ok")).PropertyEntriesXML);
