@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using GcUtils.ConfigurationHelper;
 using GcUtils.Defines;
+using Trace1300.ConfigUI.Properties;
 
 namespace Trace1300.ConfigUI
 {
@@ -28,7 +29,7 @@ namespace Trace1300.ConfigUI
             int top = 8;
             foreach (AuxModuleConfig module in configUi.Config.InstalledAuxModuleConfigs.Where(m => m != null))
             {
-                var enhanced = new CheckBox { Name = "checkBoxEnhanced" + module.Index, Text = "Aux module " + module.Index + ": enhanced", Left = 8, Top = top, Width = 300 };
+                var enhanced = new CheckBox { Name = "checkBoxEnhanced" + module.Index, Text = string.Format(Resources.AuxModuleEnhanced, module.Index), Left = 8, Top = top, Width = 300 };
                 enhanced.DataBindings.Add("Checked", module, "Enhanced", true, DataSourceUpdateMode.OnPropertyChanged);
                 Controls.Add(enhanced);
                 top += 28;
@@ -41,15 +42,16 @@ namespace Trace1300.ConfigUI
                         continue;
                     }
                     string id = module.Index + "_" + number;
-                    var used = new CheckBox { Name = "checkBoxCarrierUsed" + id, Text = "Carrier " + number, Left = 24, Top = top, Width = 90 };
+                    var used = new CheckBox { Name = "checkBoxCarrierUsed" + id, Text = Resources.AuxCarrierGroupBoxTitle + " " + number, Left = 24, Top = top, Width = 130 };
                     used.DataBindings.Add("Checked", carrier, "IsUsed", true, DataSourceUpdateMode.OnPropertyChanged);
-                    var name = new TextBox { Name = "textBoxCarrierName" + id, Left = 120, Top = top, Width = 140 };
+                    var name = new TextBox { Name = "textBoxCarrierName" + id, Left = 160, Top = top, Width = 140 };
                     name.DataBindings.Add("Text", carrier, "ModuleName", true, DataSourceUpdateMode.OnPropertyChanged);
                     name.TextChanged += (s, e) => ValidateControls();
-                    var gas = new ComboBox { Name = "comboBoxCarrierGas" + id, Left = 270, Top = top, Width = 100, DropDownStyle = ComboBoxStyle.DropDownList };
-                    BindComboBox(gas, new BindingSource { DataSource = carrier }, "UsedCarrierGas", (GasType[])Enum.GetValues(typeof(GasType)), g => g.ToString());
-                    var range = new Label { Name = "labelCarrierRange" + id, Left = 380, Top = top + 3, AutoSize = true, Text = GetRangeLabel(carrier.PressureConfig) };
+                    var gas = new ComboBox { Name = "comboBoxCarrierGas" + id, Left = 310, Top = top, Width = 100, DropDownStyle = ComboBoxStyle.DropDownList };
+                    var range = new Label { Name = "labelCarrierRange" + id, Left = 420, Top = top + 3, AutoSize = true, Text = GetRangeLabel(carrier.PressureConfig) };
                     Controls.AddRange(new Control[] { used, name, gas, range });
+                    // Bound once it is in the page: bound before, it writes its first item over the stored gas when it shows (Mono).
+                    BindComboBox(gas, new BindingSource { DataSource = carrier }, "UsedCarrierGas", (GasType[])Enum.GetValues(typeof(GasType)), g => g.ToString());
                     m_Carriers.Add(new KeyValuePair<AuxCarrierConfig, TextBox>(carrier, name));
                     top += 28;
                 }

@@ -79,9 +79,13 @@ namespace Trace1300.ConfigUI
                 }
             }
 
+            // Mono keeps a cleared binding listening: the new list selects its first item, which it would write into the
+            // source's current item, unless that source is suspended meanwhile.
+            bindingSource.SuspendBinding();
             combo.DataSource = new BindingSource { DataSource = dataSourceList };
             combo.DisplayMember = "Value";
             combo.ValueMember = "Key";
+            bindingSource.ResumeBinding();
             // Bound only after the items exist, so the current value can select its matching item.
             // OnPropertyChanged writes each new selection straight back to the source.
             combo.DataBindings.Add(propertyName, bindingSource, dataMember, true, DataSourceUpdateMode.OnPropertyChanged);

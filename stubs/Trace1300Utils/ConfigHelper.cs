@@ -58,7 +58,7 @@ namespace Trace1300Utils
             return document.OuterXml;
         }
 
-        /// <summary>The configuration's modules (oven, inlets, columns, detectors, heaters, relays, aux modules, valve oven); only those in use if asked.</summary>
+        /// <summary>The configuration's modules (oven, inlets, columns, detectors, heaters, relays, aux modules with their carriers and columns, valve oven); only those in use if asked.</summary>
         public List<ModuleConfig> GetModulesFromConfiguration(Trace1300Config config, bool isUsedOnly)
         {
             var modules = new List<ModuleConfig>();
@@ -69,6 +69,8 @@ namespace Trace1300Utils
             modules.AddRange(config.InstalledAuxTempConfigs);
             modules.AddRange(config.InstalledRelayConfigs);
             modules.AddRange(config.InstalledAuxModuleConfigs);
+            foreach (AuxModuleConfig aux in config.InstalledAuxModuleConfigs.Where(a => a != null))
+                modules.AddRange(new ModuleConfig[] { aux.AuxPressure1, aux.AuxPressure2, aux.AuxPressure3, aux.AuxColumn1, aux.AuxColumn2, aux.AuxColumn3 });
             if (config.ValveOvenConfig != null)
             {
                 modules.Add(config.ValveOvenConfig);

@@ -80,26 +80,35 @@ namespace Trace1300.ConfigUI.Tests
             var plugin = Plugin(Sample);
             Assert.True(Open(plugin, out _, null, "tab=tabPageAuxiliaryCarriers", "checkBoxCarrierUsed1_1=False", "ok"));
             Assert.Equal("false", Node(plugin.Configuration, "InstalledAuxModuleConfigs/AuxModuleConfig/AuxPressure1/IsUsed"));
+            // Showing the tab keeps each carrier's stored gas.
+            Assert.Equal("Nitrogen", Node(plugin.Configuration, "InstalledAuxModuleConfigs/AuxModuleConfig/AuxPressure2/UsedCarrierGas"));
         }
 
         [Fact]
-        public void Job7_GetTakesTheInstrumentsFirmwareAndKeepsTheNames()
+        public void Job7_GetTakesTheInstrumentsFirmwareUnitAndSignalsAndKeepsTheNames()
         {
             var plugin = Plugin(Sample);
-            string instrument = Sample.Replace("<MainFirmwareVersion>1.2</MainFirmwareVersion>", "<MainFirmwareVersion>2.5</MainFirmwareVersion>");
-            Assert.True(Open(plugin, out var exchange, instrument, "textBoxDeviceName=GC_Left", "buttonGet", "ok", "ok"));
+            string instrument = Sample.Replace("<MainFirmwareVersion>1.2</MainFirmwareVersion>", "<MainFirmwareVersion>2.5</MainFirmwareVersion>")
+                .Replace("<SelectedPressureUnit>Kpa</SelectedPressureUnit>", "<SelectedPressureUnit>bar</SelectedPressureUnit>")
+                .Replace("<RemoteStartIn>EdgeUnknown</RemoteStartIn>", "<RemoteStartIn>EdgeRising</RemoteStartIn>");
+            Assert.True(Open(plugin, out var exchange, instrument, "textBoxDeviceName=GC_Left", "tab=tabPageSignals", "buttonGet", "ok", "ok"));
             Assert.Equal("2.5", Node(plugin.Configuration, "MainFirmwareVersion"));
+            // The rebinding after Get leaves the instrument's unit and signals as they came.
+            Assert.Equal("bar", Node(plugin.Configuration, "SelectedPressureUnit"));
+            Assert.Equal("EdgeRising", Node(plugin.Configuration, "SignalSettings/RemoteStartIn"));
             Assert.Equal("GC_Left", Node(plugin.Configuration, "OvenConfig/ModuleName"));
             Assert.Contains("<RequestType>SetConfiguration</RequestType>", exchange.Requests[exchange.Requests.Count - 1]);
         }
 
         [Theory]
-        [InlineData("textBoxDeviceName=GC Left")]
-        [InlineData("textBoxDeviceName=FrontInlet")]
-        public void Job8_InvalidOrRepeatedNameKeepsTheDialogOpen(string step)
+        [InlineData("tabPageGeneral", "textBoxDeviceName=GC Left")]
+        [InlineData("tabPageGeneral", "textBoxDeviceName=FrontInlet")]
+        [InlineData("tabPageAuxiliaryCarriers", "textBoxCarrierName1_1=bad name")]
+        [InlineData("tabPageAuxiliaryCarriers", "textBoxCarrierName1_1=FrontInlet")]
+        public void Job8_InvalidOrRepeatedNameKeepsTheDialogOpen(string tab, string step)
         {
             var plugin = Plugin(Sample);
-            Assert.False(Open(plugin, out var exchange, null, step, "ok", "ok", "cancel"));
+            Assert.False(Open(plugin, out var exchange, null, "tab=" + tab, step, "ok", "ok", "cancel"));
             Assert.DoesNotContain(exchange.Requests, r => r.Contains("SetConfiguration"));
         }
 

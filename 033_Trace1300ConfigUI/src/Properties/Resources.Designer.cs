@@ -53,6 +53,12 @@ namespace Trace1300.ConfigUI.Properties {
             }
         }
 
+        internal static string AuxModuleEnhanced {
+            get {
+                return ResourceManager.GetString("AuxModuleEnhanced", resourceCulture);
+            }
+        }
+
         internal static string Back {
             get {
                 return ResourceManager.GetString("Back", resourceCulture);
