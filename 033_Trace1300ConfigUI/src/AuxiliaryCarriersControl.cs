@@ -47,8 +47,8 @@ namespace Trace1300.ConfigUI
                     var name = new TextBox { Name = "textBoxCarrierName" + id, Left = 160, Top = top, Width = 140 };
                     name.DataBindings.Add("Text", carrier, "ModuleName", true, DataSourceUpdateMode.OnPropertyChanged);
                     name.TextChanged += (s, e) => ValidateControls();
-                    var gas = new ComboBox { Name = "comboBoxCarrierGas" + id, Left = 310, Top = top, Width = 100, DropDownStyle = ComboBoxStyle.DropDownList };
-                    var range = new Label { Name = "labelCarrierRange" + id, Left = 420, Top = top + 3, AutoSize = true, Text = GetRangeLabel(carrier.PressureConfig) };
+                    var gas = new ComboBox { Name = "comboBoxCarrierGas" + id, Left = 330, Top = top, Width = 100, DropDownStyle = ComboBoxStyle.DropDownList };
+                    var range = new Label { Name = "labelCarrierRange" + id, Left = 440, Top = top + 3, AutoSize = true, Text = GetRangeLabel(carrier.PressureConfig) };
                     Controls.AddRange(new Control[] { used, name, gas, range });
                     // Bound once it is in the page: bound before, it writes its first item over the stored gas when it shows (Mono).
                     BindComboBox(gas, new BindingSource { DataSource = carrier }, "UsedCarrierGas", (GasType[])Enum.GetValues(typeof(GasType)), g => g.ToString());
