@@ -12,9 +12,9 @@ namespace CmHelpers
         {
             Unknown = 0, None = Unknown, Undefined = Unknown, Invalid = Unknown, idx = Unknown, QUANTITY = Unknown,
             bar = 1, Bar = bar, BAR = bar, Prs_Bar = bar, PhysUnitBar = bar, PhysUnitEnum_BAR = bar, PHUNIT_PRESSURE_BAR = bar,
-            HighPressure_bar = bar, Pressure = bar, PressureDifference = bar, Pressure1 = bar,
-            psi = 2, Psi = psi, PhysUnitEnum_PSI = psi, PhysUnitPsi = psi, lbpersqinch = psi, Pressure2 = psi,
-            mpa = 3, PhysUnitMPa = mpa, PhysUnitEnum_MegaPascal = mpa, PHUNIT_PRESSURE_MPA = mpa, Pressure3 = mpa,
+            HighPressure_bar = bar, Pressure = bar, PressureDifference = bar,
+            psi = 2, Psi = psi, PhysUnitEnum_PSI = psi, PhysUnitPsi = psi, lbpersqinch = psi,
+            mpa = 3, PhysUnitMPa = mpa, PhysUnitEnum_MegaPascal = mpa, PHUNIT_PRESSURE_MPA = mpa,
             /// <summary>kPa: also the pump firmware's pressure unit (Prs_psi, UNIT_Pressure: 1 bar = 100).</summary>
             Kpa = 4, PhysUnitEnum_KiloPascal = Kpa, Prs_psi = Kpa, UNIT_Pressure = Kpa,
             MilliBar = 5,
