@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
-using System.Threading;
 using System.Xml.Linq;
 
 namespace Host
@@ -18,7 +17,7 @@ namespace Host
         /// <summary>The wavelength ranges the detector offers, '#'-separated, as its driver would read them from the device.</summary>
         public const string WavelengthRangesVariable = "HOST_WAVELENGTH_RANGES";
 
-        private static Mutex s_ConfigurationMutex;
+        private static FileStream s_ConfigurationLock;
         private static bool s_OnlyConfiguration;
 
         public static string Answer(string request)
@@ -57,9 +56,22 @@ namespace Host
             switch ((string)request.Element("RequestType"))
             {
                 case "CheckInstrumentConfig":
-                    // One configuration per PC: the first host process to ask holds a named mutex for its lifetime.
-                    if (s_ConfigurationMutex == null)
-                        s_ConfigurationMutex = new Mutex(true, "Host.ThermalDesorberConfiguration", out s_OnlyConfiguration);
+                    // One configuration per PC: the first host process to ask holds a lock on a file in the temp folder
+                    // for its lifetime (a record lock, which other processes see; Mono's named mutex is per process).
+                    if (s_ConfigurationLock == null)
+                    {
+                        s_ConfigurationLock = new FileStream(Path.Combine(Path.GetTempPath(), "Host.ThermalDesorberConfiguration.lock"),
+                                                             FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                        try
+                        {
+                            s_ConfigurationLock.Lock(0, 1);
+                            s_OnlyConfiguration = true;
+                        }
+                        catch (IOException)
+                        {
+                            s_OnlyConfiguration = false;
+                        }
+                    }
                     success = s_OnlyConfiguration;
                     break;
                 case "ListSerialPorts":
