@@ -18,7 +18,9 @@ namespace Host
     /// user would do them: <c>NAME=VALUE</c> types or selects VALUE in the control NAME (text box, combo box,
     /// check box, number box, tab control) and leaves it (its validation runs), <c>NAME</c> clicks it (button, radio button), <c>F1</c> asks for help, <c>ok</c>
     /// and <c>cancel</c> press the dialog's OK or Cancel button, <c>tab=PAGE</c> selects a tab page by name or caption,
-    /// <c>validate</c> validates the fields as leaving them does and prints the errors shown. Without steps the dialog waits for the user.
+    /// <c>validate</c> validates the field that has the focus as a focus change does and prints the errors shown. A field whose value
+    /// was refused keeps the focus: a click, typing elsewhere or OK validates it again first and is refused while it fails
+    /// (<c>cancel</c> still closes). Without steps the dialog waits for the user.
     /// On OK the new configuration XML and the report are printed (and the connect info, where the plug-in gives it). <c>--debug</c> before the steps opens the dialog
     /// as the host does in debug mode. Where the project has no driver with the DriverID, the host answers itself
     /// (<see cref="ConfigRequests"/>).
@@ -88,22 +90,24 @@ namespace Host
         {
             // The steps go to the dialog on top; the ones after ok or cancel go to the next dialog that shows
             // (a message box the button opens, or the dialog again once that box is closed).
+            // A dialog whose steps run (or wait in a box they opened) is left to them; one still open after its
+            // OK was pressed (the dialog refused to close) takes the steps that remain.
             var queue = new Queue<string>(steps);
-            Form current = null;
+            var running = new HashSet<Form>();
+            var focus = new Focus();
             var timer = new Timer { Interval = 200 };
             timer.Tick += (s, e) =>
             {
                 // A form without a button (a waiting form the plug-in shows) is not one a user acts on.
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && HasButton(f));
-                if (dialog == null || dialog == current)
+                if (dialog == null || !running.Add(dialog))
                     return;
-                current = dialog;
                 // Run outside the tick, so that the timer still ticks while a button's message box is open.
                 dialog.BeginInvoke((Action)(() =>
                 {
                     try
                     {
-                        RunSteps(dialog, queue);
+                        RunSteps(dialog, queue, focus);
                     }
                     catch (Exception ex)
                     {
@@ -112,6 +116,7 @@ namespace Host
                         queue.Clear();
                         dialog.DialogResult = DialogResult.Cancel;
                     }
+                    running.Remove(dialog);
                     if (queue.Count == 0)
                         timer.Stop();
                 }));
@@ -133,7 +138,57 @@ namespace Host
             return control.Controls.Cast<Control>().Any(c => c is ButtonBase || HasButton(c));
         }
 
-        private static void RunSteps(Form dialog, Queue<string> steps)
+        /// <summary>
+        /// Per dialog, the control the steps last entered, and whether it was refused on leaving: then it keeps the
+        /// focus, and a step that moves the focus (a click, typing elsewhere, OK) validates it first, as a click does.
+        /// </summary>
+        private sealed class Focus
+        {
+            private readonly Dictionary<Form, Control> m_Entered = new Dictionary<Form, Control>();
+            private readonly HashSet<Control> m_Refused = new HashSet<Control>();
+
+            /// <summary>The control last entered, else the one the dialog opened with.</summary>
+            public Control Of(Form dialog)
+            {
+                if (m_Entered.TryGetValue(dialog, out Control entered))
+                    return entered;
+                Control active = dialog.ActiveControl;
+                while (active is ContainerControl container && container.ActiveControl != null)
+                    active = container.ActiveControl;
+                return active;
+            }
+
+            /// <summary>Validates <paramref name="control"/> as leaving it does, and keeps the focus there if refused.</summary>
+            public bool Leave(Control control)
+            {
+                if (ConfigVerb.Leave(control))
+                {
+                    m_Refused.Remove(control);
+                    return true;
+                }
+                m_Refused.Add(control);
+                return false;
+            }
+
+            /// <summary>Whether moving the focus to <paramref name="target"/> is refused, as the refused control validates again.</summary>
+            public bool Keeps(Form dialog, Control target)
+            {
+                Control held = Of(dialog);
+                if (held == null || held == target || !m_Refused.Contains(held) || !target.CausesValidation || Leave(held))
+                    return false;
+                Console.WriteLine("step refused: " + held.Name + " keeps the focus");
+                return true;
+            }
+
+            /// <summary>The focus goes to <paramref name="control"/>, unless a refused control keeps it (the control does not validate).</summary>
+            public void Enter(Form dialog, Control control)
+            {
+                if (!m_Refused.Contains(Of(dialog)))
+                    m_Entered[dialog] = control;
+            }
+        }
+
+        private static void RunSteps(Form dialog, Queue<string> steps, Focus focus)
         {
             while (steps.Count > 0)
             {
@@ -146,13 +201,17 @@ namespace Host
                     // The dialog's accept or cancel button, else its visible button captioned so.
                     var button = (Button)(step == "ok" ? dialog.AcceptButton : dialog.CancelButton)
                                  ?? All(dialog).OfType<Button>().First(b => b.Visible && b.Text == (step == "ok" ? "OK" : "Cancel"));
+                    if (step == "ok" && focus.Keeps(dialog, button))
+                        continue;
                     button.PerformClick();
                     return;
                 }
                 if (step == "validate")
                 {
-                    // As leaving each field does: its Validating runs; the errors the dialog's ErrorProviders show are printed.
-                    Console.WriteLine("validate: " + (dialog.ValidateChildren() ? "passed" : "failed"));
+                    // As a focus change does: the field last entered (else the one the dialog opened with) is validated
+                    // again; the errors the dialog's ErrorProviders show are printed.
+                    Control focused = focus.Of(dialog);
+                    Console.WriteLine("validate: " + (focused == null || focus.Leave(focused) ? "passed" : "failed"));
                     foreach (var provider in new Control[] { dialog }.Concat(All(dialog).OfType<UserControl>())
                                  .SelectMany(c => c.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
                                      .Where(f => f.FieldType == typeof(ErrorProvider)).Select(f => (ErrorProvider)f.GetValue(c))).Where(p => p != null).Distinct())
@@ -186,8 +245,11 @@ namespace Host
                 if (cell.Success)
                 {
                     // NAME[ROW,COLUMN]=VALUE edits a grid cell as the user does: the cell's validation runs when the edit ends.
-                    Console.WriteLine(EditCell((DataGridView)dialog.Controls.Find(cell.Groups[1].Value, true).First(),
-                        int.Parse(cell.Groups[2].Value), int.Parse(cell.Groups[3].Value), cell.Groups[4].Value));
+                    var grid = (DataGridView)dialog.Controls.Find(cell.Groups[1].Value, true).First();
+                    if (focus.Keeps(dialog, grid))
+                        continue;
+                    focus.Enter(dialog, grid);
+                    Console.WriteLine(EditCell(grid, int.Parse(cell.Groups[2].Value), int.Parse(cell.Groups[3].Value), cell.Groups[4].Value));
                     Application.DoEvents();
                     continue;
                 }
@@ -197,14 +259,20 @@ namespace Host
                 Button captioned = control == null && eq < 0 ? All(dialog).OfType<Button>().FirstOrDefault(b => b.Visible && b.Text == name) : null;
                 if (captioned != null)
                 {
+                    if (focus.Keeps(dialog, captioned))
+                        continue;
                     captioned.PerformClick();
                     return;
                 }
                 string fault = control == null ? "no control " + name : !control.Enabled ? name + " is disabled" : null;
+                if (fault == null && focus.Keeps(dialog, control))
+                    continue;
+                if (fault == null)
+                    focus.Enter(dialog, control);
                 if (fault == null)
                     fault = eq < 0 ? Click(control) : Set(control, step.Substring(eq + 1));
                 if (fault == null && eq >= 0)
-                    Leave(control);
+                    focus.Leave(control);
                 if (fault != null)
                 {
                     Console.WriteLine("step failed: " + fault);
@@ -227,12 +295,13 @@ namespace Host
         }
 
         /// <summary>As the user leaving a field: its Validating runs (bound values are written then), and Validated unless cancelled.</summary>
-        private static void Leave(Control control)
+        private static bool Leave(Control control)
         {
             var e = new System.ComponentModel.CancelEventArgs();
             typeof(Control).GetMethod("OnValidating", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
             if (!e.Cancel)
                 typeof(Control).GetMethod("OnValidated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+            return !e.Cancel;
         }
 
         /// <summary>Edits one cell and ends the edit; says whether the grid took it, with the row's error.</summary>

@@ -150,7 +150,7 @@ namespace PelvaZa.Tests
             string printed = ConsoleOutput.Of(() => Assert.False(ConfigVerb.Show(plugin, new Replies { Debug = true },
                 "tab=Limits", "mtbFlowMaximum=15", "validate", "mtbFlowMaximum=5", "mtbFlowMinimum=6", "validate", "cancel")));
             Assert.Contains("error: mtbFlowMaximum: The value must not be above the allowed range.", printed);
-            Assert.Contains("error: mtbFlowMaximum: The minimum value must not be larger than the maximum value.", printed);
+            Assert.Contains("error: mtbFlowMinimum: The minimum value must not be larger than the maximum value.", printed);
         }
 
         [Fact]
