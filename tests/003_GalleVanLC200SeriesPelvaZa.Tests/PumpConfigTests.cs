@@ -151,6 +151,7 @@ namespace PelvaZa.Tests
                 "tab=Limits", "mtbFlowMaximum=15", "validate", "mtbFlowMaximum=5", "mtbFlowMinimum=6", "validate", "cancel")));
             Assert.Contains("error: mtbFlowMaximum: The value must not be above the allowed range.", printed);
             Assert.Contains("error: mtbFlowMinimum: The minimum value must not be larger than the maximum value.", printed);
+            Assert.DoesNotContain("error: mtbFlowMaximum: The minimum value", printed);
         }
 
         [Fact]

@@ -203,6 +203,27 @@ namespace Fluspeed.Configuration.Tests
             Assert.Equal("false", Settings(plugin)["InputPorts"].LastChild["Enabled"].InnerText);
         }
 
+        [Fact]
+        public void AfterARefusedOkTheCorrectedEntryIsTaken()
+        {
+            IConfigurationPlugin plugin = new PumpConfigurationForm();
+            plugin.Configuration = Sample;
+            // Through the host's steps: OK refused (the dialog stays open), the name corrected, OK again. Should the steps stop
+            // after the refusal, the watchdog cancels the dialog.
+            var watchdog = new Timer { Interval = 20000 };
+            watchdog.Tick += (s, e) => ((Form)plugin).DialogResult = DialogResult.Cancel;
+            watchdog.Start();
+            try
+            {
+                Assert.True(ConfigVerb.Show(plugin, Host(Sample), "_mainDeviceNameTextBox=1Pump", "ok", "_mainDeviceNameTextBox=Pump1", "ok"));
+            }
+            finally
+            {
+                watchdog.Dispose();
+            }
+            Assert.Equal("Pump1", Settings(plugin)["PumpModuleDeviceName"].InnerText);
+        }
+
         /// <summary>An exchange whose driver lists the pumps given, and fails the capabilities request.</summary>
         private sealed class Pumps : IConfigDriverExchange, IConfigSendReceive
         {

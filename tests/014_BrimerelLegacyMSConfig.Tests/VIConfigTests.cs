@@ -136,6 +136,14 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
+        public void Job4_OkIsRefusedWhileARefusedNameKeepsTheFocus()
+        {
+            // As a click on OK: the name box, left with a refused name, is validated again and keeps the focus.
+            string printed = ConsoleOutput.Of(() => Open(new Replies(), false, "textBox_DeviceName=" + new string('a', 28), "ok", "cancel"));
+            Assert.Contains("step: ok\nstep refused: textBox_DeviceName keeps the focus\nstep: cancel", printed.Replace("\r", ""));
+        }
+
+        [Fact]
         public void Job5_DebugOptionsOnlyInDebugMode()
         {
             VIConfig plugin = Open(new Replies { Debug = true }, true, "tab=Debug", "checkBoxLogCommunication=True", "checkBoxFollowVIDisconnect=False", "ok");
