@@ -59,7 +59,11 @@ namespace Trace1300.ConfigUI.Tests
         public void Job1_OpeningAsksTheDemoFilesAndShowsEveryTab()
         {
             var plugin = Plugin(Sample);
-            Assert.False(Open(plugin, out var exchange, null, "tab=Aux heaters", "tab=Signals", "tab=Relays", "cancel"));
+            ConfigVerb.Exchange exchange = null;
+            string output = Output(() => Assert.False(Open(plugin, out exchange, null, "tab=General", "tab=Timebase", "tab=Oven", "tab=Front inlet",
+                "tab=Back inlet", "tab=Front detector", "tab=Back detector", "tab=Aux carriers", "tab=Relays", "tab=Signals", "tab=Aux heaters", "cancel")));
+            // A missing tab fails its step (and cancels the dialog, as the last step does).
+            Assert.DoesNotContain("step failed", output);
             Assert.Contains("<RequestType>RequestFileNames</RequestType>", exchange.Requests[0]);
         }
 
@@ -86,9 +90,11 @@ namespace Trace1300.ConfigUI.Tests
         public void Job7_GetTakesTheInstrumentsFirmwareAndKeepsTheNames()
         {
             var plugin = Plugin(Sample);
-            string instrument = Sample.Replace("<MainFirmwareVersion>1.2</MainFirmwareVersion>", "<MainFirmwareVersion>2.5</MainFirmwareVersion>");
+            string instrument = Sample.Replace("<MainFirmwareVersion>1.2</MainFirmwareVersion>", "<MainFirmwareVersion>2.5</MainFirmwareVersion>")
+                .Replace("<SelectedPressureUnit>Kpa</SelectedPressureUnit>", "<SelectedPressureUnit>bar</SelectedPressureUnit>");
             Assert.True(Open(plugin, out var exchange, instrument, "textBoxDeviceName=GC_Left", "buttonGet", "ok", "ok"));
             Assert.Equal("2.5", Node(plugin.Configuration, "MainFirmwareVersion"));
+            Assert.Equal("bar", Node(plugin.Configuration, "SelectedPressureUnit"));
             Assert.Equal("GC_Left", Node(plugin.Configuration, "OvenConfig/ModuleName"));
             Assert.Contains("<RequestType>SetConfiguration</RequestType>", exchange.Requests[exchange.Requests.Count - 1]);
         }

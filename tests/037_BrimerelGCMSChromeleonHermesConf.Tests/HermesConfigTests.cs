@@ -95,11 +95,17 @@ namespace Hermes.Config.Tests
         }
 
         [Fact]
-        public void Job5_ReportAndConnectInfo()
+        public void Job5_ReportAndConnectInfoFollowTheEditedConfiguration()
         {
             var plugin = Plugin();
-            Assert.Contains("\tFront inlet: SSL (FrontInlet)\r\n", plugin.ConfigurationReport);
-            Assert.Equal("127.0.0.1", ((IConfigurationDescriptors)plugin).ConnectInfo);
+            Assert.True(Open(plugin, out _, "textBoxDeviceName=GC_2", "textBoxIPAddress=192.168.0.20", "ok"));
+            // One tab-indented line per entry of the configuration, each ending in CRLF.
+            string[] lines = plugin.ConfigurationReport.Split(new[] { "\r\n" }, StringSplitOptions.None);
+            Assert.Equal("", lines.Last());
+            Assert.All(lines.Take(lines.Length - 1), line => Assert.Matches("^\t[^\t\r\n]", line));
+            Assert.Contains(lines, line => line.Contains("GC_2"));
+            Assert.Contains(lines, line => line.Contains("192.168.0.20"));
+            Assert.Equal("192.168.0.20", ((IConfigurationDescriptors)plugin).ConnectInfo);
         }
 
         [Fact]
