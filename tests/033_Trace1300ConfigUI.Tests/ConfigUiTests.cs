@@ -59,7 +59,11 @@ namespace Trace1300.ConfigUI.Tests
         public void Job1_OpeningAsksTheDemoFilesAndShowsEveryTab()
         {
             var plugin = Plugin(Sample);
-            Assert.False(Open(plugin, out var exchange, null, "tab=Aux heaters", "tab=Signals", "tab=Relays", "cancel"));
+            ConfigVerb.Exchange exchange = null;
+            string output = Output(() => Assert.False(Open(plugin, out exchange, null, "tab=General", "tab=Timebase", "tab=Oven", "tab=Front inlet",
+                "tab=Back inlet", "tab=Front detector", "tab=Back detector", "tab=Aux carriers", "tab=Relays", "tab=Signals", "tab=Aux heaters", "cancel")));
+            // A missing tab fails its step (and cancels the dialog, as the last step does).
+            Assert.DoesNotContain("step failed", output);
             Assert.Contains("<RequestType>RequestFileNames</RequestType>", exchange.Requests[0]);
         }
 
