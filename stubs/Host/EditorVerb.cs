@@ -21,7 +21,7 @@ namespace Host
     /// With --close-after the window then goes through its pages with Next and Finish by itself, the
     /// first step after that many seconds. --blocks reads the method's plug-in data blocks
     /// (PlugInDataBlocks.Read), printed on close; each message box a page shows is answered with the
-    /// next --answer (else OK).
+    /// next --answer (else its default button).
     /// </summary>
     public static class EditorVerb
     {
@@ -214,7 +214,10 @@ namespace Host
                 return true;
             }
 
-            /// <summary>Every visible page is validated for writing the method; the first that fails is shown.</summary>
+            /// <summary>
+            /// Every visible page is validated for writing the method; the first that fails is shown. Then the
+            /// pages finish and the method is validated: its errors keep the window open unless a handler allows saving.
+            /// </summary>
             private bool Finish()
             {
                 foreach (var page in Pages)
@@ -224,7 +227,14 @@ namespace Host
                             Show(page);
                         return false;
                     }
-                m_Session.Finish();
+                var validation = m_Session.Finish();
+                foreach (string message in validation.Errors.Select(m => "error: " + m).Concat(validation.Warnings.Select(m => "warning: " + m)))
+                    Console.WriteLine("method validation " + message.TrimEnd());
+                if (validation.Errors.Count > 0 && !validation.AllowSavingMethodWithErrors)
+                {
+                    m_Status.Text = validation.Errors[0];
+                    return false;
+                }
                 Show(null);
                 Close();
                 return true;

@@ -111,9 +111,10 @@ namespace QD4000.EditorPlugIn.Tests
             using (var editor = new Editor())
             {
                 editor.Find<CheckBox>("CD_1").Checked = true;
+                // The host leaves the page as it hides it, before the page hears the detector is gone.
+                editor.Page.RaiseLeave();
                 editor.Detector.Selected = false;
                 Assert.False(editor.Page.Visible);
-                editor.Page.RaiseLeave();
                 editor.Session.Finish();
                 Assert.Empty(editor.Steps(SeparationMethodStage.DeviceCommands));
                 Assert.Empty(editor.Steps(SeparationMethodStage.TimeProgram));

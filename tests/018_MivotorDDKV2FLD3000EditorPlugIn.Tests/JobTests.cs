@@ -59,6 +59,20 @@ namespace FLD3000.EditorPlugIn.Tests
         }
 
         [Fact]
+        public void AnUnansweredModeQuestionTakesItsDefaultYes()
+        {
+            using (var editor = new Editor())
+            using (var user = new MessageBoxes())
+            {
+                editor.General.RaiseEnter();
+                Editor.Find<RadioButton>(editor.General, "rb2dData").Checked = true;
+                Editor.Find<RadioButton>(editor.General, "rbNoDataAcq").Checked = true;
+                Assert.EndsWith("-> Yes", user.Shown.Single());
+                Assert.True(Editor.Find<RadioButton>(editor.General, "rbNoDataAcq").Checked);
+            }
+        }
+
+        [Fact]
         public void FinishOfAChangedMethodAddsAutoZeroAndBaselineBehaviorOnce()
         {
             using (var editor = new Editor())

@@ -1,9 +1,11 @@
+using System.Linq;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.DDK.V2.SurveyorPDA.EditorPlugIn.Properties;
 using Xunit;
 
 namespace SurveyorPDA.EditorPlugIn.Tests
 {
-    /// <summary>The wavelength and bandwidth rules the checks rest on.</summary>
+    /// <summary>The wavelength and bandwidth rules the checks rest on, and the channel's steps.</summary>
     public class RuleTests
     {
         [Fact]
@@ -19,6 +21,17 @@ namespace SurveyorPDA.EditorPlugIn.Tests
                 Assert.Equal(Resources.WavelengthOutOfRange, editor.Value("Bandwidth", 0).ConstraintError.Message);
                 editor.Cell(0, 4, "798");
                 Assert.False(editor.Value("Bandwidth", 0).ConstraintError.HasError);
+            }
+        }
+
+        [Fact]
+        public void AThreeDValueTypedBeforeTheChannelIsActivatedKeepsItsOneStep()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Type("m_TextBox3DMaxWaveLength", "450");
+                editor.Cell(3, 0, true);
+                Assert.Equal(new[] { "PDA.PDA_3D.MaxWavelength = 450 nm" }, editor.Steps(SeparationMethodStage.DeviceCommands).Where(s => s.StartsWith("PDA.PDA_3D.MaxWavelength")));
             }
         }
 

@@ -32,6 +32,7 @@ namespace VVWD.EditorPlugIn.Tests
         public Page Page(string caption) => Session.Editor.Models.Single().Pages.Single(p => p.Caption == caption);
         public Page Channels => Page("Channel Settings");
         public Page Scan => Page("Scan Settings");
+        public Page TimeTable => Page("Time Table Settings");
 
         public static string Sample(string name)
         {
@@ -46,6 +47,10 @@ namespace VVWD.EditorPlugIn.Tests
         /// <summary>Types into a cell of the channel grid (row; column 0 activates the channel).</summary>
         public void Cell(int row, int column, object value) =>
             Find<Control>(Channels, "m_ChannelsGrid").Controls.OfType<DataGridView>().Single().Rows[row].Cells[column].Value = value;
+
+        /// <summary>Types into a cell of the time table (row; column 0 the time, 2 the first property); the row below the last is empty.</summary>
+        public void TimeCell(int row, int column, string value) =>
+            Find<Control>(TimeTable, "m_TimeGrid").Controls.OfType<DataGridView>().Single().Rows[row].Cells[column].Value = value;
 
         /// <summary>Types the text and leaves the control, as the user does.</summary>
         public static void Type(Control control, string text)

@@ -42,6 +42,37 @@ namespace VVWD.EditorPlugIn.Tests
         }
 
         [Fact]
+        public void LinkedPeakWidthWritesTheRateAndResponseTimeItGives()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Channels.RaiseEnter();
+                editor.Cell(0, 0, true);
+                Editor.Find<RadioButton>(editor.Channels, "m_rabuAdvanced").Checked = true;
+                Editor.Find<CheckBox>(editor.Channels, "m_CheckBoxLinkAllParameters").Checked = true;
+                Editor.Type(Editor.Find<TextBox>(editor.Channels, "m_TextBoxPeakWidth"), "0.2");
+                var steps = editor.Steps(SeparationMethodStage.DeviceCommands);
+                Assert.Contains("VWD.Data_Collection_Rate = 2.5 Hz", steps);
+                Assert.Contains("VWD.ResponseTime = 1.600 s", steps);
+                Assert.Contains("VWD.PeakWidth = 0.200 min", steps);
+            }
+        }
+
+        [Fact]
+        public void ATimeTypedIntoTheTimeTablesEmptyRowSwitchesTheWavelengthThen()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Cell(0, 0, true);
+                editor.TimeTable.RaiseEnter();
+                editor.TimeCell(0, 0, "1");
+                editor.TimeCell(0, 2, "300");
+                Assert.Equal(1.0, editor.Method.Stage(SeparationMethodStage.TimeProgram).TimeSteps.Cast<TimeStep>()
+                    .Single(t => t.SymbolSteps.Any(s => s.ToString() == "VWD.UV_VIS_1.Wavelength = 300 nm")).Time);
+            }
+        }
+
+        [Fact]
         public void WizardFinishPutsBaselineBehaviorAndAutozeroBeforeTheRun()
         {
             using (var editor = new Editor())

@@ -8,11 +8,12 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Extensions;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.DDK.V2.VVWD.EditorPlugIn;
+using Mivotor.DDK.V2.VVWD.EditorPlugIn.Properties;
 using Xunit;
 
 namespace VVWD.EditorPlugIn.Tests
 {
-    /// <summary>The rate, response time and peak width records, and the transfer's refusal, that the jobs rest on.</summary>
+    /// <summary>The rate, response time and peak width records, the method's validation and the transfer's refusal, that the jobs rest on.</summary>
     public class RuleTests
     {
         private static DcrCalculatorVVWD Calculator(double modelType)
@@ -46,6 +47,21 @@ namespace VVWD.EditorPlugIn.Tests
             Assert.Equal(250, Calculator(1).GetMaxPossibleDcr());
             Assert.Equal(125, Calculator(0).GetMaxPossibleDcr());
             Assert.Equal(125, Calculator(0).DcrRecordsEx.Last().DataCollectionRate);
+        }
+
+        [Fact]
+        public void SwitchingTheWavelengthOfOneOfTwoChannelsFailsTheMethodsValidation()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Cell(0, 0, true);
+                editor.Cell(1, 0, true);
+                editor.TimeCell(0, 0, "1");
+                editor.TimeCell(0, 2, "300");
+                var validation = editor.Session.Finish();
+                Assert.Equal(Resources.Err_WavelengthSwitching_For_SingleChannelOnly, validation.Errors.Single().TrimEnd());
+                Assert.False(validation.AllowSavingMethodWithErrors);
+            }
         }
 
         [Fact]

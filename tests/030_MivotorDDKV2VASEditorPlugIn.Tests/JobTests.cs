@@ -78,10 +78,15 @@ namespace VAS.EditorPlugIn.Tests
         {
             var udp = Page("User Defined Program");
             Find<Button>(udp, "m_ButtonAddCommand").PerformClick();
-            Assert.Equal(new[] { "AS.Sampler.UDP_Begin LiquidHandling", "AS.Sampler.UDP_Dispense", "AS.Sampler.UDP_End" }, Steps(SeparationMethodStage.Pneumatic1));
+            Find<ComboBox>(udp, "m_ComboBoxCommands").SelectedIndex = 1;
+            Find<Button>(udp, "m_ButtonAddCommand").PerformClick();
+            Assert.Equal(new[] { "AS.Sampler.UDP_Begin LiquidHandling", "AS.Sampler.UDP_Dispense", "AS.Sampler.UDP_Draw", "AS.Sampler.UDP_End" }, Steps(SeparationMethodStage.Pneumatic1));
             Assert.Equal(new[] { "AS.Sampler.UDP_Execute" }, Steps(SeparationMethodStage.Pneumatic4));
-            Find<ListBox>(udp, "m_ListBoxSteps").SelectedIndex = 0;
-            Find<Button>(udp, "m_ButtonRemoveCommand").PerformClick();
+            for (int i = 0; i < 2; i++)
+            {
+                Find<ListBox>(udp, "m_ListBoxSteps").SelectedIndex = 0;
+                Find<Button>(udp, "m_ButtonRemoveCommand").PerformClick();
+            }
             Assert.Empty(Steps(SeparationMethodStage.Pneumatic1).Concat(Steps(SeparationMethodStage.Pneumatic4)));
         }
 
@@ -94,6 +99,15 @@ namespace VAS.EditorPlugIn.Tests
             preparation.RaiseLeave();
             Assert.Contains("AS.Sampler.PrepareThisInjection", Steps(SeparationMethodStage.TimeProgram));
             Assert.Equal(-5, m_Session.Method.Stage(SeparationMethodStage.TimeProgram).TimeSteps.Cast<TimeStep>().Single(t => t.SymbolSteps.Any(s => s.Symbol.Name == "PrepareThisInjection")).Time);
+        }
+
+        [Fact]
+        public void PreparingTheNextInjectionInARunWithoutTimedStepsIsWritten()
+        {
+            var preparation = Page("Inject Preparation");
+            Find<RadioButton>(preparation, "m_RadioOverlapped").Checked = true;
+            preparation.RaiseLeave();
+            Assert.Equal(new[] { "AS.Sampler.PrepareNextInjection" }, Steps(SeparationMethodStage.TimeProgram));
         }
 
         [Fact]

@@ -26,11 +26,17 @@ namespace Mivotor.DDK.V2.CommonPages.Channels
         public int ChannelCount { get { return m_Channels.Count; } }
         public bool NoChannelSelected { get { return m_Channels.All(c => !c.Value.Checked); } }
 
-        /// <summary>Set when the method does not use the detector: the channels are disabled and WriteScripts acquires none.</summary>
+        /// <summary>Set when the method does not use the detector: the channels are disabled and their acquisition leaves the method at once (WriteScripts acquires none).</summary>
         public bool NoDetector
         {
             get { return m_NoDetector; }
-            set { m_NoDetector = value; m_Panel.Enabled = !value; }
+            set
+            {
+                m_NoDetector = value;
+                m_Panel.Enabled = !value;
+                if (m_Method != null)
+                    WriteScripts();
+            }
         }
 
         /// <summary>A check box (named after the channel) for every channel of the page's detector, checked when the method acquires it.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the host kit's time table grid (V2 editor components): a row per time and channel, its properties as steps of the method's TimeProgram.
+// Stand-in for the host kit's time table grid (V2 editor components): a row per time and channel, its properties as steps of the method's TimeProgram; an empty last row takes new ones.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -25,7 +25,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         public ChannelTimeGridControl()
         {
             m_Grid.Dock = DockStyle.Fill;
-            m_Grid.AllowUserToAddRows = false;
+            m_Grid.AllowUserToAddRows = false; // the grid keeps an empty row of its own (Fill)
             m_Grid.AllowUserToDeleteRows = false;
             m_Grid.RowHeadersVisible = false;
             m_Grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
@@ -217,10 +217,18 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             var selected = new HashSet<int>(SelectedIndexes());
             bool hadError = HasError;
             m_Errors.Clear();
-            while (m_Grid.Rows.Count > m_Rows.Count)
+            // One empty row below the rows: typing into it adds a row.
+            while (m_Grid.Rows.Count > m_Rows.Count + 1)
                 m_Grid.Rows.RemoveAt(m_Grid.Rows.Count - 1);
-            if (m_Grid.Rows.Count < m_Rows.Count)
-                m_Grid.Rows.Add(m_Rows.Count - m_Grid.Rows.Count);
+            if (m_Grid.Rows.Count < m_Rows.Count + 1)
+                m_Grid.Rows.Add(m_Rows.Count + 1 - m_Grid.Rows.Count);
+            foreach (DataGridViewCell cell in m_Grid.Rows[m_Rows.Count].Cells)
+            {
+                cell.Value = string.Empty;
+                cell.ErrorText = string.Empty;
+                cell.ReadOnly = cell.ColumnIndex >= 2 && !m_Columns[cell.ColumnIndex - 2].Editable;
+            }
+            m_Grid.Rows[m_Rows.Count].Selected = false;
             for (int i = 0; i < m_Rows.Count; i++)
             {
                 var row = m_Rows[i];
@@ -245,13 +253,21 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 
         private void Grid_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            if (m_Filling || e.RowIndex < 0 || e.RowIndex >= m_Rows.Count)
+            if (m_Filling || e.RowIndex < 0 || e.RowIndex > m_Rows.Count)
                 return;
-            var row = m_Rows[e.RowIndex];
             var cell = m_Grid.Rows[e.RowIndex].Cells[e.ColumnIndex];
             string text = Convert.ToString(cell.Value, CultureInfo.InvariantCulture).Trim();
             try
             {
+                if (e.RowIndex == m_Rows.Count)
+                {
+                    // Typed into the empty row: a row as AddRow makes it, which then takes the text.
+                    AddRow();
+                    if (e.RowIndex == m_Rows.Count)
+                        throw new FormatException("No channel is activated.");
+                    cell = m_Grid.Rows[e.RowIndex].Cells[e.ColumnIndex];
+                }
+                var row = m_Rows[e.RowIndex];
                 Edit(() =>
                 {
                     if (e.ColumnIndex == 0)

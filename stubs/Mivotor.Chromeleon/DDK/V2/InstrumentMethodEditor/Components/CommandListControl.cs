@@ -11,7 +11,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 {
     /// <summary>
     /// The list shows the method's steps of the commands given, in their order in the stage; Add puts
-    /// the picked command after them (its parameters set to their defaults by ApplyParameterDefaultValues),
+    /// the picked command right after the last of them (before steps the page put after them) (its parameters set to their defaults by ApplyParameterDefaultValues),
     /// Remove takes the selected step out. CommandListChanged tells the number of steps after each change.
     /// </summary>
     public class CommandListControl : UserControl
@@ -71,7 +71,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 return;
             var step = new SymbolStep(m_Available[index]);
             ApplyParameterDefaultValues?.Invoke(this, new ApplyParameterDefaultValuesEventArgs(step));
-            m_Page.Method.PutStep(step, SeparationMethodStage.Pneumatic1, 0);
+            var last = Steps().LastOrDefault();
+            if (last == null)
+                m_Page.Method.PutStep(step, SeparationMethodStage.Pneumatic1, 0);
+            else
+                last.Owner.SymbolSteps.Insert(last.Owner.SymbolSteps.IndexOf(last) + 1, step);
             Changed(false);
         }
 

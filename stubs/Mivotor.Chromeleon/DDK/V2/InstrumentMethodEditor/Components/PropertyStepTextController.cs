@@ -13,12 +13,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         private readonly SymbolValue m_Value;
         private readonly ErrorProvider m_Errors = new ErrorProvider();
         private bool m_Showing;
+        private bool m_Writing;
         private bool m_Connected;
+        /// <summary>The method's value when the control last showed or wrote it.</summary>
+        private string m_Known;
 
         /// <summary>
         /// A drop-down list gets the current value as an item when it lacks it; the page may fill the list after.
-        /// The value is shown again on every page enter and whenever the method changes; text the user
-        /// picks or types is written. The step is connected while the page is shown (from its enter to
+        /// The value is shown again on every page enter and whenever the method's value changes; text the user
+        /// picks or types, or the page puts into the control, is written. The step is connected while the page is shown (from its enter to
         /// its leave).
         /// </summary>
         public PropertyStepTextController(IEditorComponent component, Control control, ISymbol symbol)
@@ -31,6 +34,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             Show();
             if (combo != null)
                 combo.SelectedIndexChanged += (s, e) => Write();
+            control.TextChanged += (s, e) => Write();
             control.Validated += (s, e) => Write();
             component.PageEnterEvent += (s, e) => { Connect(); Show(); };
             component.PageLeaveEvent += (s, e) => Disconnect();
@@ -39,7 +43,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 if (FailOnConstraintError && m_Value.ConstraintError.HasError)
                     e.Fail(m_Value.ConstraintError.Message, m_Control);
             };
-            ((Page)component).Method.Changed += (s, e) => { if (!m_Control.Focused) Show(); };
+            ((Page)component).Method.Changed += (s, e) => { if (!m_Writing && !m_Control.Focused && m_Value.BindingValue != m_Known) Show(); };
             var property = symbol as NumericProperty;
             var bubble = new ToolTip { IsBalloon = true };
             control.Enter += (s, e) => { if (ShowHelpBubble && property != null) bubble.Show(property.DataType.RangeText, control, 0, control.Height, 3000); };
@@ -104,6 +108,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             if (!Writeable)
                 return;
             m_Showing = true;
+            m_Known = m_Value.BindingValue;
             var combo = m_Control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
                 combo.SelectedIndex = combo.Items.Contains(DisplayText) ? combo.Items.IndexOf(DisplayText) : combo.Items.IndexOf(m_Value.BindingValue);
@@ -129,12 +134,18 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 return;
             try
             {
+                m_Writing = true;
                 m_Value.BindingValue = m_Control.Text;
+                m_Known = m_Value.BindingValue;
                 ShowError(m_Value.ConstraintError.Message);
             }
             catch (FormatException ex)
             {
                 ShowError(ex.Message);
+            }
+            finally
+            {
+                m_Writing = false;
             }
         }
 

@@ -17,10 +17,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         private readonly List<Stage> m_Stages = new List<Stage>();
         private readonly Dictionary<ISymbol, SymbolValue> m_Values = new Dictionary<ISymbol, SymbolValue>();
 
-        /// <summary>A new method holds every stage, each still without time steps but the settings' initial one.</summary>
+        /// <summary>A new method holds every stage but Acquisition, each still without time steps but the settings' initial one.</summary>
         public EditMethod()
         {
-            foreach (var kind in Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().Distinct().OrderBy(k => (int)k))
+            foreach (var kind in Enum.GetValues(typeof(SeparationMethodStage)).Cast<SeparationMethodStage>().Distinct().Where(k => k != SeparationMethodStage.Acquisition).OrderBy(k => (int)k))
                 m_Stages.Add(new Stage(this, kind));
             Stage(SeparationMethodStage.DeviceCommands).GetTimeStep(0, true);
         }
@@ -73,20 +73,20 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return new SymbolStep(symbol);
         }
 
-        /// <summary>A method holds every stage from the start, so create never has to make one; with create, a stage without time steps gets one at 0.</summary>
+        /// <summary>The stage, with or without time steps; null for one the method lacks (Acquisition) unless create makes it. With create, a stage without time steps gets one at 0.</summary>
         public IStage GetStage(SeparationMethodStage stage, bool create)
         {
+            if (!create && !m_Stages.Any(k => k.Kind == stage))
+                return null;
             var s = Stage(stage);
             if (create && s.TimeSteps.Count == 0)
                 s.GetTimeStep(0, true);
             return s;
         }
 
-        /// <summary>Null when the stage has no time steps: the method has none of that kind.</summary>
         public IStage GetStage(SeparationMethodStage stage)
         {
-            var s = Stage(stage);
-            return s.TimeSteps.Count == 0 ? null : s;
+            return GetStage(stage, false);
         }
 
         public ITimeStep GetOrCreateTimeStep(MethodTime time)
@@ -179,7 +179,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
         /// <summary>
         /// Switches acquisition of a channel on (AcqOn at 0, AcqOff where the other channels stop, the
-        /// channel's property defaults into DeviceCommands) or off (those steps removed).
+        /// channel's property defaults into DeviceCommands where it has no step) or off (those steps removed).
         /// </summary>
         public void SetChannelActivated(IChannelDescription channel, bool activated)
         {
@@ -196,7 +196,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 PutStep(new SymbolStep(acqOn), SeparationMethodStage.TimeProgram, 0);
                 if (acqOff != null)
                     PutStep(new SymbolStep(acqOff), SeparationMethodStage.TimeProgram, offTimes.Count > 0 ? offTimes.Max() : DefaultAcqOffTime);
-                foreach (var property in symbol.Children.OfType<NumericProperty>().Where(p => p.Default.HasValue))
+                foreach (var property in symbol.Children.OfType<NumericProperty>().Where(p => p.Default.HasValue && FindStep(SeparationMethodStage.DeviceCommands, p) == null))
                     PutStep(new SymbolStep(property) { Value = property.Default }, SeparationMethodStage.DeviceCommands, 0);
             }
             else

@@ -71,11 +71,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
         }
 
-        /// <summary>The wizard's Finish: every page hears of it before the method is written.</summary>
-        public void Finish()
+        /// <summary>The wizard's Finish: every page hears of it, then the method is validated as before it is saved.</summary>
+        public MethodValidationArgs Finish()
         {
             foreach (var page in Editor.Models.SelectMany(m => m.Pages).ToList())
                 page.RaiseWizardFinish();
+            return Method.RaiseMethodValidation();
         }
 
         public void Close()
