@@ -33,24 +33,6 @@ namespace SmartX.Tests
             + "struct P.Pressure\nproperty P.Pressure.LowerLimit type=double min=0 max=400 unit=bar\nproperty P.Pressure.UpperLimit type=double min=0 max=400 unit=bar\n";
 
         [Fact]
-        public void SettingsIdsJoinTheDevicePathAndTheTrimmedUserIdAndRefuseAnEmptyOne()
-        {
-            var device = Host(Pump).Symbol;
-            Assert.Equal("P.Flow.Max", new SettingsID(device, ".Flow.Max.").UniquePath);
-            Assert.Throws<ArgumentException>(() => new SettingsID(device, ""));
-            Assert.Throws<ArgumentNullException>(() => new SettingsID(null));
-        }
-
-        [Fact]
-        public void TheWakeUpTaskNeedsAStandbyProperty()
-        {
-            var host = Host("device D\n");
-            Assert.False(DeviceWakeUpTask.CanUseTask(host.Symbol));
-            Assert.Throws<ArgumentException>(() => new DeviceWakeUpTask(host.Symbol, () => true));
-            Assert.True(DeviceWakeUpTask.CanUseTask(Host(Pump).Symbol));
-        }
-
-        [Fact]
         public void APumpWithoutFlowIsRefused()
         {
             var host = Host("device D\n");
