@@ -257,15 +257,16 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 return;
             var cell = m_Grid.Rows[e.RowIndex].Cells[e.ColumnIndex];
             string text = Convert.ToString(cell.Value, CultureInfo.InvariantCulture).Trim();
+            Row added = null;
             try
             {
                 if (e.RowIndex == m_Rows.Count)
                 {
-                    // Typed into the empty row: a row as AddRow makes it, which then takes the text.
+                    // Typed into the empty row: a row as AddRow makes it, which then takes the text (or goes again).
                     AddRow();
                     if (e.RowIndex == m_Rows.Count)
                         throw new FormatException("No channel is activated.");
-                    cell = m_Grid.Rows[e.RowIndex].Cells[e.ColumnIndex];
+                    added = m_Rows[e.RowIndex];
                 }
                 var row = m_Rows[e.RowIndex];
                 Edit(() =>
@@ -292,6 +293,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                     else
                     {
                         var step = row.Steps[e.ColumnIndex - 2];
+                        if (step == null)
+                            throw new FormatException(((Symbol)row.Channel.Symbol).Name + " has no " + m_Columns[e.ColumnIndex - 2].PropertyName + ".");
                         step.Value = text.Length == 0 ? (double?)null : ((NumericProperty)step.Symbol).DataType.Parse(text);
                     }
                 });
@@ -299,6 +302,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             }
             catch (FormatException ex)
             {
+                if (added != null)
+                    Edit(() => { foreach (var step in added.Steps.Where(s => s != null)) step.Remove(); });
                 Fill();
                 cell.ErrorText = ex.Message;
                 m_Errors.Add(cell);
