@@ -11,7 +11,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
 {
     /// <summary>
     /// The list shows the method's steps of the commands given, in their order in the stage; Add puts
-    /// the picked command right after the last of them (before steps the page put after them) (its parameters set to their defaults by ApplyParameterDefaultValues),
+    /// the picked command right after the last of them, before the steps the page put after them (its
+    /// parameters set to their defaults by ApplyParameterDefaultValues),
     /// Remove takes the selected step out. CommandListChanged tells the number of steps after each change.
     /// </summary>
     public class CommandListControl : UserControl
