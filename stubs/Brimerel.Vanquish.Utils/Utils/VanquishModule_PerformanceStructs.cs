@@ -135,10 +135,11 @@ namespace Brimerel.Vanquish.Utils
             long seconds;
             if (values.Length == 0 || !long.TryParse(values[0], out seconds) || seconds <= 0)
                 return;
+            // The device counts whole seconds: the time since its date is taken in whole seconds too.
             DateTime date = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(seconds);
             m_LastDate.Update(date.ToLocalTime().ToString("g"));
             if (m_Config.checkedPropertyInternalName == null)
-                m_Value.Property.Update(Math.Floor((DateTime.UtcNow - date).TotalSeconds / (m_Config.factor == 0 ? 1.0 : m_Config.factor)));
+                m_Value.Property.Update(Math.Floor(Math.Round((DateTime.UtcNow - date).TotalSeconds) / (m_Config.factor == 0 ? 1.0 : m_Config.factor)));
         }
     }
 
