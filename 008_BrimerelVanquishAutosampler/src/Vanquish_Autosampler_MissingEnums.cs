@@ -37,14 +37,16 @@ namespace Brimerel.Vanquish.Autosampler
         InjectionEnded = 0,
     }
 
+    /// <summary>The module's Valve command: the valve positions' values.</summary>
     public enum SetModuleValve_Mode
     {
-        Inject = 0,
+        Inject = (int)Modules.SamplerValvePositions.Inject,
     }
 
+    /// <summary>SyncWithPump's value when the injection is synced with the pump's stroke.</summary>
     public enum ESyncState
     {
-        SyncPump = 0,
+        SyncPump = (int)Modules.OnOffType.On,
     }
 
     public enum ERunModeStates

@@ -16,7 +16,7 @@ namespace Host
     /// driver's own default), calls InitPorts (where it has one), Init and Connect as the host does, then reads commands
     /// from COMMANDFILE or standard input: tree | get Device.Property | set Device.Property value |
     /// do Device.Command [name=value ...] | send text | wait seconds | preflight flags steps |
-    /// sequence POSITION ... | run SAMPLE | sequence end | broadcast NAME | quit.
+    /// sequence POSITION[@VOLUME] ... | run SAMPLE | sequence end | broadcast NAME | quit.
     /// Audit lines and what the host gets from the driver are printed as they come.
     /// </summary>
     public static class DriverVerb

@@ -1,5 +1,5 @@
-using Mivotor.Chromeleon.DDK;
 using System;
+using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 
 namespace Brimerel.Vanquish.Autosampler.Helper_Classes

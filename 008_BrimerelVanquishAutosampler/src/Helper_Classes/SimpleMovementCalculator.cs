@@ -1,6 +1,6 @@
-using Mivotor.Chromeleon.DDK;
 using System.Collections.Generic;
 using System.Threading;
+using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Autosampler.ChargerControl;
 using Brimerel.Vanquish.Autosampler.Interfaces;

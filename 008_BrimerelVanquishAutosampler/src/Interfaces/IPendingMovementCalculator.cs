@@ -1,6 +1,6 @@
-using Mivotor.Chromeleon.DDK;
 using System;
 
+using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 
 using Brimerel.Vanquish.Autosampler.ChargerControl;

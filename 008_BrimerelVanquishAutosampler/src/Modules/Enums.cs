@@ -346,8 +346,10 @@ namespace Brimerel.Vanquish.Autosampler.Modules
     MissingVialErrorOccurred = 254,
 
     SamplePrepErrorOccurred = 255,
-    SamplePrepFinished = 5,
-    Pending = 6,
+    /// <summary>The sampling has ended and the injection waits for its valve switch (the synced inject's state).</summary>
+    SamplePrepFinished = WaitingForInjectResponse,
+    /// <summary>No preparation has run the injection's program.</summary>
+    Pending = Idle,
   }
 
   /// <summary>

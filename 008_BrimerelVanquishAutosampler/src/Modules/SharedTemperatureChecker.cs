@@ -1,6 +1,6 @@
-using Mivotor.Chromeleon.DDK;
 using System.Collections.Generic;
 using System.Linq;
+using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Autosampler.Properties;
 using Brimerel.Vanquish.Utils;

@@ -1,9 +1,9 @@
-using Mivotor.Pump4000Utils;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
+using Mivotor.Pump4000Utils;
 using CmHelpers;
 using Brimerel.Vanquish.Utils;
 using Brimerel.Vanquish.Autosampler.Interfaces;

@@ -1,4 +1,3 @@
-using Mivotor.Pump4000Utils;
 using System.Collections.Generic;
 using System.Text;
 using System.Timers;
@@ -8,6 +7,7 @@ using Brimerel.Vanquish.Autosampler.Helper_Classes;
 using Brimerel.Vanquish.Autosampler.Interfaces;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
+using Mivotor.Pump4000Utils;
 using Brimerel.Vanquish.Autosampler.Properties;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;

@@ -1,10 +1,10 @@
 #region Using directives
 
-using Mivotor.Pump4000Utils;
 using System;
 using System.Collections.Generic;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
+using Mivotor.Pump4000Utils;
 using Brimerel.Vanquish.Autosampler.Helper_Classes;
 using Brimerel.Vanquish.Autosampler.Interfaces;
 using Brimerel.Vanquish.Autosampler.Properties;

@@ -338,22 +338,29 @@ namespace Mivotor.Chromeleon.Kit
         public SequencePreflight Sequence { get; private set; }
 
         /// <summary>
-        /// Starts a sequence of one sample per vial position: each sample's program is an Inject from its position
-        /// (a sample run, ready and pre-exec checked). The devices see the batch preflight, each sample, the sequence start.
+        /// Starts a sequence of one sample per vial, each "position" or "position@volume" (e.g. "R:A2@5"): each sample's
+        /// program is an Inject from its position, with its volume where one is given (a sample run, ready and pre-exec
+        /// checked; its program time is that of its last step). The devices see the batch preflight, each sample, the sequence start.
         /// </summary>
-        public void StartSequence(IList<string> positions)
+        public void StartSequence(IList<string> vials)
         {
             var samples = new List<SamplePreflight>();
-            for (int i = 0; i < positions.Count; i++)
+            for (int i = 0; i < vials.Count; i++)
             {
+                string[] vial = vials[i].Split('@');
                 var steps = new List<IProgramStep>();
                 foreach (Device device in Devices)
                     if (device.InjectHandler != null)
                     {
                         Command inject = (Command)device.InjectHandler.InjectCommand;
-                        steps.Add(new CommandStep(new RetentionTime(0), inject, inject.ParseValues(new[] { "Position=" + positions[i] })));
+                        var values = new List<string> { "Position=" + vial[0] };
+                        if (vial.Length > 1)
+                            values.Add("Volume=" + vial[1]);
+                        steps.Add(new CommandStep(new RetentionTime(0), inject, inject.ParseValues(values)));
                     }
-                samples.Add(new SamplePreflight(i + 1, positions[i], new RunContext(false, true, true, false, steps) { IsSample = true }));
+                RunContext context = new RunContext(false, true, true, false, steps) { IsSample = true, ProgramTime = new RetentionTime(0) };
+                samples.Add(new SamplePreflight(i + 1, vial[0], context)
+                    { InjectVolume = vial.Length > 1 ? double.Parse(vial[1], CultureInfo.InvariantCulture) : 0 });
             }
             Sequence = new SequencePreflight(samples);
             foreach (Device device in Devices)

@@ -44,9 +44,9 @@ namespace Mivotor.Chromeleon.Kit
         public string AbortedSample { get; private set; }
         public InjectHandler InjectHandler { get; private set; }
 
-        public IInjectHandler CreateInjectHandler(ITypeDouble speedType, ITypeInt volumeType)
+        public IInjectHandler CreateInjectHandler(ITypeDouble volumeType, ITypeInt positionType)
         {
-            InjectHandler = new InjectHandler(this, (DoubleType)speedType, (IntType)volumeType);
+            InjectHandler = new InjectHandler(this, (DoubleType)volumeType, (IntType)positionType);
             return InjectHandler;
         }
 

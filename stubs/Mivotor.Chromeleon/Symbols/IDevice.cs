@@ -45,7 +45,8 @@ namespace Mivotor.Chromeleon.Symbols
         event BroadcastEventHandler OnBroadcast;
         event BroadcastEventHandler OnPreflightBroadcast;
         event SamplePreflightEventHandler OnBatchPreflightSample;
-        IInjectHandler CreateInjectHandler(ITypeDouble speedType, ITypeInt volumeType);
+        /// <summary>A sampler's Inject command with its Position and Volume, and the Position and Volume properties.</summary>
+        IInjectHandler CreateInjectHandler(ITypeDouble volumeType, ITypeInt positionType);
         /// <summary>While true the host waits, up to TerminationTimeout seconds, before it ends the sample.</summary>
         bool DelayTermination { get; set; }
         int TerminationTimeout { get; set; }
