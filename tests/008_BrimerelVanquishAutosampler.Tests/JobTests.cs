@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Kit;
 using Xunit;
 
@@ -17,17 +18,22 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             public readonly StringWriter Output = new StringWriter();
             public readonly Ddk Ddk;
 
-            public Host(Func<string, string> configure = null)
+            public Host(Func<string, string> configure = null, Action<Ddk> beforeInit = null)
             {
+                // The driver's log holds what it sends to the device.
+                Environment.SetEnvironmentVariable("DRIVER_LOG", "1");
                 Ddk = new Ddk(TextWriter.Synchronized(Output));
                 if (configure != null)
                     Driver.Configuration = configure(Driver.Configuration);
+                if (beforeInit != null)
+                    beforeInit(Ddk);
                 Driver.InitPorts(Ddk);
                 Driver.Init(Ddk);
                 Driver.Connect();
             }
 
             public bool Audited(string text) { return Ddk.AuditTrail.Any(line => line.Contains(text)); }
+            public bool Sent(string command) { return Output.ToString().Contains("COMM: S: <" + command + ">"); }
 
             public void Dispose()
             {
@@ -63,8 +69,9 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         {
             using (Host host = new Host())
             {
-                host.Ddk.RunCommand("Sampler_1.Inject", "Position=1", "Volume=5");
+                host.Ddk.RunCommand("Sampler_1.Inject", "Position=R:A2", "Volume=0.5");
                 Assert.True(WaitFor(() => host.Output.ToString().Contains("inject response from Sampler_1"), 40));
+                Assert.True(host.Sent("Sampler.Volume=500") && host.Sent("Sampler.Position=65794"));
                 Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler_1.Ready").StartsWith("1"), 5));
             }
         }
@@ -90,18 +97,47 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         }
 
         [Fact]
-        public void UserDefinedProgramAndServiceCodeRun()
+        public void UserDefinedProgramIsSentAndExecutedAndServiceCodeRuns()
         {
             using (Host host = new Host())
             {
                 host.Ddk.RunCommand("Sampler_1.UDP_Begin");
                 host.Ddk.RunCommand("Sampler_1.UDP_Wait", "Duration=0.1");
+                host.Ddk.RunCommand("Sampler_1.UDP_NeedleWash");
                 host.Ddk.RunCommand("Sampler_1.UDP_End");
+                host.Ddk.RunCommand("Sampler_1.UDP_Execute");
+                Assert.True(WaitFor(() => host.Sent("Sampler.UdpExecute"), 10));
+                Assert.True(host.Sent("Sampler.UdpBegin=0") && host.Sent("Sampler.UdpWait=100") && host.Sent("Sampler.UdpEnd"));
                 host.Ddk.RunCommand("Sampler_Service.GetServiceCode");
                 Assert.True(WaitFor(() => host.Audited("service code result"), 10));
             }
         }
-    
+
+        [Fact]
+        public void StrokeSyncedInjectionSwitchesTheValveAtThePumpsSyncPoint()
+        {
+            Port port = null;
+            using (Host host = new Host(config => config.Replace("<Parameter name=\"HPG Sync\">",
+                "<Parameter name=\"Pump Stroke Sync Port\">PumpStroke</Parameter><Parameter name=\"HPG Sync\">"),
+                ddk => port = (Port)ddk.CreatePumpStrokePort(new Pump(), "PumpStroke")))
+            {
+                Assert.StartsWith("1", host.Ddk.GetValue("Sampler_1.SyncWithPump"));
+                host.Ddk.RunCommand("Sampler_1.Inject", "Position=R:A1", "Volume=5");
+                Assert.True(WaitFor(() => host.Output.ToString().Contains("initiate waiting for synchronized valve switch"), 40));
+                Assert.True(host.Sent("Sampler.FinalInjValveSwitch=0"));
+                Thread.Sleep(500);
+                Assert.False(host.Output.ToString().Contains("inject response from Sampler_1"));
+                port.FireSyncPoint();
+                Assert.True(WaitFor(() => host.Output.ToString().Contains("inject response from Sampler_1"), 10));
+                Assert.True(host.Sent("Sampler.Valve=2"));
+            }
+        }
+
+        private sealed class Pump : IPortProvidingDriver
+        {
+            public void InitPorts(IDDK ddk) { }
+        }
+
         [Fact]
         public void ChargerConnectsScansAndReadsItsEventLog()
         {
@@ -140,11 +176,40 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         }
     
         [Fact]
-        public void SequenceStartChecksEachSampleAgainstTheTrays()
+        public void MyInjectThenPrepareNextInjectionSendsTheNextVialsPositionAndVolume()
         {
             using (Host host = new Host())
             {
-                host.Ddk.StartSequence(new[] { "1", "2" });
+                host.Ddk.StartSequence(new[] { "R:A2@5", "R:A3@7.5" });
+                host.Ddk.RunCommand("Sampler_1.MyInject");
+                Thread.Sleep(1000);
+                host.Ddk.RunCommand("Sampler_1.PrepareNextInjection");
+                Assert.True(WaitFor(() => host.Sent("Sampler.Inject=65795,7500"), 10));
+                Assert.True(host.Audited("sample preparation started: R:A3, 7.5"));
+                // The prepared injection's own user-defined program is not sent again.
+                host.Ddk.RunCommand("Sampler_1.UDP_Begin");
+                Assert.True(host.Audited("UDP_Begin was processed already"));
+                host.Ddk.EndSequence();
+            }
+        }
+
+        [Fact]
+        public void PreparedSampleIsInjectedBySwitchingTheValveAndTheLastOneIsNotPrepared()
+        {
+            using (Host host = new Host())
+            {
+                host.Ddk.StartSequence(new[] { "R:A2@5", "G:B4@3" });
+                host.Ddk.RunCommand("Sampler_1.MyInject");
+                Thread.Sleep(1000);
+                host.Ddk.RunCommand("Sampler_1.PrepareNextInjection");
+                Assert.True(WaitFor(() => host.Output.ToString().Contains("R: <Sampler.Inject=OK>"), 40));
+                Thread.Sleep(500);
+                host.Ddk.RunSample(2);
+                Assert.True(WaitFor(() => host.Output.ToString().Contains("inject response from Sampler_1"), 10));
+                Assert.True(host.Sent("Sampler.Inject=131588,3000") && host.Sent("Sampler.Valve=2"));
+                host.Ddk.RunCommand("Sampler_1.MyInject");
+                host.Ddk.RunCommand("Sampler_1.PrepareNextInjection");
+                Assert.True(host.Audited("skip prep last sample"));
                 host.Ddk.EndSequence();
             }
         }
