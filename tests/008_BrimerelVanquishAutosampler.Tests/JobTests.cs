@@ -82,7 +82,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             using (Host host = new Host())
             {
                 host.Ddk.RunCommand("Sampler_1.Wash");
-                Assert.True(WaitFor(() => host.Audited("wash ended"), 10));
+                Assert.True(WaitFor(() => host.Audited("Wash ended"), 10));
             }
         }
 
@@ -92,7 +92,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             using (Host host = new Host())
             {
                 host.Ddk.RunCommand("Sampler.Reset");
-                Assert.True(WaitFor(() => host.Audited("scanning carousel ok"), 10));
+                Assert.True(WaitFor(() => host.Audited("Scanning the carousel: OK"), 10));
             }
         }
 
@@ -109,7 +109,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 Assert.True(WaitFor(() => host.Sent("Sampler.UdpExecute"), 10));
                 Assert.True(host.Sent("Sampler.UdpBegin=0") && host.Sent("Sampler.UdpWait=100") && host.Sent("Sampler.UdpEnd"));
                 host.Ddk.RunCommand("Sampler_Service.GetServiceCode");
-                Assert.True(WaitFor(() => host.Audited("service code result"), 10));
+                Assert.True(WaitFor(() => host.Audited("Service code result"), 10));
             }
         }
 
@@ -143,9 +143,9 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         {
             using (Host host = new Host(config => config.Replace("\"Charger\">false<", "\"Charger\">true<")))
             {
-                Assert.True(host.Audited("end inventory scan"));
+                Assert.True(host.Audited("Charger inventory scan ended"));
                 host.Ddk.RunCommand("Charger.ReadChargerEventLog");
-                Assert.True(WaitFor(() => host.Ddk.AuditTrail.Count(line => line.Contains("read service logs end")) == 2, 10));
+                Assert.True(WaitFor(() => host.Ddk.AuditTrail.Count(line => line.Contains("Reading the charger's service logs ended")) == 2, 10));
                 host.Ddk.RunCommand("Charger.Stop");
                 Assert.True(host.Audited("Emergency stop"));
             }
@@ -160,7 +160,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 host.Ddk.RunCommand("Sampler.PrepareExternalTransfer", "Position=Green");
                 Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler.ExternalRackTransferStatus").StartsWith("2"), 10));
                 host.Ddk.RunCommand("Sampler.ExternalTransferCompleted");
-                Assert.True(WaitFor(() => host.Audited("rack transfer transfer completed"), 10));
+                Assert.True(WaitFor(() => host.Audited("Rack transfer: transfer completed"), 10));
             }
         }
     
@@ -185,7 +185,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 Thread.Sleep(1000);
                 host.Ddk.RunCommand("Sampler_1.PrepareNextInjection");
                 Assert.True(WaitFor(() => host.Sent("Sampler.Inject=65795,7500"), 10));
-                Assert.True(host.Audited("sample preparation started: R:A3, 7.5"));
+                Assert.True(host.Audited("Sample preparation started: position R:A3, volume 7.5"));
                 // The prepared injection's own user-defined program is not sent again.
                 host.Ddk.RunCommand("Sampler_1.UDP_Begin");
                 Assert.True(host.Audited("UDP_Begin was processed already"));
@@ -209,7 +209,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 Assert.True(host.Sent("Sampler.Inject=131588,3000") && host.Sent("Sampler.Valve=2"));
                 host.Ddk.RunCommand("Sampler_1.MyInject");
                 host.Ddk.RunCommand("Sampler_1.PrepareNextInjection");
-                Assert.True(host.Audited("skip prep last sample"));
+                Assert.True(host.Audited("Preparation skipped: this is the last sample"));
                 host.Ddk.EndSequence();
             }
         }
