@@ -15,14 +15,16 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         private sealed class Host : IDisposable
         {
             public readonly VanquishSampler Driver = new VanquishSampler();
-            public readonly StringWriter Output = new StringWriter();
+            private readonly StringWriter m_Output = new StringWriter();
+            private readonly TextWriter m_Writer;
             public readonly Ddk Ddk;
 
             public Host(Func<string, string> configure = null, Action<Ddk> beforeInit = null)
             {
                 // The driver's log holds what it sends to the device.
                 Environment.SetEnvironmentVariable("DRIVER_LOG", "1");
-                Ddk = new Ddk(TextWriter.Synchronized(Output));
+                m_Writer = TextWriter.Synchronized(m_Output);
+                Ddk = new Ddk(m_Writer);
                 if (configure != null)
                     Driver.Configuration = configure(Driver.Configuration);
                 if (beforeInit != null)
@@ -33,7 +35,9 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             }
 
             public bool Audited(string text) { return Ddk.AuditTrail.Any(line => line.Contains(text)); }
-            public bool Sent(string command) { return Output.ToString().Contains("COMM: S: <" + command + ">"); }
+            /// <summary>What the host printed so far (read under the writer's lock: the driver's threads write meanwhile).</summary>
+            public string Output { get { lock (m_Writer) return m_Output.ToString(); } }
+            public bool Sent(string command) { return Output.Contains("COMM: S: <" + command + ">"); }
 
             public void Dispose()
             {
@@ -70,7 +74,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             using (Host host = new Host())
             {
                 host.Ddk.RunCommand("Sampler_1.Inject", "Position=R:A2", "Volume=0.5");
-                Assert.True(WaitFor(() => host.Output.ToString().Contains("inject response from Sampler_1"), 40));
+                Assert.True(WaitFor(() => host.Output.Contains("inject response from Sampler_1"), 40));
                 Assert.True(host.Sent("Sampler.Volume=500") && host.Sent("Sampler.Position=65794"));
                 Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler_1.Ready").StartsWith("1"), 5));
             }
@@ -123,12 +127,12 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             {
                 Assert.StartsWith("1", host.Ddk.GetValue("Sampler_1.SyncWithPump"));
                 host.Ddk.RunCommand("Sampler_1.Inject", "Position=R:A1", "Volume=5");
-                Assert.True(WaitFor(() => host.Output.ToString().Contains("initiate waiting for synchronized valve switch"), 40));
+                Assert.True(WaitFor(() => host.Output.Contains("initiate waiting for synchronized valve switch"), 40));
                 Assert.True(host.Sent("Sampler.FinalInjValveSwitch=0"));
                 Thread.Sleep(500);
-                Assert.False(host.Output.ToString().Contains("inject response from Sampler_1"));
+                Assert.DoesNotContain("inject response from Sampler_1", host.Output);
                 port.FireSyncPoint();
-                Assert.True(WaitFor(() => host.Output.ToString().Contains("inject response from Sampler_1"), 10));
+                Assert.True(WaitFor(() => host.Output.Contains("inject response from Sampler_1"), 10));
                 Assert.True(host.Sent("Sampler.Valve=2"));
             }
         }
@@ -202,10 +206,10 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 host.Ddk.RunCommand("Sampler_1.MyInject");
                 Thread.Sleep(1000);
                 host.Ddk.RunCommand("Sampler_1.PrepareNextInjection");
-                Assert.True(WaitFor(() => host.Output.ToString().Contains("R: <Sampler.Inject=OK>"), 40));
+                Assert.True(WaitFor(() => host.Output.Contains("R: <Sampler.Inject=OK>"), 40));
                 Thread.Sleep(500);
                 host.Ddk.RunSample(2);
-                Assert.True(WaitFor(() => host.Output.ToString().Contains("inject response from Sampler_1"), 10));
+                Assert.True(WaitFor(() => host.Output.Contains("inject response from Sampler_1"), 10));
                 Assert.True(host.Sent("Sampler.Inject=131588,3000") && host.Sent("Sampler.Valve=2"));
                 host.Ddk.RunCommand("Sampler_1.MyInject");
                 host.Ddk.RunCommand("Sampler_1.PrepareNextInjection");
