@@ -103,7 +103,7 @@ namespace Brimerel.Vanquish.Pump.Tests
             using (DriverHost host = new DriverHost())
             {
                 string reply;
-                host.Driver.OnSendReceive(host.Ddk, "<GetConfig><USBAdress>192.168.0.99</USBAdress></GetConfig>", out reply);
+                host.Driver.OnSendReceive(host.Ddk, "<GetConfig><USBAdress>127.0.0.1</USBAdress></GetConfig>", out reply);
                 Assert.Equal("<SendReceiveResponse><GetConfig><Error>true</Error></GetConfig></SendReceiveResponse>", reply);
             }
         }

@@ -44,7 +44,7 @@ namespace Brimerel.Vanquish.Pump.Tests
         {
             using (DriverHost host = new DriverHost(new VanquishIsocraticPump(), false,
                 "<Parameter name=\"Demo Mode\">true</Parameter>", "<Parameter name=\"Demo Mode\">false</Parameter>",
-                "<Parameter name=\"Address\"></Parameter>", "<Parameter name=\"Address\">192.168.0.99</Parameter>"))
+                "<Parameter name=\"Address\"></Parameter>", "<Parameter name=\"Address\">127.0.0.1</Parameter>"))
             {
                 Exception ex = Record.Exception(() => host.Driver.Connect());
                 Assert.NotNull(ex);

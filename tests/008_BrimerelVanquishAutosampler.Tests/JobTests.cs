@@ -173,9 +173,17 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         {
             using (Host host = new Host())
             {
-                Assert.DoesNotContain("tray{\"Green\"", host.Ddk.GetValue("Sampler_1.TrayDescription"));
+                // The green rack's tray follows its type: 102 holds 24 x 16 positions, 101 12 x 8.
+                Func<string> green = () =>
+                {
+                    string description = host.Ddk.GetValue("Sampler_1.TrayDescription");
+                    int start = description.IndexOf("tray{\"Green\";");
+                    return start < 0 ? "" : description.Substring(start, description.IndexOf("}}}}", start) - start);
+                };
                 host.Ddk.SetValue("Sampler.RackType_Green", "102");
-                Assert.True(WaitFor(() => host.Ddk.GetValue("Sampler_1.TrayDescription").Contains("tray{\"Green\""), 10));
+                Assert.True(WaitFor(() => green().Contains("rect{24;16;"), 10));
+                host.Ddk.SetValue("Sampler.RackType_Green", "101");
+                Assert.True(WaitFor(() => green().Contains("rect{12;8;"), 10));
             }
         }
     
