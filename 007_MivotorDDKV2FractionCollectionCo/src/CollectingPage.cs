@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.InternalComponents;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
@@ -281,7 +282,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
         {
             // The initial value lives in the DoNotUse stage at MethodTime.Initial.
             // DeleteInitialPropertyStep looks for the step in the same place.
-            Logic.SetNumericPropertyValue(symbol, SeparationMethodStage.DoNotUse, MethodTime.Initial, tubePositionValue);
+            Logic.SetNumericPropertyValue(symbol, SeparationMethodStage.DeviceCommands, MethodTime.Initial, tubePositionValue);
         }
 
         /// <summary>
@@ -297,7 +298,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
             // This assumes the DoNotUse stage has at least one time step; First() throws
             // otherwise. Only the first time step is searched.
-            var initialStep = m_EditMethod.Stages.GetStage(SeparationMethodStage.DoNotUse, true)
+            var initialStep = m_EditMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands, true)
                 .TimeSteps.First().SymbolSteps.FirstOrDefault(
                     delegate(ISymbolStep step)
                     {

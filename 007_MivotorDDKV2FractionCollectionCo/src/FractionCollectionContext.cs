@@ -230,7 +230,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             {
                 dlg.Title = Resources.SelectInjection;
                 dlg.PickButtonText = Resources.SelectInjection;
-                dlg.AddFilter(ItemTypeId.INJECTION);
+                dlg.AddFilter(ItemTypeId.Injection);
                 dlg.DefaultView = ObjectPickerView.LIST_DETAIL;
                 dlg.DisableChannelSelection = true;
                 dlg.InitialUrl = this.m_ParentUri;

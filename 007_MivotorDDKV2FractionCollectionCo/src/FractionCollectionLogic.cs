@@ -147,7 +147,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                 // Only the first time step of the Initial stage is searched, so values set at
                 // later method times are never read here. First() throws if that stage has no time
                 // step. Null when the symbol is not numeric or has no step there.
-                IStep step = editMethod.Stages.GetStage(SeparationMethodStage.Initial, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
+                IStep step = editMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
                     delegate(ISymbolStep step_)
                     {
                         return step_.Symbol == numericSymbol;
@@ -192,7 +192,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             {
                 // Unlike the instance overload, this only updates a step that already exists in
                 // the first Initial time step; when there is none, nothing is written.
-                IPropertyStep objectStep = editMethod.Stages.GetStage(SeparationMethodStage.Initial, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
+                IPropertyStep objectStep = editMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
                     delegate(ISymbolStep step)
                     {
                         return step.Symbol == numericSymbol;
@@ -313,7 +313,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             {
                 // Empty both when the channel has no string Name child and when the first Initial
                 // time step holds no value for it.
-                IPropertyStep step = _editMethod.Stages.GetStage(SeparationMethodStage.Initial, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
+                IPropertyStep step = _editMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
                     delegate(ISymbolStep step_)
                     {
                         return step_.Symbol == stringSymbol;
@@ -420,7 +420,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
            
             if (stringSymbol != null)
             {
-                IPropertyStep step = EditMethod.Stages.GetStage(SeparationMethodStage.Initial, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
+                IPropertyStep step = EditMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
                      delegate(ISymbolStep step_)
                      {
                          return step_.Symbol == stringSymbol;
@@ -796,7 +796,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
             // Only the first Initial time step is searched, for a ResponseTime symbol (name
             // compared case-insensitively) directly under the detector symbol.
-            foreach (ISymbolStep step in EditMethod.Stages.GetStage(SeparationMethodStage.Initial, true).TimeSteps.First().SymbolSteps)
+            foreach (ISymbolStep step in EditMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands, true).TimeSteps.First().SymbolSteps)
             {
                 // search the local acquisition symbol group
                 if (step.Symbol.Parent == selectedDetector.Symbol && String.Equals(step.Symbol.Name, ResponseTime, StringComparison.OrdinalIgnoreCase))
@@ -820,7 +820,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             INumericProperty numericSymbol = symbol as INumericProperty;
             if (numericSymbol != null)
             {
-                ISymbolStep step = EditMethod.Stages.GetStage(SeparationMethodStage.Initial, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
+                ISymbolStep step = EditMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands, true).TimeSteps.First().SymbolSteps.FirstOrDefault(
                     delegate(ISymbolStep step_)
                     {
                         return step_.Symbol == numericSymbol;
@@ -860,7 +860,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             double value = detectorResponseTime ?? 0.0;
             // When the detector has no response time, an existing value here is overwritten with
             // 0. The step is created at the Initial time when missing.
-            SetNumericPropertyValue(responseTimeSymbol, SeparationMethodStage.Initial, MethodTime.Initial, value);
+            SetNumericPropertyValue(responseTimeSymbol, SeparationMethodStage.DeviceCommands, MethodTime.Initial, value);
         }
 
         public double? GetDelayVolumeTubing()
@@ -925,7 +925,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                 return firstTimeStep.Time;
             }
 
-            IStage runStage = EditMethod.Stages.GetStage(SeparationMethodStage.Run, false);
+            IStage runStage = EditMethod.Stages.GetStage(SeparationMethodStage.TimeProgram, false);
 
             if (runStage != null)
             {

@@ -412,7 +412,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
             // The flag is set from the stage and not from the time, so a range starting at 0:00 in
             // RunStart still follows the run start.
-            if (property.TimeStep.Stage.StageType() == SeparationMethodStage.RunStart)
+            if (property.TimeStep.Stage.StageType() == SeparationMethodStage.StartRun)
             {
                 // If the start time is equal to the run start time, then set it even if it is 0:00.
                 fractionCollectionTimeRange.StartTimeIsStartRun = true;
@@ -427,7 +427,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
             // Marks the end as bound to run stop, so writing uses the current stop time and not
             // the stored minutes.
-            if (property.TimeStep.Stage.StageType() == SeparationMethodStage.RunStop)
+            if (property.TimeStep.Stage.StageType() == SeparationMethodStage.StopRun)
             {
                 // If the end time is equal to the run stop time, then set it.
                 fcTimeRange.EndTimeIsStopRun = true;
@@ -536,7 +536,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                 // Off writes only an Initial "No". Every existing range step then no longer
                 // matches a needed step and is deleted.
                 var propertyStepDesc = new PropertyStepDescription(m_SymbolCollectFractions,
-                    SeparationMethodStage.Initial, MethodTime.Initial, /*symbolValue*/cf_off);
+                    SeparationMethodStage.DeviceCommands, MethodTime.Initial, /*symbolValue*/cf_off);
                 neededPropertySteps.Add(propertyStepDesc);
                 return neededPropertySteps;
             }
@@ -587,10 +587,10 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             }
 
             MethodTime time = GetEndTime(timeRange);
-            SeparationMethodStage stageType = SeparationMethodStage.RunTime;
+            SeparationMethodStage stageType = SeparationMethodStage.TimeProgram;
             if (timeRange.EndTimeIsStopRun)
             {
-                stageType = SeparationMethodStage.RunStop;
+                stageType = SeparationMethodStage.StopRun;
             }
 
             // Optional: Symbol value = FlushOn: Off
@@ -654,11 +654,11 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             // A run-start range ignores StartTime and uses the run start time in the RunStart
             // stage.
             MethodTime time = MethodTime.FromMinutes(timeRange.StartTime.GetValueOrDefault());
-            SeparationMethodStage stageType = SeparationMethodStage.RunTime;
+            SeparationMethodStage stageType = SeparationMethodStage.TimeProgram;
             if (timeRange.StartTimeIsStartRun)
             {
                 time = m_RunStartTime;
-                stageType = SeparationMethodStage.RunStart;
+                stageType = SeparationMethodStage.StartRun;
             }
 
             // Optional Symbol value = FlushOn: On
@@ -829,7 +829,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
             // Symbol value = CollectPeriod: Time Value
             ISymbolStep initialSymbolStepCollectionPeriod =
-                m_EditMethod.Stages.GetStage(SeparationMethodStage.Initial, true)
+                m_EditMethod.Stages.GetStage(SeparationMethodStage.DeviceCommands, true)
                     .TimeSteps.First()
                     .SymbolSteps.FirstOrDefault(step => ReferenceEquals(step.Symbol, m_SymbolCollectPeriod));
 

@@ -19,7 +19,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             switch (stage.Name)
             {
                 case "InstrumentSetup":
-                    return SeparationMethodStage.InstrumentSetup;
+                    return SeparationMethodStage.DeviceCommands;
 
                 case "Equilibration":
                     return SeparationMethodStage.Equilibration;
@@ -37,8 +37,8 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                 case "StartRun":
                     return SeparationMethodStage.StartRun;
 
-                case "Run":
-                    return SeparationMethodStage.Run;
+                case "TimeProgram":
+                    return SeparationMethodStage.TimeProgram;
 
                 case "StopRun":
                     return SeparationMethodStage.StopRun;

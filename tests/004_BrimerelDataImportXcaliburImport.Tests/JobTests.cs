@@ -105,7 +105,7 @@ namespace XcaliburImportPlugin.Tests
                 var injection = Import.Injections(import.Run(new XcaliburRawImporter(), Import.Sample("pda.raw"))).Single();
                 var field = injection.Children.OfType<SpectralField>().Single();
                 Assert.Equal(new[] { 0.1, 0.2, 0.4 }, field.Writer.Spectra.Select(s => s.Key));
-                Assert.Equal(new[] { 1.5, 6.0, 2.5 }, field.Writer.Spectra[2].Value.Select(p => p.Value));
+                Assert.Equal(new[] { 1.5, 6.0, 2.5 }, field.Writer.Spectra[2].Value.Select(p => p.Y));
                 Assert.Equal(Resources.Axis_Label_Wavelength, field.Writer.Metadata.ScanAxis.Quantity);
             }
         }

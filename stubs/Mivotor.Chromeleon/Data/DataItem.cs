@@ -4,23 +4,22 @@ using System.IO;
 
 namespace Mivotor.Chromeleon.Data
 {
-    public interface IDataItem
+    public partial interface IDataItem
     {
-        string Name { get; }
     }
 
-    public interface IParentItem : IDataItem
+    public partial interface IParentItem : IDataItem
     {
-        IList<IDataItem> Children { get; }
+        IChildCollection Children { get; }
     }
 
-    public abstract class DataItem : IParentItem
+    public abstract partial class DataItem : IParentItem
     {
         /// <summary>The item version every current host reads.</summary>
         public static int CommonMinimumTypeVersion { get { return 1; } }
 
         public string Name { get; set; }
-        public IList<IDataItem> Children { get; } = new List<IDataItem>();
+        public IChildCollection Children { get; } = new ChildCollection();
 
         /// <summary>What the item holds, in one line.</summary>
         public virtual string Describe()

@@ -2,6 +2,7 @@
 using System;
 using System.Globalization;
 using System.Transactions;
+using Mivotor.Chromeleon.Common.DataTypes;
 
 namespace Mivotor.Chromeleon.Data
 {
@@ -11,17 +12,17 @@ namespace Mivotor.Chromeleon.Data
         public T Value { get; set; }
     }
 
-    public interface IInjection : IParentItem
+    public partial interface IInjection : IParentItem
     {
-        DataProperty<string> Position { get; }
-        /// <summary>The sample type (SampleType as a number).</summary>
-        DataProperty<double?> Type { get; }
-        DataProperty<string> Comment { get; }
-        DataProperty<int?> Status { get; }
-        DataProperty<DateTime?> InjectTime { get; }
-        IParentItem Parent { get; set; }
-        IProcessingMethod ProcessingMethod { get; set; }
-        IInjectionImport CreateImportInterface();
+    }
+
+    public static class InjectionImportExtensions
+    {
+        /// <summary>The import interface of an injection the host made.</summary>
+        public static IInjectionImport CreateImportInterface(this IInjection injection)
+        {
+            return ((Injection)injection).CreateImportInterface();
+        }
     }
 
     /// <summary>Writes an imported injection and its data into the store.</summary>
@@ -38,29 +39,21 @@ namespace Mivotor.Chromeleon.Data
         Blank,
     }
 
-    public class Injection : DataItem, IInjection
+    public partial class Injection : DataItem, IInjection
     {
-        private IParentItem m_Parent;
-
         public Injection(string name)
         {
             Name = name;
         }
 
-        public DataProperty<string> Position { get; } = new DataProperty<string>();
-        public DataProperty<double?> Type { get; } = new DataProperty<double?>();
-        public DataProperty<string> Comment { get; } = new DataProperty<string>();
-        public DataProperty<int?> Status { get; } = new DataProperty<int?>();
-        public DataProperty<DateTime?> InjectTime { get; } = new DataProperty<DateTime?>();
+        public StringValue Position { get; set; } = new StringValue();
+        public NumericValue Type { get; set; } = new NumericValue();
+        public StringValue Comment { get; set; } = new StringValue();
+        public NumericValue Status { get; set; } = new NumericValue();
+        public DateTimeOffsetValue InjectTime { get; set; } = new DateTimeOffsetValue();
         public IProcessingMethod ProcessingMethod { get; set; }
         /// <summary>Set by Commit: the cache transaction scope (numbered as opened) it was written in, 0 outside one.</summary>
         public int? CommittedInScope { get; private set; }
-
-        public IParentItem Parent
-        {
-            get { return m_Parent; }
-            set { Reparent(this, ref m_Parent, value); }
-        }
 
         public IInjectionImport CreateImportInterface()
         {

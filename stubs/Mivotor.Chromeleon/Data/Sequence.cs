@@ -5,7 +5,6 @@ namespace Mivotor.Chromeleon.Data
 {
     public interface ISequence : IParentItem
     {
-        IParentItem Parent { get; set; }
         ProcessingMethodCollection ProcessingMethods { get; }
         ICollection<IInjection> Injections { get; }
     }
@@ -17,19 +16,11 @@ namespace Mivotor.Chromeleon.Data
 
     public class Sequence : DataItem, ISequence
     {
-        private IParentItem m_Parent;
-
         public Sequence()
         {
             Name = "Sequence";
             ProcessingMethods = new ProcessingMethodCollection(this);
             Injections = new InjectionCollection(this);
-        }
-
-        public IParentItem Parent
-        {
-            get { return m_Parent; }
-            set { Reparent(this, ref m_Parent, value); }
         }
 
         public ProcessingMethodCollection ProcessingMethods { get; private set; }

@@ -18,5 +18,6 @@ namespace Mivotor.Chromeleon.Help
         UvPageChannels = 16400100,
         Ioc_IntroQD = 10400100,
         EQCACODT_Ovw_GdInSETwnIndividualComponents_VWDChannel = 16500300,
+        FractionCollectionPreview = 16700100,
     }
 }

@@ -10,12 +10,12 @@ namespace Mivotor.Chromeleon.RawData
     {
         public DataPoint(double time, double value)
         {
-            Time = time;
-            Value = value;
+            X = time;
+            Y = value;
         }
 
-        public double Time { get; private set; }
-        public double Value { get; private set; }
+        public double X { get; private set; }
+        public double Y { get; private set; }
     }
 
     public class DataPointList : List<DataPoint>
@@ -64,10 +64,11 @@ namespace Mivotor.Chromeleon.RawData
         public bool IsContinuous { get; set; }
         public string DriverId { get; set; }
         public string DetectorDevice { get; set; }
+        public double Level { get; set; }
     }
 
     /// <summary>Reads a signal's points as they are handed in.</summary>
-    public class NativeSignalReader
+    public partial class NativeSignalReader
     {
         public NativeSignalReader(DataPointList points, SignalMetadata metadata)
         {
@@ -80,16 +81,22 @@ namespace Mivotor.Chromeleon.RawData
     }
 
     /// <summary>A 2D signal, stored below its injection.</summary>
-    public class Signal : DataItem
+    public class Signal : DataItem, ISignal
     {
+        private readonly IInjection m_Injection;
+
         public Signal(NativeSignalReader reader, IInjection injection)
         {
+            m_Injection = injection;
             Reader = reader;
             Name = reader.Metadata.ChannelName;
             injection.Children.Add(this);
         }
 
         public NativeSignalReader Reader { get; private set; }
+        public ISignalReader SignalReader { get { return Reader; } }
+        public SignalMetadata Metadata { get { return Reader.Metadata; } }
+        public IChromatogram Chromatogram { get { return new Chromatogram(m_Injection, new Channel(Name), this, null); } }
 
         public override string Describe()
         {
@@ -101,7 +108,7 @@ namespace Mivotor.Chromeleon.RawData
 
         internal static string Point(DataPoint point)
         {
-            return "(" + point.Time.ToString(CultureInfo.InvariantCulture) + ", " + point.Value.ToString(CultureInfo.InvariantCulture) + ")";
+            return "(" + point.X.ToString(CultureInfo.InvariantCulture) + ", " + point.Y.ToString(CultureInfo.InvariantCulture) + ")";
         }
     }
 }

@@ -35,5 +35,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         Setup,
         /// <summary>The defaults a new method starts with.</summary>
         Defaults,
+        UserDefined,
+        OnlineMethod,
     }
 }

@@ -11,5 +11,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         bool HasTimedSteps(ISymbol symbol);
         /// <summary>True when a stage before the run holds a step of the symbol.</summary>
         bool HasInitialSteps(ISymbol symbol);
+        /// <summary>The property's value from start to stop, or null when it is not set or changes in between.</summary>
+        double? GetConstantValue(INumericProperty property, Symbols.MethodTime start, Symbols.MethodTime stop);
     }
 }

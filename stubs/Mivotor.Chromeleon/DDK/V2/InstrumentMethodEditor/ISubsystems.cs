@@ -13,6 +13,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
     public interface IPumpDescription
     {
         IDevice DeviceSymbol { get; }
+        IPumpPropertyDescription FlowProperty { get; }
+    }
+
+    /// <summary>A property of a pump as the subsystem describes it.</summary>
+    public interface IPumpPropertyDescription
+    {
+        INumericProperty Property { get; }
     }
 
     public interface IInjectorDeviceCollection : IEnumerable<IInjectorDevice>

@@ -19,10 +19,18 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor
         InjectPreparation,
         /// <summary>The column's equilibration before the injection; its start may move.</summary>
         Equilibration,
+        /// <summary>The mass spectrometer's synchronisation before the injection.</summary>
+        MSSync,
+        /// <summary>The injection.</summary>
+        Inject,
+        /// <summary>The start of the run (its steps at time zero).</summary>
+        StartRun,
         /// <summary>A data acquisition stage of its own, which methods made here do not have.</summary>
         Acquisition,
         /// <summary>The timed steps of the run.</summary>
         TimeProgram,
+        /// <summary>The end of the run (its steps at the run time).</summary>
+        StopRun,
         /// <summary>The steps after the run, up to the end of the method.</summary>
         PostRun,
         /// <summary>The steps of a smart startup method (SmartX).</summary>

@@ -6,7 +6,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
     public interface IValueExpression
     {
         /// <summary>The number, when the expression is a numeric constant; else null.</summary>
-        double? ValueAsConstantDouble { get; }
+        double? ValueAsConstantDouble { get; set; }
         /// <summary>The text, when the expression is a constant; else null.</summary>
         string ValueAsConstantString { get; }
         string Format(ExpressionFormatOptions options);

@@ -10,6 +10,9 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols
 
         public static readonly MethodTime Zero = new MethodTime(0, KindTime);
         public static readonly MethodTime Initial = new MethodTime(0, KindInitial);
+        /// <summary>Earlier and later than any time of a method.</summary>
+        public static readonly MethodTime Minimum = new MethodTime(double.MinValue, KindTime);
+        public static readonly MethodTime Maximum = new MethodTime(double.MaxValue, KindTime);
 
         private readonly double m_Minutes;
         private readonly int m_Kind;

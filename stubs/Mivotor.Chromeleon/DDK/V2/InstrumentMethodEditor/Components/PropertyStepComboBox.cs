@@ -35,7 +35,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 Items.AddRange(property.DataType.Values.Select(v => (object)property.DataType.ToString(v)).ToArray());
             else if (property != null && property.DataType.DiscreteValues != null)
                 Items.AddRange(property.DataType.DiscreteValues.Select(v => (object)v.Name).ToArray());
-            return new PropertyStepTextController(page, this, SymbolPath);
+            return new PropertyStepComboBoxController(page, this, SymbolPath);
         }
     }
 }

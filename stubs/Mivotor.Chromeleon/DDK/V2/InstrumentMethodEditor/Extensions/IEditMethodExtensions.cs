@@ -8,6 +8,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Extensions
         IEditMethodInfo EditMethodInfo { get; }
         /// <summary>How the instrument's modules are connected, or null when the host does not know.</summary>
         IFluidicsInformation FluidicsInformation { get; }
+        /// <summary>Where the method is stored (its sequence), or null.</summary>
+        System.Uri ParentLocation { get; }
     }
 
     public interface IFluidicsInformation

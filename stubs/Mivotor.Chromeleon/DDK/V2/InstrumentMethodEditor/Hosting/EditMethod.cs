@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, IChromeleonTypes, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
+    public partial class EditMethod : IEditMethod, IMethodStages, IMethodQueries, IChromeleonTypes, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
     {
         /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
         public const double DefaultAcqOffTime = 10.0;

@@ -66,7 +66,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             OnApplyInjectorSelection?.Invoke(injector, new InjectorSelectionChangeArgs(injector.Selected ? DeviceSelectionChangeContext.AddDevice : DeviceSelectionChangeContext.RemoveDevice, true));
         }
 
-        private class PumpDescription : IPumpDescription
+        private class PumpDescription : IPumpDescription, IPumpPropertyDescription
         {
             public PumpDescription(ISymbol device)
             {
@@ -74,8 +74,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
 
             public IDevice DeviceSymbol { get; private set; }
+            public IPumpPropertyDescription FlowProperty { get { return this; } }
+            public INumericProperty Property { get { return Symbols.DeviceHelper.GenericPump.GetFlowSymbol(DeviceSymbol); } }
         }
         IDetectorCollection IDataAcquisitionComponent.Detectors { get { return this; } }
+
+        IEnumerator<IDetector> IEnumerable<IDetector>.GetEnumerator()
+        {
+            return Detectors.Cast<IDetector>().GetEnumerator();
+        }
 
         public IChannelDescription CreateChannelDescription(IDevice device)
         {

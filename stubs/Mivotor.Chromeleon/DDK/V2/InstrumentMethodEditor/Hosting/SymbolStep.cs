@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SymbolStep(ISymbol symbol)
         {
             Symbol = symbol;
-            m_Expression = new StepExpression(this, (symbol as NumericProperty)?.DataType);
+            m_Expression = symbol is IStringProperty ? (StepExpression)new StringStepExpression(this) : new NumericStepExpression(this, (symbol as NumericProperty)?.DataType);
         }
 
         public ISymbol Symbol { get; private set; }
@@ -80,13 +80,30 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         /// <summary>The step's value as a symbol value and as an expression: a number is kept as Value, other text as Text.</summary>
-        private class StepExpression : INumericSymbolValue, IValueExpression, ICommandParameterValue
+        /// <summary>A text property's value: its text.</summary>
+        private class StringStepExpression : StepExpression, IStringSymbolValue
+        {
+            public StringStepExpression(SymbolStep step) : base(step, null)
+            {
+            }
+
+            string IStringSymbolValue.Value { get { return BindingValue; } }
+        }
+
+        private class NumericStepExpression : StepExpression, INumericSymbolValue
+        {
+            public NumericStepExpression(SymbolStep step, NumericType type) : base(step, type)
+            {
+            }
+        }
+
+        private abstract class StepExpression : ISymbolValue, IValueExpression, ICommandParameterValue
         {
             private readonly SymbolStep m_Step;
             private readonly NumericType m_Type;
             private readonly ConstraintError m_Error = new ConstraintError();
 
-            public StepExpression(SymbolStep step, NumericType type)
+            protected StepExpression(SymbolStep step, NumericType type)
             {
                 m_Step = step;
                 m_Type = type;
@@ -121,7 +138,11 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 set { Parse(value, ExpressionParseOptions.BindingValues); }
             }
 
-            public double? ValueAsConstantDouble { get { return m_Step.Value; } }
+            public double? ValueAsConstantDouble
+            {
+                get { return m_Step.Value; }
+                set { Value = value; }
+            }
 
             public string ValueAsConstantString
             {
@@ -219,7 +240,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             public INumericParameter Symbol { get { return (m_Step.Symbol as Symbol)?.Children.OfType<INumericParameter>().ElementAtOrDefault(m_Index); } }
             public ISymbolValue SymbolValue { get { return m_Step.m_Expression; } }
             public IValueExpression ValueExpression { get { return this; } }
-            public double? ValueAsConstantDouble { get { double value; return double.TryParse(ValueAsConstantString, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : (double?)null; } }
+            public double? ValueAsConstantDouble
+            {
+                get { double value; return double.TryParse(ValueAsConstantString, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : (double?)null; }
+                set { Parse(value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : ""); }
+            }
+
             public string ValueAsConstantString { get { var words = Words(); return m_Index < words.Count ? words[m_Index] : null; } }
 
             public string BindingValue

@@ -41,6 +41,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return property.DataType.TryParse(text, out value, null);
         }
 
+        /// <summary>Checks text typed for the value without writing it; the validation state says how it went.</summary>
+        public ParseResult Check(string text)
+        {
+            var result = ValidateValue(text);
+            ValidationState = new ValidationState(!result.Success, result.Success ? null : result.ErrorMessage);
+            return result;
+        }
+
         public SymbolStep Step
         {
             get

@@ -27,7 +27,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 m_Steps.RemoveAt(m_Steps.Count - 1);
             ((Stage)Stage).TimeSteps.Remove(this);
         }
-        MethodTime ITimeStep.Time { get { return MethodTime.FromMinutes(Time); } }
+        /// <summary>The device settings before the run stand at the initial time; other steps at their minutes.</summary>
+        MethodTime ITimeStep.Time { get { return ((Stage)Stage).Kind == SeparationMethodStage.DeviceCommands ? MethodTime.Initial : MethodTime.FromMinutes(Time); } }
 
         /// <summary>Keeps each step's Owner and tells the method of every change.</summary>
         private class StepList : Collection<ISymbolStep>, ISymbolStepCollection

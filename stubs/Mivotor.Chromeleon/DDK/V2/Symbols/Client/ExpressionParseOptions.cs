@@ -14,5 +14,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         Validate = 8,
         /// <summary>Read a number in the data type the step has now.</summary>
         UseCurrentDataType = 16,
+        Strict = 32,
+        CheckForLegalValue = 64,
     }
 }

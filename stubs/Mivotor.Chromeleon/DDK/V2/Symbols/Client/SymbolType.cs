@@ -23,5 +23,7 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.Client
         Option,
         /// <summary>A 3D (spectral) trace.</summary>
         LCTrace,
+        Group,
+        DeviceList,
     }
 }

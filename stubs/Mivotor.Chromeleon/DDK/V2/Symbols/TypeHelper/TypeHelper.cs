@@ -44,6 +44,19 @@ namespace Mivotor.Chromeleon.DDK.V2.Symbols.TypeHelper
             return numeric == null ? value : Math.Round(value, numeric.Digits, MidpointRounding.AwayFromZero);
         }
 
+        /// <summary>The value converted from one unit into another of the same kind; false for units that don't convert.</summary>
+        public static bool TryConvertUnit(string fromUnit, string toUnit, double value, out double result)
+        {
+            result = value;
+            if (string.Equals(fromUnit, toUnit, StringComparison.OrdinalIgnoreCase))
+                return true;
+            KeyValuePair<string, double> from, to;
+            if (!Units.TryGetValue(fromUnit ?? "", out from) || !Units.TryGetValue(toUnit ?? "", out to) || from.Key != to.Key)
+                return false;
+            result = value * from.Value / to.Value;
+            return true;
+        }
+
         /// <summary>
         /// A constant given in <paramref name="unit"/> converted into the type's unit, rounded to its
         /// digits when <paramref name="round"/>. ArgumentException when the two units don't convert.
