@@ -111,9 +111,6 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             m_Page.Component.PageEnterEvent += Component_PageEnterEvent;
             m_Page.Component.PageLeaveEvent += Component_PageLeaveEvent;
             m_Page.Component.DeviceViewSessionLeaveEvent += Component_DeviceViewSessionLeaveEvent;
-
-            // The mode follows the method's steps from the start, so the other pages see it too.
-            EvaluateProperties();
         }
 
         /// <summary>

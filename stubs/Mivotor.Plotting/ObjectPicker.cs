@@ -51,21 +51,25 @@ namespace Mivotor.Common.Controls.ProgressControls
     public class ProgressAnimator
     {
         private readonly Label m_Label = new Label { Dock = DockStyle.Fill, TextAlign = System.Drawing.ContentAlignment.MiddleCenter };
+        private readonly Panel m_Panel;
 
         public ProgressAnimator(Panel panel)
         {
+            m_Panel = panel;
             panel.Controls.Add(m_Label);
         }
 
         public void StartProgress(string text)
         {
             m_Label.Text = text;
-            m_Label.Parent.Visible = true;
+            m_Panel.Visible = true;
         }
 
+        /// <summary>Hides the panel (a panel already disposed stays as it is).</summary>
         public void StopProgress()
         {
-            m_Label.Parent.Visible = false;
+            if (!m_Panel.IsDisposed)
+                m_Panel.Visible = false;
         }
     }
 }

@@ -78,6 +78,47 @@ namespace Syncfusion.Windows.Forms.Tools
         public Syncfusion.Windows.Forms.Tools.Enums.Style Style { get; set; }
         public new event SplitterMoveEventHandler SplitterMoved;
 
+        private int? m_Requested;
+
+        /// <summary>A distance beyond the panels' minimum sizes is clamped into them instead of refused, and asked for again when the container is resized.</summary>
+        public new int SplitterDistance
+        {
+            get { return base.SplitterDistance; }
+            set
+            {
+                m_Requested = value;
+                Apply();
+            }
+        }
+
+        /// <summary>A container shown after its controls were laid out (Mono leaves them) docks this one now.</summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            Parent?.PerformLayout();
+        }
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            Apply();
+        }
+
+        private void Apply()
+        {
+            int max = (Orientation == Orientation.Vertical ? Width : Height) - Panel2MinSize - SplitterWidth;
+            if (!m_Requested.HasValue || max < Panel1MinSize)
+                return;
+            try
+            {
+                base.SplitterDistance = Math.Max(Panel1MinSize, Math.Min(max, m_Requested.Value));
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                // Mono's split container refuses some distances inside that range while it is laid out; the last one stays.
+            }
+        }
+
         private SplitterPanelAdv m_Panel1;
         private SplitterPanelAdv m_Panel2;
 

@@ -19,11 +19,25 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 throw new InvalidOperationException(plugInAssembly.GetName().Name + " has no editor plug-in for driver " + device.DriverId + ".");
             PlugIn = (IInitEditorPlugIn)Activator.CreateInstance(type);
             Editor = new EditorPlugIn(device);
+            Method = NewMethod(device, Editor);
+        }
+
+        /// <summary>A session of a plug-in the host has at hand (one that pages of a library stand in for).</summary>
+        public EditorSession(Symbol device, IInitEditorPlugIn plugIn)
+        {
+            PlugIn = plugIn;
+            Editor = new EditorPlugIn(device);
+            Method = NewMethod(device, Editor);
+        }
+
+        private static EditMethod NewMethod(Symbol device, EditorPlugIn editor)
+        {
             Symbol root = device;
             while (root.Parent != null)
                 root = root.Parent;
-            Method = new EditMethod { SymbolTable = root };
-            Editor.Method = Method;
+            var method = new EditMethod { SymbolTable = root };
+            editor.Method = method;
+            return method;
         }
 
         public IInitEditorPlugIn PlugIn { get; private set; }

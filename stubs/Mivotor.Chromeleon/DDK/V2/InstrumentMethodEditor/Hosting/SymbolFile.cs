@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
     /// <summary>
-    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, standalone (a module below a device), system, struct, channel,
+    /// One symbol a line: <c>KIND PATH [key=value ...]</c>; KIND is device, standalone (a module below a device), system, struct, group, channel,
     /// option, property, command or parameter (of a command), PATH is dotted from the device (a device
     /// may stand below another). Keys: driver= (device), audit= (level name or number), set=/get=
     /// (device or structure: the child that setting/reading it goes to), and for a property
@@ -84,6 +84,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 case "struct": group = new StructSymbol(name, SymbolType.Struct, parent, audit); break;
                 case "channel": group = new ChannelSymbol(name, parent, audit); break;
                 case "option": group = new StructSymbol(name, SymbolType.Option, parent, audit); break;
+                case "group": group = new StructSymbol(name, SymbolType.Group, parent, audit); break;
                 case "command": new CommandSymbol(name, parent, audit); break;
                 case "parameter": new NumericParameter(name, parent, Type(keys)); break;
                 case "property":

@@ -134,7 +134,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
             public string BindingValue
             {
-                get { return m_Step.Value.HasValue && m_Type != null ? m_Type.ToString(m_Step.Value, null) : m_Step.Text ?? string.Empty; }
+                get { return m_Step.Value.HasValue && m_Type != null ? m_Type.ToString(m_Step.Value, new FormatInfo(true)) : m_Step.Text ?? string.Empty; }
                 set { Parse(value, ExpressionParseOptions.BindingValues); }
             }
 

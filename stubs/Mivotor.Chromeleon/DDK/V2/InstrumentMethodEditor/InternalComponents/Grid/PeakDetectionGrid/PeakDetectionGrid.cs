@@ -9,7 +9,7 @@ using Syncfusion.Windows.Forms.Grid;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.InternalComponents.Grid.PeakDetectionGrid
 {
-    public class PeakDetectionGrid : UserControl
+    public class PeakDetectionGrid : UserControl, System.ComponentModel.ISupportInitialize
     {
         private const string OffsetTime = "OffsetTime", OffsetVolume = "OffsetVolume";
         private readonly DataGridView m_Grid = new DataGridView();
@@ -70,6 +70,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.InternalComponents.Gr
             m_Channels = detectionChannels;
             m_Logic = logic;
             Fill();
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
         }
 
         public override void Refresh()

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Host;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
+using Mivotor.DDK.V2.FractionCollection.Components;
+
+// The pages are WinForms controls: one thread at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FractionCollection.Components.Tests
+{
+    /// <summary>007's pages started as stubs/Host's editor verb starts them, on the shipped sample symbols, each page in a shown form.</summary>
+    internal sealed class Editor : IDisposable
+    {
+        private readonly Form m_Form = new Form();
+
+        public Editor()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "samples", "007", "FC.symbols")))
+                dir = Path.GetDirectoryName(dir);
+            var devices = SymbolFile.Read(Path.Combine(dir, "samples", "007", "FC.symbols"));
+            Session = FractionCollectionEditor.Start(devices, typeof(PlugInHelpers).Assembly);
+            Session.Open();
+            m_Form.Show();
+        }
+
+        public EditorSession Session { get; }
+        public EditMethod Method => Session.Method;
+        public Page Page(int index) => Session.WizardPages[index];
+
+        /// <summary>Shows the page as the verb does: the one before is left, this one entered.</summary>
+        public Page Enter(int index)
+        {
+            foreach (var page in Session.WizardPages)
+                if (m_Form.Controls.Contains(page.Control))
+                {
+                    page.RaiseLeave();
+                    m_Form.Controls.Remove(page.Control);
+                }
+            var entered = Page(index);
+            entered.RaiseEnter();
+            m_Form.Controls.Add(entered.Control);
+            Application.DoEvents();
+            return entered;
+        }
+
+        public T Find<T>(int page, string name) where T : Control => (T)Page(page).Control.Controls.Find(name, true).Single();
+
+        /// <summary>Clicks a radio button or check box as the mouse does.</summary>
+        public void Click(int page, string name) => ConfigVerbClick(Find<Control>(page, name));
+
+        private static void ConfigVerbClick(Control control) =>
+            control.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+
+        /// <summary>Types text into a box and leaves it.</summary>
+        public void Type(int page, string name, string text)
+        {
+            var box = Find<Control>(page, name);
+            box.Text = text;
+            typeof(Control).GetMethod("OnValidated", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>The method's steps, one "STAGE TIME STEP" line each.</summary>
+        public string[] Steps()
+        {
+            var writer = new StringWriter();
+            Method.Write(writer);
+            string stage = null;
+            return writer.ToString().Split('\n').Select(l => l.TrimEnd()).Where(l => l.Length > 0)
+                .Select(l => l.StartsWith(" ") ? stage + " " + string.Join(" ", l.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) : (stage = l) == null ? null : null)
+                .Where(l => l != null).ToArray();
+        }
+
+        public void Dispose()
+        {
+            Session.Close();
+            m_Form.Dispose();
+        }
+    }
+}
