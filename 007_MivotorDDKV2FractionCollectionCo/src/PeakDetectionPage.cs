@@ -109,6 +109,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             Context.EditMethod = editMethod;
             Logic.Initialize(page.Component, editMethod);
 
+            m_PeakDetectionGrid.RowInfos = CreatePeakDetectionGridRowDescriptions();
             m_PeakDetectionGrid.Init(page.Component, m_DetectionChannelSymbols, Logic);
             m_PeakDetectionGrid.PeakDetectionPropertyChanged += PeakDetectionGrid_PeakDetectionPropertyChanged;
             m_PeakDetectionGrid.CellSelectionChanged += PeakDetectionGrid_CellSelectionChanged;

@@ -24,6 +24,7 @@ namespace FractionCollection.Components.Tests
                 dir = Path.GetDirectoryName(dir);
             var devices = SymbolFile.Read(Path.Combine(dir, "samples", "007", "FC.symbols"));
             Session = FractionCollectionEditor.Start(devices, typeof(PlugInHelpers).Assembly);
+            MethodFile.Read(Path.Combine(dir, "samples", "007", "run.method"), (Symbol)Session.Method.SymbolTable, Session.Method);
             Session.Open();
             m_Form.Show();
         }
@@ -62,6 +63,14 @@ namespace FractionCollection.Components.Tests
             var box = Find<Control>(page, name);
             box.Text = text;
             typeof(Control).GetMethod("OnValidated", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>Types into a cell of the grid inside the named control, as the verb does.</summary>
+        public void Cell(int page, string name, int row, int column, object value)
+        {
+            var grid = Find<Control>(page, name).Controls.OfType<DataGridView>().Single();
+            grid.Rows[row].Cells[column].Value = value;
+            Application.DoEvents();
         }
 
         /// <summary>The method's steps, one "STAGE TIME STEP" line each.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the host program's edited method (V2): where it is stored and the value a property keeps over a time span.
+// Stand-in for the host program's edited method (V2): where it is stored, where the run stops and the value a property keeps over a time span.
 using System;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
@@ -10,6 +10,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
     {
         /// <summary>The sequence the method belongs to, as the host's item cache serves it; null for a method of its own.</summary>
         public Uri ParentLocation { get; set; }
+
+        /// <summary>Where a stage's first time step stands: the run's stop after the timed steps, else 0.</summary>
+        private double FirstTime(SeparationMethodStage stage)
+        {
+            var program = Stage(SeparationMethodStage.TimeProgram).TimeSteps;
+            return stage == SeparationMethodStage.StopRun && program.Count > 0 ? ((TimeStep)program[program.Count - 1]).Time : 0;
+        }
 
         public double? GetConstantValue(INumericProperty property, MethodTime start, MethodTime stop)
         {

@@ -78,7 +78,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         {
             var s = Stage(stage);
             if (create && s.TimeSteps.Count == 0)
-                s.GetTimeStep(0, true);
+                s.GetTimeStep(FirstTime(stage), true);
             return s;
         }
 
