@@ -11,7 +11,7 @@ using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 namespace Host
 {
     /// <summary>
-    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--method FILE] [--answer BUTTON]... [STEP ...]</c>: builds
+    /// <c>editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--method FILE] [--sequence FOLDER] [--answer BUTTON]... [STEP ...]</c>: builds
     /// the symbol table from the file (SymbolFile), starts the plug-in whose DriverID is a device's driver
     /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
     /// Finish; with --mode EditMethod the device views' pages instead; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
@@ -39,7 +39,7 @@ namespace Host
             var mode = option("--mode").Select(v => (EditMode)Enum.Parse(typeof(EditMode), v)).DefaultIfEmpty(EditMode.InstrumentMethod).Last();
             if (files.Count < 2)
             {
-                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--method FILE] [--answer BUTTON]... [STEP ...]");
+                Console.Error.WriteLine("usage: Host.exe editor PLUGIN.dll SYMBOLS-FILE [--close-after SECONDS] [--mode MODE] [--blocks FILE] [--method FILE] [--sequence FOLDER] [--answer BUTTON]... [STEP ...]");
                 return 2;
             }
             if (Array.IndexOf(args, "--transfer") >= 0)
@@ -50,6 +50,8 @@ namespace Host
             session.Method.Mode = mode;
             foreach (string method in option("--method"))
                 MethodFile.Read(method, (Symbol)session.Method.SymbolTable, session.Method);
+            foreach (string sequence in option("--sequence"))
+                session.Method.ParentLocation = new Uri(System.IO.Path.GetFullPath(sequence).TrimEnd('/'));
             foreach (string blocks in option("--blocks"))
                 session.Method.PlugInDataBlocks.Read(blocks);
             using (new MessageBoxes(option("--answer")))

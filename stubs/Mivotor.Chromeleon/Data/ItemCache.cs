@@ -42,12 +42,26 @@ namespace Mivotor.Chromeleon.Data
             }
         }
 
-        /// <summary>The item at the URL, or null.</summary>
+        /// <summary>The item at the URL, or null; a sequence folder on this machine (and so its injections) is read the first time it is asked for.</summary>
         public static IDataItem GetItem(Uri url)
         {
             IDataItem item;
             lock (s_Store)
-                return url != null && s_Store.TryGetValue(url, out item) ? item : null;
+            {
+                if (url == null)
+                    return null;
+                if (!s_Store.TryGetValue(url, out item) && url.IsFile)
+                {
+                    string path = url.LocalPath.TrimEnd('/', '\\');
+                    string folder = path.EndsWith(".seq") ? path : Path.GetExtension(path) == ".inj" ? Path.GetDirectoryName(path) : null;
+                    if (folder != null && Directory.Exists(folder))
+                    {
+                        Add(SequenceFolder.Read(folder), new Uri(folder));
+                        s_Store.TryGetValue(url, out item);
+                    }
+                }
+                return item;
+            }
         }
 
         public static ItemType GetItemTypeFromUri(Uri url)

@@ -25,8 +25,8 @@ namespace Mivotor.InstrumentServerInterfaces
         TubeChange = 3,
         CollectPeriod = 4,
         Manual = 5,
-        RunStart = 6,
-        RunEnd = 7,
+        CollectOn = 6,
+        CollectOff = 7,
     }
 
     /// <summary>A detector's part in a fraction: its delay and whether it saw a peak.</summary>

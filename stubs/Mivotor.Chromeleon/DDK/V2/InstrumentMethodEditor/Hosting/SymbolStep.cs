@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SymbolStep(ISymbol symbol)
         {
             Symbol = symbol;
-            m_Expression = symbol is IStringProperty ? (StepExpression)new StringStepExpression(this) : new NumericStepExpression(this, (symbol as NumericProperty)?.DataType);
+            m_Expression = symbol is IStringProperty ? new StringStepExpression(this) : symbol is ICommand ? new CommandStepExpression(this) : (StepExpression)new NumericStepExpression(this, (symbol as NumericProperty)?.DataType);
         }
 
         public ISymbol Symbol { get; private set; }
@@ -88,6 +88,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             }
 
             string IStringSymbolValue.Value { get { return BindingValue; } }
+        }
+
+        /// <summary>A command's parameters: no value of a property.</summary>
+        private class CommandStepExpression : StepExpression
+        {
+            public CommandStepExpression(SymbolStep step) : base(step, null)
+            {
+            }
         }
 
         private class NumericStepExpression : StepExpression, INumericSymbolValue
