@@ -45,7 +45,8 @@ namespace FractionCollectionPeakDetectionEngine
         private class Fraction
         {
             public int Id, Tube, StartReason;
-            public double Start;
+            // Where the segment in this tube starts, and where the fraction (over its tubes) does.
+            public double Start, FractionStart;
             public bool ByPeak;
         }
 
@@ -185,9 +186,9 @@ namespace FractionCollectionPeakDetectionEngine
             {
                 if (m_Open == null)
                     Open(now, CollectOn, false);
-                while (m_Open != null && m_Period > 0 && now - m_Open.Start >= m_Period)
+                while (m_Open != null && m_Period > 0 && now - m_Open.FractionStart >= m_Period)
                 {
-                    double end = m_Open.Start + m_Period;
+                    double end = m_Open.FractionStart + m_Period;
                     Close(end, CollectPeriod);
                     Open(end, CollectPeriod, false);
                 }
@@ -229,6 +230,8 @@ namespace FractionCollectionPeakDetectionEngine
             Close(at, TubeChange);
             Message(CodeInfo, "Tube " + open.Tube + " changed at " + (at + Named.Select(Delay).DefaultIfEmpty(0).Max()).ToString("0.000", CultureInfo.InvariantCulture) + " min");
             Open(at, TubeChange, open.ByPeak, open.Id);
+            if (m_Open != null)
+                m_Open.FractionStart = open.FractionStart;
         }
 
         private void Open(double start, int reason, bool byPeak, int id = 0)
@@ -248,7 +251,7 @@ namespace FractionCollectionPeakDetectionEngine
                 Message(CodeCollectOn, "Fraction collection started");
             foreach (var c in m_Channels)
                 c.Detected = c.InPeak;
-            m_Open = new Fraction { Id = id != 0 ? id : ++m_FractionCount, Tube = tube, Start = start, StartReason = reason, ByPeak = byPeak };
+            m_Open = new Fraction { Id = id != 0 ? id : ++m_FractionCount, Tube = tube, Start = start, FractionStart = start, StartReason = reason, ByPeak = byPeak };
             m_NextTube = tube + 1;
         }
 
@@ -258,6 +261,16 @@ namespace FractionCollectionPeakDetectionEngine
                 return;
             var f = m_Open;
             m_Open = null;
+            if (end <= f.Start)
+            {
+                // Closed as soon as opened (its end coincides with the collection's): no fraction, its tube stays free.
+                m_NextTube = f.Tube;
+                if (f.Id == m_FractionCount && f.StartReason != TubeChange)
+                    m_FractionCount--;
+                if (reason == CollectOff)
+                    Message(CodeCollectOff, "Fraction collection ended");
+                return;
+            }
             var detectors = Named.ToList();
             double delay = detectors.Select(Delay).DefaultIfEmpty(0).Max();
             string position = f.Tube.ToString(CultureInfo.InvariantCulture) + string.Concat(detectors.Select(c => "#" + c.Name + "/" + Delay(c).ToString("0.####", CultureInfo.InvariantCulture) + "/" + (c.Detected ? "true" : "false")));
