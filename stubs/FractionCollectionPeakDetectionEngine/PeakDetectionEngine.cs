@@ -50,10 +50,21 @@ namespace FractionCollectionPeakDetectionEngine
             public bool ByPeak;
         }
 
+        /// <summary>From the detector to the collector: the delay time, else the delay volume at the pump's flow.</summary>
+        private double BaseDelay
+        {
+            get { return m_DelayTime > 0 ? m_DelayTime : m_Flow > 0 ? m_DelayVolume / m_Flow : 0; }
+        }
+
         private double Delay(Channel channel)
         {
-            double delay = m_DelayTime > 0 ? m_DelayTime : m_Flow > 0 ? m_DelayVolume / m_Flow : 0;
-            return delay + (channel.RtOffset != 0 ? channel.RtOffset : m_Flow > 0 ? channel.VolOffset / m_Flow : 0);
+            return BaseDelay + (channel.RtOffset != 0 ? channel.RtOffset : m_Flow > 0 ? channel.VolOffset / m_Flow : 0);
+        }
+
+        /// <summary>A fraction reaches the collector after the longest of its detectors' delays.</summary>
+        private double FractionDelay
+        {
+            get { return Named.Select(Delay).DefaultIfEmpty(BaseDelay).Max(); }
         }
 
         private IEnumerable<Channel> Named { get { return m_Channels.Where(c => !string.IsNullOrEmpty(c.Name)); } }
@@ -196,8 +207,6 @@ namespace FractionCollectionPeakDetectionEngine
             else
             {
                 bool peak = InPeak;
-                foreach (var c in Named.Where(c => c.InPeak))
-                    c.Detected = true;
                 if (peak && (m_Open == null || !m_Open.ByPeak))
                 {
                     Close(now, PeakStart);
@@ -211,6 +220,8 @@ namespace FractionCollectionPeakDetectionEngine
                 }
                 else if (!peak && m_Open == null && m_Outside == 1)
                     Open(now, CollectOn, false);
+                foreach (var c in Named.Where(c => c.InPeak))
+                    c.Detected = true;
             }
             // The tube fills at the pump flow: full, the collection goes on in the next tube.
             while (m_Open != null && m_TubeMaxVolume > 0 && m_Flow > 0 && Volume(m_Open.Start, now) >= m_TubeMaxVolume)
@@ -228,7 +239,7 @@ namespace FractionCollectionPeakDetectionEngine
                 return;
             var open = m_Open;
             Close(at, TubeChange);
-            Message(CodeInfo, "Tube " + open.Tube + " changed at " + (at + Named.Select(Delay).DefaultIfEmpty(0).Max()).ToString("0.000", CultureInfo.InvariantCulture) + " min");
+            Message(CodeInfo, "Tube " + open.Tube + " changed at " + (at + FractionDelay).ToString("0.000", CultureInfo.InvariantCulture) + " min");
             Open(at, TubeChange, open.ByPeak, open.Id);
             if (m_Open != null)
                 m_Open.FractionStart = open.FractionStart;
@@ -272,7 +283,7 @@ namespace FractionCollectionPeakDetectionEngine
                 return;
             }
             var detectors = Named.ToList();
-            double delay = detectors.Select(Delay).DefaultIfEmpty(0).Max();
+            double delay = FractionDelay;
             string position = f.Tube.ToString(CultureInfo.InvariantCulture) + string.Concat(detectors.Select(c => "#" + c.Name + "/" + Delay(c).ToString("0.####", CultureInfo.InvariantCulture) + "/" + (c.Detected ? "true" : "false")));
             m_Messages.Add(string.Join("\\", new[]
             {

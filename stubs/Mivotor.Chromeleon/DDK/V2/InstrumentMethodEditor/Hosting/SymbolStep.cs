@@ -193,6 +193,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     m_Step.Value = m_Type.FindByName(text);
                     m_Step.Text = null;
                 }
+                else if (m_Type != null && (options & ExpressionParseOptions.CheckForLegalValue) != 0)
+                    throw new FormatException("'" + text + "' is no value of " + Symbol.Path + ".");
                 else
                 {
                     m_Step.Value = null;
