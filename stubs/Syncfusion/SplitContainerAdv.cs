@@ -67,9 +67,13 @@ namespace Syncfusion.Windows.Forms.Tools
 
     public class SplitContainerAdv : SplitContainer
     {
+        private bool m_Setting;
+
+        /// <summary>The second panel (the preview) keeps its width when the container is resized; only the user's moves of the splitter are reported.</summary>
         public SplitContainerAdv()
         {
-            base.SplitterMoved += (sender, e) => SplitterMoved?.Invoke(this, new SplitterMoveEventArgs(e.X, e.Y));
+            FixedPanel = FixedPanel.Panel2;
+            base.SplitterMoved += (sender, e) => { if (!m_Setting) SplitterMoved?.Invoke(this, new SplitterMoveEventArgs(e.X, e.Y)); };
         }
 
         public new SplitterPanelAdv Panel1 { get { return AsAdv(base.Panel1); } }
@@ -78,16 +82,28 @@ namespace Syncfusion.Windows.Forms.Tools
         public Syncfusion.Windows.Forms.Tools.Enums.Style Style { get; set; }
         public new event SplitterMoveEventHandler SplitterMoved;
 
-        private int? m_Requested;
-
-        /// <summary>A distance beyond the panels' minimum sizes is clamped into them instead of refused, and asked for again when the container is resized.</summary>
+        /// <summary>A distance beyond the panels' minimum sizes is clamped into them instead of refused.</summary>
         public new int SplitterDistance
         {
             get { return base.SplitterDistance; }
             set
             {
-                m_Requested = value;
-                Apply();
+                int max = (Orientation == Orientation.Vertical ? Width : Height) - Panel2MinSize - SplitterWidth;
+                if (max < Panel1MinSize)
+                    return;
+                m_Setting = true;
+                try
+                {
+                    base.SplitterDistance = Math.Max(Panel1MinSize, Math.Min(max, value));
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                    // Mono's split container refuses some distances inside that range while it is laid out; the last one stays.
+                }
+                finally
+                {
+                    m_Setting = false;
+                }
             }
         }
 
@@ -96,27 +112,6 @@ namespace Syncfusion.Windows.Forms.Tools
         {
             base.OnCreateControl();
             Parent?.PerformLayout();
-        }
-
-        protected override void OnSizeChanged(EventArgs e)
-        {
-            base.OnSizeChanged(e);
-            Apply();
-        }
-
-        private void Apply()
-        {
-            int max = (Orientation == Orientation.Vertical ? Width : Height) - Panel2MinSize - SplitterWidth;
-            if (!m_Requested.HasValue || max < Panel1MinSize)
-                return;
-            try
-            {
-                base.SplitterDistance = Math.Max(Panel1MinSize, Math.Min(max, m_Requested.Value));
-            }
-            catch (ArgumentOutOfRangeException)
-            {
-                // Mono's split container refuses some distances inside that range while it is laid out; the last one stays.
-            }
         }
 
         private SplitterPanelAdv m_Panel1;
