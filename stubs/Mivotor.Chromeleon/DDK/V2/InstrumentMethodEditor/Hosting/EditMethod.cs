@@ -9,7 +9,7 @@ using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 {
-    public class EditMethod : IEditMethod, IMethodStages, IMethodQueries, IChromeleonTypes, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
+    public partial class EditMethod : IEditMethod, IMethodStages, IMethodQueries, IChromeleonTypes, Extensions.IEditMethodExtensions, Extensions.IEditMethodInfo
     {
         /// <summary>Where a channel's acquisition stops when no other channel gives a time (minutes).</summary>
         public const double DefaultAcqOffTime = 10.0;
@@ -80,7 +80,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 return null;
             var s = Stage(stage);
             if (create && s.TimeSteps.Count == 0)
-                s.GetTimeStep(0, true);
+                s.GetTimeStep(FirstTime(stage), true);
             return s;
         }
 

@@ -16,7 +16,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         public SymbolStep(ISymbol symbol)
         {
             Symbol = symbol;
-            m_Expression = new StepExpression(this, (symbol as NumericProperty)?.DataType);
+            m_Expression = symbol is IStringProperty ? new StringStepExpression(this) : symbol is ICommand ? new CommandStepExpression(this) : (StepExpression)new NumericStepExpression(this, (symbol as NumericProperty)?.DataType);
         }
 
         public ISymbol Symbol { get; private set; }
@@ -80,13 +80,38 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         }
 
         /// <summary>The step's value as a symbol value and as an expression: a number is kept as Value, other text as Text.</summary>
-        private class StepExpression : INumericSymbolValue, IValueExpression, ICommandParameterValue
+        /// <summary>A text property's value: its text.</summary>
+        private class StringStepExpression : StepExpression, IStringSymbolValue
+        {
+            public StringStepExpression(SymbolStep step) : base(step, null)
+            {
+            }
+
+            string IStringSymbolValue.Value { get { return BindingValue; } }
+        }
+
+        /// <summary>A command's parameters: no value of a property.</summary>
+        private class CommandStepExpression : StepExpression
+        {
+            public CommandStepExpression(SymbolStep step) : base(step, null)
+            {
+            }
+        }
+
+        private class NumericStepExpression : StepExpression, INumericSymbolValue
+        {
+            public NumericStepExpression(SymbolStep step, NumericType type) : base(step, type)
+            {
+            }
+        }
+
+        private abstract class StepExpression : ISymbolValue, IValueExpression, ICommandParameterValue
         {
             private readonly SymbolStep m_Step;
             private readonly NumericType m_Type;
             private readonly ConstraintError m_Error = new ConstraintError();
 
-            public StepExpression(SymbolStep step, NumericType type)
+            protected StepExpression(SymbolStep step, NumericType type)
             {
                 m_Step = step;
                 m_Type = type;
@@ -117,11 +142,15 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
 
             public string BindingValue
             {
-                get { return m_Step.Value.HasValue && m_Type != null ? m_Type.ToString(m_Step.Value, null) : m_Step.Text ?? string.Empty; }
+                get { return m_Step.Value.HasValue && m_Type != null ? m_Type.ToString(m_Step.Value, new FormatInfo(true)) : m_Step.Text ?? string.Empty; }
                 set { Parse(value, ExpressionParseOptions.BindingValues); }
             }
 
-            public double? ValueAsConstantDouble { get { return m_Step.Value; } }
+            public double? ValueAsConstantDouble
+            {
+                get { return m_Step.Value; }
+                set { Value = value; }
+            }
 
             public string ValueAsConstantString
             {
@@ -164,6 +193,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                     m_Step.Value = m_Type.FindByName(text);
                     m_Step.Text = null;
                 }
+                else if (m_Type != null && (options & ExpressionParseOptions.CheckForLegalValue) != 0)
+                    throw new FormatException("'" + text + "' is no value of " + Symbol.Path + ".");
                 else
                 {
                     m_Step.Value = null;
@@ -219,7 +250,12 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             public INumericParameter Symbol { get { return (m_Step.Symbol as Symbol)?.Children.OfType<INumericParameter>().ElementAtOrDefault(m_Index); } }
             public ISymbolValue SymbolValue { get { return m_Step.m_Expression; } }
             public IValueExpression ValueExpression { get { return this; } }
-            public double? ValueAsConstantDouble { get { double value; return double.TryParse(ValueAsConstantString, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : (double?)null; } }
+            public double? ValueAsConstantDouble
+            {
+                get { double value; return double.TryParse(ValueAsConstantString, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : (double?)null; }
+                set { Parse(value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : ""); }
+            }
+
             public string ValueAsConstantString { get { var words = Words(); return m_Index < words.Count ? words[m_Index] : null; } }
 
             public string BindingValue
