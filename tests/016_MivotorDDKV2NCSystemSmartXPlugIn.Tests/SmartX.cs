@@ -1,6 +1,9 @@
 using System.IO;
 using global::SmartX.Tests;
 
+// One test at a time: Mono's test host crashed now and then with the classes in parallel.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace NC_System.SmartXPlugIn.Tests
 {
     /// <summary>The plug-in on this part's sample (samples/016), or on a changed copy of it.</summary>
