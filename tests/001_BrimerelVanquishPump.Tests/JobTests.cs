@@ -35,6 +35,16 @@ namespace Brimerel.Vanquish.Pump.Tests
         }
 
         [Fact]
+        public void AProgramsGradientRampReachesItsEnd()
+        {
+            using (DriverHost host = new DriverHost())
+            {
+                host.Ddk.Preflight("run", "0 Pump.%B=10..40/0.1");
+                Assert.True(DriverHost.WaitFor(() => host.Get("Pump.%B") == "40.0 %"));
+            }
+        }
+
+        [Fact]
         public void PressureOverTheUpperLimitStopsTheFlow()
         {
             using (DriverHost host = new DriverHost())

@@ -414,6 +414,12 @@ namespace Mivotor.Chromeleon.Kit
                         device.RaiseRunEvent("latch", batch, step.Retention);
                 else if (step is CommandStep)
                     ((Command)((CommandStep)step).Command).Run(step.Retention, new string[0], batch.RunContext);
+                else if (step is RampStep)
+                {
+                    RampStep ramp = (RampStep)step;
+                    ramp.Property.SetRamp(ramp.Start, ramp.End, ramp.Duration.Minutes, batch.RunContext, false, step.Retention);
+                    ramp.Property.Device.RaiseSync(step.Retention, batch.RunContext);
+                }
                 else
                 {
                     PropertyAssignmentStep assignment = (PropertyAssignmentStep)step;

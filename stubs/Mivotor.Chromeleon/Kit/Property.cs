@@ -32,13 +32,13 @@ namespace Mivotor.Chromeleon.Kit
         public event SetRampEventHandler OnSetRamp;
         public event SetRampEventHandler OnPreflightSetRamp;
 
-        /// <summary>The host sets a ramp (from start to end over minutes) on the property, by hand or in a preflight.</summary>
-        public void SetRamp(double start, double end, double minutes, IRunContext runContext, bool preflight)
+        /// <summary>The host sets a ramp (from start to end over minutes) on the property, by hand, in a preflight or at a running program's time.</summary>
+        public void SetRamp(double start, double end, double minutes, IRunContext runContext, bool preflight, RetentionTime time = null)
         {
             SetRampEventArgs args = new SetDoubleRampEventArgs(start, end, new RetentionTime(minutes));
             args.Property = this;
             args.RunContext = runContext;
-            args.RetentionTime = runContext == null ? null : runContext.ProgramTime;
+            args.RetentionTime = time ?? (runContext == null ? null : runContext.ProgramTime);
             SetRampEventHandler handler = preflight ? OnPreflightSetRamp : OnSetRamp;
             if (handler != null)
                 handler(args);
