@@ -106,6 +106,24 @@ namespace FLD3000.EditorPlugIn.Tests
             }
         }
 
+        [Fact]
+        public void AScanPmtLeftBlankIsNotWrittenAndAChosenOneIs()
+        {
+            using (var editor = new Editor())
+            {
+                var page = editor.Session.Editor.Models.SelectMany(m => m.Pages).Single(p => p.Control is FlFieldPage);
+                page.RaiseEnter();
+                page.RaiseValidation(PageEventContext.TagRows);
+                var written = new System.IO.StringWriter();
+                editor.Method.Write(written);
+                Assert.DoesNotContain("ScanPMT", written.ToString());
+                Choose(page, "propertyValue", "PMT2");
+                written = new System.IO.StringWriter();
+                editor.Method.Write(written);
+                Assert.Contains("FLD.ScanPMT = 2", written.ToString());
+            }
+        }
+
         private static void Choose(Page page, string combo, string item)
         {
             var box = Editor.Find<ComboBox>(page, combo);

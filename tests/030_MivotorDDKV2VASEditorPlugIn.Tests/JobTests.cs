@@ -71,6 +71,11 @@ namespace VAS.EditorPlugIn.Tests
             Type(Find<TextBox>(general, "m_TextBoxDrawSpeed"), "7.5");
             Assert.Contains("AS.Sampler.DrawSpeed = 7.5 µl/s", Steps(SeparationMethodStage.DeviceCommands));
             Assert.Contains("AS.Sampler.Pump = Pump", Steps(SeparationMethodStage.DeviceCommands));
+            Assert.Equal("Pump", Find<ComboBox>(general, "m_ComboBoxPumpDevice").Text);
+            // The inject mode, not chosen, is no step of the written method.
+            var written = new StringWriter();
+            m_Session.Method.Write(written);
+            Assert.DoesNotContain("InjectMode", written.ToString());
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
             var combo = control as ComboBox;
-            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && !combo.Items.Contains(DisplayText) && !combo.Items.Contains(m_Value.BindingValue))
+            if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && IndexOfText(combo, DisplayText) < 0 && IndexOfText(combo, m_Value.BindingValue) < 0)
                 combo.Items.Add(DisplayText);
             Show();
             if (combo != null)
@@ -111,10 +111,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             m_Known = m_Value.BindingValue;
             var combo = m_Control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList)
-                combo.SelectedIndex = combo.Items.Contains(DisplayText) ? combo.Items.IndexOf(DisplayText) : combo.Items.IndexOf(m_Value.BindingValue);
+                combo.SelectedIndex = IndexOfText(combo, DisplayText) >= 0 ? IndexOfText(combo, DisplayText) : IndexOfText(combo, m_Value.BindingValue);
             else
                 m_Control.Text = DisplayText;
             m_Showing = false;
+        }
+
+        /// <summary>The index of the first item that the list shows as that text (its items may be objects that show their name), or -1.</summary>
+        private static int IndexOfText(ComboBox combo, string text)
+        {
+            for (int i = 0; i < combo.Items.Count; i++)
+                if (combo.GetItemText(combo.Items[i]) == text)
+                    return i;
+            return -1;
         }
 
         /// <summary>The value as the control shows it: a named value by its name.</summary>

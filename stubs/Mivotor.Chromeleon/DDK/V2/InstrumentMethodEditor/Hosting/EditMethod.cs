@@ -219,14 +219,14 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             return m_Stages.SelectMany(s => s.TimeSteps).SelectMany(t => t.SymbolSteps).Cast<SymbolStep>();
         }
 
-        /// <summary>Writes every step: stage, time, symbol, value, and the constraint error a page set on it.</summary>
+        /// <summary>Writes every step: stage, time, symbol, value, and the constraint error a page set on it; a property step without a value (a step link's before a value is set, or one set to empty text) is no assignment and is not written.</summary>
         public void Write(TextWriter writer)
         {
             foreach (var stage in m_Stages)
             {
                 writer.WriteLine(stage.Kind);
                 foreach (TimeStep time in stage.TimeSteps)
-                    foreach (SymbolStep step in time.SymbolSteps)
+                    foreach (SymbolStep step in time.SymbolSteps.Cast<SymbolStep>().Where(s => !(s.Symbol is IProperty) || s.Value.HasValue || !string.IsNullOrEmpty(s.Text)))
                     {
                         SymbolValue value;
                         string error = stage.Kind == SeparationMethodStage.DeviceCommands && m_Values.TryGetValue(step.Symbol, out value) && value.ConstraintError.HasError
