@@ -50,6 +50,25 @@ namespace VVWD.EditorPlugIn.Tests
         }
 
         [Fact]
+        public void ARefusedPeakWidthDrivesNoLinkedValueUntilTheBoxTakesOne()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Channels.RaiseEnter();
+                editor.Cell(0, 0, true);
+                Editor.Find<System.Windows.Forms.RadioButton>(editor.Channels, "m_rabuAdvanced").Checked = true;
+                Editor.Find<System.Windows.Forms.CheckBox>(editor.Channels, "m_CheckBoxLinkAllParameters").Checked = true;
+                var peakWidth = Editor.Find<System.Windows.Forms.TextBox>(editor.Channels, "m_TextBoxPeakWidth");
+                Editor.Type(peakWidth, "25");                 // above 10 min
+                Assert.Contains("VWD.Data_Collection_Rate = 20.0 Hz", editor.Steps(SeparationMethodStage.DeviceCommands));
+                Assert.Contains("VWD.ResponseTime = 0.200 s", editor.Steps(SeparationMethodStage.DeviceCommands));
+                Editor.Type(peakWidth, "5");                  // the same record as 25: 0.2 Hz, 20 s
+                Assert.Contains("VWD.Data_Collection_Rate = 0.2 Hz", editor.Steps(SeparationMethodStage.DeviceCommands));
+                Assert.Contains("VWD.ResponseTime = 20.000 s", editor.Steps(SeparationMethodStage.DeviceCommands));
+            }
+        }
+
+        [Fact]
         public void SwitchingTheWavelengthOfOneOfTwoChannelsFailsTheMethodsValidation()
         {
             using (var editor = new Editor())

@@ -1,5 +1,8 @@
 // Stand-in for the host kit's text controller of a property step (V2 editor components): binds a text box or combo box to a property's value in the method.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
@@ -17,6 +20,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         private bool m_Connected;
         /// <summary>The method's value when the control last showed or wrote it.</summary>
         private string m_Known;
+        /// <summary>The control's text when the controller last showed it or handled its change.</summary>
+        private string m_Handled;
+        /// <summary>The control's text was not written: it changed with a box whose value refused its text.</summary>
+        private bool m_HeldBack;
+        /// <summary>The text controllers of each method.</summary>
+        private static readonly ConditionalWeakTable<EditMethod, List<PropertyStepTextController>> s_Controllers = new ConditionalWeakTable<EditMethod, List<PropertyStepTextController>>();
+        private readonly List<PropertyStepTextController> m_Siblings;
 
         /// <summary>
         /// A drop-down list gets the current value as an item when it lacks it; the page may fill the list after.
@@ -28,6 +38,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
         {
             m_Control = control;
             m_Value = ((Page)component).Method.NewValue(symbol);
+            m_Siblings = s_Controllers.GetOrCreateValue(((Page)component).Method);
+            m_Siblings.Add(this);
             var combo = control as ComboBox;
             if (combo != null && combo.DropDownStyle == ComboBoxStyle.DropDownList && m_Value.BindingValue.Length > 0 && !combo.Items.Contains(DisplayText) && !combo.Items.Contains(m_Value.BindingValue))
                 combo.Items.Add(DisplayText);
@@ -115,6 +127,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             else
                 m_Control.Text = DisplayText;
             m_Showing = false;
+            m_Handled = m_Control.Text;
         }
 
         /// <summary>The value as the control shows it: a named value by its name.</summary>
@@ -128,9 +141,23 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
             }
         }
 
+        /// <summary>True while the control, enabled, holds text that its value refuses.</summary>
+        private bool Refuses
+        {
+            get { return EditorComponent.Enabled && !m_Value.ValidateValue(m_Control.Text).Success; }
+        }
+
         internal void Write()
         {
+            bool changed = m_Control.Text != m_Handled;
+            m_Handled = m_Control.Text;
             if (m_Showing || !EditorComponent.Enabled || !Writeable || m_Control.Text == m_Value.BindingValue)
+                return;
+            // A value that its box refuses drives none of the values that the page changes with it (before the box's change is
+            // handled); they are held back while a box refuses its text.
+            m_HeldBack = changed ? m_Siblings.Any(c => c != this && c.m_Connected && c.m_Control.Text != c.m_Handled && c.Refuses)
+                : m_HeldBack && m_Siblings.Any(c => c != this && c.Refuses);
+            if (m_HeldBack)
                 return;
             try
             {
@@ -138,6 +165,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Components
                 m_Value.BindingValue = m_Control.Text;
                 m_Known = m_Value.BindingValue;
                 ShowError(m_Value.ConstraintError.Message);
+                foreach (var held in m_Siblings.Where(c => c.m_HeldBack).ToList())
+                    held.Write();
             }
             catch (FormatException ex)
             {
