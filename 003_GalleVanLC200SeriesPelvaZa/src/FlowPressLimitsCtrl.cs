@@ -185,7 +185,12 @@ namespace GalleVan.LC200Series.PelvaZa
                     mtbFlowMaximum.Text = curFlowMax.ToString("N", nFI);
 
                     CmHelpers.UnitConversion pumpConv = new CmHelpers.UnitConversion();
-                    // An unknown unit name gives Invalid, and the raw RangeUnit text is shown
+                    // The flow fields hold Flow/Unit: the range is shown and checked in it, as
+                    // after a unit change.
+                    m_flowRangeMinimum = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), pumpConv.PhysUnitFindLatin(curFlowUnit), m_flowRangeMinimum);
+                    m_flowRangeMaximum = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), pumpConv.PhysUnitFindLatin(curFlowUnit), m_flowRangeMaximum);
+                    m_flowRangeUnit = curFlowUnit;
+                    // An unknown unit name gives Invalid, and the raw unit text is shown
                     // instead.
                     CmHelpers.UnitConversion.PhysUnitEnum flowRangeUnit = pumpConv.PhysUnitFindLatin( m_flowRangeUnit );
                     String flowRangeUnitAsText = m_flowRangeUnit;
@@ -252,6 +257,8 @@ namespace GalleVan.LC200Series.PelvaZa
                     cboFlowUnit.Visible                      = bFlowUnitChange;
                     if (bFlowUnitChange)
                     {
+                        // Cleared first so a repeated load does not add the units again.
+                        cboFlowUnit.Items.Clear();
                         foreach (XmlNode unit in flowUnitsNodes)
                         {
                             cboFlowUnit.Items.Add(unit.InnerText);

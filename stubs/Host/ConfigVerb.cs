@@ -362,7 +362,10 @@ namespace Host
                     combo.SelectedIndex = index;
                     return null;
                 case NumericUpDown number:
-                    number.Value = decimal.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+                    // Typed into the box, which parses its text into Value (within its range) as leaving it does:
+                    // a box bound on Text shows the stored figure while Mono's Value is still 0.
+                    number.Text = value;
+                    typeof(UpDownBase).GetMethod("ValidateEditText", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(number, null);
                     return null;
                 case CheckBox check:
                     // Through CheckState, as a click does: Mono raises CheckStateChanged only then.

@@ -154,6 +154,16 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
+        public void Job4_AConfigurationStoredInUlPerMinChecksItsRangeInUlPerMinOnEveryLoad()
+        {
+            // Stored doubled in ul/min: the range 7 ml/min allows up to 14000 ul/min, also after a tab change reloads it.
+            string xml = Set(Set(Set(Sample, "ALDETRALimits/Flow/RangeMaximum", "7"), "ALDETRALimits/Flow/Unit", "ul/min"), "ALDETRALimits/Flow/Maximum", "12000");
+            string printed = ConsoleOutput.Of(() => Assert.Equal("13500", Node(Open(xml, new Replies { Debug = true }, "tab=Limits", "mtbFlowMaximum=14500", "validate",
+                "mtbFlowMaximum=13500", "tab=Connect", "tab=Limits", "ok", "cancel").Configuration, "ALDETRALimits/Flow/Maximum")));
+            Assert.Contains("validate: failed\nerror: mtbFlowMaximum: The value must not be above the allowed range.", printed.Replace("\r", ""));
+        }
+
+        [Fact]
         public void Job4_ASingleFlowRangeRejectsADoubledMaximumAndAMinimumAboveTheMaximum()
         {
             IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();

@@ -129,8 +129,12 @@ namespace ThermalDesorber.Tests
         public void Job4_StandbyValuesAndTheModulePanels()
         {
             ConfigUIPlugin plugin = Open(new Replies(), true, "Add to configured=Kori-xr", "tab=tabPageStandby",
-                "checkBoxStandbySplitOn=True", "numericUpDownStandbyFlow=20", "numericUpDownKoriTrapLowTemp=-10", "checkBoxPelteirTimout=True", "numericUpDownPeltierTimeout=5", "ok");
+                "checkBoxStandbySplitOn=True", "numericUpDownStandbyFlow=20", "numericUpDownKoriTrapLowTemp=-10", "checkBoxPelteirTimout=True", "numericUpDownPeltierTimeout=5",
+                "numericUpDownStandbyTimeout=0", "numericUpDownTrapLowTemp=0", "ok");
             NorratoTDConfig config = Config(plugin);
+            // 0 typed over the stored 30 and 25 (the boxes bind on Text) is kept.
+            Assert.Equal(0, config.StandbyTimeout);
+            Assert.Equal(0, config.StandbyTrapLowTemp);
             Assert.True(config.StandbySplitOn);
             Assert.Equal(20, config.StandbySplitFlow);
             Assert.Equal(-10, config.StandbyKoriTrapLowTemp);
