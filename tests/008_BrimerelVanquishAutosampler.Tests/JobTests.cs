@@ -63,7 +63,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         {
             using (Host host = new Host())
             {
-                Assert.True(host.Audited("Connected to: VH-A10-A"));
+                Assert.True(host.Audited("Connected to VH-A10-A at USB address '', serial number 1234567, firmware version 1.04."));
                 Assert.Equal("1234567", host.Ddk.GetValue("Sampler.SerialNo"));
             }
         }
