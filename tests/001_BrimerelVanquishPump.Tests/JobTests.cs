@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Mivotor.Chromeleon.DDK.DiagnosticsV2;
 using Mivotor.Chromeleon.Kit;
@@ -157,6 +158,31 @@ namespace Brimerel.Vanquish.Pump.Tests
                 Assert.Equal("0", host.Get("Pump_Relay_1.State"));
                 host.Ddk.SetValue("Pump_Relay_1.State", "1");
                 Assert.True(DriverHost.WaitFor(() => host.Get("Pump_Relay_1.State") == "1"));
+            }
+        }
+
+        [Fact]
+        public void AFirmwareFileBesideTheDriverGivesTheVirtualPumpItsVersionAndIsListed()
+        {
+            string folder = Path.GetDirectoryName(typeof(VanquishPump).Assembly.Location);
+            string pump = Path.Combine(folder, "VqPump.hex"), detector = Path.Combine(folder, "VqDetector.hex");
+            File.WriteAllText(pump, "Product=VPUMP\nVersion=2.10\nS0030000FC\n");
+            File.WriteAllText(detector, "Product=VDET\nVersion=3.00\n");
+            try
+            {
+                using (DriverHost host = new DriverHost())
+                {
+                    Assert.Equal("2.10", host.Get("PumpModule.FirmwareVersion"));
+                    string reply;
+                    host.Driver.OnSendReceive(host.Ddk, "<GetFirmwareList/>", out reply);
+                    Assert.Contains("<Firmware><Name>VqPump.hex</Name><Version>2.10</Version></Firmware>", reply);
+                    Assert.DoesNotContain("VqDetector.hex", reply);
+                }
+            }
+            finally
+            {
+                File.Delete(pump);
+                File.Delete(detector);
             }
         }
 

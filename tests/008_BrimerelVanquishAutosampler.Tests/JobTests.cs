@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Kit;
+using Mivotor.Chromeleon.Symbols;
 using Xunit;
 
 namespace Brimerel.Vanquish.Autosampler.Tests
@@ -111,7 +112,7 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 host.Ddk.RunCommand("Sampler_1.UDP_End");
                 host.Ddk.RunCommand("Sampler_1.UDP_Execute");
                 Assert.True(WaitFor(() => host.Sent("Sampler.UdpExecute"), 10));
-                Assert.True(host.Sent("Sampler.UdpBegin=0") && host.Sent("Sampler.UdpWait=100") && host.Sent("Sampler.UdpEnd"));
+                Assert.True(host.Sent("Sampler.UdpBegin=0") && host.Sent("Sampler.UdpWait=100") && host.Sent("Sampler.UdpNeedleWash=,20000") && host.Sent("Sampler.UdpEnd"));
                 host.Ddk.RunCommand("Sampler_Service.GetServiceCode");
                 Assert.True(WaitFor(() => host.Audited("Service code result"), 10));
             }
@@ -134,6 +135,11 @@ namespace Brimerel.Vanquish.Autosampler.Tests
                 port.FireSyncPoint();
                 Assert.True(WaitFor(() => host.Output.Contains("inject response from Sampler_1"), 10));
                 Assert.True(host.Sent("Sampler.Valve=2"));
+                // Switched off, the injection does not wait for the pump.
+                host.Ddk.SetValue("Sampler_1.SyncWithPump", "0");
+                host.Ddk.RunCommand("Sampler_1.Inject", "Position=R:A2", "Volume=5");
+                Assert.True(WaitFor(() => host.Sent("Sampler.FinalInjValveSwitch=1"), 10));
+                Assert.True(WaitFor(() => host.Output.Split('\n').Count(line => line.Contains("inject response from Sampler_1")) == 2, 40));
             }
         }
 
@@ -155,6 +161,19 @@ namespace Brimerel.Vanquish.Autosampler.Tests
             }
         }
     
+        [Fact]
+        public void ASequencesRackOnTheChargerIsTransferredToTheSamplerWhenItsSampleRuns()
+        {
+            using (Host host = new Host(config => config.Replace("\"Charger\">false<", "\"Charger\">true<")))
+            {
+                host.Ddk.StartSequence(new[] { "CH03:A1@5", "R:A2@2" });
+                host.Ddk.Broadcast(Broadcast.EntryChanged);
+                host.Ddk.RunSample(1);
+                Assert.True(WaitFor(() => host.Audited("Rack transfer from charger shelf 3 to the sampler started (Yellow segment)."), 10));
+                host.Ddk.EndSequence();
+            }
+        }
+
         [Fact]
         public void ExternalRackTransferIsPreparedAndCompleted()
         {
