@@ -68,7 +68,22 @@ namespace Host
                 }
                 Describe(session);
                 Application.EnableVisualStyles();
-                Application.Run(new EditorWindow(session, closeAfter, files.Skip(2).ToArray()));
+                var window = new EditorWindow(session, closeAfter, files.Skip(2).ToArray());
+                // A value refused as the mouse leaves its box is told as well; any other fault ends the editor, as Mono's own handler does.
+                Application.ThreadException += (s, e) =>
+                {
+                    Control box = window;
+                    while (box is ContainerControl container && container.ActiveControl != null)
+                        box = container.ActiveControl;
+                    if (e.Exception is PageValidationException)
+                        Tell(e.Exception, box);
+                    else
+                    {
+                        Console.WriteLine(e.Exception);
+                        Application.Exit();
+                    }
+                };
+                Application.Run(window);
                 session.Close();
             }
             Console.WriteLine("method steps:");
@@ -115,7 +130,49 @@ namespace Host
             Console.WriteLine("wizard pages: " + string.Join(", ", session.WizardPages.Select(p => p.Caption + " (help " + (int)p.TopicId + ")")));
         }
 
-        private class EditorWindow : Form
+        /// <summary>
+        /// Leaves a box as the user's Tab does: Leave, Validating, then Validated unless the value is refused
+        /// (cancelled, or refused by the page and told the user: <see cref="Told"/>). Says whether it passed.
+        /// </summary>
+        public static bool Leave(Control control)
+        {
+            var validating = new System.ComponentModel.CancelEventArgs();
+            if (!Told(control, () => { Raise(control, "OnLeave", EventArgs.Empty); Raise(control, "OnValidating", validating); }) || validating.Cancel)
+                return false;
+            Raise(control, "OnValidated", EventArgs.Empty);
+            return true;
+        }
+
+        /// <summary>Runs a control's validation; a page refuses a value by throwing PageValidationException, whose message the user is told, and false is returned.</summary>
+        private static bool Told(Control control, Action validate)
+        {
+            try
+            {
+                validate();
+                return true;
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is PageValidationException)
+            {
+                Tell(ex.InnerException, control);
+                return false;
+            }
+        }
+
+        /// <summary>The user is told why the value was refused; a focus in its box stays there.</summary>
+        private static void Tell(Exception refusal, Control box)
+        {
+            bool focused = box.Focused;
+            MessageBox.Show(refusal.Message, box.FindForm()?.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            if (focused)
+                box.Focus();
+        }
+
+        private static object Raise(Control control, string method, object args)
+        {
+            return typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { args.GetType() }, null).Invoke(control, new[] { args });
+        }
+
+        private class EditorWindow : Form, IMessageFilter
         {
             private readonly EditorSession m_Session;
             private readonly Panel m_PagePanel = new Panel { Dock = DockStyle.Fill, AutoScroll = true };
@@ -153,6 +210,7 @@ namespace Host
                 m_Finish.Click += (s, e) => Finish();
                 foreach (var page in PagesOf(session))
                     page.VisibleChanged += (s, e) => { if (m_Current == null || !m_Current.Visible) Show(PageAt(0)); else Buttons(); };
+                Application.AddMessageFilter(this);
                 Shown += (s, e) => { Show(PageAt(0)); if (m_Steps.Count > 0) RunSteps(); else if (m_CloseAfter >= 0) CloseByItself(); };
             }
 
@@ -184,9 +242,10 @@ namespace Host
                 if (page != null)
                 {
                     Console.WriteLine("enter " + page.Caption);
-                    page.RaiseEnter();
+                    // Shown, and so laid out, before it is told it is entered.
                     page.Control.Location = Point.Empty;
                     m_PagePanel.Controls.Add(page.Control);
+                    page.RaiseEnter();
                 }
                 Text = (page == null ? "(no page)" : page.Caption) + " - " + m_Session.Editor.Symbol.Path;
                 Buttons();
@@ -292,13 +351,28 @@ namespace Host
                     if (fault == null)
                         fault = eq < 0 ? ConfigVerb.Click(control) : ConfigVerb.Set(control, step.Substring(eq + 1));
                     if (fault == null && eq >= 0)
-                        // Typing ends as leaving the control does: Leave, then its value is validated.
-                        foreach (string raise in new[] { "OnLeave", "OnValidated" })
-                            typeof(Control).GetMethod(raise, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+                        EditorVerb.Leave(control);
                     if (fault != null)
                         Console.WriteLine("step failed: " + fault);
                 };
                 timer.Start();
+            }
+
+            /// <summary>A key goes to the focused control as Mono's loop hands it on, but a value the page refuses as the key (Tab) leaves its box is told the user.</summary>
+            public bool PreFilterMessage(ref Message msg)
+            {
+                Control focused = FromHandle(msg.HWnd);
+                if (msg.Msg != 0x100 /* WM_KEYDOWN */ || focused == null)
+                    return false;
+                try
+                {
+                    return focused.PreProcessControlMessage(ref msg) == PreProcessControlState.MessageProcessed;
+                }
+                catch (PageValidationException refusal)
+                {
+                    Tell(refusal, focused);
+                    return true;
+                }
             }
 
             private void CloseByItself()

@@ -57,12 +57,12 @@ namespace FractionCollection.Components.Tests
         private static void ConfigVerbClick(Control control) =>
             control.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
 
-        /// <summary>Types text into a box and leaves it.</summary>
+        /// <summary>Types text into a box and leaves it, as the verb does.</summary>
         public void Type(int page, string name, string text)
         {
             var box = Find<Control>(page, name);
             box.Text = text;
-            typeof(Control).GetMethod("OnValidated", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(box, new object[] { EventArgs.Empty });
+            EditorVerb.Leave(box);
         }
 
         /// <summary>Types into a cell of the grid inside the named control, as the verb does.</summary>

@@ -1,7 +1,3 @@
-using System;
-using System.Reflection;
-using System.Windows.Forms;
-using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 using Xunit;
 
@@ -11,22 +7,18 @@ namespace FractionCollection.Components.Tests
     {
         private const int General = 0, Collecting = 1;
 
-        /// <summary>A collect period outside the property's range is refused when the box is left.</summary>
+        /// <summary>A collect period outside the property's range is refused when the box is left: the user is told, no value is written.</summary>
         [Fact]
         public void CollectPeriodOutOfRangeIsRefused()
         {
             using (var editor = new Editor())
-            using (new MessageBoxes("OK"))
+            using (var user = new MessageBoxes("OK"))
             {
                 editor.Enter(General);
                 editor.Click(General, "m_RadioButtonFractionCollectionModeByTime");
-                var box = editor.Find<TextBox>(General, "m_TextBoxCollectPeriod");
-                box.Text = "0.001";
-                var refused = Assert.Throws<TargetInvocationException>(() => typeof(Control).GetMethod("OnValidating", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(box, new object[] { new System.ComponentModel.CancelEventArgs() }));
-                Assert.IsType<PageValidationException>(refused.InnerException);
-                box.Text = "0.5";
-                typeof(Control).GetMethod("OnValidating", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { new System.ComponentModel.CancelEventArgs() });
+                editor.Type(General, "m_TextBoxCollectPeriod", "20");
+                Assert.Equal(": '20' is outside [0.01 .. 10.00 min]. -> OK", Assert.Single(user.Shown));
+                Assert.DoesNotContain(editor.Steps(), s => s.Contains("FC.CollectPeriod = 20"));
             }
         }
 
