@@ -16,7 +16,7 @@ namespace Host
     /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
     /// Finish; with --mode EditMethod the device views' pages instead; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
     /// close prints the method's steps. STEPs run in order once the window shows: NAME=VALUE types into
-    /// or sets a control of the window, NAME[ROW,COLUMN]=VALUE sets a cell of the grid in that control,
+    /// or sets a control of the window and leaves it (see Leave), NAME[ROW,COLUMN]=VALUE sets a cell of the grid in that control,
     /// NAME clicks it, ?NAME prints its text, next, back and finish press those buttons.
     /// With --close-after the window then goes through its pages with Next and Finish by itself, the
     /// first step after that many seconds. --blocks reads the method's plug-in data blocks
