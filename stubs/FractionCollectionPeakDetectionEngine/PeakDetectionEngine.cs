@@ -146,7 +146,8 @@ namespace FractionCollectionPeakDetectionEngine
         public void AddPoint(int channel, double minutes, double value)
         {
             var c = m_Channels[channel];
-            double y = value - (c.Offset + c.Drift * minutes);
+            // The baseline drift is per second, as 007 draws and writes it.
+            double y = value - (c.Offset + c.Drift * minutes * 60);
             c.Recent.Add(new KeyValuePair<double, double>(minutes, y));
             double window = Math.Max(c.DerivStep, 0.01) / 60.0;
             while (c.Recent.Count > 2 && minutes - c.Recent[1].Key >= window)

@@ -214,6 +214,9 @@ namespace Mivotor.Chromeleon.UserInterface.VisualComponents.ChromatogramView.Con
 
         protected override void OnPaint(PaintEventArgs e)
         {
+            // Mono paints a viewer taken off its window (a page not shown) when it is invalidated, Windows does not: such a viewer neither draws nor raises Paint.
+            if (FindForm() == null)
+                return;
             base.OnPaint(e);
             if (m_Plot == null)
                 return;

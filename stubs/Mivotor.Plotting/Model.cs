@@ -119,13 +119,18 @@ namespace Mivotor.Common.Plotting.Model
             return HitTestCore(screenPoint);
         }
 
-        /// <summary>This renderable and those below it, of the type asked for.</summary>
+        /// <summary>This renderable and those below it, of the type asked for: a list, so that the caller may add to the tree while going through it.</summary>
         public IEnumerable<T> Select<T>() where T : Renderable
+        {
+            return Walk<T>().ToList();
+        }
+
+        private IEnumerable<T> Walk<T>() where T : Renderable
         {
             if (this is T)
                 yield return (T)this;
             foreach (var child in ChildrenEnumerable)
-                foreach (var found in child.Select<T>())
+                foreach (var found in child.Walk<T>())
                     yield return found;
         }
 
