@@ -8,7 +8,8 @@ namespace FractionCollectionPeakDetectionEngine
 {
     /// <summary>
     /// Times are detector times in minutes (a tick is 1/100 s); fractions are reported at the collector, later by the delay
-    /// (the delay time, else the delay volume at the pump flow) and the channel's offset. A setting of -100000 or less is off.
+    /// (the delay time, else the delay volume at the pump flow) and the detecting channel's offset; delay and offset times are
+    /// set in seconds. A setting of -100000 or less is off.
     /// Messages: <c>code\text</c>, or for a fraction <c>id\tube#detector/delay/detected...\volume\maxVolume\start\end\startReason\endReason</c>, joined by '*'.
     /// </summary>
     public sealed class PeakDetectionEngine : IDisposable
@@ -53,18 +54,18 @@ namespace FractionCollectionPeakDetectionEngine
         /// <summary>From the detector to the collector: the delay time, else the delay volume at the pump's flow.</summary>
         private double BaseDelay
         {
-            get { return m_DelayTime > 0 ? m_DelayTime : m_Flow > 0 ? m_DelayVolume / m_Flow : 0; }
+            get { return m_DelayTime > 0 ? m_DelayTime / 60 : m_Flow > 0 ? m_DelayVolume / m_Flow : 0; }
         }
 
         private double Delay(Channel channel)
         {
-            return BaseDelay + (channel.RtOffset != 0 ? channel.RtOffset : m_Flow > 0 ? channel.VolOffset / m_Flow : 0);
+            return BaseDelay + (channel.RtOffset != 0 ? channel.RtOffset / 60 : m_Flow > 0 ? channel.VolOffset / m_Flow : 0);
         }
 
-        /// <summary>A fraction reaches the collector after the longest of its detectors' delays.</summary>
+        /// <summary>A fraction reaches the collector after the longest delay of the detectors that saw it in a peak (none: the delay).</summary>
         private double FractionDelay
         {
-            get { return Named.Select(Delay).DefaultIfEmpty(BaseDelay).Max(); }
+            get { return Named.Where(c => c.Detected).Select(Delay).DefaultIfEmpty(BaseDelay).Max(); }
         }
 
         private IEnumerable<Channel> Named { get { return m_Channels.Where(c => !string.IsNullOrEmpty(c.Name)); } }
@@ -197,9 +198,9 @@ namespace FractionCollectionPeakDetectionEngine
             {
                 if (m_Open == null)
                     Open(now, CollectOn, false);
-                while (m_Open != null && m_Period > 0 && now - m_Open.FractionStart >= m_Period)
+                while (m_Open != null && m_Period > 0 && now >= PeriodEnd)
                 {
-                    double end = m_Open.FractionStart + m_Period;
+                    double end = PeriodEnd;
                     Close(end, CollectPeriod);
                     Open(end, CollectPeriod, false);
                 }
@@ -226,6 +227,12 @@ namespace FractionCollectionPeakDetectionEngine
             // The tube fills at the pump flow: full, the collection goes on in the next tube.
             while (m_Open != null && m_TubeMaxVolume > 0 && m_Flow > 0 && Volume(m_Open.Start, now) >= m_TubeMaxVolume)
                 ChangeTube(m_Open.Start + m_TubeMaxVolume * 1000 / m_Flow);
+        }
+
+        /// <summary>The open fraction's collect period ends on the tick nearest to it (the period is a float: 0.7 is 0.69999999).</summary>
+        private double PeriodEnd
+        {
+            get { return Math.Round((m_Open.FractionStart + m_Period) * 6000) / 6000; }
         }
 
         private double Volume(double start, double end)

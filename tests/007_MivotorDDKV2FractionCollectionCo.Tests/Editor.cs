@@ -1,23 +1,26 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Host;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 using Mivotor.DDK.V2.FractionCollection.Components;
+using Mivotor.InstrumentServerInterfaces;
 
 // The pages are WinForms controls: one thread at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace FractionCollection.Components.Tests
 {
-    /// <summary>007's pages started as stubs/Host's editor verb starts them, on the shipped sample symbols, each page in a shown form.</summary>
+    /// <summary>007's pages started as stubs/Host's editor verb starts them, on the shipped sample symbols, each page in a shown form
+    /// (with a preview: the method's sequence is the sample's, as the verb's --sequence gives it).</summary>
     internal sealed class Editor : IDisposable
     {
         private readonly Form m_Form = new Form();
 
-        public Editor()
+        public Editor(bool preview = false)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "samples", "007", "FC.symbols")))
@@ -25,6 +28,8 @@ namespace FractionCollection.Components.Tests
             var devices = SymbolFile.Read(Path.Combine(dir, "samples", "007", "FC.symbols"));
             Session = FractionCollectionEditor.Start(devices, typeof(PlugInHelpers).Assembly);
             MethodFile.Read(Path.Combine(dir, "samples", "007", "run.method"), (Symbol)Session.Method.SymbolTable, Session.Method);
+            if (preview)
+                Session.Method.ParentLocation = new Uri(Path.Combine(dir, "samples", "007", "purification.seq"));
             Session.Open();
             m_Form.Show();
         }
@@ -33,7 +38,8 @@ namespace FractionCollection.Components.Tests
         public EditMethod Method => Session.Method;
         public Page Page(int index) => Session.WizardPages[index];
 
-        /// <summary>Shows the page as the verb does: the one before is left, this one entered.</summary>
+        /// <summary>Shows the page as the verb does: the one before is left (and hidden, as a host's page out of sight is: Mono paints
+        /// a removed control, and two previews painting rebuild their shared plot for each other without end), this one entered.</summary>
         public Page Enter(int index)
         {
             foreach (var page in Session.WizardPages)
@@ -41,12 +47,33 @@ namespace FractionCollection.Components.Tests
                 {
                     page.RaiseLeave();
                     m_Form.Controls.Remove(page.Control);
+                    page.Control.Visible = false;
                 }
             var entered = Page(index);
             entered.RaiseEnter();
+            entered.Control.Visible = true;
             m_Form.Controls.Add(entered.Control);
             Application.DoEvents();
             return entered;
+        }
+
+        /// <summary>What the entered page's preview shows of a run on the method as it is now: the simulated run's messages
+        /// (the second of two runs, as a run the page started may have begun before its last change).</summary>
+        public AuditTrailMessage[] Preview()
+        {
+            var context = m_Form.Controls.OfType<FractionCollectionPageBase>().Single().Context;
+            AuditTrailMessage[] shown = null;
+            EventHandler<EventArgs> completed = (s, e) => shown = context.SimulatedChromatograms.First(c => c.Error == null).Injection.AuditTrail.Messages.ToArray();
+            context.SimulationCompleted += completed;
+            for (int run = 0; run < 2; run++)
+            {
+                shown = null;
+                context.StartSimulation();
+                for (var end = DateTime.Now.AddMinutes(1); shown == null && DateTime.Now < end; Thread.Sleep(1))
+                    Application.DoEvents();
+            }
+            context.SimulationCompleted -= completed;
+            return shown;
         }
 
         public T Find<T>(int page, string name) where T : Control => (T)Page(page).Control.Controls.Find(name, true).Single();

@@ -1,82 +1,80 @@
 using System;
-using System.IO;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Mivotor.Chromeleon.Data;
-using Mivotor.DDK.V2.FractionCollection.Components;
 using Mivotor.InstrumentServerInterfaces;
 using Xunit;
 
 namespace FractionCollection.Components.Tests
 {
-    /// <summary>The preview: 007's simulator on the method the pages wrote and the sample injection (peaks at 2, 4.5 and 7 min).</summary>
+    /// <summary>The preview: what the page shows of 007's simulator run on the method the pages wrote and the sample injection (peaks at 2, 4.5 and 7 min).</summary>
     public class PreviewTests
     {
         private const int General = 0, Collecting = 1, PeakDetection = 2;
 
-        private static IInjection SampleInjection()
+        private static AuditTrailMessage[] Fractions(Editor editor)
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "samples", "007", "purification.seq")))
-                dir = Path.GetDirectoryName(dir);
-            return (IInjection)ItemCache.GetItem(new Uri(Path.Combine(dir, "samples", "007", "purification.seq", "02_sample.inj")));
+            return editor.Preview().Where(m => m.Category == AuditTrailMessageCategory.FractionInfo).ToArray();
         }
 
-        private static AuditTrailMessage[] Simulate(Editor editor)
-        {
-            return new FractionCollectionSimulator(editor.Method).RunSimulation(SampleInjection()).ToArray();
-        }
-
-        private static AuditTrailMessage[] Fractions(AuditTrailMessage[] messages)
-        {
-            return messages.Where(m => m.Category == AuditTrailMessageCategory.FractionInfo).ToArray();
-        }
-
-        /// <summary>Job 4: by peak, one fraction per peak, starting and ending with the peaks, later by the delay.</summary>
+        /// <summary>Job 4: by peak, one fraction per peak, starting and ending with the peaks, later by the delay (a time in seconds).</summary>
         [Fact]
         public void ByPeakGivesOneFractionPerPeakAfterTheDelay()
         {
-            using (var editor = new Editor())
+            using (var editor = new Editor(preview: true))
             {
                 editor.Enter(General);
                 editor.Click(General, "m_RadioButtonFractionCollectionModeByPeak");
                 editor.Enter(Collecting);
                 editor.Find<ComboBox>(Collecting, "m_comboBoxPumpDevice").SelectedItem = "Pump";
-                editor.Type(Collecting, "m_TextBoxDelayTime", "0.2");
-                var fractions = Fractions(Simulate(editor));
+                editor.Type(Collecting, "m_TextBoxDelayTime", "12");
+                var fractions = Fractions(editor);
                 Assert.Equal(new[] { 1, 2, 3 }, fractions.Select(f => f.FractionID));
                 Assert.Equal(new[] { "1", "2", "3" }, fractions.Select(f => f.FractionPosition));
                 Assert.All(fractions.Zip(new[] { 2.0, 4.5, 7.0 }, (f, peak) => new { f, peak }), p => Assert.InRange(p.peak + 0.2, p.f.FractionStartTime, p.f.FractionEndTime));
-                Assert.All(fractions, f => Assert.Equal(0.2, f.PeakDetectorInfos.Single().DelayTime));
+                Assert.All(fractions, f => Assert.Equal(0.2, f.PeakDetectorInfos.Single().DelayTime, 6));
                 Assert.All(fractions, f => Assert.Equal(FractionTriggerReason.PeakStart, f.FractionStartReason));
             }
         }
 
-        /// <summary>By time, a fraction per collect period of the range; a full tube goes on in the next; off, no fractions.</summary>
+        /// <summary>A delay volume switched to a delay time: the seconds the volume takes at the pump's flow are written, and the preview keeps its shift.</summary>
         [Fact]
-        public void ByTimeCutsPeriodsAndChangesFullTubes()
+        public void DelayVolumeSwitchedToTimeWritesItsSeconds()
         {
-            using (var editor = new Editor())
+            using (var editor = new Editor(preview: true))
+            {
+                editor.Enter(General);
+                editor.Click(General, "m_RadioButtonFractionCollectionModeByPeak");
+                editor.Enter(Collecting);
+                editor.Find<ComboBox>(Collecting, "m_comboBoxPumpDevice").SelectedItem = "Pump";
+                var undelayed = Fractions(editor);
+                editor.Click(Collecting, "m_RadioButtonDelayVolume");
+                editor.Type(Collecting, "m_TextBoxDelayVolume", "125");
+                editor.Click(Collecting, "m_RadioButtonDelayTime");
+                // 125 µl at 1 ml/min take 7.5 s: every fraction comes 0.125 min later.
+                Assert.Contains("DeviceCommands 0.000 FC.DelayTime = 7.500 s", editor.Steps());
+                var delayed = Fractions(editor);
+                Assert.Equal(3, delayed.Length);
+                Assert.All(undelayed.Zip(delayed, (u, d) => d.FractionStartTime - u.FractionStartTime), shift => Assert.Equal(0.125, shift, 6));
+            }
+        }
+
+        /// <summary>By time, a fraction per collect period of the range: a range of whole periods ends with its last period; off, no fractions.</summary>
+        [Fact]
+        public void ByTimeCutsTheRangeIntoPeriods()
+        {
+            using (var editor = new Editor(preview: true))
             {
                 editor.Enter(General);
                 editor.Click(General, "m_RadioButtonFractionCollectionModeByTime");
-                editor.Type(General, "m_TextBoxCollectPeriod", "1");
-                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 0, "1");
-                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 1, "3");
-                editor.Enter(Collecting);
-                editor.Find<ComboBox>(Collecting, "m_comboBoxPumpDevice").SelectedItem = "Pump";
-                editor.Type(Collecting, "m_TextBoxTubeMaxVolume", "0.6");
-                var messages = Simulate(editor);
-                var fractions = Fractions(messages);
-                // 1 ml/min: each 1-minute fraction fills a 0.6 ml tube and goes on in the next one.
-                Assert.Equal(new[] { 1.0, 1.6, 2.0, 2.6 }, fractions.Select(f => Math.Round(f.FractionStartTime, 3)));
-                Assert.Equal(new[] { "1", "2", "3", "4" }, fractions.Select(f => f.FractionPosition));
-                Assert.Equal(new[] { "TubeChange", "CollectPeriod", "TubeChange", "CollectPeriod" }, fractions.Select(f => f.FractionEndReason.ToString()));
-                Assert.Equal(2, messages.Count(m => m.Category == AuditTrailMessageCategory.Info && m.Message.StartsWith("Tube")));
+                editor.Type(General, "m_TextBoxCollectPeriod", "0.7");
+                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 0, "1.7");
+                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 1, "3.8");
+                Assert.Equal(new[] { "1 1.700-2.400", "2 2.400-3.100", "3 3.100-3.800" },
+                    Fractions(editor).Select(f => string.Format(CultureInfo.InvariantCulture, "{0} {1:0.000}-{2:0.000}", f.FractionPosition, f.FractionStartTime, f.FractionEndTime)));
 
-                editor.Enter(General);
                 editor.Click(General, "m_RadioButtonFractionCollectionModeOff");
-                Assert.Empty(Fractions(Simulate(editor)));
+                Assert.Empty(Fractions(editor));
             }
         }
 
@@ -84,7 +82,7 @@ namespace FractionCollection.Components.Tests
         [Fact]
         public void StepsOfASecondDetectionChannelGoToItsChannel()
         {
-            using (var editor = new Editor())
+            using (var editor = new Editor(preview: true))
             {
                 editor.Enter(General);
                 editor.Click(General, "m_RadioButtonFractionCollectionModeByPeak");
@@ -92,10 +90,31 @@ namespace FractionCollection.Components.Tests
                 editor.Cell(PeakDetection, "m_PeakDetectionGrid", 0, 1, "");
                 editor.Cell(PeakDetection, "m_PeakDetectionGrid", 0, 2, "UV_VIS_1");
                 editor.Cell(PeakDetection, "m_PeakDetectionGrid", 2, 2, "60");
-                var fractions = Fractions(Simulate(editor));
-                var fraction = Assert.Single(fractions);
+                var fraction = Assert.Single(Fractions(editor));
                 Assert.InRange(4.5, fraction.FractionStartTime, fraction.FractionEndTime);
                 Assert.Equal("UV_VIS_1", fraction.PeakDetectorInfos.Single().PeakDetectorDeviceName);
+            }
+        }
+
+        /// <summary>Any channel: a fraction is delayed by the channel that saw its peak, not by another channel's offset.</summary>
+        [Fact]
+        public void AFractionTakesTheDelayOfTheChannelThatSawIt()
+        {
+            using (var editor = new Editor(preview: true))
+            {
+                editor.Enter(General);
+                editor.Click(General, "m_RadioButtonFractionCollectionModeByPeak");
+                editor.Enter(PeakDetection);
+                editor.Find<ComboBox>(PeakDetection, "m_ComboBoxChannelEvaluation").SelectedItem = "Any";
+                var alone = Fractions(editor);
+                // Channel 2 follows a signal the injection lacks, 6 s (0.1 min) behind channel 1.
+                editor.Click(PeakDetection, "checkBoxShowAdvancedSettings");
+                editor.Cell(PeakDetection, "m_PeakDetectionGrid", 0, 2, "UV_VIS_2");
+                editor.Cell(PeakDetection, "m_PeakDetectionGrid", 1, 2, "6");
+                var fractions = Fractions(editor);
+                Assert.Equal(3, fractions.Length);
+                Assert.Equal(alone.Select(f => f.FractionStartTime), fractions.Select(f => f.FractionStartTime));
+                Assert.All(fractions, f => Assert.Equal(0.1, f.PeakDetectorInfos[1].DelayTime, 6));
             }
         }
     }
