@@ -30,9 +30,19 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
         /// <summary>The device settings before the run stand at the initial time; other steps at their minutes.</summary>
         MethodTime ITimeStep.Time { get { return ((Stage)Stage).Kind == SeparationMethodStage.DeviceCommands ? MethodTime.Initial : MethodTime.FromMinutes(Time); } }
 
-        /// <summary>Keeps each step's Owner and tells the method of every change.</summary>
+        /// <summary>Keeps each step's Owner and tells the method of every change; it is read by a copy, as a page's background
+        /// worker (007's preview) reads the steps while the page changes them.</summary>
         private class StepList : Collection<ISymbolStep>, ISymbolStepCollection
         {
+            public new IEnumerator<ISymbolStep> GetEnumerator()
+            {
+                lock (Items)
+                    return new List<ISymbolStep>(Items).GetEnumerator();
+            }
+
+            IEnumerator<ISymbolStep> IEnumerable<ISymbolStep>.GetEnumerator() { return GetEnumerator(); }
+            System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
+
             public void Insert(ISymbolStep newStep, ISymbolStep before)
             {
                 int index = IndexOf(before);
@@ -53,7 +63,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
                 var step = (SymbolStep)item;
                 if (step.Owner != null)
                     step.Remove();
-                base.InsertItem(System.Math.Min(index, Count), step);
+                lock (Items)
+                    base.InsertItem(System.Math.Min(index, Count), step);
                 step.Owner = m_TimeStep;
                 m_Method?.OnChanged();
             }
@@ -61,7 +72,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting
             protected override void RemoveItem(int index)
             {
                 ((SymbolStep)this[index]).Owner = null;
-                base.RemoveItem(index);
+                lock (Items)
+                    base.RemoveItem(index);
                 m_Method?.OnChanged();
             }
 
