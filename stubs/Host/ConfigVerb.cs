@@ -295,7 +295,7 @@ namespace Host
         }
 
         /// <summary>As the user leaving a field: its Validating runs (bound values are written then), and Validated unless cancelled.</summary>
-        private static bool Leave(Control control)
+        internal static bool Leave(Control control)
         {
             var e = new System.ComponentModel.CancelEventArgs();
             typeof(Control).GetMethod("OnValidating", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });

@@ -131,25 +131,15 @@ namespace Host
         }
 
         /// <summary>
-        /// Leaves a box as the user's Tab does: Leave, Validating, then Validated unless the value is refused
-        /// (cancelled, or refused by the page and told the user: <see cref="Told"/>). Says whether it passed.
+        /// Leaves a box as the user's Tab does: Leave, then its value is validated (<see cref="ConfigVerb.Leave"/>); a value
+        /// that the page refuses by throwing PageValidationException is told the user. Says whether it passed.
         /// </summary>
         public static bool Leave(Control control)
         {
-            var validating = new System.ComponentModel.CancelEventArgs();
-            if (!Told(control, () => { Raise(control, "OnLeave", EventArgs.Empty); Raise(control, "OnValidating", validating); }) || validating.Cancel)
-                return false;
-            Raise(control, "OnValidated", EventArgs.Empty);
-            return true;
-        }
-
-        /// <summary>Runs a control's validation; a page refuses a value by throwing PageValidationException, whose message the user is told, and false is returned.</summary>
-        private static bool Told(Control control, Action validate)
-        {
             try
             {
-                validate();
-                return true;
+                typeof(Control).GetMethod("OnLeave", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { EventArgs.Empty });
+                return ConfigVerb.Leave(control);
             }
             catch (TargetInvocationException ex) when (ex.InnerException is PageValidationException)
             {
@@ -165,11 +155,6 @@ namespace Host
             MessageBox.Show(refusal.Message, box.FindForm()?.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             if (focused)
                 box.Focus();
-        }
-
-        private static object Raise(Control control, string method, object args)
-        {
-            return typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { args.GetType() }, null).Invoke(control, new[] { args });
         }
 
         private class EditorWindow : Form, IMessageFilter

@@ -38,8 +38,7 @@ namespace FractionCollection.Components.Tests
         public EditMethod Method => Session.Method;
         public Page Page(int index) => Session.WizardPages[index];
 
-        /// <summary>Shows the page as the verb does: the one before is left (and hidden, as a host's page out of sight is: Mono paints
-        /// a removed control, and two previews painting rebuild their shared plot for each other without end), this one entered.</summary>
+        /// <summary>Shows the page as the verb does: the one before is left, this one entered.</summary>
         public Page Enter(int index)
         {
             foreach (var page in Session.WizardPages)
@@ -47,11 +46,9 @@ namespace FractionCollection.Components.Tests
                 {
                     page.RaiseLeave();
                     m_Form.Controls.Remove(page.Control);
-                    page.Control.Visible = false;
                 }
             var entered = Page(index);
             entered.RaiseEnter();
-            entered.Control.Visible = true;
             m_Form.Controls.Add(entered.Control);
             Application.DoEvents();
             return entered;
