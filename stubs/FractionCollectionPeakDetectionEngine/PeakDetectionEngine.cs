@@ -280,9 +280,9 @@ namespace FractionCollectionPeakDetectionEngine
                 return;
             var f = m_Open;
             m_Open = null;
-            if (end <= f.Start)
+            if (Math.Round((end - f.Start) * 6000) <= 1)
             {
-                // Closed as soon as opened (its end coincides with the collection's): no fraction, its tube stays free.
+                // No longer than a tick (closed as soon as opened, or a range's off step a tick after its last period): no fraction, its tube stays free.
                 m_NextTube = f.Tube;
                 if (f.Id == m_FractionCount && f.StartReason != TubeChange)
                     m_FractionCount--;

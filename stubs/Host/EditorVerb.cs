@@ -15,7 +15,7 @@ namespace Host
     /// the symbol table from the file (SymbolFile), starts the plug-in whose DriverID is a device's driver
     /// on a new method (edit mode InstrumentMethod, or the one given), shows its wizard pages (Back, Next,
     /// Finish; with --mode EditMethod the device views' pages instead; a check box per detector, named use:DEVICE, selects it) raising the page events, and on
-    /// close prints the method's steps. STEPs run in order once the window shows: NAME=VALUE types into
+    /// close prints the method's steps. STEPs run in order once the window shows: NAME=VALUE types into (not a read-only box)
     /// or sets a control of the window and leaves it (see Leave), NAME[ROW,COLUMN]=VALUE sets a cell of the grid in that control,
     /// NAME clicks it, ?NAME prints its text, next, back and finish press those buttons.
     /// With --close-after the window then goes through its pages with Next and Finish by itself, the
@@ -332,7 +332,8 @@ namespace Host
                         return;
                     }
                     Control control = Controls.Find(eq < 0 ? step : step.Substring(0, eq), true).FirstOrDefault();
-                    string fault = control == null ? "no control " + step : !control.Enabled ? control.Name + " is disabled" : null;
+                    string fault = control == null ? "no control " + step : !control.Enabled ? control.Name + " is disabled"
+                        : eq >= 0 && (control as TextBoxBase)?.ReadOnly == true ? control.Name + " is read-only" : null;
                     if (fault == null)
                         fault = eq < 0 ? ConfigVerb.Click(control) : ConfigVerb.Set(control, step.Substring(eq + 1));
                     if (fault == null && eq >= 0)

@@ -59,7 +59,11 @@ namespace FractionCollection.Components.Tests
             }
         }
 
-        /// <summary>By time, a fraction per collect period of the range: a range of whole periods ends with its last period; off, no fractions.</summary>
+        private static string[] Tubes(Editor editor) =>
+            Fractions(editor).Select(f => string.Format(CultureInfo.InvariantCulture, "{0} {1:0.000}-{2:0.000}", f.FractionPosition, f.FractionStartTime, f.FractionEndTime)).ToArray();
+
+        /// <summary>By time, a fraction per collect period of the range: a range of whole periods whose ends fall off a tick
+        /// (2.03 and 4.88 min truncate to the tick before) ends with its last period; off, no fractions.</summary>
         [Fact]
         public void ByTimeCutsTheRangeIntoPeriods()
         {
@@ -67,14 +71,32 @@ namespace FractionCollection.Components.Tests
             {
                 editor.Enter(General);
                 editor.Click(General, "m_RadioButtonFractionCollectionModeByTime");
-                editor.Type(General, "m_TextBoxCollectPeriod", "0.7");
-                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 0, "1.7");
-                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 1, "3.8");
-                Assert.Equal(new[] { "1 1.700-2.400", "2 2.400-3.100", "3 3.100-3.800" },
-                    Fractions(editor).Select(f => string.Format(CultureInfo.InvariantCulture, "{0} {1:0.000}-{2:0.000}", f.FractionPosition, f.FractionStartTime, f.FractionEndTime)));
+                editor.Type(General, "m_TextBoxCollectPeriod", "0.95");
+                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 0, "2.03");
+                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 1, "4.88");
+                Assert.Equal(new[] { "1 2.030-2.980", "2 2.980-3.930", "3 3.930-4.880" }, Tubes(editor));
 
                 editor.Click(General, "m_RadioButtonFractionCollectionModeOff");
                 Assert.Empty(Fractions(editor));
+            }
+        }
+
+        /// <summary>A full tube: the collection goes on in the next tube, and the next fraction takes a new one.</summary>
+        [Fact]
+        public void AFullTubeIsChanged()
+        {
+            using (var editor = new Editor(preview: true))
+            {
+                editor.Enter(General);
+                editor.Click(General, "m_RadioButtonFractionCollectionModeByTime");
+                editor.Type(General, "m_TextBoxCollectPeriod", "1");
+                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 0, "1");
+                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 1, "3");
+                editor.Enter(Collecting);
+                editor.Find<ComboBox>(Collecting, "m_comboBoxPumpDevice").SelectedItem = "Pump";
+                editor.Type(Collecting, "m_TextBoxTubeMaxVolume", "0.6");
+                // 1 ml/min: 0.6 ml fill a tube in 0.6 min.
+                Assert.Equal(new[] { "1 1.000-1.600", "2 1.600-2.000", "3 2.000-2.600", "4 2.600-3.000" }, Tubes(editor));
             }
         }
 

@@ -1,10 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Mivotor.Chromeleon.UserInterface.VisualComponents.ChromatogramView.Controls;
 using Mivotor.Common.Plotting.Geometry;
+using Mivotor.Common.Plotting.Model;
 using Mivotor.DDK.V2.FractionCollection.Components;
 using Xunit;
 
@@ -21,38 +21,46 @@ namespace FractionCollection.Components.Tests
             Application.DoEvents();
         }
 
-        /// <summary>Job 5 in the preview: the peak start threshold's line, dragged up to 20 mAU, writes the channel's threshold.</summary>
-        [Fact]
-        public void DraggedThresholdLineWritesTheChannelsValue()
+        /// <summary>Selects the first channel's row and drags the middle of the line that the last preview run draws for it from the line up to 20; says what a pixel is worth.</summary>
+        private static double Drag<T>(Editor editor, int row, Func<T, Point2D[]> ends) where T : Renderable
         {
-            using (var editor = new Editor())
+            var grid = editor.Find<Control>(PeakDetection, "m_PeakDetectionGrid").Controls.OfType<DataGridView>().Single();
+            grid.CurrentCell = grid.Rows[row].Cells[1];
+            var viewer = editor.Find<ChromatogramPlotViewer>(PeakDetection, "plotViewer");
+            T line = null;
+            for (int i = 0; i < 200 && (line == null || editor.Find<Label>(PeakDetection, "m_LabelErrorMessages").Text != "OK"); i++, Thread.Sleep(50))
             {
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (!Directory.Exists(Path.Combine(dir, "samples", "007", "purification.seq")))
-                    dir = Path.GetDirectoryName(dir);
-                editor.Method.ParentLocation = new Uri(Path.Combine(dir, "samples", "007", "purification.seq"));
+                Application.DoEvents();
+                viewer.Refresh();
+                line = viewer.Plot?.Root?.Select<T>().FirstOrDefault();
+            }
+            var screen = line.TransformToScreen;
+            var end = ends(line);
+            var at = new Point2D((end[0].X + end[1].X) / 2, (end[0].Y + end[1].Y) / 2);
+            Mouse(viewer, "OnMouseDown", screen.Apply(at));
+            Mouse(viewer, "OnMouseMove", screen.Apply(new Point2D(at.X, 10)));
+            Mouse(viewer, "OnMouseUp", screen.Apply(new Point2D(at.X, 20)));
+            return 1 / Math.Abs(screen.ScaleY);
+        }
+
+        private static double Written(Editor editor, string property) => double.Parse(editor.Steps()
+            .Single(s => s.StartsWith("DeviceCommands 0.000 FC.DetectionChannel1." + property + " = ")).Split(' ')[4], System.Globalization.CultureInfo.InvariantCulture);
+
+        /// <summary>Job 5 in the preview: the peak start threshold's line, dragged up to 20 mAU, writes the channel's threshold;
+        /// the drift compensation line (its own controller), dragged up to 20 mAU, its baseline offset.</summary>
+        [Fact]
+        public void DraggedLinesWriteTheChannelsValues()
+        {
+            using (var editor = new Editor(preview: true))
+            {
                 editor.Enter(General);
                 editor.Click(General, "m_RadioButtonFractionCollectionModeByPeak");
                 editor.Enter(PeakDetection);
-                var grid = editor.Find<Control>(PeakDetection, "m_PeakDetectionGrid").Controls.OfType<DataGridView>().Single();
-                grid.CurrentCell = grid.Rows[2].Cells[1];
-                var viewer = editor.Find<ChromatogramPlotViewer>(PeakDetection, "plotViewer");
-                ThresholdLineRenderable line = null;
-                // The line of the last preview run, drawn.
-                for (int i = 0; i < 200 && (line == null || editor.Find<Label>(PeakDetection, "m_LabelErrorMessages").Text != "OK"); i++, Thread.Sleep(50))
-                {
-                    Application.DoEvents();
-                    viewer.Refresh();
-                    line = viewer.Plot?.Root?.Select<ThresholdLineRenderable>().FirstOrDefault();
-                }
-                var screen = line.TransformToScreen;
-                double x = (line.StartPoint.X + line.EndPoint.X) / 2;
-                Mouse(viewer, "OnMouseDown", screen.Apply(new Point2D(x, line.Level)));
-                Mouse(viewer, "OnMouseMove", screen.Apply(new Point2D(x, 10)));
-                Mouse(viewer, "OnMouseUp", screen.Apply(new Point2D(x, 20)));
-                string written = editor.Steps().Single(s => s.StartsWith("DeviceCommands 0.000 FC.DetectionChannel1.PeakStartThreshold = "));
-                double pixel = 1 / Math.Abs(screen.ScaleY);
-                Assert.InRange(double.Parse(written.Split(' ')[4], System.Globalization.CultureInfo.InvariantCulture), 20 - pixel, 20 + pixel);
+                double pixel = Drag<ThresholdLineRenderable>(editor, 2, l => new[] { l.StartPoint, l.EndPoint });
+                Assert.InRange(Written(editor, "PeakStartThreshold"), 20 - pixel, 20 + pixel);
+                // The last row: the baseline offset.
+                pixel = Drag<DriftCompensationLineRenderable>(editor, 9, l => new[] { l.StartPoint, l.EndPoint });
+                Assert.InRange(Written(editor, "BaselineOffset"), 20 - pixel, 20 + pixel);
             }
         }
     }
