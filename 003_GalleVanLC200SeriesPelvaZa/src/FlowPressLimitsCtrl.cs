@@ -186,11 +186,14 @@ namespace GalleVan.LC200Series.PelvaZa
 
                     CmHelpers.UnitConversion pumpConv = new CmHelpers.UnitConversion();
                     // The flow fields hold Flow/Unit: the range is shown and checked in it, as
-                    // after a unit change.
-                    m_flowRangeMinimum = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), pumpConv.PhysUnitFindLatin(curFlowUnit), m_flowRangeMinimum);
-                    m_flowRangeMaximum = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), pumpConv.PhysUnitFindLatin(curFlowUnit), m_flowRangeMaximum);
-                    m_flowRangeUnit = curFlowUnit;
-                    // An unknown unit name gives Invalid, and the raw unit text is shown
+                    // after a unit change, where the converter knows both units.
+                    if (pumpConv.PhysUnitIsConvertible(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), pumpConv.PhysUnitFindLatin(curFlowUnit)))
+                    {
+                        m_flowRangeMinimum = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), pumpConv.PhysUnitFindLatin(curFlowUnit), m_flowRangeMinimum);
+                        m_flowRangeMaximum = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_flowRangeUnit), pumpConv.PhysUnitFindLatin(curFlowUnit), m_flowRangeMaximum);
+                        m_flowRangeUnit = curFlowUnit;
+                    }
+                    // An unknown unit name gives Invalid, and the raw RangeUnit text is shown
                     // instead.
                     CmHelpers.UnitConversion.PhysUnitEnum flowRangeUnit = pumpConv.PhysUnitFindLatin( m_flowRangeUnit );
                     String flowRangeUnitAsText = m_flowRangeUnit;
@@ -257,11 +260,15 @@ namespace GalleVan.LC200Series.PelvaZa
                     cboFlowUnit.Visible                      = bFlowUnitChange;
                     if (bFlowUnitChange)
                     {
-                        // Cleared first so a repeated load does not add the units again.
-                        cboFlowUnit.Items.Clear();
-                        foreach (XmlNode unit in flowUnitsNodes)
+                        // Filled on the first load only: a repeated load neither adds the units
+                        // again nor clears the selection, whose change would run the unit change
+                        // (and its conversion from RangeUnit) on every load.
+                        if (cboFlowUnit.Items.Count == 0)
                         {
-                            cboFlowUnit.Items.Add(unit.InnerText);
+                            foreach (XmlNode unit in flowUnitsNodes)
+                            {
+                                cboFlowUnit.Items.Add(unit.InnerText);
+                            }
                         }
 
                         cboFlowUnit.Text     = m_LimitsNode.SelectSingleNode("Flow/Unit").InnerText; // Save current setting

@@ -164,6 +164,16 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
+        public void Job4_ARangeUnitTheConverterDoesNotKnowKeepsTheTypedLimits()
+        {
+            string xml = Set(Set(Sample, "ALDETRALimits/Flow/RangeUnit", "cc/min"), "ALDETRALimits/Flow/Maximum", "5");
+            string saved = Open(Set(xml, "ALDETRALimits/Pressure/Maximum", "300"), new Replies { Debug = true },
+                "tab=Limits", "mtbFlowMaximum=5.5", "mtbPressureMaximum=200", "validate", "ok").Configuration;
+            Assert.Equal("5.5", Node(saved, "ALDETRALimits/Flow/Maximum"));
+            Assert.Equal("200", Node(saved, "ALDETRALimits/Pressure/Maximum"));
+        }
+
+        [Fact]
         public void Job4_ASingleFlowRangeRejectsADoubledMaximumAndAMinimumAboveTheMaximum()
         {
             IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
