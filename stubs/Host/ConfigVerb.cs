@@ -221,7 +221,7 @@ namespace Host
                 }
                 if (name == "tab")
                 {
-                    // A tab page by its name or caption, in whichever tab control holds it.
+                    // A tab page by its name or caption, in whichever tab control holds it; a focus change, as the steps below.
                     TabPage tab = All(dialog).OfType<TabPage>().FirstOrDefault(p => p.Name == step.Substring(eq + 1) || p.Text == step.Substring(eq + 1));
                     if (tab == null)
                     {
@@ -230,6 +230,8 @@ namespace Host
                         steps.Clear();
                         return;
                     }
+                    if (focus.Keeps(dialog, tab.Parent))
+                        continue;
                     ((TabControl)tab.Parent).SelectedTab = tab;
                     Application.DoEvents();
                     continue;

@@ -176,6 +176,17 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
+        public void Job4_ATabChangeIsRefusedWhileARefusedLimitKeepsTheFocus()
+        {
+            IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
+            plugin.Configuration = Sample;
+            string printed = ConsoleOutput.Of(() => Assert.False(ConfigVerb.Show(plugin, new Replies { Debug = true },
+                "tab=Limits", "mtbFlowMaximum=15", "tab=Solvents", "tab=Limits", "ok", "cancel")));
+            Assert.Contains("step: tab=Solvents\nstep refused: mtbFlowMaximum keeps the focus\n", printed.Replace("\r", ""));
+            Assert.Equal("10", Node(plugin.Configuration, "ALDETRALimits/Flow/Maximum"));
+        }
+
+        [Fact]
         public void Job5_SolventsFollowThePumpType()
         {
             IConfigurationPlugin plugin = Open(Sample, new Replies { Debug = true }, "tab=Solvents", "txtSolvent2=Methanol", "nudNofSolvents=1", "ok");
