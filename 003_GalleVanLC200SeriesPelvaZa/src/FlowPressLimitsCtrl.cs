@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml;
+using System.Linq;
 using System.Globalization;
 using System.Threading;
 
@@ -260,15 +261,14 @@ namespace GalleVan.LC200Series.PelvaZa
                     cboFlowUnit.Visible                      = bFlowUnitChange;
                     if (bFlowUnitChange)
                     {
-                        // Filled on the first load only: a repeated load neither adds the units
-                        // again nor clears the selection, whose change would run the unit change
-                        // (and its conversion from RangeUnit) on every load.
-                        if (cboFlowUnit.Items.Count == 0)
+                        // Refilled only where the listed units differ: a repeated load neither adds
+                        // the units again nor clears the selection, whose change would run the unit
+                        // change (and its conversion from RangeUnit) on every load.
+                        string[] units = flowUnitsNodes.Cast<XmlNode>().Select(unit => unit.InnerText).ToArray();
+                        if (!units.SequenceEqual(cboFlowUnit.Items.Cast<object>().Select(item => item.ToString())))
                         {
-                            foreach (XmlNode unit in flowUnitsNodes)
-                            {
-                                cboFlowUnit.Items.Add(unit.InnerText);
-                            }
+                            cboFlowUnit.Items.Clear();
+                            cboFlowUnit.Items.AddRange(units);
                         }
 
                         cboFlowUnit.Text     = m_LimitsNode.SelectSingleNode("Flow/Unit").InnerText; // Save current setting
