@@ -627,13 +627,14 @@ namespace Brimerel.Vanquish.Pump.Modules
         private void SendStopCommands(RetentionTime ret, bool broadcast)
         {
             m_stopRetention = ret;
+            bool wasInDiagnosticRun = m_bInDiagnosticRun;
             // Passing false for abort makes OnStopTest set the stage to Ends rather than Aborted.
             OnStopTest(m_stopRetention, false, broadcast);
 
             m_stopRunContext = null;
             m_stopRetention = null;
 
-            if (m_bInDiagnosticRun)
+            if (wasInDiagnosticRun)
             {
                 m_CommLink.TaskSend(new VanquishCommPackage(string.Format("Flow{0:d1}.DiagnosticMode", m_FlowHandlerModule.FlowIndex), 0,
                                                   m_cmd_stopTest_OnCommandCallback));
@@ -681,6 +682,7 @@ namespace Brimerel.Vanquish.Pump.Modules
         private void SendAbortCommands(RetentionTime ret, bool broadcast)
         {
             m_abortRetention = ret;
+            bool wasInDiagnosticRun = m_bInDiagnosticRun;
             // Passing true for abort makes OnStopTest set the stage to Aborted.
             OnStopTest(m_abortRetention, true, broadcast);
 
@@ -689,7 +691,7 @@ namespace Brimerel.Vanquish.Pump.Modules
             // The result becomes Abort even when no test was running.
             m_prop_testResult.Update(c_testResultAbort);
 
-            if (m_bInDiagnosticRun)
+            if (wasInDiagnosticRun)
             {
                 m_CommLink.TaskSend(new VanquishCommPackage(string.Format("Flow{0:d1}.DiagnosticMode", m_FlowHandlerModule.FlowIndex), 0,
                                                   m_cmd_stopTest_OnCommandCallback));
