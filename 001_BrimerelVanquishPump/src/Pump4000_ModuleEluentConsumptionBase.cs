@@ -539,7 +539,8 @@ namespace Brimerel.Vanquish.Pump
         private void DDKDevice_OnSequenceEnd(SequencePreflightEventArgs args)
         {
             // Clearing the estimate shows no value outside a sequence.
-            m_prop_EstimatedUseInSequence.Update(null);
+            if (m_prop_EstimatedUseInSequence != null)
+                m_prop_EstimatedUseInSequence.Update(null);
         }
 
         private void DDKDevice_OnSequenceChange(SequencePreflightEventArgs oldSequenceArgs, SequencePreflightEventArgs newSequenceArgs)
@@ -549,7 +550,8 @@ namespace Brimerel.Vanquish.Pump
             m_estimatedSolventUseAtOrigin = m_estimatedSolventUseCalculatedByQueueReadyCheck;
             m_consumptionAtOrigin = TotalConsumptionCounterValueMilliLiters;
 
-            m_prop_EstimatedUseInSequence.Update(m_estimatedSolventUseAtOrigin);
+            if (m_prop_EstimatedUseInSequence != null)
+                m_prop_EstimatedUseInSequence.Update(m_estimatedSolventUseAtOrigin);
         }
 
         private void DDKDevice_OnSequenceStart(SequencePreflightEventArgs args)
@@ -558,7 +560,8 @@ namespace Brimerel.Vanquish.Pump
             m_estimatedSolventUseAtOrigin = m_estimatedSolventUseCalculatedByQueueReadyCheck;
             m_consumptionAtOrigin = TotalConsumptionCounterValueMilliLiters;
 
-            m_prop_EstimatedUseInSequence.Update(m_estimatedSolventUseAtOrigin);
+            if (m_prop_EstimatedUseInSequence != null)
+                m_prop_EstimatedUseInSequence.Update(m_estimatedSolventUseAtOrigin);
         }
 
         #endregion
