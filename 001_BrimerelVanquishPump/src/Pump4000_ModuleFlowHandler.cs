@@ -6,6 +6,7 @@ using System.Text;
 using System.Reflection;
 using System.Globalization;
 using System.Xml;
+using System.Linq;
 using Mivotor.Chromeleon.DDK;
 using Mivotor.Chromeleon.Symbols;
 using Brimerel.Vanquish.Utils;
@@ -2794,7 +2795,7 @@ namespace Brimerel.Vanquish.Pump
                 tokenElem.Attributes["prefix"].Value = string.Format( "Flow{0:d}", m_FlowIdx );
 
                 // Compositions
-                foreach ( XmlElement compElem in flowUnitElem.SelectNodes( "Composition" ) )
+                foreach ( XmlElement compElem in flowUnitElem.SelectNodes( "Composition" ).Cast<XmlElement>().ToList() )
                 {
                     symElem = compElem.SelectSingleNode( "Symbol" ) as XmlElement;
                     if ( symElem != null )
