@@ -731,7 +731,10 @@ namespace Brimerel.Vanquish.Pump
                     if (!m_bIsConnected && m_selectorActuals[0].HasValue && m_selectorActuals[1].HasValue)
                     {
                         m_prop_Selector[0].Update(m_selectorActuals[0].Value / 2 + 1);
-                        m_prop_Selector[1].Update((m_selectorActuals[1].Value + 1) / 2);
+                        if (null != m_prop_Selector[1])
+                        {
+                            m_prop_Selector[1].Update((m_selectorActuals[1].Value + 1) / 2);
+                        }
                     }
                 }
 
@@ -884,9 +887,9 @@ namespace Brimerel.Vanquish.Pump
                     double factor = 10000.0;
                     double? correctedValue = (null != valuef) ? (double?)((double)valuef / factor) : (double?)null;
 
-                    if (null != m_FlowHandler.ComponentProperties[1])
+                    if (null != m_FlowHandler.ComponentProperties[0])
                     {
-                        m_FlowHandler.ComponentProperties[1].Update(correctedValue);
+                        m_FlowHandler.ComponentProperties[0].Update(correctedValue);
                         if (correctedValue > 0)
                         {
                             m_prop_Selector[0].Update(3);
@@ -1966,7 +1969,8 @@ namespace Brimerel.Vanquish.Pump
 
             for (int i = 1; i < newComp.Length; i++)
             {
-                m_thisTimeStep_ComponentRampSegment[i] = new RampSegment(newComp[i], 0.0, m_FlowHandler.FlowNominalProperty, ret);
+                m_thisTimeStep_ComponentRampSegment[i] = new RampSegment(newComp[i], 0.0, m_FlowHandler.ComponentProperties[i], ret);
+                m_thisTimeStep_ComponentRampSegment[0] = new RampSegment(m_thisTimeStep_ComponentRampSegment[1], true);
                 m_thisStepRetentionTime = ret;
                 m_bRampTransactionRequired = true;
             }
