@@ -150,6 +150,7 @@ namespace Brimerel.Vanquish.Pump
 
                 m_prop_RearSealGracePeriod = MainDDKDevice.CreateProperty(_SYM_REAR_SEAL_GRACE_PERIOD, Resources.HID_RearSealGracePeriod, gracePeriodTypeSpec);
                 m_prop_RearSealGracePeriod.AuditLevel = AuditLevel.Config;
+                m_prop_RearSealGracePeriod.Writeable = true;
                 m_prop_RearSealGracePeriod.OnSetProperty += new SetPropertyEventHandler(m_prop_RearSealGracePeriod_OnSetProperty);
                 // Default grace period is 10 seconds until the user sets another value.
                 m_prop_RearSealGracePeriod.Update(10);
