@@ -215,7 +215,7 @@ namespace Brimerel.Vanquish.Pump
                         m_ParameterQueue.Enqueue(m_PID_Blk1_Sin[i - 1]);
 
                         m_PID_Blk1_Encoder[i - 1] = new Vanquish_PropertyInt(m_DriverInfo.DDK, m_device, strDrivePrefix + "PID_Encoder", "", PidAuditFlags, typeof(PIDEncodeMode));
-                        m_PID_Blk1_Encoder[i - 1].InitSymbol(commLink, strCommandBase, 6, true);
+                        m_PID_Blk1_Encoder[i - 1].InitSymbol(commLink, strCommandBase, 7, true);
                         m_ParameterQueue.Enqueue(m_PID_Blk1_Encoder[i - 1]);
                     }
                     #endregion
