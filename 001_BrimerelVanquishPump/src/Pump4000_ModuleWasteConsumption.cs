@@ -486,7 +486,7 @@ namespace Brimerel.Vanquish.Pump
 			int newLevelInMicroLiter = (m_sharedBottles? ((int)((newLevel * CMilliLitersPerLiter) / 2 - 0.5)): (int)(newLevel * CMilliLitersPerLiter - 0.5));
 			// While the shared reset is in progress, the limit checks in UpdateValues are skipped.
 			// Otherwise a status arriving between the two resets would pair one new reset value
-			// with one old one. Only a good reply to the second unit's reset clears this flag.
+			// with one old one. Any reply to the second unit's reset clears this flag.
 			m_blockCheckForSharedSync = m_sharedBottles;
 			// Any quotes are removed from the user name and the name is wrapped in quotes,
 			// followed by a comma and the integer amount in microliters.
@@ -506,7 +506,7 @@ namespace Brimerel.Vanquish.Pump
 			{
 				ParseErrorMessage.ParseAndWriteMessage(m_CommLink, cmd.Response);
 			}
-			else if (cmd.Result == ECommunicationResults.Good && cmd.IsStatusFromProperty(m_resetCommand[SecondFlowUnitIndex]))
+			if (cmd.IsStatusFromProperty(m_resetCommand[SecondFlowUnitIndex]))
 			{
 				m_blockCheckForSharedSync = false;
 			}
