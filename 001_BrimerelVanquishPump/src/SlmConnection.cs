@@ -332,9 +332,22 @@ namespace Brimerel.Vanquish.Pump
                 // A pump channel property can list several pump channels, separated by any of
                 // these characters, and all of them are mapped to the same slm channel.
                 char[] separator = new char[] { ' ', ',', ';', '/', '\\' };
-                string[] pumpChannels = args.Value.Split(separator);
+                string[] pumpChannels = args.Value.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+                if (pumpChannels.Length == 0)
+                {
+                    pumpChannels = new string[] { string.Empty };
+                }
                 lock (m_Lock)
                 {
+                    // pump channels no longer listed for this slm channel are set to NotUsed
+                    List<String> droppedPumpChannels = m_PumpSlmChannelMapping
+                        .Where(pair => pair.Value == slmChannel && !pumpChannels.Contains(pair.Key))
+                        .Select(pair => pair.Key).ToList();
+                    foreach (string droppedChannel in droppedPumpChannels)
+                    {
+                        m_PumpSlmChannelMapping[droppedChannel] = NotUsed;
+                        m_mappingHasBeenChanged = true;
+                    }
                     foreach (string pumpChannel in pumpChannels)
                     {
                         // empty string stands for the case that the slm channel is not mapped with PUMP
