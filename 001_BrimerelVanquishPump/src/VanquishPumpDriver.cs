@@ -228,8 +228,8 @@ namespace Brimerel.Vanquish.Pump
                     {
                         // Steps with a retention of int.MinValue are skipped, so initial steps
                         // never set either bound. A step that lowers the start takes the continue
-                        // below and never updates the end. So with one timed step, or timed steps
-                        // in falling order, PGMEndTime stays null. For steps at 0, 100 and 200 the
+                        // below and sets the end only while it is still null, so the first timed
+                        // step sets both bounds. For steps at 0, 100 and 200 the
                         // result is start 0 and end 200.
                         if ((m_pgmStart == null) || (step.Retention.HundredthSeconds < m_pgmStart) ||
                             (m_pgmEnd == null) || (step.Retention.HundredthSeconds > m_pgmEnd))
@@ -238,6 +238,8 @@ namespace Brimerel.Vanquish.Pump
                             {
                                 // we have an earliest entry (might be < 0.0)
                                 m_pgmStart = step.Retention.HundredthSeconds;
+                                if (m_pgmEnd == null)
+                                    m_pgmEnd = step.Retention.HundredthSeconds;
                                 continue;
                             }
 
@@ -316,7 +318,7 @@ namespace Brimerel.Vanquish.Pump
                     // The symbol's own value is used only when the program gives no value for prop
                     // and IsReadyCheck is true; otherwise the result stays null. A value found in
                     // the program always takes precedence over prop.Value.
-                    if ((prop.Value != null) && (m_runC.IsReadyCheck == true))
+                    if ((prop.Value != null) && (m_runC != null) && (m_runC.IsReadyCheck == true))
                     {
                         value = prop.Value;
                     }
