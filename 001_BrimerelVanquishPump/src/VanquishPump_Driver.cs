@@ -836,8 +836,7 @@ namespace Brimerel.Vanquish.Pump
                 //get USB Address (Could be from discovery channel)
                 XmlNode urlAddressNode = cmdNode.SelectSingleNode("USBAdress");
                 // The element name "USBAdress" must match the request as sent. An absent or empty
-                // element leaves the address empty, so it is then compared against Cfg.USBAddress
-                // as an empty string.
+                // element falls back to Cfg.USBAddress.
                 if (urlAddressNode != null)
                 {
                     if (string.IsNullOrEmpty(urlAddressNode.InnerText) == false)
@@ -846,6 +845,8 @@ namespace Brimerel.Vanquish.Pump
                         m_onSendReceiveUSBAddress = urlAddressNode.InnerText;
                     }
                 }
+                if (string.IsNullOrEmpty(m_onSendReceiveUSBAddress))
+                    m_onSendReceiveUSBAddress = Cfg.USBAddress;
 
                 // Probe on a worker when nothing is connected, or when the requested address
                 // differs from the configured one. Otherwise answer from the values the connected
@@ -853,7 +854,14 @@ namespace Brimerel.Vanquish.Pump
                 if ((m_comm == null) || (m_mainDevice == null) || (string.Compare(m_onSendReceiveUSBAddress, Cfg.USBAddress) != 0))
                 {
                     // not open or different, do it in thread ...
-                    System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(PerformConfigurationBuildUp), xmlOutput);
+                    if (string.IsNullOrEmpty(m_onSendReceiveUSBAddress))
+                    {
+                        // no address to probe
+                        m_bGotAllStatusInfoForCfg = false;
+                        BuildActConfigurationDocument(xmlOutput);
+                    }
+                    else
+                        System.Threading.ThreadPool.QueueUserWorkItem(new System.Threading.WaitCallback(PerformConfigurationBuildUp), xmlOutput);
                     // wait for it to complete
                     while (string.IsNullOrEmpty(m_onSendReceiveUSBAddress) == false)
                     {
@@ -957,7 +965,7 @@ namespace Brimerel.Vanquish.Pump
                 // Running acquisition or sequence is checked first, so it is reported even while a
                 // download runs. FailReason carries the integer value of
                 // DriverFWUpdateFailureReasons and is empty when Result is true.
-                if (isAcqRunning() || ((Main != null) && Main.IsSequenceRunning))
+                if ((Main != null) && (isAcqRunning() || Main.IsSequenceRunning))
                 {
                     //Cannot download while acquistion or sequence is running
                     node.InnerText = "false";
@@ -1722,13 +1730,14 @@ namespace Brimerel.Vanquish.Pump
         private void PerformConfigurationBuildUp(object stateInfo)
         {
             Thread.Sleep(1000);
+            bool wasConnected = false;
 
             try
             {
                 XmlDocument xOut = stateInfo as XmlDocument;
 
                 // is driver connected with device?
-                bool wasConnected = Comm != null;
+                wasConnected = Comm != null;
 
                 // The probe opens its own connection, so an existing one is dropped; wasConnected
                 // records that it must be restored at the end.
@@ -1790,6 +1799,14 @@ namespace Brimerel.Vanquish.Pump
                     XmlDocument xOut = stateInfo as XmlDocument;
                     if (xOut != null)
                         BuildActConfigurationDocument(xOut);
+
+                    // As on the success path, the probe address is cleared before the reconnect,
+                    // so that it goes to Cfg.USBAddress.
+                    m_onSendReceiveUSBAddress = string.Empty;
+
+                    // restore old connection
+                    if (wasConnected)
+                        MyConnect(false, false);
                 }
                 catch (Exception ex2)
                 {
