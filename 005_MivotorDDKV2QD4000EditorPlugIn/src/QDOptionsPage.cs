@@ -206,6 +206,8 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
         {
             try
             {
+                if (m_DeviceSymbol.Children[SymbolName.Autozero] == null)
+                    return;
                 ITimeStep runStage = DDKHelper.PrepareRunStage(m_EditMethod);
                 ISymbolStep step = DDKHelper.FindStepInStage(m_DeviceSymbol.Children[SymbolName.Autozero].Path, runStage);
 
