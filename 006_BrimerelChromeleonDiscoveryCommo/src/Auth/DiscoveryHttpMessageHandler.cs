@@ -13,13 +13,10 @@ namespace Brimerel.Chromeleon.Discovery.Common.Auth
     /// </summary>
     public class DiscoveryHttpMessageHandler
     {
-        // temp solution
-        private const string TmpPwd = "<shared-auth-key>";
-
         /// <summary>
-        /// Default ignored chain status flags, so that self-signed certificates that are not in the client's trusted store are reported valid.
+        /// Default ignored chain status flags; no chain errors are ignored, so certificates must chain to a root in the client's trusted store.
         /// </summary>
-        public static readonly X509ChainStatusFlags DefaultCertIgnorredErrors = X509ChainStatusFlags.UntrustedRoot;
+        public static readonly X509ChainStatusFlags DefaultCertIgnorredErrors = X509ChainStatusFlags.NoError;
 
         public static bool CertificateCustomValidationCallbackHandler(
             System.Net.Http.HttpRequestMessage message,
@@ -55,7 +52,7 @@ namespace Brimerel.Chromeleon.Discovery.Common.Auth
             }
             else
             {
-                var keyValue = authenticationKey ?? TmpPwd;
+                var keyValue = authenticationKey ?? string.Empty;
 
                 content = Encoding.ASCII.GetBytes(keyValue);
             }
@@ -115,11 +112,9 @@ namespace Brimerel.Chromeleon.Discovery.Common.Auth
                 }
             }
 
-            var authKey = authenticationKey ?? TmpPwd;
-
-            if (!string.IsNullOrEmpty(authKey))
+            if (!string.IsNullOrEmpty(authenticationKey))
             {
-                return authKey.Equals(authRetrievedKey);
+                return authenticationKey.Equals(authRetrievedKey);
             }
 
             return false;
