@@ -212,7 +212,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 		protected override void Cancel(EventDispatcher dispatcher, ViewEventArgs args)
 		{
 			DriftCompensationLineRenderable lineRenderable = ControlledLineRenderable;
-			if (lineRenderable != null)
+			if (lineRenderable != null && m_OldOffset.HasValue && m_OldSlope.HasValue)
 			{
 				// Restores the values stored at activation. This must precede
 				// DeactivateController, which clears them.
