@@ -308,15 +308,20 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
         private void OnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled)
+            if (e.Cancelled || this.m_RestartBackgroundWorker)
             {
                 // Skips the restart if the worker was discarded or the injection URI was cleared
                 // meanwhile.
                 if (this.m_RestartBackgroundWorker && this.m_BackgroundWorker != null && this.m_InjectionUri != null)
                 {
+                    this.m_RestartBackgroundWorker = false;
                     this.m_BackgroundWorker.RunWorkerAsync();
+                    return;
                 }
-                return;
+                if (e.Cancelled)
+                {
+                    return;
+                }
             }
 
             // The failure is turned into an audit message so it appears in the simulated audit
