@@ -1086,7 +1086,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                 {
                     foreach (ITimeStep ts in postRunStage.TimeSteps) 
                     {
-                        collfractionsStep = ts.SymbolSteps.FirstOrDefault(delegate(ISymbolStep ps) { return ps.Symbol == collectFractionsSymbol && !ps.Removed; });
+                        collfractionsStep = ts.SymbolSteps.FirstOrDefault(delegate(ISymbolStep ps) { return ps.Symbol == collectFractionsSymbol && !ps.Removed; }) ?? collfractionsStep;
                     }
                 }
                 // With no PostRun CollectFractions step present, a new "No" step is placed at the
