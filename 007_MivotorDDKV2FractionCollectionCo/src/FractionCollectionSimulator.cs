@@ -159,8 +159,8 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             // exception. Its messages are read before that.
             using (var pde = new FractionCollectionPeakDetectionEngine.PeakDetectionEngine(32))
             {
-                // First pass: finds the first time with CollectFractions nonzero, the last time it
-                // is set to zero, and the device that owns the first CollectFractions step.
+                // First pass: finds the first time with CollectFractions nonzero, the last time after
+                // that it is set to zero, and the device that owns the first CollectFractions step.
                 foreach (IStage stage in m_EditMethod.Stages)
                 {
                     foreach (ITimeStep ts in stage.TimeSteps)
@@ -174,13 +174,15 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                                 if (property.SymbolValue is INumericSymbolValue)
                                 {
                                     var numericSymbolValue = property.SymbolValue as INumericSymbolValue;
+                                    if (numericSymbolValue.Value.HasValue == false)
+                                        continue;
                                     valueByte = (sbyte)numericSymbolValue.Value.Value;
                                 }
                                 if (property.Symbol.Name == "CollectFractions") // start and end always contain the same value here
                                 {
                                     if ((valueByte != 0) && (fcStart == null))
                                         fcStart = ts.Time;
-                                    if (valueByte == 0)
+                                    if ((valueByte == 0) && (fcStart != null))
                                         fcEnd = ts.Time;
                                     if (parentDevice == null)
                                         parentDevice = property.Symbol.Parent;
@@ -371,7 +373,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                                 {
                                     var value = numericSymbolValue.Value;
                                     if (value.HasValue == false)
-                                        break;
+                                        continue;
                                     valueByte = (sbyte)numericSymbolValue.Value.Value;
                                     // Casts truncate toward zero, so 3.9 becomes 3 for valueInt
                                     // and valueByte.
@@ -384,7 +386,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                                 if (symbolValue != null)
                                 {
                                     if (string.IsNullOrEmpty(symbolValue.Value))
-                                        break;
+                                        continue;
                                     valueString = symbolValue.Value;
                                 }
 
