@@ -867,6 +867,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
             {
                 UpdateControls();
                 StartSimulation();
+                m_FirstPageEnter = false;
             }
         }
 
