@@ -205,11 +205,11 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 		protected override void Cancel(EventDispatcher dispatcher, ViewEventArgs args)
 		{
 			ThresholdLineRenderable lineRenderable = ControlledLineRenderable;
-			if (lineRenderable != null)
+			if (lineRenderable != null && m_OldLevel.HasValue)
 			{
 				// Restores the level from activation without applying the limits. This must run
 				// before DeactivateController, which clears the stored level.
-				lineRenderable.Level = m_OldLevel.GetValueOrDefault();
+				lineRenderable.Level = m_OldLevel.Value;
 			}
 
 			DeactivateController(dispatcher, args);
