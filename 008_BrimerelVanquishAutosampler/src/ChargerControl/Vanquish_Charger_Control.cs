@@ -202,9 +202,9 @@ namespace Brimerel.Vanquish.Autosampler.ChargerControl
             p.StartInfo.RedirectStandardOutput = true;
             p.StartInfo.WorkingDirectory = execPath;
             p.StartInfo.FileName = execPath + "\\ChargerMaintenance.exe";
-            // Example: port "COM3" and file "fw.bin\r" give "-p COM3 upgrade fw.bin". A trailing
-            // carriage return on the file name is removed.
-            p.StartInfo.Arguments = "-p " + m_comPortName + " upgrade " + filename.TrimEnd('\r');
+            // Example: port "COM3" and file "fw.bin\r" give "-p COM3 upgrade "fw.bin"". A trailing
+            // carriage return on the file name is removed, and the name is quoted.
+            p.StartInfo.Arguments = "-p " + m_comPortName + " upgrade \"" + filename.TrimEnd('\r') + "\"";
             p.StartInfo.CreateNoWindow = true;
             // Both handlers are attached before Start and before the asynchronous reads begin, so
             // no output line is lost. They run on other threads while this method waits.
