@@ -138,7 +138,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
                 {
                     if (TransferFromSampler != null)
                     {
-                        TransferFromSampler(this, args);
+                        TransferFromSampler(this, new RackTransferArgs(m_HotelIdxInSampler, m_TrayColorIndex));
                         m_MovementToChargerDoneHandler.WaitOne();
                     }
                 }
