@@ -124,7 +124,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
             }
 
             // A rack with no slots has no offset to check, so the program passes.
-            if (injPosRackType.Columns * injPosRackType.Rows == 0)
+            if (injPosRackType != null && injPosRackType.Columns * injPosRackType.Rows == 0)
             {
                 return true;
             }
