@@ -135,7 +135,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
         case Broadcast.Run:
         case Broadcast.Injecting_via_Tray:
           // was there an inject wait?
-          if (m_InjectWaitStartTime[instrumentId] != null)
+          if (m_InjectWaitStartTime.ContainsKey(instrumentId) && m_InjectWaitStartTime[instrumentId] != null)
           {
             TimeSpan injwaittime = GetCurrentTime() - m_InjectWaitStartTime[instrumentId].Value;
             m_durationInjectWait[instrumentId] += injwaittime.TotalMinutes;
@@ -935,8 +935,13 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
           catch
           {
             m_bMoverErrorOccured = true;
+            m_bForceTransferBack = false;
             m_bTransferInProgress = false;
           }
+        }
+        else
+        {
+          m_bForceTransferBack = false;
         }
       }
       else
@@ -960,6 +965,7 @@ namespace Brimerel.Vanquish.Autosampler.Helper_Classes
             catch
             {
               m_bMoverErrorOccured = true;
+              m_ForceChargerRackTransferIndex = null;
               m_bTransferInProgress = false;
             }
           }
