@@ -707,8 +707,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 
     /// <summary>
     /// Runs on a pool thread every 250 ms. It re-arms itself only while the charger status reports
-    /// connected. An exception anywhere above skips the re-arm, so polling stops until the next
-    /// Connect.
+    /// connected. An exception is logged and the timer is still re-armed while connected.
     /// </summary>
     void m_statusTimer_Elapsed(object sender, ElapsedEventArgs e)
     {
@@ -819,8 +818,12 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         if (m_chargerStatus.IsConnected)
           m_statusTimer.Enabled = true;
       }
-      catch
+      catch (Exception x)
       {
+        m_DriverInfo.DumpWithSource(cstrModuleName, "Exception in charger status timer thread");
+        m_DriverInfo.DumpException(cstrModuleName, x);
+        if ((m_chargerStatus != null) && m_chargerStatus.IsConnected)
+          m_statusTimer.Enabled = true;
       }
 
     }
@@ -1236,7 +1239,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                         b => b.IndexInHotel == transferInfo.IndexInHotel);
                     m_rackInSamplerInformation.Remove(transferInfoSearch);
                     m_DriverInfo.DumpWithSource(cstrModuleName, "TransferBackCompleted: rack index {0:d}, still {1:d} rack(s) in sampler",
-                      transferInfoSearch.IndexInHotel, m_rackInSamplerInformation.Count);
+                      transferInfo.IndexInHotel, m_rackInSamplerInformation.Count);
 
                     if (!m_chargerStatus.MoverInErrorState)
                     {
@@ -1261,6 +1264,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
       {
         m_DriverInfo.DumpWithSource(cstrModuleName, "Exeption in charger status update timer thread");
         m_DriverInfo.DumpException(cstrModuleName, x);
+        if (m_bIsConnected)
+          m_chargerActionsTimer.Enabled = true;
       }
     }
 
@@ -2110,7 +2115,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                   }
 
                   // cache rack info
-                  invP = m_inventory[rackInTransfer.IndexInHotel - 1];
+                  if ((m_inventory != null) && (m_inventory.Count >= rackInTransfer.IndexInHotel))
+                    invP = m_inventory[rackInTransfer.IndexInHotel - 1];
                 }
 
                 // If the rack shows as empty, we still need to update the rack list
