@@ -628,6 +628,10 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 m_DDKMainDevice.AuditMessage(AuditLevel.AC_Error, Int32.Parse(cmd.Value) == 1 ? AuditMessages.Error_PrepareSamplerForTrayMovement : AuditMessages.Error_PrepareSamplerForTrayMovement);
                 m_bInErrorState = true;
             }
+            else if (cmd.Result != ECommunicationResults.Busy)
+            {
+                m_bInErrorState = true;
+            }
             m_bWaitingForLock = false;
         }
 
