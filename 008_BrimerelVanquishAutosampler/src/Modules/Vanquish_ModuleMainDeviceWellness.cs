@@ -414,6 +414,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 					m_SelftestStatus[idx] = SelftestStatusEN.Failed;		
 					break;
 				case ECommunicationResults.ErrorInternal:		
+					m_SelftestStatus[idx] = SelftestStatusEN.Failed;		
 					break;
 				default:
 					m_DDKDevice.AuditMessage(AuditLevel.Error, AuditMessages.Error_Selftest_Failed_Unknown);
