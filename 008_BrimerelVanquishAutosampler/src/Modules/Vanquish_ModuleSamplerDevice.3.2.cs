@@ -47,9 +47,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 
                 if (newDefaultFlushVolume.HasValue)
                 {
-                    // Integer division truncates to whole µL before the cast, e.g. 12500 nL gives
-                    // 12.0, not 12.5.
-                    m_prop_DefaultIdleVolumeDriver.Update( (double)(newDefaultFlushVolume.Value / 1000));
+                    // Floating-point division keeps fractions of a µL, e.g. 12500 nL gives 12.5.
+                    m_prop_DefaultIdleVolumeDriver.Update( (double)newDefaultFlushVolume.Value / 1000.0);
                 }
                 else
                     m_prop_DefaultIdleVolumeDriver.Update(null);
@@ -64,10 +63,6 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         /// <param name="args"></param>
         void m_cmd_MyInject_OnCommand(CommandEventArgs args)
         {
-            // The status is set before the parameters are checked, so it is also set when nothing
-            // gets sent.
-            m_SamplingPrepStatus = SamplePreparationStatus.SamplePrepInitiated;
-
             // Handler values are defaults; script parameters that carry a value override them.
             int? position = m_injectHandler.PositionProperty.Value;
             double? vol = m_injectHandler.VolumeProperty.Value;
@@ -93,6 +88,9 @@ namespace Brimerel.Vanquish.Autosampler.Modules
             // from µL to nL, e.g. 2.5 gives 2500.
             if(vol.HasValue && position.HasValue && position.Value > 0)
             {
+                // The status is set only when the commands get sent.
+                m_SamplingPrepStatus = SamplePreparationStatus.SamplePrepInitiated;
+
                 // set volume
                 VanquishCommPackage newCmdVol = new VanquishCommPackage(m_internalUSBId + "Volume",
                                                                         Convert.ToInt32(vol.Value * 1000.0),
@@ -343,7 +341,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         void UpdateIdleVolumeAsync(int? newIdleVol) 
         {
             // Set again when the thread fails to start, when the thread gets no value, and when
-            // the update ends with OK or ERROR.
+            // the update ends with OK, ERROR or FAILED.
             m_bIdleVolumeUpdateReady = false;
 
             try
@@ -378,8 +376,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                     return;
                 }
 
-                // Only one update runs at a time. The flag is cleared in the callback on OK or
-                // ERROR, and later threads poll under the lock until then.
+                // Only one update runs at a time. The flag is cleared in the callback on OK,
+                // ERROR or FAILED, and later threads poll under the lock until then.
                 lock (m_syncIdleVolumeSettingCalls)
                 {
                     while (m_bIdleVolumeUpdateRunning)
@@ -425,8 +423,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         /// <param name="package"></param>
         void OnSetIdleVolumeCallbackCallback(VanquishCommPackage package)
         {
-            // RESULT_SEND_WITH_ANSWER is an intermediate answer; both flags are reset only on OK
-            // or ERROR.
+            // RESULT_SEND_WITH_ANSWER is an intermediate answer; both flags are reset only on OK,
+            // ERROR or FAILED.
             this.HandleBusyCommands(package, "MoveIdleVolume");
             
             if (package.Result == Utils.ECommunicationResults.RESULT_ERROR)
@@ -434,6 +432,11 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 m_bIdleVolumeUpdateReady = true;
                 m_bIdleVolumeUpdateRunning = false;
                 Utils.ParseErrorMessage.ParseAndWriteMessage(m_CommLink, package.Response);
+            }
+            else if (package.Result == Utils.ECommunicationResults.RESULT_FAILED)
+            {
+                m_bIdleVolumeUpdateReady = true;
+                m_bIdleVolumeUpdateRunning = false;
             }
             else if (package.Result == Utils.ECommunicationResults.RESULT_SEND_WITH_ANSWER)
             {
