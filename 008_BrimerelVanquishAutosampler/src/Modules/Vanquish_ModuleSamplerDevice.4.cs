@@ -393,7 +393,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
             }
 
 		    // Emergency runs skip the absolute position rack checks of UDP script commands.
-		    if (args.RunContext.IsEmergency)
+		    if (args == null || args.RunContext == null || args.RunContext.IsEmergency)
 		    {
 		        return; //required check for abs pos values in script commands no supported for emergency runs
 		    }
