@@ -222,13 +222,13 @@ namespace Brimerel.Vanquish.Autosampler.Modules
 
 
             Utils.ValueUpdatedEventArgsInt m = args as Utils.ValueUpdatedEventArgsInt;
-            // Acts only during a ready check, and only logs a warning; the value itself is not
-            // changed here.
+            // Acts only during a ready check, and logs an error that fails the check; the value
+            // itself is not changed here.
             if (m != null && m.RunContext.IsReadyCheck)
             {
                 if (!m_DriverInfo.Main.IsLoopCoverInstalled && m.NewValue > 0 && m_DriverInfo.Main.HasLoopCoverStatus)
                 {
-                    m_DDKDevice.AuditMessage(AuditLevel.Warning, m_DriverInfo.Main.HasLoopCoverFrameStatus
+                    m_DDKDevice.AuditMessage(AuditLevel.Error, m_DriverInfo.Main.HasLoopCoverFrameStatus
                     ? AuditMessages.Error_CantActivateTemperature_LoopCoverOrLoopCoverFrameMissing
                     : AuditMessages.Error_CantActivateTemperature_LoopCoverMissing);
                 }
