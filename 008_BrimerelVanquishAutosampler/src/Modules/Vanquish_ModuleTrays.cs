@@ -1311,7 +1311,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
           // validation.
           if (newList.Count < NO_OF_CHARGERPOS)
           {
-            i = newList.Count <= 1 ? 0 : newList.Count;
+            i = newList.Count;
             for (; i < NO_OF_CHARGERPOS; i++)
             {
               m_prop_HotelPosBarcode[i].Update(string.Empty);
