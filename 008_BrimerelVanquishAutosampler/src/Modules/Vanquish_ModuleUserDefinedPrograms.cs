@@ -1922,6 +1922,8 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                     // Reached when the UdpEnd was rejected, or when the definition held no UdpEnd
                     // at all.
                     AuditMessageToCorrectInjectionAuditTrail(udpThreadInfo.InjectionReference, AuditLevel.Disturbance, global::Brimerel.Vanquish.Autosampler.Properties.AuditMessages.Error_UDP_NotReadyForExec);
+                    m_bUDPRunning = false;
+                    m_ddkInjectionUnitDev.DelayTermination = false;
                     m_udpTransferInfo.UDPSuccess = false;
                     m_udpTransferInfo.UDPRunning = false;
                 }
