@@ -1193,12 +1193,16 @@ namespace Brimerel.Vanquish.Autosampler
       if (nGetConfig != null)
       {
         // The element name "USBAdress" must match what the caller sends. If it is absent or empty,
-        // the address stays empty.
+        // the configured address is used.
         XmlNode xmlNodeUSB = nGetConfig.SelectSingleNode("USBAdress");
         if (xmlNodeUSB != null &&
           !string.IsNullOrEmpty(xmlNodeUSB.InnerText))
         {
           m_onSendReceiveUSBAddress = xmlNodeUSB.InnerText;
+        }
+        else
+        {
+          m_onSendReceiveUSBAddress = m_configuration.USBAddress;
         }
 
         // A fresh query runs when there is no link, no main device, or the requested address is
@@ -2045,12 +2049,13 @@ namespace Brimerel.Vanquish.Autosampler
     private void PerformConfigurationBuildUp(object stateInfo)
     {
       Thread.Sleep(1000);
+      bool sharedInstance = false;
       try
       {
         XmlDocument xmlOut = stateInfo as XmlDocument;
         // The driver's own connection is closed for the query and reopened afterwards, because the
         // query connects by itself through MyUSBConnect.
-        bool sharedInstance = m_comm != null;
+        sharedInstance = m_comm != null;
         if (sharedInstance)
         {
           MyUSBDisconnect(false);
@@ -2102,6 +2107,19 @@ namespace Brimerel.Vanquish.Autosampler
             BuildActualConfigDocument(xmlOut);
           }
           catch { }
+        }
+
+        // reopen the driver's own connection that was closed for the query
+        if (sharedInstance)
+        {
+          try
+          {
+            MyUSBConnect(false, false);
+          }
+          catch (Exception ex)
+          {
+            DumpException("Driver", ex);
+          }
         }
       }
     }
