@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlTypes;
+using System.Globalization;
 using Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.API
@@ -202,26 +203,26 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions.API
             writer.Write("new Sample(");
             // Verbatim @"..." literals let backslashes in names and paths pass through without
             // escaping.
-            writer.Write("@\"" + sample_name + "\", ");
+            writer.Write("@\"" + sample_name?.Replace("\"", "\"\"") + "\", ");
             writer.Write(sample_status.ToString() + ", ");
             writer.Write(ExportUtility.describe_enum(sample_type) + ", ");
             writer.Write(number_of_injections.ToString() + ", ");
             writer.Write(seq_no.ToString() + ", ");
-            writer.Write("@\"" + sam_id + "\", ");
+            writer.Write("@\"" + sam_id?.Replace("\"", "\"\"") + "\", ");
             // The m suffix makes a decimal literal to match the decimal parameter; without it 1.5
             // would be a double and the generated code would not compile.
-            writer.Write(inj_vol.ToString() + "m, ");
-            writer.Write("@\"" + vial_num + "\", ");
-            writer.Write("@\"" + desc + "\", ");
-            writer.Write(dilution_factor.ToString() + "m, ");
-            writer.Write("@\"" + instr_method + "\", ");
-            writer.Write("@\"" + report_method + "\", ");
+            writer.Write(inj_vol.ToString(CultureInfo.InvariantCulture) + "m, ");
+            writer.Write("@\"" + vial_num?.Replace("\"", "\"\"") + "\", ");
+            writer.Write("@\"" + desc?.Replace("\"", "\"\"") + "\", ");
+            writer.Write(dilution_factor.ToString(CultureInfo.InvariantCulture) + "m, ");
+            writer.Write("@\"" + instr_method?.Replace("\"", "\"\"") + "\", ");
+            writer.Write("@\"" + report_method?.Replace("\"", "\"\"") + "\", ");
             writer.Write(ExportUtility.describe_enum(rt_update_mode) + ", ");
             writer.Write(ExportUtility.describe_enum(rf_update_mode) + ", ");
-            writer.Write(sample_conc.ToString() + "m, ");
+            writer.Write(sample_conc.ToString(CultureInfo.InvariantCulture) + "m, ");
             // run_length is double, so no suffix is needed; a whole value prints as 5, which the
             // compiler takes as int and widens to double.
-            writer.Write(run_length.ToString() + ", ");
+            writer.Write(run_length.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(standard_pattern) + ", ");
         }
     }
