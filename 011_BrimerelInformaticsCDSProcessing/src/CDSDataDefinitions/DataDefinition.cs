@@ -1012,7 +1012,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 			export_byte_array (raw_data, writer); writer.Write (", ");
 			writer.Write (line_freq.ToString() +", ");
 			writer.Write (fsd.ToString() +", ");
-			writer.Write (acq_freq.ToString() +", ");
+			writer.Write (acq_freq.ToString() +"f, ");
 			writer.Write (data_rate.ToString() +", ");
 			writer.Write (acq_time.ToString() +", ");
 			writer.Write (run_time.ToString() +", ");
