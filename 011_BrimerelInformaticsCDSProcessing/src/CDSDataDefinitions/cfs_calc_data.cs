@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities;
 
 
@@ -752,8 +753,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             // bool.ToString gives "True" or "False", and lowercasing turns them into the C#
             // keywords true and false.
             writer.Write(cal_man.ToString().ToLower() + ", ");
-            writer.Write(relat_factor.ToString() + ", ");
-            writer.Write(rf.ToString() + ", ");
+            writer.Write(relat_factor.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(rf.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(is_istd.ToString().ToLower() + ", ");
             writer.Write("@\"" + istd_pk_name + "\", ");
             writer.Write(dil_pk.ToString().ToLower() + ", ");
@@ -765,20 +766,20 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             writer.Write(ExportUtility.describe_enum(y_trans) + ", ");
             writer.Write(ExportUtility.describe_enum(weighting) + ", ");
             writer.Write(ExportUtility.describe_enum(extrap_hi_type) + ", ");
-            writer.Write(extrap_hi_pc.ToString() + ", ");
+            writer.Write(extrap_hi_pc.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(extrap_lo_type) + ", ");
-            writer.Write(extrap_lo_pc.ToString() + ", ");
+            writer.Write(extrap_lo_pc.ToString(CultureInfo.InvariantCulture) + ", ");
 
-            writer.Write(cup1.ToString() + ", ");
-            writer.Write(cup2.ToString() + ", ");
+            writer.Write(cup1.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(cup2.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write("@\"" + comp_gp_id + "\", ");
             writer.Write("@\"" + comp_id + "\", ");
             writer.Write("@\"" + gp_name + "\", ");
-            writer.Write(purity.ToString() + ", ");
-            writer.Write(cup3.ToString() + ", ");
-            writer.Write(cup4.ToString() + ", ");
-            writer.Write(cup5.ToString() + ", ");
-            writer.Write(rf_hght.ToString() + ", ");
+            writer.Write(purity.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(cup3.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(cup4.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(cup5.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(rf_hght.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write("@\"" + named_pk_id + "\", ");
             writer.Write(ExportUtility.describe_enum(comp_type) + ", ");
             writer.Write("@\"" + cut1 + "\", ");
@@ -956,6 +957,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
                     index++;
                 }
             }
+            Array.Resize(ref _group_time_windows, index);
         }
         #endregion
     }
