@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
@@ -290,8 +291,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             writer.Write(ExportUtility.describe_enum(_cal_type) + ", ");
             writer.Write(ExportUtility.describe_enum(_cal_base) + ", ");
             writer.Write(ExportUtility.describe_enum(_uncal_pk_rsp_type) + ", ");
-            writer.Write(_const_rsp_area.ToString() + ", ");
-            writer.Write(_const_rsp_hght.ToString() + ", ");
+            writer.Write(_const_rsp_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_const_rsp_hght.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(_amts_calc) + ", ");
             // Strings are written as verbatim literals. A null string concatenates as empty, so it
             // reads back as an empty string rather than null.
@@ -305,9 +306,9 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             writer.Write(ExportUtility.describe_enum(_y_trans) + ", ");
             writer.Write(ExportUtility.describe_enum(_weighting) + ", ");
             writer.Write(ExportUtility.describe_enum(_extrap_hi_type) + ", ");
-            writer.Write(_extrap_hi_pc.ToString() + ", ");
+            writer.Write(_extrap_hi_pc.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(_extrap_lo_type) + ", ");
-            writer.Write(_extrap_lo_pc.ToString() + ", ");
+            writer.Write(_extrap_lo_pc.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(_mod_date.ToString() + ", ");
             writer.Write("@\"" + _named_pk + "\", ");
             // Writes the raw field, not the property. A stored NONE is therefore
