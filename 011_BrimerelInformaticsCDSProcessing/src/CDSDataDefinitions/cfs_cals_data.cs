@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -82,7 +83,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             // Strings are written as verbatim literals. A null pk_name or std_id is exported as an
             // empty string, so it reads back as empty rather than null.
             writer.Write("@\"" + _pk_name + "\", ");
-            writer.Write(_conc.ToString() + ", ");
+            writer.Write(_conc.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write("@\"" + _std_id + "\", ");
             writer.Write(ExportUtility.describe_enum(_comp_type) + ")");
         }
