@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
@@ -234,10 +235,10 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             this._comp_type = from.comp_type;
             this._group_type = from.group_type;
 
-            // The copy shares both lists with the source, because only the references are copied.
-            // Adding to a list through either object changes both.
-            this._named_ident_group_components = from.named_ident_group_components;
-            this._timed_ident_group_range = from.timed_ident_group_range;
+            // The copy gets its own lists holding the same entries, so adding to a list through
+            // one object does not change the other.
+            this._named_ident_group_components = from.named_ident_group_components == null ? null : new List<string>(from.named_ident_group_components);
+            this._timed_ident_group_range = from.timed_ident_group_range == null ? null : new List<TimedIdentGroupRange>(from.timed_ident_group_range);
             this._is_calibration_group = from.is_calibration_group;
         }
 
@@ -270,16 +271,16 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             writer.Write(this._ref_pk.ToString().ToLower() + ", ");
             writer.Write(this._win_type.ToString() + ", ");
             writer.Write(ExportUtility.describe_enum(this._pk_id_mode) + ", ");
-            writer.Write(this._pk_max_x.ToString() + ", ");
-            writer.Write(this._loc_win_plus.ToString() + ", ");
-            writer.Write(this._loc_win_minus.ToString() + ", ");
-            writer.Write(this._lower_limit.ToString() + ", ");
-            writer.Write(this._upper_limit.ToString() + ", ");
+            writer.Write(this._pk_max_x.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(this._loc_win_plus.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(this._loc_win_minus.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(this._lower_limit.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(this._upper_limit.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(this._rt_update_mode) + ", ");
             writer.Write(this._rt_update_count.ToString() + ", ");
             writer.Write("@\"" + this._rel_to_pk + "\", ");
-            writer.Write(this._rel_to_value.ToString() + ", ");
-            writer.Write(this._ret_value.ToString() + ", ");
+            writer.Write(this._rel_to_value.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(this._ret_value.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(this._channel_no.ToString() + ", ");
             writer.Write(ExportUtility.describe_enum(this._comp_type) + ", ");
             writer.Write(ExportUtility.describe_enum(this._group_type) + ", ");
