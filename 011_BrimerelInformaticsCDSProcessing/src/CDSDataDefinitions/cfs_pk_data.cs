@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Brimerel.Informatics.CDS.Processing.CDSMathsUtilities;
 using Brimerel.Informatics.CDS.Processing.Common;
 
@@ -432,6 +434,10 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         {
             // Emits one C# constructor-call expression, with no terminating semicolon or newline.
             // The calling code supplies whatever follows it.
+            CultureInfo savedCulture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            try
+            {
             writer.Write("new cfs_pk_data(");
             writer.Write(pk_no.ToString() + ", ");
             writer.Write(gp_no.ToString() + ", ");
@@ -530,6 +536,11 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             // The last argument closes the call, so any member added after pgf moves the ")" along
             // with it.
             writer.Write(pgf.ToString() + ")");
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = savedCulture;
+            }
         }
 
         public void CopyValues(cfs_pk_data fromPeak)
