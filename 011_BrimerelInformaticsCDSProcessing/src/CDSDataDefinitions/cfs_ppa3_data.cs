@@ -120,7 +120,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             writer.Write(_start_y.ToString() + ", ");
             writer.Write(_end_x.ToString() + ", ");
             writer.Write(_end_y.ToString() + ", ");
-            writer.Write(_snap_to_data.ToString().ToLower() + ", ");
+            writer.Write(ExportUtility.describe_enum(_snap_to_data) + ", ");
             // A null status is written as the null literal rather than an empty quoted string, so
             // the initializer keeps null and "" apart.
             writer.Write(_status == null ? "null," : "@\"" + _status.ToString() + "\", ");
