@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -68,8 +69,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         {
             writer.Write("new cfs_ppres_data(");
             writer.Write(_peak_no.ToString() + ", ");
-            writer.Write(_peak_rt.ToString() + ", ");
-            writer.Write(_purity_value.ToString() + ")");
+            writer.Write(_peak_rt.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_purity_value.ToString(CultureInfo.InvariantCulture) + ")");
         }
     }
 }
