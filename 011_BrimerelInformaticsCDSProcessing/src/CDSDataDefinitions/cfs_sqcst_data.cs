@@ -254,15 +254,15 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             writer.Write(ExportUtility.describe_enum(_cal_base) + ", ");
             writer.Write("@\"" + _coeff_eq + "\", ");
             writer.Write(_num_coeffs.ToString() + ", ");
-            writer.Write(_coeff6.ToString() + ", ");
-            writer.Write(_coeff5.ToString() + ", ");
-            writer.Write(_coeff4.ToString() + ", ");
-            writer.Write(_coeff3.ToString() + ", ");
-            writer.Write(_coeff2.ToString() + ", ");
-            writer.Write(_coeff1.ToString() + ", ");
-            writer.Write(_coeff0.ToString() + ", ");
-            writer.Write(_coeff_of_det.ToString() + ", ");
-            writer.Write(_std_error.ToString() + ")");
+            writer.Write(_coeff6.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_coeff5.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_coeff4.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_coeff3.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_coeff2.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_coeff1.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_coeff0.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_coeff_of_det.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_std_error.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")");
         }
         #endregion Support Procedures
 	}
