@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -214,21 +215,21 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             // Enum values go through ExportUtility.describe_enum, so the output carries whatever
             // enum expression that helper produces rather than a raw number.
             writer.Write(ExportUtility.describe_enum(stats_to_calc) + ", ");
-            writer.Write(max_fit_lo.ToString() + ", ");
-            writer.Write(width_fit_lo.ToString() + ", ");
-            writer.Write(width_fit_hi.ToString() + ", ");
-            writer.Write(tail_factor_lo.ToString() + ", ");
-            writer.Write(tail_factor_hi.ToString() + ", ");
-            writer.Write(moment_hi.ToString() + ", ");
-            writer.Write(tail_factor_pos.ToString() + ", ");
-            writer.Write(asymm_ratio_pos.ToString() + ", ");
-            writer.Write(void_vol_time.ToString() + ", ");
+            writer.Write(max_fit_lo.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(width_fit_lo.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(width_fit_hi.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(tail_factor_lo.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(tail_factor_hi.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(moment_hi.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(tail_factor_pos.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(asymm_ratio_pos.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(void_vol_time.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(body_id) + ", ");
             writer.Write(ExportUtility.describe_enum(vv_time_type) + ", ");
-            writer.Write(res_ratio_const.ToString() + ", ");
-            writer.Write(col_eff_const.ToString() + ", ");
+            writer.Write(res_ratio_const.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(col_eff_const.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(width_type) + ", ");
-            writer.Write(col_length.ToString() + ", ");
+            writer.Write(col_length.ToString(CultureInfo.InvariantCulture) + ", ");
             // bool.ToString gives "True" or "False", and lower-casing yields the C# keywords true
             // and false.
             writer.Write(default_tick.ToString().ToLower() + ", ");
