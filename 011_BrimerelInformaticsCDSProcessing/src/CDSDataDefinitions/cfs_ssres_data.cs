@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -303,36 +304,36 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 
             // col_cap, tail_factor and bp_col_eff_half are written before asymm_ratio because that
             // is their position in the constructor's parameter list.
-            writer.Write(_col_cap.ToString() + ", ");
-            writer.Write(_tail_factor.ToString() + ", ");
-            writer.Write(_bp_col_eff_half.ToString() + ", ");
+            writer.Write(_col_cap.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_tail_factor.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_bp_col_eff_half.ToString(CultureInfo.InvariantCulture) + ", ");
 
-            writer.Write(_asymm_ratio.ToString() + ", ");
-            writer.Write(_res_ratio.ToString() + ", ");
-            writer.Write(_ep_col_eff_half.ToString() + ", ");
+            writer.Write(_asymm_ratio.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_res_ratio.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_ep_col_eff_half.ToString(CultureInfo.InvariantCulture) + ", ");
 
-            writer.Write(_jp_col_eff_half.ToString() + ", ");
-            writer.Write(_usp_col_eff_base.ToString() + ", ");
-            writer.Write(_usp_res_ratio.ToString() + ", ");
+            writer.Write(_jp_col_eff_half.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_usp_col_eff_base.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_usp_res_ratio.ToString(CultureInfo.InvariantCulture) + ", ");
 
-            writer.Write(_tga_col_eff_half.ToString() + ", ");
+            writer.Write(_tga_col_eff_half.ToString(CultureInfo.InvariantCulture) + ", ");
 
-            writer.Write(_custom_col_cap.ToString() + ", ");
-            writer.Write(_custom_col_eff_half.ToString() + ", ");
-            writer.Write(_custom_col_eff_base.ToString() + ", ");
-            writer.Write(_custom_col_eff_10pc.ToString() + ", ");
+            writer.Write(_custom_col_cap.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_custom_col_eff_half.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_custom_col_eff_base.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_custom_col_eff_10pc.ToString(CultureInfo.InvariantCulture) + ", ");
 
-            writer.Write(_custom_tail_factor.ToString() + ", ");
-            writer.Write(_custom_asymm_ratio.ToString() + ", ");
-            writer.Write(_custom_res_ratio.ToString() + ", ");
+            writer.Write(_custom_tail_factor.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_custom_asymm_ratio.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_custom_res_ratio.ToString(CultureInfo.InvariantCulture) + ", ");
 
             // gp_col_eff_10pc is written before the three custom widths to match its position in
             // the constructor.
-            writer.Write(_gp_col_eff_10pc.ToString() + ", ");
+            writer.Write(_gp_col_eff_10pc.ToString(CultureInfo.InvariantCulture) + ", ");
 
-            writer.Write(_custom_width_at_half_height.ToString() + ", ");
-            writer.Write(_custom_width_at_base.ToString() + ", ");
-            writer.Write(_custom_width_at_10pc.ToString() + ", ");
+            writer.Write(_custom_width_at_half_height.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_custom_width_at_base.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_custom_width_at_10pc.ToString(CultureInfo.InvariantCulture) + ")");
         }
         #endregion Support Procedures
     }
