@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using ADODB;
 using Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 using Brimerel.Informatics.CDS.Processing.Common;
@@ -333,25 +334,25 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
 
                 //Write the actual data to the file.
                 fieldLine = "\"" + gp_name + "\",";
-                fieldLine += area.ToString() + ",";
-                fieldLine += tot_pk_hght.ToString() + ",";
-                fieldLine += amt_abs_hght.ToString() + ",";
-                fieldLine += amt_pc_hght.ToString() + ",";
-                fieldLine += amt_norm_hght.ToString() + ",";
-                fieldLine += amt_mod_hght.ToString() + ",";
-                fieldLine += amt_abs_area.ToString() + ",";
-                fieldLine += amt_pc_area.ToString() + ",";
-                fieldLine += amt_norm_area.ToString() + ",";
-                fieldLine += amt_mod_area.ToString() + ",";
+                fieldLine += area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += tot_pk_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_abs_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_pc_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_norm_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_abs_area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_pc_area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_norm_area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_area.ToString(CultureInfo.InvariantCulture) + ",";
                 fieldLine += quant_warn_hght.ToString() + ",";
                 fieldLine += quant_warn_area.ToString() + ",";
                 fieldLine += reject_flag.ToString() + ",";
-                fieldLine += amt_grp_norm_area.ToString() + ",";
-                fieldLine += amt_grp_norm_hght.ToString() + ",";
+                fieldLine += amt_grp_norm_area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_grp_norm_hght.ToString(CultureInfo.InvariantCulture) + ",";
                 fieldLine += user_eq_warn.ToString() + ",";
-                fieldLine += amt_mod_user3.ToString() + ",";
-                fieldLine += amt_mod_user4.ToString() + ",";
-                fieldLine += amt_mod_user5.ToString() + ",";
+                fieldLine += amt_mod_user3.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_user4.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_user5.ToString(CultureInfo.InvariantCulture) + ",";
 
                 strmWrite.WriteLine(fieldLine);
             }
@@ -373,28 +374,36 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
         {
             writer.Write("new cfs_gidg_data(");
             writer.Write("@\"" + _gp_name + "\", ");
-            writer.Write(_area .ToString()+ ", ");
-            writer.Write(_tot_pk_hght.ToString() + ", ");
-            writer.Write(_amt_abs_hght.ToString() + ", ");
-            writer.Write(_amt_pc_hght.ToString() + ", ");
-            // ToLower only changes letters in the number text, such as the exponent marker. For
-            // example, 1E+20 becomes 1e+20, and both read as the same literal.
-            writer.Write(_amt_norm_hght.ToString().ToLower() + ", ");
-            writer.Write(_amt_mod_hght.ToString() + ", ");
-            writer.Write(_amt_abs_area.ToString() + ", ");
-            writer.Write(_amt_pc_area.ToString() + ", ");
-            writer.Write(_amt_norm_area.ToString() + ", ");
-            writer.Write(_amt_mod_area.ToString() + ", ");
+            writer.Write(DoubleLiteral(_area)+ ", ");
+            writer.Write(DoubleLiteral(_tot_pk_hght) + ", ");
+            writer.Write(DoubleLiteral(_amt_abs_hght) + ", ");
+            writer.Write(DoubleLiteral(_amt_pc_hght) + ", ");
+            // The number text may carry an exponent marker, such as 1E+20, which reads as a
+            // valid literal.
+            writer.Write(DoubleLiteral(_amt_norm_hght) + ", ");
+            writer.Write(DoubleLiteral(_amt_mod_hght) + ", ");
+            writer.Write(DoubleLiteral(_amt_abs_area) + ", ");
+            writer.Write(DoubleLiteral(_amt_pc_area) + ", ");
+            writer.Write(DoubleLiteral(_amt_norm_area) + ", ");
+            writer.Write(DoubleLiteral(_amt_mod_area) + ", ");
             // ToLower leaves the digits of an unsigned integer unchanged.
             writer.Write(_quant_warn_hght.ToString().ToLower() + ", ");
             writer.Write(_quant_warn_area.ToString() + ", ");
             writer.Write(_reject_flag.ToString()+ ", ");
-            writer.Write(_amt_grp_norm_area.ToString() + ", ");
-            writer.Write(_amt_grp_norm_hght.ToString() + ", ");
+            writer.Write(DoubleLiteral(_amt_grp_norm_area) + ", ");
+            writer.Write(DoubleLiteral(_amt_grp_norm_hght) + ", ");
             writer.Write(_user_eq_warn.ToString() + ", ");
-            writer.Write(_amt_mod_user3.ToString().ToLower() + ", ");
-            writer.Write(_amt_mod_user4.ToString() + ", ");
-            writer.Write(_amt_mod_user5.ToString() + ")");
+            writer.Write(DoubleLiteral(_amt_mod_user3) + ", ");
+            writer.Write(DoubleLiteral(_amt_mod_user4) + ", ");
+            writer.Write(DoubleLiteral(_amt_mod_user5) + ")");
+        }
+
+        private static string DoubleLiteral(double value)
+        {
+            if (double.IsNaN(value)) return "double.NaN";
+            if (double.IsPositiveInfinity(value)) return "double.PositiveInfinity";
+            if (double.IsNegativeInfinity(value)) return "double.NegativeInfinity";
+            return value.ToString("R", CultureInfo.InvariantCulture);
         }
 
         //Class constructor.
