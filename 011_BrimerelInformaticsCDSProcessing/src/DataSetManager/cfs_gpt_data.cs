@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using ADODB;
 using Brimerel.Informatics.CDS.Processing.CDSDataDefinitions;
 using Brimerel.Informatics.CDS.Processing.Common;
@@ -263,19 +264,19 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
                 //Write the actual data to the file.
                 fieldLine = "\"" + total_id + "\",";
                 fieldLine += num_gps.ToString() + ",";
-                fieldLine += area.ToString() + ",";
-                fieldLine += hght.ToString() + ",";
-                fieldLine += amt_abs_area.ToString() + ",";
-                fieldLine += amt_pc_area.ToString() + ",";
-                fieldLine += amt_norm_area.ToString() + ",";
-                fieldLine += amt_mod_area.ToString() + ",";
-                fieldLine += amt_abs_hght.ToString() + ",";
-                fieldLine += amt_pc_hght.ToString() + ",";
-                fieldLine += amt_norm_hght.ToString() + ",";
-                fieldLine += amt_mod_hght.ToString() + ",";
-                fieldLine += amt_mod_user3.ToString() + ",";
-                fieldLine += amt_mod_user4.ToString() + ",";
-                fieldLine += amt_mod_user5.ToString() + ",";
+                fieldLine += area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_abs_area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_pc_area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_norm_area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_area.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_abs_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_pc_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_norm_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_hght.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_user3.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_user4.ToString(CultureInfo.InvariantCulture) + ",";
+                fieldLine += amt_mod_user5.ToString(CultureInfo.InvariantCulture) + ",";
 
                 strmWrite.WriteLine(fieldLine);
             }
