@@ -263,12 +263,19 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server
         }
 
         /// <summary>
-        /// Timers.Elapsed needs a void handler, so nothing awaits this cleanup or sees its
-        /// exceptions.
+        /// Timers.Elapsed needs a void handler, so nothing awaits this cleanup; its exceptions
+        /// are logged here.
         /// </summary>
         private async void DailyTimerHandler(object sender, System.Timers.ElapsedEventArgs e)
         {
-            await CleanOldRecords();
+            try
+            {
+                await CleanOldRecords();
+            }
+            catch (Exception ex)
+            {
+                _logger.LogWarning(ex, "Daily cleanup of old records failed");
+            }
 
         }
 
@@ -344,6 +351,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server
             catch (Exception ex)
             {
                 _logger.LogWarning(ex, "Saving resurces failed");
+                SignalToSavePublishers();
             }
 
             _saveLocker.Release();
