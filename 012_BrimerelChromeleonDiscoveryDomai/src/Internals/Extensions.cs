@@ -113,7 +113,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
 		public static ICollection<ServiceConnectionInfo> ToServiceConnectionInfoCollection(
 			this ConcurrentDictionary<ServiceType, ServiceComponent> services)
 		{
-			return services.Select(s => s.Value.ToServiceConnectionInfo(s.Value.InvalidationTag, DateTimeOffset.MinValue, s.Value.InvalidationTag)).ToArray();
+			return services.Select(s => s.Value.ToServiceConnectionInfo(s.Value.InvalidationTag, DateTimeOffset.MinValue, unchecked(s.Value.InvalidationTag + 1))).ToArray();
 		}
 
 		public static ICollection<ServiceConnectionInfoPaged> ToServiceConnectionInfoCollectionPaged(
