@@ -82,6 +82,7 @@ namespace Brimerel.LegacyMSConfig
 
         private IConfigSendReceive m_SendReceive;
         private HelpManager m_HelpManager;
+        private bool m_UsedInXCalibur;
 
         #endregion
 
@@ -499,6 +500,12 @@ namespace Brimerel.LegacyMSConfig
 
         private void button_OK_Click(object sender, EventArgs e)
         {
+            string error;
+            if (!ValidateDeviceName(out error))
+            {
+                m_errorProvider.SetError(this.textBox_DeviceName, error);
+                return;
+            }
             m_DeviceNameNode.InnerText = textBox_DeviceName.Text;
             m_MSTypeNode.InnerText = (comboBoxDeviceType.SelectedItem != null ? ((ComboboxItem)comboBoxDeviceType.SelectedItem).Value : string.Empty);
             // Empty when no file is selected.
@@ -545,12 +552,13 @@ namespace Brimerel.LegacyMSConfig
             // disables the XCalibur checkbox.
             m_SendReceive.SendReceive("IsUsedInXCalibur#" + MSType + "#", out machineName);
             bool usedInXCalibur = machineName == "True";
+            m_UsedInXCalibur = usedInXCalibur;
             checkBoxXCalibur.Enabled = !usedInXCalibur;
         }
 
         private void checkBoxSimulationMode_CheckedChanged(object sender, EventArgs e)
         {
-            checkBoxXCalibur.Enabled = !checkBoxSimulationMode.Checked;
+            checkBoxXCalibur.Enabled = !checkBoxSimulationMode.Checked && !m_UsedInXCalibur;
             checkBoxHardwareSync.Enabled = !checkBoxSimulationMode.Checked;
             lblSimulationFile.Enabled = checkBoxSimulationMode.Checked;
             comboBoxSimulationFile.Enabled = checkBoxSimulationMode.Checked && comboBoxSimulationFile.Items.Count > 0;
