@@ -147,7 +147,7 @@ namespace Mivotor.Chromeleon.DDK.DriverConfig {
 		/// Clears the cooling flag in the driver XML first, so every early return leaves it
 		/// "false". It becomes "true" only when the first two '#'-separated fields of the server
 		/// reply are both non-empty and not "false". Read demo mode never asks the server, and
-		/// without a server link the method returns null instead of a type name.
+		/// without a server link or a selected port the method returns the standard type.
 		/// </summary>
 		private string GetDetectorType() {
 			string sRef = "Device/EvaporatorCooling";
@@ -158,8 +158,8 @@ namespace Mivotor.Chromeleon.DDK.DriverConfig {
 			if (m_DemoMode == DemoModeType.DemoModeRead)
 				return detectorType;
 
-			if (m_SendReceive == null)
-				return null;
+			if (m_SendReceive == null || comboBox_Port.SelectedItem == null)
+				return detectorType;
 
 			string sPort = comboBox_Port.SelectedItem.ToString();
 			string sFunctionPayload = null;
@@ -256,7 +256,7 @@ namespace Mivotor.Chromeleon.DDK.DriverConfig {
 		private void FetchGeneralTabPage() {
 			((XmlNode)this.textBox_DeviceName.Tag).InnerText = this.textBox_DeviceName.Text;
 
-			((XmlNode)this.comboBox_Port.Tag).InnerText = this.comboBox_Port.SelectedItem == null ? string.Empty : this.comboBox_Port.SelectedItem.ToString();
+			((XmlNode)this.comboBox_Port.Tag).InnerText = this.comboBox_Port.SelectedItem == null ? ((XmlNode)this.comboBox_Port.Tag).InnerText : this.comboBox_Port.SelectedItem.ToString();
 			// This must run before the file name and mode are stored. Declining an overwrite
 			// empties the name and switches the mode to Off, and those changed values are the ones
 			// written.
