@@ -781,8 +781,9 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                         SymbolValues = new List<INumericSymbolValue>(m_PropertiesToEdit.Count)
                     };
 
+                    int rowIndex = m_channelGridControl.ChannelsEditors.IndexOf(m_ActiveChannels[i]);
                     for (int j = 0; j < m_PropertiesToEdit.Count; j++)
-                        val.SymbolValues.Add(m_channelGridControl.GetSymbolValue(m_PropertiesToEdit[j].PropertyName, i) as INumericSymbolValue);
+                        val.SymbolValues.Add(m_channelGridControl.GetSymbolValue(m_PropertiesToEdit[j].PropertyName, rowIndex) as INumericSymbolValue);
 
                     values.Add(val);
                 }
