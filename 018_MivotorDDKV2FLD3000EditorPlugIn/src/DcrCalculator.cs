@@ -262,7 +262,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 // Needs at least two response times. When the snapped response time is the first
                 // entry, the peak width comes from the rate: 20 / (dcr * 60). Example: 5 Hz gives
                 // 0.0667, shown as 0.067.
-                if (responseTime.Value < m_ResponseTimes[1])
+                if (m_ResponseTimes == null || responseTime.Value < m_ResponseTimes[1])
                 {
                     // In case the response time is extremely small, use DataCollectionRate as priority to compute
                     // the peak width. Otherwise, the peak width could be converted to a non-integer value. 
