@@ -394,9 +394,10 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
 
             // Arguably unnecessary check
             if (m_ScanFilterWheelWavelength != null &&
-            (m_StartExcitationWlControl != null && m_ScanOffsetWlControl != null))            // Test "Wavelength/Filter Range Limitations are limiting"
-                ConditionChecker.CheckScanFilterWheelLimitations(m_ScanFilterWheelWavelength,
-                    m_StartExcitationWlControl.GetSymbolValue(), m_ScanOffsetWlControl.GetSymbolValue());
+            (m_StartExcitationWlControl != null && m_ScanOffsetWlControl != null) &&            // Test "Wavelength/Filter Range Limitations are limiting"
+                !ConditionChecker.CheckScanFilterWheelLimitations(m_ScanFilterWheelWavelength,
+                    m_StartExcitationWlControl.GetSymbolValue(), m_ScanOffsetWlControl.GetSymbolValue()))
+                return;
 
             // no errors: reset potential error or warning vibe
             ResetErrorsAndWarnings();
