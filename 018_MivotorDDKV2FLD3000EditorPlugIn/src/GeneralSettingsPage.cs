@@ -98,10 +98,10 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 rb2dData.Enabled = false;
             }
 
-            if (m_EditMethod.Mode == EditMode.Monitor)
+            if (m_EditMethod.Mode == EditMode.Monitor && m_ChannelPage != null)
             {
                 // In Monitor mode the page follows the detector's selection. This dereferences
-                // m_ChannelPage, so a 2D section is required here.
+                // m_ChannelPage, so it applies only when a 2D section exists.
                 m_ChannelPage.Detector.SelectedChanged += Detector_SelectedChanged;
             }
 
@@ -122,7 +122,10 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                     {
                         m_FlFieldPage.DeactivatePage(true);
                     }
-                    m_ChannelPage.ActivatePage(true);
+                    if (m_ChannelPage != null)
+                    {
+                        m_ChannelPage.ActivatePage(true);
+                    }
                 }
             }
         }
