@@ -184,7 +184,10 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 return;
             }
 
-            m_PropertyStep.PropertySymbolValue.BindingValue = propertyValue.SelectedItem.ToString();
+            if (propertyValue.SelectedItem != null)
+            {
+                m_PropertyStep.PropertySymbolValue.BindingValue = propertyValue.SelectedItem.ToString();
+            }
             m_PageIsActive = false;
         }
 
