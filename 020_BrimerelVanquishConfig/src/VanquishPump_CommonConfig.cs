@@ -727,7 +727,7 @@ namespace Brimerel.Vanquish.Config
                 (coBo_Degasser.SelectedItem != null) &&
                 (coBo_Degasser.Items != null) &&
                 (coBo_Degasser.Items.Count > 1);
-            grBo_Pump2.Enabled = coBo_Degasser.Enabled;
+            grBo_Pump2.Enabled = HasSecondFlowUnit;
 
             // get VirtualMode flag node and read the initial value
             XmlNode virtualModeNode = m_ConfigurationParser.GetDriverParameterNode("Demo Mode");
@@ -934,7 +934,7 @@ namespace Brimerel.Vanquish.Config
 
                 // Only signals on the same side as the name being checked can clash. A single pump
                 // compares every signal.
-                if (!HasSecondFlowUnit || (attachedTo == loopAttachedTo)) 
+                if (!HasSecondFlowUnit || (IsAttachedTo.All == attachedTo) || (attachedTo == loopAttachedTo)) 
                 {
                     PropertyData nameProp = r.FindProperty("Name");
                     bool nameEnableValue = Convert.ToBoolean(r.FindProperty("Enabled").Value);
