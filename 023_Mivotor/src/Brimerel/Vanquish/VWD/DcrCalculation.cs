@@ -482,6 +482,10 @@ namespace Brimerel.Vanquish.VWD
             // gives Hz, so 228 ms gives about 4.39.
             var timeCycleInMs = timeCycleGratingInMs > timeCycleShutterInMs ? timeCycleGratingInMs : timeCycleShutterInMs;
             Trace.WriteLine("CheckMaxDCR() ------------ timeCycleInMs = " + timeCycleInMs.ToString());
+            if (timeCycleInMs <= 0)
+            {
+                return calculation;
+            }
 
             Trace.WriteLine("CheckMaxDCR() ------------ 1/timeCycle*1000 -  MaxDCR(inHz) " + ((1 / timeCycleInMs) * 1000).ToString());
             calculation.code = CalculationResultEnum.Success;
