@@ -406,7 +406,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
                     // Requires Init to have supplied the plug-in beforehand.
                     if (m_PlugIn.IsRefMeasChannel(channel.Symbol))
                     {
-                        int refChannelNumb = ParseMappedToFirmwareChannel(channel.Symbol.GetAdditionalInformation());                        
+                        int refChannelNumb = ParseMappedToFirmwareChannel(wlSwitchingOnChannels[0].Symbol.GetAdditionalInformation());                        
                         if ((fwChannelNumb != refChannelNumb))
                         {
                             listChannelsToRemove.Add(channel.Symbol);
@@ -1033,6 +1033,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
                         m_SuspendApplyCheckedChanged = true;
                         m_rabuAdvanced.Checked = true;
                         m_SuspendApplyCheckedChanged = false;
+                        ResumeLayout();
                         return;
                     }
                 }
