@@ -172,8 +172,11 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
                     // separators are allowed, an exponent is not.
                     m_ErrorProvider.SetError(propertyValue, string.Format(Resources.InvalidRetentionTime, m_LowerLimit, m_UpperLimit));
                     // Show the error icon
-                    m_IconErrorPresenter.ShowErrorProvider = true;
-                    m_IconErrorPresenter.ShowHelpBubble = false;
+                    if (m_IconErrorPresenter != null)
+                    {
+                        m_IconErrorPresenter.ShowErrorProvider = true;
+                        m_IconErrorPresenter.ShowHelpBubble = false;
+                    }
                     return false;
                 }
                 // Inclusive: with limits 1 and 5, "5" passes and "5.1" fails. Text rejected by
@@ -182,12 +185,20 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
 				{
                     m_ErrorProvider.SetError(propertyValue, string.Format(Resources.InvalidRetentionTime, m_LowerLimit, m_UpperLimit));
                     // Show the error icon
-                    m_IconErrorPresenter.ShowErrorProvider = true;
-                    m_IconErrorPresenter.ShowHelpBubble = false;
+                    if (m_IconErrorPresenter != null)
+                    {
+                        m_IconErrorPresenter.ShowErrorProvider = true;
+                        m_IconErrorPresenter.ShowHelpBubble = false;
+                    }
                     return false;
 				}			
 			}
 			m_ErrorProvider.Clear();
+			if (m_IconErrorPresenter != null)
+			{
+				m_IconErrorPresenter.ShowErrorProvider = false;
+				m_IconErrorPresenter.ShowHelpBubble = true;
+			}
             return true;
 		}
 
