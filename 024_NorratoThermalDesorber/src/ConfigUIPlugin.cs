@@ -198,6 +198,7 @@ namespace Norrato.ThermalDesorber
                         // m_Cfg is updated here, before the analysis, and is not reverted if the
                         // analysis fails.
                         m_Cfg.UsedComPorts = GetUsedComPorts(tdsetup);
+                        UpdateConnectInfo(m_Cfg.BonanzaInstrumentConfig);
                         response = null;
 
                         // Blocks until the worker ends, because the wait dialog is modal and
