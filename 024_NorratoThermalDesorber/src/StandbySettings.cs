@@ -75,8 +75,8 @@ namespace Norrato.ThermalDesorber
             checkBoxTrapFlow.DataBindings.Add("Checked", m_BindingSource, "TrapFlowEnabled", true);
             numericUpDownTrapFlow.DataBindings.Add("Value", m_BindingSource, "TrapFlow", true, DataSourceUpdateMode.OnPropertyChanged);
 
-            bindRadioButton(radioButtonDesorbFlowGC, "DesorbFlowMode", PropertiesHelper.GetPropertyName(() => m_Config.DesorbFlowMode), NorratoTDConfig.FlowMode.GC);
-            bindRadioButton(radioButtonDesorbFlowMultiport, "DesorbFlowMode", PropertiesHelper.GetPropertyName(() => m_Config.DesorbFlowMode), NorratoTDConfig.FlowMode.Multiport);
+            bindRadioButton(radioButtonDesorbFlowGC, "AccessibleName", PropertiesHelper.GetPropertyName(() => m_Config.DesorbFlowMode), NorratoTDConfig.FlowMode.GC);
+            bindRadioButton(radioButtonDesorbFlowMultiport, "AccessibleName", PropertiesHelper.GetPropertyName(() => m_Config.DesorbFlowMode), NorratoTDConfig.FlowMode.Multiport);
 
             EnableDisableDesorbControls();
             EnableDisableTrapControls();
