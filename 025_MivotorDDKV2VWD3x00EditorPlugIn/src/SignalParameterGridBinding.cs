@@ -76,9 +76,8 @@ namespace Mivotor.DDK.V2.VWD3x00.EditorPlugIn
                 }
             }
 
-            // Flags only the case of exactly one active channel that is not the first row. With
-            // two or more active channels, no error is raised.
-            if (constraint.ActiveChannelsCount == 1 && !m_ChannelGrid.ChannelsEditors[0].Activated)
+            // Flags any active channel configuration in which the first row is not activated.
+            if (constraint.ActiveChannelsCount > 0 && !m_ChannelGrid.ChannelsEditors[0].Activated)
                 m_ErrorMessage = string.Format(Resource.FirstChannelActivationErrorMessage, m_ChannelGrid.Channels[0].Symbol.Name);
             else
                 m_ErrorMessage = string.Empty;
