@@ -84,6 +84,25 @@ namespace BrimerelFisher.Foundation.VIExtension
             }
         }
 
+        private bool WaitForShutdown()
+        {
+            var shutdownEvent = _shutdownEvent;
+            if (shutdownEvent == null)
+            {
+                Thread.Sleep(5000);
+                return false;
+            }
+            return shutdownEvent.WaitOne(5000);
+        }
+
+        private static bool TryGetResponseAddress(string containerId, out string responseAddress)
+        {
+            lock (MapResponseAddresses)
+            {
+                return MapResponseAddresses.TryGetValue(containerId, out responseAddress);
+            }
+        }
+
         /// <summary>
         /// Constructor
         /// </summary>
@@ -134,7 +153,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             {
                 // Waits 5 s between updates. If shutdown is signalled during the wait, the loop
                 // ends at once instead of sending one more round.
-                if (_shutdownEvent.WaitOne(5000)) 
+                if (WaitForShutdown()) 
                     break;
                  
                 // The lock is held through every send, so Register and Unregister wait until the
@@ -156,11 +175,19 @@ namespace BrimerelFisher.Foundation.VIExtension
                         deviceUserControlEvent.Add("Channel2Value", now.ToString("HH:mm:ss.f"));
                         deviceUserControlEvent.Add("Channel3Value", now.ToString("HH:mm:ss.f"));
                         deviceUserControlEvent.Add("Channel4Value", now.ToString("HH:mm:ss.f"));
-                        channel.CreateChannel().OnEvent(
-                            deviceUserControlEvent.DeviceUserControlId,
-                            XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent),
-                            null);
-                        channel.Close();
+                        try
+                        {
+                            channel.CreateChannel().OnEvent(
+                                deviceUserControlEvent.DeviceUserControlId,
+                                XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent),
+                                null);
+                            channel.Close();
+                        }
+                        catch (Exception ex)
+                        {
+                            channel.Abort();
+                            Trace.WriteLine(string.Format("=== [{0}] {1}", currentMethod, ex.Message));
+                        }
                     }
                 }
 
@@ -180,7 +207,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             Trace.WriteLine(string.Format("=== [{0}] Thread running ... ", currentMethod));
             do
             {
-                if (_shutdownEvent.WaitOne(5000)) 
+                if (WaitForShutdown()) 
                     break;
 
                 lock (MapResponseAddresses)
@@ -202,11 +229,19 @@ namespace BrimerelFisher.Foundation.VIExtension
                         deviceUserControlEvent.Add("StartTimeValue", now.ToString("HH:mm:ss.f"));
                         deviceUserControlEvent.Add("RealtimeElapsedValue", now.ToString("HH:mm:ss.f"));
                         deviceUserControlEvent.Add("RepeatCountValue", now.ToString("HH:mm:ss.f"));
-                        channel.CreateChannel().OnEvent(
-                            deviceUserControlEvent.DeviceUserControlId,
-                            XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent),
-                            null);
-                        channel.Close();
+                        try
+                        {
+                            channel.CreateChannel().OnEvent(
+                                deviceUserControlEvent.DeviceUserControlId,
+                                XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(deviceUserControlEvent),
+                                null);
+                            channel.Close();
+                        }
+                        catch (Exception ex)
+                        {
+                            channel.Abort();
+                            Trace.WriteLine(string.Format("=== [{0}] {1}", currentMethod, ex.Message));
+                        }
                     }
                 }
 
@@ -328,7 +363,7 @@ namespace BrimerelFisher.Foundation.VIExtension
                         RegisterUserControls(userControlsContainerIdentifier, userControlIds);
                     }
                     // Reads and hashes each file in full. A locked or missing file throws, and
-                    // then no reply is sent.
+                    // then the reply carries the error.
                     serverUserControlList.AddRange(
                         localFiles.Select(filePath => new UserControlAssemblySignature
                                                           {
@@ -342,8 +377,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             }
             catch (Exception ex)
             {
-                // On any error, including a missing response context, the caller gets no reply at
-                // all.
+                // On any error the caller gets a reply that carries the error instead of a list.
                 exceptionDetail = new ExceptionDetail(ex);
             }
             finally
@@ -355,6 +389,13 @@ namespace BrimerelFisher.Foundation.VIExtension
                     using (var responseScope = new ResponseScope<IDeviceUserControlResponse>(DefaultBinding))
                     {
                         responseScope.Response.OnSendServerUserControlSignaturList(serverUserControlList.ToArray(), null);
+                    }
+                }
+                else
+                {
+                    using (var responseScope = new ResponseScope<IDeviceUserControlResponse>(DefaultBinding))
+                    {
+                        responseScope.Response.OnSendServerUserControlSignaturList(null, exceptionDetail);
                     }
                 }
             }
@@ -397,6 +438,13 @@ namespace BrimerelFisher.Foundation.VIExtension
                     using (var responseScope = new ResponseScope<IDeviceUserControlResponse>(DefaultBinding))
                     {
                         responseScope.Response.OnDownloadDeviceUserControls(userControls.ToArray(), null);
+                    }
+                }
+                else
+                {
+                    using (var responseScope = new ResponseScope<IDeviceUserControlResponse>(DefaultBinding))
+                    {
+                        responseScope.Response.OnDownloadDeviceUserControls(null, exceptionDetail);
                     }
                 }
             }
@@ -502,15 +550,14 @@ namespace BrimerelFisher.Foundation.VIExtension
                         // Forwards the event only to a registered container named in the message,
                         // and only when containers are among the receivers. Other requests are
                         // still removed.
+                        string responseAddress = null;
                         if (deviceContainerMessage != null 
                             && !string.IsNullOrEmpty(deviceContainerMessage.ContainerId)
                             && clientRequest.ReceiverTypes.Contains(PeerType.ControlsContainer)
-                            && MapResponseAddresses.ContainsKey(deviceContainerMessage.ContainerId))
+                            && TryGetResponseAddress(deviceContainerMessage.ContainerId, out responseAddress))
                         {
                             var channel = new ChannelFactory<IDeviceUserControlResponse>(DefaultBinding,
-                                new EndpointAddress(
-                                    MapResponseAddresses[
-                                        deviceContainerMessage.ContainerId]));
+                                new EndpointAddress(responseAddress));
                             var deviceUserControlEvent =
                                 new DeviceUserControlEvent(deviceContainerMessage.UserControlId);
                             foreach (
