@@ -65,6 +65,10 @@ namespace BrimerelFisher.Foundation.VIExtension
         {
             if (userControlAssemblies == null || userControlAssemblies.Length == 0)
             {
+                if (error != null)
+                {
+                    DownloadDeviceUserControlsError(ResponseContext.Current.RequestId);
+                }
                 return;
             }
             var identifiers = new List<string>();
