@@ -59,6 +59,10 @@ namespace BrimerelFisher.Foundation.VIExtension
 
         public void Close()
         {
+            DeviceUserControlResponseService.ServerUserControlSignaturListSent -= OnUserControlSignaturListReceivedByServer;
+            DeviceUserControlResponseService.DownloadDeviceUserControlsCompleted -= OnDeviceUserControlsDownloadCompleted;
+            DeviceUserControlResponseService.ResponseRaised -= OnResponseRaised;
+            DeviceUserControlResponseService.EventRaised -= OnEventRaised;
             if (_hostIDeviceControlEvent != null)
             {
                 _hostIDeviceControlEvent.Close();
@@ -159,6 +163,7 @@ namespace BrimerelFisher.Foundation.VIExtension
                 }
                 _userControlPlugins.LoadPlugin(item, pluginPath);
             }
+            _userControlPlugins.NotifyCommitValueChanged -= OnDeviceUserControlCommitValueChanged;
             _userControlPlugins.NotifyCommitValueChanged += OnDeviceUserControlCommitValueChanged;
 
             if (OnDownloadCompleted != null)
@@ -250,6 +255,10 @@ namespace BrimerelFisher.Foundation.VIExtension
             {
                 return;
             }
+            DeviceUserControlResponseService.ServerUserControlSignaturListSent -= OnUserControlSignaturListReceivedByServer;
+            DeviceUserControlResponseService.DownloadDeviceUserControlsCompleted -= OnDeviceUserControlsDownloadCompleted;
+            DeviceUserControlResponseService.ResponseRaised -= OnResponseRaised;
+            DeviceUserControlResponseService.EventRaised -= OnEventRaised;
             if (_hostIDeviceControlEvent != null)
             {
                 _hostIDeviceControlEvent.Close();
