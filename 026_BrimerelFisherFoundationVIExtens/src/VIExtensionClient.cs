@@ -77,14 +77,14 @@ namespace BrimerelFisher.Foundation.VIExtension
                 _events = new Dictionary<Int32, EnterpriseServiceEventArgs>();
                 _requestIds = new Dictionary<Guid, DateTime>();
                 _runRequestIdsCleanupLoop = true;
-                _requestIdsCheckLoop = new Thread(RequestIdsCleanupThreadProc) {Name = "Request IDs Cleanup ThreadProc"};
-                _requestIdsCheckLoop.Start();
+                _requestIdsCheckLoop = new Thread(RequestIdsCleanupThreadProc) {Name = "Request IDs Cleanup ThreadProc", IsBackground = true};
                 // Public properties assignment
                 MyPeerType = peerType;
 
                 // MyPeerType must be set before this call, because registration sends it to the
                 // service.
                 CreateVIExtensionClient(true);
+                _requestIdsCheckLoop.Start();
             }
             catch (FaultException<VIExtensionFault> ex)
             {
@@ -728,23 +728,23 @@ namespace BrimerelFisher.Foundation.VIExtension
             }
             catch (FaultException<VIExtensionFault> ex)
             {
-                throw new Exception("VIExtensionClient.PlatformEnterpriseServiceEventThreadProc: " + ex.Detail.Details);
+                Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "VIExtensionClient.PlatformEnterpriseServiceEventThreadProc", "Error: " + ex.Detail.Details);
             }
             catch (FaultException ex)
             {
-                throw new Exception("VIExtensionClient.PlatformEnterpriseServiceEventThreadProc: " + ex.Message);
+                Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "VIExtensionClient.PlatformEnterpriseServiceEventThreadProc", "Error: " + ex.Message);
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
-                throw new Exception("VIExtensionClient.PlatformEnterpriseServiceEventThreadProc: request to VI Extension WCF Service has timed out");
+                Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "VIExtensionClient.PlatformEnterpriseServiceEventThreadProc", "Error: " + ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
-                throw new Exception("VIExtensionClient.PlatformEnterpriseServiceEventThreadProc: VI Extension WCF Service is down");
+                Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "VIExtensionClient.PlatformEnterpriseServiceEventThreadProc", "Error: " + ex.Message);
             }
             catch (Exception ex)
             {
-                throw new Exception("VIExtensionClient.PlatformEnterpriseServiceEventThreadProc: " + ex.Message);
+                Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "VIExtensionClient.PlatformEnterpriseServiceEventThreadProc", "Error: " + ex.Message);
             }
         }
 
