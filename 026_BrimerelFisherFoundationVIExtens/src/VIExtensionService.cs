@@ -353,7 +353,14 @@ namespace BrimerelFisher.Foundation.VIExtension
                 this._sendRequestThreadInfo.Remove(Thread.CurrentThread.ManagedThreadId);
             }
 
-            this._enterpriseServiceAccessor.SendRequest(commandSignature);
+            try
+            {
+                this._enterpriseServiceAccessor.SendRequest(commandSignature);
+            }
+            catch (Exception ex)
+            {
+                Tracing.WriteLine(Tracing.Severity.Error, EnterpriseSharedParams.DefaultEnterpriseServiceMessageGroupIdentifier, "VIExtensionService.SendRequestThreadProc", ex.Message);
+            }
         }
 
         public bool Register(string peerType, bool isEntityModeParticipant)
@@ -601,12 +608,11 @@ namespace BrimerelFisher.Foundation.VIExtension
                         propertyNode.Attributes.Append(valueAttr);
                     }
                     deviceUserControlEventNode.AppendChild(propertyNode);
-
-                    // The declaration is put in front of the whole document and rebuilt after each
-                    // property. With no NameValuePairs the result stays empty even though the root
-                    // element was built.
-                    deviceUserControlEventXml = string.Format(CultureInfo.InvariantCulture, QueryTemplate[(int)VIExtensionQueryStringId.xml], deviceUserControlEventXmlDoc.OuterXml);
                 }
+
+                // The declaration is put in front of the whole document once all properties have
+                // been added.
+                deviceUserControlEventXml = string.Format(CultureInfo.InvariantCulture, QueryTemplate[(int)VIExtensionQueryStringId.xml], deviceUserControlEventXmlDoc.OuterXml);
             }
             catch (Exception)
             {
