@@ -89,7 +89,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX
                 throw new ArgumentNullException("checkerList");
 
             foreach (var checker in checkerList)
-                m_ConstraintCheckList.Add(checker);
+                Add(checker);
         }
         #endregion
 
