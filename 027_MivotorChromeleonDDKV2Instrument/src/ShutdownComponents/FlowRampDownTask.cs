@@ -73,6 +73,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownCompon
             m_MaximumFlowRamp = m_DeviceSymbol.Child(SymbolNameMaximumFlowRamp) as INumericProperty;
             m_MaximumFlowRampUp = m_DeviceSymbol.Child(SymbolNameMaximumFlowRampUp) as INumericProperty;
             m_MaximumFlowRampDown = m_DeviceSymbol.Child(SymbolNameMaximumFlowRampDown) as INumericProperty;
+            m_PressureLowerLimit = m_DeviceSymbol.Child(SymbolPressureLowerLimit) as INumericProperty;
         }
 
         private ICustomGradientData CustomGradientData {
