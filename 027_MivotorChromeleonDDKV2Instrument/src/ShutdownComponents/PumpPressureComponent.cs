@@ -122,13 +122,13 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownCompon
       // add constraint: upper- must be at least <DiffInMPa> larger than lower-limit
       var pressureLimitsConstraint = new ValueConstraintChecker(UpperLimitSettings, LowerLimitSettings);
 
-      // for error message: convert min difference according to unit of flow-rate parameter
+      // convert min difference into the unit of the pressure limits, for the check and its message
       double minDifference = TypeHelper.ConvertUnitOfConstant(m_PressureLowerLimit.ValueType as ITypeNumeric, "bar", m_PressureMinDiff, true);
       // Converted from bar, so 5 bar appears as 0.5 when the limit's type is in MPa.
       string formattedDifference = (m_PressureLowerLimit.ValueType as ITypeNumeric).ToString(minDifference, PressureValueFormat);
       string errorMessage = string.Format(Resources.PressureLimitError, formattedDifference);
 
-      pressureLimitsConstraint.SetConstraint(ValueConstraintChecker.Val1GreaterEqualVal2(m_PressureMinDiff), errorMessage);
+      pressureLimitsConstraint.SetConstraint(ValueConstraintChecker.Val1GreaterEqualVal2(minDifference), errorMessage);
     }
 
     private void LowerLimitSettings_ReadFromMethod(object sender, SmartXUpdateValueArgs e)
@@ -145,7 +145,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownCompon
 
     private void FinalFlowValue_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-      if (e.PropertyName == "Value")
+      if ((e.PropertyName == "Value") && (LowerLimitSettings != null))
       {
         // Recalculates on every final flow value change, subject to the user-edit check.
         UpdateLowerLimitSettings();
