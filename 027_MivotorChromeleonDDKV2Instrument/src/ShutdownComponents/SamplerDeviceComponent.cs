@@ -38,7 +38,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownCompon
                 DeviceCategory.Sampler);
 
             this.Standby.Tasks.Add(
-                SharedDeviceTask.CreateTaskForShutdown(this.DeviceSymbol, () => this.ShutdownParentNode.CanCreateSteps),
+                SharedDeviceTask.CreateTaskForShutdown(this.DeviceSymbol, () => this.StandbyParentNode.CanCreateSteps),
                 DeviceCategory.Sampler);
         }
 
