@@ -44,8 +44,8 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownCompon
         {
             m_IsDeviceEnabledFunc = isDeviceEnabledFunc;
             this.DeviceSymbol = deviceSymbol;
-            this.ShutdownParentNode = this.ShutdownSettings.RegisterDevice(category, plugIn.Symbol);
-            this.StandbyParentNode = this.StandbySettings.RegisterDevice(category, plugIn.Symbol);
+            this.ShutdownParentNode = this.ShutdownSettings.RegisterDevice(category, deviceSymbol);
+            this.StandbyParentNode = this.StandbySettings.RegisterDevice(category, deviceSymbol);
             // Only when an enabled function is given does each parent node's default selection
             // follow the device's enabled state.
             if (m_IsDeviceEnabledFunc != null)
