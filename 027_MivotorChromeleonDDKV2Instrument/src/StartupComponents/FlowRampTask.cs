@@ -120,7 +120,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
 					// During the initial ramp, the lower pressure limit is set to 0, clipped into
 					// the property's range. The configured limits are written only once the final
 					// flow is reached.
-					double lowerLimit = TypeHelper.ClipValueToRange(m_PressureLowerLimitSetting.Property.ValueType, 0);
+					double lowerLimit = TypeHelper.ClipValueToRange(m_PressureLowerLimit.ValueType, 0);
 					args.Method.AddPropertyStep(stage, m_PressureLowerLimit, lowerLimit);
 				}
 				if (m_ApplicationSolventSettings != null)
