@@ -86,10 +86,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
                 // needs to be executed.
                 if (this.WriteApplicationSolventComposition)
                 {
-                    // All returns true for an empty solvent list, so with no solvent descriptions
-                    // the task still creates steps. A single solvent node that cannot create steps
-                    // blocks the whole task.
-                    return m_ApplicationSolventSettings.SolventDescriptions.All(
+                    // Any returns false for an empty solvent list, so with no solvent descriptions
+                    // the task creates no steps. A single solvent node that can create steps
+                    // is enough for the whole task.
+                    return m_ApplicationSolventSettings.SolventDescriptions.Any(
                         solvent => solvent.SettingsNode.CanCreateSteps);
                 }
 
