@@ -169,7 +169,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
             var solventDesc = values.FirstOrDefault(desc => desc.IsValid && desc.IsReadyOnly);
             if (solventDesc != null && solventDesc.IsValid)
             {
-                var sum = values.Where(desc => desc.IsValid && !desc.IsReadyOnly).Sum(value => value.Value.Value);
+                var sum = values.Where(desc => desc.IsValid && !desc.IsReadyOnly).Sum(value => value.Value ?? 0.0);
                 solventDesc.Value = 100 - sum;
             }
         }
