@@ -155,7 +155,7 @@ namespace Brimerel.Drivers.Libraries.Units
         /// <returns>The hash code to use for this object.</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return unchecked( ( ( Min == null ? 0 : Min.GetHashCode() ) * 397 ) ^ ( Max == null ? 0 : Max.GetHashCode() ) );
         }
     }
 
