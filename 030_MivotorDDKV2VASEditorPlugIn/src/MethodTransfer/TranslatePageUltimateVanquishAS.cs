@@ -170,6 +170,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn.MethodTransfer
                             case "DrawSpeed":
                                 {
                                     targetChild = targetDevice.Child("DrawSpeed") as INumericProperty;
+                                    if (targetChild == null) break;
                                     double? value = ((INumericSymbolValue)step.SymbolValue).Value;
                                     // A null source value compares false with both limits, so it
                                     // is left unchanged.
@@ -182,6 +183,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn.MethodTransfer
                             case "WashSpeed":
                                 {
                                     targetChild = targetDevice.Child("WashSpeed") as INumericProperty;
+                                    if (targetChild == null) break;
 
                                     double? value = ((INumericSymbolValue)step.SymbolValue).Value;
                                     if (value < targetChild.DataType.Range.Minimum)
@@ -195,6 +197,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn.MethodTransfer
                                     // WasteSpeed has no counterpart of the same name; it is
                                     // written to the target DispenseSpeed.
                                     targetChild = targetDevice.Child("DispenseSpeed") as INumericProperty;
+                                    if (targetChild == null) break;
 
                                     double? value = ((INumericSymbolValue)step.SymbolValue).Value;
                                     if (value < targetChild.DataType.Range.Minimum)
@@ -206,6 +209,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn.MethodTransfer
                             case "DrawDelay":
                                 {
                                     targetChild = targetDevice.Child("DrawDelay") as INumericProperty;
+                                    if (targetChild == null) break;
 
                                     double? value = ((INumericSymbolValue)step.SymbolValue).Value;
                                     if (value < targetChild.DataType.Range.Minimum)
@@ -226,6 +230,7 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn.MethodTransfer
                                         if (tempDevice != null)
                                         {
                                             targetChild = tempDevice.Child("Nominal") as INumericProperty;
+                                            if (targetChild == null) break;
                                             double? value = ((INumericSymbolValue)step.SymbolValue).Value;
                                             if (value < targetChild.DataType.Range.Minimum)
                                                 adjustedValue = targetChild.DataType.Range.Minimum;
