@@ -323,13 +323,15 @@ namespace Mivotor.DDK.V2.VAS.EditorPlugIn
         {
             if (disposing)
             {
-                // The user-defined, preparation and transfer slots are null-checked because those
-                // pages are created only when their conditions hold. Cleared slots also keep a
-                // repeated call from disposing a page twice.
+                // Every slot is null-checked because a page may never have been created. Cleared
+                // slots also keep a repeated call from disposing a page twice.
                 if (m_GeneralPage != null)
                 {
-                    m_GeneralPage[0].Dispose();
-                    m_GeneralPage[0] = null;
+                    if (m_GeneralPage[0] != null)
+                    {
+                        m_GeneralPage[0].Dispose();
+                        m_GeneralPage[0] = null;
+                    }
 
                     if (m_GeneralPage[1] != null)
                     {
