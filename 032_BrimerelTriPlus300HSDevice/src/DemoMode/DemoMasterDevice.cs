@@ -31,7 +31,7 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
         private readonly object m_WorkerRequestSyncObject;
 
         private SampleInfoList m_ListOfSampleInfos;
-        private readonly Thread m_WorkerThread;
+        private Thread m_WorkerThread;
 
         private readonly List<WorkerThreadRequest> m_RequestList;
 
@@ -61,8 +61,8 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
 
             m_RequestList = new List<WorkerThreadRequest>();
 
-            // The thread is created once per instance. A Thread can be started only once, so
-            // Connect can run only once per instance; Disconnect does not allow a later restart.
+            // A Thread can be started only once, so Connect creates a new one when this one
+            // has already been used.
             m_WorkerThread = new Thread(DoWork);
 
             // A background thread, so a running worker does not keep the process alive.
@@ -115,6 +115,13 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
 		/// </summary>
 		public void Connect(CommunicationType comType)
 		{
+			if ((m_WorkerThread.ThreadState & ThreadState.Unstarted) == 0)
+			{
+				m_StopWorker = true;
+				m_WorkerThread.Join();
+				m_WorkerThread = new Thread(DoWork) { IsBackground = true, Name = "TriPlus300HSDemoWorkThread" };
+			}
+
             m_CurrentAnalysisState = analysisStateConstants.analysisStateNone;
 			m_IsBusy = false;
 
