@@ -412,17 +412,21 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
                     // reset life cycle to removing the vial from the oven
                     this.m_SampleLifeCycle.Add(SampleState.RemoveVialFromOven, RemoveVialFromOvenTime * sampleIndex * MinutesToMsFactor);
                     m_SampleLifeCycle.Add(SampleState.Finished, 1.0);
+                    // An aborted sample neither injects nor repeats an injection pass.
+                    m_InjectionStart = null;
+                    m_NumberOfMhiInjections = 0;
 
+                    m_StartOfNextState = DateTime.MinValue;
                     UpdateStatus();
                 }
                 else
                 {
                     m_SampleLifeCycle.Clear();
                     m_CurrentSampleState = SampleState.NotInProcess;
-                }
 
-                // From here Tick no longer calls UpdateStatus for this sample.
-                StartOfSampleProcessing = DateTime.MaxValue;
+                    // From here Tick no longer calls UpdateStatus for this sample.
+                    StartOfSampleProcessing = DateTime.MaxValue;
+                }
             }
         }
 
@@ -534,16 +538,16 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
                 if ((m_CurrentSampleState != SampleState.Finished) && (m_SampleLifeCycle.Count > 0))
                 {
                     // When a non-final MHI injection ends, state goes back to the first step
-                    // between MovingVialToOven and Purge in SampleState order. The advance below
+                    // between Equilibration and Purge in SampleState order. The advance below
                     // then moves to the step after it.
                     if ((m_CurrentSampleState == SampleState.Injecting) && (m_IsMHI) && m_NumberOfMhiInjections > 0)
                     {
                         --m_NumberOfMhiInjections;
-                        m_CurrentSampleState = m_SampleLifeCycle.First<KeyValuePair<SampleState, double>>(elem => (elem.Key >= SampleState.MovingVialToOven) && (elem.Key <= SampleState.Purge)).Key;
+                        m_CurrentSampleState = m_SampleLifeCycle.First<KeyValuePair<SampleState, double>>(elem => (elem.Key >= SampleState.Equilibration) && (elem.Key <= SampleState.Purge)).Key;
 
                         if (m_CurrentSampleState == SampleState.Equilibration)
                         {
-                            // Cleared so the elapsed equilibration time is stamped afresh below.
+                            // Cleared so the elapsed equilibration time is stamped afresh on the next entry.
                             m_StartOfEquilibration = DateTime.MinValue;
                         }
                     }
@@ -573,10 +577,11 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
                     if (setNextSampleState)
                     {
                         // A state that is not a key, such as the one left by Abort, jumps to the
-                        // first key; this branch does not renew the deadline.
+                        // first key and times its duration.
                         if (!m_SampleLifeCycle.ContainsKey(m_CurrentSampleState))
                         {
                             m_CurrentSampleState = m_SampleLifeCycle.First().Key;
+                            m_StartOfNextState = DateTime.Now.AddMilliseconds(m_SampleLifeCycle[m_CurrentSampleState] + SecurityTimerValue);
                         }
                         else
                         {
