@@ -298,11 +298,37 @@ namespace Brimerel.TriPlus300HS.Device.SequenceManagerTools
                     step1.StartValue.Property == step2.StartValue.Property &&
                     step1.Retention.HundredthSeconds == step2.Retention.HundredthSeconds &&
                     step1.Duration.HundredthSeconds == step2.Duration.HundredthSeconds &&
-                    step1.EndValue == step2.EndValue &&
-                    step1.StartValue == step2.StartValue;
+                    ValuesMatch(step1.EndValue, step2.EndValue) &&
+                    ValuesMatch(step1.StartValue, step2.StartValue);
             }
 
             return result;
+        }
+
+        private static bool ValuesMatch(object value1, object value2)
+        {
+            var intValue1 = value1 as IIntPropertyValue;
+            var intValue2 = value2 as IIntPropertyValue;
+            if (intValue1 != null && intValue2 != null)
+            {
+                return intValue1.Value == intValue2.Value;
+            }
+
+            var doubleValue1 = value1 as IDoublePropertyValue;
+            var doubleValue2 = value2 as IDoublePropertyValue;
+            if (doubleValue1 != null && doubleValue2 != null)
+            {
+                return doubleValue1.Value == doubleValue2.Value;
+            }
+
+            var stringValue1 = value1 as IStringPropertyValue;
+            var stringValue2 = value2 as IStringPropertyValue;
+            if (stringValue1 != null && stringValue2 != null)
+            {
+                return stringValue1.Value == stringValue2.Value;
+            }
+
+            return ReferenceEquals(value1, value2);
         }
     }
 }
