@@ -1122,7 +1122,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
                 MaxPressureProperty.Writeable = true;
                 MaxPressureProperty.AuditLevel = AuditLevel.Normal;
-                MaxPressureProperty.Update(2.0);
+                MaxPressureProperty.Update(MinMaxPressure);
 
                 #endregion
             }
@@ -1205,7 +1205,8 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
                 GCPressureProperty.Writeable = true;
                 GCPressureProperty.AuditLevel = AuditLevel.Normal;
-                GCPressureProperty.Update(0.1);
+                GCPressureProperty.Update(PressureConversion.ConvertTo(0.1,
+                    Unit.Bar, m_CurrentUnit));
             }
             else if (carrierGasControl == CarrierGasControlType.Pressure)
             {
