@@ -66,9 +66,9 @@ namespace Brimerel.TriPlus300HS.Device
                 // OnSendReceive instead of SendReceiveErrorMessage.
                 configToUse.DeserializeFromXml(request.Arguments["ConfigurationArgument"]);
 
+                ITriPlus300HSDevice dev = null;
                 try
                 {
-                    ITriPlus300HSDevice dev = null;
 
                     string ipAddress = string.Empty;
 
@@ -144,6 +144,18 @@ namespace Brimerel.TriPlus300HS.Device
                     if (errorThrown == false)
                     {
                         request.Arguments.Add("SendReceiveErrorMessage", ex.Message);
+                    }
+                    if (deviceUsedForRequest == true)
+                    {
+                        try
+                        {
+                            dev.Disconnect();
+                            dev.Dispose();
+                        }
+                        catch (Exception)
+                        {
+                            dev.Dispose();
+                        }
                     }
                 }
 
