@@ -159,7 +159,7 @@ namespace Trace1300.ConfigUI
             // 1, so it needs at least two oven heaters.
             m_SupportedAuxTemperatureTypes[idxHeaters] = m_ConfigUi.Config.SupportedAuxTempConfigs;
           }
-          else if (countValveOvens > (idxHeaters - 2))
+          else if ((idxHeaters >= 2) && (countValveOvens > (idxHeaters - 2)))
           {
             // Aux heaters from the list of installed Valve Ovens
             m_InstalledAuxTemperatureTypes[idxHeaters] =
