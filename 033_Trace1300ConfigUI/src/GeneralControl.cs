@@ -134,6 +134,7 @@ namespace Trace1300.ConfigUI
                    m_CheckBoxFirmwareVersionChecks.Checked = m_ConfigUi.Config.ActivateFirmwareVersionCheck;
                    // Checked is set before the handler is attached, so the initial value does not
                    // raise it.
+                   m_CheckBoxFirmwareVersionChecks.CheckedChanged -= OnCheckBoxFirmwareVersionChecksCheckedChanged;
                    m_CheckBoxFirmwareVersionChecks.CheckedChanged += OnCheckBoxFirmwareVersionChecksCheckedChanged;
 
                    if (m_ConfigUi.Config.InitialConfiguration)
@@ -143,20 +144,25 @@ namespace Trace1300.ConfigUI
                        m_ConfigUi.Config.EnableLogging = m_ConfigUi.IsDebugModeActive;
                    }
                    m_CheckboxEnableLogging.Checked = m_ConfigUi.Config.EnableLogging;
+                   m_CheckboxEnableLogging.CheckedChanged -= OnCheckboxEnableLoggingCheckedChanged;
                    m_CheckboxEnableLogging.CheckedChanged += OnCheckboxEnableLoggingCheckedChanged;
 
                    m_CheckboxH2Sensor.Checked = m_ConfigUi.Config.HydrogenSensorInstalled;
+                   m_CheckboxH2Sensor.CheckedChanged -= OnCheckboxH2SensorCheckedChanged;
                    m_CheckboxH2Sensor.CheckedChanged += OnCheckboxH2SensorCheckedChanged;
 
                    // Shown in debug mode or when the configuration was converted to version three.
                    m_HighResolutionFeature.Visible = m_ConfigUi.IsDebugModeActive || m_ConfigUi.WasConfigurationConvertedToVersionThree;
                    m_HighResolutionFeature.Checked = m_ConfigUi.Config.UseInt64DataInterface;
+                   m_HighResolutionFeature.CheckedChanged -= OnHighResolutionFeatureCheckedChanged;
                    m_HighResolutionFeature.CheckedChanged += OnHighResolutionFeatureCheckedChanged;
 
                    m_CheckBoxAutoStart.Checked = m_ConfigUi.Config.EnableAutoStart;
+                    m_CheckBoxAutoStart.CheckedChanged -= OnCheckboxAutoStartCheckedChanged;
                     m_CheckBoxAutoStart.CheckedChanged += OnCheckboxAutoStartCheckedChanged;
 
                    m_CheckBoxLockPanel.Checked = m_ConfigUi.Config.LockPanel;
+                   m_CheckBoxLockPanel.CheckedChanged -= OnCheckboxLockPanelCheckedChanged;
                    m_CheckBoxLockPanel.CheckedChanged += OnCheckboxLockPanelCheckedChanged;
 
                    // Index 1 is the entry-level model. The change handler treats any index other
