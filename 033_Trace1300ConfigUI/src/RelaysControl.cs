@@ -227,7 +227,7 @@ namespace Trace1300.ConfigUI
             bool vavleTypeSelectable = false;
 
             // Valve type is selecatble only when its a valve column, not a relay column.
-            if (m_RelayAdapters.Count > rowIndex && rowIndex > 0)
+            if (m_RelayAdapters.Count > rowIndex && rowIndex >= 0)
             {
                 try
                 {
