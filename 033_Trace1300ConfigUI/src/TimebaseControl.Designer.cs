@@ -89,10 +89,10 @@ namespace Trace1300.ConfigUI
             0,
             0});
             this.numericUpDownDualTimeout.Minimum = new decimal(new int[] {
-            100,
             0,
             0,
-            -2147483648});
+            0,
+            0});
             this.numericUpDownDualTimeout.Name = "numericUpDownDualTimeout";
             // 
             // checkBoxFlexibleDualControl
