@@ -57,7 +57,10 @@ namespace Mivotor.ChromatogramGenerator
             {
                 bValid = false;
             }
-            bValid = true;
+            else
+            {
+                bValid = true;
+            }
             return bValid;
         }
         /// <summary>
