@@ -6,7 +6,7 @@ namespace GC7890ConfigHelper
 {
     /// <summary>
     /// One detector signal channel. The detector's fixed configuration holds two signals and two
-    /// heaters, and channelInfoID % 2 selects which pair this channel uses. For example, ID 3 uses
+    /// heaters, and the parity of channelInfoID selects which pair this channel uses. For example, ID 3 uses
     /// Signal[1] and Heater[1].
     /// </summary>
     public class ChannelInfoConfig : DeviceConfig
@@ -38,15 +38,15 @@ namespace GC7890ConfigHelper
 
 			bool bSuccess = true;
 
-            // Signal and heater are chosen by channelInfoID % 2, but the extended part receives
+            // Signal and heater are chosen by the parity of channelInfoID, but the extended part receives
             // the full ID.
-            m_ChannelInfoFixedConfig = new ChannelInfoFixedConfig(GetFixedNode(m_DeviceNode), m_FixedConfig, m_ChannelInfoID % 2);
+            m_ChannelInfoFixedConfig = new ChannelInfoFixedConfig(GetFixedNode(m_DeviceNode), m_FixedConfig, m_ChannelInfoID & 1);
             bSuccess &= m_ChannelInfoFixedConfig.Create();
 
             m_ChannelInfoExtendedConfig = new ChannelInfoExtendedConfig(GetExtendedNode(m_DeviceNode), m_ChannelInfoID);
             bSuccess &= m_ChannelInfoExtendedConfig.Create();
 
-            m_HeaterConfig = new HeaterConfig(GetHeaterConfigSubNode(), m_FixedConfig.Heater[m_ChannelInfoID % 2]);
+            m_HeaterConfig = new HeaterConfig(GetHeaterConfigSubNode(), m_FixedConfig.Heater[m_ChannelInfoID & 1]);
             bSuccess &= m_HeaterConfig.Create();
 
 
