@@ -654,6 +654,7 @@ namespace GC7890ConfigHelper
         private bool CreateSamplerConfigFromHardware(GC_Configuration GC7890Config)
         {
             XmlHelper helper = new XmlHelper();
+            m_SamplerConfig = null;
             //ALS configured
             if (null == GC7890Config.Fixed.ALS) return true;
 
