@@ -169,6 +169,8 @@ namespace GC7890ConfigHelper
             returnValue &= GetParameterValueAsDouble("MaxFlow", out m_MaxFlow);
             returnValue &= GetParameterValueAsDouble("MinLitOffset", out m_MinLitOffset);
             returnValue &= GetParameterValueAsDouble("MaxLitOffset", out m_MaxLitOffset);
+            returnValue &= GetParameterValueAsDouble("MinBeadVoltage", out m_MinBeadVoltage);
+            returnValue &= GetParameterValueAsDouble("MaxBeadVoltage", out m_MaxBeadVoltage);
             returnValue &= GetParameterValueAsDouble("GuiMinTemperatureMin", out m_GuiMinTemperatureMin);
             returnValue &= GetParameterValueAsDouble("GuiMinTemperatureMax", out m_GuiMinTemperatureMax);
             returnValue &= GetParameterValueAsDouble("GuiMaxTemperatureMin", out m_GuiMaxTemperatureMin);
