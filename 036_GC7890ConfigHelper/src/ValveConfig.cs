@@ -142,6 +142,11 @@ namespace GC7890ConfigHelper
 
             retVal &= m_ValveFixedConfig.InitializeFromXml();
 
+            // Create VariableConfig object
+            m_ValveVariableConfig = new ValveVariableConfig(GetVariableNode(m_DeviceNode));
+
+            retVal &= m_ValveVariableConfig.InitializeFromXml();
+
 
             // Create ExtendedConfig object
             m_ValveExtendedConfig = new ValveExtendedConfig(GetExtendedNode(m_DeviceNode),
