@@ -33,11 +33,6 @@ namespace Mivotor.DDK.V2.Wat2487.EditorPlugIn
     {
       m_ChannelGrid = channelGrid;
       m_ChannelIndex = channelIndex;
-      // The grid raises this event for every channel, so the handler filters on m_ChannelIndex
-      // itself.
-      m_ChannelGrid.PropertyValueChanged += new
-          EventHandler<ChannelGridPropertyChangedArgs>(
-                ChannelGrid_PropertyValueChanged);
     }
 
     /// <summary>
@@ -56,6 +51,12 @@ namespace Mivotor.DDK.V2.Wat2487.EditorPlugIn
       if (editor != null)
         editor.ActivatedChanged += new 
           EventHandler<EventArgs>(ChannelEditor_ActivatedChanged);
+
+      // The grid raises this event for every channel, so the handler filters on m_ChannelIndex
+      // itself. Clear unhooks it again.
+      m_ChannelGrid.PropertyValueChanged += new
+          EventHandler<ChannelGridPropertyChangedArgs>(
+                ChannelGrid_PropertyValueChanged);
 
       foreach (string propertyName in m_PropertyNames)
       {
@@ -80,6 +81,10 @@ namespace Mivotor.DDK.V2.Wat2487.EditorPlugIn
       if (editor != null)
         editor.ActivatedChanged -= new 
           EventHandler<EventArgs>(ChannelEditor_ActivatedChanged);
+
+      m_ChannelGrid.PropertyValueChanged -= new
+          EventHandler<ChannelGridPropertyChangedArgs>(
+                ChannelGrid_PropertyValueChanged);
 
       base.Clear();
     }
