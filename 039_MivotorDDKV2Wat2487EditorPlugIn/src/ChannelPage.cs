@@ -337,7 +337,11 @@ namespace Mivotor.DDK.V2.Wat2487.EditorPlugIn
 
       List<ISymbolStep> remove = new List<ISymbolStep>();
 
-      var timeTable = m_EditorMethod.Stages.GetStage(SeparationMethodStage.TimeProgram, false).TimeSteps;
+      var timeProgram = m_EditorMethod.Stages.GetStage(SeparationMethodStage.TimeProgram, false);
+      if (timeProgram == null)
+        return 0;
+
+      var timeTable = timeProgram.TimeSteps;
       if (timeTable == null || timeTable.Count == 0)
         return 0;
 
