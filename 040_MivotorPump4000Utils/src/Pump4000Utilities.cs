@@ -398,8 +398,7 @@ namespace Mivotor.Pump4000Utils
                 try
                 {
                     // Only leading and trailing quotes and newlines are trimmed. For ID="A","B"
-                    // the result is A","B, so splitting it on commas leaves a quote on each inner
-                    // value. A null response throws.
+                    // the result is A","B. A null response throws.
                     parameter = response.Substring(pos).Trim(new char[] { '"', '\n' });
                     return parameter;
                 }
@@ -433,7 +432,12 @@ namespace Mivotor.Pump4000Utils
         {
             if (!string.IsNullOrEmpty(response) && response.Contains("="))
             {
-                return GetStringParameterFromResponse(response).Split(new char[] { ',' });
+                string[] parameters = GetStringParameterFromResponse(response).Split(new char[] { ',' });
+                for (int i = 0; i < parameters.Length; i++)
+                {
+                    parameters[i] = parameters[i].Trim(new char[] { '"' });
+                }
+                return parameters;
             }
             else
             {
@@ -552,7 +556,7 @@ namespace Mivotor.Pump4000Utils
 
                 for (int i = 1; i < 4; i++)
                 {
-                    if (!string.IsNullOrEmpty(parameters[(i - 1)]))
+                    if (parameters.Length > (i - 1) && !string.IsNullOrEmpty(parameters[(i - 1)]))
                     {
                         // Value calculation by post gradient correction mixer factor!
                         ret[i] = Convert.ToDouble(parameters[(i - 1)]) / gradFactor;
