@@ -120,8 +120,8 @@ namespace Mivotor.DDK.V2.Brimerel.GenericMSDriver.EditorPlugIn {
       page.Component.DeviceViewSessionEnterEvent += OnDeviceViewSessionEnter;
       page.Component.DeviceViewSessionLeaveEvent += OnDeviceViewSessionLeave;
 
-      // The block is looked up once here. SaveMethod writes through SetData and does not update
-      // this field.
+      // SaveMethod writes through SetData and does not update this field; loading an editor
+      // looks the block up again.
       m_pluginDataBlock = m_EditMethod.PlugInDataBlocks.FindData(m_methodBlockID);
 
       Load += MSDevicePage_Load;
@@ -681,6 +681,7 @@ namespace Mivotor.DDK.V2.Brimerel.GenericMSDriver.EditorPlugIn {
       if (methodEditor != null) {
         string blobString = string.Empty;
 
+        m_pluginDataBlock = m_EditMethod.PlugInDataBlocks.FindData(m_methodBlockID);
         if (m_pluginDataBlock != null) {
           using (MemoryStream memoryStream = new MemoryStream(m_pluginDataBlock.BinaryData))
           using (MemoryStream memoryStream2 = new MemoryStream()) {
