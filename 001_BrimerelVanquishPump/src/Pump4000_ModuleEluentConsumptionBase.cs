@@ -531,7 +531,8 @@ namespace Brimerel.Vanquish.Pump
                     var runningValue = TotalConsumptionCounterValueMilliLiters.Value - m_consumptionAtOrigin.Value;
                     var sequenceValue = m_estimatedSolventUseAtOrigin.Value > runningValue ? m_estimatedSolventUseAtOrigin.Value - runningValue : 0;
 
-                    m_prop_EstimatedUseInSequence.Update(sequenceValue);
+                    if (m_prop_EstimatedUseInSequence != null)
+                        m_prop_EstimatedUseInSequence.Update(sequenceValue);
                 }
             }
         }
