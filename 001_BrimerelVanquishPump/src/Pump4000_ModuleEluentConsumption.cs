@@ -187,14 +187,10 @@ namespace Brimerel.Vanquish.Pump
             {
                 ParseErrorMessage.ParseAndWriteMessage(m_CommLink, cmd.Response);
             }
-            else if (cmd.Result == ECommunicationResults.Success)
+            // Any reply to the second unit's reset lifts the block, a failed one too.
+            if (cmd.IsStatusFromProperty(m_resetCommand[SecondFlowUnitIndex]))
             {
-                // Only the second unit's acknowledgement lifts the block. If that reset fails, the
-                // block stays until the next Connect.
-                if (cmd.IsStatusFromProperty(m_resetCommand[SecondFlowUnitIndex]))
-                {
-                    _blockCheckForSharedSync = false;
-                }
+                _blockCheckForSharedSync = false;
             }
         }
 
