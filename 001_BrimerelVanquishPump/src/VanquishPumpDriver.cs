@@ -384,7 +384,7 @@ namespace Brimerel.Vanquish.Pump
                 {
                     // Same precedence as the int variant: the program value first, then prop.Value
                     // only when IsReadyCheck is true.
-                    if ((prop.Value != null) && (m_runC.IsReadyCheck == true))
+                    if ((prop.Value != null) && (m_runC != null) && (m_runC.IsReadyCheck == true))
                     {
                         value = prop.Value;
                     }
