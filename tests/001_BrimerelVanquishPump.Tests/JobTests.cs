@@ -116,6 +116,25 @@ namespace Brimerel.Vanquish.Pump.Tests
                 string reply;
                 host.Driver.OnSendReceive(host.Ddk, "<GetConfig><USBAdress>127.0.0.1</USBAdress></GetConfig>", out reply);
                 Assert.Equal("<SendReceiveResponse><GetConfig><Error>true</Error></GetConfig></SendReceiveResponse>", reply);
+                // The connection the probe dropped is made again.
+                Assert.True(DriverHost.WaitFor(() => host.Ddk.AuditTrail.Count(line => line.Contains("Connected to VF-P20-A at Simulation")) == 2, 15));
+            }
+        }
+
+        [Fact]
+        public void LeakTestEndAndAbortTakeThePumpOutOfDiagnosticMode()
+        {
+            using (DriverHost host = new DriverHost(new VanquishBinaryPump()))
+            {
+                int ended = 0;
+                foreach (string end in new[] { "Leak_EndTest", "Leak_AbortTest" })
+                {
+                    host.Ddk.RunCommand("Pump_Diagnostics.Leak_StartTest");
+                    Assert.True(DriverHost.WaitFor(() => host.Get("Pump_Diagnostics.Leak_TestResult").StartsWith("1")));
+                    host.Ddk.RunCommand("Pump_Diagnostics." + end);
+                    ended++;
+                    Assert.True(DriverHost.WaitFor(() => host.Ddk.AuditTrail.Count(line => line.Contains("ending diagnostic run")) == ended));
+                }
             }
         }
 
