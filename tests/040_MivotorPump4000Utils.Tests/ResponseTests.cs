@@ -12,6 +12,7 @@ namespace Pump4000Utils.Tests
             Assert.Equal(42, Pump4000Utilities.GetIntParameterFromResponse("Flow=42\n"));
             Assert.Equal(2, Pump4000Utilities.GetIntParameterFromResponse("X=1,2,3", 1));
             Assert.Equal(new[] { "A", "B" }, Pump4000Utilities.GetStringParametersFromResponse("Id=\"A,B\"\n"));
+            Assert.Equal(new[] { "A", "B", "C" }, Pump4000Utilities.GetStringParametersFromResponse("Id=\"A\",\"B\",\"C\"\n"));
             Assert.Equal(new TimeSpan(1, 30, 15), Pump4000Utilities.GetTimeFromResponse("T=01:30:15\n"));
             Assert.Equal(new[] { 70.0, 10, 15, 5 }, Pump4000Utilities.GetCompositionFromResponse("P.GradBCD=20,30,10", 2));
         }
@@ -33,6 +34,7 @@ namespace Pump4000Utils.Tests
             Assert.Null(Pump4000Utilities.GetTimeFromResponse("T=12"));
             Assert.Null(Pump4000Utilities.GetCompositionFromResponse("P.GradBCD=20,30,10", 0));
             Assert.Null(Pump4000Utilities.GetCompositionFromResponse("P.GradBCD=20,,10", 1));
+            Assert.Null(Pump4000Utilities.GetCompositionFromResponse("P.GradBCD=20,30", 1));
             Assert.Null(Pump4000Utilities.GetCompositionFromResponse("P.Flow=20,30,10", 1));
         }
 
