@@ -175,6 +175,15 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         }
 
         [Fact]
+        public void WithTheChargerARunBroadcastBeforeAnyReadyIsTaken()
+        {
+            using (Host host = new Host(config => config.Replace("\"Charger\">false<", "\"Charger\">true<")))
+            {
+                host.Ddk.Broadcast(Broadcast.Run);
+            }
+        }
+
+        [Fact]
         public void ExternalRackTransferIsPreparedAndCompleted()
         {
             using (Host host = new Host(config => config.Replace("<Parameter name=\"Charger\">",
