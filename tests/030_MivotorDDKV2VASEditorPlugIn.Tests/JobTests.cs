@@ -150,5 +150,24 @@ namespace VAS.EditorPlugIn.Tests
             Assert.Contains("AS.Sampler.DrawSpeed = 4.0 µl/s", Steps(SeparationMethodStage.DeviceCommands));
             Assert.Contains("AS.Sampler.SwitchValve 2", Steps(SeparationMethodStage.TimeProgram));
         }
+
+        [Fact]
+        public void AWps3000MethodWithASettingTheSamplerLacksIsTakenOver()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "samples", "030", "WPS3000.symbols")))
+                dir = Path.GetDirectoryName(dir);
+            string symbols = Path.GetTempFileName(), method = Path.GetTempFileName();
+            File.WriteAllText(symbols, File.ReadAllText(Path.Combine(dir, "samples", "030", "WPS3000.symbols"))
+                + "property WPS.PumpDevice type=string\nproperty WPS.DrawDelay type=double digits=1 min=0 max=10 unit=s\n");
+            File.WriteAllText(method, File.ReadAllText(Path.Combine(dir, "samples", "030", "WPS3000.method")) + "DeviceCommands 0 WPS.DrawDelay 2\n");
+            var source = SymbolFile.Read(symbols).First();
+            var sourceMethod = new EditMethod { SymbolTable = source.Parent };
+            MethodFile.Read(method, source.Parent, sourceMethod);
+            Assert.True(new MethodTransfer((Symbol)m_Session.Editor.Symbol).Run((ISupportPlugInInfo)m_Session.PlugIn, source, sourceMethod, m_Session.Method, m_Session.WizardPages[0], new StringWriter()));
+            Assert.Contains("AS.Sampler.DrawSpeed = 4.0 µl/s", Steps(SeparationMethodStage.DeviceCommands));
+            File.Delete(symbols);
+            File.Delete(method);
+        }
     }
 }
