@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -493,10 +494,10 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 		public void ExportInitializer (ExportUtility writer)
 		{
 			writer.Write ("new cfs_libsrchres_data(");
-			writer.Write (_peak_rt.ToString() +", ");
+			writer.Write (_peak_rt.ToString(CultureInfo.InvariantCulture) +", ");
 			writer.Write (_peak_no.ToString() +", ");
 			writer.Write (_hit_no.ToString() +", ");
-			writer.Write (_hit_quality_index.ToString() +", ");
+			writer.Write (_hit_quality_index.ToString(CultureInfo.InvariantCulture) +", ");
 			// Concatenating a null string yields an empty one. A null name is therefore written as
 			// @"" and comes back empty, not null. The same holds for the other strings written
 			// this way.
@@ -508,12 +509,12 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 			writer.Write (_return_type.ToString() +", ");
 			writer.Write (_selected_hit.ToString().ToLower() +", ");
 			writer.Write (_spec_processed.ToString().ToLower() +", ");
-			writer.Write (_peak_zone_start.ToString() +", ");
-			writer.Write (_peak_zone_end.ToString() +", ");
-			writer.Write (_front_regs_start.ToString() +", ");
-			writer.Write (_front_reg_end.ToString() +", ");
-			writer.Write (_back_reg_start.ToString() +", ");
-			writer.Write (_back_reg_end.ToString()+")");
+			writer.Write (_peak_zone_start.ToString(CultureInfo.InvariantCulture) +", ");
+			writer.Write (_peak_zone_end.ToString(CultureInfo.InvariantCulture) +", ");
+			writer.Write (_front_regs_start.ToString(CultureInfo.InvariantCulture) +", ");
+			writer.Write (_front_reg_end.ToString(CultureInfo.InvariantCulture) +", ");
+			writer.Write (_back_reg_start.ToString(CultureInfo.InvariantCulture) +", ");
+			writer.Write (_back_reg_end.ToString(CultureInfo.InvariantCulture)+")");
 		}
 	}
 	#endregion
@@ -666,15 +667,15 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 		{
 			writer.Write ("new cfs_pkpur_data(");
 			writer.Write (_lim_scan_wavelength.ToString().ToLower() +", ");
-			writer.Write (_peak_coverage.ToString() +", ");
+			writer.Write (_peak_coverage.ToString(CultureInfo.InvariantCulture) +", ");
 			writer.Write (_peak_pur_enable.ToString().ToLower() +", ");
 			writer.Write (_scan_threshold.ToString() +", ");
 			writer.Write (_show_spectra.ToString().ToLower() +", ");
 			// The enum is nested in this class, so the generated name is qualified with the class
 			// name for it to resolve outside it.
 			writer.Write ("cfs_pkpur_data."+ExportUtility.describe_enum(_spectra_per_peak)+", ");
-			writer.Write (_wavelength1.ToString() +", ");
-			writer.Write (_wavelength2.ToString() +")");
+			writer.Write (_wavelength1.ToString(CultureInfo.InvariantCulture) +", ");
+			writer.Write (_wavelength2.ToString(CultureInfo.InvariantCulture) +")");
 		}
 	}
 	#endregion
@@ -1012,7 +1013,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 			export_byte_array (raw_data, writer); writer.Write (", ");
 			writer.Write (line_freq.ToString() +", ");
 			writer.Write (fsd.ToString() +", ");
-			writer.Write (acq_freq.ToString() +"f, ");
+			writer.Write (acq_freq.ToString(CultureInfo.InvariantCulture) +"f, ");
 			writer.Write (data_rate.ToString() +", ");
 			writer.Write (acq_time.ToString() +", ");
 			writer.Write (run_time.ToString() +", ");
@@ -1020,8 +1021,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 			writer.Write (wait_next_time.ToString() +", ");
 			writer.Write (digital.ToString() +", ");
 			writer.Write (data_points.ToString() +", ");
-			writer.Write (data_max.ToString() +", ");
-			writer.Write (data_min.ToString() +", ");
+			writer.Write (data_max.ToString(CultureInfo.InvariantCulture) +", ");
+			writer.Write (data_min.ToString(CultureInfo.InvariantCulture) +", ");
 			writer.Write (crc_value.ToString() +", ");
 			writer.Write (crc_flag.ToString() +", ");
 			writer.Write (acq_data_rate.ToString() +", ");
@@ -1030,7 +1031,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 			writer.Write (neg_max.ToString() +", ");
 			writer.Write (neg_min.ToString() +", ");
 			writer.Write (noise.ToString() +", ");
-			writer.Write ("@\"" + bottle + "\", ");
+			writer.Write ("@\"" + bottle?.Replace("\"", "\"\"") + "\", ");
 			writer.Write (serial_no.ToString() +", ");
 			writer.Write (version.ToString() +", ");
 			writer.Write ("@\"" + y_axis_label + "\", ");
@@ -1137,8 +1138,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 		public void ExportInitializer (ExportUtility writer)
 		{
 			writer.Write ("new cfs_tse_data(");
-			writer.Write (_sub1_time.ToString() +", ");
-			writer.Write (_sub2_time.ToString() +", ");
+			writer.Write (_sub1_time.ToString(CultureInfo.InvariantCulture) +", ");
+			writer.Write (_sub2_time.ToString(CultureInfo.InvariantCulture) +", ");
 			// This is qualified with the class name because SubType_num is nested in it.
 			writer.Write ("cfs_tse_data."+ExportUtility.describe_enum(_subtraction_type)+", ");
 			writer.Write (_use_time1.ToString().ToLower() +", ");
