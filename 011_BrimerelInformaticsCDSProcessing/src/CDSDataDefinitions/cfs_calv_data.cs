@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Brimerel.Informatics.CDS.Processing.Common;
 using Brimerel.Informatics.CDS.Processing.CDSMathsUtilities;
 
@@ -294,30 +295,30 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             // ToString is called on pk_name and std_id, so both must be non-null here. The other
             // strings export a null as an empty literal.
             writer.Write("@\"" + _pk_name.ToString() + "\", ");
-            writer.Write(_std_amt.ToString() + ", ");
-            writer.Write(_std_area.ToString() + ", ");
-            writer.Write(_std_hght.ToString() + ", ");
+            writer.Write(_std_amt.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_std_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_std_hght.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write("@\"" + _std_id.ToString() + "\", ");
-            writer.Write(_istd_ratio_area.ToString() + ", ");
-            writer.Write(_istd_ratio_hght.ToString() + ", ");
-            writer.Write(_istd_ratio_area_disp.ToString() + ", ");
-            writer.Write(_istd_ratio_hght_disp.ToString() + ", ");
+            writer.Write(_istd_ratio_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_istd_ratio_hght.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_istd_ratio_area_disp.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_istd_ratio_hght_disp.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(_ratio_type) + ", ");
             writer.Write(_inj_stat.ToString() + ", ");
-            writer.Write(_rf_area.ToString() + ", ");
-            writer.Write(_rf_hght.ToString() + ", ");
-            writer.Write(_rrf_area.ToString() + ", ");
-            writer.Write(_rrf_hght.ToString() + ", ");
+            writer.Write(_rf_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_rf_hght.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_rrf_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_rrf_hght.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(_excluded.ToString().ToLower() + ", ");
-            writer.Write(_std_conc.ToString() + ", ");
-            writer.Write(_std_volume.ToString() + ", ");
-            writer.Write(_std_purity.ToString() + ", ");
+            writer.Write(_std_conc.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_std_volume.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_std_purity.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write("@\"" + _atlas_data_id + "\", ");
-            writer.Write("@\"" + _sample_name + "\", ");
+            writer.Write("@\"" + _sample_name?.Replace("\"", "\"\"") + "\", ");
             writer.Write("@\"" + _worklist_name + "\", ");
             // Writes the raw field, so a dilution factor still at 0 is exported as 0, not the 1.0
             // the property would return.
-            writer.Write(_dilutionFactor.ToString() + ")");
+            writer.Write(_dilutionFactor.ToString(CultureInfo.InvariantCulture) + ")");
         }
 
         public void CopyValues(cfs_calv_data from)
