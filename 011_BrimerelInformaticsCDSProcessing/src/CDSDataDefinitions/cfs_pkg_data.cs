@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -175,18 +176,18 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         {
             writer.Write("new cfs_pkg_data(");
             writer.Write(_gp_no.ToString() + ", ");
-            writer.Write(_gp_left_x.ToString() + ", ");
-            writer.Write(_gp_left_y.ToString() + ", ");
-            writer.Write(_gp_right_x.ToString() + ", ");
-            writer.Write(_gp_right_y.ToString() + ", ");
-            writer.Write(_pk_gp_curv.ToString() + ", ");
+            writer.Write(_gp_left_x.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_gp_left_y.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_gp_right_x.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_gp_right_y.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_pk_gp_curv.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(_features) + ", ");
             writer.Write(_start_pk.ToString() + ", ");
             writer.Write(_end_pk.ToString() + ", ");
-            writer.Write(_curv_left_x.ToString() + ", ");
-            writer.Write(_curv_left_y.ToString() + ", ");
-            writer.Write(_curv_right_x.ToString() + ", ");
-            writer.Write(_curv_right_y.ToString() + ")");
+            writer.Write(_curv_left_x.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_curv_left_y.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_curv_right_x.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_curv_right_y.ToString(CultureInfo.InvariantCulture) + ")");
         }
     }
 }
