@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -57,7 +58,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             writer.Write("new cfs_pkm_data(");
             // A verbatim literal keeps any backslashes in pk_name exactly as they are.
             writer.Write("@\"" + _pk_name + "\", ");
-            writer.Write(_pk_max_x.ToString() + ", ");
+            writer.Write(_pk_max_x.ToString(CultureInfo.InvariantCulture) + ", ");
             // bool.ToString gives "True" or "False", and lowering it gives the C# keyword.
             // Example: "A", 2, true give new cfs_pkm_data(@"A", 2, true).
             writer.Write(_is_group.ToString().ToLower() + ")");
