@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -116,10 +117,10 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         {
             writer.Write("new cfs_ppa3_data(");
             writer.Write(ExportUtility.describe_enum(_act) + ", ");
-            writer.Write(_start_x.ToString() + ", ");
-            writer.Write(_start_y.ToString() + ", ");
-            writer.Write(_end_x.ToString() + ", ");
-            writer.Write(_end_y.ToString() + ", ");
+            writer.Write(_start_x.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_start_y.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_end_x.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_end_y.ToString(CultureInfo.InvariantCulture) + ", ");
             writer.Write(ExportUtility.describe_enum(_snap_to_data) + ", ");
             // A null status is written as the null literal rather than an empty quoted string, so
             // the initializer keeps null and "" apart.
