@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -22,7 +23,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 
         public void ExportInitializer(ExportUtility writer)
         {
-            writer.Write("new cfs_timewindow_data(" + start_time.ToString() + ", " + end_time.ToString() + ")");
+            writer.Write("new cfs_timewindow_data(" + start_time.ToString(CultureInfo.InvariantCulture) + ", " + end_time.ToString(CultureInfo.InvariantCulture) + ")");
         }
     }
 }
