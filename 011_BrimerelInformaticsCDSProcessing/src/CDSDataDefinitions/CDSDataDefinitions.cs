@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
 {
@@ -237,21 +238,21 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             // double.ToString() drops a zero fraction, so an area of 40.0 is written as 40. The
             // generated call still compiles because an int literal converts to the double
             // parameter.
-            writer.Write(_area.ToString() + ", ");
-            writer.Write(_hght.ToString() + ", ");
-            writer.Write(_amt_abs_area.ToString() + ", ");
-            writer.Write(_amt_pc_area.ToString() + ", ");
-            writer.Write(_amt_norm_area.ToString() + ", ");
-            writer.Write(_amt_mod_area.ToString() + ", ");
-            writer.Write(_amt_abs_hght.ToString() + ", ");
-            writer.Write(_amt_pc_hght.ToString() + ", ");
-            writer.Write(_amt_norm_hght.ToString() + ", ");
-            writer.Write(_amt_mod_hght.ToString() + ", ");
-            writer.Write(_amt_mod_user3.ToString() + ", ");
-            writer.Write(_amt_mod_user4.ToString() + ", ");
+            writer.Write(_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_hght.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_abs_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_pc_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_norm_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_mod_area.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_abs_hght.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_pc_hght.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_norm_hght.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_mod_hght.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_mod_user3.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_amt_mod_user4.ToString(CultureInfo.InvariantCulture) + ", ");
             // The last argument closes the call with ")" instead of the ", " that follows every
             // earlier one.
-            writer.Write(_amt_mod_user5.ToString() + ")");
+            writer.Write(_amt_mod_user5.ToString(CultureInfo.InvariantCulture) + ")");
         }
     }
 
