@@ -226,7 +226,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
 
         public void ReadValues(Recordset gidgRset)
         {
-            // Any exception is caught and only written to the console, including a missing column,
+            // Any exception is written to the console and passed on to the caller, including a missing column,
             // a DBNull value or a column of another type. Fields read before the failure keep
             // their new values and the later ones keep their old values, so a failed read can
             // leave a mix of two rows.
@@ -286,6 +286,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
             catch (Exception exe)
             {
                 Console.Write(exe);
+                throw;
             }
         }
 
