@@ -174,7 +174,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
 
         public void ReadValues(Recordset gptRset)
         {
-            // Any exception is caught and only written to the console. Fields read before the
+            // Any exception is written to the console and passed on to the caller. Fields read before the
             // failure keep their new values and the later ones keep their old values, so a failed
             // read can leave a mix of two rows.
             try
@@ -221,6 +221,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
             catch (Exception exe)
             {
                 Console.Write(exe);
+                throw;
             }
         }
 
