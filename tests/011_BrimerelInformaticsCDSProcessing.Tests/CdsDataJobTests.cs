@@ -102,14 +102,14 @@ namespace CdsData.Tests
             }
         }
 
-        internal static string GidgProvider(string name, float area)
+        internal static string GidgProvider(string name, float area, Type areaType = null)
         {
             string folder = TempFolder();
             var t = new DataTable("GIDG");
             t.Columns.Add("gp_name", typeof(string));
             foreach (string n in new[] { "area", "tot_pk_hght", "amt_abs_hght", "amt_pc_hght", "amt_norm_hght", "amt_mod_hght", "amt_abs_area",
                 "amt_pc_area", "amt_norm_area", "amt_mod_area", "amt_grp_norm_area", "amt_grp_norm_hght", "amt_mod_user3", "amt_mod_user4", "amt_mod_user5" })
-                t.Columns.Add(n, typeof(float));
+                t.Columns.Add(n, n == "area" && areaType != null ? areaType : typeof(float));
             foreach (string n in new[] { "quant_warn_hght", "quant_warn_area", "user_eq_warn" })
                 t.Columns.Add(n, typeof(int));
             t.Columns.Add("reject_flag", typeof(short));

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Brimerel.Informatics.CDS.Processing.AtlasDataId;
 using Brimerel.Informatics.CDS.Processing.AtlasWorkbookDataManager;
 using Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities;
@@ -116,6 +118,36 @@ namespace CdsData.Tests
         }
 
         [Fact]
+        public void ARowWithAColumnOfAnotherTypeFailsTheOpenAndIsNotKept()
+        {
+            var table = new GIDGTable();
+            Assert.False(Open(table, GidgProvider("G", 1, typeof(double)), 1, out string written));
+            Assert.Contains("InvalidCastException", written);
+            Assert.Equal(0, table.GetRowCount());
+        }
+
+        [Fact]
+        public void RowsExportUnderADecimalCommaCultureAsCompilableCSharp()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var text = new StringWriter();
+                new cfs_pkm_data("A", 2.5, true).ExportInitializer(new ExportUtility(text));
+                Assert.Equal("new cfs_pkm_data(@\"A\", 2.5, true)", text.ToString());
+                text = new StringWriter();
+                new cfs_ssres_data { col_cap = 1.5 }.ExportInitializer(new ExportUtility(text));
+                Assert.EndsWith(")", text.ToString());
+                Assert.Contains(", 1.5, ", text.ToString());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void DamagedSpectrumFailsItsCrc()
         {
             byte[] file = WriteSpectra(new[] { 0.5, 1.0 });
@@ -209,6 +241,8 @@ namespace CdsData.Tests
             Assert.Equal(2, calc.group_time_windows.Length);
             Assert.Equal(2.5, calc.group_time_windows[0].end_time);
             Assert.Equal("<1.5;2.5>" + Environment.NewLine + "<3;4>" + Environment.NewLine, calc.group_time_windows_as_string);
+            calc.group_time_windows_as_string = "<1;2>" + Environment.NewLine + "<3>";
+            Assert.Equal("<1;2>" + Environment.NewLine, calc.group_time_windows_as_string);
         }
     }
 }
