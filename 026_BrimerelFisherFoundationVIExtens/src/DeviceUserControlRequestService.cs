@@ -342,11 +342,14 @@ namespace BrimerelFisher.Foundation.VIExtension
                     // recorded.
                     var responseContext = ResponseContext.Current;
                     var userControlsContainerIdentifier = string.Empty;
-                    foreach (var keyValuePair in MapResponseAddresses)
+                    lock (MapResponseAddresses)
                     {
-                        if (keyValuePair.Value.CompareTo(responseContext.ResponseAddress) != 0) continue;
-                        userControlsContainerIdentifier = keyValuePair.Key;
-                        break;
+                        foreach (var keyValuePair in MapResponseAddresses)
+                        {
+                            if (keyValuePair.Value.CompareTo(responseContext.ResponseAddress) != 0) continue;
+                            userControlsContainerIdentifier = keyValuePair.Key;
+                            break;
+                        }
                     }
                     var userControlIds = new List<string>();
                     foreach (var localFile in localFiles)
