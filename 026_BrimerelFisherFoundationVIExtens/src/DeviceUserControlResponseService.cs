@@ -148,6 +148,10 @@ namespace BrimerelFisher.Foundation.VIExtension
         {
             if (userControlAssemblySignatures == null || userControlAssemblySignatures.Length == 0)
             {
+                if (error != null)
+                {
+                    SendServerUserControlSignaturListError(ResponseContext.Current.RequestId);
+                }
                 return;
             }
             var requestId = ResponseContext.Current.RequestId;
