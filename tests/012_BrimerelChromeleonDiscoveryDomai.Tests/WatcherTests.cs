@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Brimerel.Chromeleon.Discovery.Data;
 using Brimerel.Chromeleon.Discovery.Data.Entities;
 using Brimerel.Chromeleon.Discovery.Data.Shared;
@@ -22,6 +24,37 @@ namespace Discovery.Server.Tests
             {
                 server.Init();
                 server.Publish(ServiceType.ChromeleonConsole, Record("PC1"));
+
+                Assert.True(server.WaitForSave(10));
+                Assert.Equal("PC1", Stored(server, ServiceType.ChromeleonConsole).Single().Name);
+            }
+        }
+
+        [Fact]
+        public void WatcherSavesRecordsDatedTheMinimumDateToo()
+        {
+            using (var server = new Server())
+            {
+                server.Init();
+                server.Publish(ServiceType.DatabaseServer, Record("DB1", DateTimeOffset.MinValue));
+
+                Assert.True(server.WaitForSave(10));
+                Assert.Equal("DB1", Stored(server, ServiceType.DatabaseServer).Single().Name);
+            }
+        }
+
+        [Fact]
+        public void WatcherSavesAgainAfterASaveFailed()
+        {
+            using (var server = new Server())
+            {
+                server.Init();
+                // The store cannot be written while a folder stands in its place.
+                Directory.CreateDirectory(server.StorePath);
+                server.Publish(ServiceType.ChromeleonConsole, Record("PC1"));
+                for (int i = 0; i < 100 && !server.Log.Contains("Saving resurces failed"); i++)
+                    Thread.Sleep(100);
+                Directory.Delete(server.StorePath);
 
                 Assert.True(server.WaitForSave(10));
                 Assert.Equal("PC1", Stored(server, ServiceType.ChromeleonConsole).Single().Name);
