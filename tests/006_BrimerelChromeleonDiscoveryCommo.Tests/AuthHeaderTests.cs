@@ -56,6 +56,8 @@ namespace Discovery.Common.Tests
             Assert.True(DiscoveryHttpMessageHandler.IsValidAuthHeaderValue(certHeaders, null, Pfx, PfxPassword));
             // A key where the server expects a certificate is no certificate.
             Assert.False(DiscoveryHttpMessageHandler.IsValidAuthHeaderValue(keyHeaders, "k1", Pfx, PfxPassword));
+            // Neither side configured: no key built into the code lets the request through.
+            Assert.False(DiscoveryHttpMessageHandler.IsValidAuthHeaderValue(Headers(DiscoveryHttpMessageHandler.GetAuthHeader()), null));
         }
 
         [Fact]
@@ -85,9 +87,9 @@ namespace Discovery.Common.Tests
             var request = new HttpRequestMessage(HttpMethod.Get, "https://localhost/");
 
             var handler = (HttpClientHandler)DiscoveryHttpMessageHandler.MessageHandler(
-                new HttpClientHandler(), DiscoveryHttpMessageHandler.DefaultCertIgnorredErrors);
+                new HttpClientHandler(), X509ChainStatusFlags.UntrustedRoot);
             var strict = (HttpClientHandler)DiscoveryHttpMessageHandler.MessageHandler(
-                new HttpClientHandler(), X509ChainStatusFlags.NoError);
+                new HttpClientHandler(), DiscoveryHttpMessageHandler.DefaultCertIgnorredErrors);
 
             Assert.True(handler.ServerCertificateCustomValidationCallback(request, certificate, chain, SslPolicyErrors.RemoteCertificateChainErrors));
             Assert.False(strict.ServerCertificateCustomValidationCallback(request, certificate, chain, SslPolicyErrors.RemoteCertificateChainErrors));
