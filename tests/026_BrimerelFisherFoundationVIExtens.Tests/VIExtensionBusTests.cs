@@ -152,7 +152,7 @@ namespace Tests
             var helper = new XmlDeviceUserControlEventHelper(xml);
             Assert.Equal("WpfDeviceStatus.dll", helper.DeviceUserControlId);
             Assert.Equal(new Dictionary<string, string> { { "StatusValue", "Ready" }, { "ScanSpeedValue", "12.5" } }, helper.EventProperties);
-            Assert.Equal("", XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(new DeviceUserControlEvent("empty")));
+            Assert.Equal("empty", new XmlDeviceUserControlEventHelper(XmlDeviceUserControlEventHelper.CreateDeviceUserControlEvent(new DeviceUserControlEvent("empty"))).DeviceUserControlId);
             Assert.Equal("", new XmlDeviceUserControlEventHelper(null).DeviceUserControlId);
         }
 
