@@ -187,7 +187,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
                     if (m_DeviceSymbol.Children[SymbolName.Autozero] is ICommand)
                         found = true;
                 }
-                else if (m_EditMethod.Mode == EditMode.QuantitationMethod)
+                else if (m_EditMethod.Mode == EditMode.QuantitationMethod && m_DeviceSymbol.Children[SymbolName.Autozero] != null)
                 {
                     ITimeStep runStage = DDKHelper.PrepareRunStage(m_EditMethod);
                     if (null != (DDKHelper.FindStepInStage(m_DeviceSymbol.Children[SymbolName.Autozero].Path, runStage)))
