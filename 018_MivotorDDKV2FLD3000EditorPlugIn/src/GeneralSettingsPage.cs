@@ -240,7 +240,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 // channel page.
                 if (m_2DOn)
                 {
-                    m_ChannelPage.ActivatePage(true);
+                    m_ChannelPage?.ActivatePage(true);
 
                     if (m_FlFieldPage != null)
                     {
@@ -250,7 +250,7 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
 
                 if (m_3DOn && m_FlFieldPage != null)
                 {
-                    m_ChannelPage.DeactivatePage(true);
+                    m_ChannelPage?.DeactivatePage(true);
                     m_FlFieldPage.ActivatePage(true);
                 }
             }
