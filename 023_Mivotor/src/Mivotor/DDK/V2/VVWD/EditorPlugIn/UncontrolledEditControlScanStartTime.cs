@@ -106,9 +106,8 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
         /// <param name="helpText">Help text bubble text of this field</param>
         public UncontrolledEditControlScanStartTime(string labelText, double lowerLimit, double upperLimit, string helpText) : this()
         {
-            // CheckValue uses m_IconErrorPresenter, and only this constructor creates it. A
-            // control built with the parameterless constructor needs it set before its text
-            // changes.
+            // Only this constructor creates m_IconErrorPresenter, which CheckValue uses on every
+            // invalid entry.
             m_LowerLimit = lowerLimit;
             m_UpperLimit = upperLimit;
 
@@ -182,8 +181,11 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
                     // group and decimal separators, but no exponent. "1e2" therefore ends up here.
                     m_ErrorProvider.SetError(propertyValue, string.Format(Resources.InvalidRetentionTime, m_LowerLimit, m_UpperLimit));
                     // Show the error icon
-                    m_IconErrorPresenter.ShowErrorProvider = true;
-                    m_IconErrorPresenter.ShowHelpBubble = false;
+                    if (m_IconErrorPresenter != null)
+                    {
+                        m_IconErrorPresenter.ShowErrorProvider = true;
+                        m_IconErrorPresenter.ShowHelpBubble = false;
+                    }
                     return false;
                 }
                 // Both ends are inclusive: with limits 0 and 10, "0" and "10" pass and "10.01"
@@ -192,14 +194,21 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
                 {
                     m_ErrorProvider.SetError(propertyValue, string.Format(Resources.InvalidRetentionTime, m_LowerLimit, m_UpperLimit));
                     // Show the error icon
-                    m_IconErrorPresenter.ShowErrorProvider = true;
-                    m_IconErrorPresenter.ShowHelpBubble = false;
+                    if (m_IconErrorPresenter != null)
+                    {
+                        m_IconErrorPresenter.ShowErrorProvider = true;
+                        m_IconErrorPresenter.ShowHelpBubble = false;
+                    }
                     return false;
                 }
             }
             m_ErrorProvider.Clear();
             // Restores the help bubble that an earlier error hid.
-            m_IconErrorPresenter.ShowHelpBubble = true;
+            if (m_IconErrorPresenter != null)
+            {
+                m_IconErrorPresenter.ShowErrorProvider = false;
+                m_IconErrorPresenter.ShowHelpBubble = true;
+            }
             return true;
         }
 
