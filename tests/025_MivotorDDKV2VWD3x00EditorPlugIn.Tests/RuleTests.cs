@@ -64,7 +64,7 @@ namespace VWD3x00.EditorPlugIn.Tests
         }
 
         [Fact]
-        public void ValidationFailsWhenTheOneActiveChannelIsNotTheFirst()
+        public void ValidationFailsWhileTheFirstChannelIsNotActive()
         {
             using (var editor = new Editor())
             {
@@ -73,6 +73,8 @@ namespace VWD3x00.EditorPlugIn.Tests
                 editor.Channel(0).Activated = false;
                 Assert.Equal(string.Format(Resource.FirstChannelActivationErrorMessage, "UV_VIS_1"), editor.Channels.RaiseValidation(PageEventContext.Next).FailMessage);
                 editor.Channel(2).Activated = true;
+                Assert.Equal(string.Format(Resource.FirstChannelActivationErrorMessage, "UV_VIS_1"), editor.Channels.RaiseValidation(PageEventContext.Next).FailMessage);
+                editor.Channel(0).Activated = true;
                 Assert.Null(editor.Channels.RaiseValidation(PageEventContext.Next).FailMessage);
             }
         }
