@@ -35,6 +35,25 @@ namespace QD4000.EditorPlugIn.Tests
         }
 
         [Fact]
+        public void ADeviceWithoutAutozeroFinishesAndLeavesWithoutOne()
+        {
+            void RemoveAutozero(EditMethod m) => ((Symbol)m.SymbolTable.Child("QD")).Children.Remove((Symbol)m.SymbolTable.Child("QD.Autozero"));
+            using (var editor = new Editor(before: RemoveAutozero))
+            {
+                Assert.Equal("No", editor.Find<ComboBox>("autozero").Text);
+                editor.Finish();
+                Assert.Empty(editor.Steps(SeparationMethodStage.TimeProgram));
+                Assert.Equal(new[] { "QD.CellControl = 1", "Wait QD.ReadyForAcq" }, editor.Steps(SeparationMethodStage.DeviceCommands));
+            }
+            using (var editor = new Editor(EditMode.QuantitationMethod, RemoveAutozero))
+            {
+                editor.Page.RaiseEnter();
+                editor.Page.RaiseLeave();
+                Assert.Empty(editor.Steps(SeparationMethodStage.TimeProgram));
+            }
+        }
+
+        [Fact]
         public void CellOffWritesZeroAndLeavesVoltageOut()
         {
             using (var editor = new Editor())
