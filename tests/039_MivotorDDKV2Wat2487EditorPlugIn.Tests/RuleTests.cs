@@ -52,6 +52,24 @@ namespace Wat2487.EditorPlugIn.Tests
         }
 
         [Fact]
+        public void AChannelSwitchedAfterLeavingIsCheckedAgainAfterTheNextEnter()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Channels.RaiseEnter();
+                editor.Channels.RaiseLeave();
+                editor.Channel(0).Activated = false;
+                editor.Channel(0).Activated = true;
+                editor.Channels.RaiseEnter();
+                editor.Channel(0).Activated = false;
+                editor.Channel(0).Activated = true;
+                var renewed = editor.Value("FilterTimeConstant", 0);
+                renewed.BindingValue = "6";
+                Assert.Equal(Single, renewed.ConstraintError.Message);
+            }
+        }
+
+        [Fact]
         public void ChecksFollowTheNewValuesOfAReactivatedChannel()
         {
             using (var editor = new Editor())
