@@ -33,6 +33,25 @@ namespace FractionCollection.Components.Tests
             }
         }
 
+        /// <summary>A delay typed on the collecting page moves the PostRun stop of collection (the step found before a later PostRun step).</summary>
+        [Fact]
+        public void ADelayMovesThePostRunStopOfCollection()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Enter(General);
+                editor.Click(General, "m_RadioButtonFractionCollectionModeByTime");
+                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 0, "1");
+                editor.Cell(General, "m_RunTimeRangeGridControl", 0, 1, "Stop");
+                editor.Method.PutStep(new SymbolStep(editor.Method.SymbolTable.Child("FC.ManualTubeChange")), SeparationMethodStage.PostRun, 11);
+                editor.Enter(Collecting);
+                editor.Find<ComboBox>(Collecting, "m_comboBoxPumpDevice").SelectedItem = "Pump";
+                editor.Type(Collecting, "m_TextBoxDelayTime", "12");
+                // 12 s delay, 1.2 s for the 20 µl needle at 1 ml/min and 3 s safety after the run's 10 min.
+                Assert.Equal(new[] { "PostRun 10.270 FC.CollectFractions = 0", "PostRun 11.000 FC.ManualTubeChange" }, editor.Steps().Where(s => s.StartsWith("PostRun")));
+            }
+        }
+
         /// <summary>Job 2: a delay volume is turned into the delay time through the selected pump's flow.</summary>
         [Fact]
         public void CollectingPageWorksOutTheDelayTimeFromThePumpFlow()
