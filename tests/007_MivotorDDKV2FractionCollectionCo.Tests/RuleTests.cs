@@ -1,3 +1,4 @@
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor;
 using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.Hosting;
 using Xunit;
 
@@ -19,6 +20,23 @@ namespace FractionCollection.Components.Tests
                 editor.Type(General, "m_TextBoxCollectPeriod", "20");
                 Assert.Equal(": '20' is outside [0.01 .. 10.00 min]. -> OK", Assert.Single(user.Shown));
                 Assert.DoesNotContain(editor.Steps(), s => s.Contains("FC.CollectPeriod = 20"));
+            }
+        }
+
+        /// <summary>Off chosen on the general page of an online method that collects stays Off when the page is shown again.</summary>
+        [Fact]
+        public void OffChosenInAnOnlineMethodStaysOff()
+        {
+            using (var editor = new Editor())
+            {
+                editor.Method.Mode = EditMode.OnlineMethod;
+                editor.Method.PutStep(new SymbolStep(editor.Method.SymbolTable.Child("FC.CollectFractions")) { Value = 3 }, SeparationMethodStage.StartRun, 0);
+                editor.Enter(General);
+                editor.Click(General, "m_RadioButtonFractionCollectionModeOff");
+                editor.Enter(Collecting);
+                editor.Enter(General);
+                Assert.Contains("DeviceCommands 0.000 FC.CollectFractions = 0", editor.Steps());
+                Assert.DoesNotContain(editor.Steps(), s => s.Contains("FC.CollectFractions = 3"));
             }
         }
 
