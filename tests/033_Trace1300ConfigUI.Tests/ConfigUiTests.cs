@@ -68,6 +68,16 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
+        public void Job1_OneInstalledAuxHeaterLeavesTheSecondSlotEmpty()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(Sample);
+            XmlNode second = doc.SelectSingleNode("/Configuration/Driver/Trace1300Config/InstalledAuxTempConfigs/Trace1300AuxTemperatureConfig[2]");
+            second.ParentNode.RemoveChild(second);
+            Assert.True(Open(Plugin(doc.OuterXml), out _, null, "tab=Aux heaters", "ok"));
+        }
+
+        [Fact]
         public void Job2_GeneralSettingsReachTheConfiguration()
         {
             var plugin = Plugin(Sample);
@@ -161,6 +171,23 @@ namespace Trace1300.ConfigUI.Tests
                 Assert.True(Open(plugin, out _, null, "tab=tabPageTimebase", "comboBoxBackTimebase=GC2", "tab=tabPageSignals", "comboBoxRemoteStartIn=Rising edge", "ok"));
                 Assert.Equal("2", Node(plugin.Configuration, "BackTimebaseVector"));
                 Assert.Equal("EdgeRising", Node(plugin.Configuration, "SignalSettings/RemoteStartIn"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable, before);
+            }
+        }
+
+        [Fact]
+        public void Job3_TheDualTimeoutStopsAtZero()
+        {
+            string before = Environment.GetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable);
+            Environment.SetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable, "HPLC#GC2");
+            try
+            {
+                var plugin = Plugin(Sample.Replace("<BackTimebaseVector>1<", "<BackTimebaseVector>2<").Replace("<EnableFlexibleDualControl>false<", "<EnableFlexibleDualControl>true<"));
+                Assert.True(Open(plugin, out _, null, "tab=tabPageTimebase", "numericUpDownDualTimeout=-5", "ok"));
+                Assert.Equal("0", Node(plugin.Configuration, "DualTimeout"));
             }
             finally
             {
