@@ -119,10 +119,18 @@ namespace LegacyMSConfig.Tests
         {
             var exchange = new Replies();
             exchange.Answers["IsUsedInXCalibur#ltq#"] = "True";
-            // The answer counts once the type is chosen in the open dialog (on opening, the simulation state sets the box again).
+            // The answer counts once the type is chosen in the open dialog.
             string printed = ConsoleOutput.Of(() => Open(exchange, false, "comboBoxDeviceType=LTQ linear ion trap", "checkBoxXCalibur=True", "ok"));
             Assert.Contains("checkBoxXCalibur is disabled", printed);
             Assert.Equal("True", Parameter(Open(new Replies(), true, "checkBoxXCalibur=True", "ok"), "TemporarilyUsedInXCalibur"));
+        }
+
+        [Fact]
+        public void Job2_TheStoredTypeInUseInXCaliburLocksTheBoxOnOpening()
+        {
+            var exchange = new Replies();
+            exchange.Answers["IsUsedInXCalibur#tsq#"] = "True";
+            Assert.Contains("checkBoxXCalibur is disabled", ConsoleOutput.Of(() => Open(exchange, false, "checkBoxXCalibur=True", "ok")));
         }
 
         [Fact]
@@ -141,6 +149,12 @@ namespace LegacyMSConfig.Tests
             // As a click on OK: the name box, left with a refused name, is validated again and keeps the focus.
             string printed = ConsoleOutput.Of(() => Open(new Replies(), false, "textBox_DeviceName=" + new string('a', 28), "ok", "cancel"));
             Assert.Contains("step: ok\nstep refused: textBox_DeviceName keeps the focus\nstep: cancel", printed.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void Job4_OkRefusesAStoredInvalidNameNeverFocused()
+        {
+            Assert.False(ConfigVerb.Show(new VIConfig { Configuration = Xml.Replace(">MS<", ">123<") }, new Replies(), "ok", "cancel"));
         }
 
         [Fact]
