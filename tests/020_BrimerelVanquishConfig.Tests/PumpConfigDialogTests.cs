@@ -160,6 +160,14 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
+        public void Job4_TheRightPumpStaysEditableWithOneDegasserChoice()
+        {
+            IConfigurationPluginSharedInstruments plugin = Open(Sample("DualPump.xml").Replace("coBo_Names=\"None;Internal;External\"", "coBo_Names=\"Internal\""),
+                new Replies(), "tab=taPa_Pump", "teBo_PumpDeviceName2=Pump_R", "ok");
+            Assert.Equal("Pump_R", Node(plugin.Configuration, "Device[@name=\"Pump2\"]/Parameter[@name=\"Device Name\"]"));
+        }
+
+        [Fact]
         public void Job4_EqualPurgePortsAreAnError()
         {
             var exchange = new Replies { Ports = "Valve1#Valve2" };
@@ -200,6 +208,13 @@ namespace VanquishConfig.Tests
             Assert.Contains("daGrVi_Relays[0,1]: refused: An input already has this name.", output);
             Assert.Contains("daGrVi_Relays[2,0]: refused: This resource is already enabled as an input.", output);
             Assert.Contains("daGrVi_Inputs[3,0]: refused: This resource is already enabled as a relay.", output);
+        }
+
+        [Fact]
+        public void Job7_AGridNameEqualToAnEnabledSignalIsRefused()
+        {
+            string output = ConsoleOutput.Of(() => Open(Sample("DualPump.xml"), new Replies(), "tab=taPa_Relays", "daGrVi_Relays[0,1]=Pump_Left_Pressure", "ok"));
+            Assert.Contains("daGrVi_Relays[0,1]: refused: A signal already has this name.", output);
         }
 
         [Fact]
