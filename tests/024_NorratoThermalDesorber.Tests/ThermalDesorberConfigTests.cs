@@ -104,6 +104,12 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
+        public void Job2_TheConnectInfoShowsTheChosenPortOnceOkIsPressed()
+        {
+            Assert.Equal("COM4", Open(new Replies(), true, "COMPort=COM4", "ok").ConnectInfo);
+        }
+
+        [Fact]
         public void Job3_ChromeleonOptionsWriteTheNameUnitAndLoadTemperature()
         {
             ConfigUIPlugin plugin = Open(new Replies { Debug = true }, true,
