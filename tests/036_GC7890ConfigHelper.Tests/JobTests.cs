@@ -51,6 +51,19 @@ namespace GC7890ConfigHelper.Tests
         }
 
         [Fact]
+        public void StoredValveTypeAndBeadVoltageLimitsAreRead()
+        {
+            string xml = Instrument.Built(Instrument.Make()).GetXmlDriverConfig()
+                .Replace("<Parameter name=\"MaxBeadVoltage\">0</Parameter>", "<Parameter name=\"MaxBeadVoltage\">4.5</Parameter>");
+            var manager = new ConfigManager();
+            manager.SetXmlDriverConfig(xml);
+
+            Assert.True(manager.CreateConfigObjectsFromXmlDocument());
+            Assert.Equal(ValveType.Switching, manager.GetValveConfig()[0].VariableConfiguration.Type);
+            Assert.Equal(4.5, manager.GetDetectorConfig()[0].ExtendedConfiguration.MaxBeadVoltage);
+        }
+
+        [Fact]
         public void ConfigurationIsBuiltFromTheInstrument()
         {
             ConfigManager manager = Instrument.Built(Instrument.Make());
@@ -64,6 +77,17 @@ namespace GC7890ConfigHelper.Tests
             Assert.Equal("FrontInjector", Instrument.Param(xml, "Injector", 0, "Extended", "DeviceName"));
             Assert.Equal("CO2", Instrument.Param(xml, "Oven", 0, "Extended", "CryoType"));
             Assert.Equal(new[] { 1, 1, 1 }, new[] { manager.GetInletConfig().Count, manager.GetDetectorConfig().Count, manager.GetChannelInfoConfig().Count });
+        }
+
+        [Fact]
+        public void RebuildingWithoutASamplerDropsTheEarlierOne()
+        {
+            ConfigManager manager = Instrument.Built(Instrument.Make());
+            GC_Configuration instrument = Instrument.Make();
+            instrument.Fixed.ALS = null;
+
+            Assert.True(manager.CreateConfigFromHardware(instrument));
+            Assert.Null(manager.GetSamplerConfig());
         }
 
         [Fact]
