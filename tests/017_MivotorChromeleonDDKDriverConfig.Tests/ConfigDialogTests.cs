@@ -74,9 +74,9 @@ namespace DriverConfig.Tests
             Assert.StartsWith("ListComPorts -> ", ports);
             string[] listed = ports.Substring("ListComPorts -> ".Length).Split(new[] { '#' }, StringSplitOptions.RemoveEmptyEntries);
             string port = Node(plugin, "Communication[@name=\"Communication\"]/Parameter[@name=\"Port\"]");
-            // Without ports the combo is disabled and stores nothing; else a listed port is stored.
+            // Without ports the combo is disabled and the saved port stays; else a listed port is stored.
             if (listed.Length == 0)
-                Assert.Equal("", port);
+                Assert.Equal("COM1", port);
             else
                 Assert.Contains(port, listed);
             Assert.Equal("false", Node(plugin, "Device/EvaporatorCooling"));
@@ -208,11 +208,12 @@ namespace DriverConfig.Tests
         }
 
         [Fact]
-        public void WithoutPortsOffModeThrowsOnOpen()
+        public void WithoutPortsOffModeKeepsTheSavedPortAndTheStandardType()
         {
             var plugin = new ELS2100Config();
-            plugin.Configuration = SetDemoMode(DefaultRead(), "0");
-            Assert.Throws<NullReferenceException>(() => plugin.ShowConfigurationDialog(new Replies()));
+            Assert.True(Open(plugin, SetDemoMode(DefaultRead(), "0"), new Replies(), "ok"));
+            Assert.Equal("COM1", Node(plugin, "Communication[@name=\"Communication\"]/Parameter[@name=\"Port\"]"));
+            Assert.Equal(StringResource.ELS2100Standard, Node(plugin, "Device/Type"));
         }
 
         [Fact]
