@@ -64,6 +64,8 @@ namespace Brimerel.TriPlus300HS.Device.Tests
                 Assert.True(host.Audited("Abort due to user"));
                 host.Ddk.EndSequence();
                 Assert.True(DriverHost.WaitFor(() => host.Audited("The analysis state changes to: Idle")));
+                // The aborted first vial is taken out of the oven.
+                Assert.True(DriverHost.WaitFor(() => host.Get("VialInOven01.CurrentStep") == "Finished", 30), host.Get("VialInOven01.CurrentStep"));
             }
         }
 
