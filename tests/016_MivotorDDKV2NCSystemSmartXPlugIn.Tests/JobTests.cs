@@ -32,8 +32,8 @@ namespace NC_System.SmartXPlugIn.Tests
         {
             var smartX = new SmartX(null, null, "shutdown:NC.NC_Pump.CustomGradient=0:1,5:0.5", "shutdown:NC.NC_Pump.CustomGradient=on");
             Assert.Equal(5.0, smartX.Value(SmartXMethodType.Standby, "NC.NC_Pump.FinalFlow").ValueAsDouble);
-            Assert.Equal(new[] { "0.000  If 1", "0.000  NC.NC_Pump.Flow.Nominal = 5.000 µl/min", "0.000  EndIf",
-                "0.000  If 1", "0.000  NC.Loading_Pump.Flow.Nominal = 5.000 µl/min", "0.000  EndIf" }, smartX.Steps(SmartXMethodType.Standby, "FinalFlow"));
+            Assert.Equal(new[] { "0.000  NC.NC_Pump.Pressure.LowerLimit = 0.0 bar", "0.000  If 1", "0.000  NC.NC_Pump.Flow.Nominal = 5.000 µl/min", "0.000  EndIf",
+                "0.000  NC.Loading_Pump.Pressure.LowerLimit = 0.0 bar", "0.000  If 1", "0.000  NC.Loading_Pump.Flow.Nominal = 5.000 µl/min", "0.000  EndIf" }, smartX.Steps(SmartXMethodType.Standby, "FinalFlow"));
             Assert.Equal(new[] { "0.000  NC.NC_Pump.Flow.Nominal = 1.000 µl/min", "5.000  NC.NC_Pump.Flow.Nominal = 0.500 µl/min" },
                 smartX.Steps(SmartXMethodType.Shutdown, "FlowGradient"));
             Assert.Contains("5.050  NC.NC_Pump.Flow.Nominal = 0.500 µl/min", smartX.Steps(SmartXMethodType.Shutdown, "FinalFlow"));
