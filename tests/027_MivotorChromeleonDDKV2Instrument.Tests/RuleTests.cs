@@ -55,6 +55,16 @@ namespace SmartX.Tests
         }
 
         [Fact]
+        public void TheStandbyPressureCheckAsksForFiveBarInTheLimitsUnit()
+        {
+            var host = Host(Pump.Replace("unit=bar", "unit=MPa"), "DeviceCommands 0 P.Pressure.UpperLimit 3\n");
+            new Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.ShutdownComponents.PumpFlowDeviceComponent(host, host.Symbol,
+                host.SmartShutdown.Settings.RegisterDevice(DeviceCategory.Pump, host.Symbol), host.SmartStandby.Settings.RegisterDevice(DeviceCategory.Pump, host.Symbol)).CreateComponents();
+            host.ChangeBaseMethod();
+            Assert.DoesNotContain("error", ((ValueNode)host.FindNode(SmartXMethodType.Standby, "P.Pressure.LowerLimit")).Describe());
+        }
+
+        [Fact]
         public void AChannelCountsAsUsedByAnAcqOnStepInAnyLetterCase()
         {
             var host = Host("device D\nstruct D.A\ncommand D.A.acqon\nstruct D.B\ncommand D.B.AcqOn\n", "TimeProgram 0 D.A.acqon\n");
