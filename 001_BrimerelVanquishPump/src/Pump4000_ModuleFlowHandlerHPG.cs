@@ -709,8 +709,8 @@ namespace Brimerel.Vanquish.Pump
                     return;
                 }
 
-                string statusSolidEquate = string.Format(CultureInfo.InvariantCulture, "~Flow{0:d}.MixerType=", m_FlowIdx);
-                if (package.Response.StartsWith(statusSolidEquate))
+                string statusMixerType = string.Format(CultureInfo.InvariantCulture, "~Flow{0:d}.MixerType=", m_FlowIdx);
+                if (package.Response.StartsWith(statusMixerType))
                 {
                     int? newValue = VanquishUtilities.GetIntParameterFromResponse(package.Response);
                     if (null != newValue)
@@ -1110,7 +1110,7 @@ namespace Brimerel.Vanquish.Pump
                 {
                     // The upper limit in force before this assignment is needed for the ramp check
                     // below.
-                    var upperPruessure = custom.currentUpperPressLimit;
+                    var upperPressure = custom.currentUpperPressLimit;
                     bool rampUpperPressure = false;
                     RetentionTime thisTimestep = args.RetentionTime != null ? args.RetentionTime : new RetentionTime();
                     var val = args as SetDoublePropertyEventArgs;
@@ -1156,9 +1156,9 @@ namespace Brimerel.Vanquish.Pump
                         if (val.NewValue.HasValue)
                         {
                             custom.issuedFootprintErrorPress = CheckPressureAndFlowFootprint(val.NewValue.Value, flow, false, thisTimestep);
-                            if (rampUpperPressure && upperPruessure.HasValue && !custom.issuedFootprintErrorPress)
+                            if (rampUpperPressure && upperPressure.HasValue && !custom.issuedFootprintErrorPress)
                             {
-                                custom.issuedFootprintErrorPress = CheckPressureAndFlowFootprint(upperPruessure.Value, flow, false, thisTimestep);
+                                custom.issuedFootprintErrorPress = CheckPressureAndFlowFootprint(upperPressure.Value, flow, false, thisTimestep);
                             }
                         }
                     }
@@ -1517,9 +1517,9 @@ namespace Brimerel.Vanquish.Pump
                 // example, solvIdx 3 is selector B, channel 2, sent as GradDPnt.
                 for (int solvIdx = 0; solvIdx < MAXSOLVENTS; solvIdx++)
                 {
-                    int? currSeclVal = m_selectorNominals[solvIdx % 2];
+                    int? currSelVal = m_selectorNominals[solvIdx % 2];
                     int selectorChannel = solvIdx / 2 + 1;
-                    if (currSeclVal != null && currSeclVal == selectorChannel) //selector is on this solvent
+                    if (currSelVal != null && currSelVal == selectorChannel) //selector is on this solvent
                     {
                         RampSegment comp = null;
                         if (m_thisTimeStep_ComponentRampSegment[solvIdx % 2] != null)
@@ -1585,12 +1585,12 @@ namespace Brimerel.Vanquish.Pump
 
                 // Equate name changes queued during the step are logged only after the commit,
                 // once per side, and then dropped.
-                for (int relayIndex = 0; relayIndex < 2; relayIndex++)
+                for (int sideIdx = 0; sideIdx < 2; sideIdx++)
                 {
-                    if (m_nextEquateUpdatesToLog != null && m_nextEquateUpdatesToLog[relayIndex] != null)
+                    if (m_nextEquateUpdatesToLog != null && m_nextEquateUpdatesToLog[sideIdx] != null)
                     {
-                        m_nextEquateUpdatesToLog[relayIndex].SendLogMessageToDevice(m_PumpDevice);
-                        m_nextEquateUpdatesToLog[relayIndex] = null;
+                        m_nextEquateUpdatesToLog[sideIdx].SendLogMessageToDevice(m_PumpDevice);
+                        m_nextEquateUpdatesToLog[sideIdx] = null;
                     }
                 }
             }
