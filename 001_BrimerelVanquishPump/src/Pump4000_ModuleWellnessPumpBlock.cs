@@ -784,14 +784,14 @@ namespace Brimerel.Vanquish.Pump
             {
                 return;
             }
-            DateTime munu = DateTime.Now;
+            DateTime startTime = DateTime.Now;
             // TimeSpan counts in 100 ns ticks, so one millisecond is 10000 ticks. For example, a
             // timeout of 500 gives 5,000,000 ticks, which is half a second.
-            TimeSpan sBol = new TimeSpan(timeout * 10000L);
+            TimeSpan timeoutSpan = new TimeSpan(timeout * 10000L);
             // The loop polls the status property that OnStatusChange keeps updating, so it ends
             // only when the device reports the wanted state or the time runs out. It gives no sign
             // of which of the two happened.
-            while ((m_propPistonPositionStatus.Property.Value.Value != (int)stat) && ((DateTime.Now - munu) < sBol))
+            while ((m_propPistonPositionStatus.Property.Value.Value != (int)stat) && ((DateTime.Now - startTime) < timeoutSpan))
             {//not yet in the right state and time not over
                 System.Threading.Thread.Sleep(10);	//Give the bus time to do its job
             }
