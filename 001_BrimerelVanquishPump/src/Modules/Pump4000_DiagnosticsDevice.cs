@@ -141,16 +141,16 @@ namespace Brimerel.Vanquish.Pump.Modules
         }
 
         private readonly Dictionary<int, SolventInformation> m_solvents = new Dictionary<int, SolventInformation>();
-        private readonly long m_tbMap;
+        private readonly long m_instrumentMap;
         private readonly string m_CfgPumpName;
         private double m_maxPumpPressureInBar;
 
-        internal Pump4000_DiagnosticsDevice(string cfgPumpName, int flowIdx, List<string> solventNames, long tbMap, bool isSimulationMode)
+        internal Pump4000_DiagnosticsDevice(string cfgPumpName, int flowIdx, List<string> solventNames, long instrumentMap, bool isSimulationMode)
         {
             m_CfgPumpName = cfgPumpName;
             m_FlowIdx = flowIdx;
             this.m_solventNames = solventNames;
-            m_tbMap = tbMap;
+            m_instrumentMap = instrumentMap;
             m_isSimulationMode = isSimulationMode;
             m_parameterQueue = new Queue<IVanquish_Property>();
         }
@@ -312,7 +312,7 @@ namespace Brimerel.Vanquish.Pump.Modules
         /// </summary>
         IDevice CreateDiagnosticDevice(IDevice owner)
         {
-            IDevice device = DDK.CreateDeviceOnInstrument(owner.Name + "_Diagnostics", Resources.HID_Diagnostics, m_tbMap);
+            IDevice device = DDK.CreateDeviceOnInstrument(owner.Name + "_Diagnostics", Resources.HID_Diagnostics, m_instrumentMap);
             device.SetOwner(owner);
             device.AuditLevel = Defs.AuditHot;
             device.OnBatchPreflightEnd += On_BatchPreflightEnd;
@@ -747,11 +747,11 @@ namespace Brimerel.Vanquish.Pump.Modules
 
         private void Calculate_Test_NotAvailableReasons()
         {
-            string noTestReping = this.m_prop_Basic_Tightness_Test_NotAvailableReasonsFirmware.Value;
+            string noTestFirmware = this.m_prop_Basic_Tightness_Test_NotAvailableReasonsFirmware.Value;
             string noTestControlling = this.m_prop_Basic_Tightness_Test_NotAvailableReasonsInstrumentController.Property.Value;
             // Firmware reasons come first, then controller reasons. Empty entries are skipped, so
             // no leading or doubled delimiter appears, and two empty entries give an empty string.
-            string[] reasonLinesArray = new string[] { noTestReping, noTestControlling };
+            string[] reasonLinesArray = new string[] { noTestFirmware, noTestControlling };
             string delimiter = string.Empty;
 
             StringBuilder listBuilder = new StringBuilder();
