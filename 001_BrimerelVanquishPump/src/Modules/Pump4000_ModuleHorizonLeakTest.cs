@@ -459,13 +459,13 @@ namespace Brimerel.Vanquish.Pump.Modules
         internal void ActivateDiagnosticSignalChannelCB(VanquishCommPackage cmd)
         {
             // The sent value starts with "1" only for activation requests.
-            bool activate_page = cmd.Value.StartsWith("1");
+            bool activate = cmd.Value.StartsWith("1");
             var levelStart = AuditLevel.Technician;
             var levelStop = AuditLevel.User;
 
             // A failed start is reported at Technician level and a failed stop at User level.
-            var auditlevel = (activate_page) ? levelStart : levelStop;
-            var shortMessage = ((activate_page) ?
+            var auditlevel = (activate) ? levelStart : levelStop;
+            var shortMessage = ((activate) ?
                 Properties.Resources.Error_DiagnosticRuns_ChannelStartFailed
                 : Properties.Resources.Error_DiagnosticRuns_ChannelStopFailed);
 
