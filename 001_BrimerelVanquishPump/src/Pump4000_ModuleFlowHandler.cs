@@ -789,7 +789,7 @@ namespace Brimerel.Vanquish.Pump
                         if ( string.IsNullOrEmpty( sValues[i - 1] ) || m_FlowHandler.ComponentProperties[i] == null )
                             break;
 
-                        double? value = Convert.ToDouble( sValues[i - 1] ) / 10000.0;
+                        double? value = Convert.ToDouble( sValues[i - 1] ) / VanquishPump_Constants.c_gradFactor;
                         m_FlowHandler.ComponentProperties[i].Update( value );
                     }
                     UpdateGradientAPnt();
@@ -800,7 +800,7 @@ namespace Brimerel.Vanquish.Pump
                 // package falls through to the checks below.
                 if ( package.Response.StartsWith( pattern6 ) && m_NumberOfSolvents > 1 )
                 {
-                    double? value = VanquishUtilities.GetIntParameterFromResponse( package.Response ) / 10000.0;
+                    double? value = VanquishUtilities.GetIntParameterFromResponse( package.Response ) / VanquishPump_Constants.c_gradFactor;
                     if ( m_FlowHandler.ComponentProperties[1] != null )
                     {
                         m_FlowHandler.ComponentProperties[1].Update( value );
@@ -811,7 +811,7 @@ namespace Brimerel.Vanquish.Pump
                 string pattern7 = string.Format( "~Flow{0:d}.GradCPnt=", m_FlowIdx );
                 if ( package.Response.StartsWith( pattern7 ) && m_NumberOfSolvents > 2 )
                 {
-                    double? value = VanquishUtilities.GetIntParameterFromResponse( package.Response ) / 10000.0;
+                    double? value = VanquishUtilities.GetIntParameterFromResponse( package.Response ) / VanquishPump_Constants.c_gradFactor;
                     if ( m_FlowHandler.ComponentProperties[2] != null )
                     {
                         m_FlowHandler.ComponentProperties[2].Update( value );
@@ -822,7 +822,7 @@ namespace Brimerel.Vanquish.Pump
                 string pattern8 = string.Format( "~Flow{0:d}.GradDPnt=", m_FlowIdx );
                 if ( package.Response.StartsWith( pattern8 ) && m_NumberOfSolvents > 3 )
                 {
-                    double? value = VanquishUtilities.GetIntParameterFromResponse( package.Response ) / 10000.0;
+                    double? value = VanquishUtilities.GetIntParameterFromResponse( package.Response ) / VanquishPump_Constants.c_gradFactor;
                     if ( m_FlowHandler.ComponentProperties[3] != null )
                     {
                         m_FlowHandler.ComponentProperties[3].Update( value );
@@ -1843,7 +1843,7 @@ namespace Brimerel.Vanquish.Pump
                                           m_FlowIdx, new String( Convert.ToChar( compIdx + 'A' ), 1 ) );
             // Composition is sent in ten-thousandths of a percent, so 35.5 % becomes 355000.
             // Incoming GradBCD and GradBPnt to GradDPnt values are divided by the same 10000.0.
-            SendRampStep( ident, segment, curve, 10000.0 );
+            SendRampStep( ident, segment, curve, VanquishPump_Constants.c_gradFactor );
             m_Driver.DumpWithSource( m_PumpDevice.Name, "Composition Ramp sent: {0:f3} -> {1:f3} ({2:f3} min) Curve: {3:d}",
                                      segment.StartValue, segment.EndValue, segment.Duration, curve );
         }

@@ -765,7 +765,7 @@ namespace Brimerel.Vanquish.Pump
                         {
                             if (null != m_prop_Selector[1])
                             {
-                                double? newVal = Convert.ToDouble(vals[solventIdx - 1]) / 10000.0;
+                                double? newVal = Convert.ToDouble(vals[solventIdx - 1]) / VanquishPump_Constants.c_gradFactor;
                                 m_FlowHandler.ComponentProperties[1].Update(newVal);
                                 m_prop_Selector[1].Update((solventIdx + 1) / 2);
                                 m_FlowHandler.EquateProperties[1].Update(m_prop_Equates[solventIdx].Value);
@@ -822,7 +822,7 @@ namespace Brimerel.Vanquish.Pump
                 {
                     double? newValue = VanquishUtilities.GetIntParameterFromResponse(package.Response);
                     double? valuef = (null != newValue) ? (double)newValue : (double?)null;
-                    double factor = 10000.0;
+                    double factor = VanquishPump_Constants.c_gradFactor;
                     double? correctedValue = (null != valuef) ? (double?)((double)valuef / factor) : (double?)null;
 
                     if (null != m_FlowHandler.ComponentProperties[1])
@@ -843,7 +843,7 @@ namespace Brimerel.Vanquish.Pump
                 {
                     double? newValue = VanquishUtilities.GetIntParameterFromResponse(package.Response);
                     double? valuef = (null != newValue) ? (double)newValue : (double?)null;
-                    double factor = 10000.0;
+                    double factor = VanquishPump_Constants.c_gradFactor;
                     double? correctedValue = (null != valuef) ? (double?)((double)valuef / factor) : (double?)null;
 
                     if (null != m_FlowHandler.ComponentProperties[0])
@@ -864,7 +864,7 @@ namespace Brimerel.Vanquish.Pump
                 {
                     double? newValue = VanquishUtilities.GetIntParameterFromResponse(package.Response);
                     double? valuef = (null != newValue) ? (double)newValue : (double?)null;
-                    double factor = 10000.0;
+                    double factor = VanquishPump_Constants.c_gradFactor;
                     double? correctedValue = (null != valuef) ? (double?)((double)valuef / factor) : (double?)null;
 
                     if (null != m_FlowHandler.ComponentProperties[1])
@@ -884,7 +884,7 @@ namespace Brimerel.Vanquish.Pump
                 {
                     double? newValue = VanquishUtilities.GetIntParameterFromResponse(package.Response);
                     double? valuef = (null != newValue) ? (double)newValue : (double?)null;
-                    double factor = 10000.0;
+                    double factor = VanquishPump_Constants.c_gradFactor;
                     double? correctedValue = (null != valuef) ? (double?)((double)valuef / factor) : (double?)null;
 
                     if (null != m_FlowHandler.ComponentProperties[0])
@@ -904,7 +904,7 @@ namespace Brimerel.Vanquish.Pump
                 {
                     double? newValue = VanquishUtilities.GetIntParameterFromResponse(package.Response);
                     double? valuef = (null != newValue) ? (double)newValue : (double?)null;
-                    double factor = 10000.0;
+                    double factor = VanquishPump_Constants.c_gradFactor;
                     double? correctedValue = (null != valuef) ? (double?)((double)valuef / factor) : (double?)null;
 
                     if (null != m_FlowHandler.ComponentProperties[1])
@@ -2046,7 +2046,7 @@ namespace Brimerel.Vanquish.Pump
         private void SendCompositionRampStep(int compIdx, RampSegment segment, int curve)
         {
             string ident = string.Format(CultureInfo.InvariantCulture, "Flow{0:d1}.Grad{1}Pnt", m_FlowIdx, new string(Convert.ToChar(compIdx + 65), 1));
-            SendRampStep(ident, segment, curve, 10000.0);
+            SendRampStep(ident, segment, curve, VanquishPump_Constants.c_gradFactor);
             m_Driver.DumpWithSource(m_PumpDevice.Name, "Composition Ramp sent: {0:f3} -> {1:f3} ({2:f3} min) Curve: {3:d}", segment.StartValue, segment.EndValue, segment.Duration, curve);
         }
 

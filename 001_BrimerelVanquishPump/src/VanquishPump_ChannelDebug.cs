@@ -64,7 +64,7 @@ namespace Brimerel.Vanquish.Pump
                     && m_propertyNameToMonitor.Contains(".Grad")
                     && package.Response.Contains("GradBCD"))  
                 {
-                    double[] values = VanquishUtilities.GetCompositionFromResponse(package.Response, 10000);
+                    double[] values = VanquishUtilities.GetCompositionFromResponse(package.Response, VanquishPump_Constants.c_gradFactor);
                     // Maps the last character of the property name to a zero-based solvent index,
                     // so 'A' gives 0 and 'C' gives 2; other characters fall outside 0 to 25 and
                     // leave the value unchanged.
@@ -72,7 +72,7 @@ namespace Brimerel.Vanquish.Pump
                     if ((index >= 0) && (index <= 25))
                     {
                         // Scales the share by 10000 and rounds, so 0.4567 is stored as 4567.
-                        m_currentValue = Convert.ToInt32(values[index] * 10000);
+                        m_currentValue = Convert.ToInt32(values[index] * VanquishPump_Constants.c_gradFactor);
                     }
                 }
             }
