@@ -72,13 +72,13 @@ namespace Brimerel.Vanquish.Pump
                     // The value is divided by 1000, so 2500 becomes 2.5 L. A failed parse gives
                     // null, and the value then stays unknown.
                     intValue = VanquishUtilities.GetIntParameterFromResponse(package.Response, 3);
-                    m_lastResetTotalConsumptionInLiter[SecondFlowUnitIndex] = intValue / 1000d;
+                    m_lastResetTotalConsumptionInLiter[SecondFlowUnitIndex] = intValue / CMilliLitersPerLiter;
                     updateValues = true;
                 }
                 else if (package.IsStatusFromProperty(m_totalConsumptionName[SecondFlowUnitIndex]))
                 {
                     intValue = VanquishUtilities.GetIntParameterFromResponse(package.Response);
-                    m_currentTotalConsumptionInLiter[SecondFlowUnitIndex] = intValue / 1000d;
+                    m_currentTotalConsumptionInLiter[SecondFlowUnitIndex] = intValue / CMilliLitersPerLiter;
                     updateValues = true;
                 }
                 else if (package.IsStatusFromProperty(m_internalFlowStr[SecondFlowUnitIndex]))
@@ -164,7 +164,7 @@ namespace Brimerel.Vanquish.Pump
             // Converts litres to thousandths and rounds to the nearest value. 1.2 L becomes 1200.
             // With shared bottles it becomes 600 for each unit, so the two halves add up to the
             // new level.
-            int valueForReset = !_sharedBottles ? (int)((newLevel * 1000d) + 0.5) : (int)((newLevel * 1000d / 2) + 0.5);
+            int valueForReset = !_sharedBottles ? (int)((newLevel * CMilliLitersPerLiter) + 0.5) : (int)((newLevel * CMilliLitersPerLiter / 2) + 0.5);
 
             VanquishCommPackage package =
                 new VanquishCommPackage(m_resetCommand[ThisFlowUnitIndex],
