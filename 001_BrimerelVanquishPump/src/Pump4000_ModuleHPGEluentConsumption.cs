@@ -80,7 +80,7 @@ namespace Brimerel.Vanquish.Pump
         {
             // HPG module has only one flow ramp handler that serves all.
             // Value is scaled by thousands to avoid using decimal parameters
-            int newLevelMl = (int)(newLevel * 1000.0 + 0.5);
+            int newLevelMl = (int)(newLevel * CMilliLitersPerLiter + 0.5);
             // Rounds half up: 1.2345 gives 1234.5 + 0.5 = 1235, sent as "\"user\",1235"; invariant
             // culture keeps the number's text the same on every system locale.
             VanquishCommPackage cmdSendValveCommands = new VanquishCommPackage(m_resetCommand[ThisFlowUnitIndex],
