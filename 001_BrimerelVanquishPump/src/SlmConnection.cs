@@ -25,7 +25,7 @@ namespace Brimerel.Vanquish.Pump
 
         public delegate void ErrorLimitChangeDelegate(ErrorLimitChangedEventArgs args);
 
-        public delegate void BottleeUnconfirmedChangedDelegate(BottleUnconfirmedChangedEventArgs args);
+        public delegate void BottleUnconfirmedChangedDelegate(BottleUnconfirmedChangedEventArgs args);
         
         // fired when mapping changed. mapping changes also when a new slm system comes up at third party side
         public event ChannelMappingChangeDelegate ChannelMappingChanged;
@@ -42,7 +42,7 @@ namespace Brimerel.Vanquish.Pump
         /// <summary>
         /// Fired when the unconfirmed bottle change state of one pump channel changes.
         /// </summary>
-        public event BottleeUnconfirmedChangedDelegate BottleUnconfirmedChanged;
+        public event BottleUnconfirmedChangedDelegate BottleUnconfirmedChanged;
 
         /// <summary>
         /// Holds its own copy of the mapping, keyed by pump channel symbol, with the slm channel as

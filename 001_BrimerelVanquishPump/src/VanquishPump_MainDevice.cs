@@ -272,7 +272,7 @@ namespace Brimerel.Vanquish.Pump
             CreateChannelItems();
             CreatePredictivePerformanceItems();
             CreateRelayItems();
-            CreateInputItmes();
+            CreateInputItems();
             CreateFluidicInfoModules();
 
         }
@@ -899,7 +899,7 @@ namespace Brimerel.Vanquish.Pump
             }
         }
 
-        internal void CreateInputItmes()
+        internal void CreateInputItems()
         {
             // Four inputs, named pump_input_1 to pump_input_4 in the configuration. The array
             // index matches the input number minus 1, and disabled inputs leave null.
