@@ -14,7 +14,7 @@ using Xunit;
 
 namespace VAS.EditorPlugIn.Tests
 {
-    /// <summary>One test per job of issue 29, through the plug-in as stubs/Host's editor verb starts it on the shipped sample.</summary>
+    /// <summary>One test per job, through the plug-in as stubs/Host's editor verb starts it on the shipped sample.</summary>
     public sealed class JobTests : IDisposable
     {
         private readonly Form m_Form = new Form();
