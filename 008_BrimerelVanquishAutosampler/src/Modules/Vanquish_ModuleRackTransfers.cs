@@ -124,15 +124,15 @@ namespace Brimerel.Vanquish.Autosampler.Modules
                 // Keeps the first N charger colours in the listed order. N = 2 gives Yellow and
                 // Blue, and N of 4 or more keeps all four.
                 var numberOfTraysBeingCharged = ((ConfigurationParser)m_Driver.Cfg).IntDeviceParameter("Charger", "CarouselRacksForCharger", 1);
-                var chargerFla = new List<TrayColorIndex> { TrayColorIndex.Yellow, TrayColorIndex.Blue, TrayColorIndex.Green, TrayColorIndex.Red };
+                var trayCandidates = new List<TrayColorIndex> { TrayColorIndex.Yellow, TrayColorIndex.Blue, TrayColorIndex.Green, TrayColorIndex.Red };
                 if (numberOfTraysBeingCharged < 4)
-                    chargerFla.RemoveRange(numberOfTraysBeingCharged, 4 - numberOfTraysBeingCharged);
+                    trayCandidates.RemoveRange(numberOfTraysBeingCharged, 4 - numberOfTraysBeingCharged);
 
                 // An injection unit with no sampler device gets instrument id 0.
                 var injectionUnit1Instrument = (InstrumentID)(m_Driver.Main.SamplerDevice(1) != null ? m_Driver.Main.SamplerDevice(1).Instrument : 0);
                 var injectionUnit2Instrument = (InstrumentID)(m_Driver.Main.SamplerDevice(2) != null ? m_Driver.Main.SamplerDevice(2).Instrument : 0);
 
-                PendingMovementCalculator = new VanquishPendingMovementCalculator(chargerFla, new MyCurrentTime(() => DateTime.UtcNow), injectionUnit1Instrument, injectionUnit2Instrument, ((ConfigurationParser)m_Driver.Cfg).IntDeviceParameter("Charger", "ALVIRIODelay", minValue: 10));
+                PendingMovementCalculator = new VanquishPendingMovementCalculator(trayCandidates, new MyCurrentTime(() => DateTime.UtcNow), injectionUnit1Instrument, injectionUnit2Instrument, ((ConfigurationParser)m_Driver.Cfg).IntDeviceParameter("Charger", "ALVIRIODelay", minValue: 10));
             }
         }
 
