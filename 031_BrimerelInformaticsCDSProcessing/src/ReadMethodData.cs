@@ -85,11 +85,11 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
 
         private void ReadPPA3Data()
         {
-            ADR_PPA3Table ppatable = (ADR_PPA3Table)ADR.GetSpecificRS(16777273, DataId.Sample, DataId.Injection, DataId.Channel);
-            ppatable.MoveFirst();
+            ADR_PPA3Table ppa3Table = (ADR_PPA3Table)ADR.GetSpecificRS(16777273, DataId.Sample, DataId.Injection, DataId.Channel);
+            ppa3Table.MoveFirst();
             // The ArrayList copy yields a typed array of the same length. CopyTo throws
             // InvalidCastException if any element is not a cfs_ppa3_data.
-            ArrayList list = new ArrayList(ppatable.GetArray());
+            ArrayList list = new ArrayList(ppa3Table.GetArray());
             int iLength = list.Count;
             MD.Ppa3Entries = new cfs_ppa3_data[iLength];
             list.CopyTo(MD.Ppa3Entries);

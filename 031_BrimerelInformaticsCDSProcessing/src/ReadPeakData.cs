@@ -52,9 +52,9 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
         {
             // The explicit cast throws InvalidCastException if the reader returns another table
             // type for this record-set id.
-            ADRTable<IRCRESULTData> pktTable = (ADRTable<IRCRESULTData>)ADR.GetSpecificRS(33554451, DataId.Sample, DataId.Injection, DataId.Channel);
-            pktTable.MoveFirst();
-            PD.IRCResultEntries = pktTable.GetArray();
+            ADRTable<IRCRESULTData> ircResultTable = (ADRTable<IRCRESULTData>)ADR.GetSpecificRS(33554451, DataId.Sample, DataId.Injection, DataId.Channel);
+            ircResultTable.MoveFirst();
+            PD.IRCResultEntries = ircResultTable.GetArray();
         }
 
         private void ReadPKData()
@@ -93,9 +93,9 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
         }
         private void ReadSQCSTData()
         {
-            ADR_SQCSTTable calvTable = (ADR_SQCSTTable)ADR.GetSpecificRS(201326646, DataId.Sample, DataId.Injection, DataId.Channel);
-            calvTable.MoveFirst();
-            PD.SqcstEntries = calvTable.GetArray();
+            ADR_SQCSTTable sqcstTable = (ADR_SQCSTTable)ADR.GetSpecificRS(201326646, DataId.Sample, DataId.Injection, DataId.Channel);
+            sqcstTable.MoveFirst();
+            PD.SqcstEntries = sqcstTable.GetArray();
         }
 
         private void ReadSUInjData()
@@ -137,11 +137,11 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
 
         private void ReadVPpa3Data()
         {
-            ADR_PPA3Table calvTable = (ADR_PPA3Table)ADR.GetSpecificRS(184614925, DataId.Sample, DataId.Injection, DataId.Channel);
-            calvTable.MoveFirst();
+            ADR_PPA3Table ppa3Table = (ADR_PPA3Table)ADR.GetSpecificRS(184614925, DataId.Sample, DataId.Injection, DataId.Channel);
+            ppa3Table.MoveFirst();
             // Despite the method name, these rows are stored as SIPpa3Entries. SUPpa3Entries is
             // filled by ReadSuppa3Data.
-            PD.SIPpa3Entries = calvTable.GetArray();
+            PD.SIPpa3Entries = ppa3Table.GetArray();
         }
 
         private void ReadSIPpaData()
@@ -154,9 +154,9 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
 
         private void ReadSuppa3Data()
         {
-            ADR_PPA3Table calvTable = (ADR_PPA3Table)ADR.GetSpecificRS(201326653, DataId.Sample, DataId.Injection, DataId.Channel);
-            calvTable.MoveFirst();
-            PD.SUPpa3Entries = calvTable.GetArray();
+            ADR_PPA3Table ppa3Table = (ADR_PPA3Table)ADR.GetSpecificRS(201326653, DataId.Sample, DataId.Injection, DataId.Channel);
+            ppa3Table.MoveFirst();
+            PD.SUPpa3Entries = ppa3Table.GetArray();
         }
 
         private void ReadSPPidpData()
@@ -198,9 +198,9 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
 
         private void ReadLibSrchResData()
         {
-            ADRTable<LIBSRCHRESData> calcTable = (ADRTable<LIBSRCHRESData>)ADR.GetSpecificRS(33554449, DataId.Sample, DataId.Injection, DataId.Channel);
-            calcTable.MoveFirst();
-            PD.LibSrchResEntries = calcTable.GetArray();
+            ADRTable<LIBSRCHRESData> libSrchResTable = (ADRTable<LIBSRCHRESData>)ADR.GetSpecificRS(33554449, DataId.Sample, DataId.Injection, DataId.Channel);
+            libSrchResTable.MoveFirst();
+            PD.LibSrchResEntries = libSrchResTable.GetArray();
         }
 
         // this is not done in Atlas, but there seem to be no negative side effects

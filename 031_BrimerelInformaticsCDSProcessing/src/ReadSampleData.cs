@@ -81,9 +81,9 @@ namespace Brimerel.Informatics.CDS.Processing.ReadAtlasWorkbookData
 		{
 			if (isIstdMethod)
 			{
-				ADR_ISTDTable ws = (ADR_ISTDTable)ADR.GetSpecificRS(3, Id.Sample, Id.Injection, Id.Channel);
-				ws.MoveFirst();
-				SD.IstdEntries = ws.GetArray();
+				ADR_ISTDTable istdTable = (ADR_ISTDTable)ADR.GetSpecificRS(3, Id.Sample, Id.Injection, Id.Channel);
+				istdTable.MoveFirst();
+				SD.IstdEntries = istdTable.GetArray();
 			}
 			else
 			{
