@@ -107,30 +107,30 @@ namespace Brimerel.Drivers.Libraries.Dispatcher
 
         public IInvokeResult Invoke(DispatcherRequest request, params object[] args)
         {
-            OneShotRequest request2 = new OneShotRequest(request, args);
-            this.mRequestQueue.Enqueue(request2);
-            return request2.Result;
+            OneShotRequest oneShotRequest = new OneShotRequest(request, args);
+            this.mRequestQueue.Enqueue(oneShotRequest);
+            return oneShotRequest.Result;
         }
 
         public IInvokeAtResult InvokeAt(DateTime time, DispatcherRequest request, params object[] args)
         {
-            TimedRequest request2 = new TimedRequest(request, args, time);
-            this.mTimedRequestQueue.Enqueue(request2);
-            return request2.Result;
+            TimedRequest timedRequest = new TimedRequest(request, args, time);
+            this.mTimedRequestQueue.Enqueue(timedRequest);
+            return timedRequest.Result;
         }
 
         public IInvokePeriodicallyResult InvokePeriodically(TimeSpan period, bool startImmediately, DispatcherRequest request, params object[] args)
         {
-            PeriodicRequest request2 = new PeriodicRequest(request, args, period, startImmediately);
-            this.mPeriodicRequestQueue.Enqueue(request2);
-            return request2.Result;
+            PeriodicRequest periodicRequest = new PeriodicRequest(request, args, period, startImmediately);
+            this.mPeriodicRequestQueue.Enqueue(periodicRequest);
+            return periodicRequest.Result;
         }
 
         public IInvokePeriodicallyResult InvokePeriodically(TimeSpan period, TimeSpan safeDelay, bool startImmediately, DispatcherRequest request, params object[] args)
         {
-            PeriodicRequest request2 = new PeriodicRequest(request, args, period, safeDelay, startImmediately);
-            this.mPeriodicRequestQueue.Enqueue(request2);
-            return request2.Result;
+            PeriodicRequest periodicRequest = new PeriodicRequest(request, args, period, safeDelay, startImmediately);
+            this.mPeriodicRequestQueue.Enqueue(periodicRequest);
+            return periodicRequest.Result;
         }
 
         public event EventHandler<OnExceptionEventArgs> OnException;

@@ -66,18 +66,18 @@ namespace Brimerel.Drivers.Libraries.Dispatcher
         /// </summary>
         private static void OnTimer(object arg)
         {
-            TimedRequestQueue listTimedRequestProvider = (TimedRequestQueue)arg;
-            lock (listTimedRequestProvider.mLock)
+            TimedRequestQueue queue = (TimedRequestQueue)arg;
+            lock (queue.mLock)
             {
-                if (listTimedRequestProvider.mList.Count > 0)
+                if (queue.mList.Count > 0)
                 {
-                    if (!listTimedRequestProvider.mList.First.Value.IsTimeOrCanceled())
+                    if (!queue.mList.First.Value.IsTimeOrCanceled())
                     {
-                        listTimedRequestProvider.SetupTimer();
+                        queue.SetupTimer();
                     }
                     else
                     {
-                        listTimedRequestProvider.mRequestReadyEvent.Set();
+                        queue.mRequestReadyEvent.Set();
                     }
                 }
             }
