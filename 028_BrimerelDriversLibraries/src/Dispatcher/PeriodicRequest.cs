@@ -44,7 +44,7 @@ namespace Brimerel.Drivers.Libraries.Dispatcher
     internal class PeriodicRequest : BaseTimedRequest
     {
         public PeriodicRequest(DispatcherRequest request, object[] args, TimeSpan period, bool startImmediately)
-            : this(request, args, period, new TimeSpan(0), startImmediately)
+            : this(request, args, period, TimeSpan.Zero, startImmediately)
         {
         }
 

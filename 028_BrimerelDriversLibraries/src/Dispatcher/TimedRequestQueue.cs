@@ -13,8 +13,8 @@ namespace Brimerel.Drivers.Libraries.Dispatcher
             this.mList = new LinkedList<BaseTimedRequest>();
             this.mRequestReadyEvent = new ManualResetEvent(false);
             this.mLock = new object();
-            // Created disabled; -1 ms is Timeout.Infinite.
-            this.mTimer = new Timer(OnTimer, this, new TimeSpan(0, 0, 0, 0, -1), new TimeSpan(0, 0, 0, 0, -1));
+            // Created disabled.
+            this.mTimer = new Timer(OnTimer, this, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
         }
 
         /// <summary>
@@ -33,10 +33,10 @@ namespace Brimerel.Drivers.Libraries.Dispatcher
                 }
                 else
                 {
-                    waitTime = new TimeSpan(0);
+                    waitTime = TimeSpan.Zero;
                 }
 
-                this.mTimer.Change(waitTime, new TimeSpan(0, 0, 0, 0, -1));
+                this.mTimer.Change(waitTime, Timeout.InfiniteTimeSpan);
             }
         }
 
@@ -137,7 +137,7 @@ namespace Brimerel.Drivers.Libraries.Dispatcher
         {
             lock (this.mLock)
             {
-                this.mTimer.Change(new TimeSpan(0, 0, 0, 0, -1), new TimeSpan(0, 0, 0, 0, -1));
+                this.mTimer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
                 this.mTimer.Dispose();
                 this.mList.Clear();
             }
