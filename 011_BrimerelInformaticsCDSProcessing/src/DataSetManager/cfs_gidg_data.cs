@@ -242,25 +242,25 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
                 // Unboxing needs the exact boxed type, so this column must arrive as a
                 // single-precision float, and a double or decimal throws instead of converting.
                 // Widening keeps the float's rounding, e.g. 0.1f reads back as 0.100000001490116.
-                area = (double)((float)tempVal);
+                area = (float)tempVal;
                 tempVal = gidgRset.Fields["tot_pk_hght"].Value;
-                tot_pk_hght = (double)((float)tempVal);
+                tot_pk_hght = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_abs_hght"].Value;
-                amt_abs_hght = (double)((float)tempVal);
+                amt_abs_hght = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_pc_hght"].Value;
-                amt_pc_hght = (double)((float)tempVal);
+                amt_pc_hght = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_norm_hght"].Value;
-                amt_norm_hght = (double)((float)tempVal);
+                amt_norm_hght = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_mod_hght"].Value;
-                amt_mod_hght = (double)((float)tempVal);
+                amt_mod_hght = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_abs_area"].Value;
-                amt_abs_area = (double)((float)tempVal);
+                amt_abs_area = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_pc_area"].Value;
-                amt_pc_area = (double)((float)tempVal);
+                amt_pc_area = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_norm_area"].Value;
-                amt_norm_area = (double)((float)tempVal);
+                amt_norm_area = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_mod_area"].Value;
-                amt_mod_area = (double)((float)tempVal);
+                amt_mod_area = (float)tempVal;
                 tempVal = gidgRset.Fields["quant_warn_hght"].Value;
                 // The column must hold a boxed Int32. In an unchecked context the cast to uint
                 // keeps the bits, so -1 becomes 4294967295.
@@ -269,19 +269,19 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
                 quant_warn_area = (uint)((int)tempVal);
                 tempVal = gidgRset.Fields["reject_flag"].Value;
                 // This column must arrive as a 16-bit integer, and an Int32 value here throws.
-                reject_flag = (int)((short)tempVal);
+                reject_flag = (short)tempVal;
                 tempVal = gidgRset.Fields["amt_grp_norm_area"].Value;
-                amt_grp_norm_area = (double)((float)tempVal);
+                amt_grp_norm_area = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_grp_norm_hght"].Value;
-                amt_grp_norm_hght = (double)((float)tempVal);
+                amt_grp_norm_hght = (float)tempVal;
                 tempVal = gidgRset.Fields["user_eq_warn"].Value;
                 user_eq_warn = (uint)((int)tempVal);
                 tempVal = gidgRset.Fields["amt_mod_user3"].Value;
-                amt_mod_user3 = (double)((float)tempVal);
+                amt_mod_user3 = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_mod_user4"].Value;
-                amt_mod_user4 = (double)((float)tempVal);
+                amt_mod_user4 = (float)tempVal;
                 tempVal = gidgRset.Fields["amt_mod_user5"].Value;
-                amt_mod_user5 = (double)((float)tempVal);
+                amt_mod_user5 = (float)tempVal;
             }
             catch (Exception exe)
             {

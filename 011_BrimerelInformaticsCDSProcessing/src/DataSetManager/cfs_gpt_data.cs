@@ -188,35 +188,35 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
                 tempVal = gptRset.Fields["num_gps"].Value;
                 // num_gps must arrive as a 16-bit integer. Widening to int means every Int16 value
                 // fits, from -32768 to 32767.
-                num_gps = (int)((short)tempVal);
+                num_gps = (short)tempVal;
                 tempVal = gptRset.Fields["area"].Value;
                 // Unboxing needs a boxed single-precision float. A double or decimal in this
                 // column throws instead of converting.
-                area = (double)((float)tempVal);
+                area = (float)tempVal;
                 tempVal = gptRset.Fields["hght"].Value;
-                hght = (double)((float)tempVal);
+                hght = (float)tempVal;
                 tempVal = gptRset.Fields["amt_abs_area"].Value;
-                amt_abs_area = (double)((float)tempVal);
+                amt_abs_area = (float)tempVal;
                 tempVal = gptRset.Fields["amt_pc_area"].Value;
-                amt_pc_area = (double)((float)tempVal);
+                amt_pc_area = (float)tempVal;
                 tempVal = gptRset.Fields["amt_norm_area"].Value;
-                amt_norm_area = (double)((float)tempVal);
+                amt_norm_area = (float)tempVal;
                 tempVal = gptRset.Fields["amt_mod_area"].Value;
-                amt_mod_area = (double)((float)tempVal);
+                amt_mod_area = (float)tempVal;
                 tempVal = gptRset.Fields["amt_abs_hght"].Value;
-                amt_abs_hght = (double)((float)tempVal);
+                amt_abs_hght = (float)tempVal;
                 tempVal = gptRset.Fields["amt_pc_hght"].Value;
-                amt_pc_hght = (double)((float)tempVal);
+                amt_pc_hght = (float)tempVal;
                 tempVal = gptRset.Fields["amt_norm_hght"].Value;
-                amt_norm_hght = (double)((float)tempVal);
+                amt_norm_hght = (float)tempVal;
                 tempVal = gptRset.Fields["amt_mod_hght"].Value;
-                amt_mod_hght = (double)((float)tempVal);
+                amt_mod_hght = (float)tempVal;
                 tempVal = gptRset.Fields["amt_mod_user3"].Value;
-                amt_mod_user3 = (double)((float)tempVal);
+                amt_mod_user3 = (float)tempVal;
                 tempVal = gptRset.Fields["amt_mod_user4"].Value;
-                amt_mod_user4 = (double)((float)tempVal);
+                amt_mod_user4 = (float)tempVal;
                 tempVal = gptRset.Fields["amt_mod_user5"].Value;
-                amt_mod_user5 = (double)((float)tempVal);
+                amt_mod_user5 = (float)tempVal;
             }
             catch (Exception exe)
             {

@@ -190,27 +190,27 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
                 tempVal = pidmRset.Fields["abs_upper"].Value;
                 // Unboxing needs a boxed single-precision float. Widening keeps the float's
                 // rounding, e.g. 0.1f reads back as 0.100000001490116.
-                abs_upper = (double)((float)tempVal);
+                abs_upper = (float)tempVal;
                 tempVal = pidmRset.Fields["abs_lower"].Value;
-                abs_lower = (double)((float)tempVal);
+                abs_lower = (float)tempVal;
                 tempVal = pidmRset.Fields["abs_pc"].Value;
-                abs_pc = (double)((float)tempVal);
+                abs_pc = (float)tempVal;
                 tempVal = pidmRset.Fields["std_fixed_win_plus"].Value;
-                std_fixed_win_plus = (double)((float)tempVal);
+                std_fixed_win_plus = (float)tempVal;
                 tempVal = pidmRset.Fields["std_fixed_win_minus"].Value;
-                std_fixed_win_minus = (double)((float)tempVal);
+                std_fixed_win_minus = (float)tempVal;
                 tempVal = pidmRset.Fields["std_pc_win_plus"].Value;
-                std_pc_win_plus = (double)((float)tempVal);
+                std_pc_win_plus = (float)tempVal;
                 tempVal = pidmRset.Fields["std_pc_win_minus"].Value;
-                std_pc_win_minus = (double)((float)tempVal);
+                std_pc_win_minus = (float)tempVal;
                 tempVal = pidmRset.Fields["ref_fixed_win_plus"].Value;
-                ref_fixed_win_plus = (double)((float)tempVal);
+                ref_fixed_win_plus = (float)tempVal;
                 tempVal = pidmRset.Fields["ref_fixed_win_minus"].Value;
-                ref_fixed_win_minus = (double)((float)tempVal);
+                ref_fixed_win_minus = (float)tempVal;
                 tempVal = pidmRset.Fields["ref_pc_win_plus"].Value;
-                ref_pc_win_plus = (double)((float)tempVal);
+                ref_pc_win_plus = (float)tempVal;
                 tempVal = pidmRset.Fields["ref_pc_win_minus"].Value;
-                ref_pc_win_minus = (double)((float)tempVal);
+                ref_pc_win_minus = (float)tempVal;
                 tempVal = pidmRset.Fields["num_std_pks"].Value;
                 // Both peak counts must arrive as Int32, unlike num_gps in the GPT row, which is
                 // read as a 16-bit value.
