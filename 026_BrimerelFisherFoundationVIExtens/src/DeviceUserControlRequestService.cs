@@ -21,8 +21,8 @@ namespace BrimerelFisher.Foundation.VIExtension
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public class DeviceUserControlRequestService : NetMsmqBindingHelper, IDeviceUserControlRequest, IDisposable
     {
-        private readonly Thread _eventThread;
-        private readonly Thread _eventThread2;
+        private readonly Thread _msSimulatorThread;
+        private readonly Thread _autoSamplerThread;
         private bool _runEventLoop;
 
         /// <summary>
@@ -127,11 +127,11 @@ namespace BrimerelFisher.Foundation.VIExtension
         {
             // Both threads start as soon as any instance is built and run until the loop flag is
             // cleared or shutdown is signalled.
-            _eventThread = new Thread(UpdateMsSimulatorDeviceUserControl) {Name = "Update MS Simulator Device UserControl"};
-            _eventThread2 = new Thread(UpdateAutoSamplerDeviceUserControl) {Name = "Update AutoSampler Device UserControl"};
+            _msSimulatorThread = new Thread(UpdateMsSimulatorDeviceUserControl) {Name = "Update MS Simulator Device UserControl"};
+            _autoSamplerThread = new Thread(UpdateAutoSamplerDeviceUserControl) {Name = "Update AutoSampler Device UserControl"};
             _runEventLoop = true;
-            _eventThread.Start();
-            _eventThread2.Start();
+            _msSimulatorThread.Start();
+            _autoSamplerThread.Start();
         }
 
 
@@ -510,8 +510,8 @@ namespace BrimerelFisher.Foundation.VIExtension
         public void EndThreads()
         {
             _runEventLoop = false;
-            _eventThread.Join();
-            _eventThread2.Join();
+            _msSimulatorThread.Join();
+            _autoSamplerThread.Join();
         }
 
         #endregion
