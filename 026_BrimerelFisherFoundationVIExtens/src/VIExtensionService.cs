@@ -588,23 +588,23 @@ namespace BrimerelFisher.Foundation.VIExtension
                 // QueryTemplate is indexed by casting VIExtensionQueryStringId, so the array order
                 // must match that enum's values.
                 XmlElement deviceUserControlEventNode = deviceUserControlEventXmlDoc.CreateElement(QueryTemplate[(int)VIExtensionQueryStringId.DeviceUserControlEvent]);
-                XmlAttribute nameAttr = deviceUserControlEventXmlDoc.CreateAttribute(QueryTemplate[(int)VIExtensionQueryStringId.DeviceUserControlId]);
-                nameAttr.Value = deviceUserControlEvent.DeviceUserControlId;
-                deviceUserControlEventNode.SetAttributeNode(nameAttr);
+                XmlAttribute idAttr = deviceUserControlEventXmlDoc.CreateAttribute(QueryTemplate[(int)VIExtensionQueryStringId.DeviceUserControlId]);
+                idAttr.Value = deviceUserControlEvent.DeviceUserControlId;
+                deviceUserControlEventNode.SetAttributeNode(idAttr);
                 deviceUserControlEventXmlDoc.AppendChild(deviceUserControlEventNode);
 
                 foreach(KeyValuePair<string, object> filterItem in deviceUserControlEvent.NameValuePairs)
                 {
                     XmlNode propertyNode = deviceUserControlEventXmlDoc.CreateElement(QueryTemplate[(int)VIExtensionQueryStringId.Property]);
-                    XmlAttribute nameAttr2 = deviceUserControlEventXmlDoc.CreateAttribute(QueryTemplate[(int)VIExtensionQueryStringId.Name]);
-                    nameAttr2.Value = filterItem.Key;
+                    XmlAttribute nameAttr = deviceUserControlEventXmlDoc.CreateAttribute(QueryTemplate[(int)VIExtensionQueryStringId.Name]);
+                    nameAttr.Value = filterItem.Key;
                     XmlAttribute valueAttr = deviceUserControlEventXmlDoc.CreateAttribute(QueryTemplate[(int)VIExtensionQueryStringId.Value]);
                     // A null property value throws here and makes the whole result empty.
                     valueAttr.Value = filterItem.Value.ToString();
 
                     if (null != propertyNode.Attributes)
                     {
-                        propertyNode.Attributes.Append(nameAttr2);
+                        propertyNode.Attributes.Append(nameAttr);
                         propertyNode.Attributes.Append(valueAttr);
                     }
                     deviceUserControlEventNode.AppendChild(propertyNode);
