@@ -15,7 +15,7 @@ namespace BrimerelFisher.Foundation.VIExtension
         /// <summary>
         /// The interval is in milliseconds for System.Timers.Timer: 300000 ms is 5 minutes.
         /// </summary>
-        private const int Watchdogtimer = 300000;
+        private const int WatchdogIntervalInMs = 300000;
         /// <summary>
         /// Elapsed is raised on thread pool threads, so a slow IsAlive call can still be running
         /// when the next tick fires. This flag makes that tick return without calling.
@@ -27,7 +27,7 @@ namespace BrimerelFisher.Foundation.VIExtension
             get { return String.Format(CultureInfo.InvariantCulture, "{0}/{1}", VIExtensionService.Uri, VIExtensionService.PipeName); }
         }
 
-        private readonly Timer _watchDog = new Timer(Watchdogtimer);
+        private readonly Timer _watchDog = new Timer(WatchdogIntervalInMs);
 
         /// <summary>
         /// The timer starts before the first check, so the watchdog runs whatever that check
