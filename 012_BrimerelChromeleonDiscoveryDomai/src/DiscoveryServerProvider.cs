@@ -65,9 +65,9 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server
             _storageProvider = serverStorage;
             // The loads block the constructor; a null result passes a null dictionary on to the
             // manager.
-            var subscribers = _storageProvider.LoadServices().GetAwaiter().GetResult()?.ToServiceComponentConcurrentDictionary();
-            var publishers = _storageProvider.LoadSubscriberData().GetAwaiter().GetResult()?.ToServiceInfoConcurrentDictionary(ServiceType.Undefined);
-            _servicesManager = new PublisherSubscriberServicesManager(logger, subscribers, publishers, remoteHost);
+            var publishers = _storageProvider.LoadServices().GetAwaiter().GetResult()?.ToServiceComponentConcurrentDictionary();
+            var subscribers = _storageProvider.LoadSubscriberData().GetAwaiter().GetResult()?.ToServiceInfoConcurrentDictionary(ServiceType.Undefined);
+            _servicesManager = new PublisherSubscriberServicesManager(logger, publishers, subscribers, remoteHost);
             this.dailyIntervalTimer = new System.Timers.Timer(intervalOneDay);
 
         }
