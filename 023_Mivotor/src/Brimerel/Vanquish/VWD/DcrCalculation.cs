@@ -110,8 +110,8 @@ namespace Brimerel.Vanquish.VWD
         /// </summary>
         public class MaxDcrCalculationSettings
         {
-            private double m_GratingConstant_Grid = 1800;
-            private double m_CGratingConstant_TransmissionRatio = 4.2;
+            private double m_GratingConstant_Grid = VwdConstants.CGratingConstant_Grid;
+            private double m_CGratingConstant_TransmissionRatio = VwdConstants.CGratingConstant_TransmissionRatio;
             private double m_DcrLimit = VwdConstants.CDcrMaxDualChannelDetector;
 
             public MaxDcrCalculationSettings()
@@ -274,7 +274,7 @@ namespace Brimerel.Vanquish.VWD
         /// </summary>
         internal static CalculationResult CalculateMaxDCR(ModelSelectorModelType modelSelectorModelType, int numberOfUvChannels, MaxDcrCalculationSettings maxDcrCalculationSettings, List<EntryWavelength> tableWavelengths)
         {
-            double wavelength_limitMax = modelSelectorModelType == ModelSelectorModelType.DualChannelDetector ? 750 : 900;
+            double wavelength_limitMax = modelSelectorModelType == ModelSelectorModelType.DualChannelDetector ? VwdConstants.CWavelengthMax_DualChannelDetector : VwdConstants.CWavelengthMax_MultiChannelDetector;
             var calculation = new CalculationResult();
             calculation.value = maxDcrCalculationSettings.DcrLimit;
             calculation.code = CalculationResultEnum.Success;
@@ -311,7 +311,7 @@ namespace Brimerel.Vanquish.VWD
 
                 // The range is 190 up to 750 for the dual-channel model and up to 900 otherwise.
                 // The first wavelength outside it ends the calculation.
-                if (wav < 190 || wav > wavelength_limitMax)
+                if (wav < VwdConstants.CWavelengthMin || wav > wavelength_limitMax)
                 {
                     calculation.value = null;
                     calculation.code = CalculationResultEnum.Failed_CheckWavelengthRange;

@@ -15,10 +15,6 @@ namespace Brimerel.Vanquish.VWD
         internal const double CDcrMaxDualChannelDetector = 125;
         internal const double CDcrMaxMultiChannelDetector = 250;
 
-        /// <summary>
-        /// CalculateMaxDCR uses 190, 750 and 900 as literals, so a change here does not reach its
-        /// range check.
-        /// </summary>
         internal const double CWavelengthMax_DualChannelDetector = 750;
         internal const double CWavelengthMax_MultiChannelDetector = 900;
         internal const double CWavelengthMin = 190;
