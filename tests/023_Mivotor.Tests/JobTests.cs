@@ -9,7 +9,7 @@ using Xunit;
 
 namespace VVWD.EditorPlugIn.Tests
 {
-    /// <summary>One test per job of issue 25, through the plug-in as the host starts it.</summary>
+    /// <summary>One test per job, through the plug-in as the host starts it.</summary>
     public class JobTests
     {
         [Fact]

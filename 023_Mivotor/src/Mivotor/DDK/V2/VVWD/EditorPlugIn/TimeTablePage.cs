@@ -120,7 +120,6 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn
             // any changes in this page generates an immediate method upload and it then gets undone immediately.
             // the old solution was to apply the parameters when the user presses the "OK" or "Apply" button.
             // there was no reason to apply _immediately_ every time - it was just easier to implement.
-            // fixed issue is C4-14739 and C4-15558 (latest)
 
             m_SuspendApplyAcquisitionParameters = true;
             // The selection is restored from the method, not chosen by the user, so the handlers

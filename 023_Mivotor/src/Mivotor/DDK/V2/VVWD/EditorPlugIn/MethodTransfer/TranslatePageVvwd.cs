@@ -272,7 +272,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
         this.m_MethodTranslation.TranslateSymbolValueBaselineBehavior(this.m_MethodTransferPage, this.m_SourceDeviceSymbol, this.m_TargetDeviceSymbol, this.m_EditMethod);
       }
       
-      // UDAD/UVWD/VDAD/VVWD: Ticket [VHPS-5002] DCR MAX Increase to e.g. 80 Hz only prompting on send to Vanquish: Info and warning should happen regardless of the setting.
+      // UDAD/UVWD/VDAD/VVWD: DCR MAX Increase to e.g. 80 Hz only prompting on send to Vanquish: Info and warning should happen regardless of the setting.
       List<IMethodTransferAction> transferActions = this.AnalyzeDcr(this.m_TargetDeviceSymbol, this.m_EditMethod, this.m_SourceDeviceSymbol, SeparationMethodStage.DeviceCommands);
       // Stays null when the instrument setup DCR needs no change. The checks below then use the
       // DCR already in the method.
@@ -462,7 +462,7 @@ namespace Mivotor.DDK.V2.VVWD.EditorPlugIn.MethodTransfer
         }       
       }
 
-      // [BUG-35591] Dcr not available in method, but tc available that will lead to an overtaking of rt from client
+      // Dcr not available in method, but tc available that will lead to an overtaking of rt from client
       if (!dcrNew.HasValue && stepListTc != null && 0 < stepListTc.Count)
       {        
         double? tcNew = MethodTranslationHelper.ExtractDoubleValue(stepListTc[0]);
