@@ -9,7 +9,7 @@ using Xunit;
 
 namespace FLD3000.EditorPlugIn.Tests
 {
-    /// <summary>One test per job of issue 22, through the plug-in as the host starts it.</summary>
+    /// <summary>One test per job, through the plug-in as the host starts it.</summary>
     public class JobTests
     {
         [Fact]
