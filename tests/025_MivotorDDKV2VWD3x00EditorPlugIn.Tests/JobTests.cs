@@ -10,7 +10,7 @@ using Xunit;
 
 namespace VWD3x00.EditorPlugIn.Tests
 {
-    /// <summary>One test per job of issue 27, through the plug-in as the host starts it.</summary>
+    /// <summary>One test per job, through the plug-in as the host starts it.</summary>
     public class JobTests
     {
         [Fact]
