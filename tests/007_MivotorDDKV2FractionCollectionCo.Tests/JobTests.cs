@@ -12,7 +12,7 @@ namespace FractionCollection.Components.Tests
     {
         private const int General = 0, Collecting = 1, PeakDetection = 2;
 
-        /// <summary>Job 1: collection by time in a range of the run (with flush) gives the steps at the range's start and stop.</summary>
+        /// <summary>Collection by time in a range of the run (with flush) gives the steps at the range's start and stop.</summary>
         [Fact]
         public void GeneralPageWritesTheModeAndTimeFrame()
         {
@@ -52,7 +52,7 @@ namespace FractionCollection.Components.Tests
             }
         }
 
-        /// <summary>Job 2: a delay volume is turned into the delay time through the selected pump's flow.</summary>
+        /// <summary>A delay volume is turned into the delay time through the selected pump's flow.</summary>
         [Fact]
         public void CollectingPageWorksOutTheDelayTimeFromThePumpFlow()
         {
@@ -71,7 +71,7 @@ namespace FractionCollection.Components.Tests
             }
         }
 
-        /// <summary>Job 3: the grid's cells of a detection channel write its peak detection steps.</summary>
+        /// <summary>The grid's cells of a detection channel write its peak detection steps.</summary>
         [Fact]
         public void PeakDetectionGridWritesTheChannelsThresholds()
         {
@@ -88,7 +88,7 @@ namespace FractionCollection.Components.Tests
             }
         }
 
-        /// <summary>Job 5: the logic, as the pages join it, reads the selected pump's flow and works out offsets and run times.</summary>
+        /// <summary>The logic, as the pages join it, reads the selected pump's flow and works out offsets and run times.</summary>
         [Fact]
         public void LogicWorksOnThePagesMethod()
         {

@@ -17,7 +17,7 @@ namespace FractionCollection.Components.Tests
             return editor.Preview().Where(m => m.Category == AuditTrailMessageCategory.FractionInfo).ToArray();
         }
 
-        /// <summary>Job 4: by peak, one fraction per peak, starting and ending with the peaks, later by the delay (a time in seconds).</summary>
+        /// <summary>By peak, one fraction per peak, starting and ending with the peaks, later by the delay (a time in seconds).</summary>
         [Fact]
         public void ByPeakGivesOneFractionPerPeakAfterTheDelay()
         {

@@ -46,7 +46,7 @@ namespace FractionCollection.Components.Tests
         private static double Written(Editor editor, string property) => double.Parse(editor.Steps()
             .Single(s => s.StartsWith("DeviceCommands 0.000 FC.DetectionChannel1." + property + " = ")).Split(' ')[4], System.Globalization.CultureInfo.InvariantCulture);
 
-        /// <summary>Job 5 in the preview: the peak start threshold's line, dragged up to 20 mAU, writes the channel's threshold;
+        /// <summary>In the preview, the peak start threshold's line, dragged up to 20 mAU, writes the channel's threshold;
         /// the drift compensation line (its own controller), dragged up to 20 mAU, its baseline offset.</summary>
         [Fact]
         public void DraggedLinesWriteTheChannelsValues()
