@@ -887,14 +887,14 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
         {
             // Subscribing on connect and unsubscribing on disconnect keeps OnSettingChanged
             // attached only to the value currently bound to the combo box.
-            var foo = (sender as PropertyStepComboBoxController).SymbolValue;
-            foo.PropertyChanged += OnSettingChanged;
+            var symbolValue = (sender as PropertyStepComboBoxController).SymbolValue;
+            symbolValue.PropertyChanged += OnSettingChanged;
         }
 
         private void ComboBoxController_PropertyStepDisconnecting(object sender, EventArgs e)
         {
-            var foo = (sender as PropertyStepComboBoxController).SymbolValue;
-            foo.PropertyChanged -= OnSettingChanged;
+            var symbolValue = (sender as PropertyStepComboBoxController).SymbolValue;
+            symbolValue.PropertyChanged -= OnSettingChanged;
         }
 
         private void OnSettingChanged(object sender, PropertyChangedEventArgs e)
