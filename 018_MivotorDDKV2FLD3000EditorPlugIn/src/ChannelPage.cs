@@ -736,12 +736,12 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
                 // If a controller has no numeric symbol value, the NullReferenceException is
                 // swallowed. Handlers after that point are then not attached, and the constraint
                 // error fields keep their old values.
-                var val = ((PropertyStepController)m_ResponseTimeController).SymbolValue as INumericSymbolValue;
-                ((ISymbolValue)val).OnValidation += ResponseTimePropertyValidating;
+                var val = m_ResponseTimeController.SymbolValue as INumericSymbolValue;
+                val.OnValidation += ResponseTimePropertyValidating;
                 m_ResponseTimeConstraintError = ((ISupportConstraintError)val).ConstraintError;
 
-                val = ((PropertyStepController)m_DcrController).SymbolValue as INumericSymbolValue;
-                ((ISymbolValue)val).OnValidation += DcrPropertyValidating;
+                val = m_DcrController.SymbolValue as INumericSymbolValue;
+                val.OnValidation += DcrPropertyValidating;
                 m_DcrConstraintError = ((ISupportConstraintError)val).ConstraintError;
             }
             catch (NullReferenceException)
@@ -752,11 +752,11 @@ namespace Mivotor.DDK.V2.FLD3000.EditorPlugIn
         {
             try
             {
-                var val = ((PropertyStepController)m_ResponseTimeController).SymbolValue as INumericSymbolValue;
-                ((ISymbolValue)val).OnValidation -= ResponseTimePropertyValidating;
+                var val = m_ResponseTimeController.SymbolValue as INumericSymbolValue;
+                val.OnValidation -= ResponseTimePropertyValidating;
 
-                val = ((PropertyStepController)m_DcrController).SymbolValue as INumericSymbolValue;
-                ((ISymbolValue)val).OnValidation -= DcrPropertyValidating;
+                val = m_DcrController.SymbolValue as INumericSymbolValue;
+                val.OnValidation -= DcrPropertyValidating;
             }
             catch (NullReferenceException)
             {
