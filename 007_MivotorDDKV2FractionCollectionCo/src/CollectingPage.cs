@@ -211,7 +211,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                 delayVolumeValue = FractionCollectionLogic.SafelyConvertToVolume(delayTimeValue, m_PumpFlow);
                 if (delayVolumeValue.HasValue)
                 {
-                    var delayVolumeSymbol = ((PropertyStepController)m_TextBoxDelayVolume.Controller).SymbolValue as INumericSymbolValue;
+                    var delayVolumeSymbol = m_TextBoxDelayVolume.Controller.SymbolValue as INumericSymbolValue;
                     var delayVolumeProperty = delayVolumeSymbol.Symbol as INumericProperty;
                     m_TextBoxDelayVolumeSimulation.Text = delayVolumeProperty.DataType.ToString(delayVolumeValue.Value, FormatInfo.DefaultFormat);
                 }
@@ -227,7 +227,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                 delayTimeValue = FractionCollectionLogic.SafelyConvertToTime(delayVolumeValue, m_PumpFlow);
                 if (delayTimeValue.HasValue)
                 {
-                    var delayTimeSymbol = ((PropertyStepController)m_TextBoxDelayTime.Controller).SymbolValue as INumericSymbolValue;
+                    var delayTimeSymbol = m_TextBoxDelayTime.Controller.SymbolValue as INumericSymbolValue;
                     var delayTimeProperty = delayTimeSymbol.Symbol as INumericProperty;
                     m_TextBoxDelayTimeSimulation.Text = delayTimeProperty.DataType.ToString(delayTimeValue.Value, FormatInfo.DefaultFormat);
                 }
@@ -459,7 +459,7 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
                 // about 5.96. It is reached only when the volume is zero or positive and the flow
                 // passed the IsSpecified check.
                 double autoCalculatedDelayTime = autoCalculatedDelayVolume / pumpFlow.Value / ConversionFactor;
-                var delayTimeSymbol = ((PropertyStepController)m_TextBoxDelayTime.Controller).SymbolValue as INumericSymbolValue;
+                var delayTimeSymbol = m_TextBoxDelayTime.Controller.SymbolValue as INumericSymbolValue;
                 var delayTimeProperty = delayTimeSymbol.Symbol as INumericProperty;
                 m_TextBoxDelayTimeSimulation.Text = delayTimeProperty.DataType.ToString(autoCalculatedDelayTime, FormatInfo.DefaultFormat);
             }
