@@ -80,7 +80,7 @@ namespace Mivotor.DDK.V2.QD4000.EditorPlugIn
             InitAutozero();
 
             m_ChannelControl.InitializeChannels(m_Page, m_EditMethod);
-            ((PropertyStepController)collectionRate.Controller).ShowHelpBubble = false;
+            collectionRate.Controller.ShowHelpBubble = false;
 
             INumericProperty dataCollRate = m_Page.Component.Symbol.Children["Data_Collection_Rate"] as INumericProperty;
 
