@@ -1,325 +1,385 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
-using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components;
+
+using Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Properties;
 using Mivotor.Chromeleon.DDK.V2.Symbols;
 using Mivotor.Chromeleon.DDK.V2.Symbols.Client;
 
 namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
 {
     /// <summary>
-    /// Flush settings read from the base method: the solvent composition with the lowest %A and how
-    /// long it is held, plus an editable flush duration.
+    /// Keeps solvent concentrations at 100 %. Writable solvents the user did not edit take base
+    /// method values, clipped so the total never exceeds 100, and the read-only solvent takes the
+    /// remainder.
     /// </summary>
-    public class FlushSystemSettings : SolventSettings
+    public abstract class SolventSettings
     {
-        private MethodTime m_MinATime;
-        private ISmartXParameterNode m_FlushDurationSettings;
-        private const double m_RampUpDownTimeMinutes = 0.5;
-        private const double m_FlushDurationDefaultMinutes = 5;
-        private const double m_FlushPercentBDefaultValue = 80.0;
-        private MethodTime m_FlushDuration;
-        private ITypeNumeric m_FlushDurationType;
-
-        /// <summary>
-        /// Creates a new instance of FlushSystemSettings and initializes settings for each solvent
-        /// </summary>
-        /// <param name="smartX">Reference to the SmartX interface</param>
-        /// <param name="deviceSymbol">ISymbol of the target device</param>
-        /// <exception cref="ArgumentNullException">If smartX or deviceSymbol is null.</exception>
-        public FlushSystemSettings(ISmartX smartX, ISymbol deviceSymbol)
-            : base(smartX, deviceSymbol, "Flush.")
+        protected SolventSettings(ISmartX smartX, ISymbol deviceSymbol, string settingsIdPrefix)
         {
-            if (smartX == null)
-            {
-                throw new ArgumentNullException("smartX");
-            }
-
             if (deviceSymbol == null)
-            {
                 throw new ArgumentNullException("deviceSymbol");
-            }
+            if (smartX == null)
+                throw new ArgumentNullException("smartX");
 
-            CreateSettings(smartX, deviceSymbol);
+            DeviceSymbol = deviceSymbol;
+            m_SmartX = smartX;
 
-            // Set help text for the %B/%D settings
-            foreach (SolventDescription description in SolventDescriptions)
+            // Descriptions and nodes must exist before Init, which sorts them and sizes the value
+            // arrays by their count.
+            CreateGenericSolventDescriptions(deviceSymbol, settingsIdPrefix);
+            Init();
+        }
+
+        private void Init()
+        {
+            // m_ReadValues and m_AutomaticValues are indexed by position in this sorted list, so
+            // the list must not be reordered after Init.
+            m_SolventDescriptions.Sort(SolventDescription.Compare);
+            foreach (var description in m_SolventDescriptions)
             {
-                // The format item is filled with the solvent symbol name, so each %B/%D node gets
-                // its own help text.
-                String helpText = String.Format(Properties.Resources.FlushEluentCompositionHelpText,
-                                                description.Symbol.Name);
-                description.SettingsNode.HelpText = helpText;
+                description.SettingsNode.Value.PropertyChanged += OnWritableValuePropertyChanged;
+                description.SettingsNode.OnUpdateValue += OnWritableNodeUpdateValue;
             }
-        }
+            if (m_ReadOnlySolvent != null && m_ReadOnlySolvent.SettingsNode != null)
+            {
+                m_ReadOnlySolvent.SettingsNode.OnUpdateValue += OnReadOnlyNodeUpdateValue;
+            }
 
-        public ISmartXValueNode FlushDurationSettings
-        {
-            get { return m_FlushDurationSettings; }
-        }
+            m_ReadValues = new double?[m_SolventDescriptions.Count];
+            m_AutomaticValues = new double[m_SolventDescriptions.Count];
 
-        public MethodTime RampUpDownTime
-        {
-            get { return MethodTime.FromMinutes(0.5); }
+            m_SmartX.PlugIn.BaseMethodChanged += OnBaseMethodChanged;
+
+            // HeadCount must be set before CreateConstraintChecker, which branches on it.
+            HeadCount = MethodSolventValueHelper.GetPumpHeadCount(DeviceSymbol);
+            CreateConstraintChecker();
         }
 
         /// <summary>
-        /// Ramp-up time plus ramp-down time plus the flush duration. For example, a 5 min flush
-        /// gives 0.5 + 0.5 + 5 = 6 min.
+        /// Creates a list of generic solvent descriptions based on
+        /// the data from the underlying ISymbol object
         /// </summary>
-        public MethodTime GetTotalRequiredTime()
+        private void CreateGenericSolventDescriptions(ISymbol deviceSymbol, string prefix)
         {
-            // Checked first because the duration is read through ValueAsDouble.Value below.
-            if (!AreAllValuesValid)
+            // Only writable solvents go into this list. The read-only solvent is kept apart in
+            // m_ReadOnlySolvent.
+            m_SolventDescriptions.AddRange(SolventDescription.CreateDescriptionsFromDevice(deviceSymbol, true));
+            foreach (SolventDescription description in m_SolventDescriptions)
             {
-                throw new InvalidOperationException("Not all values are valid");
+                description.SettingsNode = m_SmartX.Settings.CreateParameterNode(
+                    CreateSettingsId(deviceSymbol, description, prefix),
+                    MethodSolventValueHelper.GetSolventDisplayName(m_SmartX, description.Symbol),
+                    description.SolventProperty.DataType,
+                    0.0);
             }
 
-            double timeMinutes = 0.5 + 0.5 + m_FlushDurationSettings.ValueAsDouble.Value;
-            return MethodTime.FromMinutes(timeMinutes);
+            m_ReadOnlySolvent = SolventDescription.CreateReadyOnlyDescriptionFromDevice(DeviceSymbol);
+
+            m_ReadOnlySolvent.SettingsNode = m_SmartX.Settings.CreateParameterNode(
+                CreateSettingsId(deviceSymbol, m_ReadOnlySolvent, prefix),
+                MethodSolventValueHelper.GetSolventDisplayName(m_SmartX, m_ReadOnlySolvent.Symbol),
+                m_ReadOnlySolvent.SolventProperty.DataType,
+                0.0
+                );
+            // Display only. User edits are reverted in OnReadOnlyNodeUpdateValue.
+            m_ReadOnlySolvent.SettingsNode.IsReadyOnly = true;
         }
 
-        private bool AreAllValuesValid
+        private SettingsID CreateSettingsId(ISymbol deviceSymbol, SolventDescription desc, string prefix)
         {
-            get { return GetAllSettingsNodes().All(setting => setting.CanCreateSteps); }
-        }
-
-        /// <summary>
-        /// The solvent nodes come first and the duration node comes last. All of them must be able
-        /// to create steps for the values to count as valid.
-        /// </summary>
-        private IEnumerable<ISmartXSettingsNode> GetAllSettingsNodes()
-        {
-            foreach (SolventDescription solvent in SolventDescriptions)
-            {
-                yield return solvent.SettingsNode;
-            }
-
-            yield return m_FlushDurationSettings;
-        }
-
-        /// <summary>
-        /// Creates all smartX settings
-        /// </summary>
-        /// <param name="smartX">Reference to the SmartX interface</param>
-        /// <param name="deviceSymbol">ISymbol of the target device</param>
-        private void CreateSettings(ISmartX smartX, ISymbol deviceSymbol)
-        {
-            // The duration is limited to 0 to 1000 minutes and shown with 3 decimals.
-            // UpdateFlushDurationValue clips to this same type.
-            IRange<double> durationRange = smartX.Settings.CreateRange(0, 1000.0);
-            m_FlushDurationType = smartX.Settings.CreateNumericType(durationRange, 3, "min", null);
-            m_FlushDurationSettings = smartX.Settings.CreateParameterNode(
-                new SettingsID(deviceSymbol, "FlushSystemDuration"),
-                Properties.Resources.FlushSystemDurationDisplayName,
-                m_FlushDurationType,
-                FlushSystemSettings.m_FlushDurationDefaultMinutes);
-
-            m_FlushDurationSettings.IsAdvancedSetting = false;
-            m_FlushDurationSettings.OnUpdateValue += FlushDurationSettings_OnUpdateValue;
-            m_FlushDurationSettings.HelpText = Properties.Resources.FlushSystemDurationHelpText;
-        }
-
-        public override void AddSettingsNodesToParent(ISmartXSettingsNode parentNode)
-        {
-            base.AddSettingsNodesToParent(parentNode);
-            parentNode.Children.Add(m_FlushDurationSettings);
-        }
-
-        /// <summary>
-        /// m_FlushDuration is only meaningful after ReadValuesFromBaseMethod has run. Until then
-        /// the node falls back to the 5 min default with the Default state.
-        /// </summary>
-        private void FlushDurationSettings_OnUpdateValue(object sender, SmartXUpdateValueArgs e)
-        {
-            if (m_FlushDuration.Valid &&
-                m_FlushDuration != MethodTime.Zero)
-            {
-                UpdateFlushDurationValue(m_FlushDuration.Minutes, ValueState.BaseMethod);
-            }
+            // Without a prefix the id comes from the solvent property. With one it is device plus
+            // prefix and symbol name, e.g. prefix "P" and name "S1" give "PS1".
+            if (string.IsNullOrEmpty(prefix))
+                return new SettingsID(desc.SolventProperty);
             else
+                return new SettingsID(deviceSymbol, string.Format("{0}{1}", prefix, desc.Symbol.Name));
+        }
+
+        private void UpdateDisplayNames()
+        {
+            foreach (var description in SolventDescriptions)
             {
-                UpdateFlushDurationValue(FlushSystemSettings.m_FlushDurationDefaultMinutes, ValueState.Default);
+                description.SettingsNode.DisplayName = MethodSolventValueHelper.GetSolventDisplayName(m_SmartX, description.Symbol);
+            }
+        }
+
+        /// <summary>
+        /// Creates the constraint checker which checks whether the user modified solvent values are correct.
+        /// </summary>
+        private void CreateConstraintChecker()
+        {
+            // Only writable solvents are summed against 100.0. The read-only solvent is excluded
+            // because it takes the remainder.
+            MultiConstraintChecker compositeConstraintChecker = new MultiConstraintChecker(GetSolventSymbolValues());
+            compositeConstraintChecker.SetConstraint(
+                MultiConstraintChecker.SumIsLowerThanConstant(100.0),
+                Resources.SolventSumOutOfRange);
+
+            // With more than one pump head, a per-head check is chained after the sum check,
+            // linked in both directions.
+            if (HeadCount > 1)
+            {
+                PumpHeadConstraintChecker pumpHeadConstraintChecker = new PumpHeadConstraintChecker(
+                    m_SolventDescriptions, m_ReadOnlySolvent.Symbol, MethodSolventValueHelper.PumpHeadOfSolvent);
+                compositeConstraintChecker.NextConstraintChecker = pumpHeadConstraintChecker;
+                pumpHeadConstraintChecker.PreviousConstraintChecker = compositeConstraintChecker;
+            }
+        }
+
+        /// <summary>
+        /// Returns each head once, in the order first seen, for solvents above zero. Head 0 is
+        /// appended when the sum is below 100, e.g. 60 % on head 1 gives [1, 0].
+        /// </summary>
+        public IList<int> GetUsedPumpHeads()
+        {
+            List<int> usedPumpHeads = new List<int>();
+
+            double sum = 0;
+            foreach (SolventDescription desc in m_SolventDescriptions)
+            {
+                if (desc.SettingsNode != null)
+                {
+                    if (desc.SettingsNode.ValueAsDouble.HasValue)
+                    {
+                        if (desc.SettingsNode.ValueAsDouble.Value > 0)
+                        {
+                            int pumpHead = MethodSolventValueHelper.PumpHeadOfSolvent(desc.Symbol);
+                            if (!usedPumpHeads.Contains(pumpHead))
+                                usedPumpHeads.Add(pumpHead);
+
+                            sum += desc.SettingsNode.ValueAsDouble.Value;
+                        }
+                    }
+                }
             }
 
-            // Marked handled so the value written here is the one that is kept.
+            // Depending on the solvent concentration in percent:
+            // If the value is 100 percent: All solvents must have a non zero value. If not the additional solvent must be added automatically.
+            // If the value is less than 100 percent: The rest must be filled with the additional read only solvent.
+            // The read only solvent is always from pump head 0 (hardcoded in device)
+            if (sum < 100.0 && !usedPumpHeads.Contains(0))
+                usedPumpHeads.Add(0);
+
+            return usedPumpHeads;
+        }
+
+        /// <summary>
+        /// Gets all used solvent symbols independent from pump head.
+        /// </summary>
+        public IEnumerable<IStruct> GetUsedSolvents()
+        {
+            // Yields writable solvents above zero in sorted order, then the read-only solvent if
+            // they sum below 100, e.g. 70 and 20 yield both plus the read-only one at 10 %.
+            double sum = 0;
+            foreach (SolventDescription desc in m_SolventDescriptions)
+            {
+                if (desc.SettingsNode.ValueAsDouble.HasValue)
+                {
+                    if (desc.SettingsNode.ValueAsDouble.Value > 0)
+                    {
+                        sum += desc.SettingsNode.ValueAsDouble.Value;
+                        yield return desc.Symbol;
+                    }
+                }
+            }
+            if (sum < 100)
+                yield return m_ReadOnlySolvent.Symbol;
+        }
+
+        public int HeadCount { get; private set; }
+
+        public ISymbol DeviceSymbol { get; private set; }
+
+        /// <summary>
+        /// Adds the settings nodes managed by this instance to the settings tab node.
+        /// </summary>
+        /// <param name="parentNode">parent settings node to which all nodes are added</param>
+        public virtual void AddSettingsNodesToParent(ISmartXSettingsNode parentNode)
+        {
+            if (parentNode == null)
+                throw new ArgumentNullException("parentNode");
+
+            if (m_ReadOnlySolvent != null)
+                parentNode.Children.Add(m_ReadOnlySolvent.SettingsNode);
+            foreach (SolventDescription desc in m_SolventDescriptions)
+                parentNode.Children.Add(desc.SettingsNode);
+        }
+
+        public IList<SolventDescription> SolventDescriptions
+        {
+            get { return m_SolventDescriptions; }
+        }
+
+        #region event handling
+
+        private void OnBaseMethodChanged(object sender, SmartXMethodChangedArgs e)
+        {
+            // Clearing every slot first ensures a solvent absent from the new method reads as null
+            // instead of keeping the previous method's value.
+            for (int i = 0; i < m_ReadValues.Length; i++)
+            {
+                m_ReadValues[i] = null;
+            }
+
+            ReadValuesFromBaseMethod(m_ReadValues, e.Method);
+            UpdateAutomaticValues();
+            UpdateDisplayNames();
+        }
+
+        /// <summary>
+        /// Called if read only solvent is modified by the user.
+        /// </summary>
+        private void OnReadOnlyNodeUpdateValue(object sender, SmartXUpdateValueArgs e)
+        {
+            // revert modification in SmartX tab
+            UpdateReadyOnlyNode();
+            // Handled keeps the framework from applying the user's value after the revert.
             e.Handled = true;
         }
 
         /// <summary>
-        /// Rounds to the 3 decimals of the type and then clips to its range. For example, 1234.5675
-        /// becomes 1234.568 and is then clipped to 1000.
+        /// Called if one of the writable solvent values is modified by the user.
         /// </summary>
-        private void UpdateFlushDurationValue(double durationMinutes, ValueState newState)
+        private void OnWritableNodeUpdateValue(object sender, SmartXUpdateValueArgs e)
         {
-            double valueRounded = Math.Round(durationMinutes,
-                                             3,
-                                             MidpointRounding.AwayFromZero);
+            // The sender is matched by reference against each writable node. An unknown sender is
+            // ignored.
+            int index = m_SolventDescriptions.FindIndex(desc => desc.SettingsNode == sender);
+            if (index < 0)
+                return;
 
-            m_FlushDurationSettings.UpdateValue(Mivotor.Chromeleon.DDK.V2.Symbols.TypeHelper.TypeHelper.ClipValueToRange(m_FlushDurationType, valueRounded),
-                                                newState);
+            // Revert the modified value
+            ((ISmartXValueNode)sender).UpdateValue(m_AutomaticValues[index], ValueState.BaseMethod);
+            e.Handled = true;
         }
 
         /// <summary>
-        /// Only the length of a is compared, so extra entries in b are ignored. Null equals null,
-        /// but null never equals a number.
+        /// Automatic values needs to be updated if the user modifies
+        /// a values which is not set to Auto.
         /// </summary>
-        private static bool AreSolventsEqual(double?[] a, double?[] b)
+        private void OnWritableValuePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            for (int i = 0; i < a.Length; i++)
+            // Only changes to Value matter. Other property notifications are ignored.
+            if (e.PropertyName != "Value")
+                return;
+
+            // Precondition: the sender is the Value object of one of the writable nodes.
+            SolventDescription description = m_SolventDescriptions.Find(desc => desc.SettingsNode.Value == sender);
+            ISmartXValueNode node = description.SettingsNode;
+
+            // User-edited nodes keep their values. All other writable nodes get fresh automatic
+            // values, and the read-only node gets the remainder.
+            if (node.ValueModifiedByUser)
             {
-                if (i >= b.Length)
+                UpdateAutomaticValues();
+                for (int index = 0; index < m_SolventDescriptions.Count; index++)
                 {
-                    return false;
+                    ISmartXValueNode n = m_SolventDescriptions[index].SettingsNode;
+                    if (!n.ValueModifiedByUser)
+                        n.UpdateValue(m_AutomaticValues[index], ValueState.BaseMethod);
                 }
-
-                if (a[i] != b[i])
-                {
-                    return false;
-                }
+                UpdateReadyOnlyNode();
             }
-
-            return true;
         }
 
-        private static double? GetLastPropertyValue(ITimeStep timeStep, INumericProperty property)
-        {
-            ISymbolStep lastStep = timeStep.SymbolSteps.LastOrDefault(step => step.Symbol == property);
-            if (lastStep == null)
-            {
-                return null;
-            }
+        #endregion
 
-            return (lastStep as IPropertyStep).ValueExpression.ValueAsConstantDouble;
+        /// <summary>
+        /// Updates the value of the solvent setting node  which is not editable by the customer.
+        /// The missing concentration will be set automatically.
+        /// </summary>
+        private void UpdateReadyOnlyNode()
+        {
+            if (m_ReadOnlySolvent != null && m_ReadOnlySolvent.SettingsNode != null)
+                m_ReadOnlySolvent.SettingsNode.UpdateValue(m_ReadyOnlyValue, ValueState.BaseMethod);
         }
 
         /// <summary>
-        /// The enumerator yields each time step twice, first with its first solvent values and then
-        /// with its last ones.
+        /// Example: the user sets A=30, and B and C read 50 and 40. B gets 50 (sum 80), C is
+        /// clipped to 20 (sum 100), and the read-only solvent gets 0.
         /// </summary>
-        protected override void ReadValuesFromBaseMethod(double?[] readValues, IBaseMethod method)
+        private void UpdateAutomaticValues()
         {
-            // Traverse the full method to find the time and the solvent values
-            // of the step with the lowest %A, i.e. the used composition before
-            // ramping down the system.
-            double minAPercent = 100.0;
-            m_MinATime = new MethodTime();
-            bool hadRampdown = false;
-            m_FlushDuration = new MethodTime();
+            // Sum of all the values which have been modified by the user
+            double sum = m_SolventDescriptions.Where(desc => HasValidUserModifiedValue(desc)).Select(desc => desc.SettingsNode.ValueAsDouble.Value).Sum();
 
-            // Get % B/D values
-            foreach (TimestepSolventValues timestepValues in MethodSolventValueHelper.GetIncrementalSolventValues(method, SolventDescriptions))
+            m_AutomaticValues.Initialize();
+            for (int i = 0; i < m_SolventDescriptions.Count; ++i)
             {
-                // Initial steps hold the starting composition, not a flush step, so they are
-                // skipped.
-                if (timestepValues.TimeStep.Time.IsInitial)
+                if (m_SolventDescriptions[i].SettingsNode.ValueModifiedByUser)
                 {
                     continue;
                 }
-
-                // A step that keeps the lowest-%A composition extends the flush. The duration is
-                // measured from the first step with that composition.
-                if (hadRampdown && AreSolventsEqual(timestepValues.Values, readValues))
+                double? read = m_ReadValues[i];
+                // Filling runs in name order, so earlier solvents win when clipping. If user
+                // values alone exceed 100, every automatic value is 0.
+                if (sum > 100 || !read.HasValue)
+                    m_AutomaticValues[i] = 0;
+                else if (sum + read.Value > 100)
                 {
-                    m_FlushDuration = timestepValues.TimeStep.Time - m_MinATime;
-                    continue;
+                    m_AutomaticValues[i] = 100 - sum;
+                    sum = 100;
                 }
-
-                double? percentA = GetPercentA(timestepValues.Values);
-                
-                if (percentA.HasValue && percentA.Value < minAPercent)
+                else
                 {
-                    minAPercent = percentA.Value;
-                    m_MinATime = timestepValues.TimeStep.Time;
-                    // The enumerator reuses one array for every item, so the values must be copied
-                    // here rather than referenced.
-                    timestepValues.Values.CopyTo(readValues, 0);
-                    m_FlushDuration = MethodTime.Zero;
-                    hadRampdown = true;
-                    continue;
+                    m_AutomaticValues[i] = read.Value;
+                    sum += read.Value;
                 }
-
-                // Any other composition ends the flush hold, so later equal compositions no longer
-                // count toward it.
-                hadRampdown = false;
             }
 
-            // The lowest-%A composition is still held at the end of the method, so the flush lasts
-            // until the last time step.
-            if (hadRampdown)
-            {
-                // The flush got the last step
-                ITimeStep lastTimeStep = method.GetAllTimeSteps().LastOrDefault();
-                m_FlushDuration = lastTimeStep.Time - m_MinATime;
-            }
-
-            // If no hold was found, or it has zero length, the 5 min default is used.
-            if (!m_FlushDuration.Valid ||
-                m_FlushDuration.Minutes == 0.0)
-            {
-                m_FlushDuration = MethodTime.FromMinutes(FlushSystemSettings.m_FlushDurationDefaultMinutes);
-            }
+            // The remainder is never negative: user values above 100 give 0.
+            m_ReadyOnlyValue = sum >= 100 ? 0.0 : 100 - sum;
         }
 
         /// <summary>
-        /// %A is the remainder to 100 %. Missing values count as zero in the LINQ sum. For example,
-        /// B = 20 and D = 10 give A = 70.
+        /// Determines if the specified SolventDescription defines a valid user modified solvent value of all solvent properties.
         /// </summary>
-        private double? GetPercentA(double?[] values)
+        /// <returns>true if valid concentration value has been set by user, otherwise false</returns>
+        private static bool HasValidUserModifiedValue(SolventDescription desc)
         {
-            double? sum = values.Sum();
-            if (!sum.HasValue)
-            {
-                return null;
-            }
-
-            return 100.0 - sum.Value;
-        }
-    }
-
-    /// <summary>
-    /// Eluent composition settings taken from the start of the base method.
-    /// </summary>
-    public class ApplicationSolventSettings : SolventSettings
-    {
-        public ApplicationSolventSettings(ISmartX smartX, ISymbol deviceSymbol)
-            : base(smartX, deviceSymbol, null)
-        {
-            // Set help text for the %A/%B/%C/%D settings
-            foreach (SolventDescription description in SolventDescriptions)
-            {
-                String helpText = String.Format(Properties.Resources.EluentCompositionHelpText,
-                                                description.Symbol.Name);
-                description.SettingsNode.HelpText = helpText;
-            }
+            // User-edited nodes without a number do not count toward the user sum.
+            return desc.SettingsNode.ValueModifiedByUser && desc.SettingsNode.ValueAsDouble.HasValue;
         }
 
         /// <summary>
-        /// Values build up across the time steps. Reading stops at the first step that changes an
-        /// already read value, so readValues ends up with the composition in use before the first
-        /// change.
+        /// Gets all managed settings nodes.
         /// </summary>
-        protected override void ReadValuesFromBaseMethod(double?[] readValues, IBaseMethod method)
+        private IEnumerable<INumericSymbolValue> GetSolventSymbolValues()
         {
-            double?[] values = new double?[SolventDescriptions.Count];
-            foreach (ITimeStep timeStep in method.GetAllTimeSteps())
+            foreach (SolventDescription desc in m_SolventDescriptions)
             {
-                if (MethodSolventValueHelper.GetIncrementalSolventValues(timeStep, values, SolventDescriptions))
-                {
-                    for (int i = 0; i < SolventDescriptions.Count; i++)
-                    {
-                        // Do not overwrite values that are set already
-                        if (readValues[i].HasValue &&
-                            values[i].HasValue &&
-                            readValues[i].Value != values[i].Value)
-                        {
-                            return;
-                        }
-                    }
-
-                    values.CopyTo(readValues, 0);
-                }
+                // One entry per writable solvent, in sorted order. `as` gives null if a value is
+                // not numeric.
+                yield return desc.SettingsNode.Value as INumericSymbolValue;
             }
         }
+
+        #region abstract methods
+
+        /// <summary>
+        /// Derived classes are required to implement this method.
+        /// A new value can be read from the instrument method for every
+        /// solvent property.
+        /// </summary>
+        /// <param name="readValues">all read values based on the solvent property index</param>
+        /// <param name="method">method were the values are read from</param>
+        protected abstract void ReadValuesFromBaseMethod(double?[] readValues, IBaseMethod method);
+
+        #endregion
+
+        private List<SolventDescription> m_SolventDescriptions = new List<SolventDescription>();
+        /// <summary>
+        /// Values read from the base method; one value per solvent
+        /// </summary>
+        private double?[] m_ReadValues;
+
+        private double[] m_AutomaticValues;
+
+        private ISmartX m_SmartX;
+
+        private SolventDescription m_ReadOnlySolvent;
+        private double m_ReadyOnlyValue;
     }
 }
