@@ -351,7 +351,7 @@ namespace Mivotor.ELS2100Driver
 		{
 			bool bFound = false;	//  We need to check if the ELS must be in Standby mode
 			int Count = 0;		//	line
-			bool bInStandby = false;
+			bool bRunMode = false;
 			
 			// First pass: the program is checked only if it has a command step named "AcqOn". The
 			// scan stops at the first one. Count is the 1-based step number used in the trace.
@@ -376,16 +376,16 @@ namespace Mivotor.ELS2100Driver
 			if(!bFound)
 				return;
 			
-			bInStandby = false;
+			bRunMode = false;
 			// Standby is read from the program's precondition, not from the live property. Without
 			// a precondition value for Standby, the flag passed on stays false.
 			IIntPropertyValue StandbyPV = e.RunContext.Precondition(m_StandbyProperty.Owner as IDevice).PropertyValue(m_StandbyProperty) as IIntPropertyValue;
 			if (StandbyPV != null)
 			{	if (StandbyPV.Value == 0)
-					bInStandby = true;
+					bRunMode = true;
 			}
 
-			PreflightStateMachine PreflightSM = new PreflightStateMachine(this, bInStandby);
+			PreflightStateMachine PreflightSM = new PreflightStateMachine(this, bRunMode);
 			// Second pass: this stops at the first step for which DecodeAndRun reports something
 			// to do. Later steps are not examined.
 			foreach (IProgramStep s in e.RunContext.ProgramSteps)
