@@ -15,7 +15,7 @@ namespace Brimerel.TriPlus300HS.Device
         public TriPlus300HSStatusParameters()
         {
             // Fixed oven capacity; the collection length never changes after construction.
-            int count = 18;  // number of vials in the oven
+            int count = DriverConstants.MaxOvenPosition;  // number of vials in the oven
             VialInOven[] vialsInOven = new VialInOven[count];
             // The read-only wrapper shares the array, so vials stored into it below are visible
             // through VialInOven.

@@ -564,7 +564,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
         /// Assumes exactly 18 oven slots; the property array must hold at least 18 entries.
         /// </summary>
         private void SetRequiresUpdateFlagForVialsInOven(bool newValue) {
-            for (int i = 0; i < 18; i++) {
+            for (int i = 0; i < DriverConstants.MaxOvenPosition; i++) {
                 m_AllProperties.VialsInOvenProperties[i].UpdateStatus = newValue;
             }
         }
@@ -1224,7 +1224,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
             m_AllProperties.PiiTimeProperty.Update(e.StatusParameters.PiiTime);
 
             // Update Vials Status
-            for (int ovenPosition = 0; ovenPosition < 18; ovenPosition++) {
+            for (int ovenPosition = 0; ovenPosition < DriverConstants.MaxOvenPosition; ovenPosition++) {
                 var istatusUpdate = e.StatusParameters.VialInOven[ovenPosition];
                 var vialStatus = m_AllProperties.VialsInOvenProperties[ovenPosition];
                 PrintVialStatusUpdateToAuditTrail(vialStatus, istatusUpdate, ovenPosition, e.StatusParameters);
@@ -1471,7 +1471,7 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler {
 
             // With no autosampler and no demo mode, positions are limited to the 18 oven slots and
             // no tray description is built.
-            var vialsPerSlice = 18;
+            var vialsPerSlice = DriverConstants.MaxOvenPosition;
 
             using (var accessor = configuration.Lock) {
                 if (accessor.Parameters.SamplerType != ASSamplerType.None || accessor.Parameters.IsDemoModeActive) {
