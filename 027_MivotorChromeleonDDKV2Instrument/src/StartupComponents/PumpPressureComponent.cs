@@ -124,7 +124,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
 
             ValueConstraintChecker valueChecker = new ValueConstraintChecker(UpperLimitSettings, LowerLimitSettings);
 
-            ITypeNumeric lowerLimitType = ((IProperty)m_PressureLowerLimit).ValueType as ITypeNumeric;
+            ITypeNumeric lowerLimitType = m_PressureLowerLimit.ValueType as ITypeNumeric;
             // Converts the 5 bar gap into the lower limit's unit. For example, a property in psi
             // gets about 72.5 (5 × 14.5038).
             double limitDiff = Mivotor.Chromeleon.DDK.V2.Symbols.TypeHelper.TypeHelper.ConvertUnitOfConstant(lowerLimitType, "bar", m_PressureMinDiff, false);
@@ -138,7 +138,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
             // The lower limit written at start-up is 0, clipped into the property's range. If the
             // range minimum is above 0, that minimum is written instead. The entered value only
             // decides whether the step is created.
-            double lowerLimit = Mivotor.Chromeleon.DDK.V2.Symbols.TypeHelper.TypeHelper.ClipValueToRange(((IProperty)m_PressureLowerLimit).ValueType, 0d);
+            double lowerLimit = Mivotor.Chromeleon.DDK.V2.Symbols.TypeHelper.TypeHelper.ClipValueToRange(m_PressureLowerLimit.ValueType, 0d);
             // Lower Limit ValueTask, PrePurge, Begin
             ((ISmartXTaskCollection)Tasks).Add(new ConstantValueTask(() => LowerLimitSettings.CanCreateSteps,
                               m_PressureLowerLimit, lowerLimit, SmartStartupStage.PrePurge.ToString()), DeviceCategory.Pump);
