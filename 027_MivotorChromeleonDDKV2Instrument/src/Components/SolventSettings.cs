@@ -234,7 +234,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
         private void OnReadOnlyNodeUpdateValue(object sender, SmartXUpdateValueArgs e)
         {
             // revert modification in SmartX tab
-            UpdateReadyOnlyNode();
+            UpdateReadOnlyNode();
             // Handled keeps the framework from applying the user's value after the revert.
             e.Handled = true;
         }
@@ -280,7 +280,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
                     if (!n.ValueModifiedByUser)
                         n.UpdateValue(m_AutomaticValues[index], ValueState.BaseMethod);
                 }
-                UpdateReadyOnlyNode();
+                UpdateReadOnlyNode();
             }
         }
 
@@ -290,10 +290,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
         /// Updates the value of the solvent setting node  which is not editable by the customer.
         /// The missing concentration will be set automatically.
         /// </summary>
-        private void UpdateReadyOnlyNode()
+        private void UpdateReadOnlyNode()
         {
             if (m_ReadOnlySolvent != null && m_ReadOnlySolvent.SettingsNode != null)
-                m_ReadOnlySolvent.SettingsNode.UpdateValue(m_ReadyOnlyValue, ValueState.BaseMethod);
+                m_ReadOnlySolvent.SettingsNode.UpdateValue(m_ReadOnlyValue, ValueState.BaseMethod);
         }
 
         /// <summary>
@@ -330,7 +330,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
             }
 
             // The remainder is never negative: user values above 100 give 0.
-            m_ReadyOnlyValue = sum >= 100 ? 0.0 : 100 - sum;
+            m_ReadOnlyValue = sum >= 100 ? 0.0 : 100 - sum;
         }
 
         /// <summary>
@@ -380,6 +380,6 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.Components
         private ISmartX m_SmartX;
 
         private SolventDescription m_ReadOnlySolvent;
-        private double m_ReadyOnlyValue;
+        private double m_ReadOnlyValue;
     }
 }

@@ -59,7 +59,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
             foreach (var solventDesc in settings.SolventDescriptions)
             {
                 var solventValue = GetSolventValue(solventDesc.Symbol, newValues);
-                if (solventValue.Symbol != null && !solventValue.IsReadyOnly)
+                if (solventValue.Symbol != null && !solventValue.IsReadOnly)
                     solventValue.Value = solventDesc.SettingsNode.ValueAsDouble.Value;
             }
 
@@ -75,7 +75,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
             foreach (var solventDesc in settings.SolventDescriptions)
             {
                 var solventValue = GetSolventValue(solventDesc.Symbol, newValues);
-                if (solventValue.Symbol != null && !solventValue.IsReadyOnly)
+                if (solventValue.Symbol != null && !solventValue.IsReadOnly)
                     solventValue.Value = solventDesc.SettingsNode.ValueAsDouble.Value;
             }
 
@@ -95,7 +95,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
                 // A read-only solvent gets 0 here, but FixupReadOnlyValue then sets it to the
                 // remainder. With two used solvents, one of them read-only, the writable one gets
                 // 50 and the read-only one 100 - 50 = 50.
-                if (!solventValue.IsReadyOnly && usedSolvents.Contains(solventValue.Symbol))
+                if (!solventValue.IsReadOnly && usedSolvents.Contains(solventValue.Symbol))
                     solventValue.Value = percentage;
                 else
                     solventValue.Value = 0.0;
@@ -110,7 +110,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
             {
                 // Read-only solvents have no settable property, and null values mean "not set", so
                 // neither produces a step.
-                if (!solventValue.IsValid || solventValue.IsReadyOnly)
+                if (!solventValue.IsValid || solventValue.IsReadOnly)
                     continue;
 
                 if (solventValue.Value.HasValue)
@@ -166,10 +166,10 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
         {
             // Only the first read-only solvent gets the remainder. For example, writable solvents
             // at 30 and 50 leave 100 - 80 = 20 for it.
-            var solventDesc = values.FirstOrDefault(desc => desc.IsValid && desc.IsReadyOnly);
+            var solventDesc = values.FirstOrDefault(desc => desc.IsValid && desc.IsReadOnly);
             if (solventDesc != null && solventDesc.IsValid)
             {
-                var sum = values.Where(desc => desc.IsValid && !desc.IsReadyOnly).Sum(value => value.Value ?? 0.0);
+                var sum = values.Where(desc => desc.IsValid && !desc.IsReadOnly).Sum(value => value.Value ?? 0.0);
                 solventDesc.Value = 100 - sum;
             }
         }
@@ -220,7 +220,7 @@ namespace Mivotor.Chromeleon.DDK.V2.InstrumentMethodEditor.SmartX.StartupCompone
             /// A solvent counts as read-only when its default set property is not numeric. Its
             /// value is only ever derived as the remainder to 100 %.
             /// </summary>
-            public bool IsReadyOnly
+            public bool IsReadOnly
             {
                 get { return this.ValueProperty == null; }
             }
