@@ -209,7 +209,7 @@ namespace Mivotor.ChromatogramGenerator
         {
             m_Gamma = Gamma;
             // Centre, in milliseconds.
-            m_x0 = (double)Duration.TotalMilliseconds / 2;
+            m_x0 = Duration.TotalMilliseconds / 2;
         }
 
         public override double GetValue(TimeSpan CurrentTime, ref bool bValid)

@@ -197,7 +197,7 @@ namespace Mivotor.ELS2100Driver
 			// These are start values only. A_Connect overwrites the nominal, and the readback
 			// changes only through A_UpdateEvaporatorTemperature.
 			m_EvaporatorTemperatureNominal.Update(28);
-			m_EvaporatorTemperatureValue.Update((double)26.0);
+			m_EvaporatorTemperatureValue.Update(26.0);
 			
 			m_EvaporatorTemperatureNominal.OnSetProperty += On_EvaporatorTemperatureNominal;
 
@@ -215,7 +215,7 @@ namespace Mivotor.ELS2100Driver
 			m_NebulizerTemperatureStruct.DefaultSetProperty = m_NebulizerTemperatureNominal;
 			m_NebulizerTemperatureStruct.DefaultGetProperty = m_NebulizerTemperatureValue;
 			m_NebulizerTemperatureNominal.Update(28);
-			m_NebulizerTemperatureValue.Update((double)26.0);
+			m_NebulizerTemperatureValue.Update(26.0);
 			m_NebulizerTemperatureNominal.OnSetProperty += On_NebulizerTemperatureNominal;
 
 			//	Create struct CarrierFlow

@@ -84,7 +84,7 @@ namespace Mivotor.ELS2100Driver
                 // Interpolates from m_StartValue at the time the target was set, then clamps at
                 // the target. Example: start 10, velocity 2 per second, target 20 gives 16 after 3
                 // s and 20 from 5 s on.
-                double d = ((double)t.TotalSeconds * m_Velocity) + m_StartValue;
+                double d = (t.TotalSeconds * m_Velocity) + m_StartValue;
                 if (d > m_NominalValue)
                 {
                     m_CurrentValue = m_NominalValue;
@@ -98,7 +98,7 @@ namespace Mivotor.ELS2100Driver
             else
             {
                 TimeSpan t = DateTime.Now - m_NominalValueSetTime;
-                double d = m_StartValue - ((double)t.TotalSeconds * m_Velocity);
+                double d = m_StartValue - (t.TotalSeconds * m_Velocity);
                 if (d < m_NominalValue)
                 {
                     m_CurrentValue = m_NominalValue;
