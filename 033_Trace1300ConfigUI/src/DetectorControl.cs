@@ -282,7 +282,7 @@ namespace Trace1300.ConfigUI
             // installed.
             labelType.Enabled = comboBoxType.Enabled = m_ConfigUi.EnableDeviceTypeControls && isUsed;
 
-            // ED-27147: fix for temperature ranges
+            // Fix for temperature ranges
             bool enable = (configTemplate != null) && (configTemplate.TemperatureConfig != null);
             numericUpDownMaximumTemperature.Visible = numericUpDownMinimumTemperature.Visible = labelRangeMinimumTemperature.Visible = labelRangeMaximumTemperature.Visible = labelMinimumTemperature.Visible = labelMaximumTemperature.Visible = enable;
             labelMaximumTemperature.Enabled = labelRangeMaximumTemperature.Enabled = labelMinimumTemperature.Enabled = labelRangeMinimumTemperature.Enabled = numericUpDownMaximumTemperature.Enabled = numericUpDownMinimumTemperature.Enabled = isUsed;
@@ -306,7 +306,7 @@ namespace Trace1300.ConfigUI
             labelRangeMaximumFuelFlow.Visible = numericUpDownMaximumFuelFlow.Visible = labelMaximumFuelFlow.Visible = enableFuelFlow;
             labelMaximumFuelFlow.Enabled = labelRangeMaximumFuelFlow.Enabled = numericUpDownMaximumFuelFlow.Enabled = isUsed;
 
-            // ED-14160: Can select gas used for makeup, fuel, util
+            // Can select gas used for makeup, fuel, util
             labelMakeupGas.Visible = comboBoxMakeupGasType.Visible = enableMakeupFlow &&
                 (configTemplate.SupportedMakeUpFlowGasTypes != null) && (configTemplate.SupportedMakeUpFlowGasTypes.Length > 1);
             labelMakeupGas.Enabled = comboBoxMakeupGasType.Enabled = isUsed;
@@ -317,7 +317,7 @@ namespace Trace1300.ConfigUI
                 (configTemplate.SupportedFuelFlowGasTypes != null) && (configTemplate.SupportedFuelFlowGasTypes.Length > 1);
             labelFuelGas.Enabled = comboBoxFuelGasType.Enabled = isUsed;
 
-            // ED-15454: support multiple ADC full scales
+            // Support multiple ADC full scales
             labelAdcFullScale.Visible = comboBoxAdcFullScale.Visible = (gdiConfigTemplate != null) &&
                 (gdiConfigTemplate.SupportedAdcFullScales != null) && (gdiConfigTemplate.SupportedAdcFullScales.Length > 1);
             labelAdcFullScale.Enabled = comboBoxAdcFullScale.Enabled = isUsed;
@@ -412,7 +412,7 @@ namespace Trace1300.ConfigUI
                 if ((config.UpperLimit > template.RangeLabelUpperLimitUser) ||
                     (config.UpperLimit < template.RangeLabelLowerLimitUser)) 
                 {
-                    // ED-23415: User selected max chamber temperature appears as 450 degC upon 
+                    // User selected max chamber temperature appears as 450 degC upon 
                     // continuing to machine configuration page 2
                     config.UpperLimit = template.RangeLabelUpperLimitUser;            
                 }                  

@@ -46,7 +46,7 @@ namespace Trace1300.ConfigUI
             m_detType = detType;
             this.InitializeComponent();
 
-            // Add event handler - bugfix issue 73760 Empty NumericUpDown control allows invalid input
+            // Add event handler: an empty NumericUpDown control allows invalid input
             this.Closing += new CancelEventHandler(OnFormClosing);
             this.numericUpDownFactor.Leave += new EventHandler(OnNumericUpDownLeavePreventEmpty);
             this.numericUpDownOffset.Leave += new EventHandler(OnNumericUpDownLeavePreventEmpty);
