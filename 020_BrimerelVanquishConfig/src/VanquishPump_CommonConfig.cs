@@ -1738,7 +1738,7 @@ namespace Brimerel.Vanquish.Config
         /// </summary>
         private void coBo_DeviceType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // VPMP-10307 do some error handling at this place
+            // Do some error handling at this place
             try
             {
 
@@ -2079,7 +2079,7 @@ namespace Brimerel.Vanquish.Config
         }
 
 
-        // VPMP-11584 necessary to have access to function above (inside VPUMP Config) from outside to
+        // Necessary to have access to function above (inside VPUMP Config) from outside to
         // get an actual configuration in a simple way - also introduced a parameter since properties might
         // already have been read
         internal class VPUMPActConfiguration
