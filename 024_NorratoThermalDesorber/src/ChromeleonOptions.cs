@@ -106,9 +106,9 @@ namespace Norrato.ThermalDesorber
             var list = new List<KeyValuePair<T, String>>();
             if (dataSource != null)
             {
-                foreach (var value1 in dataSource)
+                foreach (var value in dataSource)
                 {
-                    list.Add(new KeyValuePair<T, String>(value1, keyToValue(value1)));
+                    list.Add(new KeyValuePair<T, String>(value, keyToValue(value)));
                 }
             }
             combo.DataSource = new BindingSource(list, null);
@@ -154,36 +154,36 @@ namespace Norrato.ThermalDesorber
 
         private void EnableDisableControls()
         {
-            Boolean hasvalue1 = m_TDSetup.ConfigurationVariables.ContainsKey(LoadTemp), hasvalue2 = m_TDSetup.ConfigurationVariables.ContainsKey(UltrAUnloadTemp);
-            groupBoxLoadTemperature.Visible = groupBoxLoadTemperature.Enabled = hasvalue1 || hasvalue2;
-            numericUpDownLoadTemperature.Visible = numericUpDownLoadTemperature.Enabled = hasvalue1;
-            numericUpDownUnloadTemperature.Visible = numericUpDownUnloadTemperature.Enabled = hasvalue2;
+            Boolean hasLoadTemp = m_TDSetup.ConfigurationVariables.ContainsKey(LoadTemp), hasUnloadTemp = m_TDSetup.ConfigurationVariables.ContainsKey(UltrAUnloadTemp);
+            groupBoxLoadTemperature.Visible = groupBoxLoadTemperature.Enabled = hasLoadTemp || hasUnloadTemp;
+            numericUpDownLoadTemperature.Visible = numericUpDownLoadTemperature.Enabled = hasLoadTemp;
+            numericUpDownUnloadTemperature.Visible = numericUpDownUnloadTemperature.Enabled = hasUnloadTemp;
             groupBoxDebugOptions.Visible = groupBoxDebugOptions.Enabled = m_DebugMode;
             checkBoxEnableLogging.Visible = checkBoxEnableLogging.Enabled = m_DebugMode;
         }
 
         internal String ValidateDeviceName()
         {
-            var s = String.Empty;
+            var error = String.Empty;
             // Needs one or more word characters: "TD_1" passes, "TD 1" and "TD-1" fail. An empty
             // return string means the name is valid.
             var regex = new Regex(@"^[\w]{1,}$");
             if (string.IsNullOrEmpty(textBoxDeviceName.Text))
             {
-                s = Resources.ERR_ModuleMustHaveName;
+                error = Resources.ERR_ModuleMustHaveName;
             }
             else if (!regex.IsMatch(textBoxDeviceName.Text))
             {
-                s = Resources.ERR_NameInvalid;
+                error = Resources.ERR_NameInvalid;
             }
             // Cleared first so an error from an earlier keystroke disappears once the name is
             // valid.
             errorProvider1.Clear();
-            if (!string.IsNullOrEmpty(s))
+            if (!string.IsNullOrEmpty(error))
             {
-                errorProvider1.SetError(textBoxDeviceName, s);
+                errorProvider1.SetError(textBoxDeviceName, error);
             }
-            return s;
+            return error;
         }
     }
 }

@@ -115,40 +115,39 @@ namespace Norrato.ThermalDesorber
             using (var tdsetup = (NewInstrumentSetup)BonanzaTDInstrument.InstrumentConnectionSetup(null, m_Cfg.BonanzaInstrumentConfig, configValues))
             {
                 tdsetup.Dock = DockStyle.Fill;
-                var button1 = tdsetup.btnOK;
-                var button2 = tdsetup.btnCancel;
+                var buttonSetupOk = tdsetup.btnOK;
+                var buttonCancel = tdsetup.btnCancel;
                 // The setup's own OK is hidden and disabled, so the dialog can only be confirmed
                 // through OnButtonOkClick, which validates the device name.
-                button1.Enabled = false;
-                button1.Visible = false;
+                buttonSetupOk.Enabled = false;
+                buttonSetupOk.Visible = false;
 
                 // This button shows "OK" and confirms, and sits one button spacing left of the old
                 // OK. For example, with the old OK at X=300 and Cancel at X=400, it goes to 200.
-                var newButtonHelp = new Button();
-                newButtonHelp.Location = new Point(button1.Location.X - (button2.Location.X - button1.Location.X), button1.Location.Y);
-                newButtonHelp.Size = button1.Size;
-                newButtonHelp.TabStop = button1.TabStop;
-                newButtonHelp.TabIndex = button2.TabIndex;
-                newButtonHelp.Text = global::Norrato.ThermalDesorber.Properties.Resources.OK;
-                newButtonHelp.Anchor = button1.Anchor;
-                var buttonHelp = newButtonHelp;
-                tdsetup.Controls.Add(buttonHelp);
-                buttonHelp.Click += OnButtonOkClick;
+                var buttonOk = new Button();
+                buttonOk.Location = new Point(buttonSetupOk.Location.X - (buttonCancel.Location.X - buttonSetupOk.Location.X), buttonSetupOk.Location.Y);
+                buttonOk.Size = buttonSetupOk.Size;
+                buttonOk.TabStop = buttonSetupOk.TabStop;
+                buttonOk.TabIndex = buttonCancel.TabIndex;
+                buttonOk.Text = global::Norrato.ThermalDesorber.Properties.Resources.OK;
+                buttonOk.Anchor = buttonSetupOk.Anchor;
+                tdsetup.Controls.Add(buttonOk);
+                buttonOk.Click += OnButtonOkClick;
 
                 // This button shows "Help" and opens help, taking Cancel's old slot. Cancel then
                 // moves into the old OK slot, giving OK, Cancel, Help from left to right.
-                var buttonOK = new Button();
-                buttonOK.Location = button2.Location;
-                buttonOK.Size = button2.Size;
-                buttonOK.TabStop = button2.TabStop;
-                buttonOK.TabIndex = button2.TabIndex + 1;
-                buttonOK.Text = global::Norrato.ThermalDesorber.Properties.Resources.Help;
-                buttonOK.Anchor = button2.Anchor;
-                tdsetup.Controls.Add(buttonOK);
-                buttonOK.Click += OnButtonHelpClick;
+                var buttonHelp = new Button();
+                buttonHelp.Location = buttonCancel.Location;
+                buttonHelp.Size = buttonCancel.Size;
+                buttonHelp.TabStop = buttonCancel.TabStop;
+                buttonHelp.TabIndex = buttonCancel.TabIndex + 1;
+                buttonHelp.Text = global::Norrato.ThermalDesorber.Properties.Resources.Help;
+                buttonHelp.Anchor = buttonCancel.Anchor;
+                tdsetup.Controls.Add(buttonHelp);
+                buttonHelp.Click += OnButtonHelpClick;
 
-                button2.Location = button1.Location;
-                button2.TabIndex = button1.TabIndex;
+                buttonCancel.Location = buttonSetupOk.Location;
+                buttonCancel.TabIndex = buttonSetupOk.TabIndex;
 
                 // The setup control must contain a TabControl named "tabOptions"; otherwise the
                 // cast gives null and the next Add fails.
@@ -322,7 +321,7 @@ namespace Norrato.ThermalDesorber
         /// </summary>
         private string[] GetUsedComPorts(NewInstrumentSetup tdsetup)
         {
-            var ushortList = new HashSet<string>();
+            var comPorts = new HashSet<string>();
 
             foreach (var configVar in tdsetup.ConfigurationVariables)
             {
@@ -335,18 +334,18 @@ namespace Norrato.ThermalDesorber
                 tdsetup.ConfigurationVariableDescription(configVar.Key, ref description, ref units, ref type, ref minimum, ref maximum, ref values);
                 if (type == typeof(NewInstrumentSetup.COMPort))
                 {
-                    ushortList.Add(configVar.Value);
+                    comPorts.Add(configVar.Value);
                 }
             }
 
             // A set holding only "Simulate" means no real port, so null is returned and
             // ConnectInfo becomes null. An empty set yields an empty array instead.
-            if (ushortList.Count == 1 && ushortList.Contains("Simulate"))
+            if (comPorts.Count == 1 && comPorts.Contains("Simulate"))
             {
                 return null;
             }
 
-            return ushortList.ToArray();
+            return comPorts.ToArray();
         }
 
         private IInstrumentInfo m_InstrumentInfo;
