@@ -234,7 +234,7 @@ namespace Brimerel.LegacyMSConfig
 
             if (comboBoxDeviceType.Items.Count >= 1)
             {
-                // Raises comboBox1_SelectedIndexChanged, which asks the host whether this type is
+                // Raises comboBoxDeviceType_SelectedIndexChanged, which asks the host whether this type is
                 // used in XCalibur.
                 comboBoxDeviceType.SelectedIndex = activeIndex;
             }
@@ -544,14 +544,14 @@ namespace Brimerel.LegacyMSConfig
             Close();
         }
 
-        private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void comboBoxDeviceType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            string machineName = string.Empty;
+            string answer = string.Empty;
             string MSType = (comboBoxDeviceType.SelectedItem != null ? ((ComboboxItem)comboBoxDeviceType.SelectedItem).Value : string.Empty);
             // The query has the form "IsUsedInXCalibur#<type>#". A reply of exactly "True"
             // disables the XCalibur checkbox.
-            m_SendReceive.SendReceive("IsUsedInXCalibur#" + MSType + "#", out machineName);
-            bool usedInXCalibur = machineName == "True";
+            m_SendReceive.SendReceive("IsUsedInXCalibur#" + MSType + "#", out answer);
+            bool usedInXCalibur = answer == "True";
             m_UsedInXCalibur = usedInXCalibur;
             checkBoxXCalibur.Enabled = !usedInXCalibur;
         }
@@ -792,7 +792,7 @@ namespace Brimerel.LegacyMSConfig
             resources.GetString("comboBoxDeviceType.Items2")});
             resources.ApplyResources(this.comboBoxDeviceType, "comboBoxDeviceType");
             this.comboBoxDeviceType.Name = "comboBoxDeviceType";
-            this.comboBoxDeviceType.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+            this.comboBoxDeviceType.SelectedIndexChanged += new System.EventHandler(this.comboBoxDeviceType_SelectedIndexChanged);
             // 
             // textBox_DeviceName
             // 
