@@ -328,21 +328,21 @@ namespace Brimerel.LegacyMSConfig
         private Dictionary<string, string> GetInstalledMSTypes()
         {
             Dictionary<string, string> msTypes = new Dictionary<string, string>();
-            using (RegistryKey lamsdks = Registry.LocalMachine.OpenSubKey(REG_KEY_INSTALLED_DEVICES))
+            using (RegistryKey devicesKey = Registry.LocalMachine.OpenSubKey(REG_KEY_INSTALLED_DEVICES))
             {
-                if (lamsdks == null)
+                if (devicesKey == null)
                 {
                     return msTypes;
                 }
-                foreach (string msDeviceDriver in lamsdks.GetSubKeyNames())
+                foreach (string msDeviceDriver in devicesKey.GetSubKeyNames())
                 {
-                    using (RegistryKey lamsdk = lamsdks.OpenSubKey(msDeviceDriver))
+                    using (RegistryKey deviceKey = devicesKey.OpenSubKey(msDeviceDriver))
                     {
-                        string cfgFileName = (string)lamsdk.GetValue(REG_KEY_CFG_FILENAME, string.Empty);
-                        string cfgClassName = (string)lamsdk.GetValue(REG_KEY_CFG_CLASSNAME, string.Empty);
-                        string description = (string)lamsdk.GetValue(REG_KEY_DESCRIPTION, string.Empty);
+                        string cfgFileName = (string)deviceKey.GetValue(REG_KEY_CFG_FILENAME, string.Empty);
+                        string cfgClassName = (string)deviceKey.GetValue(REG_KEY_CFG_CLASSNAME, string.Empty);
+                        string description = (string)deviceKey.GetValue(REG_KEY_DESCRIPTION, string.Empty);
 
-                        string isvirtualDevice = (string)lamsdk.GetValue(REG_KEY_VIR_DEV, string.Empty);
+                        string isvirtualDevice = (string)deviceKey.GetValue(REG_KEY_VIR_DEV, string.Empty);
 
                         if (!string.IsNullOrEmpty(isvirtualDevice))
                         {
