@@ -92,9 +92,9 @@ namespace GC7890ConfigHelper
 
             foreach( XmlNode upd in updateNodes)
             {
-                string strMode1=upd.SelectSingleNode("@Mode").InnerText;
+                string strMode=upd.SelectSingleNode("@Mode").InnerText;
                 
-                switch (strMode1)
+                switch (strMode)
                 {
                     // For each node matched by ParentNode, copies the Data children in after the
                     // InsertAfter node. If InsertAfter matches nothing, the copy goes first among

@@ -130,9 +130,9 @@ namespace XmlTools
 				return false;
 			}
 
-			var myWords = sAttributeValue.Split('|');
+			var initialisationTypes = sAttributeValue.Split('|');
 
-			return Array.Exists(myWords, item => item == sInitialisationType);
+			return Array.Exists(initialisationTypes, item => item == sInitialisationType);
 		}
 
 		/// <summary>
