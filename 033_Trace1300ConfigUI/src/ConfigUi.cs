@@ -124,8 +124,7 @@ namespace Trace1300.ConfigUI
 
         internal bool SupportsGcModel
         {
-            // This uses the same version threshold as MinimumCfgVersionForEntryLevelGc.
-            get { return this.Config.ConfigVersion >= 4; }
+            get { return this.Config.ConfigVersion >= MinimumCfgVersionForEntryLevelGc; }
         }
 
         /// <summary>
