@@ -161,35 +161,35 @@ namespace Brimerel.Vanquish.TCC.Config
             }
 
             //// create a node for each connection
-            ConnectionCfg[] newConnections = this.Driver.Connections;
+            ConnectionCfg[] oldConnections = this.Driver.Connections;
             // Every per-module array is replaced. Slots beyond the copied part stay null until the
             // loops below fill them.
             this.Driver.Connections = new ConnectionCfg[moduleCount];
-            System.Array.Copy(newConnections, this.Driver.Connections, copyCount);
+            System.Array.Copy(oldConnections, this.Driver.Connections, copyCount);
 
-            TemperatureModuleCfg[] newTempModules = this.Driver.TemperatureModules;
+            TemperatureModuleCfg[] oldTempModules = this.Driver.TemperatureModules;
             // The arrays hold one block per module in module order. Module m's temperature
             // channels sit at m*4 to m*4+3. For example, 3 modules give 12 channels, 12 columns, 6
             // valves and 12 signals. Old arrays shorter than copyCount blocks make Array.Copy
             // throw.
             this.Driver.TemperatureModules = new TemperatureModuleCfg[moduleCount * ConfigurationData.TempCfgPerModule];
-            System.Array.Copy(newTempModules, this.Driver.TemperatureModules, copyCount * ConfigurationData.TempCfgPerModule);
+            System.Array.Copy(oldTempModules, this.Driver.TemperatureModules, copyCount * ConfigurationData.TempCfgPerModule);
 
-            ColumnCfg[] newColumns = this.Driver.Columns;
+            ColumnCfg[] oldColumns = this.Driver.Columns;
             this.Driver.Columns = new ColumnCfg[moduleCount * columnCountPerModule];
-            System.Array.Copy(newColumns, this.Driver.Columns, copyCount * columnCountPerModule);
+            System.Array.Copy(oldColumns, this.Driver.Columns, copyCount * columnCountPerModule);
 
-            ValveCfg[] newValves = this.Driver.Valves;
+            ValveCfg[] oldValves = this.Driver.Valves;
             this.Driver.Valves = new ValveCfg[moduleCount * prehCountPerModule];
-            System.Array.Copy(newValves, this.Driver.Valves, copyCount * prehCountPerModule);
+            System.Array.Copy(oldValves, this.Driver.Valves, copyCount * prehCountPerModule);
 
-            SignalCfg[] newSignals = this.Driver.Signals;
+            SignalCfg[] oldSignals = this.Driver.Signals;
             this.Driver.Signals = new SignalCfg[moduleCount * ConfigurationData.TempCfgPerModule];
-            System.Array.Copy(newSignals, this.Driver.Signals, copyCount * ConfigurationData.TempCfgPerModule);
+            System.Array.Copy(oldSignals, this.Driver.Signals, copyCount * ConfigurationData.TempCfgPerModule);
 
             // Shrinking drops the trailing modules as they are. A count of zero empties every
             // array.
-            if (moduleCount < newConnections.Length)
+            if (moduleCount < oldConnections.Length)
             {
                 // Back to a single module: names lose their module number. Internal names keep the
                 // "0:" prefix, and valve names are not touched.
@@ -216,7 +216,7 @@ namespace Brimerel.Vanquish.TCC.Config
 
             // Each new module is cloned from the entries of module 0 (the first block), not from
             // the last existing module.
-            for (int module = newConnections.Length; module < moduleCount; module++)
+            for (int module = oldConnections.Length; module < moduleCount; module++)
             {
                 //// create the connections
                 this.Driver.Connections[module] = new ConnectionCfg(
@@ -277,7 +277,7 @@ namespace Brimerel.Vanquish.TCC.Config
             // Growing from a single module numbers module 0's names, e.g. "CC" becomes "CC1" and
             // "Column_A" becomes "Column_A1". Growing from two or more leaves module 0's names
             // alone.
-            if (newConnections.Length == 1)
+            if (oldConnections.Length == 1)
             {
                 for (int i = 0; i < ConfigurationData.TempCfgPerModule; i++)
                 {
