@@ -11,7 +11,7 @@ using XSample = BrimerelFisher.Foundation.IO.SampleType;
 
 namespace XcaliburImportPlugin.Tests
 {
-    /// <summary>One test per job of issue 16, through the importers as the host calls them.</summary>
+    /// <summary>One test per job, through the importers as the host calls them.</summary>
     public class JobTests
     {
         [Fact]
