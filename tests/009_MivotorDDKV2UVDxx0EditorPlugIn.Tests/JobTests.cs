@@ -8,7 +8,7 @@ using Xunit;
 
 namespace UVDxx0.EditorPlugIn.Tests
 {
-    /// <summary>One test per job of issue 19, through the plug-in as the host starts it.</summary>
+    /// <summary>One test per job, through the plug-in as the host starts it.</summary>
     public class JobTests
     {
         [Fact]
