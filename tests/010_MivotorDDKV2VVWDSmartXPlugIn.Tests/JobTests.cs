@@ -4,7 +4,7 @@ using Xunit;
 
 namespace VVWD.SmartXPlugIn.Tests
 {
-    /// <summary>One test per job of issue 40, through the plug-in as the smartx start runs it on the sample.</summary>
+    /// <summary>One test per job, through the plug-in as the smartx start runs it on the sample.</summary>
     public class JobTests
     {
         private const SmartXMethodType Startup = SmartXMethodType.Startup;
