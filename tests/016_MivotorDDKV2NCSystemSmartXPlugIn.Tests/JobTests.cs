@@ -4,7 +4,7 @@ using Xunit;
 
 namespace NC_System.SmartXPlugIn.Tests
 {
-    /// <summary>One test per job of issue 41, through the plug-in as the smartx start runs it on the samples.</summary>
+    /// <summary>One test per job, through the plug-in as the smartx start runs it on the samples.</summary>
     public class JobTests
     {
         private const SmartXMethodType Startup = SmartXMethodType.Startup;
