@@ -7,7 +7,7 @@ using Xunit;
 
 namespace SurveyorPDA.EditorPlugIn.Tests
 {
-    /// <summary>One test per job of issue 23, through the plug-in as the host starts it.</summary>
+    /// <summary>One test per job, through the plug-in as the host starts it.</summary>
     public class JobTests
     {
         [Fact]
