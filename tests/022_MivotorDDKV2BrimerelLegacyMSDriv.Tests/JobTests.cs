@@ -9,7 +9,7 @@ using Xunit;
 
 namespace LegacyMSDriver.EditorPlugIn.Tests
 {
-    /// <summary>One test per job of issue 24 that runs without the vendor's COM editor, through the plug-in as the host starts it.</summary>
+    /// <summary>One test per job that runs without the vendor's COM editor, through the plug-in as the host starts it.</summary>
     public class JobTests
     {
         [Fact]
