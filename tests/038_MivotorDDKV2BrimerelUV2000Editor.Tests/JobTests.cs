@@ -6,7 +6,7 @@ using Xunit;
 
 namespace UV2000.EditorPlugIn.Tests
 {
-    /// <summary>One test per job of issue 35, through the plug-in as the host starts it.</summary>
+    /// <summary>One test per job, through the plug-in as the host starts it.</summary>
     public class JobTests
     {
         [Fact]
