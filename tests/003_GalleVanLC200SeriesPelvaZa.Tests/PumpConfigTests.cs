@@ -72,7 +72,7 @@ namespace PelvaZa.Tests
 
 
         [Fact]
-        public void Job1_LoadFillsTheControlsThatOkWritesBack()
+        public void LoadFillsTheControlsThatOkWritesBack()
         {
             IConfigurationPlugin plugin = Open(Sample, new Replies(), "ok");
             Assert.Equal("Pump", Node(plugin.Configuration, "Device/Parameter[@name=\"Device Name\"]"));
@@ -81,7 +81,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job1_LoadThrowsOnAMissingNodeOrADemoModeThatIsNoBool()
+        public void LoadThrowsOnAMissingNodeOrADemoModeThatIsNoBool()
         {
             IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
             Assert.Throws<FormatException>(() => plugin.Configuration = Set(Sample, "Parameter[@name=\"Demo Mode\"]", "1"));
@@ -89,7 +89,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job2_OkSavesTheEditsAndTheTypeByItsNameSoThatAReloadKeepsIt()
+        public void OkSavesTheEditsAndTheTypeByItsNameSoThatAReloadKeepsIt()
         {
             var exchange = new Replies { Debug = true };
             IConfigurationPlugin plugin = Open(Sample, exchange, "textBoxDeviceName=PumpA", "checkBoxDemoMode=True", "m_coboType=Quaternary", "checkBoxMicroPump=True", "ok");
@@ -104,7 +104,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job2_MissingModuleAndMicroNodesAreAddedForTheNextSession()
+        public void MissingModuleAndMicroNodesAreAddedForTheNextSession()
         {
             string xml = Sample.Replace("<Parameter name=\"Module\" Description=\"Specifies the type of the pump\">Binary</Parameter>", "").Replace("<IsMicroPump>False</IsMicroPump>", "");
             IConfigurationPlugin plugin = Open(xml, new Replies(), "ok");
@@ -113,7 +113,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job3_TheStoredPortIsPreselectedElseTheFirstAndDemoModeDisablesTheList()
+        public void TheStoredPortIsPreselectedElseTheFirstAndDemoModeDisablesTheList()
         {
             string port = "Communication/Parameter[@name=\"Port\"]";
             Assert.Equal("COM3", Node(Open(Set(Sample, port, "COM3"), new Replies(), "ok").Configuration, port));
@@ -126,7 +126,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job4_LimitsAreValidatedInTheirRangeAndConvertedWithTheUnit()
+        public void LimitsAreValidatedInTheirRangeAndConvertedWithTheUnit()
         {
             string printed = ConsoleOutput.Of(() =>
             {
@@ -143,7 +143,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job4_AFlowUnitChangeKeepsTheRangeInItsRangeUnit()
+        public void AFlowUnitChangeKeepsTheRangeInItsRangeUnit()
         {
             // ul/min shows the range as 0..10000, doubled 0..20000; the XML keeps 10 ml/min as the single range.
             IConfigurationPlugin plugin = Open(Sample, new Replies { Debug = true }, "tab=Limits", "cboFlowUnit=ul/min", "checkBoxDoubleFlow=True", "ok");
@@ -154,7 +154,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job4_AConfigurationStoredInUlPerMinChecksItsRangeInUlPerMinOnEveryLoad()
+        public void AConfigurationStoredInUlPerMinChecksItsRangeInUlPerMinOnEveryLoad()
         {
             // Stored doubled in ul/min: the range 7 ml/min allows up to 14000 ul/min, also after a tab change reloads it.
             string xml = Set(Set(Set(Sample, "ALDETRALimits/Flow/RangeMaximum", "7"), "ALDETRALimits/Flow/Unit", "ul/min"), "ALDETRALimits/Flow/Maximum", "12000");
@@ -164,7 +164,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job4_ARangeUnitTheConverterDoesNotKnowKeepsTheTypedLimits()
+        public void ARangeUnitTheConverterDoesNotKnowKeepsTheTypedLimits()
         {
             string xml = Set(Set(Sample, "ALDETRALimits/Flow/RangeUnit", "cc/min"), "ALDETRALimits/Flow/Maximum", "5");
             string saved = Open(Set(xml, "ALDETRALimits/Pressure/Maximum", "300"), new Replies { Debug = true },
@@ -174,7 +174,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job4_ASingleFlowRangeRejectsADoubledMaximumAndAMinimumAboveTheMaximum()
+        public void ASingleFlowRangeRejectsADoubledMaximumAndAMinimumAboveTheMaximum()
         {
             IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
             plugin.Configuration = Sample;
@@ -186,7 +186,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job4_ATabChangeIsRefusedWhileARefusedLimitKeepsTheFocus()
+        public void ATabChangeIsRefusedWhileARefusedLimitKeepsTheFocus()
         {
             IConfigurationPlugin plugin = new GalleVan.LC200Series.PelvaZa.PelvaZa();
             plugin.Configuration = Sample;
@@ -197,7 +197,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job5_SolventsFollowThePumpType()
+        public void SolventsFollowThePumpType()
         {
             IConfigurationPlugin plugin = Open(Sample, new Replies { Debug = true }, "tab=Solvents", "txtSolvent2=Methanol", "nudNofSolvents=1", "ok");
             Assert.Equal("1", Node(plugin.Configuration, "BinarySolvents/Number"));
@@ -209,7 +209,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job6_ReportGivesTheSystemThenLimitsAndSolventsInDebugMode()
+        public void ReportGivesTheSystemThenLimitsAndSolventsInDebugMode()
         {
             string report = Report(Open(Sample, new Replies { Debug = true }, "ok"));
             Assert.StartsWith("\tDEVICE NAME:  Pump\n\tDEVICE TYPE:  Binary\n\tMICRO OPTION:  Micro Option NOT INSTALLED\n\tPORT:  COM1\n\tDEMO MODE: off\n\tLIMITS\n", report);
@@ -219,7 +219,7 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
-        public void Job7_HelpButtonAndF1OpenThePumpTopic()
+        public void HelpButtonAndF1OpenThePumpTopic()
         {
             string printed = ConsoleOutput.Of(() => Open(Sample, new Replies(), "buttonHelp", "F1", "ok"));
             Assert.Equal(2, printed.Split(new[] { "help: PumpDeviceConfigDlg" }, StringSplitOptions.None).Length - 1);
