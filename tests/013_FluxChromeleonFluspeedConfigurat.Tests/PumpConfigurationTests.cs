@@ -78,7 +78,7 @@ namespace Fluspeed.Configuration.Tests
         }
 
         [Fact]
-        public void Job1_EnumerationListsThePumpAndSelectsTheSavedOne()
+        public void EnumerationListsThePumpAndSelectsTheSavedOne()
         {
             string items = null, selected = null;
             bool okEnabled = false;
@@ -95,7 +95,7 @@ namespace Fluspeed.Configuration.Tests
         }
 
         [Fact]
-        public void Job2_SimulatedPumpShowsTheSimulationInfo()
+        public void SimulatedPumpShowsTheSimulationInfo()
         {
             string info = null;
             bool shown = false;
@@ -110,7 +110,7 @@ namespace Fluspeed.Configuration.Tests
         }
 
         [Fact]
-        public void Job3_EditedSettingsReachTheConfiguration()
+        public void EditedSettingsReachTheConfiguration()
         {
             var plugin = new PumpConfigurationForm();
             Open(plugin, Sample, Host(Sample), form =>
@@ -130,7 +130,7 @@ namespace Fluspeed.Configuration.Tests
         }
 
         [Fact]
-        public void Job4_OkAsksTheCapabilitiesAndDropsThePortsBeyondThem()
+        public void OkAsksTheCapabilitiesAndDropsThePortsBeyondThem()
         {
             var plugin = new PumpConfigurationForm();
             var exchange = Host(Sample);
@@ -143,7 +143,7 @@ namespace Fluspeed.Configuration.Tests
         }
 
         [Fact]
-        public void Job5_ReportListsTheEnabledSignalsAndInputs()
+        public void ReportListsTheEnabledSignalsAndInputs()
         {
             IConfigurationPlugin plugin = new PumpConfigurationForm();
             plugin.Configuration = Sample;
@@ -168,7 +168,7 @@ namespace Fluspeed.Configuration.Tests
         }
 
         [Fact]
-        public void Job6_HelpFollowsTheSelectedTab()
+        public void HelpFollowsTheSelectedTab()
         {
             string output = Open(new PumpConfigurationForm(), Sample, Host(Sample), form =>
             {
