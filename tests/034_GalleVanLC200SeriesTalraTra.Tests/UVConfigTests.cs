@@ -67,7 +67,7 @@ namespace TalraTra.Tests
         }
 
         [Fact]
-        public void Job1_2_OkWritesAllNineNodes()
+        public void OkWritesAllNineNodes()
         {
             IConfigurationPlugin plugin = Open(Sample, true, "textBoxDeviceName=UV_2", "radioButtonOff", "comboBoxCOMPort=COM3",
                 "tab=tabPageSignals", "textBoxChannel=UV_A", "comboBoxWavelengthRange=380-700", "textBoxSamples=20", "checkBoxEnable=False", "ok");
@@ -83,7 +83,7 @@ namespace TalraTra.Tests
         }
 
         [Fact]
-        public void Job3_ListedValuesArePreselectedElseTheFirst()
+        public void ListedValuesArePreselectedElseTheFirst()
         {
             IConfigurationPlugin plugin = Open(Sample, true, "ok");
             Assert.Equal("isocratic.dat", Node(plugin, "Parameter[@name=\"Demo Filename\"]"));
@@ -94,7 +94,7 @@ namespace TalraTra.Tests
         }
 
         [Fact]
-        public void Job4_DemoModesEnableTheirControlsAndWriteRefusesTheNameDemo()
+        public void DemoModesEnableTheirControlsAndWriteRefusesTheNameDemo()
         {
             Assert.Contains("comboBoxCOMPort is disabled", ConsoleOutput.Of(() => Open(Sample, false, "comboBoxCOMPort=COM3")));
             Assert.Contains("comboBoxDemoFileName is disabled", ConsoleOutput.Of(() => Open(Sample, false, "radioButtonOff", "comboBoxDemoFileName=gradient.dat")));
@@ -105,7 +105,7 @@ namespace TalraTra.Tests
         }
 
         [Fact]
-        public void Job5_NamesAreCheckedWhenChangedOnly()
+        public void NamesAreCheckedWhenChangedOnly()
         {
             string printed = ConsoleOutput.Of(() => Open(Sample, false,
                 "textBoxDeviceName=", "validate", "textBoxDeviceName=UV-1", "validate", "textBoxDeviceName=" + new string('U', 25), "validate",
@@ -119,7 +119,7 @@ namespace TalraTra.Tests
         }
 
         [Fact]
-        public void Job6_ReportFollowsDemoModeAndChannelUse()
+        public void ReportFollowsDemoModeAndChannelUse()
         {
             string read = Open(Sample, true, "ok").ConfigurationReport.Replace("\r", "");
             Assert.Equal("\tDEVICE NAME:  UV\n\tDEMO MODE: read\n\tDEMO FILE:  isocratic.dat\n\tCHANNEL UV_VIS\n\t\tNAME:  UV_VIS_1\n\t\tWAVELENGTH RANGE:  190-380\n", read);
@@ -131,7 +131,7 @@ namespace TalraTra.Tests
         }
 
         [Fact]
-        public void Job7_HelpTopicFollowsTheTab()
+        public void HelpTopicFollowsTheTab()
         {
             string printed = ConsoleOutput.Of(() => Open(Sample, true, "F1", "tab=tabPageSignals", "buttonHelp", "ok"));
             Assert.Equal(new[] { "help: ConfigSystemSettings", "help: ConfigSignals" },
