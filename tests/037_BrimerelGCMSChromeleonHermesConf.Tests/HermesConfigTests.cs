@@ -56,14 +56,14 @@ namespace Hermes.Config.Tests
         }
 
         [Fact]
-        public void Job1_OpeningAsksWhetherTheGcIsConnected()
+        public void OpeningAsksWhetherTheGcIsConnected()
         {
             Assert.False(Open(Plugin(), out var exchange, "cancel"));
             Assert.Equal("IsConnected -> T", exchange.Requests.Single());
         }
 
         [Fact]
-        public void Job2_And4_EditsAreValidatedSentAndKept()
+        public void EditsAreValidatedSentAndKept()
         {
             var plugin = Plugin();
             Assert.True(Open(plugin, out var exchange, "textBoxDeviceName=GC_2", "tab=Inlets", "textBoxInletName0=SSL_Front", "tab=Detectors", "textBoxChannelName0=FID_A", "ok"));
@@ -75,7 +75,7 @@ namespace Hermes.Config.Tests
         }
 
         [Fact]
-        public void Job3_GetTakesTheGcsConfiguration()
+        public void GetTakesTheGcsConfiguration()
         {
             var plugin = Plugin();
             Assert.True(Open(plugin, out var exchange, "textBoxDeviceName=GC_2", "btnGet", "ok"));
@@ -86,7 +86,7 @@ namespace Hermes.Config.Tests
         [Theory]
         [InlineData("textBoxDeviceName=")]
         [InlineData("textBoxDeviceName=fid 1")]
-        public void Job4_MissingOrRepeatedNameKeepsTheDialogOpen(string step)
+        public void MissingOrRepeatedNameKeepsTheDialogOpen(string step)
         {
             var plugin = Plugin();
             Assert.False(Open(plugin, out var exchange, step, "ok", "ok", "cancel"));
@@ -95,7 +95,7 @@ namespace Hermes.Config.Tests
         }
 
         [Fact]
-        public void Job5_ReportAndConnectInfoFollowTheEditedConfiguration()
+        public void ReportAndConnectInfoFollowTheEditedConfiguration()
         {
             var plugin = Plugin();
             Assert.True(Open(plugin, out _, "textBoxDeviceName=GC_2", "textBoxIPAddress=192.168.0.20", "ok"));
@@ -109,7 +109,7 @@ namespace Hermes.Config.Tests
         }
 
         [Fact]
-        public void Job6_HelpFollowsThePage()
+        public void HelpFollowsThePage()
         {
             string output = Output(() => Open(Plugin(), out _, "tab=Valve oven", "F1", "cancel"));
             Assert.Contains("help: GENERAL_TABVALVEOVEN", output);
