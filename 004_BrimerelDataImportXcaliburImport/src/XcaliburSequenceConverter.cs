@@ -165,7 +165,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
             // Counting starts at 1 for the first batch, so the first batch closes after 49 files.
             // Later batches restart at 0 and close after 50. For example, 120 files commit as 49,
             // 50 and 21.
-            int batchyCount = 1;
+            int batchCount = 1;
 
             // With no files the loop never runs, so the scope opened above has to be completed and
             // disposed here. Otherwise it would be left open.
@@ -180,12 +180,12 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
             {
                 // A count of zero means the previous batch's scope was just closed, so a fresh
                 // scope is needed before adding more work.
-                if (batchyCount == 0)
+                if (batchCount == 0)
                 {
                     cacheTransactionScope = new CacheTransactionScope();
                 }
 
-                batchyCount++; 
+                batchCount++; 
 
                 // This is repeated on every pass because a new scope may have been opened. The
                 // settings must be applied to whichever transaction is current now.
@@ -226,7 +226,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                 }
 
                 // To save memory, every 50 files we complete the transaction, and create a new transaction
-                if (batchyCount == NumberOfFilesPerBatch || m_Files.Last().Equals(file))
+                if (batchCount == NumberOfFilesPerBatch || m_Files.Last().Equals(file))
                 {
                     // Every batch ends here, either at the batch size or at the last file. Last()
                     // compares by Equals, so only the final element triggers the tail commit.
@@ -236,7 +236,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                         cacheTransactionScope.Dispose();
                     }
 
-                    batchyCount = 0;
+                    batchCount = 0;
                 }
             }
         }
@@ -268,7 +268,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                 processingMethod.Name = sequenceName;
             }
 
-            int batchyCount = 1;
+            int batchCount = 1;
 
             int numberOfSequenceRows = m_XSequence.RowCount;
 
@@ -281,12 +281,12 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
 
             for (int i = 0; i < numberOfSequenceRows; ++i)
             {
-                if (batchyCount == 0)
+                if (batchCount == 0)
                 {
                     cacheTransactionScope = new CacheTransactionScope();
                 }
 
-                batchyCount++;
+                batchCount++;
 
                 TransactionHelper.SetVersioningEnabled(Transaction.Current, false);
                 TransactionHelper.SetTransactionComment(System.Transactions.Transaction.Current, TransactionComment);
@@ -298,10 +298,10 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                 string rawFileName = string.Format("{0}.{1}", row.RawFile, RawFileExtension);
                 string filePath = Path.Combine(sequenceRowFilePathFolder, rawFileName);
 
-                string reoslovedFilePath = null;
+                string resolvedFilePath = null;
                 if (File.Exists(filePath))
                 {
-                    reoslovedFilePath = filePath;
+                    resolvedFilePath = filePath;
                 }
                 else
                 {
@@ -316,14 +316,14 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                         filePath = Path.Combine(sldDir, rawFileName);
                         if (File.Exists(filePath))
                         {
-                            reoslovedFilePath = filePath;
+                            resolvedFilePath = filePath;
                         }
                     }
                 }
 
                 // A row whose file cannot be found is reported and skipped, but it still counts
                 // toward the batch size.
-                if (reoslovedFilePath == null)
+                if (resolvedFilePath == null)
                 {
                     var args = ImportEventArgs.GeneralError(string.Format(Properties.Resources.UnableToLocateRawFile, rawFileName));
                     ImportHelper.RaiseImportEvent(this, args);
@@ -333,7 +333,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                     // Convert raw file to an Injection.
                     using (var rawFile = new BrimerelFisher.Foundation.IO.RawFile())
                     {
-                        if (rawFile.Open(reoslovedFilePath))
+                        if (rawFile.Open(resolvedFilePath))
                         {
                             var converter = new XcaliburRawFileConverter(rawFile, m_Sequence);
 
@@ -377,13 +377,13 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                         else
                         {
                             // Unlike the file-list path, a failed open is reported here.
-                            ImportHelper.RaiseImportEvent(this, ImportEventArgs.GeneralError(string.Format(Properties.Resources.UnableToOpenRawFile, reoslovedFilePath)));
+                            ImportHelper.RaiseImportEvent(this, ImportEventArgs.GeneralError(string.Format(Properties.Resources.UnableToOpenRawFile, resolvedFilePath)));
                         }
                     }
                 }
 
                 // To save memory, every 50 files we complete the transaction, and create a new transaction
-                if (batchyCount == NumberOfFilesPerBatch || i == numberOfSequenceRows - 1)
+                if (batchCount == NumberOfFilesPerBatch || i == numberOfSequenceRows - 1)
                 {
                     // The batch closes at the batch size or on the last row, so the trailing
                     // partial batch is always committed.
@@ -393,7 +393,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                         cacheTransactionScope.Dispose();
                     }
 
-                    batchyCount = 0;
+                    batchCount = 0;
                 }
             }
         }
