@@ -35,10 +35,10 @@ namespace Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn
             plugIn.System.InjectorSubsystem.ReadyForInjectDevices.Add(plugIn.Symbol);
 
             string modelNo = string.Empty;
-            var oMN = plugIn.Symbol.Child(ModelNo) as IStringProperty;
-            if (oMN != null)
+            var modelNoProperty = plugIn.Symbol.Child(ModelNo) as IStringProperty;
+            if (modelNoProperty != null)
             {
-                modelNo = oMN.Value;
+                modelNo = modelNoProperty.Value;
                 global::System.Diagnostics.Trace.WriteLine(ModelNo + modelNo);
             }
             else
@@ -47,10 +47,10 @@ namespace Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn
             }
 
             string tempDir = string.Empty;
-            var oTD = plugIn.Symbol.Child(TempDirectory) as IStringProperty;
-            if (oTD != null)
+            var tempDirProperty = plugIn.Symbol.Child(TempDirectory) as IStringProperty;
+            if (tempDirProperty != null)
             {
-                tempDir = oTD.Value;
+                tempDir = tempDirProperty.Value;
                 global::System.Diagnostics.Trace.WriteLine(TempDirectory + tempDir);
             }
             else
@@ -58,11 +58,11 @@ namespace Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn
                 global::System.Diagnostics.Trace.WriteLine("TempDirectory not found");
             }
 
-            var oCN = plugIn.Symbol.Parent.Child(System).Child(ComputerName) as IStringProperty;
+            var computerNameProperty = plugIn.Symbol.Parent.Child(System).Child(ComputerName) as IStringProperty;
             // The system counts as local only if ComputerName exists and equals
             // Environment.MachineName exactly, case-sensitive. A missing property counts as
             // remote, which later stops the editor from opening.
-            var isToRemoteSystem = oCN == null ? true : (oCN.Value == Environment.MachineName ? false : true);
+            var isToRemoteSystem = computerNameProperty == null ? true : (computerNameProperty.Value == Environment.MachineName ? false : true);
 
             string additionalInfo = plugIn.Symbol.GetAdditionalInformation();
             XmlDocument doc = new XmlDocument();
@@ -74,11 +74,11 @@ namespace Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn
             Dictionary<string, string> xmlNodeValues = new Dictionary<string, string>();
             foreach (XmlNode node in nodes.ChildNodes)
             {
-                string encodedNode = XmlConvert.DecodeName(node.Name);
-                string encodedInnerText = XmlConvert.DecodeName(node.InnerText);
-                if (encodedNode != null)
+                string decodedName = XmlConvert.DecodeName(node.Name);
+                string decodedInnerText = XmlConvert.DecodeName(node.InnerText);
+                if (decodedName != null)
                 {
-                    xmlNodeValues[encodedNode] = encodedInnerText;
+                    xmlNodeValues[decodedName] = decodedInnerText;
                 }
             }
 

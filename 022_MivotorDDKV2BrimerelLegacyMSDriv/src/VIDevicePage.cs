@@ -289,7 +289,7 @@ namespace Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn
             if (m_editor != null)
             {
                 // Extract GZIP content to meth
-                string decGZIP = string.Empty;
+                string methodXml = string.Empty;
                 // A missing block leaves the string empty, and the editor then starts a new
                 // method.
                 if (m_pluginDataBlock != null)
@@ -304,15 +304,15 @@ namespace Mivotor.DDK.V2.Brimerel.LegacyMSDriver.EditorPlugIn
                         {
                             decompressedStream.Write(buffer, 0, numRead);
                         }
-                        decGZIP = System.Text.Encoding.UTF8.GetString(decompressedStream.ToArray());
+                        methodXml = System.Text.Encoding.UTF8.GetString(decompressedStream.ToArray());
                     }
                 }
 
                 Dictionary<string, byte[]> fileContens = new Dictionary<string, byte[]>();
-                if (!string.IsNullOrEmpty(decGZIP))
+                if (!string.IsNullOrEmpty(methodXml))
                 {
                     XmlDocument doc = new XmlDocument();
-                    doc.LoadXml(decGZIP);
+                    doc.LoadXml(methodXml);
 
                     // Each child of Content is one file of the vendor method, keyed by element
                     // name. Entries with empty text are left out of the dictionary instead of
