@@ -165,8 +165,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			// inverse lookups stay inside the data while FindPolyY still evaluates beyond.
 			lo_extrap				= Extrapolation.CURVE_EXTRAP;
 			hi_extrap				= Extrapolation.CURVE_EXTRAP;
-			lo_lim					= ( double )( 0 );
-			hi_lim					= ( double )( 0 );
+			lo_lim					= 0.0;
+			hi_lim					= 0.0;
 		}
 
 		/// <summary>
@@ -213,9 +213,9 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				// The origin is written into the slot after the last point, so the buffer must
 				// hold one point more than the input count.
-				data_from_fit.data[ data_from_fit.num_points ].x = ( double )( 0 );
-				data_from_fit.data[ data_from_fit.num_points ].y = ( double )( 0 );
-				data_from_fit.data[ data_from_fit.num_points ].weight = ( double )( 1 );
+				data_from_fit.data[ data_from_fit.num_points ].x = 0.0;
+				data_from_fit.data[ data_from_fit.num_points ].y = 0.0;
+				data_from_fit.data[ data_from_fit.num_points ].weight = 1.0;
 				++data_from_fit.num_points;
 			}
 			// Sorting must come before GetReplicateInfo, which merges only neighbouring equal x
@@ -232,7 +232,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				// A stepped curve passes through every level, so it is reported as a perfect fit
 				// with no coefficients.
-				fit_stats.coeff_of_det = ( double )( 1 );
+				fit_stats.coeff_of_det = 1.0;
 				fit_stats.std_err = 0;
 				fit_stats.num_coeffs = 0;
 			}
@@ -241,8 +241,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				// The spline is always fitted on the replicate levels, whatever use_reps says. Its
 				// fit_coeffs are per-level terms that FindSplineY reads by level index.
 				replicates.FitCubicSpline( ref m_fit_stats );
-				fit_stats.coeff_of_det = ( double )( 1 );
-				fit_stats.std_err = ( double )( 0 );
+				fit_stats.coeff_of_det = 1.0;
+				fit_stats.std_err = 0.0;
 			}
 			else if( type == CurveFitType.AV_SLOPE)		   //  == average slope
 			{
@@ -299,7 +299,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			// the origin and that point.
 			if( l_data_to_fit.num_points == 1 )
 			{
-				if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( l_data_to_fit.data[0].x, ( double )( 0 ) ) )
+				if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( l_data_to_fit.data[0].x, 0.0 ) )
 				{
 					throw new CDSCurveFittingException(Properties.Resources.CF_InsufficientPointsCurve);
 				}
@@ -431,9 +431,9 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 					{
 						type = CurveFitType.LINEAR;
 						force_zero = true;
-						l_data_from_fit.data[ l_data_from_fit.num_points ].x = ( double )( 0 );
-						l_data_from_fit.data[ l_data_from_fit.num_points ].y = ( double )( 0 );
-						l_data_from_fit.data[ l_data_from_fit.num_points ].weight = ( double )( 1 );
+						l_data_from_fit.data[ l_data_from_fit.num_points ].x = 0.0;
+						l_data_from_fit.data[ l_data_from_fit.num_points ].y = 0.0;
+						l_data_from_fit.data[ l_data_from_fit.num_points ].weight = 1.0;
 						l_data_from_fit.num_points++;
 						l_data_from_fit.Sort();
 					}
@@ -499,9 +499,9 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 					throw new CDSCurveFittingException(Properties.Resources.CF_InsufficientPointsSteppedCurve);
 				}
 				force_zero = true;
-				l_data_from_fit.data[ l_data_from_fit.num_points ].x = ( double )( 0 );
-				l_data_from_fit.data[ l_data_from_fit.num_points ].y = ( double )( 0 );
-				l_data_from_fit.data[ l_data_from_fit.num_points ].weight = ( double )( 1 );
+				l_data_from_fit.data[ l_data_from_fit.num_points ].x = 0.0;
+				l_data_from_fit.data[ l_data_from_fit.num_points ].y = 0.0;
+				l_data_from_fit.data[ l_data_from_fit.num_points ].weight = 1.0;
 				++l_data_from_fit.num_points;
 				l_data_from_fit.Sort();
 			}
@@ -539,10 +539,10 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				k = 0;
 				while(k < matsize)
 				{
-					covar[ j, k ] = ( double )( 0 );
+					covar[ j, k ] = 0.0;
 					++k;
 				}
-				beta[ j ] = ( double )( 0 );
+				beta[ j ] = 0.0;
 				++j;
 			}
 			for( p = 0; p < l_data_from_fit.num_points; ++p )
@@ -612,7 +612,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			m_fit_stats.Init( ( int )( type ) + 1 );
 			// With force_zero the solved values fill coefficients 1 to the degree and the constant
 			// stays 0; otherwise beta maps one to one.
-			m_fit_stats.fit_coeffs[ 0 ] = ( double )( 0 );
+			m_fit_stats.fit_coeffs[ 0 ] = 0.0;
 			if( force_zero )
 			{
 				for( i = 1; i < (int)(type + 1) ; i++ )
@@ -628,7 +628,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				}
 			}
 			//mean y calculation
-			mean_y = ( double )( 0 );
+			mean_y = 0.0;
 			// The mean and the residuals are unweighted, even when the fit itself was weighted.
 			for( i = 0; i < l_data_from_fit.num_points; ++i )
 			{
@@ -636,15 +636,15 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			}
 			mean_y /= l_data_from_fit.num_points;
 			//coefficient of determination
-			tot_var_sq = (double)0;
-			resid = (double)0;
+			tot_var_sq = 0.0;
+			resid = 0.0;
 			max_resid = double.MinValue;
 			min_resid = double.MaxValue;
 
 			for( i = 0; i < l_data_from_fit.num_points; ++i )
 			{
 				int j;
-				poly_val = ( double )( 0 );
+				poly_val = 0.0;
 				for( j = 0; j <= ( int )type; ++j )
 				{
 					x_pow = Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.IntPow( l_data_from_fit.data[ i ].x, j );
@@ -668,17 +668,17 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			}
 			// R^2 = (SStot - SSres) / SStot, so 10 and 2 give 0.8. Negative values are clamped to
 			// 0, and all-equal y (SStot = 0) also reports 0.
-			if( tot_var_sq > ( double )( 0 ) )
+			if( tot_var_sq > 0.0 )
 			{
 				m_fit_stats.coeff_of_det = ( tot_var_sq - resid ) / tot_var_sq;
-				if( m_fit_stats.coeff_of_det < ( double )( 0 ) )
+				if( m_fit_stats.coeff_of_det < 0.0 )
 				{
-					m_fit_stats.coeff_of_det = ( double )( 0 );
+					m_fit_stats.coeff_of_det = 0.0;
 				}
 			}
 			else
 			{
-				m_fit_stats.coeff_of_det = ( double )( 0 );
+				m_fit_stats.coeff_of_det = 0.0;
 			}
 			// Degrees of freedom are points minus degree minus 1, so 5 points on a line give 3. At
 			// zero or below, both error figures are 0.
@@ -842,7 +842,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			// The two ends must give f of opposite sign, or zero, otherwise no crossing is
 			// guaranteed. Where the curve crosses y_val more than once, only one crossing is
 			// returned.
-			if( fmin * fmax > ( double )( 0 ) )
+			if( fmin * fmax > 0.0 )
 			{
 				throw new CDSCurveFittingException(Properties.Resources.CF_DataDoesNotSpan);
 			}
@@ -853,7 +853,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				// When the new estimate and the far end share a sign, the bracket is rebuilt from
 				// the previous estimate, and both step lengths reset to the full bracket width.
-				if( fmax * fc > ( double )( 0 ) )
+				if( fmax * fc > 0.0 )
 				{
 					//Rename prev_x = high_x, high_x = curr_x, curr_x = low_x
 					prevDeltaTemp = low_x;
@@ -873,10 +873,10 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				}
 				// Tolerance is relative plus absolute: 20 * PY_DOUBLE_DIFF * |x| plus half of
 				// X_TOLERANCE, so near x = 0 it is 0.5e-10.
-				var tolerance = ( ( double )( 20 ) * Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.PY_DOUBLE_DIFF * Math.Abs( curr_x ) + ( double )( 0.5 ) * X_TOLERANCE );
+				var tolerance = ( 20.0 * Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.PY_DOUBLE_DIFF * Math.Abs( curr_x ) + 0.5 * X_TOLERANCE );
 				// Half the distance to the far bracket end; a bisection step moves by this amount.
-				var delta = ( ( double )( 0.5 ) * ( prevDeltaTemp - curr_x ) );
-				if( ( Math.Abs( delta ) <= tolerance ) || ( fmax == ( double )( 0 ) ) )
+				var delta = ( 0.5 * ( prevDeltaTemp - curr_x ) );
+				if( ( Math.Abs( delta ) <= tolerance ) || ( fmax == 0.0 ) )
 				{
 					return curr_x;
 				}
@@ -891,29 +891,29 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 					// quadratic interpolation.
 					if(Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( low_x, prevDeltaTemp) )  // If there are only 2 data points
 					{
-						p = ( double )( 2 ) * delta * ratio;
-						q = ( double )( 1 ) - ratio;
+						p = 2.0 * delta * ratio;
+						q = 1.0 - ratio;
 					}
 					else
 					{
-						q = ( double )( fmin / fc);
+						q = fmin / fc;
 						var r = ( fmax / fc );
-						p = ratio * ( ( double )( 2 ) * delta * q * ( q - r ) - ( curr_x - low_x ) * ( r - ( double )( 1 ) ) );
-						q = ( q - ( double )( 1 ) ) * ( r - ( double )( 1 ) ) * ( ratio - ( double )( 1 ) );
+						p = ratio * ( 2.0 * delta * q * ( q - r ) - ( curr_x - low_x ) * ( r - 1.0 ) );
+						q = ( q - 1.0 ) * ( r - 1.0 ) * ( ratio - 1.0 );
 					}
 					// The sign of p is moved onto q, so p can be taken as positive while p / q
 					// keeps the right direction.
-					if( p > ( double )( 0 ) )
+					if( p > 0.0 )
 					{
 						q = -q;
 					}
 					p = Math.Abs( p );
-					double p_bound = ( double )( 3 ) * delta * q - Math.Abs( tolerance * q );
+					double p_bound = 3.0 * delta * q - Math.Abs( tolerance * q );
 					double tol_check = Math.Abs( prevDelta * q );
 					// The interpolated step is accepted only if it stays under 3/4 of the way to
 					// the far bracket end and is less than half the step before last. Otherwise it
 					// falls back to bisection, so convergence is still guaranteed.
-					if( ( double )( 2 ) * p < ( p_bound < tol_check ? p_bound : tol_check ) )
+					if( 2.0 * p < ( p_bound < tol_check ? p_bound : tol_check ) )
 					{
 						prevDelta = currDelta;
 						currDelta = p / q;
@@ -939,7 +939,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				}
 				else
 				{
-					curr_x += ( ( delta > ( double )( 0 ) ) ? Math.Abs( tolerance ) : ( Math.Abs( tolerance ) * ( double )( -1 ) ) );
+					curr_x += ( ( delta > 0.0 ) ? Math.Abs( tolerance ) : ( Math.Abs( tolerance ) * -1.0 ) );
 				}
 				fmax = FindCurveY( curr_x );
 				fmax -= y_val;
@@ -965,7 +965,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			{
 				// Widened by hi_lim percent of the data range, so x from 10 to 50 with hi_lim 20
 				// gives 58. This applies to CURVE_EXTRAP and LIN_EXTRAP alike.
-				XMax = data_from_fit.data[data_from_fit.num_points - 1].x + GetXRange() * hi_lim / (double)100.0;
+				XMax = data_from_fit.data[data_from_fit.num_points - 1].x + GetXRange() * hi_lim / 100.0;
 			}
 			return XMax;
 		}
@@ -986,7 +986,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			else  // (allow extrapolation)
 			{
 				// Lowered by lo_lim percent of the data range.
-				XMin = data_from_fit.data[0].x - GetXRange() * lo_lim / (double)100.0;
+				XMin = data_from_fit.data[0].x - GetXRange() * lo_lim / 100.0;
 			}
 			return XMin;
 		}
@@ -1062,7 +1062,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 				}
 			}
 			var diff = replicates.data[high_pt].x - replicates.data[low_pt].x;
-			if(Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal(diff, ( double )( 0 ) ) )
+			if(Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal(diff, 0.0 ) )
 			{
 				throw new CDSCurveFittingException(Properties.Resources.CF_DuplicateXValues);
 			}
@@ -1132,7 +1132,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 					return yVal;
 				}
 			}
-			yVal = ( double )( 0 );
+			yVal = 0.0;
 			for( var i = 0; i < num_coeffs; ++i )
 			{
 				var x_pow = Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.IntPow( x_val, i );
@@ -1194,7 +1194,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 					low_pt = pt;
 				}
 			}
-			if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( (replicates.data[ high_pt ].x - replicates.data[ low_pt ].x), ( double )( 0 ) ) )
+			if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( (replicates.data[ high_pt ].x - replicates.data[ low_pt ].x), 0.0 ) )
 			{
 				throw new CDSCurveFittingException(Properties.Resources.CF_DuplicateXValues);
 			}
@@ -1218,7 +1218,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			var x_max = data_from_fit.data[ data_from_fit.num_points - 1 ].x;
 			// The second point lies 1% of the data range above the lowest x, so x from 0 to 100
 			// gives 1. Both points are inside the data, so FindCurveY does not extrapolate again.
-			var x_max_95 = ( x_min + ( x_max - x_min ) / ( double )( 100 ) );
+			var x_max_95 = ( x_min + ( x_max - x_min ) / 100.0 );
 			// A zero-width data range cannot define a slope.
 			if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( x_min, x_max_95 ) )
 			{
@@ -1244,7 +1244,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			var x_max    = data_from_fit.data[ data_from_fit.num_points - 1 ].x;
 			// Mirror of the low side: the slope is taken over the last 1% of the range, here 99 to
 			// 100.
-			var x_min_95 = x_max - ( x_max - x_min ) / ( double )( 100 );
+			var x_min_95 = x_max - ( x_max - x_min ) / 100.0;
 			if( Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal( x_max, x_min_95) )
 			{
 				throw new CDSCurveFittingException(Properties.Resources.CF_ExtrapolationEqual);
@@ -1307,7 +1307,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 		private void CheckLinearCurveValid()
 		{
 			// A zero slope gives no single x for a y.
-			if (fit_stats == null || Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal(fit_stats.fit_coeffs[1], ( double )( 0 ) ) )
+			if (fit_stats == null || Brimerel.Informatics.CDS.Processing.CDSMathsUtilities.CDSMaths.Equal(fit_stats.fit_coeffs[1], 0.0 ) )
 			{
 				throw new CDSCurveFittingException(Properties.Resources.CF_NoUniqueX);
 			}
@@ -1345,7 +1345,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 					{
 						data_out.data[ i ].x = FindY( data_in.data[ i ].x );
 						data_out.data[ i ].y = data_in.data[ i ].y;
-						data_out.data[ i ].weight = ( double )( 1 );
+						data_out.data[ i ].weight = 1.0;
 					}
 					break;
 				case AxesToScale.LB_Y_AXIS:
@@ -1353,7 +1353,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 					{
 						data_out.data[ i ].x = data_in.data[ i ].x;
 						data_out.data[ i ].y = FindY( data_in.data[ i ].y );
-						data_out.data[ i ].weight = ( double )( 1 );
+						data_out.data[ i ].weight = 1.0;
 					}
 					break;
 				case AxesToScale.LB_NONE:

@@ -266,7 +266,7 @@ namespace Brimerel.Informatics.CDS.Processing.CDSCurveFittingUtilities
 			}
 
 			// average the gradient
-			av_grad /= (double)count;
+			av_grad /= count;
 
 			// allocate the params
 			fit_stats.Init(2);
