@@ -195,7 +195,6 @@ namespace BrimerelFisher.CommonCore.PerformanceTimer
         {
             var logToDisk = !String.IsNullOrEmpty(logFileName);
             StreamWriter sw = null;
-            var tickFrequency = (double)_frequency;
             double sumTime = 0;
 
             var sb = new System.Text.StringBuilder();
@@ -253,7 +252,7 @@ namespace BrimerelFisher.CommonCore.PerformanceTimer
                     if (_timerSlot[i] != null)
                     {
                         // tick counter is ms resolution
-                        var wallTime = _timerSlot[i]._elapsedTicks * 1000.0 / tickFrequency;
+                        var wallTime = _timerSlot[i]._elapsedTicks * 1000.0 / _frequency;
                         sb.AppendFormat(("{0:F2}" + "\t"), wallTime);
 
                         sumTime += wallTime;
