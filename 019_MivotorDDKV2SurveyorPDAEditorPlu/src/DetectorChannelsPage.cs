@@ -154,7 +154,7 @@ namespace Mivotor.DDK.V2.SurveyorPDA.EditorPlugIn
             {
                 // Every channel editor shares one handler, which recomputes enabling from all
                 // editors' states.
-                m_ChannelsGrid.ChannelsEditors[i].ActivatedChanged += com_ActivatedChanged;
+                m_ChannelsGrid.ChannelsEditors[i].ActivatedChanged += ChannelEditor_ActivatedChanged;
             }
 
             // The last editor in the grid is taken to be the 3D channel, which depends on the
@@ -165,7 +165,7 @@ namespace Mivotor.DDK.V2.SurveyorPDA.EditorPlugIn
             m_ChannelsGrid.PropertyValueChanged+=m_ChannelsGrid_PropertyValueChanged;
         }
 
-        private void com_ActivatedChanged(object sender, System.EventArgs e)
+        private void ChannelEditor_ActivatedChanged(object sender, System.EventArgs e)
         {
             bool any2DSelected = false;
             bool any3DSelected = false;
