@@ -400,7 +400,7 @@ namespace GalleVan.LC200Series.PelvaZa
 		/// below. Pump type or micro option may have changed on the system tab since they were
 		/// loaded.
 		/// </summary>
-		private void tbC_Selected( object sender, TabControlEventArgs e )
+		private void m_TabControl_Selected( object sender, TabControlEventArgs e )
 		{
 			if ( m_LimitsCtrl != null )
 				m_LimitsCtrl.SaveSettings();
@@ -444,7 +444,7 @@ namespace GalleVan.LC200Series.PelvaZa
 			m_LimitsCtrl = new FlowPressLimitsCtrl();
 			m_LimitsCtrl.Dock = DockStyle.Fill;
 			m_LimitsCtrl.MayChangeFlowUnit = true;
-			// Initial binding only. tbC_Selected rebinds to the node for the current pump type
+			// Initial binding only. m_TabControl_Selected rebinds to the node for the current pump type
 			// when a non-system tab is selected.
 			m_LimitsCtrl.LimitsNode = m_ConfigurationNode.SelectSingleNode("Driver/ALDETRALimits");
 			m_LimitsCtrl.SetErrorProvider(m_LimitsErrProv);
@@ -456,7 +456,7 @@ namespace GalleVan.LC200Series.PelvaZa
 			m_SolventCfgCtrl = new PumpConfigSolventsCtrl();
 			m_SolventCfgCtrl.Dock = DockStyle.Fill;
 			m_SolventCfgCtrl.CanChangeNumberOfSolvents = true;
-            // Initial binding only. tbC_Selected rebinds to the node for the current pump type
+            // Initial binding only. m_TabControl_Selected rebinds to the node for the current pump type
             // when a non-system tab is selected.
             m_SolventCfgCtrl.SolventsNode = m_ConfigurationNode.SelectSingleNode("Driver/QuarternarySolvents");
 			m_SolventsTab.Controls.Add(m_SolventCfgCtrl);
@@ -466,7 +466,7 @@ namespace GalleVan.LC200Series.PelvaZa
 			// append control
 			m_TabControl.Dock = DockStyle.Fill;
 			m_UseableArea.Controls.Add( m_TabControl );
-			m_TabControl.Selected += new TabControlEventHandler(tbC_Selected);
+			m_TabControl.Selected += new TabControlEventHandler(m_TabControl_Selected);
 		}
 
 		/// <summary>
