@@ -199,8 +199,8 @@ namespace Brimerel.GCMS.Chromeleon.Hermes.Config {
             // Check for missing names
             if (string.IsNullOrEmpty( config.DeviceName ))
                 error = Resources.Error_DeviceName;
-            else if ((config.Inlet[0].InletType != GCType.InletType.None) && string.IsNullOrEmpty( config.Inlet[0].Name ) ||
-                     (config.Inlet[1].InletType != GCType.InletType.None) && string.IsNullOrEmpty( config.Inlet[1].Name ))
+            else if ((config.Inlet[Front].InletType != GCType.InletType.None) && string.IsNullOrEmpty( config.Inlet[Front].Name ) ||
+                     (config.Inlet[Back].InletType != GCType.InletType.None) && string.IsNullOrEmpty( config.Inlet[Back].Name ))
                 error = Resources.Error_InletName;
             else if ((config.Detector[0].DetectorType != GCType.DetectorType.None) && string.IsNullOrEmpty( config.Detector[0].ChannelName ) ||
                      (config.Detector[1].DetectorType != GCType.DetectorType.None) && string.IsNullOrEmpty( config.Detector[1].ChannelName ))
@@ -218,10 +218,10 @@ namespace Brimerel.GCMS.Chromeleon.Hermes.Config {
             // Only inlets and detectors of a type other than None take part. For example, device
             // "GC 1" and detector "gc_1" both become "gc_1" and count as duplicates.
             names.Add( AdjustDeviceName( config.DeviceName ).ToLower( CultureInfo.InvariantCulture ) );
-            if (config.Inlet[0].InletType != GCType.InletType.None)
-                names.Add( AdjustDeviceName( config.Inlet[0].Name ).ToLower( CultureInfo.InvariantCulture ) );
-            if (config.Inlet[1].InletType != GCType.InletType.None)
-                names.Add( AdjustDeviceName( config.Inlet[1].Name ).ToLower( CultureInfo.InvariantCulture ) );
+            if (config.Inlet[Front].InletType != GCType.InletType.None)
+                names.Add( AdjustDeviceName( config.Inlet[Front].Name ).ToLower( CultureInfo.InvariantCulture ) );
+            if (config.Inlet[Back].InletType != GCType.InletType.None)
+                names.Add( AdjustDeviceName( config.Inlet[Back].Name ).ToLower( CultureInfo.InvariantCulture ) );
             if (config.Detector[0].DetectorType != GCType.DetectorType.None)
                 names.Add( AdjustDeviceName( config.Detector[0].ChannelName ).ToLower( CultureInfo.InvariantCulture ) );
             if (config.Detector[1].DetectorType != GCType.DetectorType.None)
