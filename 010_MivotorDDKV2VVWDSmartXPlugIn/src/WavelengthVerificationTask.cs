@@ -45,14 +45,14 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
             // Wait 0.2 min and until the device becomes ready. Create a new time step 0.2 min from start.
             MethodTime endStageDelayTime = stage.Time + MethodTime.FromMinutes(CalibrationDurationMinutes);
             // 0.2 min is 12 s. A stage starting at 5.0 min gives a time step at 5.2 min.
-            var timeEventAt20s = stage.TimeSteps.GetOrCreateTimeStep(endStageDelayTime);
-            AddWaitCommand(args, timeEventAt20s);
+            var endStageTimeStep = stage.TimeSteps.GetOrCreateTimeStep(endStageDelayTime);
+            AddWaitCommand(args, endStageTimeStep);
 
             // Log the wavelength calibration test results
             var symbol = DeviceSymbol.Child("WavelengthVerTestResult");
             // Logs the result symbol by its path. This is added after the Wait, so the log runs
             // only once Ready is reached again.
-            args.Method.AddSystemCommandStep(timeEventAt20s, "Log", symbol.Path);
+            args.Method.AddSystemCommandStep(endStageTimeStep, "Log", symbol.Path);
         }
 
         private void AddWaitCommand(SmartXCreateStepsArgs args, ITimeStep timeStep)
