@@ -755,13 +755,13 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
                 return;
             }
 
-            var hardwareCapabilities = (DeviceInfo)_deviceIdComboBox.SelectedItem;
-            if (hardwareCapabilities == null)
+            var selectedItem = (DeviceInfo)_deviceIdComboBox.SelectedItem;
+            if (selectedItem == null)
             {
 				return;
             }
 
-            var inputPortCount = hardwareCapabilities.HardwareCapabilities.DigInCount;
+            var inputPortCount = selectedItem.HardwareCapabilities.DigInCount;
 
             // append enough input ports if requires
 
@@ -1100,28 +1100,28 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
             // handler.
             if (_signalsDataGridView.Columns[e.ColumnIndex].DataPropertyName == Helpers.GetPropertyName<Channel, string>(c => c.Name))
             {
-                var newInputPortName = e.FormattedValue.ToString();
+                var newChannelName = e.FormattedValue.ToString();
                 var cell = _signalsDataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex];
 
-                if (newInputPortName.Length == 0)
+                if (newChannelName.Length == 0)
                 {
                     cell.ErrorText = Properties.Resources.EmptyChannelName;
                     return;
                 }
 
-                if (newInputPortName.Length > Definitions.ChannelNameMaxLength)
+                if (newChannelName.Length > Definitions.ChannelNameMaxLength)
                 {
                     cell.ErrorText = String.Format(Properties.Resources.InvalidChannelNameLengthFormat, Definitions.ChannelNameMaxLength);
                     return;
                 }
 
-                if (!Regex.IsMatch(newInputPortName, Definitions.ValidDeviceNameRegex))
+                if (!Regex.IsMatch(newChannelName, Definitions.ValidDeviceNameRegex))
                 {
                     cell.ErrorText = Properties.Resources.InvalidChannelName;
                     return;
                 }
 
-                if (newInputPortName.Length > 0 && Char.IsDigit(newInputPortName[0]))
+                if (newChannelName.Length > 0 && Char.IsDigit(newChannelName[0]))
                 {
                     cell.ErrorText = Properties.Resources.ChannelNameStartsWithDigit;
                     return;
