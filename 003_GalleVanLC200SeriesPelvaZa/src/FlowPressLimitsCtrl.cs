@@ -740,12 +740,12 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     return;
                 }
-                int curPressureRangePrecision = 5;
+                int minPressureRangeMilliBar = 5;
 
                 CmHelpers.UnitConversion pumpConv     = new CmHelpers.UnitConversion();
                 // 5 in millibar, converted to the selected unit, is the smallest allowed gap
                 // between maximum and minimum. With millibar selected the span must be at least 5.
-                double curMinPressureRange = pumpConv.PhysUnitConvert(CmHelpers.UnitConversion.PhysUnitEnum.MilliBar, pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), curPressureRangePrecision);
+                double curMinPressureRange = pumpConv.PhysUnitConvert(CmHelpers.UnitConversion.PhysUnitEnum.MilliBar, pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), minPressureRangeMilliBar);
                 double curPressureMin = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), m_pressureRangeMinimum);
                 double curPressureMax = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), m_pressureRangeMaximum);
                 
@@ -813,10 +813,10 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     return;
                 }
-                int curPressureRangePrecision = 5;
+                int minPressureRangeMilliBar = 5;
 
                 CmHelpers.UnitConversion pumpConv     = new CmHelpers.UnitConversion();
-                double curMinPressureRange = pumpConv.PhysUnitConvert(CmHelpers.UnitConversion.PhysUnitEnum.MilliBar, pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), curPressureRangePrecision);
+                double curMinPressureRange = pumpConv.PhysUnitConvert(CmHelpers.UnitConversion.PhysUnitEnum.MilliBar, pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), minPressureRangeMilliBar);
                 double curPressureMin = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), m_pressureRangeMinimum);
                 double curPressureMax = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), m_pressureRangeMaximum);
                 
