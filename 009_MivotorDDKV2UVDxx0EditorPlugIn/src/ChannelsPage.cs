@@ -217,10 +217,10 @@ namespace Mivotor.DDK.V2.UVDxx0.EditorPlugIn
       if (this.m_EditMethod.IsDeviceViewSessionOpen)
       {
         var autozeroSymbol = this.m_Page.Component.Symbol.Child("Autozero");
-        var shutdownTimeStep = this.m_EditMethod.Stages.GetFirstTimeStepOfStage((SeparationMethodStage)InitialStageKeyValue, false);
-        if (shutdownTimeStep != null && autozeroSymbol != null)
+        var firstTimeStep = this.m_EditMethod.Stages.GetFirstTimeStepOfStage((SeparationMethodStage)InitialStageKeyValue, false);
+        if (firstTimeStep != null && autozeroSymbol != null)
         {
-          var step = FindStepInStage(autozeroSymbol.Path, shutdownTimeStep);
+          var step = FindStepInStage(autozeroSymbol.Path, firstTimeStep);
           if (step != null)
           {
             step.Remove();
