@@ -54,15 +54,15 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                 throw new InvalidOperationException();
             }
 
-            var ss = new BrimerelFisher.Foundation.IO.Sequence();
+            var xcaliburSequence = new BrimerelFisher.Foundation.IO.Sequence();
             // If the sequence file cannot be opened, null is returned without an import event.
-            if (ss.Open(array[0]))
+            if (xcaliburSequence.Open(array[0]))
             {
-                String procMethodName = Path.GetFileNameWithoutExtension(ss.FileName);
+                String procMethodName = Path.GetFileNameWithoutExtension(xcaliburSequence.FileName);
 
                 // The comment is passed on so the converter can stamp it on each batch transaction
                 // it opens.
-                var converter = new XcaliburSequenceConverter(ss, parent, procMethodName){TransactionComment=TransactionComment};
+                var converter = new XcaliburSequenceConverter(xcaliburSequence, parent, procMethodName){TransactionComment=TransactionComment};
                 sequence = converter.Sequence;
             }
 
