@@ -59,9 +59,9 @@ namespace Mivotor.DDK.V2.VVWD.SmartXPlugIn
         {
             var readyParameter = DeviceSymbol.Child(SymbolName.Ready) as INumericProperty;
             var commandWait = args.Method.SymbolTable.Child("Wait") as ICommand;
-            var timeEvent = args.Method.CreateStep(commandWait) as ICommandStep;
-            timeEvent.ParameterListExpression.Parse(readyParameter.Path, false);
-            timeStep.SymbolSteps.Add(timeEvent);
+            var waitStep = args.Method.CreateStep(commandWait) as ICommandStep;
+            waitStep.ParameterListExpression.Parse(readyParameter.Path, false);
+            timeStep.SymbolSteps.Add(waitStep);
         }
 
         public void OnDefineStages(SmartXDefineStageArgs args)
