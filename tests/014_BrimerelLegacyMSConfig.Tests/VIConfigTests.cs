@@ -67,7 +67,7 @@ namespace LegacyMSConfig.Tests
 
 
         [Fact]
-        public void Job1_LoadAddsEveryMissingParameterWithItsDefault()
+        public void LoadAddsEveryMissingParameterWithItsDefault()
         {
             var plugin = new VIConfig { Configuration = Xml };
             Assert.Equal("False", Parameter(plugin, "TemporarilyUsedInXCalibur"));
@@ -81,7 +81,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job2_TheTypesThisDriverManagesAreListedAndTheChosenKeyIsStored()
+        public void TheTypesThisDriverManagesAreListedAndTheChosenKeyIsStored()
         {
             VIConfig plugin = Open(new Replies(), true, "ok");
             Assert.Equal("tsq", Parameter(plugin, "MSType"));
@@ -92,7 +92,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job2_WithoutInstalledTypesOkIsDisabled()
+        public void WithoutInstalledTypesOkIsDisabled()
         {
             RegistryVerb.Import(new[] { "[-HKEY_LOCAL_MACHINE\\Software\\Finnigan\\XCalibur\\Devices]" });
             string printed = ConsoleOutput.Of(() => Open(new Replies(), false, "validate", "button_OK"));
@@ -101,7 +101,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job3_SimulationStoresReadAndTheFileAndDropsXCaliburAndHardwareSync()
+        public void SimulationStoresReadAndTheFileAndDropsXCaliburAndHardwareSync()
         {
             VIConfig plugin = Open(new Replies(), true, "checkBoxHardwareSync=True", "checkBoxXCalibur=True", "checkBoxSimulationMode=True", "comboBoxSimulationFile=reserpine.raw", "ok");
             Assert.Equal("Read", Parameter(plugin, "SimulationMode"));
@@ -115,7 +115,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job2_ATypeInUseInXCaliburKeepsItsStoredFlag()
+        public void ATypeInUseInXCaliburKeepsItsStoredFlag()
         {
             var exchange = new Replies();
             exchange.Answers["IsUsedInXCalibur#ltq#"] = "True";
@@ -126,7 +126,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job2_TheStoredTypeInUseInXCaliburLocksTheBoxOnOpening()
+        public void TheStoredTypeInUseInXCaliburLocksTheBoxOnOpening()
         {
             var exchange = new Replies();
             exchange.Answers["IsUsedInXCalibur#tsq#"] = "True";
@@ -134,7 +134,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job4_DeviceNameRulesShowThroughTheErrorProvider()
+        public void DeviceNameRulesShowThroughTheErrorProvider()
         {
             string printed = ConsoleOutput.Of(() => Open(new Replies(), true,
                 "textBox_DeviceName=123", "validate", "textBox_DeviceName=" + new string('a', 25), "validate", "textBox_DeviceName=12ab", "validate", "ok"));
@@ -144,7 +144,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job4_OkIsRefusedWhileARefusedNameKeepsTheFocus()
+        public void OkIsRefusedWhileARefusedNameKeepsTheFocus()
         {
             // As a click on OK: the name box, left with a refused name, is validated again and keeps the focus.
             string printed = ConsoleOutput.Of(() => Open(new Replies(), false, "textBox_DeviceName=" + new string('a', 28), "ok", "cancel"));
@@ -152,13 +152,13 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job4_OkRefusesAStoredInvalidNameNeverFocused()
+        public void OkRefusesAStoredInvalidNameNeverFocused()
         {
             Assert.False(ConfigVerb.Show(new VIConfig { Configuration = Xml.Replace(">MS<", ">123<") }, new Replies(), "ok", "cancel"));
         }
 
         [Fact]
-        public void Job5_DebugOptionsOnlyInDebugMode()
+        public void DebugOptionsOnlyInDebugMode()
         {
             VIConfig plugin = Open(new Replies { Debug = true }, true, "tab=Debug", "checkBoxLogCommunication=True", "checkBoxFollowVIDisconnect=False", "ok");
             Assert.Equal("True", Parameter(plugin, "LogCommunication"));
@@ -167,7 +167,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job7_ReportAndConnectInfo()
+        public void ReportAndConnectInfo()
         {
             VIConfig plugin = Open(new Replies(), true, "textBox_DeviceName=MS_1", "checkBoxHardwareSync=True", "ok");
             Assert.Equal("\t\tDevice name: MS_1\n\t\tVI device type: tsq\n\t\tHardware synchronization\n", plugin.ConfigurationReport.Replace("\r", ""));
@@ -176,7 +176,7 @@ namespace LegacyMSConfig.Tests
         }
 
         [Fact]
-        public void Job8_HelpOpensTheMassSpectrometerTopic()
+        public void HelpOpensTheMassSpectrometerTopic()
         {
             Assert.Contains("help: ferHVF_C", ConsoleOutput.Of(() => Open(new Replies(), true, "button_Help", "ok")));
         }

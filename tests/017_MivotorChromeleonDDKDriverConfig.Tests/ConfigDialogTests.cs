@@ -57,7 +57,7 @@ namespace DriverConfig.Tests
         }
 
         [Fact]
-        public void Job1_DeviceNameIsWrittenToMainDevice()
+        public void DeviceNameIsWrittenToMainDevice()
         {
             var plugin = new ELS2100Config();
             Assert.True(Open(plugin, DefaultRead(), Driver(DefaultRead()), "textBox_DeviceName=ELS left", "ok"));
@@ -65,7 +65,7 @@ namespace DriverConfig.Tests
         }
 
         [Fact]
-        public void Job2_PortListComesFromTheDriverAndTheSelectedPortIsStored()
+        public void PortListComesFromTheDriverAndTheSelectedPortIsStored()
         {
             var plugin = new ELS2100Config();
             var exchange = Driver(DefaultRead());
@@ -83,7 +83,7 @@ namespace DriverConfig.Tests
         }
 
         [Fact]
-        public void Job3_DemoReadWithoutDemoFilesStoresTheInternalChromatogram()
+        public void DemoReadWithoutDemoFilesStoresTheInternalChromatogram()
         {
             var plugin = new ELS2100Config();
             Assert.True(Open(plugin, DefaultRead(), Driver(DefaultRead()), "ok"));
@@ -94,7 +94,7 @@ namespace DriverConfig.Tests
         }
 
         [Fact]
-        public void Job4_ChannelNameAndUsedFlagAreWrittenToChannelOne()
+        public void ChannelNameAndUsedFlagAreWrittenToChannelOne()
         {
             var plugin = new ELS2100Config();
             Assert.True(Open(plugin, DefaultRead(), Driver(DefaultRead()),
@@ -105,7 +105,7 @@ namespace DriverConfig.Tests
         }
 
         [Fact]
-        public void Job5_ReportShowsTheAcceptedSettings()
+        public void ReportShowsTheAcceptedSettings()
         {
             var plugin = new ELS2100Config();
             Assert.True(Open(plugin, DefaultRead(), Driver(DefaultRead()), "textBox_DeviceName=ELS left", "ok"));
@@ -116,7 +116,7 @@ namespace DriverConfig.Tests
         }
 
         [Fact]
-        public void Job6_HelpOpensTheTopicOfTheShownTab()
+        public void HelpOpensTheTopicOfTheShownTab()
         {
             var output = new StringWriter();
             TextWriter console = Console.Out;

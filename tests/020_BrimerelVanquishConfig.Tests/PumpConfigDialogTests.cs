@@ -88,7 +88,7 @@ namespace VanquishConfig.Tests
         private const string Pump1Limits = "Device[@name=\"Pump1\"]/Limits/";
 
         [Fact]
-        public void Job1_OkWritesThePagesBackClearsDefaultConfigAndReports()
+        public void OkWritesThePagesBackClearsDefaultConfigAndReports()
         {
             string xml = Set(Sample("DualPump.xml"), "Parameter[@name=\"Default Config\"]", "true");
             IConfigurationPluginSharedInstruments plugin = Open(xml, new Replies(), "tab=taPa_Pump", "teBo_MainDeviceName=Main_2", "ok");
@@ -102,7 +102,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job2_OkWithoutAddressOffersDemoMode()
+        public void OkWithoutAddressOffersDemoMode()
         {
             // Demo off and no address: OK asks; Cancel keeps the dialog, OK then switches demo mode on.
             var exchange = new Replies();
@@ -116,7 +116,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job3_ModuleModelSetsLimitsAndHpgSyncId()
+        public void ModuleModelSetsLimitsAndHpgSyncId()
         {
             // 102 = VPHP0_6_500: 1517 bar, 5 mL/min; the trap of 1200 bar stays; SyncID from serial 70000.
             var exchange = new Replies();
@@ -131,7 +131,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job3_DeviceTypeWithFewerSolventsAsksFirst()
+        public void DeviceTypeWithFewerSolventsAsksFirst()
         {
             // VPFP5_0_700 allows 2 solvents where 4 are configured: No keeps the type, Yes takes it with 700 bar and 10 mL/min.
             IConfigurationPluginSharedInstruments plugin = Open(Sample("DualPump.xml"), new Replies(), "tab=taPa_Solvents1",
@@ -148,7 +148,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job4_DeviceNamesAreCheckedInOrder()
+        public void DeviceNamesAreCheckedInOrder()
         {
             string output = ConsoleOutput.Of(() => Open(Sample("DualPump.xml"), new Replies(), "tab=taPa_Pump",
                 "teBo_PumpDeviceName2=PumpModule", "validate", "teBo_PumpDeviceName2=Pump-2", "validate",
@@ -160,7 +160,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job4_TheRightPumpStaysEditableWithOneDegasserChoice()
+        public void TheRightPumpStaysEditableWithOneDegasserChoice()
         {
             IConfigurationPluginSharedInstruments plugin = Open(Sample("DualPump.xml").Replace("coBo_Names=\"None;Internal;External\"", "coBo_Names=\"Internal\""),
                 new Replies(), "tab=taPa_Pump", "teBo_PumpDeviceName2=Pump_R", "ok");
@@ -168,7 +168,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job4_EqualPurgePortsAreAnError()
+        public void EqualPurgePortsAreAnError()
         {
             var exchange = new Replies { Ports = "Valve1#Valve2" };
             string output = ConsoleOutput.Of(() =>
@@ -185,7 +185,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job6_SharedBottles()
+        public void SharedBottles()
         {
             IConfigurationPluginSharedInstruments plugin = Open(Sample("DualPump.xml"), new Replies(), "tab=taPa_EluentConsumption", "chBo_ShareWasteBottle=True", "ok");
             Assert.Equal("True", Node(plugin.Configuration, "Device[@name=\"MainDevice\"]/Parameter[@name=\"ShareWasteBottles\"]"));
@@ -193,7 +193,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job7_GridsCheckNamesAndLeakDecompRows()
+        public void GridsCheckNamesAndLeakDecompRows()
         {
             string output = ConsoleOutput.Of(() =>
             {
@@ -211,14 +211,14 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job7_AGridNameEqualToAnEnabledSignalIsRefused()
+        public void AGridNameEqualToAnEnabledSignalIsRefused()
         {
             string output = ConsoleOutput.Of(() => Open(Sample("DualPump.xml"), new Replies(), "tab=taPa_Relays", "daGrVi_Relays[0,1]=Pump_Left_Pressure", "ok"));
             Assert.Contains("daGrVi_Relays[0,1]: refused: A signal already has this name.", output);
         }
 
         [Fact]
-        public void Job7_FlowDigitsOnlyZeroToSixInDebugMode()
+        public void FlowDigitsOnlyZeroToSixInDebugMode()
         {
             IConfigurationPluginSharedInstruments plugin = Open(Sample("DualPump.xml"), new Replies { Debug = true }, "tab=taPa_DebugSignals", "teBo_FlowDigits=7", "ok");
             Assert.Equal("3", Node(plugin.Configuration, Pump1Limits + "Flow/Precision"));
@@ -227,7 +227,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job9_FirmwareListOnlyOutsideDemoMode()
+        public void FirmwareListOnlyOutsideDemoMode()
         {
             var exchange = new Replies();
             foreach (string sample in new[] { "DualPump.xml", "BinaryPump.xml" })
@@ -240,7 +240,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job11_AttachedToKeepsEachPumpOnAnInstrument()
+        public void AttachedToKeepsEachPumpOnAnInstrument()
         {
             // Stored configuration, Pump1 and Pump2 on instrument 1: attached to 2 and 4 only, both move to 2.
             IConfigurationPluginSharedInstruments plugin = Plugin(Sample("DualPump.xml"), 6);
@@ -252,7 +252,7 @@ namespace VanquishConfig.Tests
         }
 
         [Fact]
-        public void Job12_HelpFollowsTheTab()
+        public void HelpFollowsTheTab()
         {
             string output = ConsoleOutput.Of(() => Open(Sample("DualPump.xml"), new Replies(), "tab=taPa_Limits2", "F1", "tab=taPa_Inputs", "bu_Help", "ok"));
             Assert.Contains("help: VanquishPump_Limits", output);

@@ -70,7 +70,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job1_OpeningChecksListsPortsAndAcceptingAsksForTheAnalysis()
+        public void OpeningChecksListsPortsAndAcceptingAsksForTheAnalysis()
         {
             var exchange = new Replies();
             Open(exchange, true, "tab=tabPageAdditional", "tab=tabPageStandby", "ok");
@@ -79,7 +79,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job1_ASecondConfigurationIsRefused()
+        public void ASecondConfigurationIsRefused()
         {
             var exchange = new Replies { Check = false };
             // The refusal's message box is closed with OK; no dialog opens.
@@ -88,7 +88,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job2_VendorSetupValuesAndTheUsedPortsAreStored()
+        public void VendorSetupValuesAndTheUsedPortsAreStored()
         {
             ConfigUIPlugin plugin = Open(new Replies(), true, "COMPort=COM4", "tab=tabPageGas", "CarrierGas=Nitrogen", "ok");
             NorratoTDConfig config = Config(plugin);
@@ -104,13 +104,13 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job2_TheConnectInfoShowsTheChosenPortOnceOkIsPressed()
+        public void TheConnectInfoShowsTheChosenPortOnceOkIsPressed()
         {
             Assert.Equal("COM4", Open(new Replies(), true, "COMPort=COM4", "ok").ConnectInfo);
         }
 
         [Fact]
-        public void Job3_ChromeleonOptionsWriteTheNameUnitAndLoadTemperature()
+        public void ChromeleonOptionsWriteTheNameUnitAndLoadTemperature()
         {
             ConfigUIPlugin plugin = Open(new Replies { Debug = true }, true,
                 "tab=tabPageAdditional", "textBoxDeviceName=TD_1", "comboBoxPressureUnit=psi", "numericUpDownLoadTemperature=40", "checkBoxEnableLogging=True", "ok");
@@ -123,7 +123,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job3_AnInvalidOrEmptyNameIsShownAndRefusedByOk()
+        public void AnInvalidOrEmptyNameIsShownAndRefusedByOk()
         {
             string printed = ConsoleOutput.Of(() => Open(new Replies(), false,
                 "tab=tabPageAdditional", "textBoxDeviceName=TD 1", "validate", "textBoxDeviceName=", "validate", "ok", "ok", "cancel"));
@@ -132,7 +132,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job4_StandbyValuesAndTheModulePanels()
+        public void StandbyValuesAndTheModulePanels()
         {
             ConfigUIPlugin plugin = Open(new Replies(), true, "Add to configured=Kori-xr", "tab=tabPageStandby",
                 "checkBoxStandbySplitOn=True", "numericUpDownStandbyFlow=20", "numericUpDownKoriTrapLowTemp=-10", "checkBoxPelteirTimout=True", "numericUpDownPeltierTimeout=5",
@@ -151,7 +151,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job4_AStoredConfigurationShowsItsFlagsAndKeepsItsUnitList()
+        public void AStoredConfigurationShowsItsFlagsAndKeepsItsUnitList()
         {
             // Stored with the flags on: they show ticked, so unticking them writes them off; the unit list stays three long.
             string xml = new ConfigHelper().SetConfiguration(Xml, new NorratoTDConfig { EnableLogging = true, StandbySplitOn = true });
@@ -171,7 +171,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job5_TheAnalysisResultIsStoredAndItsFailureRefusesTheConfiguration()
+        public void TheAnalysisResultIsStoredAndItsFailureRefusesTheConfiguration()
         {
             Assert.Equal("<PropertyEntries count=\"7\" />", Config(Open(new Replies(), true, "ok")).PropertyEntriesXML);
             // The failure's message box is closed with OK.
@@ -179,7 +179,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job6_ReportListsOptionsSetupVariablesModulesAndStandby()
+        public void ReportListsOptionsSetupVariablesModulesAndStandby()
         {
             string report = Open(new Replies(), true, "Add to configured=Kori-xr", "ok").ConfigurationReport.Replace("\r", "");
             Assert.StartsWith("\t\tDevice name: TD\n\t\tPressure unit: [bar]\n\t\tDebug logging enabled: False\n\t\tSerial port: Simulate\n\t\tInstalled module: Kori-xr\n", report);
@@ -188,7 +188,7 @@ namespace ThermalDesorber.Tests
         }
 
         [Fact]
-        public void Job7_HelpFollowsTheTab()
+        public void HelpFollowsTheTab()
         {
             string printed = ConsoleOutput.Of(() => Open(new Replies(), false, "F1", "tab=tabPageGas", "F1", "tab=tabPageAdditional", "F1", "tab=tabPageStandby", "F1", "cancel"));
             Assert.Equal(new[] { "help: 555", "help: 556", "help: 558", "help: 559" },

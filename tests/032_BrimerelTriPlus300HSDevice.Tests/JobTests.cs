@@ -8,7 +8,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
     public class JobTests
     {
         [Fact]
-        public void Job1_2_ConnectsInDemoModeAndPollsTheStatus()
+        public void ConnectsInDemoModeAndPollsTheStatus()
         {
             using (var host = new DriverHost())
             {
@@ -19,7 +19,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
-        public void Job3_DirectTemperatureControlRampsTheOven()
+        public void DirectTemperatureControlRampsTheOven()
         {
             using (var host = new DriverHost())
             {
@@ -29,7 +29,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
-        public void Job4_PreflightWarnsOfMissingModeSettings()
+        public void PreflightWarnsOfMissingModeSettings()
         {
             using (var host = new DriverHost())
             {
@@ -39,7 +39,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
-        public void Job5_TransferredMethodReachesTheDevice()
+        public void TransferredMethodReachesTheDevice()
         {
             using (var host = new DriverHost())
             {
@@ -49,7 +49,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
-        public void Job6_7_ASampleInjectsAndAnAbortEndsTheNext()
+        public void ASampleInjectsAndAnAbortEndsTheNext()
         {
             using (var host = new DriverHost())
             {
@@ -70,7 +70,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
-        public void Job8_RequestConfigurationReadsTheDemoInstrument()
+        public void RequestConfigurationReadsTheDemoInstrument()
         {
             using (var host = new DriverHost())
             {
@@ -87,7 +87,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
-        public void Job9_DebugModeWritesTheDumpFileBesideTheDriver()
+        public void DebugModeWritesTheDumpFileBesideTheDriver()
         {
             string folder = System.IO.Path.GetDirectoryName(typeof(TriPlus300HSDriver).Assembly.Location);
             foreach (string old in System.IO.Directory.GetFiles(folder, "TriPlus300HS_*.dmp"))
@@ -99,7 +99,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         }
 
         [Fact]
-        public void Job9_WithoutDemoModeTheAbsentDeviceFailsTheConnect()
+        public void WithoutDemoModeTheAbsentDeviceFailsTheConnect()
         {
             using (var host = new DriverHost("<TriPlus300HSConfiguration><IsDemoModeActive>False</IsDemoModeActive><PressureUnit>Bar</PressureUnit></TriPlus300HSConfiguration>", false))
             {

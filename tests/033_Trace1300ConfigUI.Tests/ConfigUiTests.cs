@@ -56,7 +56,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job1_OpeningAsksTheDemoFilesAndShowsEveryTab()
+        public void OpeningAsksTheDemoFilesAndShowsEveryTab()
         {
             var plugin = Plugin(Sample);
             ConfigVerb.Exchange exchange = null;
@@ -68,7 +68,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job1_OneInstalledAuxHeaterLeavesTheSecondSlotEmpty()
+        public void OneInstalledAuxHeaterLeavesTheSecondSlotEmpty()
         {
             var doc = new XmlDocument();
             doc.LoadXml(Sample);
@@ -78,7 +78,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job2_GeneralSettingsReachTheConfiguration()
+        public void GeneralSettingsReachTheConfiguration()
         {
             var plugin = Plugin(Sample);
             Assert.True(Open(plugin, out _, null, "textBoxDeviceName=GC_Left", "radioButtonDemoOff", "ok"));
@@ -89,7 +89,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job4_AuxiliaryCarrierLeftUnused()
+        public void AuxiliaryCarrierLeftUnused()
         {
             var plugin = Plugin(Sample);
             Assert.True(Open(plugin, out _, null, "tab=tabPageAuxiliaryCarriers", "checkBoxCarrierUsed1_1=False", "ok"));
@@ -99,7 +99,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job7_GetTakesTheInstrumentsFirmwareUnitAndSignalsAndKeepsTheNames()
+        public void GetTakesTheInstrumentsFirmwareUnitAndSignalsAndKeepsTheNames()
         {
             var plugin = Plugin(Sample);
             string instrument = Sample.Replace("<MainFirmwareVersion>1.2</MainFirmwareVersion>", "<MainFirmwareVersion>2.5</MainFirmwareVersion>")
@@ -119,7 +119,7 @@ namespace Trace1300.ConfigUI.Tests
         [InlineData("tabPageGeneral", "textBoxDeviceName=FrontInlet")]
         [InlineData("tabPageAuxiliaryCarriers", "textBoxCarrierName1_1=bad name")]
         [InlineData("tabPageAuxiliaryCarriers", "textBoxCarrierName1_1=FrontInlet")]
-        public void Job8_InvalidOrRepeatedNameKeepsTheDialogOpen(string tab, string step)
+        public void InvalidOrRepeatedNameKeepsTheDialogOpen(string tab, string step)
         {
             var plugin = Plugin(Sample);
             Assert.False(Open(plugin, out var exchange, null, "tab=" + tab, step, "ok", "ok", "cancel"));
@@ -127,7 +127,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job9_ReportNamesModeInstrumentsAndModules()
+        public void ReportNamesModeInstrumentsAndModules()
         {
             string report = Plugin(Sample).ConfigurationReport;
             Assert.Contains("Simulation mode: Read", report);
@@ -136,7 +136,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job10_HelpFollowsTheTab()
+        public void HelpFollowsTheTab()
         {
             string output = Output(() => Open(Plugin(Sample), out _, null, "tab=tabPageOven", "F1", "cancel"));
             Assert.Contains("help: TraceConfigurationOven", output);
@@ -161,7 +161,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job3_And6_TimebaseAndSignalsReachTheConfiguration()
+        public void TimebaseAndSignalsReachTheConfiguration()
         {
             string before = Environment.GetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable);
             Environment.SetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable, "HPLC#GC2");
@@ -179,7 +179,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job3_TheDualTimeoutStopsAtZero()
+        public void TheDualTimeoutStopsAtZero()
         {
             string before = Environment.GetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable);
             Environment.SetEnvironmentVariable(ConfigVerb.Exchange.InstrumentsVariable, "HPLC#GC2");
@@ -200,7 +200,7 @@ namespace Trace1300.ConfigUI.Tests
         [InlineData(false, null, 1e6, "With these signal settings the signal range exceeds what the data interface can carry. Keep them?")]
         [InlineData(true, null, 1e6, null)]
         [InlineData(false, null, 1.0, null)]
-        public void Job5_SignalSettingsMustFitTheDataInterface(bool int64, string unknownUnit, double factor, string warning)
+        public void SignalSettingsMustFitTheDataInterface(bool int64, string unknownUnit, double factor, string warning)
         {
             var plugin = Plugin(int64 ? Sample.Replace("<UseInt64DataInterface>false", "<UseInt64DataInterface>true") : Sample);
             var signal = new GcUtils.ConfigurationHelper.SignalConfig
@@ -218,7 +218,7 @@ namespace Trace1300.ConfigUI.Tests
         }
 
         [Fact]
-        public void Job5_SignalFormChangesTheDetectorsSignal()
+        public void SignalFormChangesTheDetectorsSignal()
         {
             var plugin = Plugin(Sample);
             Assert.True(Open(plugin, out _, null, "tab=tabPageFrontDetector", "buttonSignal", "numericUpDownFactor=2", "ok", "ok"));
