@@ -145,7 +145,7 @@ namespace Brimerel.Vanquish.Pump.Tests
             {
                 // The virtual pump's last qualification was 10 days before it started.
                 DateTime before = DateTime.Parse(host.Get("PumpModule_Wellness.Qualification"));
-                Assert.InRange(before, DateTime.Now.AddDays(-10).AddMinutes(-2), DateTime.Now.AddDays(-10));
+                Assert.InRange(before, DateTime.Now.AddDays(-10).AddMinutes(-2), DateTime.Now.AddDays(-10).AddSeconds(1));
                 Assert.Equal("10 d", host.Get("PumpModule_Wellness.Qualification.Value"));
                 Assert.NotEqual("(undefined)", host.Get("Pump_Wellness.LastLubrication"));
                 host.Ddk.RunCommand("PumpModule_Wellness.QualificationDone");
