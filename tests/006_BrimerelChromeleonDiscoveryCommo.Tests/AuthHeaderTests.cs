@@ -38,11 +38,11 @@ namespace Discovery.Common.Tests
         }
 
         [Fact]
-        public void AuthHeaderFromCertificateCarriesTheCertificate()
+        public void ServerRefusesTheCertificatesPublicBytesWithoutItsPrivateKey()
         {
-            var header = DiscoveryHttpMessageHandler.GetAuthHeader("k1", Pfx, PfxPassword);
+            var publicBytes = new KeyValuePair<string, byte[]>("DiscoveryAuthHeader-bin", new X509Certificate2(Pfx, PfxPassword).GetRawCertData());
 
-            Assert.Equal(new X509Certificate2(Pfx, PfxPassword).GetRawCertData(), header.Value);
+            Assert.False(DiscoveryHttpMessageHandler.IsValidAuthHeaderValue(Headers(publicBytes), null, Pfx, PfxPassword));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Security;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System;
@@ -139,16 +140,19 @@ namespace Brimerel.Chromeleon.Discovery.Common.Auth
             return message;
         }
 
-        private static bool IsCertificateValid(string certPath, string certPassword, byte[] certRawData)
+        private static bool IsCertificateValid(string certPath, string certPassword, byte[] signature)
         {
-            var certFromHeader = new X509Certificate2(certPath, certPassword);
-            var certFromFile = new X509Certificate2(certRawData);
-            return certFromHeader.Equals(certFromFile);
+            var certFromFile = new X509Certificate2(certPath, certPassword);
+            return certFromFile.GetRSAPublicKey().VerifyData(certFromFile.GetRawCertData(), signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         }
 
+        /// <summary>
+        /// The certificate signed with its private key, so that only a holder of that key can build the header.
+        /// </summary>
         private static byte[] LoadCertificate(string certPath, string certPassword)
         {
-            return new X509Certificate2(certPath, certPassword).GetRawCertData();
+            var certificate = new X509Certificate2(certPath, certPassword);
+            return certificate.GetRSAPrivateKey().SignData(certificate.GetRawCertData(), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         }
     }
 }
