@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Brimerel.Chromeleon.Discovery.Data;
 using Brimerel.Chromeleon.Discovery.Data.DomainResources;
 using Brimerel.Chromeleon.Discovery.Data.Entities;
@@ -181,6 +182,9 @@ namespace Discovery.Server.Tests
                 Assert.Contains("Added subscriber host ds2 (Audit).  Total subscriber count = 1", server.Log);
                 Subscribe(server, "7.3", "<Audit subscribed=\"true\"/>");
                 Subscribe(server, "7.3", "<LicenseManager subscribed=\"true\"/>");
+                // The change rewrites the stored XML in place: one Subscriptions element, nothing nested as text.
+                Assert.Equal("<ServiceData><Subscriptions><Audit subscribed=\"true\" /><LicenseManager subscribed=\"true\" /></Subscriptions></ServiceData>",
+                    XElement.Parse(StoredSubscribers(server).Single().ServiceData).ToString(SaveOptions.DisableFormatting));
                 Subscribe(server, "7.4", "<Audit subscribed=\"true\"/><LicenseManager subscribed=\"true\"/>");
                 Assert.Equal("7.4", StoredSubscribers(server).Single().Version);
                 Subscribe(server, "7.4", "<Audit subscribed=\"false\"/><LicenseManager subscribed=\"false\"/>");

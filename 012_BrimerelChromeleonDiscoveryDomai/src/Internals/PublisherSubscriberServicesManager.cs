@@ -703,7 +703,8 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
 
         private void SetSubscribedTypes(ServiceInfo subscriberInfo, IDictionary<ServiceType, bool> subscribedTypes)
         {
-            XElement serviceDataElement = new XElement(ServiceDataTag, subscriberInfo.ServiceData);
+            XDocument serviceData = XDocument.Parse(subscriberInfo.ServiceData);
+            XElement serviceDataElement = serviceData.Descendants().First(d => d.Name.LocalName.Equals(ServiceDataTag));
 
             var subscriptions = serviceDataElement.Element(SubscriptionsTag);
 
@@ -725,7 +726,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
             }
 
             serviceDataElement.Add(subscriptionsElement);
-            subscriberInfo.ServiceData = serviceDataElement.ToString();
+            subscriberInfo.ServiceData = serviceData.ToString();
         }
 
         /// <summary>
