@@ -55,13 +55,13 @@ namespace BrimerelFisher.Foundation.VIExtension
                     // The handler is called synchronously, so a response is found only if
                     // ProcessResponse stored it before the handler returned.
                     OnVIExtensionRequestHandler(this, new VIExtensionRequestArgs(DateTime.Now, requestId, command));
-                    if (command.RequireReturnValue && _responses.ContainsKey(requestId))
+                    lock (_responses)
                     {
-                        ret = _responses[requestId];
-                        // The entry is removed after reading, so each response is returned at most
-                        // once.
-                        lock (_responses)
+                        if (command.RequireReturnValue && _responses.ContainsKey(requestId))
                         {
+                            ret = _responses[requestId];
+                            // The entry is removed after reading, so each response is returned at most
+                            // once.
                             _responses.Remove(requestId);
                         }
                     }
@@ -164,8 +164,8 @@ namespace BrimerelFisher.Foundation.VIExtension
         #region Private methods
 
         /// <summary>
-        /// Keyed by request id; ProcessResponse and SendRequest lock this dictionary while changing
-        /// it.
+        /// Keyed by request id; ProcessResponse and SendRequest lock this dictionary while reading
+        /// or changing it.
         /// </summary>
         private readonly Dictionary<Guid, object> _responses = new Dictionary<Guid, object>();
 
