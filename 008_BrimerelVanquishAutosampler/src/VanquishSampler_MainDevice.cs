@@ -1160,9 +1160,11 @@ namespace Brimerel.Vanquish.Autosampler
 
     internal void CreateChannelItems()
     {
-      m_debugChl = new VanquishSampler_ChannelDebug[m_driver.Cfg.NumberOfDebugChannels];
+      // A channel that is no service channel is created once for each instrument of the map
+      // (bits 0..15), so the array has room for 16 of each.
+      m_debugChl = new VanquishSampler_ChannelDebug[m_driver.Cfg.NumberOfDebugChannels * 16];
       int dbgChlCnt = 0;
-      for (uint i = 0; i != m_debugChl.Length; i++)
+      for (uint i = 0; i != m_driver.Cfg.NumberOfDebugChannels; i++)
       {
         string ic = "debug_" + (i + 1).ToString();
         if (m_driver.Cfg.ChannelEnabled(ic))

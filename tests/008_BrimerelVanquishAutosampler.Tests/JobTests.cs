@@ -70,6 +70,17 @@ namespace Brimerel.Vanquish.Autosampler.Tests
         }
 
         [Fact]
+        public void ADebugChannelIsCreatedOnEachInstrumentTheSamplerIsMappedTo()
+        {
+            using (Host host = new Host(config => config.Replace("</Driver>", "<Channels><Channel name=\"debug_1\" supportedtype=\"DEBUG\">"
+                + "<Parameter name=\"Enabled\">true</Parameter><Parameter name=\"Name\">Dbg1</Parameter><Parameter name=\"Monitor\">Sampler.Status</Parameter></Channel></Channels></Driver>"),
+                ddk => ddk.InstrumentMap = 3))
+            {
+                Assert.Equal(2, host.Ddk.Devices.Count(device => device.Name == "Dbg1"));
+            }
+        }
+
+        [Fact]
         public void InjectIsReportedToTheHostWhenTheDeviceAnswers()
         {
             using (Host host = new Host())

@@ -123,8 +123,8 @@ namespace Mivotor.Chromeleon.Kit
             get { lock (Lock) return m_Ports.ToArray(); }
         }
 
-        /// <summary>The instrument the driver runs on: instrument 1.</summary>
-        public long? InstrumentMap { get { return 1; } }
+        /// <summary>The instruments the driver runs on, a bit each: instrument 1 unless set.</summary>
+        public long? InstrumentMap { get; set; } = 1;
 
         public void AuditMessage(AuditLevel level, string text)
         {
