@@ -1676,7 +1676,7 @@ namespace Brimerel.Vanquish.Autosampler
         m_samplerDevices[1].HandleBusyCommands(cmd, "CarouselMove");
       }
 
-      // Only Ok clears the rotation flag; a Busy result leaves it unchanged.
+      // Ok and Error clear the rotation flag; a Busy result leaves it unchanged.
       if (cmd.Result == ECommunicationResults.Ok)
       {
         m_DDKMainDevice.AuditMessage(AuditLevel.Information, Properties.AuditMessages.InitiateChangeRackDone);
@@ -1688,7 +1688,7 @@ namespace Brimerel.Vanquish.Autosampler
       }
       else if (cmd.Result == ECommunicationResults.Error)
       {
-        m_CarouselInRotation = true;
+        m_CarouselInRotation = false;
         ParseErrorMessage.ParseAndWriteMessage(m_driver, cmd.Response);
       }
     }
