@@ -15,13 +15,20 @@ namespace Brimerel.Vanquish.Pump.Tests
         public readonly Ddk Ddk = new Ddk(TextWriter.Synchronized(new StringWriter()));
 
         /// <param name="edit">changes to the driver's default configuration, as (old, new) pairs.</param>
-        public DriverHost(VanquishPump driver, bool connect = true, params string[] edit)
+        public DriverHost(VanquishPump driver, bool connect = true, params string[] edit) : this(driver, null, connect, edit)
+        {
+        }
+
+        /// <param name="beforeInit">what the host holds before the driver starts (other devices, their values).</param>
+        public DriverHost(VanquishPump driver, Action<Ddk> beforeInit, bool connect = true, params string[] edit)
         {
             Driver = driver;
             string configuration = Driver.Configuration;
             for (int i = 0; i + 1 < edit.Length; i += 2)
                 configuration = configuration.Replace(edit[i], edit[i + 1]);
             Driver.Configuration = configuration;
+            if (beforeInit != null)
+                beforeInit(Ddk);
             Driver.InitPorts(Ddk);
             Driver.Init(Ddk);
             if (connect)

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Mivotor.Chromeleon.DDK.DiagnosticsV2;
 using Mivotor.Chromeleon.Kit;
 using Xunit;
@@ -18,6 +19,22 @@ namespace Brimerel.Vanquish.Pump.Tests
                 Assert.True(host.Audited("Connected to VF-P20-A at Simulation, serial number 1234567"));
                 Assert.Equal("1234567", host.Get("PumpModule.SerialNo"));
                 Assert.StartsWith("1", host.Get("Pump.Ready"));
+            }
+        }
+
+        [Fact]
+        public void ConnectSendsTheDeviceListOfTheInstrumentsFluidics()
+        {
+            // One pump, its inject valve and nothing else: the list holds the valve as injector.
+            string fluidics = "<Fluidics><FlowUnit id=\"p\" devicePath=\"Pump\"/><Valve id=\"v\" serialNumber=\"8001\" states=\"Load,Inject\"/>"
+                + "<Connection from=\"p\" to=\"v\"/></Fluidics>";
+            using (DriverHost host = new DriverHost(new VanquishQuaternaryPump(),
+                ddk => ddk.CreateDevice("System", "").CreateProperty("TotalFluidics", "", ddk.CreateString(1000)).Update(fluidics), false))
+            {
+                // The driver's observer reads the fluidics at once after Init, on a timer thread, and again only when they change.
+                Thread.Sleep(1000);
+                host.Driver.Connect();
+                Assert.True(host.Audited("Send Fluidic Information: \"8001\",,\"i\",1"));
             }
         }
 

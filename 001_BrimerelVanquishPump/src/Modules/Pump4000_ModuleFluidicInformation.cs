@@ -50,7 +50,7 @@ namespace Brimerel.Vanquish.Pump.Modules
             // The instrument id is taken from the lowest set bit of the map, and changes to
             // System.TotalFluidics arrive through OnFluidicsChanged.
             m_DriverInfo.PropertyObserverInstance.Subscribe(GetInstrumentIdFromMap(owner.InstrumentMap), "System", "TotalFluidics", new TimeSpan(0, 0, 10), OnFluidicsChanged);
-            // Changes reported before Connect are ignored, because Connect builds and sends the
+            // Changes reported before Connect are only stored, because Connect builds and sends the
             // device list itself.
             m_Connected = false;
         }
@@ -179,21 +179,19 @@ namespace Brimerel.Vanquish.Pump.Modules
             if (!args.Found)
                 return;
 
-            if (m_Connected)
+            try
             {
-                try
-                {
-                    // After a parse failure the exception is logged and the device list is still
-                    // rebuilt from m_FluidicData below.
-                    m_FluidicData.DescriptionXml = args.Value;
-                }
-                catch (FluidicsAnalyzerException e)
-                {
-                    m_DriverInfo.DumpWithSource("FluidicInformation", "Exception while parsing the fluidic description.");
-                    m_DriverInfo.DumpException("FluidicInformation", e.InnerException);
-                }
-                BuildDeviceListFromFluidicData();
+                // After a parse failure the exception is logged and, once connected, the device list
+                // is still rebuilt from m_FluidicData below.
+                m_FluidicData.DescriptionXml = args.Value;
             }
+            catch (FluidicsAnalyzerException e)
+            {
+                m_DriverInfo.DumpWithSource("FluidicInformation", "Exception while parsing the fluidic description.");
+                m_DriverInfo.DumpException("FluidicInformation", e.InnerException);
+            }
+            if (m_Connected)
+                BuildDeviceListFromFluidicData();
         }
 
         /// <summary>
