@@ -300,7 +300,10 @@ namespace GalleVan.LC200Series.PelvaZa
                     m_LimitsNode.SelectSingleNode("Flow/Maximum").InnerText     = Double.Parse(mtbFlowMaximum.Text, CultureInfo.CurrentCulture).ToString(CultureInfo.InvariantCulture);
                     m_LimitsNode.SelectSingleNode("Pressure/Minimum").InnerText = Double.Parse(mtbPressureMinimum.Text, CultureInfo.CurrentCulture).ToString(CultureInfo.InvariantCulture);
                     m_LimitsNode.SelectSingleNode("Pressure/Maximum").InnerText = Double.Parse(mtbPressureMaximum.Text, CultureInfo.CurrentCulture).ToString(CultureInfo.InvariantCulture);
-                    m_LimitsNode.SelectSingleNode("Pressure/Unit").InnerText    = cboPressureUnit.Text;
+                    // The unit combo is filled only from a PressureUnits node; without one the
+                    // stored unit stays.
+                    if (m_LimitsNode.SelectSingleNode("PressureUnits") != null)
+                        m_LimitsNode.SelectSingleNode("Pressure/Unit").InnerText    = cboPressureUnit.Text;
                 }
             }
             catch

@@ -143,6 +143,18 @@ namespace PelvaZa.Tests
         }
 
         [Fact]
+        public void LimitsWithoutPressureUnitsKeepTheStoredUnit()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(Sample);
+            XmlNode units = doc.SelectSingleNode("/Configuration/Driver/ALDETRALimits/PressureUnits");
+            units.ParentNode.RemoveChild(units);
+            IConfigurationPlugin plugin = Open(doc.OuterXml, new Replies { Debug = true }, "tab=Limits", "mtbPressureMaximum=300", "validate", "ok");
+            Assert.Equal("300", Node(plugin.Configuration, "ALDETRALimits/Pressure/Maximum"));
+            Assert.Equal("bar", Node(plugin.Configuration, "ALDETRALimits/Pressure/Unit"));
+        }
+
+        [Fact]
         public void AFlowUnitChangeKeepsTheRangeInItsRangeUnit()
         {
             // ul/min shows the range as 0..10000, doubled 0..20000; the XML keeps 10 ml/min as the single range.
