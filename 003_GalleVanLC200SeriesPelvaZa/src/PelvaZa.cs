@@ -180,8 +180,9 @@ namespace GalleVan.LC200Series.PelvaZa
                 else
                 {
                     // m_MicroOptionNode stays null here too, so the micro option is neither saved
-                    // nor reported in this session.
-                    AddNode(configDoc, "IsMicroPump"); // Add the missing node now will save a lot of work later
+                    // nor reported in this session. It is added as False, the unchecked box, so
+                    // that the next load parses it.
+                    AddNode(configDoc, "IsMicroPump", bool.FalseString); // Add the missing node now will save a lot of work later
                 }
 			}
 		}
@@ -206,12 +207,13 @@ namespace GalleVan.LC200Series.PelvaZa
 			}
 		}
 
-		void AddNode(XmlDocument configDoc, string nodeName) // Add the missing node
+		void AddNode(XmlDocument configDoc, string nodeName, string value) // Add the missing node
 		{
 			XmlNode deviceNode = m_ConfigurationNode.SelectSingleNode("Driver/Device");
 			if (deviceNode != null)
 			{
 				XmlNode newNode = configDoc.CreateNode(XmlNodeType.Element, nodeName, string.Empty);
+				newNode.InnerText = value;
 				deviceNode.AppendChild(newNode);
 			}
 		}

@@ -109,7 +109,9 @@ namespace PelvaZa.Tests
             string xml = Sample.Replace("<Parameter name=\"Module\" Description=\"Specifies the type of the pump\">Binary</Parameter>", "").Replace("<IsMicroPump>False</IsMicroPump>", "");
             IConfigurationPlugin plugin = Open(xml, new Replies(), "ok");
             Assert.Equal("", Node(plugin.Configuration, "Device/Parameter[@name=\"Module\"]"));
-            Assert.Equal("", Node(plugin.Configuration, "Device/IsMicroPump"));
+            Assert.Equal("False", Node(plugin.Configuration, "Device/IsMicroPump"));
+            // The next session loads the saved XML and keeps the micro option from then on.
+            Assert.Equal("True", Node(Open(plugin.Configuration, new Replies { Debug = true }, "checkBoxMicroPump=True", "ok").Configuration, "Device/IsMicroPump"));
         }
 
         [Fact]
