@@ -582,7 +582,14 @@ namespace Flux.Chromeleon.Fluspeed.Configuration
         /// <param name="e">Data associated with this event.</param>
         private void OnRefreshDeviceIdsButtonClick(object sender, EventArgs e)
         {
-            this.SendReceiveDeviceEnumeration(_configDriverExchange.ParentWindow);
+            try
+            {
+                this.SendReceiveDeviceEnumeration(_configDriverExchange.ParentWindow);
+            }
+            catch (Exception exception)
+            {
+                CenteredMessageBox.Show(this, exception.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         /// <summary>

@@ -224,10 +224,12 @@ namespace Fluspeed.Configuration.Tests
             Assert.Equal("Pump1", Settings(plugin)["PumpModuleDeviceName"].InnerText);
         }
 
-        /// <summary>An exchange whose driver lists the pumps given, and fails the capabilities request.</summary>
+        /// <summary>An exchange whose driver lists the pumps given (until <see cref="Failing"/> is set), and fails the capabilities request.</summary>
         private sealed class Pumps : IConfigDriverExchange, IConfigSendReceive
         {
             private readonly DeviceInfo[] m_Devices;
+
+            public bool Failing;
 
             public Pumps(params DeviceInfo[] devices)
             {
@@ -245,7 +247,7 @@ namespace Fluspeed.Configuration.Tests
             public void SendReceiveEx(string inputString, out string outputString)
             {
                 var request = ObjectSerializer.Deserialize<SendReceiveRequest>(StringCompressor.Decompress(inputString));
-                var response = request.Code == SendReceiveRequest.RequestCode.DeviceEnumeration
+                var response = request.Code == SendReceiveRequest.RequestCode.DeviceEnumeration && !Failing
                     ? new SendReceiveResponse { Response = ObjectSerializer.Serialize(new DeviceEnumerationResponse { DeviceInfos = m_Devices.ToList() }) }
                     : new SendReceiveResponse { Code = SendReceiveResponse.ResponseCode.Failure, Description = "pump gone" };
                 outputString = StringCompressor.Compress(ObjectSerializer.Serialize(response));
@@ -290,6 +292,21 @@ namespace Fluspeed.Configuration.Tests
             string output = Open(new PumpConfigurationForm(), Sample, new Pumps(FluspeedDriver.Devices[0]), Ok, out bool accepted);
             Assert.False(accepted);
             Assert.Contains("message (Error): Failed to apply settings: pump gone", output);
+        }
+
+        [Fact]
+        public void FailedRefreshShowsItsMessageAndKeepsTheDialogOpen()
+        {
+            var pumps = new Pumps(FluspeedDriver.Devices[0]);
+            bool open = false;
+            string output = Open(new PumpConfigurationForm(), Sample, pumps, form =>
+            {
+                pumps.Failing = true;
+                Find<Button>(form, "_refreshDeviceIdsButton").PerformClick();
+                open = form.Visible;
+            }, out _);
+            Assert.True(open);
+            Assert.Contains("message (Error): pump gone", output);
         }
 
         [Fact]
