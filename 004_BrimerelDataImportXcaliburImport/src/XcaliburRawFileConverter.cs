@@ -179,11 +179,10 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
         /// </returns>
         internal static Mivotor.Chromeleon.Data.SampleType GetSampleType(BrimerelFisher.Foundation.IO.SampleType sampleType)
         {
-            // CleaningOrBlank maps to Standard, not Blank. Later code treats Undefined as "no type
-            // from the raw file" and fills it from the sequence row.
+            // Later code treats Undefined as "no type from the raw file" and fills it from the
+            // sequence row.
             switch (sampleType)
             {
-                case BrimerelFisher.Foundation.IO.SampleType.CleaningOrBlank:
                 case BrimerelFisher.Foundation.IO.SampleType.Standard:
                 case BrimerelFisher.Foundation.IO.SampleType.QC:
                 case BrimerelFisher.Foundation.IO.SampleType.SystemSuitabilityQC:
@@ -194,6 +193,7 @@ namespace Brimerel.DataImport.XcaliburImportPlugin
                     return Mivotor.Chromeleon.Data.SampleType.Sample;
 
                 case BrimerelFisher.Foundation.IO.SampleType.Blank:
+                case BrimerelFisher.Foundation.IO.SampleType.CleaningOrBlank:
                     return Mivotor.Chromeleon.Data.SampleType.Blank;
 
                 case BrimerelFisher.Foundation.IO.SampleType.None:

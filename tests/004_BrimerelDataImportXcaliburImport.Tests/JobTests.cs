@@ -128,7 +128,7 @@ namespace XcaliburImportPlugin.Tests
             {
                 (XSample.Blank, SampleType.Blank), (XSample.Unknown, SampleType.Sample), (XSample.Standard, SampleType.Standard),
                 (XSample.QC, SampleType.Standard), (XSample.SystemSuitabilityQC, SampleType.Standard), (XSample.PreStandardCalibration, SampleType.Standard),
-                (XSample.CleaningOrBlank, SampleType.Standard), (XSample.None, SampleType.Undefined), (XSample.Solvent, SampleType.Undefined),
+                (XSample.CleaningOrBlank, SampleType.Blank), (XSample.None, SampleType.Undefined), (XSample.Solvent, SampleType.Undefined),
             };
             Assert.All(expected, e => Assert.Equal(e.Item2, XcaliburRawFileConverter.GetSampleType(e.Item1)));
         }
