@@ -109,7 +109,9 @@ namespace PelvaZa.Tests
             string xml = Sample.Replace("<Parameter name=\"Module\" Description=\"Specifies the type of the pump\">Binary</Parameter>", "").Replace("<IsMicroPump>False</IsMicroPump>", "");
             IConfigurationPlugin plugin = Open(xml, new Replies(), "ok");
             Assert.Equal("", Node(plugin.Configuration, "Device/Parameter[@name=\"Module\"]"));
-            Assert.Equal("", Node(plugin.Configuration, "Device/IsMicroPump"));
+            Assert.Equal("False", Node(plugin.Configuration, "Device/IsMicroPump"));
+            // The next session loads the saved XML and keeps the micro option from then on.
+            Assert.Equal("True", Node(Open(plugin.Configuration, new Replies { Debug = true }, "checkBoxMicroPump=True", "ok").Configuration, "Device/IsMicroPump"));
         }
 
         [Fact]
@@ -140,6 +142,18 @@ namespace PelvaZa.Tests
             });
             Assert.Contains("validate: failed\nerror: mtbPressureMaximum: The value must not be above the allowed range.\nstep: mtbPressureMaximum=300\nstep: validate\nvalidate: passed", printed.Replace("\r", ""));
             Assert.EndsWith("validate: passed\nstep: ok\n", printed.Replace("\r", ""));
+        }
+
+        [Fact]
+        public void LimitsWithoutPressureUnitsKeepTheStoredUnit()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(Sample);
+            XmlNode units = doc.SelectSingleNode("/Configuration/Driver/ALDETRALimits/PressureUnits");
+            units.ParentNode.RemoveChild(units);
+            IConfigurationPlugin plugin = Open(doc.OuterXml, new Replies { Debug = true }, "tab=Limits", "mtbPressureMaximum=300", "validate", "ok");
+            Assert.Equal("300", Node(plugin.Configuration, "ALDETRALimits/Pressure/Maximum"));
+            Assert.Equal("bar", Node(plugin.Configuration, "ALDETRALimits/Pressure/Unit"));
         }
 
         [Fact]
