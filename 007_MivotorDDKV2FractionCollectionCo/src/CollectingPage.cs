@@ -447,11 +447,12 @@ namespace Mivotor.DDK.V2.FractionCollection.Components
 
 
                 // When the estimate is negative, the entered delay time is shown as the simulated
-                // time, so the radio switch below copies a value instead of a negative volume.
+                // time, and the page keeps its delay mode and boxes: no negative volume is written.
                 if (!string.IsNullOrEmpty(m_TextBoxDelayTime.Text))
                 {
                     m_TextBoxDelayTimeSimulation.Text = m_TextBoxDelayTime.Text;
                 }
+                return;
             }
             else
             {

@@ -20,12 +20,16 @@ namespace FractionCollection.Components.Tests
     {
         private readonly Form m_Form = new Form();
 
-        public Editor(bool preview = false)
+        /// <param name="symbols">Changes the sample symbols' text before they are read.</param>
+        public Editor(bool preview = false, Func<string, string> symbols = null)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "samples", "007", "FC.symbols")))
                 dir = Path.GetDirectoryName(dir);
-            var devices = SymbolFile.Read(Path.Combine(dir, "samples", "007", "FC.symbols"));
+            string file = Path.Combine(dir, "samples", "007", "FC.symbols"), text = File.ReadAllText(file);
+            if (symbols != null)
+                File.WriteAllText(file = Path.GetTempFileName(), symbols(text));
+            var devices = SymbolFile.Read(file);
             Session = FractionCollectionEditor.Start(devices, typeof(PlugInHelpers).Assembly);
             MethodFile.Read(Path.Combine(dir, "samples", "007", "run.method"), (Symbol)Session.Method.SymbolTable, Session.Method);
             if (preview)
