@@ -70,6 +70,13 @@ namespace CdsData.Tests
             table.Delete();
             cfs_pkm_data[] rows = table.GetDataArray();
             Assert.Equal(new[] { "B2", null }, Array.ConvertAll(rows, r => r.pk_name));
+
+            table.SetDataArray(new object[] { new cfs_pkm_data("A", 1, false), new cfs_pkm_data("B", 2, false) });
+            table.MoveNext();
+            table.InsertNew(false);
+            table.current.pk_name = "N";
+            table.Update();
+            Assert.Equal(new[] { "A", "N", "B" }, Array.ConvertAll(table.GetDataArray(), r => r.pk_name));
         }
 
         [Fact]

@@ -231,11 +231,7 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager
                 if (CurrentRow < rowcount)
                     CurrentRow++;
             }
-            else
-            {
-                if (CurrentRow > 0)
-                    CurrentRow--;
-            }
+            // Otherwise the new row takes CurrentRow's index, ahead of the current row.
             CallInsertNew();
             Move(CurrentRow);
         }
