@@ -44,8 +44,11 @@ namespace CdsData.Tests
             var wb = new WorkbookData { ProjectName = "P", InstrumentName = "I", WorkbookName = "W" };
             wb.AddInstrumentMethodInfo("M1", 2, 1, 1, "<m/>");
             var peaks = new PeakResultsData { GidgEntries = new[] { new cfs_gidg_data { gp_name = "g", area = 2.5 } } };
+            var raw = new WorkbookRawData();
+            raw.CreateRawData();
+            raw.SetRawData(new cfs_iif_data { ThreedFlag = true, DataDescriptor = "PDA", ProviderNo = RawDataProvider.ChromQuest }, "r.raw", null);
             wb.SampleDataEntries = new[] { new SampleData { InjectionDataEntries = new[] { new InjectionData {
-                ChannelDataEntries = new[] { new ChannelData { PeakResultsDataEntries = new[] { peaks } } } } } } };
+                ChannelDataEntries = new[] { new ChannelData { PeakResultsDataEntries = new[] { peaks }, RawDataEntries = new[] { raw } } } } } } };
 
             WorkbookDataManager.SetStaticWorkbookData(wb, folder);
             WorkbookData back = WorkbookDataManager.GetStaticWorkbookData(folder, "P", "I", "W");
@@ -53,7 +56,10 @@ namespace CdsData.Tests
             Assert.True(File.Exists(folder + "P_I_W.dat"));
             Assert.Equal("W", back.WorkbookName);
             Assert.Equal("M1", back.InstrMethods[0].MethodId);
-            Assert.Equal(2.5, back.SampleDataEntries[0].InjectionDataEntries[0].ChannelDataEntries[0].PeakResultsDataEntries[0].GidgEntries[0].area);
+            ChannelData channel = back.SampleDataEntries[0].InjectionDataEntries[0].ChannelDataEntries[0];
+            Assert.Equal(2.5, channel.PeakResultsDataEntries[0].GidgEntries[0].area);
+            cfs_iif_data iif = channel.RawDataEntries[0].IifEntries[0];
+            Assert.Equal(new object[] { true, "PDA", RawDataProvider.ChromQuest }, new object[] { iif.ThreedFlag, iif.DataDescriptor, iif.ProviderNo });
         }
 
         [Fact]

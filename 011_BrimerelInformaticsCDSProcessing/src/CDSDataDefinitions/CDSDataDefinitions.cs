@@ -653,6 +653,9 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             Version = fromIIF.Version;
             AcquisitionFrequency = fromIIF.AcquisitionFrequency;
             YAxisLabel = fromIIF.YAxisLabel;
+            ThreedFlag = fromIIF.ThreedFlag;
+            DataDescriptor = fromIIF.DataDescriptor;
+            ProviderNo = fromIIF.ProviderNo;
         }
 
         /// <summary>
@@ -671,8 +674,9 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
             // Overwrites this instance in place, so every holder of a reference to it sees the new
             // values. The copy constructor gives a separate object instead. A null fromIIF throws
             // NullReferenceException on the first assignment, before any value has changed. The
-            // assignments here match the copy constructor's one for one, so the two lists need to
-            // be kept equal when fields are added.
+            // assignments here match the copy constructor's, less ThreedFlag, DataDescriptor and
+            // ProviderNo, which keep this instance's values, so the two lists need to be kept
+            // equal when fields are added.
             LineFrequency = fromIIF.LineFrequency;
             FSD = fromIIF.FSD;
             DataRate = fromIIF.DataRate;
