@@ -421,13 +421,13 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                                     break;
                                 case StatusErrorType.Information:
                                 case StatusErrorType.StatusWorning:
-                                case StatusErrorType.HardwareFault:
-                                    alarms.Add(new AlarmInfo(
-                                        alarm.Timestamp, alarm.Message, alarm.Details, AuditLevel.Error));
-                                    break;
-                                case StatusErrorType.HardwareError:
                                     alarms.Add(new AlarmInfo(
                                         alarm.Timestamp, alarm.Message, alarm.Details, AuditLevel.Normal));
+                                    break;
+                                case StatusErrorType.HardwareFault:
+                                case StatusErrorType.HardwareError:
+                                    alarms.Add(new AlarmInfo(
+                                        alarm.Timestamp, alarm.Message, alarm.Details, AuditLevel.Error));
                                     break;
                             }
                         }
