@@ -84,6 +84,16 @@ namespace Brimerel.TriPlus300HS.Device.Tests
             }
         }
 
+        [Fact]
+        public void ASingleTooSteepRampIsReported()
+        {
+            using (var host = new DriverHost(DriverHost.Demo.Replace("<PressureUnit>", "<CarrierGasControl>Flow</CarrierGasControl><PressureUnit>")))
+            {
+                host.Ddk.Preflight("semantic", "0 TriPlus300HS.Temperature=40..240/1");
+                Assert.True(host.Audited("Temperature ramp rate exceeded at"));
+            }
+        }
+
         private static TriPlus300HSDriver Driver(string configuration, Instrument instrument)
         {
             var driver = new TriPlus300HSDriver();

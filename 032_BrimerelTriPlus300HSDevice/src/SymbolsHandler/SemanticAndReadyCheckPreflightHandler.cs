@@ -272,15 +272,11 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
 
         /// <summary>
         /// Only ramp events with a start value, an end value and a duration are looked at, and
-        /// ramps whose start and end differ by no more than 1e-6 are ignored. The non-flat ramps
-        /// are taken in pairs. The first of a pair only records its end value. The second is
-        /// checked against maxRate, counts as one step and clears the record. A record left over at
-        /// the end counts as one more step. For example, three non-flat ramps give two steps, and
-        /// only the second ramp is rate-checked.
+        /// ramps whose start and end differ by no more than 1e-6 are ignored. Each non-flat ramp is
+        /// checked against maxRate and counts as one step, as it takes one row of the rate table.
         /// </summary>
         private void CheckRampRatesInRange(IProperty property, string propertyName, double maxRate)
         {
-            double? firstValue = null;
             int ramps = 0;
             foreach (var arg in GetAllPreflightEvents(property))
             {
@@ -291,35 +287,22 @@ namespace Brimerel.TriPlus300HS.Device.SymbolsHandler
                     {
                         if (Math.Abs(rampArgs.StartValue.Value - rampArgs.EndValue.Value) > 1e-6)
                         {
-                            if (!firstValue.HasValue || Math.Abs(rampArgs.StartValue.Value - rampArgs.EndValue.Value) <= 1e-6)
+                            if (rampArgs.Duration.Minutes > 0)
                             {
-                                firstValue = rampArgs.EndValue;
-                            }
-                            else
-                            {
-                                if (rampArgs.Duration.Minutes > 0)
+                                // The rate is the absolute change per minute of duration. For
+                                // example, 50 to 190 over 1 minute is 140 per minute. That is
+                                // not above a limit of 140, because the test is strictly
+                                // greater. A ramp with zero or negative duration is counted
+                                // but never rate-checked.
+                                if ((Math.Abs(rampArgs.StartValue.Value - rampArgs.EndValue.Value) / rampArgs.Duration.Minutes) > maxRate)
                                 {
-                                    // The rate is the absolute change per minute of duration. For
-                                    // example, 50 to 190 over 1 minute is 140 per minute. That is
-                                    // not above a limit of 140, because the test is strictly
-                                    // greater. A ramp with zero or negative duration is counted
-                                    // but never rate-checked.
-                                    if ((Math.Abs(rampArgs.StartValue.Value - rampArgs.EndValue.Value) / rampArgs.Duration.Minutes) > maxRate)
-                                    {
-                                        OnPreflightMessage(AuditLevel.Error, Resources.XXXRampRateExceededAtXXX, propertyName, rampArgs.RetentionTime.Minutes);
-                                    }
+                                    OnPreflightMessage(AuditLevel.Error, Resources.XXXRampRateExceededAtXXX, propertyName, rampArgs.RetentionTime.Minutes);
                                 }
-                                ramps++;
-                                firstValue = null;
                             }
+                            ramps++;
                         }
                     }
                 }
-            }
-
-            if (firstValue.HasValue)
-            {
-                ramps++;
             }
 
             // More than 25 steps is an error; exactly 25 is accepted.
