@@ -45,6 +45,9 @@ namespace Brimerel.TriPlus300HS.Device.Tests
             {
                 host.Ddk.Preflight("sample,preexec,transfer", "0 TriPlus300HS.VialEquilibrationTime=0.7");
                 Assert.True(DriverHost.WaitFor(() => host.Get("VialEquilibrationTime") == "0.70 min"));
+                // The demo turns ready again only when its delayed ready check runs, about 150 s later.
+                Assert.True(DriverHost.WaitFor(() => host.Get("Status") == "1 (Waiting)"));
+                Assert.False(DriverHost.WaitFor(() => host.Get("Status") == "0 (Ready)", 2));
             }
         }
 

@@ -45,6 +45,11 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
 		/// needing a lock.
 		/// </summary>
 		private volatile bool m_StopWorker;
+		/// <summary>
+		/// Set by SendMethod until its delayed SetReadyFlag sets IsReady; the worker leaves IsReady
+		/// alone meanwhile.
+		/// </summary>
+		private volatile bool m_ReadyFlagPending;
 		internal DemoMasterDevice(ParametersProvider<ConfigurationParameters> configuration, TriPlus300HSStateMachine.TriPlus300HSStateMachine stateMachine)
 		{
 			m_Diagnostic = new DemoDiagnostic();
@@ -256,6 +261,7 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
 				m_ListOfSampleInfos = new SampleInfoList(this, m_SampleInfosInjectHandler);
 			}
 
+            m_ReadyFlagPending = true;
             ((BooleanStatusWrapper)Monitor.IsReady).SetValue(false);
 
             // Only the device method settings are taken over; see DemoMethodManager.Update.
@@ -669,6 +675,7 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
             if (o != null && !NeedToWaitForTemperature())
             {
                 ((BooleanStatusWrapper)Monitor.IsReady).SetValue(Convert.ToBoolean(o));
+                m_ReadyFlagPending = false;
                 return;
             }
 
@@ -705,10 +712,10 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
 							}
 
 						    BooleanStatusWrapper isReadyStatus = Monitor.IsReady as BooleanStatusWrapper;
-						    if (isReadyStatus != null)
+						    if (isReadyStatus != null && !m_ReadyFlagPending)
 						    {
-						        // Overwrites IsReady on every pass from temperature readiness
-						        // alone, whatever SetReadyFlag or the analysis state last set.
+						        // Unless SendMethod's SetReadyFlag is pending, IsReady follows the
+						        // temperature readiness on every pass.
 						        isReadyStatus.SetValue(!NeedToWaitForTemperature());
 						    }
 						}
