@@ -61,6 +61,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         [Theory]
         [InlineData("Flow", "InjectionFlow", "10.00 ml/min")]
         [InlineData("Pressure", "ColumnLength", "5.0 m")]
+        [InlineData("Flow", "AuxiliaryGas", "Helium")]
         public void TheStatusPollReadsTheCarrierSymbolsOfTheConfiguredControl(string control, string symbol, string demoValue)
         {
             using (var host = new DriverHost(DriverHost.Demo.Replace("<PressureUnit>", "<CarrierGasControl>" + control + "</CarrierGasControl><PressureUnit>")))

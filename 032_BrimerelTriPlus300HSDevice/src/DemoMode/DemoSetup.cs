@@ -31,7 +31,8 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
         m_PressureUnits.Value = (int)accessor.Parameters.PressureUnit;
         m_RemoteLogicReady.Value = (int)accessor.Parameters.ReadyIn;
         m_RemoteLogicStartOut.Value = (int)accessor.Parameters.StartOut;
-        m_StrippingGas.Value = (int)accessor.Parameters.CarrierGasControl;
+        // The configuration names no stripping gas; the demo's is helium.
+        m_StrippingGas.Value = (int)GasType.Helium;
         m_TrayCapacity.Value = (int)accessor.Parameters.TrayCapacity;
       }
     }
