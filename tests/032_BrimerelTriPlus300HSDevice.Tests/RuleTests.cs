@@ -61,6 +61,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         [Theory]
         [InlineData("Flow", "InjectionFlow", "10.00 ml/min")]
         [InlineData("Pressure", "ColumnLength", "5.0 m")]
+        [InlineData("Flow", "AuxiliaryGas", "Helium")]
         public void TheStatusPollReadsTheCarrierSymbolsOfTheConfiguredControl(string control, string symbol, string demoValue)
         {
             using (var host = new DriverHost(DriverHost.Demo.Replace("<PressureUnit>", "<CarrierGasControl>" + control + "</CarrierGasControl><PressureUnit>")))
@@ -81,6 +82,16 @@ namespace Brimerel.TriPlus300HS.Device.Tests
 
                 host.Ddk.Preflight("semantic,ready", "0 TriPlus300HS.OvenTemperature.Control=0; 0 TriPlus300HS.OvenTemperature=85");
                 Assert.True(host.Audited("Oven temperature nominal might not behave as expected when Oven control is not checked."));
+            }
+        }
+
+        [Fact]
+        public void ASingleTooSteepRampIsReported()
+        {
+            using (var host = new DriverHost(DriverHost.Demo.Replace("<PressureUnit>", "<CarrierGasControl>Flow</CarrierGasControl><PressureUnit>")))
+            {
+                host.Ddk.Preflight("semantic", "0 TriPlus300HS.Temperature=40..240/1");
+                Assert.True(host.Audited("Temperature ramp rate exceeded at"));
             }
         }
 
