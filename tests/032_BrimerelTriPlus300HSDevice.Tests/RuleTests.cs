@@ -62,6 +62,7 @@ namespace Brimerel.TriPlus300HS.Device.Tests
         [InlineData("Flow", "InjectionFlow", "10.00 ml/min")]
         [InlineData("Pressure", "ColumnLength", "5.0 m")]
         [InlineData("Flow", "AuxiliaryGas", "Helium")]
+        [InlineData("Pressure", "CarrierGas", "0 (Helium)")]
         public void TheStatusPollReadsTheCarrierSymbolsOfTheConfiguredControl(string control, string symbol, string demoValue)
         {
             using (var host = new DriverHost(DriverHost.Demo.Replace("<PressureUnit>", "<CarrierGasControl>" + control + "</CarrierGasControl><PressureUnit>")))

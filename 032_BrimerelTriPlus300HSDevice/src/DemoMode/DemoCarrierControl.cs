@@ -18,7 +18,7 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
             // Each choice list is built from an enum type. ControlMode and GCFlowMode use the same
             // ShsFlowMode enum but are separate wrappers, so setting one does not change the
             // other.
-            this.CarrierGasType = new ChoiceParameterWrapper(typeof(CarrierGasControlType));
+            this.CarrierGasType = new ChoiceParameterWrapper(typeof(GasType));
             this.ColumnOutput = new ChoiceParameterWrapper(typeof(ColumnOutputType));
             this.ColumnType = new ChoiceParameterWrapper(typeof(ColumnType));
             this.ControlMode = new ChoiceParameterWrapper(typeof(ShsFlowMode));
@@ -113,7 +113,7 @@ namespace Brimerel.TriPlus300HS.Device.DemoMode
         {
             // Choices are stored as the int of an enum member, so each member used here must be in
             // the list built from the same enum in the constructor.
-            this.CarrierGasType.Value = (int)CarrierGasControlType.Pressure;
+            this.CarrierGasType.Value = (int)GasType.Helium;
             this.ColumnOutput.Value = (int)ColumnOutputType.SplitSplitless;
             // The full name is required because inside this class the property ColumnType hides
             // the enum of that name. Without global:: the name would resolve to the property.
