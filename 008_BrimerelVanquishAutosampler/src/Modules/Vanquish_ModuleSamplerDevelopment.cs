@@ -153,7 +153,7 @@ namespace Brimerel.Vanquish.Autosampler.Modules
         /// </summary>
         private void OnInitCommandCallback(VanquishCommPackage cmd)
         {
-            if (cmd.Result == ECommunicationResults.ResultError)
+            if (cmd.Result == ECommunicationResults.Error)
                 ParseErrorMessage.ParseAndWriteMessage(m_CommLink, cmd.Response);
         }
         #endregion

@@ -15,7 +15,7 @@ namespace Brimerel.Vanquish.Utils
         /// <summary>"=." the device is busy.</summary>
         Busy = 2, BUSY = Busy, CR_BUSY = Busy, ResourceBusy = Busy, ECR_OtherCmdRunning = Busy,
         /// <summary>"=!" the device reports an error.</summary>
-        Error = 3, RESULT_ERROR = Error, HasError = Error, ResultError = Error, ECR_ReceivedError = Error, cmrFAILURE = Error, ExecutionFailed = Error, CommandFailed = Error, ECR_Failed = Error, ERROR_CATCHED = Error,
+        Error = 3, RESULT_ERROR = Error, HasError = Error, ECR_ReceivedError = Error, cmrFAILURE = Error, ExecutionFailed = Error, CommandFailed = Error, ECR_Failed = Error, ERROR_CATCHED = Error,
         OnErrorState = Error, Rejected = Error, CommRejected = Error, Cm_ErrorCommand = Error, Warning = Error,
         /// <summary>The command is unknown to the device.</summary>
         InvalidCommand = 4, ParseError = InvalidCommand, ResponseFormat = InvalidCommand,
