@@ -144,9 +144,9 @@ namespace BrimerelFisher.Foundation.VIExtension
                 // An empty originator or transport is ignored without notice.
                 if (String.IsNullOrEmpty(originator) || String.IsNullOrEmpty(viExtensionMessageTransport))
                     return;
-                // Only the message handler is checked. With no message handler subscribed,
-                // incoming responses and requests are ignored as well.
-                if (_receivedMessageHandler != null)
+                // Queued when any handler is subscribed; PlatformEnterpriseServiceEventThreadProc
+                // raises the one that matches the message (event, response or request).
+                if (_receivedMessageHandler != null || _receivedResponseHandler != null || _receivedRequestHandler != null)
                 {
                     // Event
                     var transport = viExtensionMessageTransport.FromXml<VIExtensionMessageTransport>();
