@@ -148,6 +148,31 @@ namespace CdsData.Tests
         }
 
         [Fact]
+        public void RawTraceTextReadsBackUnderADecimalCommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string path = Path.Combine(TempFolder(), "trace.txt");
+                var trace = new RawDataTrace();
+                trace.SetTrace(new[] { new RawDataPair(0.5, 1.25), new RawDataPair(1, 2.5) }, 1, 0, 1.5, 0, 2.5, 0.5, 1, 1.25, 2.5);
+                trace.WriteRawTraceToText(path);
+                var back = new RawDataTrace();
+                back.ReadRawTraceFromText(path);
+                Assert.Equal(new[] { 1, 0.5, 1, 1.25, 2.5, 0, 1.5, 0, 2.5 }, new[] { back.xFactor, back.xMin, back.xMax, back.yMin, back.yMax, back.xFSDMin, back.xFSDMax, back.yFSDMin, back.yFSDMax });
+                back.DataPoints.get_Point(1, out double x, out double y);
+                Assert.Equal(new[] { 0.5, 1.25 }, new[] { x, y });
+                back.DataPoints.get_Point(2, out x, out y);
+                Assert.Equal(new[] { 1, 2.5 }, new[] { x, y });
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void DamagedSpectrumFailsItsCrc()
         {
             byte[] file = WriteSpectra(new[] { 0.5, 1.0 });

@@ -236,15 +236,15 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager.CDSRawData
 			string[] values = line.Split(delimiterChars);
 			// The count sizes the pair array before any pair line is read.
 			int pairCount = int.Parse(values[0]);
-			xFactor = double.Parse(values[1]);
-			xMin = double.Parse(values[2]);
-			xMax = double.Parse(values[3]);
-			yMin = double.Parse(values[4]);
-			yMax = double.Parse(values[5]);
-			xFSDMin = double.Parse(values[6]);
-			xFSDMax = double.Parse(values[7]);
-			yFSDMin = double.Parse(values[8]);
-			yFSDMax = double.Parse(values[9]);
+			xFactor = double.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
+			xMin = double.Parse(values[2], System.Globalization.CultureInfo.InvariantCulture);
+			xMax = double.Parse(values[3], System.Globalization.CultureInfo.InvariantCulture);
+			yMin = double.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture);
+			yMax = double.Parse(values[5], System.Globalization.CultureInfo.InvariantCulture);
+			xFSDMin = double.Parse(values[6], System.Globalization.CultureInfo.InvariantCulture);
+			xFSDMax = double.Parse(values[7], System.Globalization.CultureInfo.InvariantCulture);
+			yFSDMin = double.Parse(values[8], System.Globalization.CultureInfo.InvariantCulture);
+			yFSDMax = double.Parse(values[9], System.Globalization.CultureInfo.InvariantCulture);
 
 			// Unlike SetTrace, reading leaves AcquisitionState and DataSpacing unchanged.
 			RawDataPair[] dataPairs = new RawDataPair[pairCount];
@@ -253,8 +253,8 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager.CDSRawData
 			while ((line = sr.ReadLine()) != null)
 			{
 				values = line.Split(delimiterChars);
-				dataPairs[count] = new RawDataPair(double.Parse(values[0]),
-					double.Parse(values[1]));
+				dataPairs[count] = new RawDataPair(double.Parse(values[0], System.Globalization.CultureInfo.InvariantCulture),
+					double.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture));
                 count++;
 			}
 
@@ -273,12 +273,12 @@ namespace Brimerel.Informatics.CDS.Processing.DataSetManager.CDSRawData
 			System.IO.StreamWriter rawDataStream = rawDataFile.CreateText();
 			// The header count comes from the points object, which matches the array length after
 			// SetTrace or a read.
-			rawDataStream.WriteLine("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}", 
-				m_DataPoints.Count, xFactor, xMin, xMax, yMin, yMax, xFSDMin, xFSDMax, yFSDMin, yFSDMax);
+			rawDataStream.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}", 
+				m_DataPoints.Count, xFactor, xMin, xMax, yMin, yMax, xFSDMin, xFSDMax, yFSDMin, yFSDMax));
 			// Each pair goes on its own line after the header, in array order.
 			foreach (RawDataPair dataPair in m_DataPoints.DataPoints)
             {
-                rawDataStream.WriteLine("{0},{1}", dataPair.x, dataPair.y);
+                rawDataStream.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},{1}", dataPair.x, dataPair.y));
             }
             rawDataStream.Close();
 		}
