@@ -140,6 +140,10 @@ namespace CdsData.Tests
                 new cfs_ssres_data { col_cap = 1.5 }.ExportInitializer(new ExportUtility(text));
                 Assert.EndsWith(")", text.ToString());
                 Assert.Contains(", 1.5, ", text.ToString());
+                text = new StringWriter();
+                new cfs_pidp_data(new cfs_gidm_data { gp_name = "T", gp_type = GroupIdentType.PP_ID_TIMED_GROUP, start = 1.5, end = 2.25 })
+                    .ExportInitializer(new ExportUtility(text));
+                Assert.Contains("new TimedIdentGroupRange[] {new TimedIdentGroupRange(1.5, 2.25)}, ", text.ToString());
             }
             finally
             {

@@ -1511,8 +1511,8 @@ namespace Brimerel.Informatics.CDS.Processing.CDSDataDefinitions
         public void ExportInitializer(ExportUtility writer)
         {
             writer.Write("new TimedIdentGroupRange(");
-            writer.Write(_start.ToString() + ", ");
-            writer.Write(_end.ToString() + ")");
+            writer.Write(_start.ToString(CultureInfo.InvariantCulture) + ", ");
+            writer.Write(_end.ToString(CultureInfo.InvariantCulture) + ")");
         }
     }
 }
