@@ -140,6 +140,35 @@ namespace CdsData.Tests
                 new cfs_ssres_data { col_cap = 1.5 }.ExportInitializer(new ExportUtility(text));
                 Assert.EndsWith(")", text.ToString());
                 Assert.Contains(", 1.5, ", text.ToString());
+                text = new StringWriter();
+                new cfs_pidp_data(new cfs_gidm_data { gp_name = "T", gp_type = GroupIdentType.PP_ID_TIMED_GROUP, start = 1.5, end = 2.25 })
+                    .ExportInitializer(new ExportUtility(text));
+                Assert.Contains("new TimedIdentGroupRange[] {new TimedIdentGroupRange(1.5, 2.25)}, ", text.ToString());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void RawTraceTextReadsBackUnderADecimalCommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string path = Path.Combine(TempFolder(), "trace.txt");
+                var trace = new RawDataTrace();
+                trace.SetTrace(new[] { new RawDataPair(0.5, 1.25), new RawDataPair(1, 2.5) }, 1, 0, 1.5, 0, 2.5, 0.5, 1, 1.25, 2.5);
+                trace.WriteRawTraceToText(path);
+                var back = new RawDataTrace();
+                back.ReadRawTraceFromText(path);
+                Assert.Equal(new[] { 1, 0.5, 1, 1.25, 2.5, 0, 1.5, 0, 2.5 }, new[] { back.xFactor, back.xMin, back.xMax, back.yMin, back.yMax, back.xFSDMin, back.xFSDMax, back.yFSDMin, back.yFSDMax });
+                back.DataPoints.get_Point(1, out double x, out double y);
+                Assert.Equal(new[] { 0.5, 1.25 }, new[] { x, y });
+                back.DataPoints.get_Point(2, out x, out y);
+                Assert.Equal(new[] { 1, 2.5 }, new[] { x, y });
             }
             finally
             {
