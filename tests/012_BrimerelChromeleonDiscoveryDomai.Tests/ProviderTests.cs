@@ -150,6 +150,18 @@ namespace Discovery.Server.Tests
                 }, CancellationToken.None).Result.Services;
                 Assert.DoesNotContain(databases, c => c.Services.Any());
                 Assert.DoesNotContain(server.Log, l => l.Contains("Exception"));
+
+                // A record refused for its loopback host fails the type; the records after it are still merged.
+                var local = Record("LAB", now);
+                local.Address = "net.tcp://localhost:5000/cm";
+                Assert.False(server.Provider.SyncServices(new SyncServicesRequest
+                {
+                    Services = Request(ServiceType.ChromeleonConsole, local, Record("PC1", now, "7.5"), Record("PC6", now)).ServiceConnectionInfos,
+                    Members = new[] { "pc1", "pc2" }
+                }).Result.PublishStatuses.Single().IsSuccessful);
+                consoles = server.Get(ServiceType.ChromeleonConsole).Services;
+                Assert.Equal(new[] { "PC1", "PC6" }, consoles.Select(s => s.Name).OrderBy(n => n));
+                Assert.Equal("7.5", consoles.Single(s => s.Name == "PC1").Version);
             }
         }
 

@@ -277,9 +277,9 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
                                 // Equal times, or a null on either side, keep the local record.
                                 if (service.LastUpdated > matchedService.LastUpdated)
                                 {
-                                    // The && short-circuits, so after the first failed add no
-                                    // further incoming records of this type are applied.
-                                    success = success && AddOrUpdateService(currentServiceComponent, service, isMovableType, messageElements, service.LastUpdated);
+                                    // Every record is applied; a failed add leaves the type's
+                                    // status failed.
+                                    success = AddOrUpdateService(currentServiceComponent, service, isMovableType, messageElements, service.LastUpdated) && success;
                                 }
                             }
 
@@ -293,7 +293,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
                                     if (latestIncomingUpdateTime > latestUpdateTime ||
                                         ServerExtensions.SyncIncludeTypes.Contains(incomingServiceConnectionInfo.ServiceType))
                                     {
-                                        success = success && AddOrUpdateService(currentServiceComponent, service, isMovableType, messageElements, service.LastUpdated);
+                                        success = AddOrUpdateService(currentServiceComponent, service, isMovableType, messageElements, service.LastUpdated) && success;
                                     }
                                 }
 
@@ -306,7 +306,7 @@ namespace Brimerel.Chromeleon.Discovery.DomainResources.Server.Internals
                                     var isCurrentAtLocal = hostNamesOfRegionMembers.Any(h => service.Host.Equals(h, StringComparison.OrdinalIgnoreCase));
                                     if ((isCurrentAtLocal && latestIncomingUpdateTime > latestUpdateTime) || !isCurrentAtLocal)
                                     {
-                                        success = success && AddOrUpdateService(currentServiceComponent, service, isMovableType, messageElements, service.LastUpdated);
+                                        success = AddOrUpdateService(currentServiceComponent, service, isMovableType, messageElements, service.LastUpdated) && success;
                                     }
                                 }
                             }
