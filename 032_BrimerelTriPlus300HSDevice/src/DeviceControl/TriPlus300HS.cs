@@ -397,11 +397,11 @@ namespace Brimerel.TriPlus300HS.Device.DeviceControl
                 {
                     return;
                 }
-                // Reading begins one index before m_HandledAlarms. With 4 handled and 6 present,
-                // indexes 3, 4 and 5 are read. With none handled, reading starts at 0.
+                // Reading begins at m_HandledAlarms, the first index not yet handled. With 4 handled
+                // and 6 present, indexes 4 and 5 are read. With none handled, reading starts at 0.
                 if (m_HandledAlarms > 0)
                 {
-                    start = m_HandledAlarms - 1;
+                    start = m_HandledAlarms;
                 }
                 var alarms = new List<AlarmInfo>(alarmCountTmp);
 
