@@ -737,20 +737,17 @@ namespace GalleVan.LC200Series.PelvaZa
             MaskedTextBox curControl = sender as MaskedTextBox;
             try
             {
-                // With no pressure unit chosen, no check is made and the entry is accepted as
-                // typed.
-                if (String.IsNullOrEmpty(cboPressureUnit.Text))
-                {
-                    return;
-                }
+                // Without a PressureUnits node the combo is empty and the limits are checked in
+                // the stored Pressure/Unit, the unit they are saved in.
+                string curPressureUnit = String.IsNullOrEmpty(cboPressureUnit.Text) ? m_LimitsNode.SelectSingleNode("Pressure/Unit").InnerText : cboPressureUnit.Text;
                 int minPressureRangeMilliBar = 5;
 
                 CmHelpers.UnitConversion pumpConv     = new CmHelpers.UnitConversion();
-                // 5 in millibar, converted to the selected unit, is the smallest allowed gap
+                // 5 in millibar, converted to the limits' unit, is the smallest allowed gap
                 // between maximum and minimum. With millibar selected the span must be at least 5.
-                double curMinPressureRange = pumpConv.PhysUnitConvert(CmHelpers.UnitConversion.PhysUnitEnum.MilliBar, pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), minPressureRangeMilliBar);
-                double curPressureMin = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), m_pressureRangeMinimum);
-                double curPressureMax = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), m_pressureRangeMaximum);
+                double curMinPressureRange = pumpConv.PhysUnitConvert(CmHelpers.UnitConversion.PhysUnitEnum.MilliBar, pumpConv.PhysUnitFindLatin(curPressureUnit), minPressureRangeMilliBar);
+                double curPressureMin = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(curPressureUnit), m_pressureRangeMinimum);
+                double curPressureMax = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(curPressureUnit), m_pressureRangeMaximum);
                 
                 // Pressure limits are compared at whole units, not at the pressure precision used
                 // for display.
@@ -782,7 +779,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        string errStr = String.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumPressureRange, curMinPressureRange.ToString(CultureInfo.CurrentCulture), cboPressureUnit.Text);
+                        string errStr = String.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumPressureRange, curMinPressureRange.ToString(CultureInfo.CurrentCulture), curPressureUnit);
                         m_ErrorProvider.SetError(curControl, errStr);
                     }
                     e.Cancel = true;
@@ -812,16 +809,13 @@ namespace GalleVan.LC200Series.PelvaZa
             MaskedTextBox curControl = sender as MaskedTextBox;
             try
             {
-                if (String.IsNullOrEmpty(cboPressureUnit.Text))
-                {
-                    return;
-                }
+                string curPressureUnit = String.IsNullOrEmpty(cboPressureUnit.Text) ? m_LimitsNode.SelectSingleNode("Pressure/Unit").InnerText : cboPressureUnit.Text;
                 int minPressureRangeMilliBar = 5;
 
                 CmHelpers.UnitConversion pumpConv     = new CmHelpers.UnitConversion();
-                double curMinPressureRange = pumpConv.PhysUnitConvert(CmHelpers.UnitConversion.PhysUnitEnum.MilliBar, pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), minPressureRangeMilliBar);
-                double curPressureMin = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), m_pressureRangeMinimum);
-                double curPressureMax = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(cboPressureUnit.Text), m_pressureRangeMaximum);
+                double curMinPressureRange = pumpConv.PhysUnitConvert(CmHelpers.UnitConversion.PhysUnitEnum.MilliBar, pumpConv.PhysUnitFindLatin(curPressureUnit), minPressureRangeMilliBar);
+                double curPressureMin = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(curPressureUnit), m_pressureRangeMinimum);
+                double curPressureMax = pumpConv.PhysUnitConvert(pumpConv.PhysUnitFindLatin(m_pressureRangeUnit), pumpConv.PhysUnitFindLatin(curPressureUnit), m_pressureRangeMaximum);
                 
 
                 if (Math.Round(Double.Parse(mtbPressureMaximum.Text, CultureInfo.CurrentCulture), 0) < Math.Round(curPressureMin, 0))
@@ -852,7 +846,7 @@ namespace GalleVan.LC200Series.PelvaZa
                 {
                     if (m_ErrorProvider != null)
                     {
-                        string errStr = String.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumPressureRange, curMinPressureRange.ToString(CultureInfo.CurrentCulture), cboPressureUnit.Text);
+                        string errStr = String.Format(GalleVan.LC200Series.PelvaZa.Properties.Resources.Err_MinimumPressureRange, curMinPressureRange.ToString(CultureInfo.CurrentCulture), curPressureUnit);
                         m_ErrorProvider.SetError(curControl, errStr);
                     }
                     e.Cancel = true;

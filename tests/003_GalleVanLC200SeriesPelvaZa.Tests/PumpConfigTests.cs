@@ -151,9 +151,17 @@ namespace PelvaZa.Tests
             doc.LoadXml(Sample);
             XmlNode units = doc.SelectSingleNode("/Configuration/Driver/ALDETRALimits/PressureUnits");
             units.ParentNode.RemoveChild(units);
-            IConfigurationPlugin plugin = Open(doc.OuterXml, new Replies { Debug = true }, "tab=Limits", "mtbPressureMaximum=300", "validate", "ok");
-            Assert.Equal("300", Node(plugin.Configuration, "ALDETRALimits/Pressure/Maximum"));
-            Assert.Equal("bar", Node(plugin.Configuration, "ALDETRALimits/Pressure/Unit"));
+            // The limits are checked in the stored unit: 450 bar above the range and a minimum above the maximum are refused.
+            string printed = ConsoleOutput.Of(() =>
+            {
+                IConfigurationPlugin plugin = Open(doc.OuterXml, new Replies { Debug = true }, "tab=Limits", "mtbPressureMaximum=450", "validate",
+                    "mtbPressureMaximum=300", "mtbPressureMinimum=310", "validate", "mtbPressureMinimum=10", "validate", "ok");
+                Assert.Equal("300", Node(plugin.Configuration, "ALDETRALimits/Pressure/Maximum"));
+                Assert.Equal("10", Node(plugin.Configuration, "ALDETRALimits/Pressure/Minimum"));
+                Assert.Equal("bar", Node(plugin.Configuration, "ALDETRALimits/Pressure/Unit"));
+            });
+            Assert.Contains("validate: failed\nerror: mtbPressureMaximum: The value must not be above the allowed range.\n", printed.Replace("\r", ""));
+            Assert.Contains("validate: failed\nerror: mtbPressureMinimum: The minimum value must not be larger than the maximum value.\n", printed.Replace("\r", ""));
         }
 
         [Fact]
